@@ -1,0 +1,873 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Threading;
+using System.Diagnostics;
+
+using RALVEVEX;
+
+internal partial class Module1
+{
+  /// <summary>
+  /// Reports whether the native module is inside its entry point; uint.MaxValue in the reason field
+  /// means no entry-point call is in progress.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsInDllMain()
+  {
+    bool result = Convert.ToBoolean(__native_dllmain_reason == uint.MaxValue ? 0 : 1);
+    return result;
+  }
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsInProcessAttach()
+  {
+    bool result = Convert.ToBoolean(__native_dllmain_reason == 1 ? 1 : 0);
+    return result;
+  }
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsInProcessDetach()
+  {
+    bool result = Convert.ToBoolean(__native_dllmain_reason == 0 ? 1 : 0);
+    return result;
+  }
+  /// <summary>
+  /// Same test as IsInDllMain but against the vcclrit reason, where uint.MaxValue again means not
+  /// active.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsInVcclrit()
+  {
+    bool result = Convert.ToBoolean(__native_vcclrit_reason == uint.MaxValue ? 0 : 1);
+    return result;
+  }
+  /// <summary>
+  /// True outside the entry point, or while the vcclrit reason is set; otherwise managed code is
+  /// allowed only when the reason is neither process attach (1) nor process detach (0).
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsSafeForManagedCode()
+  {
+    if (__native_dllmain_reason == uint.MaxValue)
+    {
+      return true;
+    }
+    if (__native_vcclrit_reason != uint.MaxValue)
+    {
+      return true;
+    }
+    bool result2 = Convert.ToBoolean(__native_dllmain_reason == 1 || __native_dllmain_reason == 0 ? 0 : 1);
+    return result2;
+  }
+  /// <summary>
+  /// Callback with no effect that always returns 0, so it can be passed where a cookie callback is
+  /// required.
+  /// </summary>
+  internal unsafe static int DoNothing(void* cookie)
+  {
+    GC.KeepAlive(int.MaxValue);
+    return 0;
+  }
+  /// <summary>
+  /// Start-up is needed when either condition holds and its done flag is still clear; the second
+  /// branch also requires the native start-up state to be uninitialized, so a finished native
+  /// start-up is not run twice.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool NeedsInitialization()
+  {
+    bool result = (aep() && !acu) || (aeq() && !acw && __native_startup_state == __enative_startup_state.__uninitialized);
+    return result;
+  }
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool NeedsUninitialization()
+  {
+    bool result = acv;
+    return result;
+  }
+  internal static void ResetInitialized()
+  {
+    acm = 0;
+  }
+  internal static void ResetUninitialized()
+  {
+    acc = 0;
+  }
+  internal static void ResetIsDefaultDomain()
+  {
+    ach = false;
+  }
+  internal static void ResetProgressState1()
+  {
+    acp = h.Progress.State.NotStarted;
+  }
+  internal static void ResetProgressState2()
+  {
+    ack = h.Progress.State.NotStarted;
+  }
+  internal static void ResetProgressState3()
+  {
+    acs = h.Progress.State.NotStarted;
+  }
+  internal static void ResetProgressState4()
+  {
+    acf = h.Progress.State.NotStarted;
+  }
+  /// <summary>
+  /// The message is stored in the handle before the work runs, so a failure inside aet is reported
+  /// with the text for this stage.
+  /// </summary>
+  internal unsafe static void InitializeDefaultAppDomain(h.LanguageSupport* support)
+  {
+    SetHandleTarget((k*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+    aet();
+  }
+  [DebuggerStepThrough]
+  internal unsafe static void InitializeUninitializer(h.LanguageSupport* support)
+  {
+    SetHandleTarget((k*)support, "The C++ module failed to load during registration for the unload events.\n");
+    ahw(new EventHandler(DomainUnload));
+  }
+  internal static void UninitializeAppDomain()
+  {
+    _app_exit_callback();
+  }
+  /// <summary>
+  /// Runs the exit callbacks before the flags are cleared. The C runtime is torn down and the
+  /// native state reset only when adg is set, and adg is cleared afterwards so a second call skips
+  /// that step.
+  /// </summary>
+  internal unsafe static int UninitializeDefaultDomain(void* cookie)
+  {
+    _exit_callback();
+    acu = false;
+    if (adg)
+    {
+      _cexit();
+      __native_startup_state = __enative_startup_state.__uninitialized;
+      adg = false;
+    }
+    acw = false;
+    return 0;
+  }
+  /// <summary>
+  /// Runs only once start-up has been marked (acm nonzero). The exchange on acc lets only the first
+  /// caller through, even if the unload event fires more than once.
+  /// </summary>
+  [PrePrepareMethod]
+  [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+  internal static void DomainUnload(object source, EventArgs arguments)
+  {
+    if (acm != 0 && Interlocked.Exchange(ref acc, 1) == 0)
+    {
+      // The count is read before the callbacks run, but afk runs only after them, and only for the
+      // caller that brought acx to zero.
+      bool lastReference = Interlocked.Decrement(ref acx) == 0;
+      _app_exit_callback();
+      if (lastReference)
+      {
+        afk();
+      }
+    }
+  }
+  /// <summary>
+  /// Undoes one Initialize step. Any exception from the teardown goes to ahv together with the
+  /// original exception, so neither is lost.
+  /// </summary>
+  [DebuggerStepThrough]
+  [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+  internal unsafe static void Cleanup(h.LanguageSupport* support, Exception innerException)
+  {
+    try
+    {
+      bool flag = Convert.ToBoolean(Interlocked.Decrement(ref acx) == 0 ? 1 : 0);
+      UninitializeAppDomain();
+      if (flag)
+      {
+        afk();
+      }
+    }
+    catch (Exception exception)
+    {
+      ahv(innerException, exception);
+    }
+    catch
+    {
+      ahv(innerException, null);
+    }
+  }
+  /// <summary>
+  /// Initialize and Cleanup must be paired through acx: the count goes up once here and down once
+  /// in Cleanup or DomainUnload.
+  /// </summary>
+  [DebuggerStepThrough]
+  [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+  internal unsafe static void Initialize(h.LanguageSupport* support)
+  {
+    bool incremented = false;
+    RuntimeHelpers.PrepareConstrainedRegions();
+    try
+    {
+      SetHandleTarget((k*)support, "The C++ module failed to load.\n");
+      // The increment sits in a finally block of a constrained region, so an asynchronous abort
+      // cannot land between the increment and setting the flag. Without it, Cleanup could skip a
+      // decrement or make an extra one.
+      RuntimeHelpers.PrepareConstrainedRegions();
+      try
+      {
+      }
+      finally
+      {
+        Interlocked.Increment(ref acx);
+        incremented = true;
+      }
+      afh(support);
+    }
+    catch (Exception exception)
+    {
+      // Cleanup runs only if the count was raised, so a failure in SetHandleTarget does not
+      // decrement a counter it never incremented.
+      if (incremented)
+      {
+        Cleanup(support, exception);
+      }
+      // The handle's current text names the stage that failed, and is passed on with the
+      // exception.
+      aht(GetHandleTarget((k*)support), exception);
+    }
+    catch
+    {
+      if (incremented)
+      {
+        Cleanup(support, null);
+      }
+      aht(GetHandleTarget((k*)support), null);
+    }
+  }
+  internal unsafe static h.LanguageSupport* ConstructLanguageSupport(h.LanguageSupport* support)
+  {
+    CreateHandle((k*)support);
+    h.LanguageSupport* result = support;
+    return result;
+  }
+  internal unsafe static void DestructLanguageSupport(h.LanguageSupport* support)
+  {
+    FreeHandle((k*)support);
+  }
+  [DebuggerStepThrough]
+  internal unsafe static k* CreateHandle(k* slot)
+  {
+    IntPtr value = (IntPtr)GCHandle.Alloc(null);
+    *(int*)slot = (int)value.ToPointer();
+    return slot;
+  }
+  [DebuggerStepThrough]
+  internal unsafe static void FreeHandle(k* slot)
+  {
+    nint value = new IntPtr((void*)(*(int*)slot));
+    GCHandle handle = (GCHandle)value;
+    handle.Free();
+    *(int*)slot = 0;
+  }
+  [DebuggerStepThrough]
+  internal unsafe static k* SetHandleTarget(k* slot, string t)
+  {
+    nint value = new IntPtr((void*)(*(int*)slot));
+    GCHandle handle = (GCHandle)value;
+    handle.Target = (object)t;
+    return slot;
+  }
+  internal unsafe static string GetHandleTarget(k* slot)
+  {
+    nint value = new IntPtr((void*)(*(int*)slot));
+    GCHandle handle = (GCHandle)value;
+    string result = (string)handle.Target;
+    return result;
+  }
+  [DebuggerStepThrough]
+  internal unsafe static ValueType GetLockHandle()
+  {
+    if (adn != null)
+    {
+      nint handlePointer = new IntPtr((void*)adn);
+      ValueType result = (ValueType)GCHandle.FromIntPtr(handlePointer);
+      return result;
+    }
+    return null;
+  }
+  [DebuggerStepThrough]
+  internal unsafe static void SetLockObject(object value)
+  {
+    adn = null;
+    afw(value);
+  }
+  [DebuggerStepThrough]
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool IsLockInitialized()
+  {
+    bool result = Convert.ToBoolean(afx() != null ? 1 : 0);
+    return result;
+  }
+  /// <summary>
+  /// Creates the lock object on first use and resets the count to 0 before adding this reference,
+  /// so the first holder always sees a count of 1.
+  /// </summary>
+  [DebuggerStepThrough]
+  internal unsafe static void AddLockRef()
+  {
+    if (!IsLockInitialized())
+    {
+      object value = new object();
+      adn = null;
+      afw(value);
+      ado = 0;
+    }
+    ado = ado + 1;
+  }
+  [DebuggerStepThrough]
+  internal static void RemoveLockRef()
+  {
+    ado = ado - 1;
+    if (ado == 0)
+    {
+      afy();
+    }
+  }
+  [DebuggerStepThrough]
+  internal static void EnterLock()
+  {
+    Monitor.Enter(afx());
+  }
+  [DebuggerStepThrough]
+  internal static void ExitLock()
+  {
+    Monitor.Exit(afx());
+  }
+  [DebuggerStepThrough]
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool TryEnterLock()
+  {
+    bool flag = false;
+    if (IsLockInitialized())
+    {
+      Monitor.Enter(afx());
+      flag = true;
+    }
+    return flag;
+  }
+  [DebuggerStepThrough]
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool TryExitLock()
+  {
+    bool flag = false;
+    if (IsLockInitialized())
+    {
+      Monitor.Exit(afx());
+      flag = true;
+    }
+    return flag;
+  }
+  [DebuggerStepThrough]
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static bool AcquireLockRef()
+  {
+    AddLockRef();
+    bool result = IsLockInitialized();
+    return result;
+  }
+  [DebuggerStepThrough]
+  internal static void ReleaseLockRef()
+  {
+    ado = ado - 1;
+    if (ado == 0)
+    {
+      afy();
+    }
+  }
+  [DebuggerStepThrough]
+  internal unsafe static int _initatexit_m()
+  {
+    bool flag = true;
+    int result = 0;
+    if (AcquireLockRef() == flag)
+    {
+      IntPtr source = Marshal.AllocHGlobal(128);
+      adl = (delegate*<void>*)_encode_pointer(source.ToPointer());
+      adm = adl;
+      adk = 32u;
+      result = 1;
+    }
+    return result;
+  }
+  [DebuggerStepThrough]
+  internal unsafe static int _initatexit_app_domain()
+  {
+    bool flag = true;
+    if (AcquireLockRef() == flag)
+    {
+      IntPtr source = Marshal.AllocHGlobal(128);
+      __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(source.ToPointer());
+      __onexitend_app_domain = __onexitbegin_app_domain;
+      __exit_list_size_app_domain = 32u;
+    }
+    return 1;
+  }
+  [DebuggerStepThrough]
+  internal static ModuleHandle GetThisModuleHandle()
+  {
+    ModuleHandle result = typeof(h.ThisModule).Module.ModuleHandle;
+    return result;
+  }
+  [DebuggerStepThrough]
+  internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+  {
+    ModuleHandle moduleHandle = GetThisModuleHandle();
+    RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
+    IntPtr functionPointer = methodHandle.GetFunctionPointer();
+    delegate*<void*> result = (delegate*<void*>)functionPointer.ToPointer();
+    return result;
+  }
+  /// <summary>
+  /// Zeroes three consecutive floats at offsets 0, 4 and 8, and returns the same pointer so calls
+  /// can be chained.
+  /// </summary>
+  internal unsafe static cTV_3DVECTOR* ClearVector(cTV_3DVECTOR* vector)
+  {
+    *(float*)vector = 0f;
+    *(float*)((nint)vector + 4) = 0f;
+    *(float*)((nint)vector + 8) = 0f;
+    cTV_3DVECTOR* result = vector;
+    return result;
+  }
+  /// <summary>
+  /// Zeroes four floats (r, g, b, a) at offsets 0 to 12.
+  /// </summary>
+  internal unsafe static cTV_COLOR* ClearColor(cTV_COLOR* color)
+  {
+    *(float*)color = 0f;
+    *(float*)((nint)color + 4) = 0f;
+    *(float*)((nint)color + 8) = 0f;
+    *(float*)((nint)color + 12) = 0f;
+    cTV_COLOR* result = color;
+    return result;
+  }
+  /// <summary>
+  /// Returns null for a null string. Otherwise it returns a copy made with the native operator new,
+  /// so the caller must free it with the matching native delete. The temporary HGlobal buffer is
+  /// freed here.
+  /// </summary>
+  internal unsafe static sbyte* ConvertStringToChar(string str)
+  {
+    sbyte* result;
+    if (str == null)
+    {
+      result = null;
+    }
+    else
+    {
+      IntPtr ansi = Marshal.StringToHGlobalAnsi(str);
+      sbyte* source = (sbyte*)ansi.ToPointer();
+      if (source == null)
+      {
+        return null;
+      }
+      int length = (int)strlen(source) + 1;
+      sbyte* copy = (sbyte*)@new((uint)length);
+      strcpy(copy, source);
+      Marshal.FreeHGlobal((IntPtr)(void*)source);
+      result = copy;
+    }
+    return result;
+  }
+  internal unsafe static char* ConvertStringToCharUnicode(string str)
+  {
+    char* result;
+    if (str == null)
+    {
+      result = null;
+    }
+    else
+    {
+      IntPtr unicode = Marshal.StringToHGlobalUni(str);
+      char* source = (char*)unicode.ToPointer();
+      if (source == null)
+      {
+        return null;
+      }
+      // Length includes the terminator. For "ab" that is 3 characters, or 6 bytes.
+      int length = (int)wcslen(source) + 1;
+      int size;
+      if ((uint)length <= 2147483647u)
+      {
+        size = length * 2;
+      }
+      else
+      {
+        size = -1;
+      }
+      char* copy = (char*)@new((uint)size);
+      wcscpy(copy, source);
+      Marshal.FreeHGlobal((IntPtr)(void*)source);
+      result = copy;
+    }
+    return result;
+  }
+  /// <summary>
+  /// Null and empty input both give "", never null, so callers need no null check.
+  /// </summary>
+  internal unsafe static string ConvertCharToString(sbyte* strin)
+  {
+    string result = null;
+    result = null;
+    string result2;
+    if (strin == (sbyte*)null)
+    {
+      result = "";
+      result2 = result;
+    }
+    else if ((int)(*strin) == 0)
+    {
+      result = "";
+      result2 = result;
+    }
+    else
+    {
+      result = new string(strin);
+      result2 = result;
+    }
+    return result2;
+  }
+  /// <summary>
+  /// Clears the vector and colour fields at fixed byte offsets. The gap from 72 to 84 is not
+  /// touched, so any fields there keep their old values.
+  /// </summary>
+  internal unsafe static cTV_LIGHT* ClearLight(cTV_LIGHT* light)
+  {
+    ClearVector((cTV_3DVECTOR*)light);
+    ClearVector((cTV_3DVECTOR*)((nint)light + 12));
+    ClearColor((cTV_COLOR*)((nint)light + 24));
+    ClearColor((cTV_COLOR*)((nint)light + 40));
+    ClearColor((cTV_COLOR*)((nint)light + 56));
+    ClearVector((cTV_3DVECTOR*)((nint)light + 84));
+    cTV_LIGHT* result = light;
+    return result;
+  }
+  internal unsafe static cTV_COLLISIONRESULT* ClearCollisionResult(cTV_COLLISIONRESULT* collision)
+  {
+    ClearVector((cTV_3DVECTOR*)collision);
+    ClearVector((cTV_3DVECTOR*)((nint)collision + 12));
+    cTV_COLLISIONRESULT* result = collision;
+    return result;
+  }
+  /// <summary>
+  /// Destroys the instance, then frees its memory only when bit 0 of flags is set. The other Delete
+  /// helpers below follow the same pattern.
+  /// </summary>
+  internal unsafe static void* DeleteAI(CTVAI* instance, uint flags)
+  {
+    @aps(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteAtmosphere(CTVAtmosphere* instance, uint flags)
+  {
+    @asj(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteCamera(CTVCamera* instance, uint flags)
+  {
+    @auz(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteCameraFactory(CTVCameraFactory* instance, uint flags)
+  {
+    @avi(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteDeviceInfo(CTVDeviceInfo* instance, uint flags)
+  {
+    @awz(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteEngine(CTVEngine* instance, uint flags)
+  {
+    @azb(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteGameController(CTVGameController* instance, uint flags)
+  {
+    @azt(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteGameControllers(CTVGameControllers* instance, uint flags)
+  {
+    @baf(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteGlobals(CTVGlobals* instance, uint flags)
+  {
+    @bbn(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteGraphicEffect(CTVGraphicEffect* instance, uint flags)
+  {
+    @bcv(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteInputEngine(CTVInputEngine* instance, uint flags)
+  {
+    @bdn(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  /// <summary>
+  /// Copies the 16-bit value as raw bits; no float conversion is done.
+  /// </summary>
+  [SpecialName]
+  internal unsafe static D3DXFLOAT16* AssignFloat16(D3DXFLOAT16* target, D3DXFLOAT16* source)
+  {
+    *(ushort*)target = *(ushort*)source;
+    D3DXFLOAT16* result = target;
+    return result;
+  }
+  internal unsafe static void* DeleteInternalObjects(CTVInternalObjects* instance, uint flags)
+  {
+    @bee(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteLandscape(CTVLandscape* instance, uint flags)
+  {
+    @bif(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteLightEngine(CTVLightEngine* instance, uint flags)
+  {
+    @bjp(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteMaterialFactory(CTVMaterialFactory* instance, uint flags)
+  {
+    @bkt(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteMathLibrary(CTVMathLibrary* instance, uint flags)
+  {
+    @aid(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteMiniMesh(CTVMiniMesh* instance, uint flags)
+  {
+    @byi(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteNode(CTVNode* instance, uint flags)
+  {
+    @bzi(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteParticleSystem(CTVParticleSystem* instance, uint flags)
+  {
+    @cdl(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeletePath(CTVPath* instance, uint flags)
+  {
+    @ced(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteRenderSurface(CTVRenderSurface* instance, uint flags)
+  {
+    @cky(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteScene(CTVScene* instance, uint flags)
+  {
+    @cni(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteScreen2DImmediate(CTVScreen2DImmediate* instance, uint flags)
+  {
+    @cpc(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteScreen2DText(CTVScreen2DText* instance, uint flags)
+  {
+    @cqa(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteShader(CTVShader* instance, uint flags)
+  {
+    @crz(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteTextureFactory(CTVTextureFactory* instance, uint flags)
+  {
+    @cuc(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+  internal unsafe static void* DeleteViewport(CTVViewport* instance, uint flags)
+  {
+    @cus(instance);
+    uint num = flags & 1;
+    if (num != 0)
+    {
+      delete((void*)instance);
+    }
+    void* result = (void*)instance;
+    return result;
+  }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace RALVEVEX
+{
+
+	public partial class TVCollisionResult : IDisposable
+	{
+		/// <summary>
+		/// Raw pointer to the native collision result; every accessor reads through it, so none of
+		/// them may be called after DestroyCollisionResult.
+		/// </summary>
+		private unsafe CTVCollisionResult* pCollisionResult;
+		public unsafe CTVCollisionResult* GetCorePointer()
+		{
+			CTVCollisionResult* functionReturnValue = pCollisionResult;
+			return functionReturnValue;
+		}
+		public unsafe int GetIndex()
+		{
+			int functionReturnValue = 0;
+			// The index is kept as an int four bytes into the native object, so this reads native
+			// memory directly and depends on that layout.
+			functionReturnValue = *(int*)((byte*)pCollisionResult+4);
+			return functionReturnValue;
+		}
+		public unsafe void SetIndex(int iIndex)
+		{
+			*(int*)((byte*)pCollisionResult+4) = iIndex;
+		}
+		/// <summary>
+		/// Gives null when the hit was not on a mesh; otherwise a new wrapper around the native
+		/// mesh, so each call returns a separate wrapper object.
+		/// </summary>
+		public unsafe TVMesh GetCollisionMesh()
+		{
+			TVMesh functionReturnValue = null;
+			CTVMesh* lObject = Module1.GetCollisionMesh_XCGetCollisionMeshCTVCollisionResultPointer(pCollisionResult);
+			if (lObject == null)
+			{
+				functionReturnValue = null;
+			}
+			else
+			{
+				functionReturnValue = new RALVEVEX.TVMesh();
+				functionReturnValue.SetCorePointer(lObject);
+			}
+			return functionReturnValue;
+		}
+		/// <summary>
+		/// Gives null when no actor was hit; otherwise a new wrapper around the native actor
+		/// pointer.
+		/// </summary>
+		public unsafe TVActor GetCollisionActor()
+		{
+			TVActor functionReturnValue = null;
+			CTVActor* lObject = Module1.GetCollisionActor_XCGetCollisionActorCTVCollisionResultPointer(pCollisionResult);
+			if (lObject == null)
+			{
+				functionReturnValue = null;
+			}
+			else
+			{
+				functionReturnValue = new RALVEVEX.TVActor();
+				functionReturnValue.SetCorePointer(lObject);
+			}
+			return functionReturnValue;
+		}
+		public unsafe float GetCollisionDistance()
+		{
+			float functionReturnValue = 0;
+			float fValue = Module1.GetCollisionDistance_XCGetCollisionDistanceCTVCollisionResultPointer(pCollisionResult);
+			functionReturnValue = fValue;
+			return functionReturnValue;
+		}
+		/// <summary>
+		/// Gives null when no landscape was hit; otherwise a new wrapper around the native
+		/// landscape pointer.
+		/// </summary>
+		public unsafe TVLandscape GetCollisionLandscape()
+		{
+			TVLandscape functionReturnValue = null;
+			CTVLandscape* lObject = Module1.GetCollisionLandscape_XCGetCollisionLandscapeCTVCollisionResultPointer(pCollisionResult);
+			if (lObject == null)
+			{
+				functionReturnValue = null;
+			}
+			else
+			{
+				functionReturnValue = new RALVEVEX.TVLandscape();
+				functionReturnValue.SetCorePointer(lObject);
+			}
+			return functionReturnValue;
+		}
+		public unsafe CONST_TV_OBJECT_TYPE GetCollisionObjectType()
+		{
+			CONST_TV_OBJECT_TYPE functionReturnValue = default(CONST_TV_OBJECT_TYPE);
+			// The native result is cast straight to the enum, so any value the native side returns
+			// passes through unchecked.
+			functionReturnValue = (CONST_TV_OBJECT_TYPE) Module1.GetCollisionObjectType_XCGetCollisionObjectTypeCTVCollisionResultPointer(pCollisionResult);
+			return functionReturnValue;
+		}
+		public unsafe int GetCollisionLandscapeChunk()
+		{
+			int functionReturnValue = 0;
+			int lLandscape = Module1.GetCollisionLandscapeChunk_XCGetCollisionLandscapeChunkCTVCollisionResultPointer(pCollisionResult);
+			functionReturnValue = lLandscape;
+			return functionReturnValue;
+		}
+		/// <summary>
+		/// The native bool comes back as a single byte, so the return is marshalled as U1 to match.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool IsCollision()
+		{
+			bool functionReturnValue = false;
+			bool bValue = Module1.IsCollision_XCIsCollisionCTVCollisionResultPointer(pCollisionResult);
+			functionReturnValue = bValue;
+			return functionReturnValue;
+		}
+		public unsafe int GetCollisionBone()
+		{
+			int functionReturnValue = 0;
+			int lBone = Module1.GetCollisionBone_XCGetCollisionBoneCTVCollisionResultPointer(pCollisionResult);
+			functionReturnValue = lBone;
+			return functionReturnValue;
+		}
+		public unsafe int GetCollisionGroup()
+		{
+			int functionReturnValue = 0;
+			int lGroup = Module1.GetCollisionGroup_XCGetCollisionGroupCTVCollisionResultPointer(pCollisionResult);
+			functionReturnValue = lGroup;
+			return functionReturnValue;
+		}
+		public unsafe int GetCollisionFaceId()
+		{
+			int functionReturnValue = 0;
+			int lFaceId = Module1.GetCollisionFaceId_XCGetCollisionFaceIdCTVCollisionResultPointer(pCollisionResult);
+			functionReturnValue = lFaceId;
+			return functionReturnValue;
+		}
+		/// <summary>
+		/// Native memory is freed only on the explicit Dispose path; there is no finalizer here, so
+		/// an undisposed result keeps its native object.
+		/// </summary>
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing) {
+				DestroyCollisionResult();
+			}
+		}
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

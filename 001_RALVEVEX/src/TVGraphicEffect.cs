@@ -1,0 +1,318 @@
+using System;
+using System.Runtime.InteropServices;
+
+
+namespace RALVEVEX
+{
+    /// <summary>
+    /// Wraps a native CTVGraphicEffect pointer with the same ownership rules as the other wrappers:
+    /// replacing the pointer or calling Dispose deletes the native object.
+    /// </summary>
+    public class TVGraphicEffect : IDisposable
+    {
+        private unsafe CTVGraphicEffect* pGraphicEffect;
+
+        /// <summary>
+        /// Any previously held effect object is deleted first, so passing the current pointer again
+        /// would leave a dangling pointer.
+        /// </summary>
+        unsafe public void SetCorePointer(CTVGraphicEffect* pCore)
+        {
+            if (pGraphicEffect != null)
+            {
+                CTVGraphicEffect* pDel = pGraphicEffect;
+                if (pDel != null)
+                    Native.DeleteCTVGraphicEffect(pDel, 1u);
+            }
+            pGraphicEffect = pCore;
+        }
+        unsafe public CTVGraphicEffect* GetCorePointer()
+        {
+            return pGraphicEffect;
+        }
+
+        /// <summary>
+        /// Reads the index from the first int of the native object. The core pointer must be
+        /// non-null.
+        /// </summary>
+        unsafe public Int32 GetIndex()
+        {
+            return *((int*)pGraphicEffect);
+        }
+        unsafe public void SetIndex(Int32 iIndex)
+        {
+            *((int*)pGraphicEffect) = iIndex;
+        }
+
+unsafe public void ChangeGamma(Single gamma)
+{
+	Native.CTVGraphicEffect_ChangeGamma( pGraphicEffect , gamma );
+}
+
+
+unsafe public void AdvancedGamma(Single RedGamma, Single GreenGamma, Single BlueGamma)
+{
+	Native.CTVGraphicEffect_AdvancedGamma( pGraphicEffect , RedGamma, GreenGamma, BlueGamma );
+}
+
+/// <summary>
+/// The parameterless overload passes 2000 as the speed.
+/// </summary>
+unsafe public void FadeIn()
+{
+	Native.CTVGraphicEffect_FadeIn( pGraphicEffect, 2000 );
+}
+
+unsafe public void FadeIn(Single speed)
+{
+	Native.CTVGraphicEffect_FadeIn( pGraphicEffect , speed );
+}
+
+
+unsafe public void FadeOut()
+{
+	Native.CTVGraphicEffect_FadeOut( pGraphicEffect, 2000 );
+}
+
+unsafe public void FadeOut(Single speed)
+{
+	Native.CTVGraphicEffect_FadeOut( pGraphicEffect , speed );
+}
+
+
+/// <summary>
+/// The overload without a speed passes 500 as the flash speed.
+/// </summary>
+unsafe public void Flash(Single r, Single g, Single b)
+{
+	Native.CTVGraphicEffect_Flash( pGraphicEffect, r, g, b, 500 );
+}
+unsafe public void Flash(Single r, Single g, Single b, Single fSpeed)
+{
+	Native.CTVGraphicEffect_Flash( pGraphicEffect , r, g, b, fSpeed );
+}
+
+
+unsafe public void InstantFlash(Single r, Single g, Single b, Single fFlashFactor)
+{
+	Native.CTVGraphicEffect_InstantFlash( pGraphicEffect , r, g, b, fFlashFactor );
+}
+
+
+unsafe public void StopFade()
+{
+	Native.CTVGraphicEffect_StopFade( pGraphicEffect );
+}
+
+
+unsafe public void StopFlash()
+{
+	Native.CTVGraphicEffect_StopFlash( pGraphicEffect );
+}
+
+[return: MarshalAs(UnmanagedType.U1)]
+unsafe public Boolean IsFlashFinished()
+{
+	Boolean iReturnValue;
+	iReturnValue = Native.CTVGraphicEffect_IsFlashFinished( pGraphicEffect );
+	return iReturnValue;
+}
+
+
+[return: MarshalAs(UnmanagedType.U1)]
+unsafe public Boolean IsFadeFinished()
+{
+	Boolean iReturnValue;
+	iReturnValue = Native.CTVGraphicEffect_IsFadeFinished( pGraphicEffect );
+	return iReturnValue;
+}
+
+
+/// <summary>
+/// A null mesh is passed to the engine as a null pointer and is not rejected here.
+/// </summary>
+unsafe public void SetWaterReflectionBumpAnimation(TVMesh pMesh, [MarshalAs(UnmanagedType.U1)] Boolean bDirectional, Single fDirectionSpeedX, Single fDirectionSpeedZ)
+{
+	CTVMesh* P_pMesh = null;
+	if (pMesh != null) {
+		P_pMesh = pMesh.GetCorePointer();
+	}
+	Native.CTVGraphicEffect_SetWaterReflectionBumpAnimation( pGraphicEffect , P_pMesh, bDirectional, fDirectionSpeedX, fDirectionSpeedZ );
+}
+
+
+/// <summary>
+/// The render surface is optional on this side; null is forwarded as a null pointer. The glow
+/// object loaded here is released by UnloadGlowEffect.
+/// </summary>
+unsafe public void InitGlowEffect(TVRenderSurface iRenderSurface)
+{
+	CTVRenderSurface* P_iRenderSurface = null;
+	if (iRenderSurface != null) {
+		P_iRenderSurface = iRenderSurface.GetCorePointer();
+	}
+	Native.CTVGraphicEffect_InitGlowEffect( pGraphicEffect , P_iRenderSurface );
+}
+
+
+unsafe public void UnloadGlowEffect()
+{
+	Native.CTVGraphicEffect_UnloadGlowEffect( pGraphicEffect );
+}
+
+unsafe public void UpdateGlow()
+{
+	Native.CTVGraphicEffect_UpdateGlow( pGraphicEffect );
+}
+
+unsafe public void DrawGlow()
+{
+	Native.CTVGraphicEffect_DrawGlow( pGraphicEffect );
+}
+
+unsafe public void DrawDepthOfField()
+{
+	Native.CTVGraphicEffect_DrawDepthOfField( pGraphicEffect );
+}
+
+unsafe public void UpdateDepthOfField()
+{
+	Native.CTVGraphicEffect_UpdateDepthOfField( pGraphicEffect );
+}
+
+
+unsafe public void SetDepthOfFieldParameters(Single fFocalPlane, Single fFocalRange, Single fBlur)
+{
+	Native.CTVGraphicEffect_SetDepthOfFieldParameters( pGraphicEffect , fFocalPlane, fFocalRange, fBlur );
+}
+
+
+/// <summary>
+/// Returns the engine's success flag. A null source surface is forwarded as a null pointer.
+/// </summary>
+[return: MarshalAs(UnmanagedType.U1)]
+unsafe public Boolean InitDepthOfField(Int32 iNumZLayers, TVRenderSurface iRenderSurfaceSource)
+{
+	CTVRenderSurface* P_iRenderSurfaceSource = null;
+	if (iRenderSurfaceSource != null) {
+		P_iRenderSurfaceSource = iRenderSurfaceSource.GetCorePointer();
+	}
+	
+	Boolean iReturnValue;
+	iReturnValue = Native.CTVGraphicEffect_InitDepthOfField( pGraphicEffect , iNumZLayers, P_iRenderSurfaceSource );
+	return iReturnValue;
+}
+
+/// <summary>
+/// Defaults to the 16-bit float HDR texture format.
+/// </summary>
+unsafe public void InitHDR()
+{
+	Native.CTVGraphicEffect_InitHDR( pGraphicEffect, (cCONST_TV_RENDERSURFACEFORMAT) CONST_TV_RENDERSURFACEFORMAT.TV_TEXTUREFORMAT_HDR_FLOAT16 );
+}
+unsafe public void InitHDR(CONST_TV_RENDERSURFACEFORMAT eHDRFormat)
+{
+	Native.CTVGraphicEffect_InitHDR( pGraphicEffect, (cCONST_TV_RENDERSURFACEFORMAT) eHDRFormat );
+}
+
+/// <summary>
+/// StartRenderHDR and EndRenderHDR are separate calls that bracket the scene rendering. The same
+/// applies to the motion blur Start and End pair.
+/// </summary>
+unsafe public void StartRenderHDR()
+{
+	Native.CTVGraphicEffect_StartRenderHDR( pGraphicEffect );
+}
+
+unsafe public void EndRenderHDR()
+{
+	Native.CTVGraphicEffect_EndRenderHDR( pGraphicEffect );
+}
+
+unsafe public void DrawHDR()
+{
+	Native.CTVGraphicEffect_DrawHDR( pGraphicEffect );
+}
+
+
+/// <summary>
+/// A null scene surface is forwarded as a null pointer.
+/// </summary>
+unsafe public void InitMotionBlur(TVRenderSurface pSceneRenderSurface)
+{
+	CTVRenderSurface* P_pSceneRenderSurface = null;
+	if (pSceneRenderSurface != null) {
+		P_pSceneRenderSurface = pSceneRenderSurface.GetCorePointer();
+	}
+	Native.CTVGraphicEffect_InitMotionBlur( pGraphicEffect , P_pSceneRenderSurface );
+}
+
+unsafe public void StartRenderMotionBlur()
+{
+	Native.CTVGraphicEffect_StartRenderMotionBlur( pGraphicEffect );
+}
+
+unsafe public void EndRenderMotionBlur()
+{
+	Native.CTVGraphicEffect_EndRenderMotionBlur( pGraphicEffect );
+}
+
+unsafe public void DrawMotionBlur()
+{
+	Native.CTVGraphicEffect_DrawMotionBlur( pGraphicEffect );
+}
+
+/// <summary>
+/// The parameterless overload uses a blur scale of 1.0.
+/// </summary>
+unsafe public void SetMotionBlurParameters()
+{
+	Native.CTVGraphicEffect_SetMotionBlurParameters( pGraphicEffect, 1.0f );
+}
+
+unsafe public void SetMotionBlurParameters(Single fBlurScale)
+{
+	Native.CTVGraphicEffect_SetMotionBlurParameters( pGraphicEffect , fBlurScale );
+}
+
+
+unsafe public void SetMotionBlurCamera(TVCamera cCam)
+{
+	CTVCamera* P_cCam = null;
+	if (cCam != null) {
+		P_cCam = cCam.GetCorePointer();
+	}
+	Native.CTVGraphicEffect_SetMotionBlurCamera( pGraphicEffect , P_cCam );
+}
+
+
+/// <summary>
+/// Deletes the owned effect object and nulls the field, so Dispose can be called more than once.
+/// </summary>
+unsafe void cleanup()
+{
+	if (pGraphicEffect != null)
+	{
+		CTVGraphicEffect* pDel = pGraphicEffect;
+		if (pDel != null)
+			Native.DeleteCTVGraphicEffect(pDel, 1u);
+	}
+	pGraphicEffect = null;
+}
+
+protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean iDisposing)
+{
+    if (iDisposing)
+    {
+        cleanup();
+	}
+}
+
+public void Dispose()
+{
+	Dispose(true);
+    GC.SuppressFinalize(this);
+}
+
+    }
+}

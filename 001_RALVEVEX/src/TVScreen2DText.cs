@@ -1,0 +1,440 @@
+using System;
+using System.Runtime.InteropServices;
+namespace RALVEVEX
+{
+	/// <summary>
+	/// Managed handle over one native text object; every call forwards to it, so all members except
+	/// SetCorePointer require a non-null core pointer.
+	/// </summary>
+	public class TVScreen2DText : IDisposable
+	{
+		private unsafe CTVScreen2DText* pScreen2DText;
+
+		/// <summary>
+		/// Releases any core already held before adopting the new one, so swapping pointers never
+		/// leaks the old object. Passing the same pointer again would release it and then keep the
+		/// released pointer.
+		/// </summary>
+		public unsafe void SetCorePointer(CTVScreen2DText* pCore)
+		{
+			if (pScreen2DText != null)
+			{
+				CTVScreen2DText* ptr = pScreen2DText;
+				if (ptr != null)
+				{
+					void* ptr2 = Module1.ahp(ptr, 1u);
+				}
+			}
+			pScreen2DText = pCore;
+		}
+
+		public unsafe CTVScreen2DText* GetCorePointer()
+		{
+			CTVScreen2DText* result = pScreen2DText;
+			return result;
+		}
+
+		public unsafe int GetIndex()
+		{
+			// The index lives in the first four bytes of the native object, so reading it needs a
+			// live core and does not go through the engine.
+			int result = *(int*)pScreen2DText;
+			return result;
+		}
+
+		public unsafe void SetIndex(int iIndex)
+		{
+			*(int*)pScreen2DText = iIndex;
+		}
+
+		public unsafe int NormalFont_Create(string sUserFont, string sFontName, int iSize, [MarshalAs(UnmanagedType.U1)] bool bBold, [MarshalAs(UnmanagedType.U1)] bool bUnderlined, [MarshalAs(UnmanagedType.U1)] bool bItalic)
+		{
+			sbyte* ptr2;
+			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
+			ptr2 = Module1.ConvertStringToChar(sFontName);
+			int result;
+			// Both converted strings stay alive until the native call returns and are freed only
+			// afterwards, in reverse order of allocation.
+			int num = Module1.cpz(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic);
+			if (ptr2 != null)
+			{
+				Module1.delete((void*)ptr2);
+				ptr2 = null;
+			}
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe void NormalFont_DrawText(string sText, float x, float y, int iColor)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			// A font number of 0 is what the shorter overloads pass, so this draws with whatever
+			// font 0 selects in the engine.
+			Module1.cpy(pScreen2DText, ptr, x, y, iColor, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void NormalFont_DrawText(string sText, float x, float y, int iColor, int iNFont)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cpy(pScreen2DText, ptr, x, y, iColor, iNFont);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe int TextureFont_Create(string sUserFont, string sFontName, int iSize, [MarshalAs(UnmanagedType.U1)] bool bBold, [MarshalAs(UnmanagedType.U1)] bool bUnderlined, [MarshalAs(UnmanagedType.U1)] bool bItalic, [MarshalAs(UnmanagedType.U1)] bool bInternational)
+		{
+			sbyte* ptr2;
+			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
+			ptr2 = Module1.ConvertStringToChar(sFontName);
+			int result;
+			// Passes false for the last flag, which the longer overload exposes as ClearType
+			// antialiasing.
+			int num = Module1.cpx(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, false);
+			if (ptr2 != null)
+			{
+				Module1.delete((void*)ptr2);
+				ptr2 = null;
+			}
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe int TextureFont_Create(string sUserFont, string sFontName, int iSize, [MarshalAs(UnmanagedType.U1)] bool bBold, [MarshalAs(UnmanagedType.U1)] bool bUnderlined, [MarshalAs(UnmanagedType.U1)] bool bItalic, [MarshalAs(UnmanagedType.U1)] bool bInternational, [MarshalAs(UnmanagedType.U1)] bool bUseClearTypeAntialiasing)
+		{
+			sbyte* ptr2;
+			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
+			ptr2 = Module1.ConvertStringToChar(sFontName);
+			int result;
+			int num = Module1.cpx(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, bUseClearTypeAntialiasing);
+			if (ptr2 != null)
+			{
+				Module1.delete((void*)ptr2);
+				ptr2 = null;
+			}
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			// Both billboard scales default to 1 and the font to 0; each longer overload replaces
+			// one more of these defaults.
+			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, 0, 1f, 1f);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor, int iFontID)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, iFontID, 1f, 1f);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor, int iFontID, float fBillboardScaleX)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, 1f);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor, int iFontID, float fBillboardScaleX, float fBillboardScaleY)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, fBillboardScaleY);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawText(string sText, float x, float y, int iColor)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cpu(pScreen2DText, ptr, x, y, iColor, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawText(string sText, float x, float y, int iColor, int iTFont)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cpu(pScreen2DText, ptr, x, y, iColor, iTFont);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			// Scale 1 on both axes with font 0, matching what the longer overloads take as their
+			// trailing defaults.
+			Module1.cps(pScreen2DText, ptr, x, y, iColor, 1f, 1f, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor, float fScaleX)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cps(pScreen2DText, ptr, x, y, iColor, fScaleX, 1f, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor, float fScaleX, float fScaleY)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cps(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor, float fScaleX, float fScaleY, int iTFont)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sText);
+			Module1.cps(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, iTFont);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		public unsafe int TextureFont_GetTexture(int iFontId)
+		{
+			int result = Module1.cpr(pScreen2DText, iFontId);
+			return result;
+		}
+
+		public unsafe void Font_DeleteAll()
+		{
+			Module1.cpp(pScreen2DText);
+		}
+
+		public unsafe void Font_Delete(int iIndex)
+		{
+			Module1.cpo(pScreen2DText, iIndex);
+		}
+
+		/// <summary>
+		/// Same as passing false for bUseScreen2D.
+		/// </summary>
+		public unsafe void Action_BeginText()
+		{
+			Module1.cpn(pScreen2DText, false);
+		}
+
+		public unsafe void Action_BeginText([MarshalAs(UnmanagedType.U1)] bool bUseScreen2D)
+		{
+			Module1.cpn(pScreen2DText, bUseScreen2D);
+		}
+
+		public unsafe void Action_EndText()
+		{
+			Module1.cpm(pScreen2DText);
+		}
+
+		public unsafe int NormalFont_GetFontByName(string sFontName)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sFontName);
+			int result;
+			int num = Module1.cpl(pScreen2DText, ptr);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe int TextureFont_GetFontByName(string sFontName)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sFontName);
+			int result;
+			int num = Module1.cpk(pScreen2DText, ptr);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe void NormalFont_DrawTextUnicode(string sUnicodeText, float x, float y, int iColor, int iNFont)
+		{
+			// Uses the wide-character conversion instead of ConvertStringToChar, so the text is
+			// not narrowed to single bytes before drawing.
+			char* ptr = Module1.ConvertStringToCharUnicode(sUnicodeText);
+			Module1.cph(pScreen2DText, ptr, x, y, iColor, iNFont);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool TextureFont_Save(int iTextureFontID, string sDataSource)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
+			bool result;
+			// Includes the texture by default; use the three-argument overload to leave it out.
+			bool flag = Module1.cpf(pScreen2DText, iTextureFontID, ptr, true);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = flag;
+			return result;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe bool TextureFont_Save(int iTextureFontID, string sDataSource, [MarshalAs(UnmanagedType.U1)] bool bIncludeTexture)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
+			bool result;
+			bool flag = Module1.cpf(pScreen2DText, iTextureFontID, ptr, bIncludeTexture);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = flag;
+			return result;
+		}
+
+		public unsafe int TextureFont_Load(string sDataSource)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
+			int result;
+			// Loads the texture by default and passes 0 as the default texture.
+			int num = Module1.cpe(pScreen2DText, ptr, true, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe int TextureFont_Load(string sDataSource, [MarshalAs(UnmanagedType.U1)] bool bLoadTexture)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
+			int result;
+			int num = Module1.cpe(pScreen2DText, ptr, bLoadTexture, 0);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		public unsafe int TextureFont_Load(string sDataSource, [MarshalAs(UnmanagedType.U1)] bool bLoadTexture, int iDefaultTexture)
+		{
+			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
+			int result;
+			int num = Module1.cpe(pScreen2DText, ptr, bLoadTexture, iDefaultTexture);
+			if (ptr != null)
+			{
+				Module1.delete((void*)ptr);
+				ptr = null;
+			}
+			result = num;
+			return result;
+		}
+
+		/// <summary>
+		/// Frees the native object and then nulls the field, so later Dispose calls do nothing and
+		/// any draw call afterwards would dereference a null core.
+		/// </summary>
+		private unsafe void ReleaseCore()
+		{
+			if (pScreen2DText != null)
+			{
+				CTVScreen2DText* ptr = pScreen2DText;
+				if (ptr != null)
+				{
+					void* ptr2 = Module1.ahp(ptr, 1u);
+				}
+			}
+			pScreen2DText = (CTVScreen2DText*)0;
+		}
+
+		/// <summary>
+		/// Native memory is released only on an explicit Dispose; with no finalizer declared, a
+		/// dropped instance never reaches ReleaseCore.
+		/// </summary>
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				ReleaseCore();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			// Suppressing finalization has effect only if a derived class adds a finalizer.
+			GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace RALVEVEX
+{
+
+	public class TVViewport : IDisposable
+	{
+		/// <summary>
+		/// Raw pointer to the native viewport, owned by this wrapper and deleted when it is
+		/// replaced or disposed.
+		/// </summary>
+		private unsafe CTVViewport* pViewport;
+		/// <summary>
+		/// Any viewport already held is deleted before the new pointer is stored. Passing the
+		/// pointer already held would leave a deleted pointer stored.
+		/// </summary>
+		public unsafe void SetCorePointer(CTVViewport* pCore)
+		{
+			if (pViewport != null) {
+				Module1.DeleteViewport(pViewport, 1u);
+			}
+			pViewport = pCore;
+		}
+		public unsafe CTVViewport* GetCorePointer()
+		{
+			CTVViewport* functionReturnValue = pViewport;
+			return functionReturnValue;
+		}
+		public unsafe int GetIndex()
+		{
+			int functionReturnValue = 0;
+			// The index is the first int of the native viewport, read straight from native memory;
+			// it is separate from GetViewportIndex, which goes through a native call.
+			functionReturnValue = (int) *(int*)pViewport;
+			return functionReturnValue;
+		}
+		public unsafe void SetIndex(int iIndex)
+		{
+			*(int*)pViewport = iIndex;
+		}
+		public unsafe void SetBackgroundColor(int iBackGroundColor)
+		{
+			Module1.SetBackgroundColor_XCSetBackgroundColorCTVViewportPointerLong(pViewport, iBackGroundColor);
+		}
+		public unsafe void SetAutoResize([MarshalAs(UnmanagedType.U1)] bool bAutoResize)
+		{
+			Module1.SetAutoResize_XCSetAutoResizeCTVViewportPointerBoolean(pViewport, bAutoResize);
+		}
+		public unsafe IntPtr GetHWND()
+		{
+			IntPtr functionReturnValue = IntPtr.Zero;
+			IntPtr lHWND = (IntPtr) Module1.GetHWND_XCGetHWNDCTVViewportPointer(pViewport);
+			functionReturnValue = lHWND;
+			return functionReturnValue;
+		}
+		/// <summary>
+		/// The managed handle is handed to the engine as a raw HWND, so the window must outlive
+		/// this viewport's use of it.
+		/// </summary>
+		public unsafe void SetHWND(IntPtr hWnd)
+		{
+			Module1.SetHWND_XCSetHWNDCTVViewportPointerHWND(pViewport, (HWND__*)hWnd.ToPointer());
+		}
+		/// <summary>
+		/// Gives null when no camera is set; otherwise a new wrapper around the native camera each
+		/// call.
+		/// </summary>
+		public unsafe TVCamera GetCamera()
+		{
+			TVCamera functionReturnValue = null;
+			CTVCamera* lObject = Module1.GetCamera_XCGetCameraCTVViewportPointer(pViewport);
+			if (lObject == null)
+			{
+				functionReturnValue = null;
+			}
+			else
+			{
+				functionReturnValue = new RALVEVEX.TVCamera();
+				functionReturnValue.SetCorePointer(lObject);
+			}
+			return functionReturnValue;
+		}
+		public unsafe void SetTargetArea(int x, int y, int lWidth, int lHeight)
+		{
+			Module1.SetTargetArea_XCSetTargetAreaCTVViewportPointerLongLongLongLong(pViewport, x, y, lWidth, lHeight);
+		}
+		public unsafe void Resize()
+		{
+			Module1.Resize_XCResizeCTVViewport(pViewport);
+		}
+		/// <summary>
+		/// Passing null sends a null camera pointer to the native side rather than being rejected
+		/// here.
+		/// </summary>
+		public unsafe void SetCamera(TVCamera cCameraObject)
+		{
+			CTVCamera* lCameraObject = null;
+			if (cCameraObject != null)
+			{
+				lCameraObject = cCameraObject.GetCorePointer();
+			}
+			Module1.SetCamera_XCSetCameraCTVViewportPointerCTVCameraPointer(pViewport, lCameraObject);
+		}
+		public unsafe int GetViewportIndex()
+		{
+			int functionReturnValue = 0;
+			int index = Module1.GetViewportIndex_XCGetViewportIndexCTVViewportPointer(pViewport);
+			functionReturnValue = index;
+			return functionReturnValue;
+		}
+		public unsafe void SetViewportIndex(int index)
+		{
+			Module1.SetViewportIndex_XCSetViewportIndexCTVViewportPointerLong(pViewport, index);
+		}
+		public unsafe int GetWidth()
+		{
+			int functionReturnValue = 0;
+			int width = Module1.GetWidth_XCGetWidthCTVViewport(pViewport);
+			functionReturnValue = width;
+			return functionReturnValue;
+		}
+		public unsafe int GetHeight()
+		{
+			int functionReturnValue = 0;
+			int height = Module1.GetHeight_XCGetHeightCTVViewport(pViewport);
+			functionReturnValue = height;
+			return functionReturnValue;
+		}
+		public unsafe string GetName()
+		{
+			string functionReturnValue = null;
+			functionReturnValue = Module1.ConvertCharToString(Module1.GetName_XCGetNameCTVViewportPointer(pViewport));
+			return functionReturnValue;
+		}
+		/// <summary>
+		/// The pointer is nulled after it is deleted, so repeated Dispose calls do nothing further.
+		/// </summary>
+		private unsafe void DestroyViewport()
+		{
+			if (pViewport != null) {
+				Module1.DeleteViewport(pViewport, 1u);
+			}
+			pViewport = null;
+		}
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing) {
+				DestroyViewport();
+			}
+		}
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

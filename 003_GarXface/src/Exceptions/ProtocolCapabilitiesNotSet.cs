@@ -1,0 +1,38 @@
+using GarXface4;
+using std;
+
+namespace GarXface.Exceptions
+{
+  public class ProtocolCapabilitiesNotSet : GxException
+  {
+
+    internal ProtocolCapabilitiesNotSet(){}
+    
+    internal override string GetErrMsgCode() 
+    {
+      return "GX_PROTOCOL_CAPABILTIES_NOT_SET";
+    }
+
+    /// <summary>
+    /// The finally makes sure base.Dispose(true) runs; the return stops a second call with false.
+    /// </summary>
+    protected override void Dispose(bool d)
+    {
+      if( d )
+      {
+        try
+        {
+        }
+        finally
+        {
+          base.Dispose(true);
+        }
+        return;
+      }
+
+      base.Dispose( false );
+    }
+    
+
+  }
+}

@@ -1,0 +1,6 @@
+using System.Net.Sockets;
+using Zennetia.SyraLor.GeoStream.Server.Statsd;
+
+namespace Support
+{
+}

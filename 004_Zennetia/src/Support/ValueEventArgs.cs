@@ -1,0 +1,6 @@
+namespace Support {
+    using System;
+    internal class ValueEventArgs<T> : EventArgs {
+        public T Value;
+    }
+}

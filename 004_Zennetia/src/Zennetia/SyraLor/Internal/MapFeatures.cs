@@ -1,0 +1,5 @@
+using Zennetia.SyraLor.Internal.GraphicsTypes;
+
+namespace Zennetia.SyraLor.Internal
+{
+}

@@ -1,0 +1,8 @@
+using Zennetia.SyraLor.Indexes;
+using Zennetia.SyraLor.Internal;
+using Zennetia.SyraLor.Routing;
+using Zennetia.SyraLor.Statistics;
+
+namespace Zennetia.SyraLor.Internal
+{
+}

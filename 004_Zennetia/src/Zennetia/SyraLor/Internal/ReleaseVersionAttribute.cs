@@ -1,0 +1,6 @@
+namespace Zennetia.SyraLor.Internal {
+    using System;
+    
+    internal class ReleaseVersionAttribute : Attribute {
+    }
+}

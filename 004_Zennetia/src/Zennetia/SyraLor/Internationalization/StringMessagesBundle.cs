@@ -1,0 +1,28 @@
+using System.Xml;
+using System.Text;
+using System.IO;
+
+namespace Zennetia.SyraLor.Internationalization
+{
+    /// <summary>    
+    /// Read resources into a program to allow translation. Uses simple dictionary key to look up. This is the string version.
+    /// </summary>
+    public class StringMessagesBundle : MessagesBundle
+    {
+        /// <summary>
+        /// Constructor that takes the xml containing the localized strings.
+        /// </summary>
+        /// <param name="XmlString">The xml string to parse.</param>
+        public StringMessagesBundle(string XmlString)
+        {
+            // Placeholder source name, since there is no file to report in errors.
+            sourceName = "<StringMessagesBundle>";
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.XmlResolver = null;
+            // The string is encoded as UTF-8 bytes and loaded from a stream, so an encoding named
+            // in the XML declaration is read against those bytes.
+            xmlDoc.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(XmlString)));
+            Load(xmlDoc);
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using System.Globalization;
+using Support;
+using Zennetia.SyraLor.Internationalization;
+
+namespace Zennetia.SyraLor.Navigation.Announcements
+{
+    public class XmlWaveAnnouncer : WaveAnnouncer
+    {
+        private MessagesBundle bundle;
+
+        /// <summary>
+        /// Uses the configured default announcement directory and the current thread culture.
+        /// </summary>
+        public XmlWaveAnnouncer()
+            : this(Settings.c90f835e418d47b3a771193b25a8984c4(), CultureInfo.CurrentCulture)
+        {
+        }
+
+        public XmlWaveAnnouncer(string path)
+            : this(path, CultureInfo.CurrentCulture)
+        {
+        }
+
+        public XmlWaveAnnouncer(string path, CultureInfo culture)
+            : this(path, culture, false)
+        {
+        }
+
+        /// <summary>
+        /// Phrases come from lang.xml files under the path for the given culture name; the culture
+        /// also names the playback thread.
+        /// </summary>
+        public XmlWaveAnnouncer(string path, string cultureName, bool debugMode)
+            : base(path, "WaveAnnouncer (" + cultureName + ") Thread", debugMode)
+        {
+            bundle = new DirectoryMessagesBundle(path,
+                                                                 "lang.xml",
+                                                                 cultureName, debugMode);
+
+            // The base path becomes the directory the bundle resolved, which may differ from the
+            // path passed in.
+            basePath = ((DirectoryMessagesBundle) bundle).Directory;
+
+            cfb92fe4065b62748259bedf3ed918580 = new StandardAnnouncementBuilder()
+                                                    {
+                                                        Messages = bundle
+                                                    };
+        }
+
+        public XmlWaveAnnouncer(string path, CultureInfo culture, bool debugMode)
+            : this(path, culture.Name, debugMode)
+        {
+        }
+
+        /// <summary>
+        /// This constructor sets only the bundle, so no announcement builder is created here and
+        /// Bell and Click rely on one set elsewhere.
+        /// </summary>
+        internal XmlWaveAnnouncer(string path, MessagesBundle messages) 
+            : base(path, "WaveAnnouncer Thread", false)
+        { 
+            bundle = messages;
+        }
+
+        public static Dictionary<string, string> GetAvailableCultures()
+        {
+            return GetAvailableCultures(Settings.c90f835e418d47b3a771193b25a8984c4());
+        }
+
+        public static Dictionary<string, string> GetAvailableCultures(string path)
+        {
+            return DirectoryMessagesBundle.GetAvailableCultures(path,
+                                                                "lang.xml");
+        }
+
+        public static string GetDefaultCulture()
+        {
+            return GetDefaultCulture(Settings.c90f835e418d47b3a771193b25a8984c4());
+        }
+
+        public static string GetDefaultCulture(string path)
+        {
+            return DirectoryMessagesBundle.GetDefaultCulture(path, "lang.xml");
+        }
+
+        /// <summary>
+        /// Cues are dropped rather than queued while an announcement is scheduled, so they never
+        /// interrupt or delay speech.
+        /// </summary>
+        public override void Bell()
+        {
+            if (IsAnnouncementScheduled)
+            {
+                return;
+            }
+
+            LazyString cue = cfb92fe4065b62748259bedf3ed918580.BellCue();
+            Play(new PlayItem() {c098435a51794b49393f1717842954a7a = cue});
+        }
+
+        public override void Click()
+        {
+            if (IsAnnouncementScheduled)
+            {
+                return;
+            }
+
+            LazyString cue = cfb92fe4065b62748259bedf3ed918580.ClickCue();
+            Play(new PlayItem() { c098435a51794b49393f1717842954a7a = cue});
+        }
+
+        internal override Instruction CreateInstruction()
+        {
+            XmlInstruction instruction =
+                new XmlInstruction(new PhraseFormatter(GetMessage));
+            return instruction;
+        }
+
+        /// <summary>
+        /// All instruction phrases resolve from the "Announcements" section of the bundle.
+        /// </summary>
+        private LazyString GetMessage(string phrase, object arg)
+        {
+            return bundle.ResolvePhrase("Announcements", phrase, arg);
+        }
+
+        public PlayItem CreatePlayItem(string type, string phrase, object obj)
+        {
+            return CreatePlayItem(bundle.GetString(type, phrase, obj));
+        }
+
+        internal List<string> ListAnnouncementFiles()
+        {
+            return bundle.ListAllFiles();
+        }
+    }
+}

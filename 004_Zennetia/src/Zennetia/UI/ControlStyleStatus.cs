@@ -1,0 +1,18 @@
+namespace Zennetia.UI
+{
+  /// <summary>
+  /// Indicates the pressed status of a button-like widget,
+  /// typically for styling purposes.
+  /// </summary>
+  public enum ControlStyleStatus
+  {
+    /// <summary>
+    /// The control is not pressed
+    /// </summary>
+    Normal,
+    /// <summary>
+    /// The control is currently pressed
+    /// </summary>
+    Pressed
+  }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Zennetia.UI
+{
+    [Serializable]
+    public class GBXMLException : Exception
+    {
+        /// <summary>
+        /// details is a composite format string; literal braces must be doubled, or string.Format
+        /// throws.
+        /// </summary>
+        public GBXMLException(string details, params object[] fmt) : base(string.Format(details, fmt)) { }
+    }
+}

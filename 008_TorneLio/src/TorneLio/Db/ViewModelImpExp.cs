@@ -1,0 +1,7 @@
+namespace TorneLio.Db
+{
+    public partial class  ViewModel
+    {
+   
+    }
+}

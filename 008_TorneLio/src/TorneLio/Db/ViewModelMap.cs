@@ -1,0 +1,6 @@
+namespace TorneLio.Db
+{
+    public partial class ViewModel 
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorneLio.Tiles
+{
+    class Bcltest
+    {
+
+
+
+    }
+}

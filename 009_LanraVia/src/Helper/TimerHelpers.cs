@@ -1,0 +1,9 @@
+using System;
+
+namespace LanraVia.Helper
+{
+    /// <summary>
+    /// Callback shape for timers. state carries caller-supplied data.
+    /// </summary>
+    public delegate void TimerCallback(Object state);
+}

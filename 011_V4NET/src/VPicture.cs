@@ -1,0 +1,36 @@
+using fbl;
+using fbl.vsql;
+
+namespace V4NET
+{
+	/// <summary>
+	/// Picture field built on BLOB; adds no state of its own.
+	/// </summary>
+	unsafe public class VPicture : VBLOB, IVPicture
+	{
+		#region internal code
+
+		//------------------------------------------------------------------------
+		//   VPicture
+		//------------------------------------------------------------------------
+		unsafe public VPicture(I_Field *pField)
+			: base(pField)
+		{
+		}//VPicture
+
+		//------------------------------------------------------------------------
+		//   VPicture
+		//------------------------------------------------------------------------
+		public VPicture()
+		{
+		}//VPicture
+
+		//------------------------------------------------------------------------ 
+		//   Dispose
+		//------------------------------------------------------------------------ 
+		public override void Dispose()
+		{
+		}//Dispose
+		#endregion
+	}
+}
