@@ -853,7 +853,7 @@ namespace LOGOX4CNTRLLib
 
         public void Dispose()
         {
-            this.Finalize();
+            this.ReleaseSinks();
             // After the cleanup above, the garbage collector will not run this object's finalizer
             // again.
             System.GC.SuppressFinalize(this);
