@@ -27,7 +27,7 @@ namespace GarXface
             {
                 get
                 {
-                    return (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst);
+                    return (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst);
                 }
             }
 
@@ -36,22 +36,22 @@ namespace GarXface
             {
                 get
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Every read creates a fresh LapData over the element in the list, so repeated
                     // reads of one index give distinct wrappers.
-                    return new LapData(GarXface4.LapDataList_at(m_pLst, (uint) index));
+                    return new LapData(GarXface4.Free.LapDataList_at(m_pLst, (uint) index));
                 }
                 set
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Assigns into the lap already at index; Count stays the same.
-                    GarXface4.LapData_assign(GarXface4.LapDataList_at(m_pLst, (uint) index), value.GetInternalPtr());
+                    GarXface4.Free.LapData_assign(GarXface4.Free.LapDataList_at(m_pLst, (uint) index), value.GetInternalPtr());
                 }
             }
 
@@ -59,26 +59,26 @@ namespace GarXface
             {
                 // Rejects an index at or past Count with IndexOutOfRangeException before it
                 // reaches the native erase.
-                if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                 {
                     throw new IndexOutOfRangeException(); 
                 }
-                GarXface4.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
+                GarXface4.Free.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
             }
 
             unsafe public void Add(LapData newObject)
             {
-                GarXface4.LapDataList_push_back(m_pLst, newObject.GetInternalPtr());
+                GarXface4.Free.LapDataList_push_back(m_pLst, newObject.GetInternalPtr());
             }
 
             unsafe public void Insert(int index, LapData newObject)
             {
-                GarXface4.LapDataList_insert(m_pLst, (uint)index, newObject.GetInternalPtr());
+                GarXface4.Free.LapDataList_insert(m_pLst, (uint)index, newObject.GetInternalPtr());
             }
 
             unsafe public void Clear()
             {
-                GarXface4.GxList_clear((GarXface4.GxList*) m_pLst);
+                GarXface4.Free.GxList_clear((GarXface4.GxList*) m_pLst);
             }
 
 
@@ -103,9 +103,9 @@ namespace GarXface
                         if (index >= 0)
                         {
                             int i = index;
-                            if (i < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
+                            if (i < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
                             {
-                                return new LapData(GarXface4.LapDataList_at(m_pLst.m_pLst, (uint) i));
+                                return new LapData(GarXface4.Free.LapDataList_at(m_pLst.m_pLst, (uint) i));
                             }
                         }
                         // Reached before the first MoveNext, after the last lap, or once the list
@@ -122,7 +122,7 @@ namespace GarXface
                 unsafe public virtual  bool MoveNext()
                 {
                     index++;
-                    return index < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
+                    return index < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
                 }
             }//enumerator class
 

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 /// Holds the native entry points plus helpers that read native objects at fixed byte offsets. All
 /// offsets assume 32-bit pointers and the native struct layouts.
 /// </summary>
-internal unsafe class Module1
+internal unsafe partial class Module1
 {
 /// <summary>
 /// Native Sleep blocks the calling thread, including the message pump, for the whole given
@@ -23,7 +23,6 @@ extern internal static void Sleep(uint milliseconds);
 /// The empty DLL name and entry point mean these bindings depend on how the assembly is linked and
 /// are not resolved by name at run time.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static std.ErrorRecord* ErrorRecordAssign(std.ErrorRecord* target, std.ErrorRecord* source);
@@ -31,7 +30,6 @@ extern internal static std.ErrorRecord* ErrorRecordAssign(std.ErrorRecord* targe
 /// <summary>
 /// The returned text is owned by the exception object.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static sbyte* ExceptionWhat(std.exception* exception);
@@ -39,7 +37,6 @@ extern internal static sbyte* ExceptionWhat(std.exception* exception);
 /// <summary>
 /// Copies one exception into another with native semantics.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static std.exception* ExceptionAssign(std.exception* target, std.exception* source);
@@ -49,7 +46,7 @@ extern internal static std.exception* ExceptionAssign(std.exception* target, std
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void ComPortNameListDestroy(GarXface4.ComPortNameList* list);
+internal static partial void ComPortNameListDestroy(GarXface4.ComPortNameList* list);
 
 /// <summary>
 /// Generic destroy for any list.
@@ -64,38 +61,36 @@ extern internal static void GxListDestroy(GarXface4.GxList* list);
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.ComPortNameList* ComPortNameListCreate(GarXface4.ComPortNameList* list);
+internal static partial GarXface4.ComPortNameList* ComPortNameListCreate(GarXface4.ComPortNameList* list);
 
 /// <summary>
 /// The returned text is owned by the port name object and is valid only while the list lives.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* ComPortNameGetName(GarXface4.ComPortName* portName);
+internal static partial sbyte* ComPortNameGetName(GarXface4.ComPortName* portName);
 
 /// <summary>
 /// The port name entry is owned by the list, so it goes away with ComPortNameListDestroy.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.ComPortName* ComPortNameListGetAt(GarXface4.ComPortNameList* list, uint index);
+internal static partial GarXface4.ComPortName* ComPortNameListGetAt(GarXface4.ComPortNameList* list, uint index);
 
 /// <summary>
 /// The count is a uint, so an empty list gives 0 and a loop written as count - 1 would wrap around.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint GxListGetCount(GarXface4.GxList* list);
+internal static partial uint GxListGetCount(GarXface4.GxList* list);
 
 /// <summary>
 /// Destroys an exception that this code constructed or copied.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static void ExceptionDestroy(std.exception* exception);
 
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static void delete(void* pointer);
@@ -103,7 +98,6 @@ extern internal static void delete(void* pointer);
 /// <summary>
 /// Allocates raw native memory of the given size.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static void* @new(uint size);
@@ -120,30 +114,30 @@ extern internal static GarXface4.GxObject* GxObjectAssign(GarXface4.GxObject* ta
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CourseDestroy(GarXface4.Course* course);
+internal static partial void CourseDestroy(GarXface4.Course* course);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.Course* CourseCreate(GarXface4.Course* course);
+internal static partial GarXface4.Course* CourseCreate(GarXface4.Course* course);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint CourseGetId(GarXface4.Course* course);
+internal static partial uint CourseGetId(GarXface4.Course* course);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint CourseGetIndex(GarXface4.Course* course);
+internal static partial uint CourseGetIndex(GarXface4.Course* course);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CourseSetIndex(GarXface4.Course* course, uint value);
+internal static partial void CourseSetIndex(GarXface4.Course* course, uint value);
 
 /// <summary>
 /// Returned name pointers refer to native storage and should be copied before the owner changes.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* CourseGetName(GarXface4.Course* course);
+internal static partial sbyte* CourseGetName(GarXface4.Course* course);
 
 /// <summary>
 /// The setter receives a native char pointer, so the caller must keep the buffer alive for the
@@ -151,7 +145,7 @@ extern internal static sbyte* CourseGetName(GarXface4.Course* course);
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CourseSetName(GarXface4.Course* course, sbyte* value);
+internal static partial void CourseSetName(GarXface4.Course* course, sbyte* value);
 
 /// <summary>
 /// Pair with CourseLimitsCreate.
@@ -185,46 +179,46 @@ extern internal static uint CourseLimitsGetLimit4(GarXface4.CourseLimits* limits
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CoursePointDestroy(GarXface4.CoursePoint* point);
+internal static partial void CoursePointDestroy(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.CoursePoint* CoursePointCreate(GarXface4.CoursePoint* point);
+internal static partial GarXface4.CoursePoint* CoursePointCreate(GarXface4.CoursePoint* point);
 
 /// <summary>
 /// Enum values cross the boundary as raw ints with no range check.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.CoursePoint.CoursePointTypes CoursePointGetType(GarXface4.CoursePoint* point);
+internal static partial GarXface4.CoursePoint.CoursePointTypes CoursePointGetType(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CoursePointSetType(GarXface4.CoursePoint* point, GarXface4.CoursePoint.CoursePointTypes value);
+internal static partial void CoursePointSetType(GarXface4.CoursePoint* point, GarXface4.CoursePoint.CoursePointTypes value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint CoursePointGetValue1(GarXface4.CoursePoint* point);
+internal static partial uint CoursePointGetValue1(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CoursePointSetValue1(GarXface4.CoursePoint* point, uint value);
+internal static partial void CoursePointSetValue1(GarXface4.CoursePoint* point, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint CoursePointGetValue2(GarXface4.CoursePoint* point);
+internal static partial uint CoursePointGetValue2(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CoursePointSetValue2(GarXface4.CoursePoint* point, uint value);
+internal static partial void CoursePointSetValue2(GarXface4.CoursePoint* point, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* CoursePointGetName(GarXface4.CoursePoint* point);
+internal static partial sbyte* CoursePointGetName(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void CoursePointSetName(GarXface4.CoursePoint* point, sbyte* value);
+internal static partial void CoursePointSetName(GarXface4.CoursePoint* point, sbyte* value);
 
 /// <summary>
 /// The list calls return a pointer to an item held in the list. That item stays owned by the list
@@ -272,7 +266,6 @@ extern internal static GarXface4.CoursePoint* CoursePointListGetAt(GarXface4.Cou
 /// <summary>
 /// String assignment uses the native copy semantics.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static std.basic_string* StringAssign(std.basic_string* target, std.basic_string* source);
@@ -280,7 +273,6 @@ extern internal static std.basic_string* StringAssign(std.basic_string* target, 
 /// <summary>
 /// Destroys a native string constructed in caller memory.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static void StringDestroy(std.basic_string* text);
@@ -288,7 +280,6 @@ extern internal static void StringDestroy(std.basic_string* text);
 /// <summary>
 /// The pointer returned by c_str is valid only until the string changes.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static sbyte* StringCStr(std.basic_string* text);
@@ -296,7 +287,6 @@ extern internal static sbyte* StringCStr(std.basic_string* text);
 /// <summary>
 /// Error holder assignment is native.
 /// </summary>
-[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.Unmanaged)]
 extern internal static std.ErrorHolder* ErrorHolderAssign(std.ErrorHolder* target, std.ErrorHolder* source);
@@ -369,23 +359,23 @@ extern internal static GarXface4.FitnessUserProfile* FitnessUserProfileCreate(Ga
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.FlightBookRecordList* GpsGetFlightBookRecords(GarXface4.Gps* gps);
+internal static partial GarXface4.FlightBookRecordList* GpsGetFlightBookRecords(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.TrackLogList* GpsGetTrackLogs(GarXface4.Gps* gps);
+internal static partial GarXface4.TrackLogList* GpsGetTrackLogs(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.WaypointCategoryList* GpsGetWaypointCategories(GarXface4.Gps* gps);
+internal static partial GarXface4.WaypointCategoryList* GpsGetWaypointCategories(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.WaypointList* GpsGetWaypoints(GarXface4.Gps* gps);
+internal static partial GarXface4.WaypointList* GpsGetWaypoints(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.RouteList* GpsGetRoutes(GarXface4.Gps* gps);
+internal static partial GarXface4.RouteList* GpsGetRoutes(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -408,7 +398,7 @@ extern internal static int GpsSetOption2(GarXface4.Gps* gps, [MarshalAs(Unmanage
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.PVTdata* GpsGetPvtData(GarXface4.Gps* gps);
+internal static partial GarXface4.PVTdata* GpsGetPvtData(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -420,15 +410,15 @@ extern internal static GarXface4.DateTime* GpsGetDateTime(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.ProductData* GpsGetProductData(GarXface4.Gps* gps);
+internal static partial GarXface4.ProductData* GpsGetProductData(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.RunDataList* GpsGetRunData(GarXface4.Gps* gps);
+internal static partial GarXface4.RunDataList* GpsGetRunData(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.LapDataList* GpsGetLapData(GarXface4.Gps* gps);
+internal static partial GarXface4.LapDataList* GpsGetLapData(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -440,7 +430,7 @@ extern internal static uint GpsGetValue1(GarXface4.Gps* gps);
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 [return: MarshalAs(UnmanagedType.U1)]
-extern internal static bool GpsGetFlag1(GarXface4.Gps* gps);
+internal static partial bool GpsGetFlag1(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -472,27 +462,27 @@ extern internal static GarXface4.SemicirclePosition* FlightBookRecordGetPosition
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint FlightBookRecordGetUInt1(GarXface4.FlightBookRecord* record);
+internal static partial uint FlightBookRecordGetUInt1(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordSetUInt1(GarXface4.FlightBookRecord* record, uint value);
+internal static partial void FlightBookRecordSetUInt1(GarXface4.FlightBookRecord* record, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static uint FlightBookRecordGetUInt2(GarXface4.FlightBookRecord* record);
+internal static partial uint FlightBookRecordGetUInt2(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordSetUInt2(GarXface4.FlightBookRecord* record, uint value);
+internal static partial void FlightBookRecordSetUInt2(GarXface4.FlightBookRecord* record, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static float FlightBookRecordGetFloat1(GarXface4.FlightBookRecord* record);
+internal static partial float FlightBookRecordGetFloat1(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordSetFloat1(GarXface4.FlightBookRecord* record, float value);
+internal static partial void FlightBookRecordSetFloat1(GarXface4.FlightBookRecord* record, float value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -504,11 +494,11 @@ extern internal static void FlightBookRecordSetFloat2(GarXface4.FlightBookRecord
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int FlightBookRecordGetInt2(GarXface4.FlightBookRecord* record);
+internal static partial int FlightBookRecordGetInt2(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordSetInt2(GarXface4.FlightBookRecord* record, int value);
+internal static partial void FlightBookRecordSetInt2(GarXface4.FlightBookRecord* record, int value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -524,11 +514,11 @@ extern internal static void FlightBookRecordSetFloat3(GarXface4.FlightBookRecord
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* FlightBookRecordGetText1(GarXface4.FlightBookRecord* record);
+internal static partial sbyte* FlightBookRecordGetText1(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordSetText1(GarXface4.FlightBookRecord* record, sbyte* value);
+internal static partial void FlightBookRecordSetText1(GarXface4.FlightBookRecord* record, sbyte* value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -549,11 +539,11 @@ extern internal static void FlightBookRecordSetFlag(GarXface4.FlightBookRecord* 
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* FlightBookRecordGetText3(GarXface4.FlightBookRecord* record);
+internal static partial sbyte* FlightBookRecordGetText3(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordSetText3(GarXface4.FlightBookRecord* record, sbyte* value);
+internal static partial void FlightBookRecordSetText3(GarXface4.FlightBookRecord* record, sbyte* value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -1200,15 +1190,15 @@ extern internal static GarXface4.ProtocolCapabilities* ProductDataGetProtocolCap
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static float ProductDataGetFloat1(GarXface4.ProductData* product);
+internal static partial float ProductDataGetFloat1(GarXface4.ProductData* product);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int ProductDataGetInt1(GarXface4.ProductData* product);
+internal static partial int ProductDataGetInt1(GarXface4.ProductData* product);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* ProductDataGetText1(GarXface4.ProductData* product);
+internal static partial sbyte* ProductDataGetText1(GarXface4.ProductData* product);
 
 /// <summary>
 /// The zone name is owned by the zone.
@@ -1316,128 +1306,128 @@ extern internal static void FitnessUserProfileSetUInt3(GarXface4.FitnessUserProf
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void FlightBookRecordDestroy(GarXface4.FlightBookRecord* record);
+internal static partial void FlightBookRecordDestroy(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.FlightBookRecord* FlightBookRecordCreate(GarXface4.FlightBookRecord* record);
+internal static partial GarXface4.FlightBookRecord* FlightBookRecordCreate(GarXface4.FlightBookRecord* record);
 
 /// <summary>
 /// Commands that take a notifier report progress through it, so the notifier must outlive the call.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand1(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand1(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand2(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand2(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 /// <summary>
 /// These commands take no notifier and so report no progress.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand3(GarXface4.Gps* gps);
+internal static partial int GpsCommand3(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand4(GarXface4.Gps* gps);
+internal static partial int GpsCommand4(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand5(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand5(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand6(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand6(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand7(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand7(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand8(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand8(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand9(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand9(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand10(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand10(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand11(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand11(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand12(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand12(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand13(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand13(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand14(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand14(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand15(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsCommand15(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand16(GarXface4.Gps* gps);
+internal static partial int GpsCommand16(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand17(GarXface4.Gps* gps);
+internal static partial int GpsCommand17(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand18(GarXface4.Gps* gps);
+internal static partial int GpsCommand18(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsCommand19(GarXface4.Gps* gps);
+internal static partial int GpsCommand19(GarXface4.Gps* gps);
 
 /// <summary>
 /// Opens the device on gps and returns a status code rather than throwing.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static int GpsOpen(GarXface4.Gps* gps, GarXface4.GpsDevice* device);
+internal static partial int GpsOpen(GarXface4.Gps* gps, GarXface4.GpsDevice* device);
 
 /// <summary>
 /// Destroying the Gps releases the lists it owns.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void GpsDestroy(GarXface4.Gps* gps);
+internal static partial void GpsDestroy(GarXface4.Gps* gps);
 
 /// <summary>
 /// Pair with GpsUsbDeviceCreate.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void GpsUsbDeviceDestroy(GarXface4.GpsUsbDevice* device);
+internal static partial void GpsUsbDeviceDestroy(GarXface4.GpsUsbDevice* device);
 
 /// <summary>
 /// Pair with GpsComPortDeviceCreate.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void GpsComPortDeviceDestroy(GarXface4.GpsComPortDevice* device);
+internal static partial void GpsComPortDeviceDestroy(GarXface4.GpsComPortDevice* device);
 
 /// <summary>
 /// Constructs the Gps into memory the caller provides; pair it with GpsDestroy.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.Gps* GpsCreate(GarXface4.Gps* gps);
+internal static partial GarXface4.Gps* GpsCreate(GarXface4.Gps* gps);
 
 /// <summary>
 /// Placement-style create: the caller supplies the memory in device, and this call constructs into
@@ -1445,14 +1435,14 @@ extern internal static GarXface4.Gps* GpsCreate(GarXface4.Gps* gps);
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.GpsComPortDevice* GpsComPortDeviceCreate(GarXface4.GpsComPortDevice* device, sbyte* portName, [MarshalAs(UnmanagedType.U1)] bool option);
+internal static partial GarXface4.GpsComPortDevice* GpsComPortDeviceCreate(GarXface4.GpsComPortDevice* device, sbyte* portName, [MarshalAs(UnmanagedType.U1)] bool option);
 
 /// <summary>
 /// Like the COM port create, this constructs into device using the given name.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.GpsUsbDevice* GpsUsbDeviceCreate(GarXface4.GpsUsbDevice* device, sbyte* deviceName, [MarshalAs(UnmanagedType.U1)] bool option);
+internal static partial GarXface4.GpsUsbDevice* GpsUsbDeviceCreate(GarXface4.GpsUsbDevice* device, sbyte* deviceName, [MarshalAs(UnmanagedType.U1)] bool option);
 
 /// <summary>
 /// Pair with LapDataCreate.
@@ -1530,25 +1520,25 @@ extern internal static GarXface4.Trackpoint* TrackpointCreate(GarXface4.Trackpoi
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static void UsbDeviceNameListDestroy(GarXface4.UsbDeviceNameList* list);
+internal static partial void UsbDeviceNameListDestroy(GarXface4.UsbDeviceNameList* list);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.UsbDeviceNameList* UsbDeviceNameListCreate(GarXface4.UsbDeviceNameList* list);
+internal static partial GarXface4.UsbDeviceNameList* UsbDeviceNameListCreate(GarXface4.UsbDeviceNameList* list);
 
 /// <summary>
 /// The name pointer is owned by the list entry.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static sbyte* UsbDeviceNameGetName(GarXface4.UsbDeviceName* deviceName);
+internal static partial sbyte* UsbDeviceNameGetName(GarXface4.UsbDeviceName* deviceName);
 
 /// <summary>
 /// The index must be less than the list count.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-extern internal static GarXface4.UsbDeviceName* UsbDeviceNameListGetAt(GarXface4.UsbDeviceNameList* list, uint index);
+internal static partial GarXface4.UsbDeviceName* UsbDeviceNameListGetAt(GarXface4.UsbDeviceNameList* list, uint index);
 
 /// <summary>
 /// The result comes from native code. Factor and offset are passed through unchanged.
@@ -2220,9 +2210,8 @@ internal static void HandleGxExceptions(int errCode)
 internal static void MyProgressNotifierNotifyTotal(MyProgressNotifier* notifier, int nTotal)
 {
     *(int*)((byte*)notifier + 8) = nTotal;
-    // Byte 24 of the notifier holds a GCHandle stored as a 32-bit int. That means pointers are
-    // assumed to be 4 bytes, so this layout only holds in a 32-bit process.
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)notifier + 24)));
+    // Byte 24 of the notifier holds a GCHandle stored at full pointer size.
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)((byte*)notifier + 24));
     ((GarXface.Gps)handle.Target).Fire_NotifyTotal(nTotal);
     // Pumps pending window messages so the form stays responsive while the native transfer blocks
     // this thread. Event handlers may run re-entrantly at this point.
@@ -2234,7 +2223,7 @@ internal static void MyProgressNotifierNotifyCurrent(MyProgressNotifier* notifie
     *(int*)((byte*)notifier + 4) = nCurrent;
     // Byte 4 keeps the current count and byte 8 keeps the total. Both are written before the event
     // fires, so a handler that reads the notifier sees the new value.
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)notifier + 24)));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)((byte*)notifier + 24));
     ((GarXface.Gps)handle.Target).Fire_NotifyCurrent(nCurrent);
     // The same re-entrancy applies here as in NotifyTotal.
     Application.DoEvents();
@@ -2246,7 +2235,7 @@ internal static void MyProgressNotifierNotifyTransferComplete(MyProgressNotifier
     // Byte 14 is set to 1 before the handler runs, matching
     // ProgressNotifierNotifyTransferComplete. ProgressNotifierResetTransferComplete clears it
     // again.
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)notifier + 24)));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)((byte*)notifier + 24));
     ((GarXface.Gps)handle.Target).Fire_NotifyTransferComplete();
     // Handlers may start a new transfer from inside this event, re-entering native code.
     Application.DoEvents();
@@ -2256,7 +2245,7 @@ internal static void MyProgressNotifierNotifyTransferCanceled(MyProgressNotifier
 {
     // No field is written for a cancel, only the event is raised. This matches the empty
     // ProgressNotifierNotifyTransferCanceled.
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)notifier + 24)));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)((byte*)notifier + 24));
     ((GarXface.Gps)handle.Target).Fire_NotifyTransferCanceled();
     // Messages are pumped after the cancel event so the interface updates at once.
     Application.DoEvents();
@@ -2269,7 +2258,7 @@ internal static void MyProgressNotifierInquireAbort(MyProgressNotifier* notifier
     Application.DoEvents();
     // Reading the handle after DoEvents means the handle must still be live, so
     // MyProgressNotifierDestroy must not run from inside a message handler.
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)notifier + 24)));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)((byte*)notifier + 24));
     // The flag at byte 12 is overwritten with whatever Fire_InquireAbort returns. A true set
     // earlier through ProgressNotifierSetAbort is lost if the handler returns false.
     GarXface.Gps gps = (GarXface.Gps)handle.Target;
@@ -2283,18 +2272,18 @@ internal static void MyProgressNotifierInquireAbort(MyProgressNotifier* notifier
 /// </summary>
 internal static void MyProgressNotifierDestroy(MyProgressNotifier* notifier)
 {
-    // Treats byte 24 of the notifier as a GpsRoot, sharing the int-handle layout that
+    // Treats byte 24 of the notifier as a GpsRoot, sharing the handle layout that
     // GpsRootDestroy uses.
     GpsRoot* root = (GpsRoot*)((byte*)notifier + 24);
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
     // Free is only valid once per handle; the zeroed slot afterwards is what distinguishes a
     // released notifier.
     handle.Free();
-    *(int*)root = 0;
+    *(IntPtr*)root = IntPtr.Zero;
 }
 
 /// <summary>
-/// Allocates a normal GCHandle with a null target and stores it in the first 4 bytes of root.
+/// Allocates a normal GCHandle with a null target and stores it at the start of root.
 /// GpsRootAssign later fills in the target, so GpsRootGet returns null until then.
 /// </summary>
 internal static GpsRoot* GpsRootCreate(GpsRoot* root)
@@ -2302,7 +2291,7 @@ internal static GpsRoot* GpsRootCreate(GpsRoot* root)
     // A normal handle keeps its target alive while allocated. Every GpsRootCreate must be matched
     // by exactly one GpsRootDestroy, or the Gps is never collected.
     IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
-    *(int*)root = handle.ToInt32();
+    *(IntPtr*)root = handle;
     return root;
 }
 
@@ -2312,9 +2301,9 @@ internal static GpsRoot* GpsRootCreate(GpsRoot* root)
 /// </summary>
 internal static void GpsRootDestroy(GpsRoot* root)
 {
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
     handle.Free();
-    *(int*)root = 0;
+    *(IntPtr*)root = IntPtr.Zero;
 }
 
 /// <summary>
@@ -2325,7 +2314,7 @@ internal static GpsRoot* GpsRootAssign(GpsRoot* root, GarXface.Gps gps)
 {
     // Requires that GpsRootCreate has already run on root; otherwise the slot does not hold a
     // valid handle.
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
     // Replacing the target lets the previous Gps be collected once nothing else refers to it.
     handle.Target = gps;
     return root;
@@ -2336,7 +2325,7 @@ internal static GpsRoot* GpsRootAssign(GpsRoot* root, GarXface.Gps gps)
 /// </summary>
 internal static GarXface.Gps GpsRootGet(GpsRoot* root)
 {
-    GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
+    GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
     // The cast throws if the handle holds anything other than a Gps.
     return (GarXface.Gps)handle.Target;
 }

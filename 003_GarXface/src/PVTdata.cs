@@ -38,7 +38,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_alt(m_pPVT);
+                return GarXface4.Free.PVTdata_get_alt(m_pPVT);
             }
         }
 
@@ -46,7 +46,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_epe_hf(m_pPVT);
+                return GarXface4.Free.PVTdata_get_epe_hf(m_pPVT);
             }
         }
 
@@ -54,7 +54,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_epe_vf(m_pPVT);
+                return GarXface4.Free.PVTdata_get_epe_vf(m_pPVT);
             }
         }
 
@@ -62,7 +62,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_epe(m_pPVT);
+                return GarXface4.Free.PVTdata_get_epe(m_pPVT);
             }
         }
 
@@ -70,7 +70,7 @@ namespace GarXface
         {
             get
             {
-                return (FixTypes) GarXface4.PVTdata_get_fix_type(m_pPVT);
+                return (FixTypes) GarXface4.Free.PVTdata_get_fix_type(m_pPVT);
             }
         }
 
@@ -80,7 +80,7 @@ namespace GarXface
             {
                 // Reads the record as a Position, so the native layout must begin with the
                 // position fields; Longitude relies on the same.
-                return GarXface4.Position_get_lat((GarXface4.Position*) m_pPVT);
+                return GarXface4.Free.Position_get_lat((GarXface4.Position*) m_pPVT);
             }
         }
 
@@ -88,7 +88,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.Position_get_lon((GarXface4.Position*) m_pPVT);
+                return GarXface4.Free.Position_get_lon((GarXface4.Position*) m_pPVT);
             }
         }
 
@@ -96,7 +96,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_leap_sec(m_pPVT);
+                return GarXface4.Free.PVTdata_get_leap_sec(m_pPVT);
             }
         }
 
@@ -104,7 +104,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_msl_hght(m_pPVT);
+                return GarXface4.Free.PVTdata_get_msl_hght(m_pPVT);
             }
         }
 
@@ -112,7 +112,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_tow(m_pPVT);
+                return GarXface4.Free.PVTdata_get_tow(m_pPVT);
             }
         }
 
@@ -122,7 +122,7 @@ namespace GarXface
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                return GarXface4.PVTdata_get_valid(m_pPVT);
+                return GarXface4.Free.PVTdata_get_valid(m_pPVT);
             }
         }
 
@@ -130,7 +130,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_east(m_pPVT);
+                return GarXface4.Free.PVTdata_get_east(m_pPVT);
             }
         }
 
@@ -138,7 +138,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_north(m_pPVT);
+                return GarXface4.Free.PVTdata_get_north(m_pPVT);
             }
         }
 
@@ -146,7 +146,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_up(m_pPVT);
+                return GarXface4.Free.PVTdata_get_up(m_pPVT);
             }
         }
 
@@ -154,7 +154,7 @@ namespace GarXface
         {
             get
             {
-                return GarXface4.PVTdata_get_wn_days(m_pPVT);
+                return GarXface4.Free.PVTdata_get_wn_days(m_pPVT);
             }
         }
     }//class

@@ -109,7 +109,7 @@ namespace GarXface
 			{
 				// Hands the collection the int stored 8 bytes into the native route. This relies
 				// on the native layout.
-				return new GarXface.Collections.Waypoints(*(int*)((byte*)m_pRte + 8));
+				return new GarXface.Collections.Waypoints(*(GarXface4.WaypointList**)((byte*)m_pRte + 8));
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace GarXface
             {
                 get
                 {
-                    return (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst);
+                    return (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst);
                 }
             }
 
@@ -36,22 +36,22 @@ namespace GarXface
             {
                 get
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // A new Route wrapper is built on every read, so two reads of one index return
                     // different objects for one stored route.
-                    return new Route(GarXface4.RouteList_at(m_pLst, (uint) index));
+                    return new Route(GarXface4.Free.RouteList_at(m_pLst, (uint) index));
                 }
                 set
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Assigns into the route already stored at index; the list keeps its length.
-                    GarXface4.Route_assign(GarXface4.RouteList_at(m_pLst, (uint) index), value.GetInternalPtr());
+                    GarXface4.Free.Route_assign(GarXface4.Free.RouteList_at(m_pLst, (uint) index), value.GetInternalPtr());
                 }
             }
 
@@ -59,26 +59,26 @@ namespace GarXface
             {
                 // Checked here so an index at or past Count throws instead of reaching the native
                 // erase.
-                if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                 {
                     throw new IndexOutOfRangeException(); 
                 }
-                GarXface4.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
+                GarXface4.Free.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
             }
 
             unsafe public void Add(Route newObject)
             {
-                GarXface4.RouteList_push_back(m_pLst, newObject.GetInternalPtr());
+                GarXface4.Free.RouteList_push_back(m_pLst, newObject.GetInternalPtr());
             }
 
             unsafe public void Insert(int index, Route newObject)
             {
-                GarXface4.RouteList_insert(m_pLst, (uint)index, newObject.GetInternalPtr());
+                GarXface4.Free.RouteList_insert(m_pLst, (uint)index, newObject.GetInternalPtr());
             }
 
             unsafe public void Clear()
             {
-                GarXface4.GxList_clear((GarXface4.GxList*) m_pLst);
+                GarXface4.Free.GxList_clear((GarXface4.GxList*) m_pLst);
             }
 
 
@@ -104,9 +104,9 @@ namespace GarXface
                         if (index >= 0)
                         {
                             int i = index;
-                            if (i < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
+                            if (i < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
                             {
-                                return new Route(GarXface4.RouteList_at(m_pLst.m_pLst, (uint) i));
+                                return new Route(GarXface4.Free.RouteList_at(m_pLst.m_pLst, (uint) i));
                             }
                         }
                         // Reached before the first MoveNext, after the last route, or when the
@@ -123,7 +123,7 @@ namespace GarXface
                 unsafe public virtual  bool MoveNext()
                 {
                     index++;
-                    return index < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
+                    return index < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
                 }
             }//enumerator class
 

@@ -27,7 +27,7 @@ namespace GarXface
             {
                 get
                 {
-                    return (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst);
+                    return (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst);
                 }
             }
 
@@ -36,49 +36,49 @@ namespace GarXface
             {
                 get
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Each read makes a new RunData over the element held by the list, so two
                     // reads of one index are distinct objects.
-                    return new RunData(GarXface4.RunDataList_at(m_pLst, (uint) index));
+                    return new RunData(GarXface4.Free.RunDataList_at(m_pLst, (uint) index));
                 }
                 set
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Assigns into the run already stored at index instead of swapping the slot;
                     // Count does not change.
-                    GarXface4.RunData_assign(GarXface4.RunDataList_at(m_pLst, (uint) index), value.GetInternalPtr());
+                    GarXface4.Free.RunData_assign(GarXface4.Free.RunDataList_at(m_pLst, (uint) index), value.GetInternalPtr());
                 }
             }
 
             unsafe public void Remove(int index)
             {
                 // An index at or past Count throws here instead of reaching the native erase.
-                if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                 {
                     throw new IndexOutOfRangeException(); 
                 }
-                GarXface4.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
+                GarXface4.Free.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
             }
 
             unsafe public void Add(RunData newObject)
             {
-                GarXface4.RunDataList_push_back(m_pLst, newObject.GetInternalPtr());
+                GarXface4.Free.RunDataList_push_back(m_pLst, newObject.GetInternalPtr());
             }
 
             unsafe public void Insert(int index, RunData newObject)
             {
-                GarXface4.RunDataList_insert(m_pLst, (uint) index, newObject.GetInternalPtr());
+                GarXface4.Free.RunDataList_insert(m_pLst, (uint) index, newObject.GetInternalPtr());
             }
 
             unsafe public void Clear()
             {
-                GarXface4.GxList_clear((GarXface4.GxList*) m_pLst);
+                GarXface4.Free.GxList_clear((GarXface4.GxList*) m_pLst);
             }
 
 
@@ -103,9 +103,9 @@ namespace GarXface
                         if (index >= 0)
                         {
                             int i = index;
-                            if (i < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
+                            if (i < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
                             {
-                                return new RunData(GarXface4.RunDataList_at(m_pLst.m_pLst, (uint) i));
+                                return new RunData(GarXface4.Free.RunDataList_at(m_pLst.m_pLst, (uint) i));
                             }
                         }
                         // Reached before the first MoveNext, after the last run, or when the list
@@ -122,7 +122,7 @@ namespace GarXface
                 unsafe public virtual  bool MoveNext()
                 {
                     index++;
-                    return index < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
+                    return index < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
                 }
             }//enumerator class
 

@@ -28,7 +28,7 @@ namespace GarXface
             {
                 get
                 {
-                    return (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst);
+                    return (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst);
                 }
             }
 
@@ -37,44 +37,44 @@ namespace GarXface
             {
                 get
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Each read builds a new TrackLog over the element inside the list, so two
                     // reads of one index give two wrappers for the same element.
-                    return new TrackLog(GarXface4.TrackLogList_at(m_pLst, (uint) index));
+                    return new TrackLog(GarXface4.Free.TrackLogList_at(m_pLst, (uint) index));
                 }
                 set
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // Assigns into the element already at index rather than replacing the slot, so
                     // Count does not change.
-                    GarXface4.TrackLog_assign(GarXface4.TrackLogList_at(m_pLst, (uint) index), value.GetInternalPtr());
+                    GarXface4.Free.TrackLog_assign(GarXface4.Free.TrackLogList_at(m_pLst, (uint) index), value.GetInternalPtr());
                 }
             }
 
             unsafe public virtual void Remove(int index)
             {
-                GarXface4.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
+                GarXface4.Free.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
             }
 
             unsafe public virtual void Add(TrackLog newObject)
             {
-                GarXface4.TrackLogList_push_back(m_pLst, newObject.GetInternalPtr());
+                GarXface4.Free.TrackLogList_push_back(m_pLst, newObject.GetInternalPtr());
             }
 
             unsafe public void Insert(int index, TrackLog newObject)
             {
-                GarXface4.TrackLogList_insert(m_pLst, (uint) index, newObject.GetInternalPtr());
+                GarXface4.Free.TrackLogList_insert(m_pLst, (uint) index, newObject.GetInternalPtr());
             }
 
             unsafe public virtual void Clear()
             {
-                GarXface4.GxList_clear((GarXface4.GxList*) m_pLst);
+                GarXface4.Free.GxList_clear((GarXface4.GxList*) m_pLst);
             }
 
 
@@ -99,9 +99,9 @@ namespace GarXface
                         if (index >= 0)
                         {
                             int i = index;
-                            if (i < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
+                            if (i < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
                             {
-                                return new TrackLog(GarXface4.TrackLogList_at(m_pLst.m_pLst, (uint) i));
+                                return new TrackLog(GarXface4.Free.TrackLogList_at(m_pLst.m_pLst, (uint) i));
                             }
                         }
                         throw new InvalidOperationException();
@@ -117,7 +117,7 @@ namespace GarXface
                 unsafe public virtual  bool MoveNext()
                 {
                     index++;
-                    return index < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
+                    return index < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
                 }
             }//enumerator class
 

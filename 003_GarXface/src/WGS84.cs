@@ -16,12 +16,12 @@ namespace GarXface
 
             public static double degreesToRadians(double degrees)
             {
-                return GarXface4.WGS84_degreesToRadians(degrees);
+                return GarXface4.Free.WGS84_degreesToRadians(degrees);
             }
 
             public static double radiansToDegrees(double radians)
             {
-                return GarXface4.WGS84_radiansToDegrees(radians);
+                return GarXface4.Free.WGS84_radiansToDegrees(radians);
             }
 
             /// <summary>
@@ -30,22 +30,22 @@ namespace GarXface
             /// </summary>
             public static int degreesToSemicircles(int degrees, uint minutes, double seconds)
             {
-                return GarXface4.WGS84_degreesToSemicircles(degrees, minutes, seconds);
+                return GarXface4.Free.WGS84_degreesToSemicircles(degrees, minutes, seconds);
             }
 
             public static int degreesToSemicircles(int degrees, double minutes)
             {
-                return GarXface4.WGS84_degreesToSemicircles(degrees, minutes);
+                return GarXface4.Free.WGS84_degreesToSemicircles(degrees, minutes);
             }
 
             public static int degreesToSemicircles(double degrees)
             {
-                return GarXface4.WGS84_degreesToSemicircles(degrees);
+                return GarXface4.Free.WGS84_degreesToSemicircles(degrees);
             }
 
             public static double semicirclesToDegrees(int semiCircles)
             {
-                return GarXface4.WGS84_semicirclesToDegrees(semiCircles);
+                return GarXface4.Free.WGS84_semicirclesToDegrees(semiCircles);
             }
 
             /// <summary>

@@ -622,7 +622,7 @@ namespace GarXface
 	    {
            get
            {	    
-              return new string(Wpt4.city_get4(m_pWpt));               
+              return new string(Wpt4.facility_name_get4(m_pWpt));               
            }
            set
            {

@@ -29,7 +29,7 @@ namespace GarXface
             {
                 get
                 {
-                    return (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst);
+                    return (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst);
                 }
             }
 
@@ -38,17 +38,17 @@ namespace GarXface
             {
                 get
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
                     // new String(sbyte*) reads up to the terminating zero byte and decodes with
                     // the system ANSI code page, the same encoding the setter writes.
-                    return new String(GarXface4.WaypointCategory_get_name(GarXface4.WaypointCategoryList_at(m_pLst, (uint) index)));
+                    return new String(GarXface4.Free.WaypointCategory_get_name(GarXface4.Free.WaypointCategoryList_at(m_pLst, (uint) index)));
                 }
                 set
                 {
-                    if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                    if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                     {
                         throw new IndexOutOfRangeException();
                     }
@@ -60,7 +60,7 @@ namespace GarXface
                     // leaves the name as it was.
                     if (hglobal != IntPtr.Zero)
                     {
-                        GarXface4.WaypointCategory_assign(GarXface4.WaypointCategoryList_at(m_pLst, (uint) index), (sbyte *) hglobal.ToPointer());
+                        GarXface4.Free.WaypointCategory_assign(GarXface4.Free.WaypointCategoryList_at(m_pLst, (uint) index), (sbyte *) hglobal.ToPointer());
                         // The buffer is freed right after the call, so the native side must not
                         // keep the pointer it was given.
                         Marshal.FreeHGlobal(hglobal);
@@ -70,17 +70,17 @@ namespace GarXface
 
             unsafe public void Remove(int index)
             {
-                if (index >= (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst))
+                if (index >= (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst))
                 {
                     throw new IndexOutOfRangeException(); 
                 }
-                GarXface4.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
+                GarXface4.Free.GxList_eraseIndex((GarXface4.GxList*) m_pLst, (uint) index);
             }
 
 
             unsafe public void Clear()
             {
-                GarXface4.GxList_clear((GarXface4.GxList*) m_pLst);
+                GarXface4.Free.GxList_clear((GarXface4.GxList*) m_pLst);
             }
 
 
@@ -105,9 +105,9 @@ namespace GarXface
                         if (index >= 0)
                         {
                             int i = index;
-                            if (i < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
+                            if (i < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst))
                             {
-                                return new String(GarXface4.WaypointCategory_get_name(GarXface4.WaypointCategoryList_at(m_pLst.m_pLst, (uint) i)));
+                                return new String(GarXface4.Free.WaypointCategory_get_name(GarXface4.Free.WaypointCategoryList_at(m_pLst.m_pLst, (uint) i)));
                             }
                         }
                         // Reached before the first MoveNext, after the last item, or once the list
@@ -124,7 +124,7 @@ namespace GarXface
                 unsafe public virtual  bool MoveNext()
                 {
                     index++;
-                    return index < (int) GarXface4.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
+                    return index < (int) GarXface4.Free.GxList_size((GarXface4.GxList*) m_pLst.m_pLst);
                 }
             }//enumerator class
 
