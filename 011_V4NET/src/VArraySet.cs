@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Array set wrapper that keeps a typed pointer beside the base Set pointer.
 	/// </summary>
-	public class VArraySet : VSet, IVArraySet, System.IDisposable
+	public partial class VArraySet : VSet, IVArraySet, System.IDisposable
 	{
 		#region VArraySet program
 

@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// BLOB field; keeps its own typed native pointer beside the base field pointer.
 	/// </summary>
-	public class VBLOB : VField, IVBLOB
+	public partial class VBLOB : VField, IVBLOB
 	{
 		unsafe protected I_FldBlob *mpBlob;
 

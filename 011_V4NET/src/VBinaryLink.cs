@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// Binary link field; adds no state of its own to VField.
 	/// </summary>
-	public class VBinaryLink : VField, IVBinaryLink
+	public partial class VBinaryLink : VField, IVBinaryLink
 	{
 		/// <summary>
 		/// The native field pointer is handed to the base field constructor.

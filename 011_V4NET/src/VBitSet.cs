@@ -4,7 +4,7 @@ using fbl.vsql;
 
 namespace V4NET
 {
-	public class VBitSet : VSet, IVBitSet, System.IDisposable
+	public partial class VBitSet : VSet, IVBitSet, System.IDisposable
 	{
 		#region VBitSet program
 

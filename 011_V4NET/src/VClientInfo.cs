@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Summary description for VClientInfo.
 	/// </summary>
-	public unsafe class VClientInfo : IVClientInfo
+	public unsafe partial class VClientInfo : IVClientInfo
 	{
 		/// <summary>
 		/// Native pointer owned by this wrapper; it is null once released.

@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Wraps a native cursor; starts with a null pointer.
 	/// </summary>
-	unsafe public class VCursor : IVCursor, System.IDisposable
+	unsafe public partial class VCursor : IVCursor, System.IDisposable
 	{
 		private I_Cursor *mpCursor;
 

@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Summary description for VDatabaseInfo.
 	/// </summary>
-	public unsafe class VDatabaseInfo : IVDatabaseInfo
+	public unsafe partial class VDatabaseInfo : IVDatabaseInfo
 	{
 		/// <summary>
 		/// Native pointer owned by this wrapper; it is null once released.

@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// Date field; adds no state of its own to VField.
 	/// </summary>
-	public class VDate : VField, IVDate
+	public partial class VDate : VField, IVDate
 	{
 		unsafe public VDate(I_Field *pField)
 			: base(pField)

@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// Date-time field; adds no state of its own to VField.
 	/// </summary>
-	public class VDateTime : VField, IVDateTime
+	public partial class VDateTime : VField, IVDateTime
 	{
 		unsafe public VDateTime(I_Field *pField)
 			: base(pField)

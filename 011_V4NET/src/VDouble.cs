@@ -3,7 +3,7 @@ using fbl.vsql;
 
 namespace V4NET
 {
-	public class VDouble : VField, IVDouble
+	public partial class VDouble : VField, IVDouble
 	{
 		/// <summary>
 		/// Double field; adds no state of its own to VField.

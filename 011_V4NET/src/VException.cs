@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Exception raised by the wrapper; both error properties read the same HResult value.
 	/// </summary>
-	public class VException : Exception
+	public partial class VException : Exception
 	{
 		public int ErrorCode
 		{

@@ -3,7 +3,7 @@ using fbl.vsql;
 
 namespace V4NET
 {
-	public class VFloat : VField, IVFloat
+	public partial class VFloat : VField, IVFloat
 	{
 		/// <summary>
 		/// Float field; adds no state of its own to VField.

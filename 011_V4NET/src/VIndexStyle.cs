@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Holds a native index style pointer that Dispose leaves untouched.
 	/// </summary>
-	public class VIndexStyle : IVIndexStyle, System.IDisposable
+	public partial class VIndexStyle : IVIndexStyle, System.IDisposable
 	{
 		private unsafe I_IndexStyle* mpIndexStyle;
 		//------------------------------------------------------------------------ 

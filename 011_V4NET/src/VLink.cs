@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Wraps a native link; Dispose leaves the pointer untouched.
 	/// </summary>
-	unsafe public class VLink : System.IDisposable, IVLink
+	unsafe public partial class VLink : System.IDisposable, IVLink
 	{
 
 		protected I_Link *mpLink;

@@ -8,7 +8,7 @@ namespace V4NET
 	/// <summary>
 	/// Object pointer field that also acts as a link; every link member forwards to mpVNETLink.
 	/// </summary>
-	unsafe public class VObjectPtr : VField, IVLink, IVLink2, IVObjectPtr
+	unsafe public partial class VObjectPtr : VField, IVLink, IVLink2, IVObjectPtr
 	{
 		/// <summary>
 		/// Link wrapper that all link members forward to; the constructor leaves it null, so those
@@ -260,7 +260,7 @@ namespace V4NET
 		//------------------------------------------------------------------------
 		public virtual void LinkRecords(uint inLeft, uint inRight)
 		{
-			mpVNETLink.LinkRecords(inLeft, inRight);
+			mpVNETLink.LinkRecords(new uint[] { inLeft, inRight });
 		}
 
 		public virtual void LinkRecords(uint[] inKeys)
@@ -277,7 +277,7 @@ namespace V4NET
 		//------------------------------------------------------------------------
 		public virtual void UnlinkRecords(uint inLeft, uint inRight)
 		{
-			mpVNETLink.UnlinkRecords(inLeft, inRight);
+			mpVNETLink.UnlinkRecords(new uint[] { inLeft, inRight });
 		}
 
 		public virtual void UnlinkRecords(uint inRecID, IVTable inTableA)

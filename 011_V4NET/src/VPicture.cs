@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// Picture field built on BLOB; adds no state of its own.
 	/// </summary>
-	unsafe public class VPicture : VBLOB, IVPicture
+	unsafe public partial class VPicture : VBLOB, IVPicture
 	{
 		#region internal code
 

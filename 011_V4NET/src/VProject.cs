@@ -69,7 +69,7 @@ namespace V4NET
 		public void bsm()
 		{
 			System.GC.SuppressFinalize(this);
-			this.Finalize();
+			this.Dispose();
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace V4NET
 	/// <summary>
 	/// Wraps a native server pointer.
 	/// </summary>
-	unsafe public class VServer : IVServer, System.IDisposable
+	unsafe public partial class VServer : IVServer, System.IDisposable
 	{
 		private fbl.vsql.I_Server *mpServer;
 

@@ -10,7 +10,7 @@ namespace V4NET
 	/// <summary>
 	/// Wraps a native set iterator pointer.
 	/// </summary>
-	public class VSetIterator : System.IDisposable
+	public partial class VSetIterator : System.IDisposable
 	{
 		//------------------------------------------------------------------------
 		//   Internal Pointer

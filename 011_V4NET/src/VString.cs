@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// String field with its own typed native pointer, null until bound.
 	/// </summary>
-	public class VString : VField, IVString
+	public partial class VString : VField, IVString
 	{
 		unsafe protected I_FldString *mpStringField;
 

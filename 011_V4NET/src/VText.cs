@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// Text field on a BLOB base; keeps a string-field pointer, null until bound.
 	/// </summary>
-	public class VText : VBLOB, IVText
+	public partial class VText : VBLOB, IVText
 	{
 		unsafe protected I_FldString *mpStringField;
 

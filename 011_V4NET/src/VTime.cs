@@ -6,7 +6,7 @@ namespace V4NET
 	/// <summary>
 	/// Time field; adds no state of its own to VField.
 	/// </summary>
-	public class VTime : VField, IVTime
+	public partial class VTime : VField, IVTime
 	{
 		unsafe public VTime(I_Field *pField)
 			: base(pField)
