@@ -7,6 +7,7 @@ using System.Diagnostics;
 
 using RALVEVEX;
 
+namespace RALVEVEX {
 internal partial class Module1
 {
   /// <summary>
@@ -870,4 +871,5 @@ internal partial class Module1
     void* result = (void*)instance;
     return result;
   }
+}
 }

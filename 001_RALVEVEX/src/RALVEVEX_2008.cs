@@ -431,7 +431,7 @@ public class TVPath : IDisposable
 	{
 		if (this.pPath != null)
 		{
-			RALVEVEX.Module.DeletePath(this.pPath, 1U);
+			RALVEVEX.Module1.DeletePath(this.pPath, 1U);
 		}
 		this.pPath = pCore;
 	}
@@ -456,7 +456,7 @@ public class TVPath : IDisposable
 
 	public unsafe int GetNodeCount()
 	{
-		int result = RALVEVEX.Module.GetPathNodeCount(this.pPath);
+		int result = RALVEVEX.Module1.GetPathNodeCount(this.pPath);
 		return result;
 	}
 
@@ -465,29 +465,29 @@ public class TVPath : IDisposable
 	/// </summary>
 	public unsafe int GetNodeID(float fT)
 	{
-		int result = RALVEVEX.Module.GetPathNodeIndex(this.pPath, fT);
+		int result = RALVEVEX.Module1.GetPathNodeIndex(this.pPath, fT);
 		return result;
 	}
 
 	public unsafe void ResetPath()
 	{
-		RALVEVEX.Module.ResetPath(this.pPath);
+		RALVEVEX.Module1.ResetPath(this.pPath);
 	}
 
 	public unsafe void SetPathType(CONST_TV_PATHTYPE ePathType)
 	{
-		RALVEVEX.Module.SetPathType(this.pPath, (cCONST_TV_PATHTYPE)ePathType);
+		RALVEVEX.Module1.SetPathType(this.pPath, (cCONST_TV_PATHTYPE)ePathType);
 	}
 
 	public unsafe CONST_TV_PATHTYPE GetPathType()
 	{
-		CONST_TV_PATHTYPE result = (CONST_TV_PATHTYPE)RALVEVEX.Module.GetPathType(this.pPath);
+		CONST_TV_PATHTYPE result = (CONST_TV_PATHTYPE)RALVEVEX.Module1.GetPathType(this.pPath);
 		return result;
 	}
 
 	public unsafe void EnableLooping([MarshalAs(UnmanagedType.U1)] bool bLooping)
 	{
-		RALVEVEX.Module.EnablePathLooping(this.pPath, bLooping);
+		RALVEVEX.Module1.EnablePathLooping(this.pPath, bLooping);
 	}
 
 	/// <summary>
@@ -495,16 +495,16 @@ public class TVPath : IDisposable
 	/// </summary>
 	public unsafe void Destroy()
 	{
-		RALVEVEX.Module.DestroyPath(this.pPath);
+		RALVEVEX.Module1.DestroyPath(this.pPath);
 	}
 
 	public unsafe void Save(string sDataSource)
 	{
-		sbyte* ptr = RALVEVEX.Module.ConvertStringToChar(sDataSource);
-		RALVEVEX.Module.SavePath(this.pPath, ptr);
+		sbyte* ptr = RALVEVEX.Module1.ConvertStringToChar(sDataSource);
+		RALVEVEX.Module1.SavePath(this.pPath, ptr);
 		if (ptr != null)
 		{
-			RALVEVEX.Module.delete(ptr);
+			RALVEVEX.Module1.delete(ptr);
 			ptr = null;
 		}
 	}
@@ -513,11 +513,11 @@ public class TVPath : IDisposable
 	public unsafe bool Load(string sDataSource)
 	{
 		// The buffer is freed before returning, so the native load cannot keep the string.
-		sbyte* ptr = RALVEVEX.Module.ConvertStringToChar(sDataSource);
-		bool result = RALVEVEX.Module.LoadPath(this.pPath, ptr);
+		sbyte* ptr = RALVEVEX.Module1.ConvertStringToChar(sDataSource);
+		bool result = RALVEVEX.Module1.LoadPath(this.pPath, ptr);
 		if (ptr != null)
 		{
-			RALVEVEX.Module.delete(ptr);
+			RALVEVEX.Module1.delete(ptr);
 			ptr = null;
 		}
 		return result;
@@ -533,12 +533,12 @@ public class TVPath : IDisposable
 		{
 			ptr = pCameraObject.GetCorePointer();
 		}
-		RALVEVEX.Module.CameraSpline(this.pPath, ptr, fPathNode, fDelta);
+		RALVEVEX.Module1.CameraSpline(this.pPath, ptr, fPathNode, fDelta);
 	}
 
 	public unsafe float GetConstantSpeedAdvance(float fCurrentNode, float fNominalSpeed, float fDelta)
 	{
-		float result = RALVEVEX.Module.GetPathConstantSpeedAdvance(this.pPath, fCurrentNode, fNominalSpeed, fDelta);
+		float result = RALVEVEX.Module1.GetPathConstantSpeedAdvance(this.pPath, fCurrentNode, fNominalSpeed, fDelta);
 		return result;
 	}
 
@@ -549,7 +549,7 @@ public class TVPath : IDisposable
 	{
 		if (this.pPath != null)
 		{
-			RALVEVEX.Module.DeletePath(this.pPath, 1U);
+			RALVEVEX.Module1.DeletePath(this.pPath, 1U);
 		}
 		this.pPath = null;
 	}
