@@ -2,7 +2,7 @@ namespace Support
 {
     using System.Security.Principal;
     using Zennetia.SyraLor;
-    using Zennetia.SyraLor.GeoCenter;
+    using Zennetia.SyraLor;
     using Zennetia.SyraLor.GeoStream.Server.Statsd;
 
     /// <summary>

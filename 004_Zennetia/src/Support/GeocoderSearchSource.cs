@@ -1,7 +1,7 @@
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Net;
+using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor.Nii.JSON;
+using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Web;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor.Distance;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Net;
+using Zennetia.SyraLor;
 
 namespace Support
 {

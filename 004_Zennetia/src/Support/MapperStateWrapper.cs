@@ -5,7 +5,7 @@ using Zennetia.SyraLor.Mapping;
 namespace Support
 {
     using Zennetia.SyraLor.Mapping;
-    using Zennetia.SyraLor.Utilities;
+    using Zennetia.SyraLor;
 
     /// <summary>
     /// Reads and writes go straight to the native mapper struct; nothing is cached on the managed

@@ -5,7 +5,7 @@ using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Internationalization;
 using Zennetia.SyraLor.Navigation;
 using Zennetia.SyraLor.Navigation.Announcements;
-using Zennetia.SyraLor.Navigation.Announcements.Announcer;
+using static Zennetia.SyraLor.Navigation.Announcements.Announcer;
 
 namespace Support
 {

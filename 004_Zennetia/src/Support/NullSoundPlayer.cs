@@ -1,5 +1,5 @@
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Interop;
+using Zennetia.SyraLor;
 
 
 namespace Support

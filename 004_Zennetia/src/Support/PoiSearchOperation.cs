@@ -1,6 +1,6 @@
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor.Geocoding.Indexed;
+using Zennetia.SyraLor;
 
 namespace Support
 {

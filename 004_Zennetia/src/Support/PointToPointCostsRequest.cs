@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Routing;
-using Zennetia.SyraLor.Tools;
+using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -2,13 +2,13 @@ using System;
 using System.Runtime.InteropServices;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Utilities;
+using Zennetia.SyraLor;
 
 namespace Support
 {
     using System.Text;
 
-    using Zennetia.SyraLor.Internal.RStarTree;
+    using static Zennetia.SyraLor.Internal.RStarTree;
 
     /// <summary>
     /// Each entry point checks Settings.LoadError first and rethrows it if set, so no native

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Zennetia.SyraLor.GeoStream;
-using Zennetia.SyraLor.GeoStream.GeoStreamSettings;
+using static Zennetia.SyraLor.GeoStream.GeoStreamSettings;
 using Zennetia.SyraLor.Util;
 
 namespace Support

@@ -1,6 +1,6 @@
 using System;
 using System.Configuration;
-using Zennetia.SyraLor.GeoStream.Server.Scripting.Processing;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Util;
 

@@ -6,7 +6,7 @@ using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Util;
 using TraceLevel = Zennetia.SyraLor.TraceLevel;
-using Zennetia.SyraLor.Collections;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 using Trace = Zennetia.SyraLor.Trace;
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Support
 {
-  using ROUTELOGIC;
+  using Zennetia.SyraLor.Routing;
 
   /// <summary>
   /// Route key that adds a speed limit to the path fields in equality, hashing and native loading.

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor.Extensions.FileExtensions;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Navigation;
 
 

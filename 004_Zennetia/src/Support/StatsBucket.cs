@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Security.Cryptography;
-using Zennetia.SyraLor.GeoStream.Server.Statistics;
+using static Zennetia.SyraLor.GeoStream.Server.Statistics;
 
 namespace Support
 {

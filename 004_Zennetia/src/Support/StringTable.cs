@@ -2,7 +2,7 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using Zennetia.SyraLor.Compiler.Assembler;
-using Zennetia.SyraLor.Compiler.Common;
+using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -4,7 +4,7 @@ namespace Support
 
     using Zennetia.SyraLor;
     using Zennetia.SyraLor.Geocoding;
-    using Zennetia.SyraLor.Geocoding.LocationSearch;
+    using static Zennetia.SyraLor.Geocoding.LocationSearch;
     using Zennetia.SyraLor.Util;
 
     /// <summary>

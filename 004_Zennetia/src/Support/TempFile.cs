@@ -10,16 +10,16 @@ namespace Support
 	using Zennetia.SyraLor.Geocoding;
 	using Zennetia.SyraLor.Geometry;
 	using Zennetia.SyraLor.GeoStream;
-	using Zennetia.SyraLor.GeoTile;
-	using Zennetia.SyraLor.GeoUI;
-	using Zennetia.SyraLor.Graph;
+	using Zennetia.SyraLor;
+	using Zennetia.SyraLor;
+	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.Internal;
-	using Zennetia.SyraLor.Internal.Serialization;
+	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.IO;
-	using Zennetia.SyraLor.IO.InMemDB;
+	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.Routing;
-	using Zennetia.SyraLor.Traces;
-	using Zennetia.SyraLor.UI;
+	using Zennetia.SyraLor;
+	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.Util;
 
 	/// <summary>

@@ -2,10 +2,10 @@ using System;
 using System.Drawing;
 using System.Windows;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor.Basic;
-using Zennetia.SyraLor.Core;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoStream.Server;
-using Zennetia.SyraLor.Transforms;
+using Zennetia.SyraLor;
 using System.Linq;
 
 namespace Support

@@ -1,5 +1,5 @@
 using System;
-using Zennetia.SyraLor.GeoStream.Server.TileFactories;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Util;
 using Zennetia.SyraLor.GeoStream;
 using Zennetia.SyraLor.Traffic;

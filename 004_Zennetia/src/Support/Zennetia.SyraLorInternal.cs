@@ -4,7 +4,7 @@ namespace Support
     using System.Text;
     using Zennetia.SyraLor;
     using Zennetia.SyraLor.Internal;
-    using Zennetia.SyraLor.GpcWrapper;
+    using static Zennetia.SyraLor.GpcWrapper;
     
     
     internal partial class NativeBindings

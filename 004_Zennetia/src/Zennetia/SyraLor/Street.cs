@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 using System.Windows.Threading;
 using Zennetia.SyraLor.IO;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Threading;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Util;
 using Support;

@@ -73,12 +73,6 @@ namespace Zennetia.SyraLor {
 
     public delegate System.DateTime GetTimeDelegate();
 
-    public enum HorizonRenderType
-    {
-    	Faded,
-    	SolidBox
-    }
-
     public enum DragBehavior
     {
     	None,

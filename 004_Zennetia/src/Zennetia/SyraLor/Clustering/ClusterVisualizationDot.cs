@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Style;
+using Zennetia.SyraLor;
 using System.Drawing.Text;
 
 namespace Zennetia.SyraLor.Clustering

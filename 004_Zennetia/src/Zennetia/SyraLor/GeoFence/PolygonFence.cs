@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using Zennetia.SyraLor.Internal;
 using Support;
-using Unobfuscated = Zennetia.SyraLor.Internal.UnobfuscatedAttribute;
 
 namespace Zennetia.SyraLor.GeoFence
 {

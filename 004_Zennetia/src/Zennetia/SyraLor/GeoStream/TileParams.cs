@@ -4,7 +4,7 @@ using System.Text;
 using System.Web;
 using Support;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor.SyraLor.Data;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Util;
 
 namespace Zennetia.SyraLor.GeoStream

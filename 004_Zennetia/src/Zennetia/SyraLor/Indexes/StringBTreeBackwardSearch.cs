@@ -1,7 +1,7 @@
-using GBMarshalHelper;
+using static Zennetia.SyraLor.GBMarshalHelper;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Internationalization;
-using Zennetia.SyraLor.Querying;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Repositories;
 
 namespace Zennetia.SyraLor.Indexes

@@ -1,7 +1,7 @@
 using Zennetia.SyraLor.Addresses;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Internationalization;
-using Zennetia.SyraLor.Querying;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Repositories;
 
 namespace Zennetia.SyraLor.Indexes

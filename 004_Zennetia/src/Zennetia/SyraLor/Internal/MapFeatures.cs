@@ -1,4 +1,4 @@
-using Zennetia.SyraLor.Internal.GraphicsTypes;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Internal
 {

@@ -1,7 +1,7 @@
 using Zennetia.SyraLor.Indexes;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Routing;
-using Zennetia.SyraLor.Statistics;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Internal
 {

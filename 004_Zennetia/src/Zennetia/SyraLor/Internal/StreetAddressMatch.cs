@@ -1,9 +1,9 @@
 using System;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.XmlSer;
+using Zennetia.SyraLor;
 using System.Linq;
-using Zennetia.SyraLor.Utility;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Internal
 {

@@ -1,6 +1,6 @@
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Routing;
-using Zennetia.SyraLor.Tools;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Internal
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Support;
-using Zennetia.SyraLor.Bindings;
+using Zennetia.SyraLor;
 
 using gb_hWnd = System.IntPtr;
 using gb_hGraph = System.IntPtr;

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing.Imaging;
-using GBMarshalHelper;
+using static Zennetia.SyraLor.GBMarshalHelper;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Indexes;
 

@@ -4,7 +4,7 @@ using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Navigation;
 using Zennetia.SyraLor.Internationalization;
-using Zennetia.SyraLor.Tools;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Navigation
 {

@@ -1,5 +1,7 @@
 using System.ComponentModel;
 
+using Zennetia.SyraLor.Internal;
+
 namespace Zennetia.SyraLor.Navigation
 {
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using Zennetia.SyraLor.Navigation;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Zennetia.SyraLor.Navigation.Directions;
+using static Zennetia.SyraLor.Routing.Directions;
 
 namespace Zennetia.SyraLor.Navigation
 {

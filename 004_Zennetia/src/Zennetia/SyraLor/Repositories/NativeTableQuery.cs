@@ -3,7 +3,6 @@ using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Addresses;
 using Zennetia.SyraLor.Indexes;
 using Zennetia.SyraLor.Routing;
-using YAXLib;
 
 namespace Zennetia.SyraLor.Repositories
 {

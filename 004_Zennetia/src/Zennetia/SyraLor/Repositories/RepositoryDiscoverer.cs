@@ -6,7 +6,7 @@ using System.IO;
 using System.Collections.Generic;
 
 using Zennetia.SyraLor.Repositories;
-using Zennetia.SyraLor.Internal.InternalJSONFormatter;
+using static Zennetia.SyraLor.Internal.InternalJSONFormatter;
 using Zennetia.SyraLor.Serialization;
 using System.Runtime;
 

@@ -12,14 +12,14 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
 using Zennetia.SyraLor;
-using Zennetia.SyraLor.CommonControls;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Internationalization;
-using Zennetia.SyraLor.LightGeoCoding;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Navigation;
-using Zennetia.SyraLor.Styling;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Routing
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor.Collections;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Traffic;

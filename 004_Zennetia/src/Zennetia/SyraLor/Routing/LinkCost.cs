@@ -1,9 +1,9 @@
 using System;
 using System.Xml.Serialization;
 
-using Zennetia.SyraLor.Core;
-using Zennetia.SyraLor.Geo;
-using Zennetia.SyraLor.Internal.Serialization;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 
 namespace Zennetia.SyraLor.Routing

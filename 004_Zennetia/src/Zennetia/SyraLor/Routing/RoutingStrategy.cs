@@ -5,20 +5,20 @@ using System.Globalization;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
-using Zennetia.SyraLor.Core;
-using Zennetia.SyraLor.Core.Types;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Repositories;
-using Zennetia.SyraLor.Geo;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoFence;
 using Zennetia.SyraLor.Routing.LinkEdit;
-using Zennetia.SyraLor.Search;
-using Zennetia.SyraLor.Internal.Serialization;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Core.External;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Traffic;
-using Zennetia.SyraLor.Search.SearchForAddress;
-using Zennetia.SyraLor.Search.Geocoding;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Routing

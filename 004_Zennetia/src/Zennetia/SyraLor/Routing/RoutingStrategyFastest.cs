@@ -1,9 +1,9 @@
 using System;
 
-using Zennetia.SyraLor.Core;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Internal.Serialization;
+using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Routing

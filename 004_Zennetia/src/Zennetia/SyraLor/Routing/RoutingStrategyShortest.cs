@@ -1,13 +1,13 @@
 using System;
 using System.Xml.Serialization;
 
-using Zennetia.SyraLor.Core;
-using Zennetia.SyraLor.Core.Types;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Repositories;
-using Zennetia.SyraLor.Geo;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoFence;
-using Zennetia.SyraLor.Internal.Serialization;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 using Support;
 

@@ -4,7 +4,7 @@ using Zennetia.SyraLor.Internal;
 
 namespace Zennetia.SyraLor.Routing
 {
-    using ROUTELOGIC;
+    using Zennetia.SyraLor.Routing;
     /// <summary>
     /// Turn event that collects the counts and street names used to build a TurnMovement.
     /// </summary>

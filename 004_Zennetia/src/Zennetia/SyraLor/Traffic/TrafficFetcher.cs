@@ -10,7 +10,7 @@ using System.Reflection;
 
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor.TilePublishing;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Diagnostics;
 using Support;
 

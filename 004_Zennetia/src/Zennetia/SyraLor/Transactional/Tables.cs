@@ -6,7 +6,7 @@ using Zennetia.SyraLor.Geometry;
 using System.Globalization;
 using Zennetia.SyraLor.Database;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor.Internal.ExtensionMethods;
+using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Transactional

@@ -10,8 +10,8 @@ using Zennetia.SyraLor.Database;
 
 using System.Threading;
 using System.Text.RegularExpressions;
-using Zennetia.SyraLor.Internal.DataSets;
-using Zennetia.SyraLor.Utility;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Transactional

@@ -6,9 +6,9 @@ using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.IO;
 using Zennetia.SyraLor.Serialization;
 using Zennetia.SyraLor.GeoStream.Server;
-using Zennetia.SyraLor.Extensions;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Util;
-using Zennetia.SyraLor.GeoStream.Server.Scripting;
+using Zennetia.SyraLor;
 using System.Security.Cryptography;
 
 namespace Zennetia.SyraLor.GeoStream.Authentication

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Zennetia.SyraLor.Core.Remoting;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Diagnostics;
 

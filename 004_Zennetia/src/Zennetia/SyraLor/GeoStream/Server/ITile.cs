@@ -1,8 +1,8 @@
 using System.Drawing;
 using System.Net;
 using System.Web;
-using Zennetia.SyraLor.GeoStream.DataSources;
-using Zennetia.SyraLor.Rendering;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.GeoStream.Server
 {

@@ -1,6 +1,6 @@
 using System;
 using Zennetia.SyraLor.Geocoding;
-using Zennetia.SyraLor.Hierarchical;
+using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.GeoStream.Server

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Support;
-using Zennetia.SyraLor.GeoStream.Server.Authorization;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.ReferenceData;
+using Zennetia.SyraLor;
 namespace Zennetia.SyraLor.GeoStream.Server
 {
     /// <summary>

@@ -9,7 +9,7 @@ using System.Drawing.Drawing2D;
 using System.Reflection;
 
 #if OFFLINE
-using Zennetia.SyraLor.MaintenanceConsole;
+using Zennetia.SyraLor;
 #else
 using ConfigurationManager= System.Configuration.ConfigurationManager;
 using Zennetia.SyraLor.ImageUtils;

@@ -1,6 +1,6 @@
-using Zennetia.SyraLor.GeoStream.Server.TileFormat;
-using Zennetia.SyraLor.Utility;
-using Zennetia.SyraLor.Utility.MessagePumping;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.GeoStream.Server {
 	/// <summary>

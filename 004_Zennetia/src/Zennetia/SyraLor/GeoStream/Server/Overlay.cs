@@ -1,6 +1,6 @@
 using System;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor.GeoStream.Exceptions;
+using Zennetia.SyraLor;
 using System.Web.UI;
 using System.Drawing;
 using Zennetia.SyraLor.GeoStream.Authentication;

@@ -4,7 +4,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
     using System;
     using System.Globalization;
-    using Zennetia.SyraLor.GeoCenter;
+    using Zennetia.SyraLor;
     using Zennetia.SyraLor.Util;
 
     #endregion

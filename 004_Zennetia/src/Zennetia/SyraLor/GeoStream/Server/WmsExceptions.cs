@@ -1,6 +1,6 @@
 #region Using Directives
 
-using Zennetia.SyraLor.Interfaces;
+using Zennetia.SyraLor;
 
 #endregion Using Directives
 

@@ -5,12 +5,12 @@ using Zennetia.SyraLor.Concurrency;
 using Zennetia.SyraLor.Diagnostics;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor.Internal.HttpServer;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal.Routing;
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Util;
-using Zennetia.SyraLor.Util.Extensions;
+using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy

@@ -6,7 +6,7 @@ using Zennetia.SyraLor.GeoStream;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Routing;
-using Zennetia.SyraLor.Routing.Intersection;
+using static Zennetia.SyraLor.Routing.Intersection;
 
 namespace Zennetia.SyraLor.InternalAPI.Routing.AccessPath
 {

@@ -7,7 +7,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing.AccessPath
 	using System.Linq;
 	using System.Xml;
 	using Zennetia.SyraLor.Internal;
-	using Zennetia.SyraLor.InternalAPI.RoadMatcher;
+	using Zennetia.SyraLor;
 	#endregion
 
 	#region Types

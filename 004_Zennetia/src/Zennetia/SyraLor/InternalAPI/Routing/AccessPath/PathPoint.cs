@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Routing;
-using Zennetia.SyraLor.Routing.Intersection;
+using static Zennetia.SyraLor.Routing.Intersection;
 
 namespace Zennetia.SyraLor.InternalAPI.Routing.AccessPath
 {
