@@ -1,13 +1,12 @@
 using System;
-using LanraVia.Db.Sorting;
+using static LanraVia.Db.Sorting;
 using LanraVia.Declares;
 using LanraVia.Geo;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 using LanraVia.Navi.Profiles;
 using LanraVia.Portal;
-using LanraVia.Roadbook.Cyterix;
 using LanraVia.User;
-using WeatherOnline;
+using static LanraVia.WeatherOnline;
 
 namespace LanraVia
 {

@@ -42,6 +42,19 @@ namespace LanraVia
         Busy1,
         Done1,
         Info2,
+        Good,
+        Nothing,
+        Ok,
+        Processing,
+        Warning,
+        error,
+        progress,
+        Active,
+        Normal,
+        Ready,
+        Statistic,
+        Working,
+        Progress100,
     }
 
 

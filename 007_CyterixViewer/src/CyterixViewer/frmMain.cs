@@ -18,11 +18,10 @@ using OsmSharp.UI.Renderer.Scene;
 using OsmSharp.WinForms.UI;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.New.SQLite;
+using SQLite;
 using LanraVia.Geo;
-using LanraVia.HelperWeb;
+using static LanraVia.HelperWeb;
 using LanraVia.Cyterix;
-using LanraVia.Cyterix.New;
 using LanraVia.Tiles;
 using OsmSharp.UI.Map.Styles;
 
@@ -47,7 +46,7 @@ namespace CyterixViewer
             // eventhandler for links in messagebox
             richTextBox1.LinkClicked += richTextBox1_LinkClicked;
 
-            cmbPois.Items.AddRange(Enum.GetNames(typeof(Style.PoiGroup)));
+            cmbPois.Items.AddRange(Enum.GetNames(typeof(PoiGroup)));
             cmbPois.SelectedIndexChanged += cmbPois_SelectedIndexChanged;
             cmbRoutingProfile.SelectedIndexChanged += CmbRoutingProfile_SelectedIndexChanged;
         }
@@ -81,7 +80,7 @@ namespace CyterixViewer
             {
                 // The cast requires the combo items to be boxed eFlags values, which holds as long
                 // as GetSupportedProfiles fills the list.
-                _naviOsmSharp.CalcRoute(_rwps, (EnumsConsts.eFlags)cmbRoutingProfile.SelectedItem);
+                _naviOsmSharp.CalcRoute(_rwps, (LanraVia.Navi.Profiles.Profile)cmbRoutingProfile.SelectedItem);
             }
         }
 
@@ -305,14 +304,14 @@ namespace CyterixViewer
             }
             else if (mi.Url.EndsWith(".cyterix"))
             {
-                VectorMap vecMap = new VectorMap(new SQLiteConnection(mi.Url));
+                VectorMap vecMap = new VectorMap(new SQLiteConnectionEx(mi.Url));
                 vecMap.OpenForRead(null);
 
                 // All .cyterix files share one LayerMultiCyterix. For the second and later files, layer
                 // stays null when passed to AddCyterix.
                 if (_layerCyterixRouting == null)
                 {
-                    _layerCyterixRouting = new LayerMultiCyterix(ReportProgress);
+                    _layerCyterixRouting = new LayerMultiCyterix(ReportProgress, 1f);
                     layer = _layerCyterixRouting;
                 }
                 _layerCyterixRouting.AddCyterix(vecMap, layer);
@@ -401,7 +400,7 @@ namespace CyterixViewer
                 var lArea = CurrentVisibleMapDetail;
                 // The hit tolerance is ten pixels expressed in degrees. For example, a view 0.5°
                 // wide on a 500 px control gives 0.001° per pixel, so res = 0.01°.
-                double res = lArea.WidthInDegrees / mapControl1.Width * 10;
+                double res = lArea.WidthInDegree / mapControl1.Width * 10;
                 // The first map that has a hit wins, and within one map a POI is preferred over a
                 // line. The return leaves the whole handler. MapStatus is shown only for maps
                 // without a hit, and each such map overwrites the previous message.
@@ -612,7 +611,7 @@ namespace CyterixViewer
 
         private void cmbPois_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Style.PoiGroup poiGroup;
+            PoiGroup poiGroup;
             // The items are the enum's own names, so parsing them back succeeds. The enum's
             // integer value is stored.
             if (Enum.TryParse(cmbPois.SelectedItem.ToString(), out poiGroup))

@@ -7,7 +7,6 @@ namespace LanraVia.Cyterix
     using LanraVia.Db;
     using LanraVia.Pois;
     using LanraVia.Cyterix;
-    using LanraVia.Styles;
 
     public static class CyterixHelper
     {
@@ -31,7 +30,7 @@ namespace LanraVia.Cyterix
         /// "Poi". When a theme is given, its icon replaces Symbol, and Flagstyle 1 marks a
         /// non-empty icon.
         /// </summary>
-        public static Waypoint ToWP(this Poi poi, string url_moreinfo, RenderThemeEx rendertheme=null)
+        public static Waypoint ToWP(this Poi poi, string url_moreinfo = null, RenderThemeEx rendertheme=null)
         {
 
             // All Infos + "_MoreInfoOnline"=url_moreinfo === stored in Infos, parsed to visible infos

@@ -2,7 +2,6 @@ namespace LanraVia.Cyterix
 {
     using System.Collections.Generic;
     using System.Diagnostics;
-    using LanraVia.Styles;
 
     /// <summary>
     /// Writes numbered labels of lines to the debug output. Unlabelled lines still advance the

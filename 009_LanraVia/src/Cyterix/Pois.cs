@@ -4,7 +4,6 @@ namespace LanraVia.Cyterix
     using LanraVia.Localization;
     using LanraVia.Pois;
     using LanraVia.Cyterix;
-    using LanraVia.Styles;
 
     public class Pois
     {

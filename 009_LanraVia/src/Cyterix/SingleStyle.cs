@@ -1,5 +1,4 @@
 using LanraVia.Db;
-using LanraVia.Cyterix.Xml.Qlandkarte;
 using System.Collections.Generic;
 
 namespace LanraVia.Cyterix

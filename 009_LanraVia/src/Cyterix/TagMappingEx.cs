@@ -1,4 +1,4 @@
-using LanraVia.Packages.QuadeRel;
+using static LanraVia.Packages.QuadeRel;
 using LanraVia.Cyterix.Xml.MapsForge;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using LanraVia.Db;
-using LanraVia.Packages.QuadeRel;
+using static LanraVia.Packages.QuadeRel;
 
 namespace LanraVia.Cyterix
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using SQLite;
 using System.Threading.Tasks;
-using LanraVia.Packages.QuadeRel;
+using static LanraVia.Packages.QuadeRel;
 
 namespace LanraVia.Cyterix
 {

@@ -14,7 +14,7 @@ using static LanraVia.Geo.Calculations;
 
 namespace LanraVia.Cyterix
 {
-	public class VectorMap: IDisposable,IOnlinePortal
+	public partial class VectorMap: IDisposable,IOnlinePortal
 	{
 		SQLiteConnectionEx _connection;
 		MapItem _map;
@@ -79,7 +79,7 @@ namespace LanraVia.Cyterix
 			_connection.Execute("PRAGMA synchronous = OFF");
 			_connection.Execute("PRAGMA cache_size = 10000");
 			_connection.Execute("PRAGMA temp_store = MEMORY");
-			_connection.Execute("PRAGMA threads=8");
+			_connection.ExecuteScalar<int>("PRAGMA threads=8");
 		}
 
 
@@ -927,7 +927,7 @@ namespace LanraVia.Cyterix
 				}
 				catch (Exception ex)
 				{
-					if (ex.Message != "Constraint")
+					if (!(ex is SQLiteException sqlex && sqlex.Result == SQLite3.Result.Constraint))
 					{
 						throw;
 					}
@@ -1067,7 +1067,7 @@ namespace LanraVia.Cyterix
 			}
 			catch (Exception ex)
 			{
-				if (ex.Message != "Constraint")
+				if (!(ex is SQLiteException sqlex && sqlex.Result == SQLite3.Result.Constraint))
 				{
 					throw;
 				}
@@ -1091,7 +1091,7 @@ namespace LanraVia.Cyterix
 			}
 			catch (Exception ex)
 			{
-				if (ex.Message != "Constraint")
+				if (!(ex is SQLiteException sqlex && sqlex.Result == SQLite3.Result.Constraint))
 				{
 					throw;
 				}
@@ -1133,7 +1133,7 @@ namespace LanraVia.Cyterix
 			}
 			catch (Exception ex)
 			{
-				if (ex.Message != "Constraint")
+				if (!(ex is SQLiteException sqlex && sqlex.Result == SQLite3.Result.Constraint))
 				{
 					throw;
 				}

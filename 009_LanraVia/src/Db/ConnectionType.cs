@@ -1,5 +1,4 @@
 using LanraVia.Files;
-using LanraVia.WrappersOrHelperClasses;
 
 namespace LanraVia.Db
 {
@@ -21,9 +20,9 @@ namespace LanraVia.Db
         FtpServer = Ftp + 1,
 
         GpsDeviceList = 30,
-
-
-
+        DropboxToken = Cloud + 3,
+        OneDriveToken = Cloud + 4,
+        FtpAccount = Ftp + 2,
     }
 
 

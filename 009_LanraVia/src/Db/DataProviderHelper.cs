@@ -1,5 +1,4 @@
 using LanraVia.Live.Cloud;
-using LanraVia.LiveServices;
 
 namespace LanraVia.Db
 {

@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using LanraVia.Db.Statistic;
 using LanraVia.Db.Style;
-using LanraVia.Gpx;
-using LanraVia.Systems;
 using LanraVia.Geo;
-using LanraVia.Db.Tours;
 using LanraVia.Localization;
 
 namespace LanraVia.Db

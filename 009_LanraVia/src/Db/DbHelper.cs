@@ -418,7 +418,7 @@ namespace LanraVia.Db
         /// <summary>
         /// The first matching type wins. A null or unlisted mark gives null.
         /// </summary>
-        public static IMarkEx NewMarkEx(IMark mark, ViewModel viewmodel, IDbOperations dboperations = null, IMarkEx parent = null)
+        public static IMarkEx NewMarkEx(IMark mark, ViewModel viewmodel = null, IDbOperations dboperations = null, IMarkEx parent = null)
         {
             if (mark != null)
             {

@@ -1,4 +1,3 @@
-using LanraVia.WrappersOrHelperClasses;
 
 namespace LanraVia.Db
 {

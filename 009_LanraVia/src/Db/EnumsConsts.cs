@@ -82,6 +82,8 @@ namespace LanraVia.Db
             All = Waypoint | Route | Track | Map | Drawing | Project | Photo,
             AllMarks = Waypoint | Route | Track | Drawing | Photo | TrackFitness | TrackpointFitness,
             Files = CloudFile | Folder | Database,
+            qmograph = 0x10000000,
+            Undef = None,
         }
 
         [Flags]
@@ -191,5 +193,19 @@ namespace LanraVia.Db
             Area = 0x1000000, // Polygon
         }
         #endregion
+
+        [Flags]
+        public enum eDbFlags
+        {
+            Visible = eMarkFlags.Visible,
+            ActiveNavi = eFlags.ActiveRoute,
+            ExifSync = eFlags.SyncGeoExif,
+        }
+
+        public enum eRouteFlags
+        {
+            IsRoute = 0x4000,
+            IsGpxFile = 0x200000,
+        }
     }
 }

@@ -1,4 +1,3 @@
-using LanraVia.Db.Handlers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -65,7 +64,7 @@ namespace LanraVia.Db
         void Dispose();
         void BroadcastNewFile(string file);
 
-        SQLite.SQLiteConnectionEx OpenNewSqliteDb(string file, bool open_readonly);
+        SQLite.SQLiteConnectionEx OpenNewSqliteDb(string file, bool open_readonly = false);
 
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LanraVia.SQLite;
 using LanraVia.Geo;
 
 namespace LanraVia.Db

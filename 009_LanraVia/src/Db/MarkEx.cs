@@ -102,7 +102,7 @@ namespace LanraVia.Db
             return "TrackEx: " + Mark?.Name;
         }
 
-        public TrackEx(Track track, ViewModel viewmodel)
+        public TrackEx(Track track, ViewModel viewmodel = null)
         {
             Viewmodel = viewmodel;
             Mark = track;
@@ -443,7 +443,7 @@ namespace LanraVia.Db
         {
         }
 
-        public WaypointEx(IMark wp, ViewModel viewmodel)
+        public WaypointEx(IMark wp, ViewModel viewmodel = null)
         {
             Viewmodel = viewmodel;
             Mark = wp;

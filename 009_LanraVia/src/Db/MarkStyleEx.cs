@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using LanraVia.Geo;
-using LanraVia.ToPort;
 
 namespace LanraVia.Db
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using LanraVia.Geo;
 using LanraVia.Localization;
-using LanraVia.ToPort;
 using SQLite;
 
 namespace LanraVia.Db

@@ -187,7 +187,7 @@ namespace LanraVia.Db
         /// <summary>
         /// create route with existing one, mainly called from edit route page, time is too standard to use it as id
         /// </summary>
-        public RouteEx(Route route, ViewModel viewmodel)
+        public RouteEx(Route route, ViewModel viewmodel = null)
         {
             Viewmodel = viewmodel;
             Mark = route;

@@ -1,5 +1,3 @@
-using LanraVia.Geo.GpxProperties;
-using LanraVia.ToPort;
 using System.Collections.Generic;
 using System.Linq;
 namespace LanraVia.Db

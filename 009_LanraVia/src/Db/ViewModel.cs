@@ -773,7 +773,7 @@ namespace LanraVia.Db
 
 		public IEnumerable<Waypoint> SharedWaypoints()
 		{
-			return HasWps ? Datamodel!.GetItemsFlag<Waypoint>((int)EnumsConsts.eFlags.shared) : Enumerable.Empty<Waypoint>();
+			return HasWps ? Datamodel!.GetItemsFlag<Waypoint>((int)EnumsConsts.eFlags.SharedLocation) : Enumerable.Empty<Waypoint>();
 		}
 
 		public IEnumerable<Waypoint> VisibleWaypoints()

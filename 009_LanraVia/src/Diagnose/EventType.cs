@@ -17,5 +17,6 @@ namespace LanraVia.Diagnose
         /// Auto is 0x20 = 32, which leaves 0x8 and 0x10 unused.
         /// </summary>
         Auto = 0x20,
+        ET_Debug = 0x40,
     }
 }

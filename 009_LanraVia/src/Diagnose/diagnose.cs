@@ -7,7 +7,7 @@ namespace LanraVia.Diagnose
         bool HasEvents(EventType whichtype = EventType.ET_Debug, string source="");
         string GetAllMessages(EventType whichtype, string source="");
 
-        void AddEvent(string source, EventType whichtype, string message, bool showmessagebox);
+        void AddEvent(string source, EventType whichtype, string message, bool showmessagebox = false);
         string LogFile { get; }
     }
 

@@ -252,7 +252,7 @@ namespace LanraVia.Exif
         public static bool NeedSave(IMark mark)
         {
             if (mark.Links == null) return false;
-            return HelperX.IsFlagSet(mark.Flags, eMarkflags.saveexif);
+            return HelperX.IsFlagSet(mark.Flags, (int)EnumsConsts.eFlags.SyncGeoExif);
         }
         /// <summary>
         /// Only JPEG links are rewritten, and only when the stored position differs by more than
@@ -274,7 +274,7 @@ namespace LanraVia.Exif
                             // throws and is swallowed by the catch below.
                             Coordinate coo1 = (mark as IMarkPoint).Coordinate;
                             var coo2 = ef.GetCoordinate();
-                            if (!Coordinate.IsLatLonAltClose(coo1,coo2,latlondelta:0.0001, altdelta:1.0f))
+                            if (!Coordinate.IsLatLonAltClose(coo1,coo2,0.0001, 1.0f))
                             {
                                 ef.SetCoordinate(coo1);
                                 ef.Save();

@@ -5,7 +5,6 @@ using System.Text;
 using Newtonsoft.Json;
 
 using LanraVia.Db;
-using LanraVia.Osm;
 
 namespace LanraVia.Geo
 {

@@ -235,7 +235,7 @@ namespace LanraVia.Geo
                             {
                                 Coordinate c = tp.Coordinate;
                                 var rwp1 = new RouteWaypoint() { Coordinate = c };
-                                rtx1.AddRouteWp(rwp1, add:true);
+                                rtx1.AddRouteWp(rwp1, true);
                             }
                         // The profile is computed after all waypoints have been added.
                         rtx1.ApplyAndCalcOffroadProfile();

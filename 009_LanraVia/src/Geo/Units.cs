@@ -116,6 +116,7 @@ namespace LanraVia.Geo
                AltMeter | CourseGeo | CourseRound0 | AreaHectar,
       Nautical = DistNauticmiles | SpeedKnots | AltFeet | CourseGeo | CourseRound0 | AreaHectar,
       English = DistMiles | SpeedMilesHour | AltFeet | CourseGeo | CourseRound0 | AreaHectar,
+        Degree = 0x100000,
     }
 
     public enum eSizeUnit { Auto, Bytes, Kilobytes, Megabytes, Gigabytes, MegaPixel }
@@ -502,7 +503,7 @@ namespace LanraVia.Geo
       else
         return "";
     }
-    public static string ToStringCoordinateForSend(Coordinate coo, string name, string message)
+    public static string ToStringCoordinateForSend(Coordinate coo, string name = "", string message = "")
     {
       if (!coo.IsOk)
         return (string.Format("{1} {0} {2}",Localization.AppResources.TextNoGpsPosition,name,message).Trim());

@@ -1,6 +1,5 @@
 using LanraVia.Db;
 using LanraVia.Geo;
-using LanraVia.Infopanel;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -29,7 +29,8 @@ namespace LanraVia.Navi
 
         RampLeft, RampRight,
         Merge, FerryTrain, Ferry, CompassGrey, CompassRed, CompassYellow, CompassGreen,
-        ViaPoint, SplitLeft, SplitRight
+        ViaPoint, SplitLeft, SplitRight,
+        None, Stop, IntermediateStop, Roundabout, SlightlyLeft, SlightlyRight
     }
 
     public enum MapOrientation { NorthUp, HeadingUp, NextStationUp };

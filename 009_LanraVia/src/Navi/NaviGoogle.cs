@@ -306,7 +306,7 @@ namespace LanraVia.Navi
         // Stations equal legs + 1, e.g. 3 legs give 4 stations. CountPoints is the total number of
         // steps, not of track points.
         return string.Format(AppResources.TextRouteSummary + " ({3})",
-          Units.ToStringDist(_status.LengthMeters, useFeet: false, usenm: false, userounded: false, useDesc: false),
+          Units.ToStringDist(_status.LengthMeters),
           Units.ToStringDuration(TimeSpan.FromSeconds(_status.DurationSeconds)),
           _googleResult.routes[0].legs.Length + 1, _status.CountPoints);
       }
@@ -477,7 +477,7 @@ namespace LanraVia.Navi
                   istation++;
                   wp = _stations[istation];
                   wp.Info = GetInstruction(step.html_instructions);
-                  wp.Maneuver = (int)eManeuver.Via;
+                  wp.Maneuver = (int)eManeuver.ViaPoint;
                 }
                 else
                 {
@@ -505,7 +505,7 @@ namespace LanraVia.Navi
                   wp.Info = AppResources.NaviTextDest;
                   wp.TotalMeters = m;
                   wp.TotalSeconds = s;
-                  wp.Maneuver = (int)eManeuver.Station;
+                  wp.Maneuver = (int)eManeuver.Destination;
                   _resultDirectons.Add(wp);
                   break;
                 }

@@ -1,6 +1,5 @@
-using QuadeRel;
+using static LanraVia.Packages.QuadeRel;
 using LanraVia.Files;
-using LanraVia.Helpers;
 using LanraVia.Localization;
 using System;
 using System.Collections.Generic;

@@ -6,11 +6,11 @@ using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using LanraVia.Portal;
-using static LanraVia.User;
+using LanraVia.User;
 using System.Xml.Serialization;
 using static LanraVia.Cyterix.UpgradeCyterix;
 using System.Linq;
-using static LanraVia.Web.HelperWeb;
+using static LanraVia.HelperWeb;
 using LanraVia.Localization;
 using LanraVia.Cyterix;
 

@@ -1,6 +1,5 @@
 using LanraVia.Geo;
 using LanraVia.Localization;
-using LanraVia.Web;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -123,6 +123,10 @@ namespace LanraVia.Pois
         /// Same query shape as the Cyterix source: quotes in the filter are doubled, and an empty
         /// filter adds no WHERE clause.
         /// </summary>
+        public string GetMapQuery(string categorielistcomma, object[] args)
+        {
+            throw new NotImplementedException();
+        }
         public void GetQueryParams(string filter, out string tablename, out string where, out string sql)
         {
             tablename = "Pois";

@@ -122,6 +122,10 @@ namespace LanraVia.Pois
         /// quote in the filter from ending the string literal. An empty or null filter gives no
         /// WHERE clause.
         /// </summary>
+        public string GetMapQuery(string categorielistcomma, object[] args)
+        {
+            throw new NotImplementedException();
+        }
         public void GetQueryParams(string filter, out string tablename, out string where, out string sql)
         {
             tablename = "Pois";

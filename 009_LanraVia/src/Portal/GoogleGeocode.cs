@@ -41,7 +41,7 @@ namespace LanraVia.Portal
             SearchResults portresult;
             if (result.IsOk)
             {
-                portresult = Helper.ParseResult(result.ResultAsString, search);
+                portresult = Google.Helper.ParseResult(result.ResultAsString, search);
             }
             else
             {

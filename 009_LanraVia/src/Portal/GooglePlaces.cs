@@ -46,7 +46,7 @@ namespace LanraVia.Portal
             SearchResults results;
             if (result.IsOk)
             {
-                results = Helper.ParseResult(result.ResultAsString, thissearch);
+                results = Google.Helper.ParseResult(result.ResultAsString, thissearch);
             }
             else
             {

@@ -29,6 +29,7 @@ namespace LanraVia.Portal
         Style = 0x0008,
         Ways = 0x0010,
         NoOnlinemaps = 0x0020,
+        None = 0,
     }
 
     /// <summary>
@@ -50,7 +51,8 @@ namespace LanraVia.Portal
         Dbs = 0x0200,
         Drawings = 0x0400,
         Photos = 0x0800,
-        All = Wps | Tracks | Routes | Maps | Qmvs
+        All = Wps | Tracks | Routes | Maps | Qmvs,
+        Tables = 0x1000,
     }
 
     /// <summary>

@@ -74,7 +74,7 @@ namespace SQLite
 		DateTime _lastUpdate;
 		LanraVia.Helper.Timer _autocloseTimer;
 
-		public SQLiteConnectionEx (string databasePath, bool open_readonly, bool dont_do_query_injections = false)
+		public SQLiteConnectionEx (string databasePath, bool open_readonly = false, bool dont_do_query_injections = false)
 		{
 			_readonly = open_readonly;
 			_dontInjectQueries = dont_do_query_injections;
@@ -110,6 +110,7 @@ namespace SQLite
 				{
 					// The third argument stores DateTime values as ticks.
 					_nativeConnection = new SQLiteConnection (DatabasePath, _flags, true);
+					_nativeConnection.AllowDoubleQuotedStrings ();
 				}
 			}
 			return IsOpen;
@@ -307,7 +308,7 @@ namespace SQLite
 		/// <summary>
 		/// This partly injects the deleted stuff into Sql queries
 		/// </summary>
-		public IEnumerable < T > Query <T>(string query0, bool deleted, params object[] args) where T : new()
+		public IEnumerable < T > Query <T>(string query0, bool deleted = false, params object[] args) where T : new()
 		{
 			AutoCloseReset ();
 			try
@@ -488,7 +489,7 @@ namespace SQLite
 			AutoCloseReset ();
 			lock (_lock)
 			{
-				return _nativeConnection.CreateTable<T>(CreateFlags.None);
+				return (int)_nativeConnection.CreateTable<T>(CreateFlags.None);
 			}
 		}
 

@@ -98,7 +98,7 @@ namespace LanraVia.Search
 
                 // The name, info and online-map filter flags are translated into the database
                 // field flags that every search job receives.
-                var namesonly = (parameter.Filter.HasFlag(SearchParameter.eFilter.Name) ? eSearchDbFieldsFlags.Name : 0) | (parameter.Filter.HasFlag(SearchParameter.eFilter.Info) ? eSearchDbFieldsFlags.Info : 0) | (parameter.Filter.HasFlag(SearchParameter.eFilter.NoOnlineMaps) ? eSearchDbFieldsFlags.NoOnlineMaps : 0);
+                var namesonly = (parameter.Filter.HasFlag(SearchParameter.eFilter.Name) ? eSearchDbFieldsFlags.Name : 0) | (parameter.Filter.HasFlag(SearchParameter.eFilter.Info) ? eSearchDbFieldsFlags.Info : 0) | (parameter.Filter.HasFlag(SearchParameter.eFilter.NoOnlineMaps) ? eSearchDbFieldsFlags.NoOnlinemaps : 0);
 
 
                 if (parameter.What.HasFlag(SearchParameter.eWhat.Coordinates))

@@ -7,12 +7,11 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using OsmSharp.Routing;
-using LanraVia.IO;
 using OsmSharp.Routing.Profiles;
 using OsmSharp.Routing.Navigation;
 using OsmSharp.Routing.Navigation.Osm;
 using LanraVia.Helper;
-using OsmSharp.Routing.Navigation.Language;
+using Itinero.Navigation.Language;
 using OsmSharp.Routing.Exceptions;
 
 namespace LanraVia.Navi
@@ -42,6 +41,8 @@ namespace LanraVia.Navi
         private IDirections _directions = null;
         public Action<NaviStatus> StatusAction { get; set; } // who to inform about result of calc
 
+        public Profiles.OptionFlags Engine => Profiles.OptionFlags.EngineOnroadQMR;
+
         public NaviStatus Status    // status of calculations, always ok if calabilti cerated from route
         {
             get { return _status; }
@@ -50,7 +51,7 @@ namespace LanraVia.Navi
         /// <summary>
         /// Create navi from existing navidata
         /// </summary>
-        public static NaviOsmSharp CreateOsmSharpNavi(Route route, List<RouteWaypoint> rwps)
+        public static NaviOsmSharp CreateOsmSharpNavi(LanraVia.Db.Route route, List<RouteWaypoint> rwps)
         {
             return new NaviOsmSharp(route, rwps);
         }
@@ -82,7 +83,7 @@ namespace LanraVia.Navi
         /// <summary>
         /// Create navi from existing navidate, used for editing an direction it takes the trackupoints form route
         /// </summary>
-        public NaviOsmSharp(Route route, List<RouteWaypoint> rwps )
+        public NaviOsmSharp(LanraVia.Db.Route route, List<RouteWaypoint> rwps )
         {
             // The status stays not OK unless the route has both a summary and a nav track; in that
             // case NewLocation only reports the status back.
@@ -114,6 +115,50 @@ namespace LanraVia.Navi
             locationaction(_status);
          }
 
+        public NaviStatus ProcessNewLocation(Coordinate newlocation)
+        {
+            if (_status.ResultOk)
+            {
+                if (_directions == null)
+                    _directions = new DirectionsOnroad(this.ResultTrack, ResultDirectons, _status);
+                _directions.NewLocation(newlocation);
+            }
+            return _status;
+        }
+
+        /// <summary>
+        /// The routing file offers no extra options.
+        /// </summary>
+        public List<Profiles.MoreOptionFlags> GetSupportedOptions(Profiles.Profile profile)
+        {
+            return new List<Profiles.MoreOptionFlags>();
+        }
+
+        /// <summary>
+        /// Runs CalcRoute and completes with the first status that is no longer busy.
+        /// </summary>
+        public async Task<NaviStatus> CalcRouteAsync(List<RouteWaypoint> rwps, Profiles.Profile profile, ReportProgressDelegate progress)
+        {
+            var done = new TaskCompletionSource<NaviStatus>();
+            var previous = StatusAction;
+            StatusAction = s => { previous?.Invoke(s); if (!s.IsBusy) done.TrySetResult(s); };
+            try
+            {
+                CalcRoute(rwps, profile);
+                return await done.Task;
+            }
+            finally
+            {
+                StatusAction = previous;
+            }
+        }
+
+        public void Dispose()
+        {
+            _router = null;
+            _routerpointCache = null;
+        }
+
         private void CheckRouter()
         {
  
@@ -123,23 +168,23 @@ namespace LanraVia.Navi
         /// <summary>
         /// Supported eFlags of this navi, no list means no stations allowed
         /// </summary>
-        public List<EnumsConsts.eFlags> GetSupportedProfiles()
+        public List<Profiles.Profile> GetSupportedProfiles()
         {
-            List<EnumsConsts.eFlags> ret = new List<EnumsConsts.eFlags>();
+            List<Profiles.Profile> ret = new List<Profiles.Profile>();
             
             // Either contracted fast car profile is offered as the same fast car option, matching
             // the fallback in GetProfile.
             if (_hasProfileCarFastest  || _hasProfileCarOverlandFastest)
-                ret.Add(EnumsConsts.eFlags.NaviCar | EnumsConsts.eFlags.NaviCarFast);
+                ret.Add(new Profiles.Profile(Engine | Profiles.OptionFlags.VehicleCar | Profiles.OptionFlags.VehicleFastest));
             
             if (_hasProfileCarShortest)
-                ret.Add(EnumsConsts.eFlags.NaviCar | EnumsConsts.eFlags.NaviCarShort);
+                ret.Add(new Profiles.Profile(Engine | Profiles.OptionFlags.VehicleCar | Profiles.OptionFlags.VehicleShortest));
 
             if (_hasProfilePedestrian)
-                ret.Add(EnumsConsts.eFlags.NaviFoot);
+                ret.Add(new Profiles.Profile(Engine | Profiles.OptionFlags.VehicleWalking));
 
             if (_hasProfileBicycle)
-                ret.Add(EnumsConsts.eFlags.NaviBicycle);
+                ret.Add(new Profiles.Profile(Engine | Profiles.OptionFlags.VehicleBicycle));
             return ret;
         }
 
@@ -157,7 +202,7 @@ namespace LanraVia.Navi
         /// Start Threaded calculation of route between all station of route
         /// deleted all previous result
         /// </summary>
-        public void CalcRoute(List<RouteWaypoint> rwps, EnumsConsts.eFlags navioptions)
+        public void CalcRoute(List<RouteWaypoint> rwps, Profiles.Profile navioptions)
         {
            // Cached results are cleared first so that the lazy properties are rebuilt from the new
            // calculation and not from the previous route.
@@ -179,7 +224,7 @@ namespace LanraVia.Navi
 
             if (_stations.Count == 1)             // just 1 staion
             {
-                _status.ResultSummary = DbHelper.CountRecords(EnumsConsts.eDatatypes.Station, _stations.Count); //staion name
+                _status.ResultSummary = DbHelper.CountRecords(EnumsConsts.eDatatypes.RouteWP, _stations.Count); //staion name
                 _status.ResultOk = true;
                 StatusAction(_status);
                 return ;
@@ -195,7 +240,7 @@ namespace LanraVia.Navi
         /// </summary>
         /// <param name="navioptions"></param>
         /// <returns></returns>
-        private Profile GetProfile(EnumsConsts.eFlags navioptions)
+        private Profile GetProfile(Profiles.Profile navioptions)
         {
             // The foot, bicycle and car flags are checked in that order, so when several are set
             // the first match wins. A car request with neither the fast nor the short flag gets no
@@ -204,11 +249,11 @@ namespace LanraVia.Navi
             string errorString = String.Empty;
             string notAvailable = "Profile {0} not found in current local routing file";
 
-            var isNaviFoot=HelperX.IsFlagSet((int)navioptions, (int)EnumsConsts.eFlags.NaviFoot);
-            var isNaviBicycle = HelperX.IsFlagSet((int)navioptions, (int)EnumsConsts.eFlags.NaviBicycle);
-            var isNaviCar = HelperX.IsFlagSet((int)navioptions, (int)EnumsConsts.eFlags.NaviCar);
-            var isNaviCarFast = HelperX.IsFlagSet((int)navioptions, (int)EnumsConsts.eFlags.NaviCarFast);
-            var isNaviCarShort = HelperX.IsFlagSet((int)navioptions, (int)EnumsConsts.eFlags.NaviCarShort);
+            var isNaviFoot=navioptions.HasFlag(Profiles.OptionFlags.VehicleWalking);
+            var isNaviBicycle = navioptions.HasFlag(Profiles.OptionFlags.VehicleBicycle);
+            var isNaviCar = navioptions.HasFlag(Profiles.OptionFlags.VehicleCar);
+            var isNaviCarFast = navioptions.HasFlag(Profiles.OptionFlags.VehicleFastest);
+            var isNaviCarShort = navioptions.HasFlag(Profiles.OptionFlags.VehicleShortest);
 
             if (isNaviFoot)
             {
@@ -259,7 +304,7 @@ namespace LanraVia.Navi
         /// Calc is carried out as a task
         /// </summary>
         /// <param name="rwps"></param>
-        private async void DoCalcRoute(List<RouteWaypoint> rwps, EnumsConsts.eFlags navioptions)
+        private async void DoCalcRoute(List<RouteWaypoint> rwps, Profiles.Profile navioptions)
         {
             try
             {
@@ -563,26 +608,26 @@ namespace LanraVia.Navi
                 case "start":
                     return eManeuver.Start;
                 case "intermediatestop":
-                    return eManeuver.IntermediateStop;
+                    return eManeuver.IntermidiateDest;
                 case "stop":
-                    return eManeuver.Stop;
+                    return eManeuver.Destination;
                 case "roundabout":
-                    return eManeuver.Roundabout;
+                    return eManeuver.RoundAbout;
                 // Only turn instructions read their text; the English and German keywords match
                 // the two language references chosen in ResultDirectons.
                 case "turn":
                     break;
                 default:
-                    return eManeuver.None;
+                    return eManeuver.Straight;
             }
 
             // Slight turns are tested first because their texts also contain "left" or "right" and
             // would otherwise be classed as plain turns.
             if (Extensions.ContainsCaseInvariant(instr.Text, "slightlyleft") || Extensions.ContainsCaseInvariant(instr.Text, "halb links"))
-                return eManeuver.SlightlyLeft;
+                return eManeuver.HalfLeft;
 
             if (Extensions.ContainsCaseInvariant(instr.Text, "slightlyright") || Extensions.ContainsCaseInvariant(instr.Text, "halb rechts"))
-                return eManeuver.SlightlyRight;
+                return eManeuver.HalfRight;
 
             if (Extensions.ContainsCaseInvariant(instr.Text, "left") || Extensions.ContainsCaseInvariant(instr.Text, "links"))
                 return eManeuver.Left;
@@ -590,7 +635,7 @@ namespace LanraVia.Navi
             if (Extensions.ContainsCaseInvariant(instr.Text, "right") || Extensions.ContainsCaseInvariant(instr.Text, "rechts"))
                 return eManeuver.Right;
 
-            return eManeuver.None;
+            return eManeuver.Straight;
         }
     }
 }

@@ -1,6 +1,6 @@
-using TorneLio.Declares;
+using LanraVia.Declares;
 
-namespace TorneLio.Db
+namespace LanraVia.Db
 {
     public class SampleMaps
     {

@@ -1,4 +1,4 @@
-namespace TorneLio.Geo
+namespace LanraVia.Geo
 {
     public class GeoDatum
     {

@@ -1,7 +1,7 @@
 using System;
-using TorneLio.Localization;
+using LanraVia.Localization;
 
-namespace TorneLio.Helper
+namespace LanraVia.Helper
 {
     public class Activation
     {

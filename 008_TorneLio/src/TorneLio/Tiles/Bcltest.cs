@@ -1,4 +1,4 @@
-namespace TorneLio.Tiles
+namespace LanraVia.Tiles
 {
     class Bcltest
     {

@@ -1,4 +1,3 @@
-using LanraVia.Db.Interfaces;
 using LanraVia.Db.Style;
 using LanraVia.Files;
 using System;

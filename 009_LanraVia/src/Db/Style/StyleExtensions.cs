@@ -1,4 +1,3 @@
-using LanraVia.Db.Interfaces;
 using LanraVia.Db.Style;
 using System;
 
@@ -295,7 +294,7 @@ namespace LanraVia.Db.Style
         /// Sizes are filled in before the flag check, so even styles marked as set up get 100
         /// percent sizes.
         /// </summary>
-        public static void SetDefaultStyle(this IMarkStyle markstyle, bool black_if_new)
+        public static void SetDefaultStyle(this IMarkStyle markstyle, bool black_if_new = false)
         {
             if (markstyle == null)
                 return;

@@ -1,5 +1,4 @@
 using LanraVia.Geo;
-using LanraVia.Osm;
 using LanraVia.Cyterix;
 
 namespace LanraVia.Db.Style

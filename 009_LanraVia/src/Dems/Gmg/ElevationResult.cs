@@ -1,5 +1,3 @@
-using LanraVia.Resolvers;
-using LanraVia.WrappersOrHelperClasses;
 using static LanraVia.Db.EnumsConsts;
 using LanraVia.Db;
 

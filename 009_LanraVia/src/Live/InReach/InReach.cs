@@ -1,4 +1,4 @@
-using HelperWeb;
+using static LanraVia.HelperWeb;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Live.InReach.Xml;
@@ -161,7 +161,7 @@ namespace LanraVia.Live.InReach
 
 				// Get the XML
 				string creds = "user:" + conn.Password;
-				DownloadResult res = await HelperWeb.HelperWeb.DownloadAsyncResult(url, HelperWeb.HelperWeb.eWhat.text, creds);
+				DownloadResult res = await HelperWeb.DownloadAsyncResult(url, HelperWeb.eWhat.text, creds);
 
 				if (res.IsOk)
 				{
@@ -217,7 +217,7 @@ namespace LanraVia.Live.InReach
 
 				// Get the XML
 				string creds = "user:" + conn.Password;
-				DownloadResult res = await HelperWeb.HelperWeb.DownloadAsyncResult(url, HelperWeb.HelperWeb.eWhat.text, creds);
+				DownloadResult res = await HelperWeb.DownloadAsyncResult(url, HelperWeb.eWhat.text, creds);
 
 				if (res.IsOk)
 				{

@@ -78,7 +78,7 @@ namespace LanraVia.Maps.Projection
                     Pos = index,
                     Flags = -2130706432
                 };
-                Style.DefaultStyles.ApplyDefaultStyle(Style.DefaultStyles.StyleTypes.CalpointStyle, result);
+                Db.Style.DefaultStyles.ApplyDefaultStyle(Db.Style.DefaultStyles.StyleTypes.CalpointStyle, result);
                 return result;
             }
         }

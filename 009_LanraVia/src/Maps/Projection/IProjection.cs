@@ -5,7 +5,7 @@ namespace LanraVia.Maps.Projection
     /// <summary>
     /// SimpleLatLon uses plain degree scaling, and Proj4 uses a full projection string.
     /// </summary>
-    public enum CalMode { SimpleLatLon, Proj4 }
+    public enum CalMode { SimpleLatLon, Proj4, GDAL }
 
     /// <summary>
     /// Converts between geographic and map XY. Conversions hold only inside ValidGeoArea.

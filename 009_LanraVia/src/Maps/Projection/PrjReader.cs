@@ -22,7 +22,7 @@ namespace LanraVia.Maps.Projection
             string proj4params;
             if (ParsePrj(File.ReadAllText(prjfile), out proj4params))
             {
-                map.Calibration.CalMode = Calmodes.CalMode.Proj4;
+                map.Calibration.CalMode = CalMode.Proj4;
                 map.Calibration.ProjParams = proj4params;
             }
         }

@@ -19,7 +19,7 @@ namespace LanraVia.Maps.Projection
         /// For a datum other than WGS84, builds a second projection from the datum parameters
         /// alone, so conversions pass through that datum as an extra step.
         /// </summary>
-        public Proj4(Calibration.CalibrationInfo calibrationinfo)
+        public Proj4(CalibrationInfo calibrationinfo)
         {
             try
             {
@@ -98,7 +98,7 @@ namespace LanraVia.Maps.Projection
             y = lata[0];
         }
 
-        private Proj4CSharp.IProjection _wgs84 = Geo.Coordinatesystems.GeoDatum.CreateProj(Geo.Coordinatesystems.GeoDatum.WGS84.ParameterForProj4);
+        private Proj4CSharp.IProjection _wgs84 = Geo.GeoDatum.CreateProj(Geo.GeoDatum.WGS84.ParameterForProj4);
         /// <summary>
         /// The reverse of LatLon2XY, running projection to datum to WGS84. The library returns
         /// radians, which are converted to degrees here.

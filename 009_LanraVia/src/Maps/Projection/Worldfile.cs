@@ -1,6 +1,6 @@
 using LanraVia.Db;
 using LanraVia.Geo;
-using LanraVia.Geo.Coordinatesystems;
+using static LanraVia.Geo.Coordinatesystems;
 using System.Collections.Generic;
 using System.IO;
 
@@ -82,12 +82,12 @@ namespace LanraVia.Maps.Projection
                 double west = wf.OriginX;
                 double east = west + wf.ScaleX * width;
 
-                imgproj.CalibrationPoints = new List<Calibration.CalibrationInfo.CalibrationPoint>()
+                imgproj.CalibrationPoints = new List<CalibrationInfo.CalibrationPoint>()
                 {
-                    Calibration.CalibrationInfo.CalibrationPoint.Create( north, west, 0, 0),
-                    Calibration.CalibrationInfo.CalibrationPoint.Create( north, east, width, 0),
-                    Calibration.CalibrationInfo.CalibrationPoint.Create( south, west, 0, heigth),
-                    Calibration.CalibrationInfo.CalibrationPoint.Create( south, east, width, heigth)
+                    CalibrationInfo.CalibrationPoint.Create( north, west, 0, 0),
+                    CalibrationInfo.CalibrationPoint.Create( north, east, width, 0),
+                    CalibrationInfo.CalibrationPoint.Create( south, west, 0, heigth),
+                    CalibrationInfo.CalibrationPoint.Create( south, east, width, heigth)
                 };
                 // The points count as degrees when the extent fits within 180 by 360; otherwise
                 // they are taken as projected units.
@@ -138,7 +138,7 @@ namespace LanraVia.Maps.Projection
             return string.Empty;
         }
 
-        public Worldfile(List<Calibration.CalibrationInfo.CalibrationPoint> cal_points)
+        public Worldfile(List<CalibrationInfo.CalibrationPoint> cal_points)
         {
 
         }

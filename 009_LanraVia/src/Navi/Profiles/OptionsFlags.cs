@@ -69,6 +69,7 @@ namespace LanraVia.Navi.Profiles
         unused_c = 1 << 14,
         unused_d = 1 << 15,
         unused_e = 1 << 16,
-        unused_f = 1 << 17
+        unused_f = 1 << 17,
+        IS_ELE = 0x02000000
     }
 }

@@ -12,7 +12,7 @@ namespace LanraVia.NetDrop.Tcp
         private IDiagnose _diagnose;
         private TcpClient _client;
         private ReportProgressDelegate _progress;
-        public Client(IPAddress destip, int port, IDiagnose diagnose, ReportProgressDelegate progress)
+        public Client(IPAddress destip, int port, IDiagnose diagnose, ReportProgressDelegate progress = null)
         {
             _destIp = destip;
             _port = port;

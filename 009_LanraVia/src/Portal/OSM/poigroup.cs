@@ -1,4 +1,3 @@
-using LanraVia.Serialization;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using System.IO.Compression;

@@ -319,7 +319,7 @@ namespace OsmSharp.UI.Map.Layers
                 {
                     if (_vmapsettings.PoiGroupsVisible != -1)
                     {
-                        var filter = _renderTheme.GetStylePoiFilter((LanraVia.Cyterix.Style.PoiGroup)_vmapsettings.PoiGroupsVisible);
+                        var filter = Pois.GetStylePoiFilter((LanraVia.Cyterix.PoiGroup)_vmapsettings.PoiGroupsVisible, _vecMap, new LanraVia.Pois.CyterixPoiSource(_map, _vecMap.Connection.DatabasePath));
                         float lod = _currentZoom + _vmapsettings.ZoomOffset;
                         int nb = _vecMap.GetPoisInAreaCount(_currentBox.MaxLat, _currentBox.MinLat, _currentBox.MaxLon, _currentBox.MinLon, lod, filter);
 
@@ -473,7 +473,7 @@ namespace OsmSharp.UI.Map.Layers
                 if(!anywithStyleArea)
                     line.LatLons.Clip(_clipBox.MaxLat, _clipBox.MinLat, _clipBox.MaxLon, _clipBox.MinLon);
                 // Reduction works on LatLons itself, so the line object is changed in place.
-                line.LatLons.Reduce(_latPerPixel, _lonPerPixel);
+                line.LatLons.Reduce(_latPerPixel, _lonPerPixel, out _);
             }
 
             var lc = line.LatLons.Count;
@@ -531,7 +531,7 @@ namespace OsmSharp.UI.Map.Layers
                             _scene.AddStylePolygon(idx.Value, (uint)sg.Draworder, float.MinValue, float.MaxValue, 
                                 HelperX.ApplyAlpha2Color(sg.Color,_vmapsettings.AreaTransparency), sg.Size, true, sg.Image, null); 
                         }
-                        else if (sg.IsLineText)
+                        else if (sg.IsPolylineText)
                         {
                             // labels along point vertex
                             var label = GetLabel(line.Label, sg.K);
@@ -601,9 +601,9 @@ namespace OsmSharp.UI.Map.Layers
         {
             // Web Mercator on a 32768-pixel map; this helper is not called in this class.
             double mapSize = 32768;
-            double latRad = lat * Math.PI / 180.0;
+            double latRad = lat * System.Math.PI / 180.0;
             double xx = (lon + 180.0) / 360.0 * mapSize;
-            double yy = (1.0 - Math.Log(Math.Tan(latRad) + (1 / Math.Cos(latRad))) / Math.PI)
+            double yy = (1.0 - System.Math.Log(System.Math.Tan(latRad) + (1 / System.Math.Cos(latRad))) / System.Math.PI)
                 / 2.0 * mapSize;
 
             return new double[] { xx, yy };

@@ -13,9 +13,7 @@ using LanraVia;
 using OsmSharp.UI;
 using LanraVia.Cyterix;
 using OsmSharp.UI.Renderer;
-using LanraVia.Cyterix.Style;
 using OsmSharp.Osm;
-using OsmSharp.Osm.Tags;
 using OsmSharp.UI.Renderer.Images;
 using OsmSharp.Math.Primitives;
 namespace OsmSharp.UI.Map.Layers
@@ -500,7 +498,7 @@ namespace OsmSharp.UI.Map.Layers
                     // now pois, but only render those with load them with styles in rendertheme
                     if (AllQmvs[i]._vmapsettings.PoiGroupsVisible != -1)
                     {
-                        List<int> poifilter = AllQmvs[i]._renderTheme.GetStylePoiFilter((PoiGroup)AllQmvs[i]._vmapsettings.PoiGroupsVisible);
+                        HashSet<int> poifilter = Pois.GetStylePoiFilter((PoiGroup)AllQmvs[i]._vmapsettings.PoiGroupsVisible, AllQmvs[i]._vecMap, new LanraVia.Pois.CyterixPoiSource(AllQmvs[i]._map, AllQmvs[i]._vecMap.Connection.DatabasePath));
                         IEnumerable<Poi> pois = AllQmvs[i]._vecMap.GetPoisInArea((double)_currentBox.MaxLat, (double)_currentBox.MinLat, (double)_currentBox.MaxLon, (double)_currentBox.MinLon, visibleZoom, poifilter);
 
                         foreach (Poi poi in pois)
@@ -661,7 +659,7 @@ namespace OsmSharp.UI.Map.Layers
                 _p1 += cyterixLine.LatLons.Count;
                 // Reduce works on the line in place, so the cache holds the thinned points. _p1
                 // counts the points before thinning, and only for lines loaded from the database.
-                cyterixLine.LatLons.Reduce(_latPerPixel, _lonPerPixel);
+                cyterixLine.LatLons.Reduce(_latPerPixel, _lonPerPixel, out _);
                 _lineCache.Add(id, cyterixLine);
                 _cacheAdds++;
             }
@@ -759,16 +757,16 @@ namespace OsmSharp.UI.Map.Layers
                     else if (styleLines.IsFilledArea)
                     {
                         _scene.AddStylePolygon(lineId.Value, (uint)styleLines.Draworder, float.MinValue, float.MaxValue,
-                                               styleLines.Color.ApplyAlpha2Color(vmap._vmapsettings.AreaTransparency),
+                                               HelperX.ApplyAlpha2Color(styleLines.Color, vmap._vmapsettings.AreaTransparency),
                                                styleLines.Size, true, styleLines.Image, cyterixLine.LatLons.OuterInnerIdx);
                     }
                     else if (styleLines.IsOutlinedArea)
                     {
                         _scene.AddStylePolygon(lineId.Value, (uint)styleLines.Draworder, float.MinValue, float.MaxValue,
-                                               styleLines.Color.ApplyAlpha2Color(vmap._vmapsettings.AreaTransparency),
+                                               HelperX.ApplyAlpha2Color(styleLines.Color, vmap._vmapsettings.AreaTransparency),
                                                styleLines.Size, false, styleLines.Image, cyterixLine.LatLons.OuterInnerIdx);
                     }
-                    else if (styleLines.IsLineText)
+                    else if (styleLines.IsPolylineText)
                     {
                         string label = CyterixHelper.GetLabelK(cyterixLine, styleLines.K);
                         if (!string.IsNullOrEmpty(label))
@@ -861,9 +859,9 @@ namespace OsmSharp.UI.Map.Layers
             // 32768 = 16384.
             const double halfcircumference = 32768;
 
-            double rlat = lat * (Math.PI / 180.0);
+            double rlat = lat * (System.Math.PI / 180.0);
             double x = ((lon + 180) / 360.0) * halfcircumference;
-            double y = (1 - (Math.Log(Math.Tan(rlat) + (1 / Math.Cos(rlat))) / Math.PI)) / 2 * halfcircumference;
+            double y = (1 - (System.Math.Log(System.Math.Tan(rlat) + (1 / System.Math.Cos(rlat))) / System.Math.PI)) / 2 * halfcircumference;
             return new[] { x, y };
         }
         #endregion 

@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using LanraVia.Db;
+using LanraVia.Geo;
+using LanraVia.User;
+using LanraVia.Xml;
+using Xunit;
+
+namespace LanraVia.Tests
+{
+    public class GeoAndRulesTests
+    {
+        [Fact]
+        public void GreatCircleDistanceCourseAndDestination()
+        {
+            var munich = new Coordinate(48.1372, 11.5756);
+            var vienna = new Coordinate(48.2082, 16.3738);
+            Assert.InRange(Calculations.CalcDistanceMeter(munich, vienna), 354000, 356000);
+            Assert.InRange(Calculations.CalcCourse(munich, vienna), 85, 90);
+            var back = Calculations.CalcPointDistCourse(munich, Calculations.CalcDistanceMeter(munich, vienna), Calculations.CalcCourse(munich, vienna));
+            Assert.True(Calculations.CalcDistanceMeter(back, vienna) < 1);
+            Assert.Equal(170, Calculations.CalcAngleBetween(10, 200), 6);
+        }
+
+        [Fact]
+        public void OffroadRouteRunsStraightThroughTheStations()
+        {
+            var navi = new Navi.NaviOffroad(null, null);
+            var rwps = new System.Collections.Generic.List<RouteWaypoint>
+            {
+                new RouteWaypoint { Name = "A", Lat = 47.0, Lon = 11.0 },
+                new RouteWaypoint { Name = "B", Lat = 47.0, Lon = 11.1 },
+                new RouteWaypoint { Name = "C", Lat = 47.1, Lon = 11.1 },
+            };
+            var status = navi.CalcRouteAsync(rwps, new Navi.Profiles.Profile(Navi.Profiles.OptionFlags.EngineOffroad | Navi.Profiles.OptionFlags.VehicleWalking), null).Result;
+            Assert.True(status.ResultOk);
+            Assert.InRange(status.LengthMeters, 18700, 18800);
+            Assert.Equal(status.LengthMeters / (4 / 3.6), status.DurationSeconds, 3);
+            Assert.Equal(new[] { "A", "B", "C" }, navi.ResultDirectons.Select(d => d.Name));
+            Assert.Equal((int)Navi.eManeuver.Destination, navi.ResultDirectons.Last().Maneuver);
+        }
+
+        [Fact]
+        public void UtmTextIsParsedThroughTheProjection()
+        {
+            Coordinatesystems.Init(Units.eCoordinatesystem.UTM);
+            var coo = new Coordinate();
+            Assert.True(Coordinatesystems.TryParse("32 500000 5300000", ref coo));
+            Assert.Equal(9.0, coo.Longitude, 4);
+            Assert.InRange(coo.Latitude, 47.84, 47.86);
+        }
+
+        [Fact]
+        public void ModuleIdIsStoredEncryptedAndReadBack()
+        {
+            var map = new MapItem { Url = "alps.cyterix" };
+            map.SetModuleId("01-ABC-DEFG-0");
+            Assert.True(map.NeedOnlineActivation);
+            Assert.DoesNotContain("ABC", System.Text.Encoding.UTF8.GetString(map.ModuleId));
+            Assert.Equal("BCDEFG", map.GetModuleId());
+            // Another file name gives another key, so the id does not come back.
+            var copy = new MapItem { Url = "other.cyterix", ModuleId = map.ModuleId };
+            Assert.NotEqual("BCDEFG", copy.GetModuleId());
+        }
+
+        [Fact]
+        public void ShopLoginKeepsBothPartsInOneSetting()
+        {
+            var user = new Authentification { UserPassword64 = new Authentification { Username = "anna", Password = "p\tw" }.UserPassword64 };
+            Assert.Equal("anna", user.Username);
+            Assert.Equal("p\tw", user.Password);
+            Assert.True(user.IsOk);
+            Assert.False(new Authentification { UserPassword64 = "" }.IsOk);
+        }
+
+        [Fact]
+        public void GpxImportGivesWaypointsRoutesAndTrackSegments()
+        {
+            var gpx = new GpxManager(@"<gpx xmlns=""http://www.topografix.com/GPX/1/1"" version=""1.1"">
+  <wpt lat=""47.1"" lon=""11.1""><ele>1200.5</ele><name>Hut</name></wpt>
+  <rte><name>R</name><rtept lat=""47.1"" lon=""11.1"" /><rtept lat=""47.2"" lon=""11.2"" /></rte>
+  <trk><name>T</name><trkseg><trkpt lat=""47.1"" lon=""11.1""><time>2024-05-01T10:00:00Z</time></trkpt><trkpt lat=""47.2"" lon=""11.2"" /></trkseg>
+       <trkseg><trkpt lat=""47.3"" lon=""11.3"" /></trkseg></trk>
+</gpx>");
+            Assert.Equal(1200.5, ((Waypoint)gpx.Marks.OfType<WaypointEx>().Single().Mark).Alt, 3);
+            Assert.Equal(2, gpx.Marks.OfType<RouteEx>().Single().RWPs.Count);
+            var track = gpx.Marks.OfType<TrackEx>().Single().Track;
+            Assert.Equal(2, track.Count);
+            Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Utc), track.FirstPoint.Datetime.ToUniversalTime());
+        }
+    }
+}

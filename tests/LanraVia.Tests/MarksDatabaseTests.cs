@@ -1,0 +1,49 @@
+using System.Linq;
+using LanraVia.Db;
+using LanraVia.Geo;
+using SQLite;
+using Xunit;
+
+namespace LanraVia.Tests
+{
+    public class MarksDatabaseTests
+    {
+        [Fact]
+        public void WaypointsTracksAndRoutesAreStoredAndRead()
+        {
+            var file = VectorMapTests.NewFile("marks.qvmdb");
+            var tables = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.Track | EnumsConsts.eDatatypes.Route;
+            using (var conn = new SQLiteConnectionEx(file))
+            {
+                var vm = new ViewModel(conn, file, "marks", tables);
+                Assert.False(vm.CantUse, vm.CantUseReason);
+
+                int wpcat = vm.GetOrCreateCategorieId("Places", EnumsConsts.eDatatypes.Waypoint);
+                vm.SaveWaypoint(new Waypoint { Name = "Summit", Lat = 47.42, Lon = 10.98, Alt = 2962, IdCat = wpcat });
+
+                int trcat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Track);
+                var track = new Track { Name = "Walk", IdCat = trcat };
+                vm.SaveTrack(track);
+                vm.AddTrackPoint(track, new Coordinate(47.40, 10.90), true);
+                vm.AddTrackPoint(track, new Coordinate(47.41, 10.91), false);
+                vm.AddTrackPoint(track, new Coordinate(47.42, 10.92), true);
+
+                int rtcat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Route);
+                vm.SaveRoute(new Route { Name = "Tour", IdCat = rtcat });
+
+                var wp = vm.GetWaypoints(wpcat).Single();
+                Assert.Equal("Summit", wp.Name);
+                Assert.Equal(2962, wp.Alt, 3);
+
+                var stored = vm.GetTracks(trcat).Single();
+                // The third point starts a second segment.
+                var segments = new Segments(vm.GetTrackPoints(stored));
+                Assert.Equal(2, segments.Count);
+                Assert.Equal(3, segments.CountPoints);
+                Assert.Equal(47.42, segments.LastPoint.Latitude, 6);
+
+                Assert.Equal("Tour", vm.GetRoutes(rtcat).Single().Name);
+            }
+        }
+    }
+}
