@@ -26,6 +26,15 @@ namespace LanraVia
     public static Boolean GpsActiveDefault = true;
     public static Boolean GpsNewTracklogEachDayDefault = true;
 
+    /// <summary>
+    /// Base addresses of the online services, public static like the defaults above so that a
+    /// host (or a test with a local server) can point them elsewhere.
+    /// </summary>
+    public static String UrlGoogleMaps = "https://maps.google.com", UrlGoogleApis = "https://maps.googleapis.com",
+      UrlGraphhopper = "https://graphhopper.com", UrlWikidata = "https://query.wikidata.org", UrlGpsies = "http://www.gpsies.com",
+      UrlTourenfahrer = "https://www.tourenfahrer.de", UrlOpenWeatherMap = "http://api.openweathermap.org",
+      UrlInReach = "https://explore.garmin.com", UrlBingMaps = "http://dev.virtualearth.net";
+
     #region InfoInRecordlist
     private const String InfoInRecordlistKeyName = "InfoInRecordlistSetting";
     private const Boolean InfoInRecordlistDefault = true;

@@ -11,7 +11,7 @@ namespace LanraVia
 {
     public class BingElevation
     {
-        static string BASEURL = "http://dev.virtualearth.net/REST/v1/Elevation/List?{0}&key=YOUR_BING_MAPS_KEY";
+        static string BASEURL => AppSettings.UrlBingMaps + "/REST/v1/Elevation/List?{0}&key=YOUR_BING_MAPS_KEY";
         
         public static string LastError { get; private set; }
         

@@ -115,13 +115,13 @@ namespace LanraVia
                 {
                      // The daily forecast returns five days. The other URL returns five time steps
                      // from the hourly-step forecast.
-                     url = "http://api.openweathermap.org/data/2.5/forecast/daily?lat=" + Units.FormatDouble5US(location.Latitude) + "&" +
+                     url = AppSettings.UrlOpenWeatherMap + "/data/2.5/forecast/daily?lat=" + Units.FormatDouble5US(location.Latitude) + "&" +
                             "lon=" + Units.FormatDouble5US(location.Longitude) + "&" +
                             "cnt=5&units=metric&mode=xml" + "&APPID=" + APPID;
                 }
                 else if (mode == eMode.Today_at_mapcursor  ||  mode == eMode.Today_at_my_location)  //today by hour
                 {
-                     url = "http://api.openweathermap.org/data/2.5/forecast?lat=" + Units.FormatDouble5US(location.Latitude) + "&" +
+                     url = AppSettings.UrlOpenWeatherMap + "/data/2.5/forecast?lat=" + Units.FormatDouble5US(location.Latitude) + "&" +
                             "lon=" + Units.FormatDouble5US(location.Longitude) + "&" +
                             "cnt=5&units=metric&mode=xml" + "&APPID=" + APPID;
                 }

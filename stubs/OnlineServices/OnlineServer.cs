@@ -1,5 +1,5 @@
 // Stand-in for the online services LanraVia calls (Google, Graphhopper, OSRM, Bing, Nominatim,
-// Overpass, Wikidata, GPSies, tourenfahrer easyROUTES, OpenWeatherMap, Garmin inReach MapShare,
+// Overpass, Wikidata, GeoNames, TOURENFAHRER POIs, GPSies, tourenfahrer easyROUTES, OpenWeatherMap, Garmin inReach MapShare,
 // web tile servers). One small HTTP server on 127.0.0.1 that routes by path (never by host) and
 // computes every answer from the request and the places, tracks and devices of its data file.
 // Run: mono OnlineServices.exe --port N [--data file]; or OnlineServer.Start(port, file).
@@ -126,6 +126,8 @@ namespace OnlineServices
                 case "/data/2.5/forecast/daily": return Weather.Forecast(r, _data, true);
                 case "/data/2.5/forecast": return Weather.Forecast(r, _data, false);
                 case "/REST/v1/Elevation/List": return Terrain.BingElevation(r, _data);
+                case "/searchJSON": return Search.GeoNamesSearch(r, _data);
+                case "/api/pois": return Search.TourenfahrerPois(r, _data);
             }
             if (p.StartsWith("/route/v1/")) return Routing.Osrm(r, _data, p.Substring("/route/v1/".Length));
             if (p.StartsWith("/REST/v1/Routes/")) return Routing.BingRoutes(r, _data, p.Substring("/REST/v1/Routes/".Length));

@@ -1,5 +1,6 @@
 // Stand-in for the search and geocoding portals LanraVia calls: Google geocoding and nearby
-// places, Nominatim search and reverse, the Overpass interpreter and the Wikidata SPARQL endpoint.
+// places, Nominatim search and reverse, the Overpass interpreter, the Wikidata SPARQL endpoint,
+// GeoNames search and the TOURENFAHRER POI database.
 // Every answer is the data file's places filtered by the request's text, area and tags.
 using System;
 using System.Collections.Generic;
@@ -320,6 +321,55 @@ namespace OnlineServices
                     })),
                 },
             });
+        }
+
+        /// <summary>GeoNames /searchJSON?name_startsWith=..&amp;lat=..&amp;lng=..&amp;radius=km&amp;maxRows=n&amp;username=..:
+        /// places whose name starts with the text within the radius, nearest first; no username is refused.</summary>
+        public static Reply GeoNamesSearch(Req r, Data d)
+        {
+            if (string.IsNullOrEmpty(r["username"]))
+                return Reply.Json(new JObject { ["status"] = new JObject { ["message"] = "user account not enabled to use the free webservice.", ["value"] = 10 } });
+            string start = r["name_startsWith"] ?? "";
+            double lat = r.Num("lat", 0), lon = r.Num("lng", 0), km = r.Num("radius", 0);
+            var found = d.Places
+                .Where(p => p.Name.StartsWith(start, StringComparison.OrdinalIgnoreCase))
+                .Where(p => km <= 0 || Distance(lat, lon, p.Lat, p.Lon) <= km * 1000)
+                .OrderBy(p => Distance(lat, lon, p.Lat, p.Lon)).Take((int)r.Num("maxRows", 100)).ToList();
+            return Reply.Json(new JObject
+            {
+                ["totalResultsCount"] = found.Count,
+                ["geonames"] = new JArray(found.Select(p => new JObject
+                {
+                    ["geonameId"] = p.Id, ["name"] = p.Name, ["lat"] = F(p.Lat), ["lng"] = F(p.Lon), ["countryName"] = p.Country,
+                    ["fcodeName"] = p.IsPoi ? (p.MainTag.Value ?? "spot").Replace('_', ' ') : p.Kind == "city" ? "seat of a second-order administrative division" : "populated place",
+                })),
+            });
+        }
+
+        /// <summary>The TOURENFAHRER POI categories as OSM tag values.</summary>
+        static readonly Dictionary<string, string[]> TourenfahrerCategories = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "Hotel", new[] { "hotel", "guest_house", "hostel", "motel", "chalet" } }, { "Restaurant", new[] { "restaurant", "cafe", "fast_food", "pub" } },
+            { "Tankstelle", new[] { "fuel" } }, { "Werkstatt", new[] { "motorcycle", "car_repair" } }, { "Biker-Treff", new[] { "biker" } },
+            { "Sehenswuerdigkeit", new[] { "attraction", "viewpoint", "place_of_worship", "peak", "castle" } },
+        };
+
+        /// <summary>TOURENFAHRER /api/pois?lat=..&amp;lon=..&amp;radius=m&amp;category=..&amp;q=..&amp;limit=n: POIs of the
+        /// category within the radius holding the text, nearest first.</summary>
+        public static Reply TourenfahrerPois(Req r, Data d)
+        {
+            double lat = r.Num("lat", 0), lon = r.Num("lon", 0), radius = r.Num("radius", 0);
+            string cat = r["category"], q = r["q"];
+            TourenfahrerCategories.TryGetValue(cat ?? "", out string[] values);
+            var found = d.Places.Where(p => p.IsPoi)
+                .Where(p => radius <= 0 || Distance(lat, lon, p.Lat, p.Lon) <= radius)
+                .Where(p => string.IsNullOrEmpty(cat) || (values != null && p.Tags.Values.Any(values.Contains)))
+                .Where(p => string.IsNullOrEmpty(q) || Words(q).All(w => p.SearchText.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0))
+                .OrderBy(p => Distance(lat, lon, p.Lat, p.Lon)).Take((int)r.Num("limit", 100));
+            return Reply.Json(new JArray(found.Select(p => new JObject
+            {
+                ["id"] = p.Id, ["name"] = p.Name, ["lat"] = p.Lat, ["lon"] = p.Lon, ["description"] = (p.Description ?? p.FormattedAddress),
+            })));
         }
     }
 }

@@ -88,5 +88,48 @@ namespace LanraVia.Tests
             Assert.Equal(2, track.Count);
             Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Utc), track.FirstPoint.Datetime.ToUniversalTime());
         }
+
+        [Fact]
+        public void UnitsConvertAndParseInTheChosenSystem()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                Units.Init(Units.eUnits.English);
+                Assert.Equal("3.11mi", Units.ToStringDist(5000));
+                Assert.Equal(304.8, Units.ParseAlt("1000"), 6);
+                Units.Init(Units.eUnits.Metric);
+                Assert.Equal("5.00km", Units.ToStringDist(5000));
+                Assert.Equal("250m", Units.ToStringDist(260, meter_below_1km: true));
+                Assert.Equal("1,000m", Units.ToStringAlt(1000));
+                Assert.False(Units.ParseAlt("high", out double alt));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void CoordinatesParseInEveryFormatAndPrintInTheCurrentOne()
+        {
+            var coo = new Coordinate();
+            Coordinatesystems.Init(Units.eCoordinatesystem.DDMMM);
+            Assert.True(Coordinatesystems.TryParse("47.5, 11.25", ref coo));
+            Assert.Equal(11.25, coo.Longitude, 6);
+            Assert.True(Coordinatesystems.TryParse("N 47 30.000 E 11 15.000", ref coo));
+            Assert.Equal(47.5, coo.Latitude, 6);
+            Assert.True(Coordinatesystems.TryParse("S 33 51 54 E 151 12 36", ref coo));
+            Assert.Equal(-33.865, coo.Latitude, 3);
+            Assert.False(Coordinatesystems.TryParse("no place", ref coo));
+            Assert.Equal("-", Coordinatesystems.ToStringCoo(coo));
+            Assert.Contains("30.000", Coordinatesystems.ToStringCoo(new Coordinate(47.5, 11.25)));
+        }
+
+        [Fact]
+        public void BadGpxInputIsRefused()
+        {
+            Assert.Throws<System.Xml.XmlException>(() => new GpxManager("<gpx><wpt lat=\"47\""));
+            Assert.Throws<ArgumentNullException>(() => new GpxManager("<gpx><wpt lon=\"11\" /></gpx>"));
+            Assert.Empty(new GpxManager("<gpx />").Marks);
+        }
     }
 }

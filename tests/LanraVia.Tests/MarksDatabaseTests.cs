@@ -12,7 +12,7 @@ namespace LanraVia.Tests
         public void WaypointsTracksAndRoutesAreStoredAndRead()
         {
             var file = VectorMapTests.NewFile("marks.qvmdb");
-            var tables = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.Track | EnumsConsts.eDatatypes.Route;
+            var tables = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.Track | EnumsConsts.eDatatypes.Route | EnumsConsts.eDatatypes.Map;
             using (var conn = new SQLiteConnectionEx(file))
             {
                 var vm = new ViewModel(conn, file, "marks", tables);
@@ -43,6 +43,10 @@ namespace LanraVia.Tests
                 Assert.Equal(47.42, segments.LastPoint.Latitude, 6);
 
                 Assert.Equal("Tour", vm.GetRoutes(rtcat).Single().Name);
+
+                int mapcat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Map);
+                vm.SaveMap(new MapItem { Name = "Topo", Url = "http://127.0.0.1:1/{0}/{1}/{2}.png", IdCat = mapcat, MaxZoomLevel = 17 });
+                Assert.Equal(17, vm.GetMaps(mapcat).Single().MaxZoomLevel);
             }
         }
     }

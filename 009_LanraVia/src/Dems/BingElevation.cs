@@ -13,7 +13,7 @@ namespace LanraVia.Dems
     {
         public static string LastError { get; private set; }
 
-        private static string BASEURL = "http://dev.virtualearth.net/REST/v1/Elevation/List?{0}&key=YOUR_BING_MAPS_KEY";
+        private static string BASEURL => AppSettings.UrlBingMaps + "/REST/v1/Elevation/List?{0}&key=YOUR_BING_MAPS_KEY";
         /// <summary>
         /// Fills Altitude on the passed coordinates in place; on failure LastError holds the
         /// exception text and false is returned.

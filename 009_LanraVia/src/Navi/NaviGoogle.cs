@@ -202,7 +202,7 @@ namespace LanraVia.Navi
     {
       try
       {
-        string url = "https://maps.googleapis.com/maps/api/directions/xml?origin=%lat1,%lon1&destination=%lat2,%lon2&%waypoints&%mode&%avoid&%more&language=%lang&key=YOUR_API_KEY";
+        string url = AppSettings.UrlGoogleApis + "/maps/api/directions/xml?origin=%lat1,%lon1&destination=%lat2,%lon2&%waypoints&%mode&%avoid&%more&language=%lang&key=YOUR_API_KEY";
         url = url.Replace("%lang", AppResources.ResourceLanguage);
 
         int imax = (rwps.Count) - 1;

@@ -209,7 +209,7 @@ namespace LanraVia.Navi
                 // Coordinates are requested unencoded, so the points arrive as a plain array that
                 // ResultTrack can read directly. Placeholder 4 carries every optional parameter
                 // collected below.
-                string url = "https://graphhopper.com/api/1/route?{0}&vehicle={1}&locale={2}&points_encoded=false&elevation={3}{4}&key={5}";
+                string url = AppSettings.UrlGraphhopper + "/api/1/route?{0}&vehicle={1}&locale={2}&points_encoded=false&elevation={3}{4}&key={5}";
                 // Coordinates are formatted with US decimals, because a comma decimal separator
                 // would break the lat,lon pair.
                 var form = rwps.Select(r => string.Format("point={0},{1}", Units.FormatDouble5US(r.Lat), Units.FormatDouble5US(r.Lon)));

@@ -38,6 +38,9 @@ namespace LanraVia.NetDrop
             }
         }
 
+        /// <summary>Where the scan's hello goes: every device of the network, unless set (e.g. to 127.0.0.1).</summary>
+        public string BroadcastAddress { get; set; } = "255.255.255.255";
+
         /// <summary>
         /// Not serialised, and write-only from outside so only the setters can fire it.
         /// </summary>

@@ -196,7 +196,7 @@ namespace LanraVia.NetDrop
             {
                 Devices = new List<IExternalDataProvider>();
                 DropPackage pack = DropPackage.CreateUdpSendHelloQv(datatype);
-                Send(pack, IPAddress.Broadcast);
+                Send(pack, IPAddress.Parse(_platform.SettingsInstance.BroadcastAddress));
                 _t1 = DateTime.Now;
                 while ((DateTime.Now-_t1).TotalMilliseconds < 1000)
                 {

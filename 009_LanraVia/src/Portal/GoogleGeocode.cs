@@ -23,7 +23,7 @@ namespace LanraVia.Portal
         {
             // The phrase is inserted raw and only escaped later as a whole URL, so characters such
             // as & or # in the phrase are not encoded as query data.
-            var url = $"https://maps.google.com/maps/api/geocode/json?address={search.Phrase}&language={AppResources.ResourceLanguage}&key=YOUR_GOOGLE_MAPS_KEY";
+            var url = $"{AppSettings.UrlGoogleMaps}/maps/api/geocode/json?address={search.Phrase}&language={AppResources.ResourceLanguage}&key=YOUR_GOOGLE_MAPS_KEY";
 
             //https://developers.google.com/maps/documentation/geocoding/intro
             if (search.Radius_meter > 0 && Coordinate.IsCoordinateOk(search.Center))

@@ -31,7 +31,7 @@ namespace LanraVia.Portal
             if (thissearch.Radius_meter == 0 || !Coordinate.IsCoordinateOk(thissearch.Center))
                 return new SearchResults { ErrorMessage = AppResources.SarchErrorNoArea };
 
-            const string url = "https://maps.googleapis.com/maps/api/place/nearbysearch/json?{0}&location={1},{2}&radius={3}&language={4}&key={5}";
+            string url = AppSettings.UrlGoogleApis + "/maps/api/place/nearbysearch/json?{0}&location={1},{2}&radius={3}&language={4}&key={5}";
             var keytype = BuildKeyType(thissearch.Key, thissearch.Phrase);
 
             // Radius is formatted without decimals, e.g. 2500.4 m becomes "2500".

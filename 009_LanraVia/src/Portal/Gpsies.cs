@@ -18,7 +18,7 @@ namespace LanraVia.Portal
         const string UrlMap = "http://www.gpsies.com/map.do?fileId=";
 
         const string ApiKey = "YOUR_GPSIES_API_KEY";
-        const string UrlApi = "http://www.gpsies.com/api.do?key=" + ApiKey;
+        static string UrlApi => AppSettings.UrlGpsies + "/api.do?key=" + ApiKey;
 
         public string Description => "Online den GPSies-Server nach Tracks durchsuchen";
 

@@ -343,7 +343,7 @@ namespace LanraVia.Portal
 
     public class EasyRoutes : IOnlinePortal
     {
-        const string UrlApi = @"https://www.tourenfahrer.de/motorrad-reisen/tour-datenbank/api/?key=YOUR_API_KEY&action=header";
+        static string UrlApi => AppSettings.UrlTourenfahrer + @"/motorrad-reisen/tour-datenbank/api/?key=YOUR_API_KEY&action=header";
 
         public string Description => "Online den easyROUTES-Server nach Touren durchsuchen";
 

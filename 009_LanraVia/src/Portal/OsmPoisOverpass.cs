@@ -33,7 +33,14 @@ namespace LanraVia.Portal
 
         public string Description => "OpenStreetMap POIs (Overpass API)";
 
-        public List<Category> Categories => _filters.Keys.Select(k => new Category { Key = k, Label = k }).ToList();
+        /// <summary>The symbol of each category: the OSM tag of its typical POI.</summary>
+        static readonly Dictionary<string, string> _icons = new Dictionary<string, string>
+        {
+            { "Accomodation", "tourism=hotel" }, { "Eating", "amenity=restaurant" }, { "Fuel", "amenity=fuel" },
+            { "Shopping", "shop=supermarket" }, { "Health", "amenity=hospital" }, { "Tourism", "tourism=information" },
+        };
+
+        public List<Category> Categories => _filters.Keys.Select(k => new Category(k, k, _icons[k], DefaultCategories.Contains(k))).ToList();
 
         public async Task<SearchResults> Search(SearchJob thissearch)
         {

@@ -22,7 +22,10 @@ namespace LanraVia.Portal
 
         public string Description => "TOURENFAHRER Poi-Datenbank";
 
-        public List<Category> Categories => _categories.Select(c => new Category { Key = c, Label = c }).ToList();
+        /// <summary>The symbol of each category (same order as the categories): the OSM tag of its typical POI.</summary>
+        static readonly string[] _icons = { "tourism=hotel", "amenity=restaurant", "amenity=biergarten", "shop=motorcycle", "amenity=fuel", "tourism=attraction" };
+
+        public List<Category> Categories => _categories.Select((c, i) => new Category(c, c, _icons[i], DefaultCategories.Contains(c))).ToList();
 
         public async Task<SearchResults> Search(SearchJob thissearch)
         {

@@ -1,6 +1,6 @@
 using System;
 
-namespace TorneLio.Db {
+namespace LanraVia.Db {
 	public class DbKey {
 		const char delimiter = '*';
 		public int Id;

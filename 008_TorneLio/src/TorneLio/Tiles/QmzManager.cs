@@ -2,15 +2,16 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using Ionic.Zip;
+using LanraVia.Db;
 
-namespace TorneLio.Tiles
+namespace LanraVia.Tiles
 {
     public class QmzManager : IDisposable
     {
         ZipFile zip;
         Stream qmzstream;
         bool IsOpen;
-        TorneLio.Db.MapItem mapinfo;
+        MapItem mapinfo;
         string tilepath;
         bool crypted;
         string pw;
@@ -28,13 +29,18 @@ namespace TorneLio.Tiles
             IsOpen = zip != null;
             GetWebtileInfos();
         }
-        public QmzManager(Stream _qmzstream, TorneLio.Db.MapItem map)
+        public QmzManager(Stream _qmzstream, MapItem map)
         {
             this.qmzstream = _qmzstream;
             zip = ZipFile.Read(qmzstream);
             IsOpen = zip != null;
             mapinfo = map;
             BuildTilePath();
+        }
+        public QmzManager(Stream _qmzstream, MapItem map, ViewModel sqlitecache, ReportProgressDelegate reportprogress) : this(_qmzstream, map)
+        {
+            if (tilepath == null)
+                reportprogress?.Invoke("no tiles found in " + map.Url, eReportStatus.Error);
         }
         public QmzManager(string qmzfile)
         {
@@ -43,7 +49,7 @@ namespace TorneLio.Tiles
             GetWebtileInfos();
         }
 
-        public QmzManager(TorneLio.Db.MapItem map)
+        public QmzManager(MapItem map)
         {
             mapinfo = map;
             zip = ZipFile.Read(map.Url);
@@ -51,7 +57,7 @@ namespace TorneLio.Tiles
             BuildTilePath();
         }
 
-        public TorneLio.Db.MapItem MapInfo
+        public MapItem MapInfo
         {
             get { return mapinfo; }
         }
@@ -107,8 +113,8 @@ namespace TorneLio.Tiles
                         entry.Extract(memoryStream);
                         // The stream is rewound because extraction leaves its position at the end.
                         memoryStream.Seek(0, SeekOrigin.Begin);
-                        XmlSerializer serializer = new XmlSerializer(typeof(TorneLio.Db.MapItem));
-                        mapinfo = (TorneLio.Db.MapItem)serializer.Deserialize(memoryStream);
+                        XmlSerializer serializer = new XmlSerializer(typeof(MapItem));
+                        mapinfo = (MapItem)serializer.Deserialize(memoryStream);
 
                         // Bounds are rounded to five decimals, e.g. 13.123456789 becomes 13.12346,
                         // and zero is left unchanged.

@@ -157,7 +157,7 @@ namespace LanraVia.Live.InReach
 				// Sortable UTC format "yyyy-MM-dd HH:mm:ssZ" with the space swapped for 'T', e.g.
 				// 2021-03-07T10:00:00Z.
 				string d1 = fromdate.ToString("u").Replace(" ", "T");
-				string url = Uri.EscapeUriString(string.Format("https://explore.garmin.com/feed/Share/{0}?d1=" + d1, conn.MapshareId));
+				string url = Uri.EscapeUriString(string.Format(AppSettings.UrlInReach + "/feed/Share/{0}?d1=" + d1, conn.MapshareId));
 
 				// Get the XML
 				string creds = "user:" + conn.Password;
@@ -210,10 +210,10 @@ namespace LanraVia.Live.InReach
 				if (fromdate.Year > 2010)
 				{
 					string d1 = fromdate.ToString("u").Replace(" ", "T");
-					url = Uri.EscapeUriString(string.Format("https://explore.garmin.com/feed/Share/{0}?d1=" + d1, conn.MapshareId));
+					url = Uri.EscapeUriString(string.Format(AppSettings.UrlInReach + "/feed/Share/{0}?d1=" + d1, conn.MapshareId));
 				}
 				else
-					url = Uri.EscapeUriString(string.Format("https://explore.garmin.com/feed/Share/{0}", conn.MapshareId));
+					url = Uri.EscapeUriString(string.Format(AppSettings.UrlInReach + "/feed/Share/{0}", conn.MapshareId));
 
 				// Get the XML
 				string creds = "user:" + conn.Password;
