@@ -42,7 +42,7 @@ namespace CyterixCompiler
 		{
 			get
 			{
-				return String.Format("Done in time {0}, Shapes {1}, Errors {2}", Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"), _errors.ToString("0,0"));
+				return String.Format("Done in time {0}, Shapes {1}, Errors {2}", LanraVia.Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"), _errors.ToString("0,0"));
 			}
 		}
 
@@ -133,8 +133,8 @@ namespace CyterixCompiler
 					// 428236	Lagune d`Aby	Lagune d`Aby	Lagune	5.333330	-3.93333	S	FLTU	CI			0		Africa/Abidjan	2012-11-28
 					// 33.0.-37.0000	229.1830	Vereda Breñas	Vereda Brenas			S	TRL	ES	29			0		Atlantic/Canary	2012-10-20
 
-					float lat = Geo.Units.StringToSingle(s[4]);
-					float lon = Geo.Units.StringToSingle(s[5]);
+					float lat = LanraVia.Geo.Units.StringToSingle(s[4]);
+					float lon = LanraVia.Geo.Units.StringToSingle(s[5]);
 
 					// ponekad u GN dataset uđe string bez koordinata !!!!!!!!!!!!!!
 					if (HelperX.IsBetween(lat, -90, 90) && HelperX.IsBetween(lon, -360, 380))

@@ -35,7 +35,7 @@ namespace CyterixCompiler
 		{
 			get
 			{
-				return String.Format("Done in time {0}, Shapes {1}", Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"));
+				return String.Format("Done in time {0}, Shapes {1}", LanraVia.Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"));
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace CyterixCompiler
 				_start = DateTime.Now;
 				_shapes = 0;
 
-				SQLiteConnectionEx mbtiles = new SQLiteConnectionEx(path);
+				SQLiteConnectionEx mbtiles = new SQLiteConnectionEx(path, true);
 				mbtm = new MapBoxTileManager(null, mbtiles, _reportProgress);
 
 				_total = mbtm.GetTilesCount();

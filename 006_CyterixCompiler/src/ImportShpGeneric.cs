@@ -38,7 +38,7 @@ namespace CyterixCompiler
 		{
 			get
 			{
-				return String.Format("Done in time {0}, Shapes {1}", Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"));
+				return String.Format("Done in time {0}, Shapes {1}", LanraVia.Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"));
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace CyterixCompiler
 		{
 			get
 			{
-				return String.Format("Done in time {0}, Shapes {1}", Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"));
+				return String.Format("Done in time {0}, Shapes {1}", LanraVia.Geo.Units.ToStringDuration(DateTime.Now - _start), _shapes.ToString("0,0"));
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace CyterixCompiler
 			ImportBRADEVIOPois importPois = new ImportBRADEVIOPois(_styleTags, _tagMapping, _renderThemeex);
 			try
 			{
-				sqlcon = new SQLiteConnectionEx(path);
+				sqlcon = new SQLiteConnectionEx(path, true);
 				_start = DateTime.Now;
 
 				// pre-brojanje shapesova

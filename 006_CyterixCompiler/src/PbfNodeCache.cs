@@ -40,7 +40,7 @@ namespace CyterixCompiler
                 // Throws DivideByZeroException when countnodes is 0. That lands in the catch and
                 // returns false.
                 long memnode = (mem2 - mem1) / countnodes;
-                Statistics = "NodeCache.Init: Memory used: " + (mem2 - mem1).FormatSizeMem() + ", Nodes: " + countnodes.ToString("0,0");
+                Statistics = "NodeCache.Init: Memory used: " + LanraVia.Geo.Units.FormatSizeMem(mem2 - mem1) + ", Nodes: " + countnodes.ToString("0,0");
                 _countNodes = countnodes;
                 return true;
             }
@@ -49,7 +49,7 @@ namespace CyterixCompiler
                 // The estimate is 29 bytes per node, so 100,000,000 nodes gives about 2.9 GB. The
                 // int multiply happens before the cast to long, so it overflows above about 74
                 // million nodes.
-                Statistics = $"NodeCache.Init: Error: need ca. {((long)(countnodes * 29)).FormatSizeMem()} of memory for {countnodes.ToString("0,0")} nodes.{Environment.NewLine}{ex.Message}";
+                Statistics = $"NodeCache.Init: Error: need ca. {LanraVia.Geo.Units.FormatSizeMem((long)(countnodes * 29))} of memory for {countnodes.ToString("0,0")} nodes.{Environment.NewLine}{ex.Message}";
                 return false;
             }
         }

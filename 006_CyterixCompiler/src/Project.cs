@@ -134,7 +134,8 @@ namespace CyterixCompiler
                     if (File.Exists(DbFile))
                         File.Delete(DbFile);
 
-                    _conn = new SQLiteConnectionEx(DbFile);
+                    _conn = new SQLiteConnectionEx(DbFile, false, true);
+                    _conn.AutoClose = false;
                     _vecMap = new VectorMap(_conn);
                     _vecMap.CreateNew(map);
                 }
@@ -409,7 +410,7 @@ namespace CyterixCompiler
                     // extent of the data.
                     _bb = _vecMap.GetBoundingBox();
                     _vecMap.FinalizeNewMap(new List<StyleTags>(_styleTags.Values), _reportProgress);
-                    _reportProgress(_vecMap.Connection.DatabasePath + " " + new FileInfo(_vecMap.Connection.DatabasePath).Length.FormatSizeMem(), eReportStatus.Processing);
+                    _reportProgress(_vecMap.Connection.DatabasePath + " " + Units.FormatSizeMem(new FileInfo(_vecMap.Connection.DatabasePath).Length), eReportStatus.Processing);
                     _vecMap.Dispose();
                 }
 

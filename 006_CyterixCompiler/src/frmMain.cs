@@ -240,7 +240,7 @@ namespace CyterixCompiler
                     {
                         // Name is the path relative to _xmlRoot, e.g. "sub\\x.xml". Projects store
                         // this form.
-                        xth.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + "\\" , "") , Info = res.ThemeInfo});
+                        xth.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + System.IO.Path.DirectorySeparatorChar , "") , Info = res.ThemeInfo});
                     }
                     continue;
                 }
@@ -250,7 +250,7 @@ namespace CyterixCompiler
                     tagmapping res = HelperX.DeserialiseXmlString<tagmapping>(txt , out deser);
                     if(deser == null && res != null)
                     {
-                        xmh.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + "\\" , "") , Info = res.profilename});
+                        xmh.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + System.IO.Path.DirectorySeparatorChar , "") , Info = res.profilename});
                     }
                     continue;
                 }

@@ -60,7 +60,8 @@ namespace TatukGIS.NDK
 
         /// <summary>
         /// Reads a .prj text: the last EPSG authority of the text is the code of the whole system;
-        /// a geographic system without one is WGS84 (4326); a projected one without one is -1.
+        /// without one a geographic system is WGS84 (4326), a projected one named as web (pseudo)
+        /// mercator is 3857, any other projected one is -1.
         /// </summary>
         internal static TGIS_CSCoordinateSystem FromWkt(string wkt)
         {
@@ -73,7 +74,8 @@ namespace TatukGIS.NDK
             if (codes.Count > 0)
                 epsg = int.Parse(codes[codes.Count - 1].Groups[1].Value);
             else
-                epsg = wkt.StartsWith("GEOGCS", StringComparison.OrdinalIgnoreCase) ? 4326 : -1;
+                epsg = wkt.StartsWith("GEOGCS", StringComparison.OrdinalIgnoreCase) ? 4326 :
+                       Regex.IsMatch(name, "pseudo.?mercator|web.?mercator|auxiliary.?sphere", RegexOptions.IgnoreCase) ? 3857 : -1;
             return new TGIS_CSCoordinateSystem(epsg, name, wkt);
         }
 
@@ -84,6 +86,12 @@ namespace TatukGIS.NDK
         {
             if (EPSG == 0 || EPSG == 4326)
                 return ptg;
+            if (EPSG == 3857)
+            {
+                // spherical mercator on the WGS84 major axis
+                const double R = 6378137.0;
+                return new TGIS_Point3D(ptg.X / R * 180.0 / Math.PI, (2 * Math.Atan(Math.Exp(ptg.Y / R)) - Math.PI / 2) * 180.0 / Math.PI, ptg.Z);
+            }
             if (_toWgs84 == null)
             {
                 if (string.IsNullOrEmpty(_wkt))

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using OsmSharp.Routing;
-using OsmSharp.Routing.Osm;
-using OsmSharp.Routing.Osm.Vehicles;
+using Itinero;
+using Itinero.IO.Osm;
+using Itinero.Osm.Vehicles;
 using LanraVia;
 using LanraVia.Geo;
 using LanraVia.Cyterix;
@@ -20,8 +20,8 @@ namespace CyterixCompiler
 			{
 				try
 					{
-						reportprogress("----------------------------------------------", eReportStatus.NONE);
-						reportprogress("Compiling routable " + qmrfile, eReportStatus.NONE);
+						reportprogress("----------------------------------------------", eReportStatus.Nothing);
+						reportprogress("Compiling routable " + qmrfile, eReportStatus.Nothing);
 
 						DateTime start = DateTime.Now;
 
@@ -50,7 +50,7 @@ namespace CyterixCompiler
 						// Progress stays at 10% for the whole loading phase.
 						foreach (string path in pbffiles)
 							{
-								if (!reportprogress("loading " + path, eReportStatus.IMPORTANT_INFO, perc))
+								if (!reportprogress("loading " + path, eReportStatus.Info, perc))
 									throw new Exception("Cancelled");
 
 								using (FileStream fileStream = new FileInfo(path).OpenRead())
@@ -63,7 +63,7 @@ namespace CyterixCompiler
 						if (current.ContractCarOverlandFastest)
 							{
 								perc += 10;
-								if (!reportprogress("ContractCarOverlandFastest", eReportStatus.IMPORTANT_INFO, perc))
+								if (!reportprogress("ContractCarOverlandFastest", eReportStatus.Info, perc))
 									throw new Exception("Cancelled");
 								db.AddContracted(Vehicle.CarOverland.Fastest());
 							}
@@ -71,7 +71,7 @@ namespace CyterixCompiler
 						if (current.ContractCarFastest)
 							{
 								perc += 10;
-								if (!reportprogress("ContractCarFastest", eReportStatus.IMPORTANT_INFO, perc))
+								if (!reportprogress("ContractCarFastest", eReportStatus.Info, perc))
 									throw new Exception("Cancelled");
 								db.AddContracted(Vehicle.Car.Fastest());
 							}
@@ -79,7 +79,7 @@ namespace CyterixCompiler
 						if (current.ContractCarShortest)
 							{
 								perc += 10;
-								if (!reportprogress("ContractCarShortest", eReportStatus.IMPORTANT_INFO, perc))
+								if (!reportprogress("ContractCarShortest", eReportStatus.Info, perc))
 									throw new Exception("Cancelled");
 								db.AddContracted(Vehicle.Car.Shortest());
 							}
@@ -87,7 +87,7 @@ namespace CyterixCompiler
 						if (current.ContractBicycleFastest)
 							{
 								perc += 10;
-								if (!reportprogress("ContractBicycle", eReportStatus.IMPORTANT_INFO, perc))
+								if (!reportprogress("ContractBicycle", eReportStatus.Info, perc))
 									throw new Exception("Cancelled");
 								// The bicycle uses a Balanced profile, even though the option is
 								// named Fastest.
@@ -97,12 +97,12 @@ namespace CyterixCompiler
 						if (current.ContractPedestrianFastest)
 							{
 								perc += 10;
-								if (!reportprogress("ContractPedestrianFastest", eReportStatus.IMPORTANT_INFO, perc))
+								if (!reportprogress("ContractPedestrianFastest", eReportStatus.Info, perc))
 									throw new Exception("Cancelled");
 								db.AddContracted(Vehicle.Pedestrian.Fastest());
 							}
 
-						if (!reportprogress("writing file", eReportStatus.IMPORTANT_INFO, 90))
+						if (!reportprogress("writing file", eReportStatus.Info, 90))
 							throw new Exception("Cancelled");
 
 						// The stream is disposed before the length is read, so the reported size
@@ -113,8 +113,8 @@ namespace CyterixCompiler
 							}
 						long size = new FileInfo(qmrfile).Length;
 
-						reportprogress("Done  " + Units.FormatSizeMem(size, Units.eSizeUnit.SUGGESTED) + "  " + Units.ToStringDuration(DateTime.Now - start),
-							eReportStatus.SUCCESS);
+						reportprogress("Done  " + Units.FormatSizeMem(size, Units.eSizeUnit.Auto) + "  " + Units.ToStringDuration(DateTime.Now - start),
+							eReportStatus.Done);
 					}
 				catch (Exception)
 					{
