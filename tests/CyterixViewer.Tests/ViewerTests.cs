@@ -6,9 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CyterixViewer;
-using DorveNix;
-using LanraVia.Cyterix;
-using LanraVia.Db;
 using OsmSharp;
 using OsmSharp.Math.Geo;
 using OsmSharp.Streams;
@@ -16,6 +13,7 @@ using OsmSharp.Tags;
 using OsmSharp.UI.Map.Layers;
 using OsmSharp.UI.Renderer.Primitives;
 using OsmSharp.WinForms.UI;
+using LanraVia.Db;
 using SQLite;
 using Xunit;
 
@@ -23,9 +21,6 @@ namespace CyterixViewer.Tests
 {
     public class ViewerTests
     {
-        const string Theme = "<rendertheme xmlns=\"http://mapsforge.org/renderTheme\" version=\"4\" map-background=\"#f0f0f0\">"
-            + "<rule e=\"way\" k=\"highway\" v=\"*\"><line stroke=\"{0}\" stroke-width=\"2\"/></rule></rendertheme>";
-
         static string NewFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), "cyterixviewer-" + Guid.NewGuid().ToString("N"));
@@ -34,40 +29,23 @@ namespace CyterixViewer.Tests
         }
 
         /// <summary>
-        /// A .cyterix map written with LanraVia's VectorMap: one primary road "Main Street" over two
-        /// degrees, and a theme drawing highways red.
-        /// </summary>
-        static string WriteMap(string folder)
-        {
-            string file = Path.Combine(folder, "test.cyterix");
-            var vecMap = new VectorMap(new SQLiteConnectionEx(file, false));
-            vecMap.CreateNew(new MapItem { Name = "test", Url = "test.cyterix", Flags = 1, Datetime = DateTime.UtcNow });
-            var ll = new ListLatLon
-            {
-                new LatLon { Lat = 47, Lon = 8 }, new LatLon { Lat = 48, Lon = 9 }, new LatLon { Lat = 47.5f, Lon = 10 }
-            };
-            ll.Boundingbox.Z0 = 0;
-            ll.Boundingbox.Z1 = 20;
-            vecMap.AddLine(new Line { Id = 1000, Label = "Main Street", StyleId = 5, LatLons = ll });
-            new RenderThemeEx("TestTheme.xml", string.Format(Theme, "#ff0000"), null).Save(vecMap);
-            vecMap.FinalizeNewMap(new List<StyleTags> { new StyleTags { Id = 5, Count = 1, Tags = "highway=primary", Z0 = 0, Z1 = 20 } }, (m, s, p) => true);
-            vecMap.Dispose();
-            return file;
-        }
-
-        /// <summary>
         /// A 3x3 grid of nodes 0.001 degrees apart: "A-Str" along the south row (residential), "B-Str"
-        /// up the east column (primary).
+        /// up the east column (primary), a forest over the west half, the village "Dorf" and the fuel
+        /// station "Tanke".
         /// </summary>
         static string WritePbf(string folder)
         {
             var geos = new List<OsmGeo>();
+            Node Node(long id, double lat, double lon, params Tag[] tags) => new Node { Id = id, Latitude = lat, Longitude = lon, Tags = new TagsCollection(tags), Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true };
             for (int i = 0; i < 3; i++)
                 for (int j = 0; j < 3; j++)
-                    geos.Add(new Node { Id = i * 3 + j + 1, Latitude = 50 + i * 0.001, Longitude = 8 + j * 0.001, Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true });
+                    geos.Add(Node(i * 3 + j + 1, 50 + i * 0.001, 8 + j * 0.001));
+            geos.Add(Node(10, 50.0015, 8.0005, new Tag("place", "village"), new Tag("name", "Dorf")));
+            geos.Add(Node(11, 50.0005, 8.0015, new Tag("amenity", "fuel"), new Tag("name", "Tanke")));
             Way Way(long id, long[] nodes, params Tag[] tags) => new Way { Id = id, Nodes = nodes, Tags = new TagsCollection(tags), Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true };
             geos.Add(Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "residential"), new Tag("name", "A-Str")));
             geos.Add(Way(2, new long[] { 3, 6, 9 }, new Tag("highway", "primary"), new Tag("name", "B-Str")));
+            geos.Add(Way(3, new long[] { 4, 5, 8, 7, 4 }, new Tag("landuse", "forest")));
             string file = Path.Combine(folder, "grid.osm.pbf");
             using (var fs = File.Create(file))
             {
@@ -76,6 +54,37 @@ namespace CyterixViewer.Tests
                 target.Pull();
                 target.Flush();
             }
+            return file;
+        }
+
+        /// <summary>
+        /// grid.cyterix and grid.qmr (car), compiled once from the grid by the CyterixCompiler's
+        /// Project as its window does, with its shipped tag mapping and both themes.
+        /// </summary>
+        static readonly Lazy<string> Compiled = new Lazy<string>(() =>
+        {
+            string folder = NewFolder();
+            var project = new CyterixCompiler.Project
+            {
+                Name = "grid",
+                Files = new[] { WritePbf(folder) },
+                Tagmapping = "TM_easyROUTES_desktop.xml",
+                Renderthemes = new List<string> { "RT_easyROUTES_land.xml", "RT_easyROUTES_land_HC.xml" },
+                LabelLanguages = new List<string> { "name" },
+                CompileQmr = true
+            };
+            Task.Run(() => project.Compile((m, s, p) => true, folder, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Cyterix", "xml"))).Wait();
+            Assert.Equal(string.Empty, project.LastError);
+            return folder;
+        });
+
+        /// <summary>
+        /// A fresh copy of the compiled map (or routing file) for one test.
+        /// </summary>
+        static string Copy(string extension)
+        {
+            string file = Path.Combine(NewFolder(), "grid" + extension);
+            File.Copy(Path.Combine(Compiled.Value, "grid" + extension), file);
             return file;
         }
 
@@ -106,61 +115,130 @@ namespace CyterixViewer.Tests
             Call(form, "LoadMaps");
         }
 
-        [Fact]
-        public void OpenCyterixMap_LinesAreInTheMapControlsScene_AndFindListsThem()
+        /// <summary>
+        /// Opens the map and looks at the grid from zoom 16.
+        /// </summary>
+        static MapControl OpenGrid(frmMain form, string file)
         {
-            string file = WriteMap(NewFolder());
+            Open(form, file);
+            return LookAtGrid(Get<MapControl>(form, "mapControl1"));
+        }
+
+        static MapControl LookAtGrid(MapControl map)
+        {
+            map.MapCenter = new GeoCoordinate(50.001, 8.001);
+            map.MapZoom = 16;
+            map.NotifyMapViewChanged();
+            return map;
+        }
+
+        static bool IsRgb(int color, int rgb) => (color & 0xFFFFFF) == rgb;
+
+        static Line2D Primary(MapControl map) => map.Scene.OfType<Line2D>().Single(l => IsRgb(l.Color, 0xf8d86a));
+
+        [Fact]
+        public void OpenCompiledMap_DrawsLinesAreasPoisAndLabels_SwitchingThemeRedraws()
+        {
             using (var form = new frmMain())
             {
                 var map = Get<MapControl>(form, "mapControl1");
                 Assert.Same(Get<Panel>(form, "panelMap"), map.Parent);
-                Open(form, file);
-
+                Open(form, Copy(".cyterix"));
                 Assert.Equal(4, map.MapZoom);
-                Assert.Contains("TestTheme", (IEnumerable<string>)Get<ComboBox>(form, "cmbThemes").DataSource);
-                Assert.Contains(map.Scene.OfType<Line2D>(), l => l.Color == unchecked((int)0xFFFF0000) && l.X.Length >= 2);
+                var themes = Get<ComboBox>(form, "cmbThemes");
+                Assert.Equal(new[] { "RT_easyROUTES_land", "RT_easyROUTES_land_HC" }, (IEnumerable<string>)themes.DataSource);
 
-                Get<TextBox>(form, "txtFind").Text = "Main";
-                Get<ComboBox>(form, "cmbFind").SelectedIndex = 0;
-                Call(form, "btnFind_Click", null, EventArgs.Empty);
-                var status = Get<RichTextBox>(form, "richTextBox1");
-                Assert.Equal("Total hits: 1\nMain Street", status.Text.Replace("\r", "").Trim());
+                LookAtGrid(map);
+                Assert.Contains(map.Scene.OfType<Line2D>(), l => IsRgb(l.Color, 0xffffff));
+                Assert.Contains(map.Scene.OfType<Polygon2D>(), p => p.Fill && IsRgb(p.Color, 0xb5d29e));
+                Assert.Contains(map.Scene.OfType<LineText2D>(), t => t.Text == "B-Str");
+                Assert.Contains(map.Scene.OfType<Text2D>(), t => t.Text == "Dorf");
+                Assert.Contains(map.Scene.OfType<Text2D>(), t => t.Text == "Tanke");
+                float width = Primary(map).Width;
 
-                Click(form, 48, 9);
-                WaitFor(() => status.Text.Contains("Label="));
-                Assert.Contains("Label=Main Street Styleid=5 highway=primary", status.Text);
+                themes.SelectedIndex = 1;
+                Assert.StartsWith("Rendertheme \"RT_easyROUTES_land_HC\" loaded", Get<RichTextBox>(form, "richTextBox1").Text);
+                Assert.True(Primary(map).Width > width);
             }
         }
 
         [Fact]
-        public void EditThemeXmlAndReload_ZoomButtons_StyleCounts()
+        public void FindLinePoiLabelPoiInfo_ClickSelectsNearestPoiOrLine()
         {
-            string file = WriteMap(NewFolder());
             using (var form = new frmMain())
             {
-                var map = Get<MapControl>(form, "mapControl1");
-                Open(form, file);
+                OpenGrid(form, Copy(".cyterix"));
+                var status = Get<RichTextBox>(form, "richTextBox1");
+                string Find(int kind, string text)
+                {
+                    Get<TextBox>(form, "txtFind").Text = text;
+                    Get<ComboBox>(form, "cmbFind").SelectedIndex = kind;
+                    Call(form, "btnFind_Click", null, EventArgs.Empty);
+                    return status.Text.Replace("\r", "").Trim();
+                }
+                // B-Str twice: the compiler adds a simplified copy of the primary road for low zooms
+                Assert.Equal("Total hits: 3\nname=A-Str\nname=B-Str\nname=B-Str", Find(0, "Str"));
+                Assert.Equal("Total hits: 1\nDorf", Find(1, "Dor"));
+                Assert.Equal("Total hits: 1\namenity=fuel,name=Tanke", Find(2, "fuel"));
+
+                Click(form, 50.0015, 8.0005);
+                WaitFor(() => status.Text.Contains("Label="));
+                Assert.Contains("Label=Dorf Styleid=", status.Text);
+                Assert.Contains("place=village", status.Text);
+
+                Click(form, 50.0012, 8.002);
+                WaitFor(() => status.Text.Contains("B-Str"));
+                Assert.Contains("Label=name=B-Str Styleid=", status.Text);
+                Assert.Contains("highway=primary", status.Text);
+            }
+        }
+
+        [Fact]
+        public void EditThemeXmlAndReload_Zoom_TestKnobs()
+        {
+            string file = Copy(".cyterix");
+            using (var form = new frmMain())
+            {
+                var map = OpenGrid(form, file);
+                var status = Get<RichTextBox>(form, "richTextBox1");
 
                 Call(form, "btnEditXml_Click", null, EventArgs.Empty);
-                string xml = Path.ChangeExtension(file, null) + "__TestTheme.xml";
-                Assert.Contains("#ff0000", File.ReadAllText(xml));
-                File.WriteAllText(xml, string.Format(Theme, "#0000ff"));
+                string xml = Path.ChangeExtension(file, null) + "__RT_easyROUTES_land.xml";
+                File.WriteAllText(xml, File.ReadAllText(xml).Replace("#f8d86a", "#0000ff"));
                 Call(form, "btnStyle_Click", null, EventArgs.Empty);
-                Assert.Contains(map.Scene.OfType<Line2D>(), l => l.Color == unchecked((int)0xFF0000FF));
-                Assert.DoesNotContain(map.Scene.OfType<Line2D>(), l => l.Color == unchecked((int)0xFFFF0000));
+                Assert.Contains(map.Scene.OfType<Line2D>(), l => IsRgb(l.Color, 0x0000ff));
+                Assert.DoesNotContain(map.Scene.OfType<Line2D>(), l => IsRgb(l.Color, 0xf8d86a));
 
                 Call(form, "btnZoomIn_Click", null, EventArgs.Empty);
-                Assert.Equal(5, map.MapZoom);
+                Assert.Equal(17, map.MapZoom);
                 Call(form, "btnZoomOut_Click", null, EventArgs.Empty);
                 Call(form, "btnZoomOut_Click", null, EventArgs.Empty);
-                Assert.Equal(3, map.MapZoom);
+                Assert.Equal(15, map.MapZoom);
 
                 Call(form, "btnCounts_Click", null, EventArgs.Empty);
-                Assert.Contains("1\tw highway=primary", Get<RichTextBox>(form, "richTextBox1").Text);
+                Assert.Contains("1\tw highway=primary", status.Text);
+
+                // the line width factor waits while nothing is loaded from the database
+                float width = map.Scene.OfType<Line2D>().Max(l => l.Width);
+                Get<CheckBox>(form, "chkDontLoadfromDb").Checked = true;
+                Get<NumericUpDown>(form, "nudLinewitdhFactor").Value = 3;
+                Assert.Equal(width, map.Scene.OfType<Line2D>().Max(l => l.Width));
+                Get<CheckBox>(form, "chkDontLoadfromDb").Checked = false;
+                Assert.True(map.Scene.OfType<Line2D>().Max(l => l.Width) > 2 * width);
+
+                Get<ComboBox>(form, "cmbPois").SelectedItem = "Petrol";
+                Assert.DoesNotContain(map.Scene.OfType<Text2D>(), t => t.Text == "Dorf");
+                Assert.Contains(map.Scene.OfType<Text2D>(), t => t.Text == "Tanke");
+
+                Get<CheckBox>(form, "chkDontRender").Checked = true;
+                map.NotifyMapViewChanged();
+                Assert.Empty(map.Scene.OfType<Line2D>());
+                Get<CheckBox>(form, "chkDontRender").Checked = false;
+                Assert.NotEmpty(map.Scene.OfType<Line2D>());
 
                 File.Delete(xml);
                 Call(form, "btnStyle_Click", null, EventArgs.Empty);
-                Assert.Equal("Rendertheme-file not found: " + xml, Get<RichTextBox>(form, "richTextBox1").Text);
+                Assert.Equal("Rendertheme-file not found: " + xml, status.Text);
             }
         }
 
@@ -237,16 +315,12 @@ namespace CyterixViewer.Tests
         }
 
         [Fact]
-        public async Task OpenQmrAndClickTwoWaypoints_RouteAndDirectionsAreShown()
+        public void OpenQmrAndClickTwoWaypoints_RouteAndDirectionsAreShown()
         {
-            string folder = NewFolder();
-            string pbf = WritePbf(folder);
-            await QmrTools.CompileQmrMulti(new List<string> { pbf }, folder, true, false, false, false, true, true, (m, s, p) => true);
-            string qmr = Directory.GetFiles(folder, "*.qmr").Single();
             using (var form = new frmMain())
             {
-                var map = Get<MapControl>(form, "mapControl1");
-                Call(form, "LoadRouting", qmr);
+                var map = OpenGrid(form, Copy(".cyterix"));
+                Call(form, "LoadRouting", Copy(".qmr"));
                 var profiles = Get<ComboBox>(form, "cmbRoutingProfile");
                 Assert.Single(profiles.Items);
 
@@ -257,8 +331,6 @@ namespace CyterixViewer.Tests
                 WaitFor(() => status.Text.Contains("B-Str"));
 
                 Assert.Contains("B-Str", status.Text);
-                map.MapCenter = new GeoCoordinate(50.001, 8.001);
-                map.MapZoom = 15;
                 map.NotifyMapViewChanged();
                 Assert.Contains(map.Scene.OfType<Line2D>(), l => l.Color == OsmSharp.UI.SimpleColor.FromArgb(128, 112, 200, 255).Value && l.Width == 10);
                 var navi = Get<LanraVia.Navi.NaviOsmSharp>(form, "_naviOsmSharp");
@@ -268,11 +340,9 @@ namespace CyterixViewer.Tests
         }
 
         [Fact]
-        public async Task RoutingFile_MissingProfileOrFarPoint_StatusSaysWhy()
+        public void RoutingFile_MissingProfileOrFarPoint_StatusSaysWhy()
         {
-            string folder = NewFolder();
-            await QmrTools.CompileQmrMulti(new List<string> { WritePbf(folder) }, folder, true, false, false, false, true, true, (m, s, p) => true);
-            var navi = new LanraVia.Navi.NaviOsmSharp(File.OpenRead(Directory.GetFiles(folder, "*.qmr").Single()));
+            var navi = new LanraVia.Navi.NaviOsmSharp(File.OpenRead(Copy(".qmr")));
             LanraVia.Navi.NaviStatus done = null;
             navi.StatusAction = st => { if (!st.IsBusy) done = st; };
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
@@ -289,6 +359,51 @@ namespace CyterixViewer.Tests
             WaitFor(() => done != null);
             Assert.False(done.ResultOk);
             Assert.Equal("Can't resolve point 1 (51.00000 8.00000)", done.ResultSummary);
+        }
+
+        [Fact]
+        public void RouteModeWithoutRoutingFile_ClickSelectsInstead()
+        {
+            using (var form = new frmMain())
+            {
+                OpenGrid(form, Copy(".cyterix"));
+                Get<CheckBox>(form, "chkRoute").Checked = true;
+                Click(form, 50.0015, 8.0005);
+                var status = Get<RichTextBox>(form, "richTextBox1");
+                WaitFor(() => status.Text.Contains("Label="));
+                Assert.Contains("Label=Dorf", status.Text);
+                Assert.Null(Get<object>(form, "_routeLayer"));
+            }
+        }
+
+        [Fact]
+        public void OpenFileOfUnknownType_SaysNotSupported_AddsNoLayer()
+        {
+            string file = Path.Combine(NewFolder(), "notes.txt");
+            File.WriteAllText(file, "no map");
+            using (var form = new frmMain())
+            {
+                var shown = new List<string>();
+                var status = Get<RichTextBox>(form, "richTextBox1");
+                status.TextChanged += (s, e) => shown.Add(status.Text);
+                Open(form, file);
+                Assert.Contains("map not supported: " + file, shown);
+                Assert.Equal(0, Get<MapControl>(form, "mapControl1").Map.LayerCount);
+            }
+        }
+
+        [Fact]
+        public void OpenMapWithoutTheme_ThemeListStaysEmpty()
+        {
+            string file = Copy(".cyterix");
+            using (var conn = new SQLiteConnectionEx(file, false))
+                conn.Execute("DELETE FROM RenderThemes");
+            using (var form = new frmMain())
+            {
+                var e = Assert.Throws<TargetInvocationException>(() => Open(form, file));
+                Assert.IsType<ArgumentOutOfRangeException>(e.InnerException);
+                Assert.Empty((IEnumerable<string>)Get<ComboBox>(form, "cmbThemes").DataSource);
+            }
         }
     }
 }
