@@ -75,7 +75,7 @@ namespace Support {
 					turnLeft = description.TurnLeft;
 					turnRight = description.TurnRight;
 				}
-				if (description.SecondType == IntersectionType.int_NONE)
+				if (description.SecondType == IntersectionType.int_None)
 				{
 					// Opposite turns cancel: a left after a pending right clears the right, so
 					// left-then-right through a junction reads as straight ahead. Two lefts in a
@@ -187,7 +187,7 @@ namespace Support {
 					drivingEvent = drivingEvent.next;
 					return new DepartureState(Context);
 				}
-				if (description.SecondType == IntersectionType.int_NONE || description.SecondType == description.Type)
+				if (description.SecondType == IntersectionType.int_None || description.SecondType == description.Type)
 				{
 					UpdateDrivingEvent(ref drivingEvent, description, directions);
 					bool compareResult;

@@ -101,6 +101,25 @@ namespace Support
 			get { return link->linkId; }
 		}
 
+		// The link's TMC codes: the non-zero packed entries of its TMC table, in their text form.
+		public unsafe string[] TMCs
+		{
+			get
+			{
+				var codes = new System.Collections.Generic.List<string>();
+				for (int i = 0; i < 16 && link->tmcs[i] != 0; i++)
+				{
+					codes.Add(LinkIdToTMC.UnpackTMC(link->tmcs[i]));
+				}
+				return codes.ToArray();
+			}
+		}
+
+		public string TMC
+		{
+			get { string[] codes = TMCs; return codes.Length > 0 ? codes[0] : null; }
+		}
+
 		public unsafe TrafficDirectionType Direction
 		{
 			get { return link->direction; }

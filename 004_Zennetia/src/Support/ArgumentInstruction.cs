@@ -15,7 +15,7 @@ namespace Support
 			objectArguments = arguments;
 		}
 		
-		public ArgumentInstruction(OpCodes opCode, int[] arguments)
+		public ArgumentInstruction(OpCodes opCode, params int[] arguments)
 		{
 			this.OpCode = opCode;
 			intArguments = arguments;

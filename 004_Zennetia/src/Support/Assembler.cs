@@ -156,8 +156,8 @@ namespace Support
             // Reaching the requested limit is reported as exceeded, since more results may exist
             // beyond it.
             result.Status = results.Length < (int)this.coords.ResultsLimit
-                ? Zennetia.SyraLor.SearchResult.Success
-                : Zennetia.SyraLor.SearchResult.ExceededRequestedNumberOfResults;
+                ? Zennetia.SyraLor.SearchResult.SearchCompleted
+                : Zennetia.SyraLor.SearchResult.TooManyResults;
 
             return result;
         }

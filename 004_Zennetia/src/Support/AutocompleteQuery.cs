@@ -84,7 +84,7 @@ namespace Support
                 Regex regex;
                 switch (currentConvention)
                 {
-                    case AddressConvention.Standard:
+                    case AddressConvention.StreetNumFirst:
                         regex = StreetNumberThenStreetRegex;
                         break;
                     default:

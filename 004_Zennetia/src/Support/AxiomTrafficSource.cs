@@ -1,5 +1,6 @@
 using System;
 using Zennetia.SyraLor.Internal;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Traffic;
 
 namespace Support

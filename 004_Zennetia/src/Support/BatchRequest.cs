@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Runtime.Serialization;
 
 namespace Support
 {
+    using Zennetia.SyraLor;
     using Zennetia.SyraLor.Exceptions;
 
     /// <summary>
@@ -22,18 +24,18 @@ namespace Support
         /// The count is the total of the children's counts, so a batch of a 2-item and a 3-item
         /// request counts 5.
         /// </summary>
-        public override int ItemCount
+        public override int TimeoutMilliseconds
         {
             get {
                 int count = 0;
                 foreach (var request in requests) {
-                    count += request.ItemCount;
+                    count += request.TimeoutMilliseconds;
                 }
                 return count;
             }
         }
 
-        public override string UrlPath { get { return "/batch"; } }
+        public override string RelativePath { get { return "/batch"; } }
 
         internal override XmlElement ToXml(XmlDocument doc)
         {
@@ -61,12 +63,12 @@ namespace Support
             }
         }
 
-        internal override void WriteResult(JsonDocument json)
+        internal override void ReadJsonResponse(JsonDocument json)
         {
             throw new NotSupportedException("Batch requests cannot be written as JSON.");
         }
 
-        internal override void ReadResult(ResultReader reader)
+        internal override void ReadBinaryResponse(ResultReader reader)
         {
             throw new NotSupportedException("Batch requests cannot be read from JSON.");
         }

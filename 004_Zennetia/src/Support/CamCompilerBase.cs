@@ -83,7 +83,7 @@ namespace Support
 				// lowest indexes.
 				if ( symbolStrings == null ) {
 					symbolStrings = new SymbolTable(0);
-					MapStyle.KnownParameterNames.ForEach(delegate( string name ) { symbolStrings.GetOrAddString(name); } );
+					MapStyle.KnownParameterNames.ForEach(delegate( string name ) { symbolStrings.AddString(name); } );
 				}
 				return symbolStrings;
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Runtime.Serialization;
 using Zennetia.SyraLor.InternalAPI.Routing;
 
 namespace Support

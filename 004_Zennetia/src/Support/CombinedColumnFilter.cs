@@ -19,5 +19,11 @@ namespace Support
 			// Each side is wrapped in parentheses so an inner AND cannot bind across the OR.
 			return string.Format("(({0}) OR ({1}))", left.BuildClause(column, dataType), right.BuildClause(column, dataType));
 		}
+
+		internal override void BindValues(Zennetia.SyraLor.Database.PreparedStatement statement)
+		{
+			left.BindValues(statement);
+			right.BindValues(statement);
+		}
 	}
 }

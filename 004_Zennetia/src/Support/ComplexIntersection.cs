@@ -1,6 +1,6 @@
 namespace Support
 {
-    internal class ComplexIntersection : VirtualIntersection2
+    internal partial class ComplexIntersection : VirtualIntersection2
     {
         private uint overlayLevel;
         private Zennetia.SyraLor.Routing.Intersection underlyingIntersection;

@@ -1,5 +1,6 @@
 namespace Support {
     using System.Collections.Generic;
+    using Zennetia.SyraLor;
     using Zennetia.SyraLor.Diagnostics;
     
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using System.Runtime.Serialization;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 
@@ -25,14 +26,14 @@ namespace Support
             this.m_vehicle = vehicle;         
         }
 
-        public override int ResponseSizeLimit
+        public override int TimeoutMilliseconds
         {
             // The response cap grows with the location count. For example, 10 locations allow
             // 480000.
             get { return m_locations.Length * 48000; }
         }
 
-        public override string Endpoint
+        public override string RelativePath
         {
             get { return "/matrix"; }
         }
@@ -47,7 +48,7 @@ namespace Support
             get { return (LatLon[])m_locations.Clone(); }
         }
 
-        internal override XmlElement BuildRequestXml(XmlDocument m_doc)
+        internal override XmlElement ToXml(XmlDocument m_doc)
         {
             XmlElement request = m_doc.CreateElement("CostMatrixRq");
             request.SetAttribute("version", "1.0");

@@ -41,7 +41,7 @@ namespace Support
             this.startColumnIndex = startColumnIndex; 
         }
 
-        public override int MaxElementCount
+        public override int TimeoutMilliseconds
         {
             // Caps the response size at 4000 elements for each stop, so the limit grows with the
             // stop count; ten stops allow 40000 elements.
@@ -65,7 +65,7 @@ namespace Support
 
         #region implemented abstract members of RouteRequestBase
 
-        internal override XmlElement BuildRequestXml(XmlDocument document)
+        internal override XmlElement ToXml(XmlDocument document)
         {
             var element = document.CreateElement("CostMatrixRowRq");
             element.SetAttribute("version", "1.0");
@@ -94,7 +94,7 @@ namespace Support
             response(destinationCosts);
         }
 
-        internal override void ReadResponse(ResultReader results)
+        internal override void ReadBinaryResponse(ResultReader results)
         {
             // The column index read from a binary result is discarded; callers keep the one they
             // passed in through StartColumnIndex.
@@ -103,7 +103,7 @@ namespace Support
             response(destinationCosts);
         }
 
-        internal override void ParseResponseNode(JsonDocument document)
+        internal override void ReadJsonResponse(JsonDocument document)
         {
             // This request has no JSON form; only XML and result-reader replies are handled.
             throw new NotSupportedException();

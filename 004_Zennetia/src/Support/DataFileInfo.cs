@@ -324,7 +324,7 @@ namespace Support
 			{
 				try
 				{
-					HttpWebRequest request = (HttpWebRequest) WebRequest.Create("http://repository-service.example:5050/repository_creation_notification");
+					HttpWebRequest request = (HttpWebRequest) WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["RepositoryServiceUrl"] ?? "http://repository-service.example:5050/repository_creation_notification");
 					request.ContentType = "application/json; charset=utf-8";
 					request.Method = "POST";
 					request.ContentLength = new UTF8Encoding(false).GetByteCount(json);

@@ -54,6 +54,10 @@ namespace Support
 			get { return Path.GetFileNameWithoutExtension(m_Basename) + ArchSuffix + Path.GetExtension(m_Basename); }
 		}
 
+		// Under Mono on Unix the engine is the managed stand-in (stubs/syralor): its static methods,
+		// named by entry point, are bound in place of the native imports.
+		private static readonly Type StandIn = PlatformFlags.IsUnix ? typeof(DelegateImportAttribute).Assembly.GetType("SyraLor.StandIn.Exports") : null;
+
 		private static ArrayList LoadedLibraries = new ArrayList();
 		private static object padlock = new object();
 
@@ -73,6 +77,11 @@ namespace Support
 		internal static bool TryLocateLibrary(string path)
 		{
 			string archPath = GetArchLibraryFileName(path);
+			if (StandIn != null)
+			{
+				GbInit.nativePath = StandIn.Assembly.Location;
+				return true;
+			}
 
 			string[] paths = new string[] { GetAssemblyDirectory(), GetCodeBaseDirectory(), GetRegistryBinDirectory() };
 			foreach (string p in paths)
@@ -214,6 +223,13 @@ namespace Support
 				DelegateImportAttribute attr = (DelegateImportAttribute)atts[0];
 				if (!typeof(Delegate).IsAssignableFrom(staticField.FieldType))
 					continue;
+
+				MethodInfo standIn = StandIn == null ? null : StandIn.GetMethod(attr.EntryPoint ?? staticField.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+				if (standIn != null)
+				{
+					staticField.SetValue(null, Delegate.CreateDelegate(staticField.FieldType, standIn));
+					continue;
+				}
 
 				if (PlatformFlags.HardFailNativeLibLoad && !TryLoadLibrary(attr.Basename))
 				{

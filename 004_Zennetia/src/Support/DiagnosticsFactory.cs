@@ -1,3 +1,4 @@
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Diagnostics;
 
 namespace Support
@@ -9,7 +10,7 @@ namespace Support
         /// </summary>
         internal static IStopwatch CreateStopwatch()
         {
-            if (!PlatformFlags.IsNativeAvailable)
+            if (!PlatformFlags.IsNativeAvailable || PlatformFlags.IsUnix)
             {
                 return new StopwatchAdapter();
             }

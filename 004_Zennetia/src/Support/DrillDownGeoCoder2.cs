@@ -15,7 +15,7 @@ namespace Support
 	/// is given, region searches run against its regioninfo table; otherwise they run through
 	/// per-level, per-mask statements prepared up front.
 	/// </summary>
-	internal class DrillDownGeoCoder2 : IDisposable
+	internal partial class DrillDownGeoCoder2 : IDisposable
 	{
 		private const int MaxRegionResults = 5000;
 		
@@ -45,7 +45,7 @@ namespace Support
 		
 		private readonly int subregionLevels;
 		
-		private readonly IDictionary<int, uint[]> itemCache;
+		private readonly LookupTable<int, uint[]> itemCache;
 		
 		internal readonly AddressMatcher StreetMatcher;
 		

@@ -14,6 +14,12 @@ namespace Support {
     internal class FullStop : System.IDisposable {
         
         public Zennetia.SyraLor.RouteStop Stop;
+
+        // Read under these names by LocalRoute and Intersection.
+        internal Zennetia.SyraLor.RouteStop stop { get { return this.Stop; } }
+        internal Zennetia.SyraLor.RouteStop StopData { get { return this.Stop; } }
+        internal double[] travelCosts { get { return this.Costs; } }
+        internal double[] travelTimes { get { return this.Times; } }
         
         public double[] Costs;
         

@@ -15,6 +15,8 @@ namespace Support
     {
         IntPtr Handle { get; set; }
 
+        IntPtr NativeHandle { get; }
+
         RoutingStrategy Strategy { get; set; }
 
         FullStop[] FullStops { get; set; }
@@ -63,6 +65,8 @@ namespace Support
         Intersection NearestIntersection(LatLon point);
 
         bool IsIllegalUTurn(RoutePath2 path, ConstraintLinks[] links);
+
+        void AddIllegalUTurn(RoutePath2 path, ConstraintLinks[] links);
 
         Intersection FindIntersection(IntPtr inter);
 

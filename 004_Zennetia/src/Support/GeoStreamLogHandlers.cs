@@ -5,6 +5,7 @@ namespace Support
     using Zennetia.SyraLor.Diagnostics;
     using Zennetia.SyraLor.GeoStream;
     using Zennetia.SyraLor.Util;
+    using Zennetia.SyraLor;
 
     /// <summary>
     /// Routes each kind of service event to its own set of log files, with every file placed in the

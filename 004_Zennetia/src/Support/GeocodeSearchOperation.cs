@@ -65,9 +65,9 @@ namespace Support
         private bool IsDesiredResultType(LocationSearchSuggestion c)
         {
             // it's the search result type they want
-            var wantedSearchType = (c.ResultType == LocationSearch.ResultType.Street && (e.ResultTypes & ResultTypes.Streets) > 0)
-                || (c.ResultType == LocationSearch.ResultType.Region && (e.ResultTypes & ResultTypes.Regions) > 0)
-                || (c.ResultType == LocationSearch.ResultType.PostCode && ((e.ResultTypes & ResultTypes.PostCodes) > 0));
+            var wantedSearchType = (c.ResultType == LocationSearch.ResultType.Street && (e.ResultTypes & LocationSearch.ResultType.Street) > 0)
+                || (c.ResultType == LocationSearch.ResultType.Region && (e.ResultTypes & LocationSearch.ResultType.Region) > 0)
+                || (c.ResultType == LocationSearch.ResultType.PostCode && ((e.ResultTypes & LocationSearch.ResultType.PostCode) > 0));
             return wantedSearchType;
         }
 

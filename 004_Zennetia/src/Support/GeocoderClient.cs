@@ -95,7 +95,7 @@ namespace Support
         {
             // A direct cast: it throws if MultiInvoke returns anything other than a JSONResponse
             // array.
-            var jsonResponses = (JSONResponse[])repository.MultiInvoke("Geocoder.ashx", "GeoCode", args);
+            var jsonResponses = (JSONResponse[])repository.InvokeMany("Geocoder.ashx", "GeoCode", args);
             var result = new GeocodeAddress[jsonResponses.Length][];
 
             for (int i = 0; i < jsonResponses.Length; i++)
@@ -264,7 +264,7 @@ namespace Support
 
         internal static GeoCodeFull[] ReverseGeoCodeFullBatch(GeoStreamRepository repository, ReverseGeoCodeArgs[] args)
         {
-            var jsonResponses = (JSONResponse[]) repository.MultiInvoke("Geocoder.ashx", "ReverseGeoCodeFull", args);
+            var jsonResponses = (JSONResponse[]) repository.InvokeMany("Geocoder.ashx", "ReverseGeoCodeFull", args);
             // Unlike the single call, each result is cast directly, so one result of the wrong
             // type throws for the whole batch. A null result stays null in its slot. The order
             // follows args.

@@ -8,6 +8,7 @@ using Zennetia.SyraLor.Exceptions;
 using System.Threading;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Util;
+using Zennetia.SyraLor.GeoStream;
 
 namespace Support
 {

@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using Zennetia.SyraLor.Serialization;
 using Zennetia.SyraLor.GeoStream.Server;
+using Zennetia.SyraLor;
 
 namespace Support
 {
@@ -63,7 +64,7 @@ namespace Support
 			string val = null;
 			try 
 			{
-				const string METADATA_IP = "169.254.169.254";
+				string METADATA_IP = System.Configuration.ConfigurationManager.AppSettings["InstanceMetadataAddress"] ?? "169.254.169.254";
 				string url = string.Format("http://{0}/latest/{1}/{2}", METADATA_IP, category, tag);
 				var request = (HttpWebRequest)WebRequest.Create(url);
 				request.Timeout = 2000;

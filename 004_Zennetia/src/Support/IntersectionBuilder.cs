@@ -840,7 +840,7 @@ namespace Support
 				currentDescription.ChangesName = currentLink.name != NextLink.name && Str1LessPrefix != Str2LessPrefix && inboundName != outboundName;
 			}
 
-			bool offStreetTurn = currentLink != null && NextLink != null && currentLink.OffStreet && NextLink.OffStreet && OffStreetIntersection.IsOffStreetTurn(currentDescription.Intersection, NextLink, currentLink);
+			bool offStreetTurn = currentLink != null && NextLink != null && currentLink.OffStreet && NextLink.OffStreet && ComplexIntersection.IsOffStreetTurn(currentDescription.Intersection, NextLink, currentLink);
 			if (offStreetTurn)
 			{
 				currentDescription.ChangesName = true;
@@ -1052,7 +1052,7 @@ namespace Support
 							{
 								int vertexCount = 0;
 								Zennetia.SyraLor.GBMarshalHelper.gb_address address = default(Zennetia.SyraLor.GBMarshalHelper.gb_address);
-								RoutingNativeBridge.GetAddressRangesOneSide(link.Street, (uint)link.LinkNo, ref address, linkVertices, ref vertexCount);
+								RoutingNativeBridge.QueryLinkInfo(link.Street, (uint)link.LinkNo, ref address, linkVertices, ref vertexCount);
 								Zennetia.SyraLor.LatLon latLon;
 								// Picks the vertex next to the far end of the side link. If the
 								// link's first vertex is at its other node, the second-to-last
@@ -1252,7 +1252,7 @@ namespace Support
 					currentDescription.Type = Zennetia.SyraLor.Routing.IntersectionType.int_4Way;
 				}
 			}
-			else if (linkCount <= 2 && (!NextLink.OffStreet || (!(nextAppearance.Inter is OffStreetIntersection) && !(NextLink.m_To.Inter is OffStreetIntersection))))
+			else if (linkCount <= 2 && (!NextLink.OffStreet || (!(nextAppearance.Inter is ComplexIntersection) && !(NextLink.m_To.Inter is ComplexIntersection))))
 			{
 				currentDescription.Type = Zennetia.SyraLor.Routing.IntersectionType.int_Continue;
 			}
@@ -1584,7 +1584,7 @@ namespace Support
 						}
 						else
 						{
-							throw new Zennetia.SyraLor.Exceptions.InternalRoutingException("This link was unexpected");
+							throw new InternalRoutingException("This link was unexpected");
 						}
 					}
 
@@ -1931,7 +1931,7 @@ namespace Support
 			// index pair describes the end at position and its neighbouring vertex. Example: with
 			// 4 vertices, position at the last one gives endIndex = 6 and startIndex = 4. A
 			// position at neither end gives false and both indexes 0.
-			RoutingNativeBridge.GetAddressRangesOneSide(link, linkNo, ref address, linkVertices, ref vertexCount);
+			RoutingNativeBridge.QueryLinkInfo(link, linkNo, ref address, linkVertices, ref vertexCount);
 			if (position.EqualsNoOverlay(Zennetia.SyraLor.LatLon.FromXY(linkVertices[0], linkVertices[1])))
 			{
 				endIndex = 0;

@@ -6,6 +6,7 @@ using Zennetia.SyraLor.Repositories;
 
 namespace Support
 {
+    using Rectangle = System.Drawing.Rectangle;
 	/// <preliminary/>
 	internal class LabelRenderContext: RenderContext
 	{

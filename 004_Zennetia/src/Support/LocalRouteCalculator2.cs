@@ -133,7 +133,7 @@ using System.Collections.Generic;
                 this.route.LoadNetwork(true, true, RouteTypes.PointToPoint, this.cancellationToken);
                 // routeLegal starts false, so the first recalculation always does a full reset.
                 if (!this.routeLegal) {
-                    this.route.routing.Reset(RouteResetType.Full);
+                    this.route.routing.ApplyReset(RouteResetType.Full);
                 }
                 if ((illegalUTurns != null)) {
                     foreach (RoutePath2 uTurn in illegalUTurns) {
@@ -144,7 +144,7 @@ using System.Collections.Generic;
                         }
                     }
                 }
-                this.route.Calculate(LocalRoute.RouteCalcMode.Default, RouteTypes.PointToPoint, null, this.messagesBundle, this.cancellationToken);
+                this.route.Calculate(LocalRoute.RouteCalcMode.None, RouteTypes.PointToPoint, null, this.messagesBundle, this.cancellationToken);
                 this.builder = this.route.BeginGenerator();
                 logger.Info("Route found", new object[0]);
                 return true;

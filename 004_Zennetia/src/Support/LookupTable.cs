@@ -32,6 +32,19 @@ namespace Support
                 return _values.TryGetValue(key, out value);
         }
 
+        /// <summary>Reading a missing key throws KeyNotFoundException; setting one adds it as Add does.</summary>
+        public TValue this[TKey key]
+        {
+            get { lock (_lock) return _values[key]; }
+            set { Add(key, value); }
+        }
+
+        public bool ContainsKey(TKey key)
+        {
+            lock (_lock)
+                return _values.ContainsKey(key);
+        }
+
         public void Add(TKey key, TValue value)
         {
             lock (_lock)

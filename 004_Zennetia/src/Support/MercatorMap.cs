@@ -104,7 +104,7 @@ internal class MercatorMap : MapProjectionBase {
 			//we need the min/max lat/lon of the query
 			//this is calculating min/max lat/lon.
 
-			if (mapQuery.rotation < 90 * MathUtil.DegToRad)
+			if (mapQuery.rotation < MathUtil.ToRadians(90))
 			{
 				left	= MinLon(bottomleft, topleft);
 				top	= MaxLat(topleft, bottomleft);
@@ -112,7 +112,7 @@ internal class MercatorMap : MapProjectionBase {
 				right	= MaxLon(topright, bottomright);
 				bottom	= MinLat(bottomright, topright);
 			}
-			else if (mapQuery.rotation < 180 * MathUtil.DegToRad)
+			else if (mapQuery.rotation < MathUtil.ToRadians(180))
 			{
 				left	= MinLon(bottomright, topright);
 				bottom= MinLat(bottomright, topright);
@@ -120,7 +120,7 @@ internal class MercatorMap : MapProjectionBase {
 				right	= MaxLon(topleft, bottomleft);
 				top	= MaxLat(topleft, bottomleft);
 			}
-			else if (mapQuery.rotation < 270 * MathUtil.DegToRad)
+			else if (mapQuery.rotation < MathUtil.ToRadians(270))
 			{
 				left	= MinLon(bottomright, topright);
 				top = MaxLat(bottomright, topright);

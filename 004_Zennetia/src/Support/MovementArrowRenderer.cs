@@ -5,6 +5,7 @@ using Zennetia.SyraLor.Routing;
 
 namespace Support
 {
+    using Rectangle = System.Drawing.Rectangle;
 	/// <summary>
 	/// Builds the screen polygons for an arrow drawn along a movement.
 	/// </summary>
@@ -294,10 +295,10 @@ namespace Support
 			int height = (int)MathUtil.DistanceBetween(tailLeftPoint, tailRightPoint);
 			// Two rectangles are reserved, one for the whole arrow and one for the head, both
 			// rotated to the arrow's bearing.
-			_context.Place(new Rectangle(ApplyPerspective(tailLeftPoint), new Size(width, height)), 0, bearing);
+			_context.Place(new System.Drawing.Rectangle(ApplyPerspective(tailLeftPoint), new Size(width, height)), 0, bearing);
 			width = (int)MathUtil.DistanceBetween(headBasePoint, tipPoint);
 			height = (int)MathUtil.DistanceBetween(barbLeftPoint, barbRightPoint);
-			_context.Place(new Rectangle(ApplyPerspective(barbLeftPoint), new Size(width, height)), 0, bearing);
+			_context.Place(new System.Drawing.Rectangle(ApplyPerspective(barbLeftPoint), new Size(width, height)), 0, bearing);
 		}
 
 		/// <summary> Adds a shaft piece from <paramref name="from"/> to <paramref name="to"/> with a rounded front end. </summary>
@@ -325,7 +326,7 @@ namespace Support
 			// rounded end.
 			int width = (int)MathUtil.DistanceBetween(ToScreen(from), points[(arcSteps + 1) / 2]);
 			int height = (int)MathUtil.DistanceBetween(points[0], points[points.Length - 1]);
-			_context.Place(new Rectangle(ApplyPerspective(points[0]), new Size(width, height)), 0, bearing);
+			_context.Place(new System.Drawing.Rectangle(ApplyPerspective(points[0]), new Size(width, height)), 0, bearing);
 		}
 	}
 }

@@ -3,13 +3,14 @@ namespace Support
     using System;
     using System.Runtime.InteropServices;
     using System.Text;
+    using Zennetia.SyraLor;
 
     /// <summary>
     /// Wrappers around the native entry points. Each one rethrows Settings.LoadError if it is set,
     /// and otherwise calls the bound delegate and passes the error out-values to
     /// NativeErrorChecker.
     /// </summary>
-    internal class NativeMethods
+    internal partial class NativeMethods
     {
         [DelegateImport("syralor", EntryPoint="_interop_GBTxOpenOrCreate", CallingConvention=CallingConvention.Cdecl)]
         private static OpenOrCreateFunction openOrCreate;

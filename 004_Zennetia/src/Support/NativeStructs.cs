@@ -12,7 +12,7 @@ namespace Support
         internal string PostalCode;
     }
 
-    internal struct UShortBlock
+    internal partial struct UShortBlock
     {
         public ushort Value1;
         public ushort Value2;
@@ -24,7 +24,7 @@ namespace Support
         public ushort Value8;
     }
 
-    internal struct NativeHeaderBlock
+    internal partial struct NativeHeaderBlock
     {
         public uint Count;
         /// <summary>

@@ -266,7 +266,7 @@ namespace Support
 			{
 				inst.type = short_dist
 					? TurnType.Left
-					: event1.TurnDirection != TurnDirection.Straight
+					: event1.TurnDirection != TurnDirection.None
 						  ? TurnType.UTurnLeft
 						  : TurnType.SharpLeft;
 

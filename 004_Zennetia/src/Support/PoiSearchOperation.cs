@@ -28,7 +28,7 @@ namespace Support
 			return new LocationSearchResult{
 			                       	Suggestions = suggestions,
 			                       	Errors = new string[0],
-			                       	Status = suggestions.Length < args.ResultsLimit ? SearchResult.Complete : SearchResult.Incomplete
+			                       	Status = suggestions.Length < args.ResultsLimit ? SearchResult.SearchCompleted : SearchResult.TooManyResults
 			                       };
 		}
 		

@@ -33,19 +33,19 @@ namespace Support
             costsCallback = callback;
         }
 
-        public override int MaxResponseSize
+        public override int TimeoutMilliseconds
         {
             // The response size limit grows with the number of stops, 4000 per stop; for example,
             // 10 stops allow 40000.
             get { return stops.Length * 4000; }
         }
 
-        public override String ServicePath
+        public override String RelativePath
         {
             get { return "/path-cost"; }
         }
 
-        internal override XmlElement CreateRequestXml(
+        internal override XmlElement ToXml(
             XmlDocument document)
         {
             var request = document.CreateElement("PointToPointCostsRq");
@@ -58,7 +58,7 @@ namespace Support
             return request;
         }
 
-        internal override void HandleResponse(XmlElement response)
+        internal override void ParseResponse(XmlElement response)
         {
             // Any other root element is treated as an error reply and turned into an exception, so
             // the callback only runs on success.

@@ -28,17 +28,17 @@ namespace Support
             _callback = callback;
         }
 
-        public override int MaxResponseBytes
+        public override int TimeoutMilliseconds
         {
             get { return _stops.Length*4000; }
         }
 
-        public override string ServicePath
+        public override string RelativePath
         {
             get { return @"/path"; }
         }
 
-        internal override XmlElement BuildXml(XmlDocument doc)
+        internal override XmlElement ToXml(XmlDocument doc)
         {
             XmlElement stopsElement = doc.CreateElement("PointToPointPathsRq");
             stopsElement.SetAttribute("version", "1.0");
@@ -50,7 +50,7 @@ namespace Support
             return stopsElement;
         }
 
-        internal override void ParseXml(XmlElement element)
+        internal override void ParseResponse(XmlElement element)
         {
             if (element.Name != "PointToPointPathsRsp")
             {
@@ -60,7 +60,7 @@ namespace Support
             _callback(RouteDataReader.ReadRoutes(element));
         }
 
-        internal override void ReadResponse(ResultReader reader)
+        internal override void ReadBinaryResponse(ResultReader reader)
         {
             throw new NotSupportedException();
         }

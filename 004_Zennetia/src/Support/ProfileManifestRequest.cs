@@ -24,7 +24,7 @@ namespace Support
             this.onProfileLoaded = onProfileLoaded;
         }
 
-        public override int Timeout 
+        public override int TimeoutMilliseconds 
         {
             get 
             {
@@ -34,7 +34,7 @@ namespace Support
             }
         }
       
-        public override string RelativeUrl 
+        public override string RelativePath 
         {
             get 
             {
@@ -71,7 +71,7 @@ namespace Support
         /// Every required key is checked before parsing starts, so a malformed profile throws
         /// ServerException and onProfileLoaded is never called with partial settings.
         /// </summary>
-        internal override void ParseProfile(JsonDocument json) 
+        internal override void ReadJsonResponse(JsonDocument json) 
         {
             // A server "error" key wins over any other content in the response.
             if (json.Contains("error"))

@@ -27,7 +27,7 @@ namespace Support
 
 		#region implemented abstract members of ApiRequest
 
-		public override int TimeoutMs
+		public override int TimeoutMilliseconds
 		{
 			// Four seconds, in milliseconds.
 			get { return 4000; }
@@ -36,7 +36,7 @@ namespace Support
 		{
 			get { return "/profile"; }
 		}
-		internal override XmlElement WriteRequest (XmlDocument document)
+		internal override XmlElement ToXml (XmlDocument document)
 		{
 			var root = document.CreateElement("ProfileRequest");
 			// The vehicle spec, then the routing strategy, then the stops are appended to the root
@@ -47,7 +47,7 @@ namespace Support
 			StopsEncoder.WriteStops(root, country);
 			return root;
 		}
-		internal override void ReadProfileResponse (XmlElement response)
+		internal override void ParseResponse (XmlElement response)
 		{
 			// Any root other than ProfileResponse is treated as an error reply and decoded into
 			// the exception thrown.
@@ -59,11 +59,11 @@ namespace Support
 			// the callback runs.
 			profileCallback(new Guid(id));
 		}
-		internal override void ReadResponseBody (ResultReader reader)
+		internal override void ReadBinaryResponse (ResultReader reader)
 		{
 			throw new NotSupportedException();
 		}
-		internal override void ReadResponseElement (JsonDocument response)
+		internal override void ReadJsonResponse (JsonDocument response)
 		{
 			throw new NotSupportedException();
 		}

@@ -820,7 +820,7 @@ namespace Support
                     bool skip = false;
                     // When a street number is given and address results are excluded, rows where
                     // that number has no valid point are skipped.
-                    if (query.StreetNumber != -1 && (excluded & AutocompleteGeocoder.ExcludedResults.Addresses) > 0)
+                    if (query.StreetNumber != -1 && (excluded & AutocompleteGeocoder.ExcludedResults.StreetsWithoutNumberMatch) > 0)
                     {
                         StreetData numbered = CreateStreetData(street.SearchedNames, query);
                         numbered.FindStreet(row.Offset);

@@ -13,7 +13,7 @@ namespace Support
     /// GetRegions and GetStreets can be called repeatedly and pick up where the previous call
     /// stopped.
     /// </summary>
-    internal class RegionSuggestionHolder
+    internal partial class RegionSuggestionHolder
     {
         private const int MAXRESULTSFORSORTTEST = 1000;
         private const int CLIENTINFOINTERVAL = 100;
@@ -881,7 +881,7 @@ namespace Support
             LatLon location = LatLon.Empty;
             int locationLevel = queryState.StreetNumber;
             ObtainLocationOfStreet(streetData, ref location, ref locationLevel);
-            string postCode = AutocompleteGeocoder.getStreetDataPostCode(streetData);
+            string postCode = AutocompleteGeocoder.MatchQueryRegionAndPostCode(streetData);
             int numberGivenQuery = currentStreetSearchPrimarySplitLocation >= 0 ? streetSearchPrimarySplitPriorities[currentStreetSearchPrimarySplitLocation] : unusedPrimarySplitLocation; 
             AutocompleteGeocoderSuggestion suggestion = new AutocompleteGeocoderSuggestion()
             {
@@ -989,7 +989,7 @@ namespace Support
             return suggestion;
         }
 
-        internal class RegionSuggestionItem
+        internal partial class RegionSuggestionItem
         {
             public string Name;
             public BoundingBox Bounds;

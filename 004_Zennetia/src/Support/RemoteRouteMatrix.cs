@@ -190,7 +190,7 @@ namespace Support
 				}
 
 				// Any is sent to the server as Auto and stored as Auto.
-				if (value.VehicleType == VehicleType.Any)
+				if (value.VehicleType == VehicleType.Default)
 				{
 					value.VehicleType = VehicleType.Auto;
 				}

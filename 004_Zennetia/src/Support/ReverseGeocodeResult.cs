@@ -5,7 +5,7 @@ namespace Support
     /// <summary>
     /// Plain field holder with no logic; callers set and read the fields directly.
     /// </summary>
-    internal class ReverseGeocodeResult
+    internal partial class ReverseGeocodeResult
     {
         public AddressEx ExtendedAddress;
         public Address Address;

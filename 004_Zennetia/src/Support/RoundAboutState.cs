@@ -35,7 +35,7 @@ namespace Support
 					drivingEvent = exitEvent;
 					// An exit that also carries a second intersection type is handed to a turn
 					// builder as well, so that turn still gets its own event.
-					if (intersection.SecondType != Zennetia.SyraLor.Routing.IntersectionType.int_Unspecified && intersection.SecondType != intersection.Type)
+					if (intersection.SecondType != Zennetia.SyraLor.Routing.IntersectionType.int_None && intersection.SecondType != intersection.Type)
 					{
 						bool turnLeft = intersection.TurnLeft;
 						bool turnRight = intersection.TurnRight;

@@ -5,10 +5,8 @@ using Zennetia.SyraLor;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Util;
-using TraceLevel = Zennetia.SyraLor.TraceLevel;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
-using Trace = Zennetia.SyraLor.Trace;
 
 namespace Support
 {

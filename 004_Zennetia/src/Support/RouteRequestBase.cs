@@ -22,6 +22,9 @@ namespace Support
             }
         }
 
+        /// <summary>Custom routing access keys the route may use, as given by the caller.</summary>
+        internal string[] CustomRoutingAccessKeys { get; set; }
+
         public CostType[] CostTypes
         {
             get

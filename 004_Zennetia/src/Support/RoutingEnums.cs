@@ -108,6 +108,10 @@ namespace Support
         Bridge = 15,
         Ramp = 16,
         Merge = 17,
+        // Kinds of spoken instruction (Support/Navigator.cs AnnouncementBuilderBase); None marks no instruction.
+        Turn = 18,
+        Sharp = 19,
+        None = -1,
     }
 
     internal enum CacheMode : int

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.IO;
+using System.Runtime.Serialization;
 
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Exceptions;

@@ -88,7 +88,7 @@ namespace Support
 
                 case AddressField.Country:
                     // Country.None gives an empty string instead of a country name.
-                    return locationData.Country == Country.None
+                    return locationData.Country == Country.Unknown
                                ? string.Empty
                                : CountryToString.ToString(locationData.Country);
 

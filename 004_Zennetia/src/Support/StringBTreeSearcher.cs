@@ -9,7 +9,7 @@ namespace Support
 	/// rows stays pinned for this object's lifetime so native code can write search rows into it.
 	/// Dispose unpins it.
 	/// </summary>
-	internal class StringBTreeSearcher :IDisposable
+	internal partial class StringBTreeSearcher :IDisposable
 	{
 		internal const int NoOffset = -1;
 
@@ -71,7 +71,7 @@ namespace Support
 
 		internal delegate bool ContinueCallback();
 
-		internal class SearchCallbackMode
+		internal partial class SearchCallbackMode
 		{
 			public int[] Codes;
 			public int CodeIndex;
@@ -102,6 +102,8 @@ namespace Support
 				upperBound = StringUtil.LexicalIncrement(cityName);
 			else if (match == SearchLevel.Fine)
 				upperBound = StringUtil.LexicalIncrement(cityName + " ");
+			else if (match == SearchLevel.All)
+				upperBound = char.MaxValue.ToString();
 			else
 				upperBound = cityName + " ";
 

@@ -59,7 +59,7 @@ namespace Support {
         }
 
         public static List<AutocompleteGeocoderSuggestion> SortSuggestions(IEnumerable<AutocompleteGeocoderSuggestion> suggestions) {
-            return ArrayUtils.StableSort(suggestions, SuggestionComparison);
+            return new List<AutocompleteGeocoderSuggestion>(ArrayUtils.StableSort(suggestions, SuggestionComparison));
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace Support {
                 var expectedLevels = GetExpectedLevels(suggestion);
                 double penalty;
 
-                var matchedLevels = GetMatchedLevels(suggestion.QueryRegionForm.Tokens, suggestion, out penalty);
+                var matchedLevels = GetMatchedLevels(suggestion.QueryRegionForm.Words, suggestion, out penalty);
                 var matchedWeight = 0;
 
                 foreach (var level in matchedLevels) {
@@ -515,8 +515,8 @@ namespace Support {
                     // A non-matching region near the query's location gets at most 0.5. The score
                     // falls to 0 once the distance reaches 20000 squared, that is 4e8, and is held
                     // at 0 beyond that.
-                    if (suggestion.QueryRegionForm.Location != LatLon.Empty) {
-                        double distance = AutocompleteGeocoder.DistanceToBox(suggestion.BoundingBox, suggestion.QueryRegionForm.Location);
+                    if (suggestion.QueryRegionForm.Centroid != LatLon.Empty) {
+                        double distance = AutocompleteGeocoder.DistanceToBox(suggestion.BoundingBox, suggestion.QueryRegionForm.Centroid);
                         double closeness = 1.0 - distance / (MaximumDistance * MaximumDistance);
                         
                         return System.Math.Max(0.0, NearbyRegionScore * closeness);
@@ -524,7 +524,7 @@ namespace Support {
 
                     // A region named in the query but not matched scores 0. A region result with
                     // no region in the query keeps full marks.
-                    if (!string.IsNullOrEmpty(suggestion.QueryRegionForm.RegionName)) {
+                    if (!string.IsNullOrEmpty(suggestion.QueryRegionForm.Locality)) {
                         return 0.0;
                     }
                 }

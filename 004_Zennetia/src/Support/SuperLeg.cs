@@ -15,5 +15,9 @@ namespace Support {
             this.Value = value;
             this.ReferenceCount = 1;
         }
+
+        // LocalRoute reads the first stop of the super-leg and its number of legs under these names.
+        public int StartStop { get { return this.Value; } }
+        public int NumLegs { get { return this.ReferenceCount; } set { this.ReferenceCount = value; } }
     }
 }

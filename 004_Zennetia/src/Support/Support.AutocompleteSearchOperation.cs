@@ -198,7 +198,7 @@ namespace Support
             // link.
             if (suggestion.StreetData != null)
             {
-                var link = suggestion.StreetData.GetStreetLink(suggestion.StreetNumber);
+                var link = suggestion.StreetData.GetLinkForNumber(suggestion.StreetNumber);
                 converted.SetLink(link);
             }
 

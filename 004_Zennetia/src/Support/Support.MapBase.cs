@@ -89,7 +89,7 @@ namespace Support
 				double viewWidth = baseWidth * Zoom;
 				double pixels = Size.Width;
 				double scale = viewWidth / pixels;
-				if (Projection is MercatorProjection)
+				if (Projection is MercatorMap)
 				{
 					scale /= 1.113;
 				}

@@ -12,6 +12,11 @@ namespace Support
         public readonly int Zoom;
         public readonly RenderMode Mode;
 
+        // An overlay command: the aux layer X is drawn onto layer Y with alpha Zoom.
+        public int Source { get { return X; } }
+        public int Target { get { return Y; } }
+        public int Alpha { get { return Zoom; } }
+
         public RenderCommand(int x, int y, int zoom, RenderMode mode)
         {
             X = x;

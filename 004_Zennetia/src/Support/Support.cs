@@ -8,6 +8,7 @@ using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Diagnostics;
 
 namespace Support {
+    using Rectangle = System.Drawing.Rectangle;
 
 
 	/// <summary>

@@ -35,9 +35,9 @@ namespace Support
             // Already known: only the id is returned, so symbolsById keeps the first element and
             // no duplicate instruction is added.
             if (StringLookup[key] != null)
-                return Intern(key);
+                return AddString(key);
 
-            int id = Intern(key);
+            int id = AddString(key);
             // Registered before the instruction is added, so the id resolves even when
             // ToInstruction throws.
             symbolsById[id] = element;

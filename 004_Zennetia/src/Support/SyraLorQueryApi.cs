@@ -297,7 +297,7 @@ namespace Support
             if (repository is MultiRepository)
             {
                 var multiRepository = repository as MultiRepository;
-                foreach (var child in multiRepository)
+                foreach (Repository child in multiRepository)
                 {
                     if (child is SimpleRepository || child is MultiRepository)
                     {
@@ -408,7 +408,7 @@ namespace Support
             var repository = (LocalRepository)Repository.CurrentThreadRepository;
             var databaseName = "poi.gbdb";
             var results = new List<Poi>();
-            var subRepositories = repository.FindSubRepositories(databaseName, true, countries, rect);
+            var subRepositories = repository.OpenTransactionalRepositories(databaseName, true, countries, rect);
             bool stop = false;
             foreach (TransactionalRepository subRepository in subRepositories)
             {

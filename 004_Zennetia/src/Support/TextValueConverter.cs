@@ -2,6 +2,7 @@ namespace Support {
     using System;
     using System.ComponentModel;
     using System.Globalization;
+    using Zennetia.SyraLor;
     internal class TextValueConverter : TypeConverter {
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) {
             return (sourceType == typeof (string));

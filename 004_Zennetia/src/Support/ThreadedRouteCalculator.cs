@@ -251,7 +251,7 @@ namespace Support
 		{
 			// Passivate comes first so a running calculation can end; WaitOne then blocks until
 			// the worker leaves, before the calculator is disposed.
-			_lazyRouteCalculator.Passivate();
+			_lazyRouteCalculator.CancelCalculation();
 			_stopped.WaitOne();
 			_lazyRouteCalculator.Dispose();
 		}

@@ -31,7 +31,7 @@ namespace Support
 
 		protected override void DoRender(MapStyle style)
 		{
-			JobTimeoutRunner.BenchmarkAndLog(() =>
+			JobTimeoutRunner.Run(() =>
 			{
 				Map.Style = style;
 				PrepareForTileMapping(_renderer);
@@ -99,7 +99,7 @@ namespace Support
 
 		protected override void DoRender(MapStyle style)
 		{
-			JobTimeoutRunner.BenchmarkAndLog(() =>
+			JobTimeoutRunner.Run(() =>
 			{
 				var renderer = ((TileRenderer)_renderer);
 				renderer.AllowGL(_allowGL);

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Xml;
+using Zennetia.SyraLor;
 namespace Support {
 	class TrafficLocationParser {
 		static readonly bool flipTraffic;

@@ -31,7 +31,7 @@ namespace Support {
             }
             // Any source matching none of the known interfaces is rejected here rather than later
             // in native code.
-            throw new Zennetia.SyraLor.Exceptions.TrafficException(String.Format("Unknown traffic source type {0}", source.GetType()));
+            throw new Zennetia.SyraLor.Traffic.TrafficException(String.Format("Unknown traffic source type {0}", source.GetType()));
         }
     }
 }

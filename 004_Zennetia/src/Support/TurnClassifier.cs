@@ -13,7 +13,7 @@ namespace Support {
         /// </summary>
         public static bool ClassifyIntersection(Zennetia.SyraLor.Routing.IntersectionDescription description)
         {
-            Zennetia.SyraLor.Routing.IntersectionImage IntersectionAppearance = description.IntersectionAppearance;
+            Zennetia.SyraLor.Routing.IntersectionAppearance IntersectionAppearance = description.IntersectionAppearance;
             Zennetia.SyraLor.Routing.DirectionLink inbound = description.inbound;
             Zennetia.SyraLor.Routing.DirectionLink outbound = description.outbound;
             double MaxLeftTurnAngle = description.MaxLeftTurnAngle;

@@ -165,7 +165,7 @@ namespace Support
 
                     // The street recorded on the current event is compared with the outbound
                     // street to detect a name change while driving straight through.
-                    LinkData before = drivingEvent.last_street;
+                    string before = drivingEvent.last_street;
                     bool changedName;
                     if (inter.CompareLinkNames
                        (default(FeatureInfo), 0u,
@@ -193,7 +193,7 @@ namespace Support
                     if (inter.OtherLinks.Count == 0 || !inter.OtherLinks[0].Flags.CONTRACC ||
                         inter.OtherLinks[0].Flags.RAMP)
                     {
-                        LinkData before = drivingEvent.TargetStreet;
+                        string before = drivingEvent.TargetStreet;
                         bool changedName;
                         if (!inter.CompareLinkNames
                            (default(FeatureInfo), 0u,

@@ -79,6 +79,8 @@ namespace Support {
     {
         None = 0,
         Raised = 1,
+        // The route cost (rather than the travel time) asked of an ITimeCostEstimator.
+        Cost = 2,
     }
 
     internal enum SearchPhase

@@ -13,7 +13,11 @@ namespace Support
 	{
 		Coarse = 0,
 		Standard = 1,
-		Fine = 2
+		Fine = 2,
+		// The names the string B-tree searches are called with.
+		Prefix = Coarse,
+		Exact = Standard,
+		All = 3
 	}
 
 	internal enum CacheStage
@@ -56,7 +60,8 @@ namespace Support
 		Kind1 = 1,
 		Kind2 = 2,
 		Kind3 = 3,
-		Kind4 = 4
+		Kind4 = 4,
+		Start = Kind1, Middle = Kind2, End = Kind3 // the label anchors LabelCommand reads
 	}
 
 	/// <summary>
@@ -107,6 +112,7 @@ namespace Support
 	internal enum ErrorCode
 	{
 		None = 0,
+		OK = None,
 		Code1 = 1,
 		Code2 = 2,
 		Code3 = 3,

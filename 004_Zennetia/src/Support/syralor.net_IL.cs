@@ -1,4 +1,5 @@
 namespace Support {
+    using Zennetia.SyraLor;
     /// <summary>
     /// Thin static bridge to the native syralor library. Every entry point checks
     /// Settings.LoadError first and rethrows it, so nothing is invoked on unbound delegates when

@@ -236,7 +236,7 @@ namespace Zennetia.SyraLor
 		{
 			string address = FormattedAddress;
 			// The country name is appended after the formatted address when a country is set.
-			if (Country != Country.None)
+			if (Country != Country.Unknown)
 				address += ", " + CountryToString.ToString(Country);
 			return address;
 		}

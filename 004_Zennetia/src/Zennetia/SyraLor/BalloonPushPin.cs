@@ -39,12 +39,12 @@ namespace Zennetia.SyraLor
         int _balloonLeft;
         int _balloonTop;
         SizeF _size;
-        Rectangle _rect;
+        System.Drawing.Rectangle _rect;
         System.Text.StringBuilder _txt;
         bool _former;
         SizeF _namesize;
         Point[] _pts;
-        internal Rectangle BalloonBox;
+        internal System.Drawing.Rectangle BalloonBox;
 
         bool _showBalloon = true;
         bool _showInformation = true;
@@ -268,13 +268,13 @@ namespace Zennetia.SyraLor
             set { _autoAbbreviate = value;}
         }
 
-        static Rectangle CreateRectangle(int icon, int px, int py)
+        static System.Drawing.Rectangle CreateRectangle(int icon, int px, int py)
         {
             // This is the fallback when the cache reports an empty rectangle. It centres the
             // icon's own size on px and py.
             Image im = IconCache.GetIcon(icon);
             var rc = new
-                     Rectangle(px - im.Width/2, py - im.Height/2, im.Width, im.Height);
+                     System.Drawing.Rectangle(px - im.Width/2, py - im.Height/2, im.Width, im.Height);
             im.Dispose();
             return rc;
         }
@@ -286,7 +286,7 @@ namespace Zennetia.SyraLor
         /// by the anchor length plus AnchorGap plus the balloon height. South corners sit the same
         /// distance below it.
         /// </summary>
-        private BalloonLocation TryBalloonLocation(IMap map, RenderContext rc, SizeF balloonSize, Rectangle rect, int anchorLength, bool forcedPlace)
+        private BalloonLocation TryBalloonLocation(IMap map, RenderContext rc, SizeF balloonSize, System.Drawing.Rectangle rect, int anchorLength, bool forcedPlace)
         {
             BalloonLocation autoLocation = (BalloonLocation) (-1);
             const int offset = AnchorGap;
@@ -680,7 +680,7 @@ namespace Zennetia.SyraLor
                 {
                     if (_showInformation) // Draw extra background so we can render address info.
                     {
-                        BalloonBox = new Rectangle(_balloonLeft, _balloonTop, (int) _size.Width, (int) _size.Height);
+                        BalloonBox = new System.Drawing.Rectangle(_balloonLeft, _balloonTop, (int) _size.Width, (int) _size.Height);
                         graphics.FillRectangle(infoBack, BalloonBox);
                         // The title band is exactly the measured height of the name. The product
                         // and division cancel, so for a 14 high name in a 50 high balloon the band
@@ -690,7 +690,7 @@ namespace Zennetia.SyraLor
                     }
                     else
                     {
-                        BalloonBox = new Rectangle(_balloonLeft, _balloonTop, (int) _size.Width, (int) _size.Height);
+                        BalloonBox = new System.Drawing.Rectangle(_balloonLeft, _balloonTop, (int) _size.Width, (int) _size.Height);
                         graphics.FillRectangle(titleBack, BalloonBox);
                     }
                 }
@@ -707,7 +707,7 @@ namespace Zennetia.SyraLor
                         {
                             using (StringFormat stringFormat = MakeStringFormat())
                             {
-                                var rect = new Rectangle(_balloonLeft, _balloonTop, (int) _size.Width, (int) _size.Height);
+                                var rect = new System.Drawing.Rectangle(_balloonLeft, _balloonTop, (int) _size.Width, (int) _size.Height);
                                 graphics.DrawRectangle(pen, rect);
                                 // The base of the triangle is drawn over in the information
                                 // colour. This hides that piece of the border so the pointer

@@ -304,7 +304,7 @@ namespace Zennetia.SyraLor
             // The query starts before the handle is returned, so the callback may fire before the
             // caller receives the handle.
             PoiAsyncResult poiAsyncResult = new PoiAsyncResult(resultsCallback, state);
-            poiAsyncResult.BeginQuery(bbox, type, nameSubstring);
+            poiAsyncResult.StartQuery(bbox, type, nameSubstring);
             return poiAsyncResult;
         }
 
@@ -320,7 +320,7 @@ namespace Zennetia.SyraLor
             }
             // searchComplete reports whether the query finished. A false value means the array may
             // be partial.
-            return poiAsyncResult.EndQuery(out searchComplete);
+            return poiAsyncResult.TakeResults(out searchComplete);
         }
 
         public static void AbortQueryPoi(IAsyncResult handle)
@@ -333,7 +333,7 @@ namespace Zennetia.SyraLor
             }
             // true is passed here, while AbortQueryPoiAsynchronously passes false for the same
             // abort. Which one waits for the query to stop is decided inside PoiAsyncResult.
-            poiAsyncResult.Abort(true);
+            poiAsyncResult.Stop(true);
         }
 
         public static void AbortQueryPoiAsynchronously(IAsyncResult handle)
@@ -344,7 +344,7 @@ namespace Zennetia.SyraLor
             {
                 throw new InvalidAsyncResult("IAsyncResult object not a valid Poi query");
             }
-            poiAsyncResult.Abort(false);
+            poiAsyncResult.Stop(false);
         }
 #endregion
 

@@ -205,7 +205,7 @@ namespace Zennetia.SyraLor
             if ((!string.IsNullOrEmpty(_lastQuery) || Searchable.CanSearchEmptyString)
                 && query.StartsWith(_lastQuery) && _cachedResults.Count > 0)
             {
-                result.Status = _previousSearchMayBeFiltered ? SearchResult.Found : SearchResult.Searching;
+                result.Status = _previousSearchMayBeFiltered ? SearchResult.FilteringComplete : SearchResult.Searching;
                 lock (_cachedResults)
                     result.Results = _cachedResults.FindAll(element => element.MatchesQuery(query)).ToArray();
             }
@@ -220,7 +220,7 @@ namespace Zennetia.SyraLor
             _cachedResults.Clear();
             // A Found status means the filtered cache is complete. The filtered results become the
             // new cache and no background search runs.
-            if (result.Status == SearchResult.Found)
+            if (result.Status == SearchResult.FilteringComplete)
             {
                 _lastQuery = query;
                 _cachedResults.AddRange(result.Results);

@@ -30,7 +30,7 @@ namespace Zennetia.SyraLor
     /// <summary>
     /// Describes a custom table index.
     /// </summary>
-    public class CustomIndex
+    public partial class CustomIndex
     {
         /// <summary>
         /// Name of the index.

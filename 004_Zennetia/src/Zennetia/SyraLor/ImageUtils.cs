@@ -3,6 +3,7 @@ using System.Drawing;
 
 namespace Zennetia.SyraLor
 {
+    using Rectangle = System.Drawing.Rectangle;
     [Serializable]
     public class PushPin : IMapRenderer
     {

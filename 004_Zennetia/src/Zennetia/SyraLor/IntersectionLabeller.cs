@@ -279,7 +279,7 @@ namespace Zennetia.SyraLor
 				extendy = (int)(y2 * mult);
 			}
 
-			Rectangle labelpos = new Rectangle(x + extendx, y + extendy, (int)textsize.Width, (int)textsize.Height);
+			System.Drawing.Rectangle labelpos = new System.Drawing.Rectangle(x + extendx, y + extendy, (int)textsize.Width, (int)textsize.Height);
 
 			// Mostly horizontal leaders centre the label vertically and put it left or right;
 			// otherwise it is centred horizontally above or below.

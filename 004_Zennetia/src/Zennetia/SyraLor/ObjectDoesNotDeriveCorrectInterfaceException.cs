@@ -7,6 +7,8 @@ namespace Zennetia.SyraLor
     [Serializable]
     public class ObjectDoesNotDeriveCorrectInterfaceException : Exception
     {
+        internal ObjectDoesNotDeriveCorrectInterfaceException(string message) : base(message) { }
+
         protected ObjectDoesNotDeriveCorrectInterfaceException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }

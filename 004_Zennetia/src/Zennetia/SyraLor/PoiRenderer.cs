@@ -330,7 +330,7 @@ namespace Zennetia.SyraLor
 
                 aMap.LatLontoXY(out X, out Y, points[i].Location);
 
-                Rectangle r = IconCache.Rectangle(iconid, X, Y);
+                System.Drawing.Rectangle r = IconCache.Rectangle(iconid, X, Y);
                 // The icon's screen rectangle is registered with the render context before the
                 // icon is drawn.
                 rc.Place(r.X, r.Y, r.Width, r.Height, 0, 0.0);
@@ -406,7 +406,7 @@ namespace Zennetia.SyraLor
                         // Maps that are not MapCtrl are queried synchronously on the calling
                         // thread. The points are therefore replaced before RenderPoi reads them,
                         // and that same pass draws the fresh result.
-                        parent.points = DataQuery.QueryPoi(aBB, t);
+                        parent.points = DataQuery.QueryPoi(aBB, t, null);
                         m_resultBB = aBB;
                         m_resultT = t;
                     }
@@ -453,7 +453,7 @@ namespace Zennetia.SyraLor
 
                     // The query runs outside both locks, so rendering and new requests are never
                     // blocked by a slow lookup.
-                    Poi[] result = DataQuery.QueryPoi(queryBB, queryT);
+                    Poi[] result = DataQuery.QueryPoi(queryBB, queryT, null);
                     // Stop may have been called during the query. Returning here keeps a stopping
                     // worker from publishing results or touching the control.
                     if (m_exiting)

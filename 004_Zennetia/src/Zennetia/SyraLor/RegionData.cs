@@ -225,7 +225,7 @@ namespace Zennetia.SyraLor
 						// An empty search string switches to autocomplete; the maximum count is
 						// effectively unlimited. Only the status of the last call survives into
 						// the result.
-						var results = pair.Key.SearchRegions(maxLevel, region, searchString, string.IsNullOrEmpty(searchString) ? Step.AutocompleteRegion : Step.SearchRegion, 2147483647u, out status);
+						var results = pair.Key.SearchRegions(maxLevel, region, searchString, string.IsNullOrEmpty(searchString) ? Step.Third : Step.First, 2147483647u, out status);
 						allRegionInformation.AddRange (results);
                     }
                 }

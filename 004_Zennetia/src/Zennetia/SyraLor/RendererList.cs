@@ -56,7 +56,7 @@ namespace Zennetia.SyraLor
         {
             // A null entry also fails this check and throws.
             if (!(value is IMapRenderer))
-                throw new Exceptions.ObjectDoesNotDeriveCorrectInterfaceException("Object must support IMapRenderer");
+                throw new ObjectDoesNotDeriveCorrectInterfaceException("Object must support IMapRenderer");
             lock (this)
                 return base.Add(value);
         }

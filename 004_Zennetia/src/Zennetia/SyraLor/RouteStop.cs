@@ -112,7 +112,7 @@ namespace Zennetia.SyraLor
 
         }
 
-        internal RouteStop(XmlNode node) : this(new LatLon(node))
+        internal RouteStop(XmlNode node) : this(new LatLon(node.Attributes["Location"].Value))
         {
             if (node.Attributes["Heading"] != null)
             {
@@ -726,7 +726,7 @@ namespace Zennetia.SyraLor
             {
                 int x, y;
                 aMap.LatLontoXY(out x, out y, Location);
-                Rectangle rect = BuildRectangle(x, y);
+                System.Drawing.Rectangle rect = BuildRectangle(x, y);
                 if (rect.Contains(p.X, p.Y))
                 {
                     return HitTestResult.Icon;
@@ -741,7 +741,7 @@ namespace Zennetia.SyraLor
                 double offsetAngle = (Heading + 270) * (Math.PI / 180);
                 double xOffset = m_handleRadius * Math.Cos(offsetAngle);
                 double yOffset = m_handleRadius * Math.Sin(offsetAngle);
-                var rect = new Rectangle(x + (int)xOffset - m_handleWidth / 2, y + (int)yOffset - m_handleWidth / 2,
+                var rect = new System.Drawing.Rectangle(x + (int)xOffset - m_handleWidth / 2, y + (int)yOffset - m_handleWidth / 2,
                                          m_handleWidth, m_handleWidth);
                 if (rect.Contains(p.X, p.Y))
                 {
@@ -752,9 +752,9 @@ namespace Zennetia.SyraLor
             return HitTestResult.Nothing;
         }
 
-        private Rectangle BuildRectangle(int x1, int y1)
+        private System.Drawing.Rectangle BuildRectangle(int x1, int y1)
         {
-            return !float.IsNaN(Heading) ? IconCache.Rectangle(IconNumber, x1, y1) : new Rectangle
+            return !float.IsNaN(Heading) ? IconCache.Rectangle(IconNumber, x1, y1) : new System.Drawing.Rectangle
                                                                                       {
                                                                                               X =
                                                                                                       x1 -
@@ -780,7 +780,7 @@ namespace Zennetia.SyraLor
             }
             int x1, y1;
             aMap.LatLontoXY(out x1, out y1, Location);
-            Rectangle rect = BuildRectangle(x1, y1);
+            System.Drawing.Rectangle rect = BuildRectangle(x1, y1);
             if (!m_drawHandle)
             {
                 if (rect.Contains(x, y))
@@ -793,7 +793,7 @@ namespace Zennetia.SyraLor
                 // The icon box is grown so that it reaches the handle circle on every side. With a
                 // 20 px-high rect, the offset is 10/2 + 24 − 10 = 19.
                 int offset = (m_handleWidth / 2 + m_handleRadius) - rect.Height / 2;
-                var biggerRect = new Rectangle(rect.X - offset, rect.Y - offset, rect.Width + 2 * offset, rect.Height + 2 * offset);
+                var biggerRect = new System.Drawing.Rectangle(rect.X - offset, rect.Y - offset, rect.Width + 2 * offset, rect.Height + 2 * offset);
                 if (biggerRect.Contains(x, y))
                 {
                     return this;

@@ -19,7 +19,7 @@ namespace Zennetia.SyraLor
     /// its type bits. Segments and point addresses are loaded lazily on first use.
     /// </summary>
     [JSONSerializable]
-    public class Street : IMapFeature
+    public partial class Street : IMapFeature
     {
         NameInformation[] _nameInfoArray;
 

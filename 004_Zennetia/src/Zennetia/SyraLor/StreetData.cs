@@ -86,7 +86,8 @@ namespace Zennetia.SyraLor
 		{
 			None = 0x0,
 			Exact = 0x1,
-			Partial = 0x2
+			Partial = 0x2,
+			InRegion = 0x4
 		}
 		internal NameMatchFlags NameKinds;
 		private string[] searchedNames;

@@ -69,6 +69,10 @@ namespace Zennetia.SyraLor {
 		ContinuesOnCompassNameChange = 4,
 		ContinuesOnNameChange = 8,
 		ContinuesWhenHittingLinkCap = 16,
+		ExpandForward = 32,
+		IgnoreNamesWhenExpanding = 64,
+		IgnoreDirectionPrefixInNames = 128,
+		IgnoreOverSpeed = 256,
     }
 
     public delegate System.DateTime GetTimeDelegate();

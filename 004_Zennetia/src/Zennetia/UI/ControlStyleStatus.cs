@@ -13,6 +13,7 @@ namespace Zennetia.UI
     /// <summary>
     /// The control is currently pressed
     /// </summary>
-    Pressed
+    Pressed,
+    None = Normal, Enabled = Normal, Down = Pressed, Highlight = Pressed // names the controls use
   }
 }

@@ -9,6 +9,7 @@ using Zennetia.SyraLor;
 
 namespace Zennetia.UI
 {
+    using Rectangle = System.Drawing.Rectangle;
     public class SmartListBox : ControlBase
     {
         //* Variable  Declaration

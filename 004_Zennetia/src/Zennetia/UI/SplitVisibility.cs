@@ -35,6 +35,7 @@ namespace Zennetia.UI
     /// The split pane will be visible when the layout
     /// is high or square (orientation = vertical)
     /// </summary>
-    HighOrSquare
+    HighOrSquare,
+    Ignore = Always // the split's own Visible is left as set
   }
 }

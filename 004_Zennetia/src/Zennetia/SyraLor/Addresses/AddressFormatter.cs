@@ -224,7 +224,7 @@ namespace Zennetia.SyraLor.Addresses
         {
             // Falls back to the plain country name when there is no label for the country or no
             // entry for the culture.
-            if(countryLocalization.ContainsLabel(country))
+            if(countryLocalization.ContainsCountry(country))
             {
                 LocalizedNames names = countryLocalization[country];
                 if (names.ContainsCulture(cultureName))

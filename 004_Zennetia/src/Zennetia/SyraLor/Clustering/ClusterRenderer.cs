@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 namespace Zennetia.SyraLor.Clustering
 {
+    using Rectangle = System.Drawing.Rectangle;
     /// <summary>
     /// Draws each cluster of the layer as an image and redraws the last rendered map whenever the
     /// layer reports changed clusters.

@@ -9,6 +9,7 @@ using System.Drawing.Text;
 
 namespace Zennetia.SyraLor.Clustering
 {
+    using Rectangle = System.Drawing.Rectangle;
     /// <summary>
     /// Represents a non-transparent 70x70 square which contains a large colored dot to
     /// represent a cluster.

@@ -8,7 +8,7 @@ namespace Zennetia.SyraLor
     /// Array and sequence helpers used across the library (the code targets frameworks without
     /// LINQ, so these stand in for it). Every helper that returns a collection returns a new array.
     /// </summary>
-    internal static class ArrayUtils
+    internal static partial class ArrayUtils
     {
         public static TOut[] ConvertAll<TIn, TOut>(IEnumerable<TIn> source, Converter<TIn, TOut> converter)
         {
@@ -237,9 +237,11 @@ namespace Zennetia.SyraLor
             return result;
         }
 
-        public static void Reverse<T>(T[] array)
+        public static IList<T> Reverse<T>(IList<T> list)
         {
-            Array.Reverse(array);
+            var result = new List<T>(list);
+            result.Reverse();
+            return result;
         }
 
         public static T FirstOrNull<T>(IEnumerable<T> source) where T : class

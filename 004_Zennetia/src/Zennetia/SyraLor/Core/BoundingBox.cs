@@ -12,7 +12,7 @@ namespace Zennetia.SyraLor
     /// greater than RightLongitude.
     /// </summary>
     [Serializable]
-    public class BoundingBox
+    public partial class BoundingBox
     {
         private LatLon _p1;
         private LatLon _p2;
@@ -107,6 +107,24 @@ namespace Zennetia.SyraLor
         public LatLon TopLeft { get { return LatLon.FromXY(_p1._x, _p2._y); } }
         public LatLon TopRight { get { return _p2; } }
         public LatLon BottomLeft { get { return _p1; } }
+
+        /// <summary>The point of the box nearest to location (location itself when inside).</summary>
+        public LatLon ClosestPoint(LatLon location)
+        {
+            return LatLon.FromXY(Math.Min(Math.Max(location._x, _p1._x), _p2._x), Math.Min(Math.Max(location._y, _p1._y), _p2._y));
+        }
+
+        /// <summary>Of the south-west and north-east corners, the one nearer to location.</summary>
+        public LatLon GetBottomLeftOrTopRightClosestPoint(LatLon location)
+        {
+            return SquaredUnits(location, _p1) <= SquaredUnits(location, _p2) ? _p1 : _p2;
+        }
+
+        private static double SquaredUnits(LatLon a, LatLon b)
+        {
+            double dx = (double)a._x - b._x, dy = (double)a._y - b._y;
+            return dx * dx + dy * dy;
+        }
         public LatLon BottomRight { get { return LatLon.FromXY(_p2._x, _p1._y); } }
 
         /// <summary>Width in degrees of longitude (wrapping when the box crosses 180).</summary>

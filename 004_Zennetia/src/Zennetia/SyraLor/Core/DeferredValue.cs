@@ -22,6 +22,18 @@ namespace Zennetia.SyraLor
             _factory = factory;
         }
 
+        /// <summary>A value made by a Util.Function&lt;T&gt; (or any delegate of no arguments returning T).</summary>
+        public DeferredValue(Delegate factory)
+        {
+            _factory = () => (T)factory.DynamicInvoke();
+        }
+
+        /// <summary>The value, made on first use (the name the obfuscated callers use).</summary>
+        public T ccafadf6b2b333e9d3a076c5ef39c8a39
+        {
+            get { return Value; }
+        }
+
         public DeferredValue(T value)
         {
             _value = value;

@@ -22,7 +22,9 @@ namespace Zennetia.SyraLor
     [Serializable]
     public abstract class GISObject
     {
-        private Dictionary<string, object> _attributes;
+        /// <summary>The names of the feature's data columns; m_values holds the value of each, by index.</summary>
+        internal string[] m_columns;
+        internal object[] m_values;
 
         public abstract FeatureType FeatureType { get; }
 
@@ -30,25 +32,45 @@ namespace Zennetia.SyraLor
 
         public abstract double DistanceTo(LatLon location, DistanceUnit units);
 
+        /// <summary>
+        /// The feature as a native struct, allocated through alloc; features that have no native
+        /// form refuse.
+        /// </summary>
+        internal virtual unsafe GBMarshalHelper.NativeFeature* ToNative(IntPtr alloc)
+        {
+            throw new NotSupportedException(GetType().Name + " has no native form.");
+        }
+
         public object this[string name]
         {
             get
             {
-                object value;
-                return _attributes != null && _attributes.TryGetValue(name, out value) ? value : null;
+                int index = m_columns == null ? -1 : Array.IndexOf(m_columns, name);
+                return index >= 0 && m_values != null && index < m_values.Length ? m_values[index] : null;
             }
             set
             {
-                if (_attributes == null)
-                    _attributes = new Dictionary<string, object>();
-                _attributes[name] = value;
+                int index = m_columns == null ? -1 : Array.IndexOf(m_columns, name);
+                if (index < 0)
+                {
+                    var columns = new string[(m_columns == null ? 0 : m_columns.Length) + 1];
+                    if (m_columns != null)
+                        Array.Copy(m_columns, columns, m_columns.Length);
+                    columns[columns.Length - 1] = name;
+                    m_columns = columns;
+                    var values = new object[m_columns.Length];
+                    if (m_values != null)
+                        Array.Copy(m_values, values, Math.Min(m_values.Length, values.Length));
+                    m_values = values;
+                    index = m_columns.Length - 1;
+                }
+                m_values[index] = value;
             }
         }
 
-        /// <summary>The names of the attributes set on this feature.</summary>
         public ICollection<string> AttributeNames
         {
-            get { return _attributes != null ? (ICollection<string>)_attributes.Keys : new string[0]; }
+            get { return m_columns ?? new string[0]; }
         }
 
         public override string ToString()

@@ -65,6 +65,18 @@ namespace Zennetia.SyraLor
             return JSONObject.ConvertValue<T>(this[key]);
         }
 
+        /// <summary>The value under key, or defaultValue when there is none.</summary>
+        public T GetOrDefault<T>(string key, T defaultValue)
+        {
+            object value = Contains(key) ? this[key] : null;
+            return value == null ? defaultValue : JSONObject.ConvertValue<T>(value);
+        }
+
+        public ICollection<string> Keys
+        {
+            get { return new List<string>(this); }
+        }
+
         public IEnumerator<string> GetEnumerator()
         {
             return _keys.GetEnumerator();
@@ -130,7 +142,7 @@ namespace Zennetia.SyraLor
     /// null; Get returns the given default instead. ToString writes the JSON text; values that
     /// are JsonDocuments or ArrayNodes are written as the JSON they hold.
     /// </summary>
-    public class JSONObject
+    public partial class JSONObject
     {
         private readonly List<string> _keys = new List<string>();
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();

@@ -17,6 +17,8 @@ namespace Zennetia.SyraLor
 
         internal uint _x;
         internal uint _y;
+        /// <summary>The vertical level of the point (low 16 bits) and its overlay level (high 16 bits).</summary>
+        internal uint _z;
 
         /// <summary>The empty position: both axes zero (-180, -180), never a real place.</summary>
         public static readonly LatLon Empty = new LatLon();
@@ -34,6 +36,7 @@ namespace Zennetia.SyraLor
         {
             _x = other._x;
             _y = other._y;
+            _z = other._z;
         }
 
         /// <summary>Parses "lat,lon" (invariant culture), the form ToString writes.</summary>
@@ -51,6 +54,7 @@ namespace Zennetia.SyraLor
             LatLon result;
             result._x = x;
             result._y = y;
+            result._z = 0;
             return result;
         }
 
@@ -123,7 +127,7 @@ namespace Zennetia.SyraLor
 
         public bool Equals(LatLon other)
         {
-            return _x == other._x && _y == other._y;
+            return _x == other._x && _y == other._y && _z == other._z;
         }
 
         public override bool Equals(object obj)
@@ -138,7 +142,7 @@ namespace Zennetia.SyraLor
 
         public static bool operator ==(LatLon a, LatLon b)
         {
-            return a._x == b._x && a._y == b._y;
+            return a._x == b._x && a._y == b._y && a._z == b._z;
         }
 
         public static bool operator !=(LatLon a, LatLon b)

@@ -25,13 +25,15 @@ namespace Zennetia.SyraLor
             this.y2 = y2;
         }
 
-        public double lat1 { get { return LatLon.to_real(y1); } }
-        public double lon1 { get { return LatLon.to_real(x1); } }
-        public double lat2 { get { return LatLon.to_real(y2); } }
-        public double lon2 { get { return LatLon.to_real(x2); } }
+        public double lat1 { get { return LatLon.to_real(y1); } set { y1 = LatLon.from_real(value); } }
+        public double lon1 { get { return LatLon.to_real(x1); } set { x1 = LatLon.from_real(value); } }
+        public double lat2 { get { return LatLon.to_real(y2); } set { y2 = LatLon.from_real(value); } }
+        public double lon2 { get { return LatLon.to_real(x2); } set { x2 = LatLon.from_real(value); } }
 
         public LatLon P1 { get { return LatLon.FromXY(x1, y1); } }
         public LatLon P2 { get { return LatLon.FromXY(x2, y2); } }
+        public LatLon p1 { get { return P1; } }
+        public LatLon p2 { get { return P2; } }
 
         public bool Contains(LatLon p)
         {

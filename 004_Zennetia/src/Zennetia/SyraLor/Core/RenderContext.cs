@@ -30,6 +30,13 @@ namespace Zennetia.SyraLor
 
         public abstract void Place(int x, int y, int width, int height, int buffer, double angle);
 
+        // The unrotated forms the map markers call.
+        public bool Test(int x, int y, int width, int height, int buffer) { return Test(x, y, width, height, buffer, 0); }
+
+        public void Place(int x, int y, int width, int height, int buffer) { Place(x, y, width, height, buffer, 0); }
+
+        public void Place(int x, int y, int width, int height) { Place(x, y, width, height, 0, 0); }
+
         /// <summary>Takes the next map if it can be drawn with the same label space.</summary>
         internal abstract bool TryReuseMap(IMap map);
 
@@ -37,5 +44,12 @@ namespace Zennetia.SyraLor
         internal abstract void ClearLabels();
 
         public abstract void Dispose();
+
+        /// <summary>The native map being drawn, when the map is one; it draws arrows and data layers.</summary>
+        internal Support.ArrowDrawer Get3D() { return Map as Support.ArrowDrawer; }
+
+        internal Support.ArrowDrawer GetDataRetriever() { return Map as Support.ArrowDrawer; }
+
+        internal Support.ArrowDrawer GetOldVista() { return Map as Support.ArrowDrawer; }
     }
 }

@@ -67,14 +67,24 @@ namespace Zennetia.SyraLor
             _lookup.Clear();
         }
 
+        /// <summary>Whether every item of other is in this set.</summary>
+        public bool HasSubset(IEnumerable<T> other)
+        {
+            foreach (T item in other)
+                if (!Contains(item))
+                    return false;
+            return true;
+        }
+
         public bool Contains(T item)
         {
             return _lookup.Contains(item);
         }
 
-        public bool Any()
+        /// <summary>Some item of the set (the first added), or the default value when it is empty.</summary>
+        public T Any()
         {
-            return _items.Count > 0;
+            return _items.Count > 0 ? _items[0] : default(T);
         }
 
         public T[] ToArray()

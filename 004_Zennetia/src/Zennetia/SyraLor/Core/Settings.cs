@@ -15,10 +15,16 @@ namespace Zennetia.SyraLor
     /// this assembly.
     /// </summary>
     [Unobfuscated]
-    public static class Settings
+    public static partial class Settings
     {
         /// <summary>Set when the native engine failed to load or its version did not match.</summary>
         public static Exception LoadError { get; set; }
+
+        /// <summary>How many native threads wait on an engine lock right now.</summary>
+        public static int GlobalNumOfWaitingThreads
+        {
+            get { return Support.NativeBindings.GetGlobalWaitingThreads(); }
+        }
 
         /// <summary>The unit system used when a route or directions name none.</summary>
         public static UnitSystem Units { get; set; } = UnitSystem.Metric;

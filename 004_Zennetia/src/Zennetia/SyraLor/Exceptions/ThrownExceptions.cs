@@ -55,6 +55,7 @@ namespace Zennetia.SyraLor.Exceptions
     [Serializable]
     public class DatabaseException : Exception
     {
+        internal DatabaseException(string message) : base(message) { }
         protected DatabaseException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
@@ -195,6 +196,8 @@ namespace Zennetia.SyraLor.Exceptions
     {
         internal LinkEditException(string message) : base(message) { }
 
+        internal LinkEditException(string message, Exception inner) : base(message, inner) { }
+
         protected LinkEditException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
@@ -329,6 +332,8 @@ namespace Zennetia.SyraLor.Exceptions
     [Serializable]
     public class RouteNotFoundException : Exception
     {
+        internal RouteNotFoundException() : base("No route was found between the stops.") { }
+
         protected RouteNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 

@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 
 namespace Zennetia.SyraLor.ImageUtils
 {
+    using Rectangle = System.Drawing.Rectangle;
 	/// <summary>
 	/// Caches the icons used for drawing on the map.
 	/// </summary>

@@ -99,6 +99,7 @@ namespace Zennetia.SyraLor.Internal
         Navigation = 1,
         Version_3_5 = 2,
         Version_3_5_1_3 = 4,
+        Async = 8, // JSON-RPC methods that run on the worker pool keep the formatter's mode
     }
 }
 

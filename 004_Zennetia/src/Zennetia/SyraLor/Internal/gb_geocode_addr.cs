@@ -59,7 +59,7 @@ namespace Zennetia.SyraLor.Internal
 		public int country;
 		public int isShortState;
 		[CustomNativeType("int")]
-		internal SyraLor.CountryFileStructure file_type;
+		internal CountryFileStructure file_type;
 		internal int hasBounds;
 		internal uint boundsBottom;
 		internal uint boundsLeft;

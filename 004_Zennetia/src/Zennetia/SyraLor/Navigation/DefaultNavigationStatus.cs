@@ -427,7 +427,7 @@ public class RemoteAddressFormatter {
     System.Collections.Generic.IEnumerable<object> source = (System.Collections.Generic.IEnumerable<object>)target;
     return ArrayUtils.ConvertAll(source, (f => f.ToString()));
   }
-  public string GetCountryString(Zennetia.SyraLor.Addresses.Country country, string cultureName) => _repository.Invoke("Address.ashx", "GetCountryString", new object[] {(object)country, (object)cultureName}).ToString();
+  public string GetCountryString(Zennetia.SyraLor.Country country, string cultureName) => _repository.Invoke("Address.ashx", "GetCountryString", new object[] {(object)country, (object)cultureName}).ToString();
   public System.Collections.Generic.IDictionary<string, string> GetLabelNames(string cultureName) {
     System.Collections.Generic.IDictionary<string, string> ret = new System.Collections.Generic.Dictionary<string, string>();
     // The "en-US" call supplies the dictionary keys and is fixed regardless of cultureName, so the

@@ -165,6 +165,7 @@ namespace Zennetia.SyraLor.Navigation
             /// <returns>The state of the key.</returns>
             public static KeyState ReadKeyState(Keys key)
             {
+                if (PlatformFlags.IsUnix) return new KeyState(key, false, false);
                 var val = GetKeyState((int)key);
 
                 var keyToggle = getKeyToggle(val);

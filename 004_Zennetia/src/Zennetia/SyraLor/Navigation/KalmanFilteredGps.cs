@@ -23,7 +23,7 @@ namespace Zennetia.SyraLor.Navigation
 		private readonly AdaptiveTracker kalmanLat;
 		private readonly AdaptiveTracker kalmanLon;
 		private readonly AdaptiveTracker kalmanSpeed;
-		private Position kalmanPosition;
+		private Position kalmanPosition = new Position();
 		private DateTime kalmanPositionCorrectionTime;
 		private bool firstRecNew;
 		private LatLon kl_position = LatLon.Empty;

@@ -231,8 +231,8 @@ namespace Zennetia.SyraLor.Navigation
 			RectangleF MajorTextLayout = new RectangleF(offx + Buffer, offy + Buffer + (height - textHeight) / 2, Width - (Buffer * 2), cachedMajorSize.Height);
 			RectangleF MinorTextLayout = new RectangleF(offx + Buffer, offy + Buffer + ((height - textHeight) / 2) +   cachedMajorSize.Height, Width - (Buffer * 2), cachedMinorSize.Height);
 
-			Rectangle RectMajor = new Rectangle( (int)MajorTextLayout.X , (int)MajorTextLayout.Y, (int)MajorTextLayout.Width, (int) MajorTextLayout.Height);
-			Rectangle RectMinor = new Rectangle( (int)MinorTextLayout.X , (int)MinorTextLayout.Y, (int)MinorTextLayout.Width, (int) MinorTextLayout.Height);
+			System.Drawing.Rectangle RectMajor = new System.Drawing.Rectangle( (int)MajorTextLayout.X , (int)MajorTextLayout.Y, (int)MajorTextLayout.Width, (int) MajorTextLayout.Height);
+			System.Drawing.Rectangle RectMinor = new System.Drawing.Rectangle( (int)MinorTextLayout.X , (int)MinorTextLayout.Y, (int)MinorTextLayout.Width, (int) MinorTextLayout.Height);
 
 			// With conflict testing on, both captions must fit in free label space or neither is
 			// drawn or placed; rc is only touched when testing or tracking, so screen painting may

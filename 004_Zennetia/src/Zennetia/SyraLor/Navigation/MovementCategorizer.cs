@@ -155,7 +155,7 @@ namespace Zennetia.SyraLor.Navigation
 				// Ferry events have no icon of their own and end up with the "container" image.
 				case DirectionType.TakeFerry:
 				case DirectionType.DisembarkFerry:
-				case DirectionType.Default:
+				case DirectionType.None:
 					return MovementDescription.Unknown;
 			}
 

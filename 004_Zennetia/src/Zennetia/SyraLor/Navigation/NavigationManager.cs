@@ -137,10 +137,10 @@ namespace Zennetia.SyraLor.Navigation
 
             // The speed zoomer arguments read as percentage, speed in km/h and transition time,
             // matching SetZoomAtSpeed, which converts its speed to km/h before passing it on.
-            m_speedZoomer.SetZoomValue(120, 45, TimeSpan.FromSeconds(3));
-            m_speedZoomer.SetZoomValue(140, 65, TimeSpan.FromSeconds(3));
-            m_speedZoomer.SetZoomValue(160, 85, TimeSpan.FromSeconds(3));
-            m_NextNavEventZoomer.SetZoomValue(75, 150, TimeSpan.FromSeconds(3));
+            m_speedZoomer.AddLevel(120, 45, TimeSpan.FromSeconds(3));
+            m_speedZoomer.AddLevel(140, 65, TimeSpan.FromSeconds(3));
+            m_speedZoomer.AddLevel(160, 85, TimeSpan.FromSeconds(3));
+            m_NextNavEventZoomer.AddLevel(75, 150, TimeSpan.FromSeconds(3));
 
             // The default levels are sorted by zoom: 0.2 in 2.5D heading-up, 1.5 in 2D heading-up,
             // 25 in 2D north-up.
@@ -570,15 +570,15 @@ namespace Zennetia.SyraLor.Navigation
         {
             Position pos = m_navigation.Gps.Position;
 
-            if (pos.quality.Mode == GpsMode.NoGpsMode)
+            if (pos.quality.Mode == GpsFixType.FixNone)
             {
                 // The dashes on each side cycle from one to three as PositionNumber advances,
                 // which shows that updates keep arriving while no fix is found.
-                return string.Format("{0} {1} {0}", "-".PadLeft(pos.PositionNumber % 3 + 1, '-'), m_messages.GetString("Strings", "gb_searching_for_gps"));
+                return string.Format("{0} {1} {0}", "-".PadLeft(pos.PositionNumber % 3 + 1, '-'), m_messages.GetString("Strings", "gb_searching_for_gps", null));
             }
             else if (m_navigation.Destination != null && m_navigation.Directions == null)
             {
-                return m_messages.GetString("Strings", "gb_drive_to_street");
+                return m_messages.GetString("Strings", "gb_drive_to_street", null);
             }
             else
             {
@@ -780,7 +780,7 @@ namespace Zennetia.SyraLor.Navigation
                 {
                     // Below 5 km/h, or without a valid fix, speed is treated as noise and the slow
                     // zoom is used.
-                    if (position.quality.Mode == GpsMode.NoGpsMode || !position.location.IsValid || kphSpeed < 5)
+                    if (position.quality.Mode == GpsFixType.FixNone || !position.location.IsValid || kphSpeed < 5)
                     {
                         newZoom = m_slowzoom;
                     }
@@ -809,8 +809,8 @@ namespace Zennetia.SyraLor.Navigation
                     {
                         // Both zoomers are fed under the zoomLevels lock because DynamicZoomer
                         // changes their settings under the same lock.
-                        m_speedZoomer.SetEventValue(kphSpeed);
-                        m_NextNavEventZoomer.SetEventValue(distanceToNextRenderableEvent);
+                        m_speedZoomer.SelectLevel(kphSpeed);
+                        m_NextNavEventZoomer.SelectLevel(distanceToNextRenderableEvent);
                     }
 
                     //zoom
@@ -852,7 +852,7 @@ namespace Zennetia.SyraLor.Navigation
                 if (newZoom != map.Zoom && !m_freeLook && MapControlMode != MapMode.ManualZoom)
                     map.Zoom = newZoom;
 
-                if (position.quality.Mode != GpsMode.NoGpsMode && position.location.IsValid)
+                if (position.quality.Mode != GpsFixType.FixNone && position.location.IsValid)
                 {
                     if (m_navigation.Location.IsValid)
                     {
@@ -925,7 +925,7 @@ namespace Zennetia.SyraLor.Navigation
                         // UISetText stays true from SetStatus or SetStatusPhrase until
                         // ClearStatus, so text set by the application is not overwritten here.
                         if (!UISetText)
-                            m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_ready"), "");
+                            m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_ready", null), "");
 
                         m_statusInfo.SetInstruction(
                             m_messages.GetString(
@@ -949,7 +949,7 @@ namespace Zennetia.SyraLor.Navigation
                         if (m_navigation.Destination != null)
                         {
                             if (!UISetText)
-                                m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_calculating_route"), "");
+                                m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_calculating_route", null), "");
                         }
                         else if (m_navigation.Gps.Position.time - m_lastStatusMessageSetTime < TimeSpan.FromSeconds(15))
                         {
@@ -959,7 +959,7 @@ namespace Zennetia.SyraLor.Navigation
                         else
                         {
                             if (!UISetText)
-                                m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_ready"), "");
+                                m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_ready", null), "");
                             m_statusInfo.SetNavigationOff();
                         }
                     }
@@ -1162,7 +1162,7 @@ namespace Zennetia.SyraLor.Navigation
         {
             if (m_statusInfo != null)
             {
-                m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", phrase), "");
+                m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", phrase, null), "");
                 UISetText = true;
             }
 
@@ -1360,7 +1360,7 @@ namespace Zennetia.SyraLor.Navigation
                     {
                         // The hysteresis is stored in km/h, the unit the speed zoomer is fed in
                         // Invalidate_INTERNAL.
-                        m_parent.m_speedZoomer.HysteresisKPH = MathUtil.ConvertUnits(m_hysteresisLimit.Value, m_hysteresisLimit.Units,
+                        m_parent.m_speedZoomer.HysteresisLimit = MathUtil.ConvertUnits(m_hysteresisLimit.Value, m_hysteresisLimit.Units,
                             SpeedUnit.KilometersPerHour);
                     }
                 }
@@ -1370,7 +1370,7 @@ namespace Zennetia.SyraLor.Navigation
             {
                 lock (m_parent.zoomLevels)
                 {
-                    m_parent.m_speedZoomer.SetZoomValue(percentageZoom, MathUtil.ConvertUnits(zoomOutSpeed.Value, zoomOutSpeed.Units,
+                    m_parent.m_speedZoomer.AddLevel(percentageZoom, MathUtil.ConvertUnits(zoomOutSpeed.Value, zoomOutSpeed.Units,
                         SpeedUnit.KilometersPerHour), transitionTime);
                 }
             }
@@ -1379,7 +1379,7 @@ namespace Zennetia.SyraLor.Navigation
             {
                 lock (m_parent.zoomLevels)
                 {
-                    m_parent.m_NextNavEventZoomer.SetZoomValue(percentageZoom, MathUtil.ConvertUnits(fromEventValue, fromEventUnits,
+                    m_parent.m_NextNavEventZoomer.AddLevel(percentageZoom, MathUtil.ConvertUnits(fromEventValue, fromEventUnits,
                         DistanceUnit.METERS), transitionTime);
                 }
             }
@@ -1387,8 +1387,8 @@ namespace Zennetia.SyraLor.Navigation
             public void Clear()
             {
                 // Unlike the other members this runs without the zoomLevels lock.
-                m_parent.m_speedZoomer.Clear();
-                m_parent.m_NextNavEventZoomer.Clear();
+                m_parent.m_speedZoomer.ClearLevels();
+                m_parent.m_NextNavEventZoomer.ClearLevels();
             }
         }
         public DynamicZoomer DynamicZoomSettings
@@ -1546,10 +1546,10 @@ namespace Zennetia.SyraLor.Navigation
                     if (m_navigation.Gps != null)
                     {
                         text = m_navigation.Gps.GetType().Name;
-                        if (m_navigation.Gps is FilteredGps)
+                        if (m_navigation.Gps is IGpsWrapper)
                         {
-                            if (((FilteredGps)m_navigation.Gps).InnerGps != null)
-                                text += string.Format(" ({0})", ((FilteredGps)m_navigation.Gps).InnerGps.GetType().Name);
+                            if (((IGpsWrapper)m_navigation.Gps).InnerGps != null)
+                                text += string.Format(" ({0})", ((IGpsWrapper)m_navigation.Gps).InnerGps.GetType().Name);
                             else
                                 text += " (null)";
                         }

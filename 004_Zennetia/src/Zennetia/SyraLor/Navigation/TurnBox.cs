@@ -236,7 +236,7 @@ namespace Zennetia.SyraLor.Navigation
 
 			// The driving side is set here as a side effect and stays on the field for later
 			// draws. It decides which way the ring is traversed.
-			DrivingSide = Repositories.SimpleRepository.GetRepositoryForFile(((StreetLink)e.FirstLink.Street).file).GetDrivingSide(country);
+			DrivingSide = Repositories.SimpleRepository.GetRepositoryForFile(e.FirstLink.Street.file).GetDrivingSide(country);
 
 			double ang = e.LastLink.Next.StartHeading - e.FirstLink.StartHeading;
 			if (ang < -180) ang += 360;

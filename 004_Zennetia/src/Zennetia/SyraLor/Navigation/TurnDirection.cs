@@ -1,3 +1,5 @@
+using Zennetia.SyraLor.Internal;
+
 namespace Zennetia.SyraLor.Navigation
 {
     /// <summary>

@@ -202,7 +202,7 @@ namespace Zennetia.SyraLor.Navigation
 
 			// With no location fix the grey icon is drawn at the raw point, whatever the route
 			// state.
-			if (position.quality.Mode == LocationMode.None)
+			if (position.quality.Mode == GpsFixType.FixNone)
 			{
 				DrawIcon(x, y, position.heading, m_size, CircleMode.On, m_greyBrush, graphics, rc);
 			}

@@ -20,7 +20,7 @@ namespace Zennetia.SyraLor.RegisterGb
 		{
 			// This is the default endpoint. Callers set Url before invoking to reach a real
 			// server.
-			this.Url = "http://localhost/Register/Register.asmx";
+			this.Url = System.Configuration.ConfigurationManager.AppSettings["RegisterGb.SyraLorLicenseServer"] ?? "http://localhost/Register/Register.asmx";
 		}
         
 		/// <summary>

@@ -398,6 +398,12 @@ namespace Zennetia.SyraLor.Repositories
             }
         }
 
+        /// <summary>The connection to the repository's servers, which calls are sent through.</summary>
+        internal IWebDownloader Servers
+        {
+            get { return this.connection; }
+        }
+
         public string[] ServerURLs
         {
             get { return this.connection.ServerUrls; }

@@ -11,7 +11,7 @@ namespace Zennetia.SyraLor.Repositories
     /// <summary>
     /// A repository backed by a native repository handle.
     /// </summary>
-    public abstract class LocalRepository : Repository
+    public abstract partial class LocalRepository : Repository
     {
         /// <summary>
         /// A <see cref="MultiRepository"/> increments this when it puts a hold on

@@ -11,7 +11,7 @@ namespace Zennetia.SyraLor.Repositories
     /// A Repository is the source of geographic data. It is typically built
     /// from a map CD.
     /// </summary>
-    public abstract class Repository : IDisposable
+    public abstract partial class Repository : IDisposable
     {
         // To the outside world, there is only one repository.
         //

@@ -50,7 +50,7 @@ namespace Zennetia.SyraLor.Routing {
 		#endregion
 
 		internal override MovementType GetMovementType() {
-			return MovementType.Departure | (inter.TurnLeft ? MovementType.Left : MovementType.Right);
+			return MovementType.Depart | (inter.TurnLeft ? MovementType.Left : MovementType.Right);
 		}
 
 		public override Movement CreateMovement() {

@@ -1145,7 +1145,7 @@ namespace Zennetia.SyraLor.Routing
         }
 
         IEnumerator<Direction> IEnumerable<Direction>.GetEnumerator() {
-            return ArrayUtils.Cast<Direction>((IList)directs).GetEnumerator();
+            return ((IEnumerable<Direction>)ArrayUtils.Cast<Direction>((IList)directs)).GetEnumerator();
         }
 
         public bool IsSynchronized {
@@ -1392,7 +1392,7 @@ namespace Zennetia.SyraLor.Routing
                         // This path draws the full, unsimplified and unclipped pointsArray through
                         // the native arrow builder.
                         float renderPenWidth = this.RenderPenSmall.Width;
-                        if (rc.Map.Perspective == MapPerspective.Overview) {
+                        if (rc.Map.Perspective == MapPerspective.TwoD) {
                             renderPenWidth = this.RenderPen.Width;
                         }
                         System.IntPtr renderMask = Support.NativeBindings.BuildArrowPath(

@@ -712,7 +712,7 @@ namespace Zennetia.SyraLor.Routing
                 }
             }
 
-            IntersectionDescription nodetocalc = lastMove.FirstNode.InterDesc;
+            IntersectionDescription nodetocalc = lastMove.FirstNode.Description;
             DirectionLink itemItertor = nodetocalc.outbound;
 
             DistanceMeter meter = new DistanceMeter();
@@ -859,7 +859,7 @@ namespace Zennetia.SyraLor.Routing
                 DrivingNoteEvent drivingNoteEvent = null;
                 switch (m_CurNoteType)
                 {
-                    case NoteType.StateChanges:
+                    case NoteType.StateChange:
                         drivingNoteEvent = new StateChangesNoteEvent(
                                 m_CurIntersectDesc.loc, m_CurMoveInfo.Region, m_CurIntersectDesc, m_CurMoveInfo.Country, m_Directions);
                         break;

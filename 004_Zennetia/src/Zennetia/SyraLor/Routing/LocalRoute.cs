@@ -22,7 +22,7 @@ namespace Zennetia.SyraLor.Routing
     /// Undocumented and liable to change
     /// </summary>
     [JSONSerializable]
-    internal class LocalRoute : RouteBase
+    internal partial class LocalRoute : RouteBase
     {
         internal readonly IRouteCalculator2 routing = new TimeConverter();
 

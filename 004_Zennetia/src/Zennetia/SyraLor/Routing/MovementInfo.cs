@@ -38,7 +38,7 @@ namespace Zennetia.SyraLor.Routing {
             }
             // The limit is stored before the unit is checked, so a call with SpeedUnit.None still
             // replaces the value while keeping the old unit.
-            if(unit != SpeedUnit.None) {
+            if(unit != SpeedUnit.Unknown) {
                 SpeedLimitUnit = unit;
             } else {
                 throw new ArgumentOutOfRangeException("Speed unit must be set to a sensible unit");

@@ -22,6 +22,7 @@ namespace Zennetia.SyraLor.Routing
     Right = 0x00000040,
     Merge = 0x00000080,
     DrivingSide = 0x00000100,
+    TurnOntoStreet = 0x00000200,
     Turn = 0x00000800,
     UTurn = 0x00001000,
     Roundabout = 0x00002000,

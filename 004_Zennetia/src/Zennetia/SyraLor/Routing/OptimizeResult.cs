@@ -132,7 +132,7 @@ namespace Zennetia.SyraLor.Routing
             List<OptimizedStop> violated = new List<OptimizedStop>();
             foreach (OptimizedStop stop in this.m_stops)
             {
-                if (stop.Violation != RouteStopWindowViolation.Valid)
+                if (stop.Violation != RouteStopWindowViolation.None)
                     violated.Add(stop);
             }
             return violated.ToArray();

@@ -130,7 +130,7 @@ namespace Zennetia.SyraLor.Routing {
         internal override MovementType GetMovementType() {
             // A left exit reports only ChangeFreeway. Any other exit also adds TurnOntoStreet and
             // the side worked out by TurnDirection.
-            MovementType rep = MovementType.ChangeFreeway
+            MovementType rep = MovementType.ChangeFreeways
                             | (this.LeftExit ? MovementType.None : (MovementType.TurnOntoStreet | this.TurnDirection));
             return rep;
         }

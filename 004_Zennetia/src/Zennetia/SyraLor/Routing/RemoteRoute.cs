@@ -255,7 +255,7 @@ namespace Zennetia.SyraLor.Routing
 			{
 				base.OptimizeStops(startTime, options, 1);
 
-				if (options == OptimizeStopOptions.NoCheck)
+				if (options == OptimizeStopOptions.None)
 				{
 					OptimizeStopsOld();
 				}

@@ -96,7 +96,7 @@ namespace Zennetia.SyraLor.Routing
             // A null key array is treated as empty, so the result is then an empty array.
             customRoutingAccessKeys = customRoutingAccessKeys ?? new string[0];
 
-            return ArrayUtils.ConvertAll<string, uint>(customRoutingAccessKeys, new Function<uint, string>(key =>
+            return ArrayUtils.ConvertAll<string, uint>(customRoutingAccessKeys, new Converter<string, uint>(key =>
             {
                 int value;
                 // A numeric key is cast straight to uint, so a negative number wraps, for example
@@ -122,7 +122,7 @@ namespace Zennetia.SyraLor.Routing
 
         internal static string[] ConvertCustomRoutingAccessKeysToStrings(uint[] customRoutingAccessKeys)
         {
-            return ArrayUtils.ConvertAll<uint, string>(customRoutingAccessKeys, new Function<string, uint>(key =>
+            return ArrayUtils.ConvertAll<uint, string>(customRoutingAccessKeys, new Converter<uint, string>(key =>
             {
                 return key.ToString();
             }));
@@ -543,8 +543,8 @@ namespace Zennetia.SyraLor.Routing
         {
             if(InternalRoute is LocalRoute)
             {
-                local.routing.rs = Strategy;
-                local.routing.vspec = VehicleSpec;
+                local.routing.Strategy = Strategy;
+                local.routing.Vehicle = VehicleSpec;
                 return ((LocalRoute)InternalRoute).WriteNetworkToFile(filename);
             }
             return 0;

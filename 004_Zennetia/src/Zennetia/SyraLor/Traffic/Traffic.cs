@@ -223,7 +223,7 @@ namespace Zennetia.SyraLor.Traffic
             // pointer arithmetic relies on tmcId1 and the following TMC fields being laid out
             // contiguously in LinkInfo.
             for (int i = 0; i < tmc.Length && i < MAX_TMCS_PER_LINK; i++)
-                *((&info.tmcs.tmcId1) + i) = LinkIdToTMC.PackTMC(tmc[i]);
+                *(info.tmcs + i) = LinkIdToTMC.PackTMC(tmc[i]);
 			info.time = (UInt64)TimeConverter.ToNativeTime(date);
 
 			if (timeZone.HasValue)

@@ -23,5 +23,10 @@ namespace Zennetia.SyraLor.Transactional
 		{
 			return true;
 		}	
+
+		/// <summary>Binds the values the clause refers to as parameters; most filters have none.</summary>
+		internal virtual void BindValues(Database.PreparedStatement statement)
+		{
+		}
 	}
 }

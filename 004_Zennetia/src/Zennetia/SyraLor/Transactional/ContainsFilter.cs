@@ -4,6 +4,7 @@ using Zennetia.SyraLor.Geometry;
 
 namespace Zennetia.SyraLor.Transactional
 {
+    using Polygon = Zennetia.SyraLor.Geometry.Polygon;
     /// <summary>
     /// Holds either a substring or a point, depending on the constructor used; the other field
     /// keeps its default value.

@@ -5,6 +5,7 @@ using Zennetia.SyraLor.Geometry;
 
 namespace Zennetia.SyraLor.Transactional
 {
+    using Polygon = Zennetia.SyraLor.Geometry.Polygon;
     public class Record
     {
         Table m_table;

@@ -11,6 +11,7 @@ using Support;
 
 namespace Zennetia.SyraLor.Transactional
 {
+    using Polygon = Zennetia.SyraLor.Geometry.Polygon;
 	/// <summary>
 	/// Equivalent to SQL Table
 	/// </summary>

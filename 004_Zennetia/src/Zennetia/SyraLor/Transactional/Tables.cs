@@ -270,7 +270,7 @@ namespace Zennetia.SyraLor.Transactional
             // add the needed columns
             foreach (var field in orderedFields)
             {
-                foreach(var note in field.InnerFields)
+                foreach(var note in field.SqlColumnNames)
                 {
                     selectQuery.AppendFormat(CultureInfo.InvariantCulture.NumberFormat, ", {0}", note);
                 }
@@ -296,6 +296,8 @@ namespace Zennetia.SyraLor.Transactional
             string query = selectQuery.ToString();
             using (var preparedStatement = this.repository.Connection.Prepare(query))
             {
+                foreach (var filter in columnFilter)
+                    filter.BindValues(preparedStatement);
                 while (preparedStatement.Read())
                 {
                     var record = this.table.MapRecord(preparedStatement, orderedFields);

@@ -383,17 +383,17 @@ namespace Zennetia.SyraLor.Transactional
             return new List<SimpleRepository>();
         }
 
-        internal override TransactionalRepository[] FindSubRepositories(string filePath, bool skipLicense, Country[] oldCountryArray, BoundingBox oldCountryBoundingBox)
+        internal override TransactionalRepository[] OpenTransactionalRepositories(string filePath, bool skipLicense, Country[] oldCountryArray, BoundingBox oldCountryBoundingBox)
         {
             return new TransactionalRepository[0];
         }
 
-        internal override bool HasCountryLocations(Country country)
+        internal override bool IsCountryAvailable(Country country)
         {
             return false;
         }
 
-        internal override bool HasCountryPolygons(Country country)
+        internal override bool IsCountryEnabled(Country country)
         {
             return false;
         }
@@ -403,13 +403,13 @@ namespace Zennetia.SyraLor.Transactional
             return null;
         }
 
-        internal override void AddCountryItems(List<DrillDownGeoCoder2> queue, Country country)
+        internal override void AppendCountryEntries(List<DrillDownGeoCoder2> queue, Country country)
         {
         }
 
 
 
-        internal override RegionLookup[] GetCountrySpatialData(Country country)
+        internal override RegionLookup[] GetCountryBlocks(Country country)
         {
             return new RegionLookup[0];
         }

@@ -56,6 +56,9 @@ namespace Zennetia.SyraLor.GeoStream.Authentication
 			}
 		}
 
+		// The name the custom data layers use.
+		internal ulong UserID { get { return UserId; } }
+
 		public void GeoCodeDone(Country c)
 		{
 		}

@@ -96,7 +96,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                 if (layer.Config == null || !layer.Config.HasOwner || layer.Config.Owner != userID)
                 {
                     Log.Info("Renaming Layer: FAILED because userID {0} does not have permission to modify layer {1}.", userID, oldLayerName);
-                    throw new Zennetia.SyraLor.Exceptions.PermissionException(string.Format("rename layer {0}", oldLayerName));
+                    throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("rename layer {0}", oldLayerName));
                 }
                 DateTime now = System.DateTime.Now;
                 layer.Rename(newLayerName);
@@ -193,7 +193,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                 else
                 {
                     Log.Info("Adding user to layer: FAILED because userID {0} does not have permission to modify layer {1}.", userID, layerName);
-                    throw new Zennetia.SyraLor.Exceptions.PermissionException(string.Format("add users to {0}", layerName));
+                    throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("add users to {0}", layerName));
                 }
             }
         }
@@ -245,7 +245,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                 else
                 {
                     Log.Info("Removing user from layer: FAILED because userID {0} does not have permission to modify layer {1}.", userID, layerName);
-                    throw new Zennetia.SyraLor.Exceptions.PermissionException(string.Format("remove users from {0}", layerName));
+                    throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("remove users from {0}", layerName));
                 }
             }            
         }
@@ -329,7 +329,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                     if (myLayer.Config == null || !myLayer.Config.HasOwner || myLayer.Config.Owner != userID)
                     {
                         Log.Info("Delete layer: FAILED because userID {0} does not have permission to modify layer {1}.", userID, layerName);
-                        throw new Zennetia.SyraLor.Exceptions.PermissionException(string.Format("delete layer {0}", layerName));
+                        throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("delete layer {0}", layerName));
                     }
 
                     deleted = DeleteUserAndDataFiles(myLayer.Config.Users, myLayer.Config.Owner, layerName);                    
@@ -768,9 +768,9 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
 
             foreach(GISObject obj in results.result)
             {
-                if (obj.m_values.ContainsKey(LayerMap))
+                if (obj.m_columns != null && Array.IndexOf(obj.m_columns, LayerMap) >= 0) // the values are kept by column index
                 {
-                    obj.m_values.Remove(LayerMap);
+                    obj.m_values = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(obj.m_values, (v, i) => i != Array.IndexOf(obj.m_columns, LayerMap)));
                     string[] columns = new string[obj.m_columns.Length - 1];
                     int c = 0;
                     foreach (string col in obj.m_columns)
@@ -895,7 +895,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                     File.Delete(uploadMetaDataPath);
                     File.Delete(oldNewStyleFilePath);
                     Log.Info("Layer update : FAILED because user {0} does not have permission to modify layer {1}.", user.UserID, layerName);
-                    throw new Zennetia.SyraLor.Exceptions.PermissionException(string.Format("update layer {0}", layerName));
+                    throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("update layer {0}", layerName));
                 }
 
                 oldStyleFile = myLayer.StyleName;
@@ -994,7 +994,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                     if (myLayer.Config == null || !myLayer.Config.HasOwner || myLayer.Config.Owner != user.UserID)
                     {
                         Log.Info("Layer upload : FAILED because user {0} does not have permission to modify layer {1}.", user.UserID, myLayer.LayerName);
-                        throw new Zennetia.SyraLor.Exceptions.PermissionException(string.Format("replace layer {0}", myLayer.LayerName));
+                        throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("replace layer {0}", myLayer.LayerName));
                     }
 
                     if (camfile_newname != myLayer.LayerConfigName)

@@ -55,7 +55,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
                 // MetricsByName, or the lookup throws.
                 double val = double.Parse(context.Request.QueryString[key]); 
 
-                if (Stats.MetricsByName[statsMet].Reading(periodTimeSpan) > val)
+                if (Stats.MetricsByName[statsMet].GetAverage(periodTimeSpan) > val)
                 {
                     context.Response.StatusCode = 500;
                     // Response.End stops the request at the first metric over its threshold, so

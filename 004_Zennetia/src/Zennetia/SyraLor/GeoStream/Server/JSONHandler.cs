@@ -388,7 +388,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 					: ((MaximumExpectedProcessingTimeAttribute)maxTimeAttributes[0]).Value;
 
 				object obj = null;
-				JobTimeoutRunner.Time(() => obj = methodInfo.Invoke(this, parameters), delegate(TimeSpan time) {
+				JobTimeoutRunner.Run(() => obj = methodInfo.Invoke(this, parameters), delegate(TimeSpan time) {
 					if (time > maxExpectedProcessingTime) {
 						Logger.Error("{0} request surpassed the maximum expected processing time of {1}ms, it took {2}ms. Raw JSON request data: {3}",
 							methodInfo.Name, maxExpectedProcessingTime.TotalMilliseconds, time.TotalMilliseconds, request.RequestString);
@@ -413,7 +413,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 				string rootMessage = string.Format("The call to the JSON RPC method, {0}", methodInfo.Name);
 
 				Exception reason =
-					tie.InnerException is Zennetia.SyraLor.Exceptions.RouteCanceledException ?
+					tie.InnerException is Zennetia.SyraLor.Routing.RouteCanceledException ?
 						new GeoStreamRPCException(rootMessage + ", timed out.") :
 					tie.InnerException is Zennetia.SyraLor.Exceptions.RoutingOutOfMemoryException ?
 						new GeoStreamRPCException(rootMessage + ", exceeded the server's set memory usage limit.") :
@@ -656,7 +656,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 					try {
 						WorkerPool.AddTask(task);
 
-					} catch(Zennetia.SyraLor.Exceptions.GeoStreamServerBusyException) {
+					} catch(Zennetia.SyraLor.GeoStream.Server.GeoStreamServerBusyException) {
 						Response.StatusCode = 503;
 						result.Done();
 					}

@@ -88,7 +88,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 		[JsonRpcMethod("ComputeStreetLinks")]
 		public StreetLinkFence[] ComputeStreetLinks(string guid)
 		{
-			return GetArea(guid).ComputeStreetLinks().ToArray();
+			return System.Array.ConvertAll(GetArea(guid).ComputeStreetLinks().ToArray(), fence => (StreetLinkFence)fence);
 		}
 	}
 }

@@ -26,7 +26,7 @@ using Uri = System.Uri;
 using Zennetia.SyraLor.Geometry;
 using System.Runtime.Remoting.Messaging;
 using Zennetia.SyraLor.Internal;
-using Convert=Zennetia.SyraLor.Util.ConvertUtil;
+using Convert=System.Convert;
 using System.Web.UI;
 using System.Drawing.Text;
 using Support;

@@ -91,7 +91,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
             // Write the tile.
             if( send_as_png )
             {
-                tile.WriteToOutputAsPNG( Response );
+                ASPGraphicsUtils.WriteToOutputAsPNG( tile, Response );
             }
             else
             {
@@ -105,7 +105,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
                 Color keyColour = Color.Black;
                 // Black is the key colour treated as transparent in the paletted GIF.
-                tile.WriteToOutputAsGIF( keyColour, Response );
+                ASPGraphicsUtils.WriteToOutputAsGIF( tile, keyColour, Response );
             }
 
             Logger.Info( "Finished Serving RouteOverlay Request" );

@@ -20,6 +20,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         /// <summary>
         /// Represents EPSG-3395 spatial reference system
         /// </summary>
-        EPSG3395 = 3
+        EPSG3395 = 3,
+        Other = 4 // the SRS is taken from the layer URL
     }
 }

@@ -92,6 +92,15 @@ namespace Zennetia.SyraLor.GeoStream.Server
         internal event Action<StatBlock> StatBlockUpdated;
         internal StatisticsStore DataSource { get; private set; }
 
+        /// <summary>
+        /// The other servers that write to a shared (distributed) statistics store, by the names
+        /// their statistics are kept under; a local store has none.
+        /// </summary>
+        internal List<string> GetLocationsOfLocalHosts()
+        {
+            return DataSource.Distributed ? DataSource.GetNames() : new List<string>();
+        }
+
         public static HttpRequest CurrentRequest { get; set; }
 
         protected internal virtual void CreateDumperThread()

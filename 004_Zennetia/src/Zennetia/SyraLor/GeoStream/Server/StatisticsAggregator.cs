@@ -40,7 +40,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
 				StatBlock block;
 				try { block = JSONFormatter.Deserialize<StatBlock>(json); }
-				catch (Exceptions.JSONFormatException jfe) {
+				catch (JSONFormatException jfe) {
 					logger.LogException(jfe, "The json string for {0} was not formed properly. Line with invalid json: {1}", index, line);
 					continue;
 				}
@@ -77,7 +77,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 			{
 				// SortedDictionary yields ascending indices; blocks with no nodes are left out of
 				// the output.
-				if (entry.Key >= firstBlock && entry.Value.GetNodes().Count > 0)
+				if (entry.Key >= firstBlock && entry.Value.GetStatNames().Count > 0)
 				{
 					string line = LineFromBlock(entry.Key, entry.Value);
 					sb.AppendLine(line);

@@ -22,6 +22,32 @@ namespace Zennetia.SyraLor.GeoStream.Server
 		internal readonly int TilesPerSide;
 		internal ImageTile[] images;
 
+		// The names the tile mappers use for the layer images, the super tile's pixel size and
+		// its parameters.
+		internal ImageTile[] baseImages { get { return images; } set { images = value; } }
+		internal int _metreSize { get { return _mapSize; } }
+		internal SuperTileParams _superTileParams { get { return Params; } }
+
+		/// <summary>When the super tile was made; its sub tiles are cached with this time.</summary>
+		private readonly DateTime createdTime = DateTime.Now;
+
+		/// <summary>When a tile was last taken from this super tile; the cache drops the least recent first.</summary>
+		internal DateTime LastAccessed { get; private set; }
+
+		// The names the super tile cache and its caching task use: the cache key, whether the
+		// super tile is gone, its creation time and its sub tiles.
+		internal string Key { get { return CacheKey; } }
+		internal string cbfbb8ac6d1b03775556716f72d499c59 { get { return CacheKey; } }
+		internal bool c33a400a308cc6b278f08ac94917241d9 { get { return IsDisposed; } }
+		internal DateTime c7ba56d2575d23da7e72b1a1b3998e96d { get { return createdTime; } }
+		internal IEnumerable<SubTile> c48cfa6f8001ebfba2ac780ddaf17df21 { get { return SubTiles; } }
+
+		/// <summary>The number of layer images this super tile brings to a merge (at least one).</summary>
+		internal int GetMergeImagesShift()
+		{
+			return images == null ? 1 : Math.Max(1, images.Length);
+		}
+
 		internal IEnumerable<SubTile> SubTiles
 		{
 			get
@@ -409,7 +435,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 				}
 				// Quantizing happens outside lock(this), so other tile requests are not held up
 				// while this one compresses.
-				result = ImageCompressor.QuantizeTo8bpp(bitmap);
+				result = (Bitmap)ImageCompressor.QuantizeTo8bpp(bitmap);
 			}, UpdateRenderingStatistics);
 
 			return result;
@@ -434,6 +460,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 				throw new ObjectDisposedException("Cannot call GetTile on disposed SuperTile");
 			if (!IsRendered)
 				throw new MethodCalledOutOfOrderException("SuperTile must be rendered before GetTile is called");
+			LastAccessed = DateTime.Now;
 
 			lock (this)
 			{

@@ -80,6 +80,15 @@ namespace Zennetia.SyraLor.GeoStream.Server
             get { return _basePath; }
         }
 
+        /// <summary>Ends the page's wait if this request already has its tile or its error.</summary>
+        internal void TryComplete()
+        {
+            if (TileResult.TileBitmap != null || TileResult.CacheKey != null)
+            {
+                TileResult.Result.Done();
+            }
+        }
+
         internal bool TryServeFromCache()
         {
             Image tileImage;

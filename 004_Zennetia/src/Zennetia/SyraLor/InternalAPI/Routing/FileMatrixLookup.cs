@@ -47,7 +47,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         public LatLon[] Locations
         {
             // Orders locations by slot number, so the array index follows the matrix slot.
-            get { return ArrayUtils.ConvertAll(ArrayUtils.SortBy(_locations, c => c.Value), c => c.Item.Key); }
+            get { return ArrayUtils.ConvertAll(ArrayUtils.SortBy(_locations, c => c.Value), c => c.Key); }
         }
 
         public string RouteMatrixPath

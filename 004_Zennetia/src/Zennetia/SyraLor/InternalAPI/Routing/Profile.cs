@@ -20,7 +20,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
 			Guid actual = new Guid();
 			// The result is whatever the callback has stored by the time SendRequest returns. If
 			// it was never called, an empty Guid is returned.
-			request.SendRequest(
+			request.Execute(
 				new ProfileRequestMessage(country, strategy, vehicleSpec, (profileId) =>
 					{
 						actual = profileId;
@@ -45,7 +45,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
 				}
 			);
 			CalculationDispatcher caller = new CalculationDispatcher(serverName, port);
-			caller.SendRequest(new ProfileManifestRequest(profileId, info));
+			caller.Execute(new ProfileManifestRequest(profileId, info));
 
 			strategy = sStrategy;
 			// If the callback did not run before SendRequest returned, reading Value throws

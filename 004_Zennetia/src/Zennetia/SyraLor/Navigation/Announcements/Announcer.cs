@@ -8,7 +8,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
     /// <summary>
     /// Abstract base class used as an interface to various text-to-speech engines.
     /// </summary>
-	public abstract class Announcer : Zennetia.SyraLor.IAnnouncer, IDisposable
+	public abstract class Announcer : IAnnouncer, IDisposable
 	{
 		/// <summary>
 		/// Enqueue this object to the PlayQueue on an Announcer object. The object will eventually be played.
@@ -20,6 +20,14 @@ namespace Zennetia.SyraLor.Navigation.Announcements
 			internal bool isQueued;
 
 			internal string label = String.Empty;
+
+			// Sound files a wave announcer plays (from path, or the announcer's base path when empty).
+			internal LazyString files = new LazyString();
+			internal string path = String.Empty;
+
+			// A built announcement or cue: its text is both the transcript and, for wave announcers, the files.
+			internal LazyString tts { get { return text; } set { text = value; files = value; } }
+			internal LazyString c098435a51794b49393f1717842954a7a { get { return text; } set { text = value; files = value; } }
 
             internal PlayItem()
             {

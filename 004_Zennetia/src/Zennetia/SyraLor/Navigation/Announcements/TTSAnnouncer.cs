@@ -17,7 +17,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
         /// </summary>
         public TTSAnnouncer(string path, string cultureName, bool debugMode) : base("TTSAnnouncer (" + cultureName + ") Thread", debugMode)
         {
-            InstructionFactory = new TtsAnnouncementBuilder() { MessagesBundle = new DirectoryMessagesBundle(path, "lang.xml", cultureName, debugMode) };
+            InstructionFactory = new TtsAnnouncementBuilder() { Messages = new DirectoryMessagesBundle(path, "lang.xml", cultureName, debugMode) };
             if (!(InstructionFactory as TtsAnnouncementBuilder).IsTtsSupported)
             {
                 throw new InvalidOperationException("TTS is not supported for this culture");

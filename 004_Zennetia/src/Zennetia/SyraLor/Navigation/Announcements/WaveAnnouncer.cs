@@ -63,7 +63,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements {
 
         private static ISoundPlayer getPlayer() {
             if (PlatformFlags.runningOnMono)
-                return new SoundPlayerProxy();
+                try { return new SoundPlayerProxy(); } catch (TypeInitializationException) { return new NullSoundPlayer(); }
             else
                 return new WinSoundPlayer();
         }

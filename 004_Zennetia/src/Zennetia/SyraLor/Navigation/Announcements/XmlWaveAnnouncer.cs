@@ -9,6 +9,9 @@ namespace Zennetia.SyraLor.Navigation.Announcements
     {
         private MessagesBundle bundle;
 
+        // The announcement builder of this announcer, which also builds its movement announcements.
+        internal StandardAnnouncementBuilder cfb92fe4065b62748259bedf3ed918580 { get { return (StandardAnnouncementBuilder)InstructionFactory; } set { InstructionFactory = value; } }
+
         /// <summary>
         /// Uses the configured default announcement directory and the current thread culture.
         /// </summary>

@@ -16,8 +16,8 @@ namespace Zennetia.SyraLor.Routing.LinkEdit
 	{
 		private bool m_Disposed;
 
-		internal delegate void WarningCallback(int rowId, string reason);
-		internal delegate void PolygonLinkCallback(int rowId, string polygonWKT, out IntPtr linkId, out int numLinks);
+		internal delegate void WarningDelegate(int rowId, string reason);
+		internal delegate void PolygonQueryDelegate(int rowId, string polygonWKT, out IntPtr linkId, out int numLinks);
 
         private CompiledLinkEdits()
         {
@@ -67,9 +67,9 @@ namespace Zennetia.SyraLor.Routing.LinkEdit
             GCHandle hLinkIds = new GCHandle();
             try
             {
-                var callback = new WarningCallback((rowId, reason) => { addWarning(linkEditsTable, warningList, rowId, reason); });
+                var callback = new WarningDelegate((rowId, reason) => { addWarning(linkEditsTable, warningList, rowId, reason); });
 
-                var spatialLookup = new PolygonLinkCallback((int rowId, string polygonWkt, out IntPtr linkIds, out int numLinks) =>
+                var spatialLookup = new PolygonQueryDelegate((int rowId, string polygonWkt, out IntPtr linkIds, out int numLinks) =>
             	{
             		try
 					{
@@ -145,7 +145,7 @@ namespace Zennetia.SyraLor.Routing.LinkEdit
         internal List<ulong> FindLinksInPolygon(string polyWKT)
         {
             var linkList = new List<ulong>();
-            var poly = new Polygon(polyWKT);
+            var poly = new Geometry.Polygon(polyWKT);
             // The bounding-box query only narrows the candidates; the exact test is the
             // intersection check below.
             var streets = DataQuery.QueryStreets(poly.BoundingBox, StreetType.ALL);

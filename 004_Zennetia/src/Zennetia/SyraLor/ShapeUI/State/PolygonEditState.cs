@@ -152,7 +152,7 @@ namespace Zennetia.SyraLor.ShapeUI.State
                 for (int i = 0; i < pts.Count; i++) distances.Add(i);
 
                 // Try the vertex
-                var result = ArrayUtils.SortBy<int, double>(distances, index => MathUtil.DistanceBetween(pts[index], e.Location))[0];
+                var result = distances.Select(index => System.Tuple.Create(MathUtil.DistanceBetween(pts[index], e.Location), index)).OrderBy(t => t.Item1).First();
                 if (result.Item1 <= 10) {
                     SetState(EditMode.Vertex, result.Item2);
                     return;
@@ -160,7 +160,7 @@ namespace Zennetia.SyraLor.ShapeUI.State
 
                 // The modulo wraps the last index to 0, so the closing edge from the final vertex
                 // back to the first is tested too.
-                result = ArrayUtils.SortBy<int, double>(distances, index => MathUtil.DistanceToSegment(e.Location, pts[index], pts[(index + 1) % pts.Count]))[0];
+                result = distances.Select(index => System.Tuple.Create(MathUtil.DistanceToSegment(e.Location, pts[index], pts[(index + 1) % pts.Count]), index)).OrderBy(t => t.Item1).First();
                 if (result.Item1 <= 5) {
                     SetState(EditMode.Edge, result.Item2);
                     return;

@@ -537,8 +537,8 @@ namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy
                 {
                     // In SingleRow mode only rowIndex is computed, and it is stored at index 0.
                     // With rowIndex 2, row 2 goes to costMatrix[0].
-                    var first = mode == MatrixMode.SingleRow ? rowIndex : 0;
-                    var count = mode == MatrixMode.SingleRow ? 1 : FullStops.Length;
+                    var first = mode == MatrixMode.Row ? rowIndex : 0;
+                    var count = mode == MatrixMode.Row ? 1 : FullStops.Length;
                     var costMatrix_temp = new Double[count][];
                     var timeMatrix_temp = new Double[count][];
                     for (int i = first; i < first + count; i++)

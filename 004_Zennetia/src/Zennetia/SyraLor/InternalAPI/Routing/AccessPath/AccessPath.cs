@@ -603,7 +603,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing.AccessPath
 					ulong nextLinkId = (isKeyPoint && dirLink.Points[0] == point) || repeated ? dirLink.LinkId : Link.OffStreetLinkId;
 
 					PathPoint ptPoint =
-						new PathPoint(keyPoint ? ControlOrImpicit(point, segment) : PathPoint.PointType.Internal, point,
+						new PathPoint(keyPoint ? ControlOrImpicit(point, segment) : PathPoint.PointType.Direction, point,
 						              true, // always on street
 						              isKeyPoint, // key point if is about to be added to a keypoint, or last point link, or first point of the first link
 						              previousLinkId, nextLinkId); // assign correct previous link and next link

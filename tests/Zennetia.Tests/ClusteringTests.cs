@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Xunit;
+using Zennetia.SyraLor;
+using Zennetia.SyraLor.Clustering;
+using Zennetia.SyraLor.DataSources;
+
+namespace Zennetia.Tests
+{
+    public class ClusteringTests
+    {
+        private class Point : IPointFeature
+        {
+            public Point(double lat, double lon) { Location = new LatLon(lat, lon); }
+            public LatLon Location { get; private set; }
+        }
+
+        private class Dots : ClusterVisualization
+        {
+            public Dots() : base(40, 40) { FeatureSize = new Size(10, 10); }
+            public override string GetImageId(Cluster cluster) { return cluster.Count.ToString(); }
+            public override Image GetImage(string imageId) { return null; }
+        }
+
+        [Fact]
+        public void PointsAreClusteredAroundTheirCentreOfGravity()
+        {
+            using (var map = new Map(new LatLon(0, 0), 360, 360, 18000) { Projected = false })
+            {
+                var points = new List<IPointFeature> { new Point(0, 0), new Point(0, 60), new Point(30, 30) };
+                var cluster = new Cluster(map, points, new Dots());
+
+                Assert.Equal(3, cluster.Count);
+                Assert.Equal(10, cluster.CenterOfGravityLatLon.Lat, 4);
+                Assert.Equal(30, cluster.CenterOfGravityLatLon.Lon, 4);
+                Assert.True(cluster.BoundingBox.Contains(new LatLon(15, 30)));
+                // One degree per pixel: the points span 60 x 30 pixels, plus half a feature on each side.
+                Assert.Equal(new System.Drawing.Rectangle(175, 145, 70, 40), cluster.Rectangle);
+                Assert.Equal(new System.Drawing.Point(35, 25), cluster.CenterOfGravityOffset);
+            }
+        }
+    }
+}
