@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
 using Support;
 using Xunit;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Navigation;
 using Zennetia.SyraLor.Routing;
+using Zennetia.SyraLor.Routing.ReachableArea;
 
 namespace Zennetia.Tests
 {
@@ -73,6 +77,99 @@ namespace Zennetia.Tests
             Assert.Equal(DirectionType.Turn, announced.DirectionType);
             Assert.Equal(TurnDirection.Right, announced.TurnDirection);
             Assert.Equal("Work", ((ArrivalMovement)movements[2]).Destination);
+        }
+
+        [Fact]
+        public void DirectionsOfARouteWithStopsArriveAndDepartAgainAtEachStopButPassWaypoints()
+        {
+            // Home -> High St -> Shop (a stop) -> High St past a waypoint -> right into Park Rd -> Work: the
+            // links of the route's two legs as IntersectionBuilder describes them. (Route itself stops at its
+            // licence check, and the path search behind it needs the native engine and its street data.)
+            var stops = new RouteStop[] { new RouteStop(51.500, -0.100) { Description = "Home" }, null, new RouteStop(51.502, -0.100) { Description = "Shop" },
+                null, new Waypoint(51.504, -0.100), null, new RouteStop(51.505, -0.098) { Description = "Work" }, null };
+            var a = new IntersectionAppearance[stops.Length];
+            for (int i = 0; i < a.Length; i++) a[i] = Appearance(51.500 + 0.001 * Math.Min(i, 5), i < 6 ? -0.100 : -0.104 + 0.001 * i, stops[i], i == 0 ? null : a[i - 1]);
+            var l = new DirectionLink[a.Length - 1];
+            for (int i = 0; i < l.Length; i++) l[i] = Link(a[i], a[i + 1], i < 5 ? "High St" : "Park Rd");
+            var d = new IntersectionDescription[l.Length];
+            d[0] = new IntersectionDescription(null, a[0]) { Type = IntersectionType.int_Departure, outbound = l[0], ExitStreetName = "High St" };
+            IntersectionType[] types = { IntersectionType.int_Continue, IntersectionType.int_EndPoint, IntersectionType.int_Continue, IntersectionType.int_EndPoint, IntersectionType.int_T, IntersectionType.int_EndPoint };
+            for (int i = 1; i < d.Length; i++)
+                d[i] = new IntersectionDescription(d[i - 1], a[i]) { Type = types[i - 1], inbound = l[i - 1], outbound = l[i], EnterStreetName = l[i - 1].Name, ExitStreetName = l[i].Name, ExitHeading = i == 5 ? 90 : 0, TurnRight = i == 5 };
+
+            var directions = new Directions();
+            DrivingEvent current = new DepartEvent(d[0], directions), first = current;
+            DirectionState state = new DepartureState(null);
+            foreach (var description in d) state = state.Process(description, ref current, directions);
+
+            var movements = new List<string>();
+            for (DrivingEvent e = first; e != null; e = e.next)
+                if (e is MovementEvent) { var m = ((MovementEvent)e).CreateMovement(); movements.Add(m.XmlDirectionId + " " + (m is ArrivalMovement ? ((ArrivalMovement)m).Destination : m.Street)); }
+            Assert.Equal(new[] { "gb_departure_instruction High St", "gb_arrival_instruction Shop", "gb_departure_instruction High St", "gb_turn_instruction Park Rd", "gb_arrival_instruction Work" }, movements.ToArray());
+            Assert.IsType<WayPointEvent>(Assert.Single(d[4].GetNotes()));
+        }
+
+        [Fact]
+        public void RouteMatrixRowsAreReadFromTheServersXmlAnswer()
+        {
+            // The matrix server's XML answer: every row of n cells (distance m, time s, abstract cost)
+            // base64 in one Costs element, as the routing server writes it. 40 rows run past the
+            // XML reader's own buffer, so rows are split across its chunks.
+            const int n = 40;
+            var raw = new MemoryStream();
+            var writer = new BinaryWriter(raw);
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++) { writer.Write((uint)(1000 * i + j)); writer.Write((float)(60 * i + j)); writer.Write((uint)j); }
+            string xml = "<CostMatrixRsp><Costs>" + Convert.ToBase64String(raw.ToArray(), Base64FormattingOptions.InsertLineBreaks) + "</Costs></CostMatrixRsp>";
+
+            var rows = new CostProfile[n][];
+            var locations = new LatLon[n];
+            var request = new CostMatrixRequest(locations, null, default(VehicleSpec), (i, row) => rows[i] = row, null);
+            request.ReadResponse(new ResultReader(new MemoryStream(Encoding.UTF8.GetBytes(xml)), null, PlaybackState.Paused, SwitchState.Off, null));
+
+            for (int i = 0; i < n; i++)
+            {
+                Assert.Equal(n, rows[i].Length);
+                Assert.Equal((ulong)(1000 * i + n - 1), rows[i][n - 1].DistanceMeters);
+                Assert.Equal(TimeSpan.FromSeconds(60 * i + 7), rows[i][7].TravelTime);
+            }
+        }
+
+        [Fact]
+        public unsafe void ReachableAreaPolygonIsBuiltFromTheNodesReachedInTime()
+        {
+            GbInit.Initialize();
+            // A grid of 3 x 3 nodes, about 1 km apart at 36 km/h (100 s a side), and a spur 5 km long.
+            global::SyraLor.StandIn.Exports.ClearRoadLinks();
+            Func<int, int, LatLon> at = (row, col) => new LatLon(51.5 + 0.009 * row, -0.1 + 0.0144 * col);
+            for (int r = 0; r < 3; r++)
+                for (int c = 0; c < 3; c++)
+                {
+                    if (c < 2) global::SyraLor.StandIn.Exports.AddRoadLink(at(r, c), at(r, c + 1), 36);
+                    if (r < 2) global::SyraLor.StandIn.Exports.AddRoadLink(at(r, c), at(r + 1, c), 36);
+                }
+            global::SyraLor.StandIn.Exports.AddRoadLink(at(2, 2), at(7, 2), 36);
+
+            Assert.Throws<InvalidLicenseException>(() => ReachableArea.WithinTimeSpan(at(0, 0), TimeSpan.FromSeconds(350), new RoutingStrategyFastest()));
+
+            // Behind its licence check: the constructor's work, then the hull ComputeConvexPolygon copies
+            // into a PolygonFence (whose own geofence licence check stops the public call).
+            var calculator = new TimeConverter { Strategy = new RoutingStrategyFastest(), FullStops = new[] { new FullStop(new RouteStop(at(0, 0))) } };
+            var cost = new LinkCost(uint.MaxValue, uint.MaxValue, 350 * 100);
+            RouteStopFullUnmanaged stop = calculator.FullStops[0].NativeStop;
+            ReachableAreaNative.ComputeNetwork(calculator.Handle, &stop, cost, calculator.Strategy.UnmanagedStrategy);
+            LatLon* hull = null;
+            uint size;
+            ReachableAreaNative.ComputeConvexPolygon(calculator.Handle, cost, null, ref hull, out size);
+            var corners = new List<LatLon>();
+            for (uint i = 0; i < size; i++) corners.Add(hull[i]);
+            ReachableAreaNative.DeletePolygon(hull);
+            calculator.Dispose();
+
+            // Within 350 s every node up to three sides away (300 s) is reached, the far corner (400 s) and
+            // the spur are not; the hull keeps the five outer corners.
+            Assert.Equal(new[] { at(0, 0), at(2, 0), at(2, 1), at(0, 2), at(1, 2) }, corners.OrderBy(p => p.Lon).ThenBy(p => p.Lat).ToArray());
+            global::SyraLor.StandIn.Exports.ClearRoadLinks();
         }
     }
 }

@@ -21,28 +21,4 @@ namespace Zennetia.SyraLor.InternalAPI.Routing.AccessPath
         public IntPtr IntersectionPoints;
     }
 
-    [MakeNativeStruct("../syralor_shared/Source/Gen/PathPoint.h", "PathPoint", "PathPoint")]
-    internal struct PathPointUnmanaged
-    {
-        [CustomNativeType("PathPointType")]
-        public PathPoint.PointType Type;
-
-        /// <summary>
-        /// The native type is a C bool, so the marshalled size must match it.
-        /// </summary>
-        [CustomNativeType("bool")]
-        public bool IsOnStreet;
-
-        [CustomNativeType("uint_point")]
-        public LatLon Point;
-
-        /// <summary>
-        /// 64-bit link IDs, matching uint64_t on the native side.
-        /// </summary>
-        [CustomNativeType("uint64_t")]
-        public ulong PrevLinkID;
-
-        [CustomNativeType("uint64_t")]
-        public ulong NextLinkID;
-    }
 }
