@@ -427,23 +427,7 @@ namespace Zennetia.SyraLor.Internal
 
         private static void WriteString(StringBuilder sb, string text)
         {
-            sb.Append('"');
-            foreach (char c in text)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < ' ') sb.AppendFormat(CultureInfo.InvariantCulture, "\\u{0:x4}", (int)c);
-                        else sb.Append(c);
-                        break;
-                }
-            }
-            sb.Append('"');
+            sb.Append(JsonStringEncoder.EscapeForLiteral(text));
         }
 
         #endregion
