@@ -186,7 +186,7 @@ namespace GarXface4
             PVTdata* p = s.Pvt;
             *p = default(PVTdata);
             const int leap = 18;
-            TimeSpan sinceEpoch = System.DateTime.UtcNow.AddSeconds(leap) - new System.DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
+            TimeSpan sinceEpoch = System.DateTime.UtcNow.AddSeconds(leap) - new System.DateTime(1989, 12, 31, 0, 0, 0, DateTimeKind.Utc);
             int weekStart = (int)sinceEpoch.TotalDays / 7 * 7;
             p->wn_days = weekStart;
             p->tow = sinceEpoch.TotalSeconds - weekStart * 86400.0;
@@ -260,7 +260,8 @@ namespace GarXface4
 
     /// <summary>
     /// The front panel of the simulated units: what a unit records by itself (laps, runs,
-    /// flights, its position fix) is put on it here. Ports: COM1 (full unit), USB0 (basic unit).
+    /// flights, its position fix) and its waypoint categories are put on it here. Ports: COM1
+    /// (full unit), USB0 (basic unit).
     /// </summary>
     public static unsafe class SimulatedDevice
     {
@@ -268,6 +269,19 @@ namespace GarXface4
         {
             SimUnit u = Sim.Unit(port);
             u.Lat = latitudeDegrees; u.Lon = longitudeDegrees; u.Alt = altitude; u.HasFix = true;
+        }
+
+        /// <summary>Gives the unit its waypoint categories, in order.</summary>
+        public static void SetCategories(string port, params string[] names)
+        {
+            GxList* l = (GxList*)Sim.Unit(port).Memory.Categories;
+            GxList.Clear(l);
+            foreach (string name in names)
+            {
+                WaypointCategory c = new WaypointCategory { name = NText.From(name) };
+                GxList.Add(l, &c);
+                NText.Free(ref c.name);
+            }
         }
 
         public static void Record(string port, GarXface.LapData lap)

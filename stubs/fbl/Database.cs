@@ -67,6 +67,8 @@ namespace fbl
 			Sql = new SqlDb(inPath, false);
 			Path = inPath;
 			CreateMeta();
+			try { Check(mKey, EVDataKind.kRecordsOnly); Check(mKey, EVDataKind.kStructureOnly); }
+			catch { Close(); throw; }
 			if (GetProp("mode") != null) Mode = (EVDbMode)int.Parse(GetProp("mode"));
 			if (GetProp("segment") != null) SegmentSize = uint.Parse(GetProp("segment"));
 			LoadSchema();
@@ -333,7 +335,7 @@ namespace fbl
 		}
 
 		//--- encryption key ----------------------------------------------------------
-		// SQLite's e_sqlite3 build has no cipher: the key is kept as a hash and checked, the pages stay plain.
+		// SQLite's e_sqlite3 build has no cipher: the key is kept as a hash, given before Open and checked there; the pages stay plain.
 		static string Hash(string inKey)
 		{
 			using (var sha = SHA256.Create())
@@ -352,7 +354,7 @@ namespace fbl
 				throw VStatus.Fail(VStatus.kWrongKey, "Wrong encryption key");
 		}
 
-		public void UseKey(string inKey, EVDataKind inKind) { Check(inKey, inKind); mKey = inKey; }
+		public void UseKey(string inKey, EVDataKind inKind) { if (IsOpen) Check(inKey, inKind); mKey = inKey; }
 
 		public void Encrypt(string inKey, EVDataKind inKind)
 		{

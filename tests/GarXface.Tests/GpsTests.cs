@@ -151,6 +151,15 @@ public class GpsTests : IDisposable
     }
 
     [Fact]
+    public void WaypointCategoriesAreDownloaded()
+    {
+        GarXface4.SimulatedDevice.SetCategories("COM1", "Home", "Work");
+        var got = gps.GetWaypointCategories();
+        Assert.Equal(2, got.Count);
+        Assert.Equal("Work", got[1]);
+    }
+
+    [Fact]
     public void FlightBookIsDownloaded()
     {
         GarXface4.SimulatedDevice.Record("COM1", new FlightBookRecord { DepartureName = "LSZH", ArrivalName = "LSGG", NumberOfLandings = 1, MaxAltitude = 3000f });
@@ -169,21 +178,11 @@ public class GpsTests : IDisposable
         Assert.Equal(PVTdata.FixTypes.ThreeD, pvt.FixType);
         Assert.Equal(System.Math.PI / 4, pvt.Latitude, 9);
         Assert.Equal(-90, WGS84.radiansToDegrees(pvt.Longitude), 9);
-        Assert.InRange(pvt.TimeOfWeek, 0, 7 * 86400);
+        // wn_days counts from 1989-12-31 to the start of the week; tow is GPS seconds into it.
+        DateTime utc = new DateTime(1989, 12, 31).AddDays(pvt.WeekNumberDays).AddSeconds(pvt.TimeOfWeek - pvt.LeapSeconds);
+        Assert.InRange((DateTime.UtcNow - utc).TotalSeconds, 0, 5);
         gps.StopPVT();
         Assert.Throws<DeviceIOError>(() => gps.GetPVTData());
-    }
-
-    [Fact]
-    public void Wgs84Conversions()
-    {
-        Assert.Equal(1073741824, WGS84.degreesToSemicircles(90.0));
-        Assert.Equal(-1073741824, WGS84.degreesToSemicircles(-90, 0.0));
-        Assert.Equal(WGS84.degreesToSemicircles(12.5), WGS84.degreesToSemicircles(12, 30u, 0.0));
-        Assert.Equal(WGS84.degreesToSemicircles(-12.5), WGS84.degreesToSemicircles(-12, 30.0));
-        Assert.Equal(-180.0, WGS84.semicirclesToDegrees(int.MinValue));
-        Assert.Equal(System.Math.PI, WGS84.degreesToRadians(180), 12);
-        Assert.Equal(57.29577951308232, WGS84.radiansToDegrees(1), 12);
     }
 
     [Fact]

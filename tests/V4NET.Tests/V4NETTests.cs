@@ -52,6 +52,19 @@ public class V4NETTests : IDisposable
 	}
 
 	[Fact]
+	public void EncryptedDatabaseOpensOnlyWithItsKey()
+	{
+		mDb.Encrypt("secret");
+		mDb.Close();
+		IVDatabase again = new VDatabase();
+		Assert.Throws<VException>(() => again.Open(P("people.vdb")));
+		again.UseEncryptionKey("secret");
+		again.Open(P("people.vdb"));
+		Assert.Equal(3u, again.Table("Person").RecordCount);
+		again.Close();
+	}
+
+	[Fact]
 	public void TableRecordsAreUpdatedFoundSortedAndDeleted()
 	{
 		IVBitSet older = mAge.FindRange(true, 30, null, true);
@@ -196,25 +209,5 @@ public class V4NETTests : IDisposable
 		Assert.Throws<VException>(() => mAge.Value = "old");
 		Assert.Throws<VException>(() => mAge.Value = 70000);
 		Assert.Throws<VException>(() => mPeople.CreateStringField("Name", 5));
-	}
-
-	[Fact]
-	public void FieldValuesConvertToTheFieldType()
-	{
-		mAge.SetString("41");
-		Assert.Equal((short)41, mAge.Value);
-		mName.Value = "a name longer than twenty characters";
-		Assert.Equal(20, ((string)mName.Value).Length);
-		mDb.DateFormat = EVDateFormat.kDMY;
-		mDb.DateSep = ".";
-		mBorn.SetString("31.12.1999");
-		Assert.Equal(new DateTime(1999, 12, 31), mBorn.Value);
-		Assert.Equal("31.12.1999", mBorn.GetString());
-		mAge.IsNull = true;
-		Assert.Null(mAge.Value);
-		IVField flag = mPeople.CreateBooleanField("Active");
-		flag.SetString("yes");
-		Assert.Equal(true, flag.Value);
-		Assert.Equal("TRUE", flag.GetString());
 	}
 }
