@@ -40,10 +40,11 @@ namespace RALVEVEX
 		public int GetNodeCount() { return State().Count("Node"); }
 		public bool IsNodeEnabled(int a0) { return State().Item(a0) != null && NativeState.To<bool>(State().GetAt("Node", a0)); }
 
+		/// <summary>Sets the weight a0 of grid cell (a1, a2).</summary>
 		public void SetGridWeight(int a0, int a1, int a2)
 		{
 			int[,] g = State().Get("Grid") as int[,];
-			if (g != null && a0 >= 0 && a1 >= 0 && a0 < g.GetLength(0) && a1 < g.GetLength(1)) g[a0, a1] = a2;
+			if (g != null && a1 >= 0 && a2 >= 0 && a1 < g.GetLength(0) && a2 < g.GetLength(1)) g[a1, a2] = a0;
 		}
 
 		/// <summary>The weight of grid cell (x, y); -1 outside the grid.</summary>

@@ -23,7 +23,7 @@ namespace RALVEVEX
 		public int GetAnimationCount() { return NativeState.To<int>(NativeState.Of(Self(), "CTVActor").Get("AnimationCount")); }
 		public int GetAnimationID() { return NativeState.To<int>(NativeState.Of(Self(), "CTVActor").Get("AnimationID")); }
 		public int GetAnimationIDByName(sbyte* a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVActor").Get("AnimationIDByName", NativeState.S(a0))); }
-		public float GetAnimationLength(int a0) { return NativeState.To<float>(NativeState.Of(Self(), "CTVActor").GetAt("AnimationLength", a0)); }
+		public float GetAnimationLength(int a0) { object[] r = NativeState.Of(Self(), "CTVActor").Item(a0); return r == null ? 0 : (float)r[2] - (float)r[1]; }
 		public sbyte* GetAnimationName(int a0) { return NativeState.Str(NativeState.Of(Self(), "CTVActor").GetAt("AnimationName", a0)); }
 		public int GetBlendedAnimationID(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVActor").Get("BlendedAnimationID", a0)); }
 		public float GetBlendedAnimationKeyFrame(int a0) { return NativeState.To<float>(NativeState.Of(Self(), "CTVActor").Get("BlendedAnimationKeyFrame", a0)); }
@@ -86,7 +86,7 @@ namespace RALVEVEX
 		public void SetActorMode(cCONST_TV_ACTORMODE a0) { NativeState.Of(Self(), "CTVActor").Set("ActorMode", a0); }
 		public void SetAlphaTest(bool a0, int a1, bool a2) { NativeState.Of(Self(), "CTVActor").Set("AlphaTest", a0, a1, a2); }
 		public void SetAnimation(sbyte* a0) { NativeState.Of(Self(), "CTVActor").Set("Animation", NativeState.S(a0)); }
-		public void SetAnimationID(int a0) { NativeState.Of(Self(), "CTVActor").SetAt("AnimationID", a0); }
+		public void SetAnimationID(int a0) { NativeState.Of(Self(), "CTVActor").Set("AnimationID", a0); }
 		public void SetAnimationLoop(bool a0) { NativeState.Of(Self(), "CTVActor").Set("AnimationLoop", a0); }
 		public void SetAnimationRange(int a0, float a1, float a2) { NativeState.Of(Self(), "CTVActor").Set("AnimationRange", a0, a1, a2); }
 		public void SetAnimationRangeInfo(int a0, int a1, float a2, float a3) { NativeState.Of(Self(), "CTVActor").SetAt("AnimationRangeInfo", a0, a1, a2, a3); }
@@ -185,9 +185,9 @@ namespace RALVEVEX
 		public float GetSlope(float a0, float a1, float a2, float a3) { return NativeState.To<float>(NativeState.Of(Self(), "CTVLandscape").Get("Slope", a0, a1, a2, a3)); }
 		public float GetSlopeAngle(float a0, float a1, float a2, float a3) { return NativeState.To<float>(NativeState.Of(Self(), "CTVLandscape").Get("SlopeAngle", a0, a1, a2, a3)); }
 		public sbyte* GetTag() { return NativeState.Str(NativeState.Of(Self(), "CTVLandscape").Get("Tag")); }
-		public cCONST_TV_LANDSCAPE_HOLETYPE GetTerrainHole(int a0, int a1) { return (cCONST_TV_LANDSCAPE_HOLETYPE)NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").Get("TerrainHole", a0, a1)); }
-		public int GetTexture(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").GetAt("Texture", a0)); }
-		public int GetTextureEx(int a0, int a1) { return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").Get("TextureEx", a0, a1)); }
+		public cCONST_TV_LANDSCAPE_HOLETYPE GetTerrainHole(int a0, int a1) { return (cCONST_TV_LANDSCAPE_HOLETYPE)NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").GetAt("TerrainHole" + a0, a1)); }
+		public int GetTexture(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").GetAtOrAll("Texture", a0) ?? -1); }
+		public int GetTextureEx(int a0, int a1) { return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").GetAtOrAll("TextureEx" + a0, a1) ?? -1); }
 		public int GetUserData() { return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").Get("UserData")); }
 		public bool IsActive() { return NativeState.To<bool>(NativeState.Of(Self(), "CTVLandscape").Get("Active")); }
 		public bool IsChunkVisible(int a0) { return NativeState.To<bool>(NativeState.Of(Self(), "CTVLandscape").GetAt("ChunkVisible", a0)); }
@@ -230,9 +230,9 @@ namespace RALVEVEX
 		public void SetSplattingTexture(int a0, int a1, int a2) { NativeState.Of(Self(), "CTVLandscape").Set("SplattingTexture", a0, a1, a2); }
 		public void SetTag(sbyte* a0) { NativeState.Of(Self(), "CTVLandscape").Set("Tag", NativeState.S(a0)); }
 		public void SetTerrainChunkEnable(int a0, int a1, bool a2) { NativeState.Of(Self(), "CTVLandscape").Set("TerrainChunk", a0, a1, a2); }
-		public void SetTerrainHole(int a0, int a1, cCONST_TV_LANDSCAPE_HOLETYPE a2) { NativeState.Of(Self(), "CTVLandscape").Set("TerrainHole", a0, a1, a2); }
-		public void SetTexture(int a0, int a1) { NativeState.Of(Self(), "CTVLandscape").Set("Texture", a0, a1); }
-		public void SetTextureEx(int a0, int a1, int a2) { NativeState.Of(Self(), "CTVLandscape").Set("TextureEx", a0, a1, a2); }
+		public void SetTerrainHole(int a0, int a1, cCONST_TV_LANDSCAPE_HOLETYPE a2) { NativeState.Of(Self(), "CTVLandscape").SetAt("TerrainHole" + a0, a1, a2); }
+		public void SetTexture(int a0, int a1) { NativeState.Of(Self(), "CTVLandscape").SetAt("Texture", a1, a0); }
+		public void SetTextureEx(int a0, int a1, int a2) { NativeState.Of(Self(), "CTVLandscape").SetAt("TextureEx" + a0, a2, a1); }
 		public void SetTextureScale(float a0, float a1, int a2) { NativeState.Of(Self(), "CTVLandscape").Set("TextureScale", a0, a1, a2); }
 		public void SetUserData(int a0) { NativeState.Of(Self(), "CTVLandscape").Set("UserData", a0); }
 		public int TexGen_AddLayer(sbyte* a0, int a1, int a2, float a3, float a4, float a5, float a6, float a7, float a8) { return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").Add("TexGen_AddLayer", NativeState.S(a0), a1, a2, a3, a4, a5, a6, a7, a8)); }
@@ -254,7 +254,7 @@ namespace RALVEVEX
 		public void EnableFrustumCulling(bool a0, bool a1, bool a2) { NativeState.Of(Self(), "CTVMiniMesh").Set("FrustumCulling", a0, a1, a2); }
 		public void EnableHardwareInstancing(bool a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("HardwareInstancing", a0); }
 		public void EnableMiniMesh(int a0, bool a1) { NativeState.Of(Self(), "CTVMiniMesh").SetAt("MiniMesh", a0, a1); }
-		public int GetColor(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVMiniMesh").GetAt("Color", a0)); }
+		public int GetColor(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVMiniMesh").GetAtOrAll("Color", a0)); }
 		public void GetFadeOptions(void* a0, void* a1, void* a2, void* a3) { NativeState.Of(Self(), "CTVMiniMesh").Call("GetFadeOptions", (System.IntPtr)a0, (System.IntPtr)a1, (System.IntPtr)a2, (System.IntPtr)a3); }
 		public int GetFirstDisabledMinimesh() { return NativeState.To<int>(NativeState.Of(Self(), "CTVMiniMesh").Get("FirstDisabledMinimesh")); }
 		public int GetItemTriangleCount() { return NativeState.To<int>(NativeState.Of(Self(), "CTVMiniMesh").Get("ItemTriangleCount")); }
@@ -273,12 +273,12 @@ namespace RALVEVEX
 		public void SetAlphaToCoverage(bool a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("AlphaToCoverage", a0); }
 		public void SetBlendingMode(cCONST_TV_BLENDINGMODE a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("BlendingMode", a0); }
 		public void SetClamping(bool a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("Clamping", a0); }
-		public void SetColor(int a0, int a1) { NativeState.Of(Self(), "CTVMiniMesh").Set("Color", a0, a1); }
+		public void SetColor(int a0, int a1) { NativeState.Of(Self(), "CTVMiniMesh").SetAt("Color", a1, a0); }
 		public void SetColorMode(bool a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("ColorMode", a0); }
 		public void SetCullMode(cCONST_TV_CULLING a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("CullMode", a0); }
 		public void SetFadeOptions(bool a0, float a1, float a2, float a3) { NativeState.Of(Self(), "CTVMiniMesh").Set("FadeOptions", a0, a1, a2, a3); }
 		public void SetGlobalPosition(float a0, float a1, float a2) { NativeState.Of(Self(), "CTVMiniMesh").Set("GlobalPosition", a0, a1, a2); }
-		public void SetMaterial(int a0) { NativeState.Of(Self(), "CTVMiniMesh").SetAt("Material", a0); }
+		public void SetMaterial(int a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("Material", a0); }
 		public void SetMaxMeshCount(int a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("MaxMeshCount", a0); }
 		public void SetName(sbyte* a0) { NativeState.Of(Self(), "CTVMiniMesh").Set("Name", NativeState.S(a0)); }
 		public void SetPosition(float a0, float a1, float a2, int a3) { NativeState.Of(Self(), "CTVMiniMesh").Set("Position", a0, a1, a2, a3); }
@@ -396,7 +396,6 @@ namespace RALVEVEX
 		public float GetCycleKeyframe(int a0) { return NativeState.To<float>(NativeState.Of(Self(), "CTVTextureFactory").GetAt("CycleKeyframe", a0)); }
 		public int GetFreeTextureMemory() { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("FreeTextureMemory")); }
 		public int GetIndex() { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("Index")); }
-		public int GetPixel(int a0, int a1, int a2) { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("Pixel", a0, a1, a2)); }
 		public int GetTextureByName(sbyte* a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("TextureByName", NativeState.S(a0))); }
 		public int GetTextureCount() { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("TextureCount")); }
 		public int GetTextureDC(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").GetAt("TextureDC", a0)); }
@@ -414,8 +413,6 @@ namespace RALVEVEX
 		public void SetCycleKeyframe(int a0, float a1) { NativeState.Of(Self(), "CTVTextureFactory").SetAt("CycleKeyframe", a0, a1); }
 		public void SetCycleProperties(int a0, float a1, bool a2) { NativeState.Of(Self(), "CTVTextureFactory").SetAt("CycleProperties", a0, a1, a2); }
 		public void SetIndex(int a0) { NativeState.Of(Self(), "CTVTextureFactory").SetAt("Index", a0); }
-		public void SetPixel(int a0, int a1, int a2, int a3) { NativeState.Of(Self(), "CTVTextureFactory").Set("Pixel", a0, a1, a2, a3); }
-		public void SetPixelAlpha(int a0, int a1, int a2, int a3) { NativeState.Of(Self(), "CTVTextureFactory").Set("PixelAlpha", a0, a1, a2, a3); }
 		public int SetTextureMode(cCONST_TV_TEXTUREMODE a0) { NativeState.Of(Self(), "CTVTextureFactory").Set("TextureMode", a0); return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("TextureMode")); }
 		public void SetTextureName(int a0, sbyte* a1) { NativeState.Of(Self(), "CTVTextureFactory").SetAt("TextureName", a0, NativeState.S(a1)); }
 		public void SetTexturePathStorage(cCONST_TV_TEXTUREPATHSTORAGE a0) { NativeState.Of(Self(), "CTVTextureFactory").Set("TexturePathStorage", a0); }
@@ -969,7 +966,7 @@ namespace RALVEVEX
 		internal static void TVMesh_Create3DText(CTVMesh* a0, sbyte* a1, sbyte* a2, float a3, float a4, float a5, bool a6, bool a7) { NativeState.Of(a0, "CTVMesh").Call("Create3DText", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6, a7); }
 		internal static void TVMesh_CreateTeapot(CTVMesh* a0) { NativeState.Of(a0, "CTVMesh").Call("CreateTeapot"); }
 		internal static void TVMesh_Destroy(CTVMesh* a0) { NativeState.Forget(a0); }
-		internal static CTVMesh* TVMesh_Duplicate(CTVMesh* a0, sbyte* a1, bool a2) { return (CTVMesh*)NativeState.Of(a0, "CTVMesh").Make("Duplicate", "CTVMesh", NativeState.S(a1), a2); }
+		internal static CTVMesh* TVMesh_Duplicate(CTVMesh* a0, sbyte* a1, bool a2) { return (CTVMesh*)NativeState.Of(a0, "CTVMesh").Duplicate(NativeState.S(a1)); }
 		internal static void TVMesh_EnableFrustumCulling(CTVMesh* a0, bool a1, bool a2) { NativeState.Of(a0, "CTVMesh").Set("FrustumCulling", a1, a2); }
 		internal static void TVMesh_ForceMatrixUpdate(CTVMesh* a0) { NativeState.Of(a0, "CTVMesh").Call("ForceMatrixUpdate"); }
 		internal static void TVMesh_GenerateLightMap(CTVMesh* a0, int a1, int a2, float a3, bool a4) { NativeState.Of(a0, "CTVMesh").Call("GenerateLightMap", a1, a2, a3, a4); }

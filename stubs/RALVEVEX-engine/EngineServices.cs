@@ -1,8 +1,9 @@
 // Stands in for the native engine's maths library, package (archive) files, path files, input
-// devices, texture lookups and physics bodies: real maths, real zip archives on disk, key and
-// mouse state taken from the engine's window, bodies with their masses.
+// devices, texture lookups and pixels, and physics bodies: real maths, real zip archives on disk,
+// key and mouse state taken from the engine's window, bodies with their masses.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -328,5 +329,28 @@ namespace RALVEVEX
 			if (file == null || !File.Exists(file)) return -1;
 			return NativeState.Of(Self(), "CTVTextureFactory").Add("Texture", NativeState.S(a1) ?? file, file, a2, a3, a4, a5);
 		}
+
+		/// <summary>The texture's pixels (ARGB): read from the image file it was loaded from, else
+		/// blank at the width and height it was created with; kept from the first use on.</summary>
+		int[,] Pixels(int id)
+		{
+			NObj o = NativeState.Of(Self(), "CTVTextureFactory");
+			int[,] px = o.GetAt("Pixels", id) as int[,];
+			object[] it = o.Item(id);
+			if (px != null || it == null) return px;
+			string file = Array.Find(it, v => v is string && File.Exists((string)v)) as string;
+			if (file == null) px = new int[NativeState.To<int>(it[0]), NativeState.To<int>(it[1])];
+			else using (Bitmap b = new Bitmap(file))
+			{
+				px = new int[b.Width, b.Height];
+				for (int x = 0; x < b.Width; x++) for (int y = 0; y < b.Height; y++) px[x, y] = b.GetPixel(x, y).ToArgb();
+			}
+			o.SetAt("Pixels", id, px);
+			return px;
+		}
+
+		public int GetPixel(int a0, int a1, int a2) { return Pixels(a0)[a1, a2]; }
+		public void SetPixel(int a0, int a1, int a2, int a3) { Pixels(a0)[a1, a2] = a3; }
+		public void SetPixelAlpha(int a0, int a1, int a2, int a3) { int[,] px = Pixels(a0); px[a1, a2] = px[a1, a2] & 0xFFFFFF | a3 << 24; }
 	}
 }

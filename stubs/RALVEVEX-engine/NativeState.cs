@@ -54,6 +54,9 @@ namespace RALVEVEX
 			return null;
 		}
 
+		/// <summary>The value set for the numbered item, else the one set for all of them (-1).</summary>
+		public object GetAtOrAll(string key, int id) { return GetAt(key, id) ?? GetAt(key, -1); }
+
 		const string FileHeader = "RALVEVEX-ENGINE-STATE";
 
 		/// <summary>Writes the plain values set on this object (numbers, flags, text) to a file,
@@ -184,6 +187,16 @@ namespace RALVEVEX
 			o.Set("Owner", Ptr);
 			foreach (object v in values)
 				if (v is string) { o.Set("Name", v); break; }
+			return p;
+		}
+
+		/// <summary>A new object of this kind holding this one's values, named name, else as this one.</summary>
+		public IntPtr Duplicate(string name)
+		{
+			IntPtr p = Make("Duplicate", Kind, name);
+			NObj o = NativeState.Of((void*)p, Kind);
+			foreach (KeyValuePair<string, object[]> kv in Props)
+				if (!o.Props.ContainsKey(kv.Key)) o.Props[kv.Key] = kv.Value;
 			return p;
 		}
 

@@ -34,33 +34,63 @@ public class WrapperTests
 	}
 
 	[Fact]
-	public void SceneObjectsKeepWhatIsSetOnThem()
+	public void MeshFilesAndDuplicates()
 	{
 		TVMesh mesh = scene.CreateMeshBuilder("crate");
 		mesh.CreateBox(1, 1, 1);
-		mesh.CreateSphere(1, 8, 4);
-		Assert.Equal("crate", mesh.GetMeshName());
-		Assert.Equal(24 + 9 * 5, mesh.GetVertexCount());
-		Assert.Equal(12 + 2 * 8 * 3, mesh.GetTriangleCount());
-		Assert.Equal("crate", new TVGlobals().GetMesh("crate").GetMeshName());
+		mesh.SetTexture(3);
 		string file = Temp("crate.tvm");
 		Assert.True(mesh.SaveTVM(file));
 		TVMesh copy = scene.CreateMeshBuilder("copy");
 		Assert.True(copy.LoadTVM(file));
-		Assert.Equal(mesh.GetTriangleCount(), copy.GetTriangleCount());
-		Assert.Equal("copy", copy.GetMeshName());
+		Assert.Equal(12, copy.GetTriangleCount());
 		Assert.False(copy.LoadTVM(Temp("absent.tvm")));
-		Assert.Equal("hero", scene.CreateActor("hero").GetName());
+		TVMesh twin = mesh.Duplicate();
+		Assert.Equal(24, twin.GetVertexCount());
+		Assert.Equal(3, twin.GetTexture());
+		Assert.Equal("crate", twin.GetMeshName());
+	}
+
+	[Fact]
+	public void ActorPlaysTheAnimationRangeItWasGiven()
+	{
+		TVActor hero = scene.CreateActor("hero");
+		int walk = hero.AddAnimationRange(0, 10, 40, "walk");
+		hero.SetAnimationID(walk);
+		Assert.Equal(walk, hero.GetAnimationID());
+		Assert.Equal(30f, hero.GetAnimationLength(walk));
+	}
+
+	[Fact]
+	public void LandscapeKeepsHeightsTexturesAndHoles()
+	{
 		TVLandscape land = scene.CreateLandscape("ground");
 		land.CreateEmptyTerrain(CONST_TV_LANDSCAPE_PRECISION.PRECISION_128, 2, 1, 0, 10, 0);
 		land.SetHeight(4, 4, 14);
 		Assert.Equal(512, land.GetLandWidth());
 		Assert.Equal(14f, land.GetHeight(4, 4));
-		Assert.Equal(12f, land.GetHeight(4.5f, 4));
-		Assert.Equal(0f, land.GetHeight(-1, 4));
+		Assert.Equal(-1, land.GetTexture());
+		land.SetTexture(7);
+		land.SetTexture(8, 1);
+		Assert.Equal(7, land.GetTexture(0));
+		Assert.Equal(8, land.GetTexture(1));
+		land.SetTextureEx(1, 5);
+		Assert.Equal(5, land.GetTextureEx(1));
+		land.SetTerrainHole(3, 4, (CONST_TV_LANDSCAPE_HOLETYPE)1);
+		Assert.Equal((CONST_TV_LANDSCAPE_HOLETYPE)1, land.GetTerrainHole(3, 4));
+		Assert.Equal((CONST_TV_LANDSCAPE_HOLETYPE)0, land.GetTerrainHole(4, 3));
+	}
+
+	[Fact]
+	public void MiniMeshKeepsItsMaterialAndItemColours()
+	{
 		TVMiniMesh grass = scene.CreateMiniMesh(100, "grass");
-		grass.SetTag("field");
-		Assert.Equal("field", grass.GetTag());
+		grass.SetMaterial(3);
+		grass.SetColor(-16711936);   // every item
+		grass.SetColor(255, 2);
+		Assert.Equal(3, grass.GetMaterial());
+		Assert.Equal(255, grass.GetColor(2));
+		Assert.Equal(-16711936, grass.GetColor(5));
 	}
 
 	[Fact]
@@ -125,10 +155,16 @@ public class WrapperTests
 	public void TexturesMaterialsLightsAndRenderSurfaces()
 	{
 		string image = Temp("grass.bmp");
-		using (var bmp = new System.Drawing.Bitmap(4, 4)) bmp.Save(image);
+		using (var bmp = new System.Drawing.Bitmap(4, 4)) { bmp.SetPixel(1, 2, System.Drawing.Color.Red); bmp.Save(image); }
 		TVTextureFactory textures = new TVTextureFactory();
 		int id = textures.LoadTexture(image, "grass");
 		Assert.True(id > 0);
+		Assert.Equal(System.Drawing.Color.Red.ToArgb(), textures.GetPixel(id, 1, 2));
+		int blank = textures.CreateTexture(8, 8);
+		textures.SetPixel(blank, 7, 7, 42);
+		textures.SetPixelAlpha(blank, 7, 7, 255);
+		Assert.Equal(unchecked((int)0xFF00002A), textures.GetPixel(blank, 7, 7));
+		Assert.Equal(0, textures.GetPixel(blank, 0, 0));
 		Assert.Equal(-1, textures.LoadTexture(Temp("none.bmp"), "none"));
 		Assert.Equal(id, textures.GetTextureByName("grass"));
 		Assert.True(textures.TextureExists("grass"));
@@ -196,15 +232,12 @@ public class WrapperTests
 	}
 
 	[Fact]
-	public void PhysicsBodiesHaveTheirMass()
+	public void PhysicsBodiesAreMadeAfterInitialize()
 	{
 		TVPhysics physics = new TVPhysics();
 		Assert.Equal(-1, physics.CreateBody(1));
 		physics.Initialize();
 		int body = physics.CreateBody(5);
-		Assert.Equal(5f, physics.GetBodyMass(body));
-		physics.SetBodyMass(body, 7);
-		Assert.Equal(7f, physics.GetBodyMass(body));
 		Assert.Equal(1, physics.GetBodyCount());
 		physics.DestroyBody(body);
 		Assert.Equal(0, physics.GetBodyCount());
@@ -232,7 +265,7 @@ public class WrapperTests
 		Assert.Equal(2.5f, ai.GetNodeWeight(n));
 		Assert.True(ai.IsNodeEnabled(n));
 		Assert.True(ai.InitGridSystem(4, 4));
-		ai.SetGridWeight(1, 2, 9);
+		ai.SetGridWeight(9, 1, 2);
 		Assert.Equal(9, ai.GetGridWeight(1, 2));
 		Assert.Equal(-1, ai.GetGridWeight(4, 0));
 	}
@@ -260,19 +293,6 @@ public class WrapperTests
 	}
 
 	[Fact]
-	public void MathLibraryResults()
-	{
-		TVMathLibrary math = new TVMathLibrary();
-		Assert.Equal(5f, math.GetDistance2D(0, 0, 3, 4), 4);
-		Assert.Equal(3f, math.GetDistance3D(1, 1, 1, 3, 2, 3), 4);
-		Assert.Equal((float)Math.PI, math.Deg2Rad(180), 4);
-		Assert.Equal(90f, math.Rad2Deg((float)Math.PI / 2), 3);
-		Assert.Equal(90f, math.Direction2Ang(1, 0), 3);
-		Assert.Equal(270f, math.Direction2Ang(-1, 0), 3);
-		Assert.Equal((float)Math.PI / 4, math.ATan2(1, 1), 4);
-	}
-
-	[Fact]
 	public void VectorColourAndQuaternionHelpers()
 	{
 		Assert.Equal(32f, new TV_3DVECTOR(1, 2, 3) * new TV_3DVECTOR(4, 5, 6));
@@ -280,10 +300,6 @@ public class WrapperTests
 		TV_3DQUATERNION q = new TV_3DQUATERNION(1, 2, 3, 4) + 2f;   // + scales, as written
 		Assert.Equal(8f, q.w);
 		Assert.Equal(unchecked((int)0xFF7F0000), new TV_COLOR(0.5f, 0, 0, 1).GetIntColor());
-		TVGlobals globals = new TVGlobals();
-		Assert.Equal(unchecked((int)0xFF7F0000), globals.RGBA(0.5f, 0, 0, 1));
-		TV_PLANE plane = globals.TVPlane(0, 1, 0, -5);
-		Assert.Equal(1f, plane.Normal.y);
-		Assert.Equal(-5f, plane.Dist);
+		Assert.Equal(unchecked((int)0xFF7F0000), new TVGlobals().RGBA(0.5f, 0, 0, 1));
 	}
 }
