@@ -72,11 +72,9 @@ namespace OnlineServices
             return Reply.Xml(new XElement("weatherdata",
                 new XElement("location",
                     new XElement("name", place.City ?? place.Name), new XElement("type"), new XElement("country", place.CountryCode?.ToUpper()),
-                    new XElement("timezone", 3600),
                     new XElement("location", new XAttribute("altitude", F(place.Ele, "0")), new XAttribute("latitude", F(place.Lat, "0.####")), new XAttribute("longitude", F(place.Lon, "0.####")))),
                 new XElement("credit"),
                 new XElement("meta", new XElement("lastupdate"), new XElement("calctime", 0), new XElement("nextupdate")),
-                new XElement("sun", new XAttribute("rise", today.AddHours(7).ToString("yyyy-MM-ddTHH:mm:ss")), new XAttribute("set", today.AddHours(16).ToString("yyyy-MM-ddTHH:mm:ss"))),
                 new XElement("forecast", times)));
         }
 

@@ -1,8 +1,9 @@
 // Stands in for the Proj4CSharp projection library (not served): the members LanraVia calls,
 // handed on to ProjNET. A proj4 parameter string (or an EPSG name from the short list below) is
 // turned into a ProjNET coordinate system; Transform works like proj4's pj_transform, with
-// geographic coordinates in radians and datum shifts from +towgs84. Projections ProjNET lacks
-// (e.g. somerc) throw NotSupportedException.
+// geographic coordinates in radians and datum shifts from +towgs84. somerc (the Swiss oblique
+// Mercator) is ProjNET's Hotine oblique Mercator with azimuth 90. Projections ProjNET lacks throw
+// NotSupportedException.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -158,6 +159,11 @@ namespace Proj4CSharp
                     parameters = Param("standard_parallel_1", Num(p, "lat_1", 0)) + Param("standard_parallel_2", Num(p, "lat_2", Num(p, "lat_1", 0)))
                         + Param("latitude_of_origin", Num(p, "lat_0", 0)) + Param("central_meridian", Num(p, "lon_0", 0))
                         + Param("false_easting", Num(p, "x_0", 0)) + Param("false_northing", Num(p, "y_0", 0));
+                    break;
+                case "somerc":
+                    projection = "Hotine_Oblique_Mercator";
+                    parameters = Param("latitude_of_center", Num(p, "lat_0", 0)) + Param("longitude_of_center", Num(p, "lon_0", 0)) + Param("azimuth", 90)
+                        + Param("rectified_grid_angle", 90) + Param("scale_factor", Num(p, "k_0", 1)) + Param("false_easting", Num(p, "x_0", 0)) + Param("false_northing", Num(p, "y_0", 0));
                     break;
                 default:
                     throw new NotSupportedException("projection " + proj);

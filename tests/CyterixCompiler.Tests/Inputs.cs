@@ -1,7 +1,6 @@
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using OsmSharp;
-using OsmSharp.Streams;
 using OsmSharp.Tags;
 using SQLite;
 using System;
@@ -47,20 +46,12 @@ namespace CyterixCompiler.Tests
         public static string Pbf(string dir, string name = "small.pbf")
         {
             var geos = new List<OsmGeo>();
-            OsmGeo Std(OsmGeo g) { g.Version = 1; g.ChangeSetId = 1; g.TimeStamp = DateTime.UtcNow; g.UserId = 1; g.UserName = "t"; g.Visible = true; return g; }
             for (int i = 0; i < 3; i++)
-                geos.Add(Std(new Node { Id = i + 1, Latitude = 50 + i * 0.001, Longitude = 8 + i * 0.001 }));
-            geos.Add(Std(new Node { Id = 4, Latitude = 50.0005, Longitude = 8.001, Tags = new TagsCollection(new Tag("amenity", "fuel"), new Tag("name", "Tanke")) }));
-            geos.Add(Std(new Way { Id = 1, Nodes = new long[] { 1, 2, 3 }, Tags = new TagsCollection(new Tag("highway", "primary"), new Tag("name", "Bahnhofstr")) }));
-            string file = Path.Combine(dir, name);
-            using (var fs = File.Create(file))
-            {
-                var target = new PBFOsmStreamTarget(fs);
-                target.RegisterSource(geos);
-                target.Pull();
-                target.Flush();
-            }
-            return file;
+                geos.Add(OsmInput.Node(i + 1, 50 + i * 0.001, 8 + i * 0.001));
+            // a POI keeps its node id, so the fuel station takes one the .osm (1 to 7) doesn't use
+            geos.Add(OsmInput.Node(8, 50.0005, 8.001, new Tag("amenity", "fuel"), new Tag("name", "Tanke")));
+            geos.Add(OsmInput.Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "primary"), new Tag("name", "Bahnhofstr")));
+            return OsmInput.WritePbf(Path.Combine(dir, name), geos);
         }
 
         private static void WriteShp(string file, string wkt, params (Geometry g, AttributesTable a)[] shapes)

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using CyterixViewer;
 using OsmSharp;
 using OsmSharp.Math.Geo;
-using OsmSharp.Streams;
 using OsmSharp.Tags;
 using OsmSharp.UI.Map.Layers;
 using OsmSharp.UI.Renderer.Primitives;
@@ -35,26 +34,12 @@ namespace CyterixViewer.Tests
         /// </summary>
         static string WritePbf(string folder)
         {
-            var geos = new List<OsmGeo>();
-            Node Node(long id, double lat, double lon, params Tag[] tags) => new Node { Id = id, Latitude = lat, Longitude = lon, Tags = new TagsCollection(tags), Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true };
-            for (int i = 0; i < 3; i++)
-                for (int j = 0; j < 3; j++)
-                    geos.Add(Node(i * 3 + j + 1, 50 + i * 0.001, 8 + j * 0.001));
-            geos.Add(Node(10, 50.0015, 8.0005, new Tag("place", "village"), new Tag("name", "Dorf")));
-            geos.Add(Node(11, 50.0005, 8.0015, new Tag("amenity", "fuel"), new Tag("name", "Tanke")));
-            Way Way(long id, long[] nodes, params Tag[] tags) => new Way { Id = id, Nodes = nodes, Tags = new TagsCollection(tags), Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true };
-            geos.Add(Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "residential"), new Tag("name", "A-Str")));
-            geos.Add(Way(2, new long[] { 3, 6, 9 }, new Tag("highway", "primary"), new Tag("name", "B-Str")));
-            geos.Add(Way(3, new long[] { 4, 5, 8, 7, 4 }, new Tag("landuse", "forest")));
-            string file = Path.Combine(folder, "grid.osm.pbf");
-            using (var fs = File.Create(file))
-            {
-                var target = new PBFOsmStreamTarget(fs);
-                target.RegisterSource(geos);
-                target.Pull();
-                target.Flush();
-            }
-            return file;
+            return OsmInput.WritePbf(Path.Combine(folder, "grid.osm.pbf"), OsmInput.Grid().Concat(new OsmGeo[] {
+                OsmInput.Node(10, 50.0015, 8.0005, new Tag("place", "village"), new Tag("name", "Dorf")),
+                OsmInput.Node(11, 50.0005, 8.0015, new Tag("amenity", "fuel"), new Tag("name", "Tanke")),
+                OsmInput.Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "residential"), new Tag("name", "A-Str")),
+                OsmInput.Way(2, new long[] { 3, 6, 9 }, new Tag("highway", "primary"), new Tag("name", "B-Str")),
+                OsmInput.Way(3, new long[] { 4, 5, 8, 7, 4 }, new Tag("landuse", "forest")) }));
         }
 
         /// <summary>

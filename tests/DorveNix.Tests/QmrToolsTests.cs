@@ -5,7 +5,6 @@ using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
 using OsmSharp;
-using OsmSharp.Streams;
 using OsmSharp.Tags;
 using System;
 using System.Collections.Generic;
@@ -23,23 +22,10 @@ namespace DorveNix.Tests
         /// </summary>
         private static string WriteGridPbf(string folder)
         {
-            var geos = new List<OsmGeo>();
-            for (int i = 0; i < 3; i++)
-                for (int j = 0; j < 3; j++)
-                    geos.Add(new Node { Id = i * 3 + j + 1, Latitude = 50 + i * 0.001, Longitude = 8 + j * 0.001, Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true });
-            Way Way(long id, long[] nodes, params Tag[] tags) => new Way { Id = id, Nodes = nodes, Tags = new TagsCollection(tags), Version = 1, ChangeSetId = 1, TimeStamp = DateTime.UtcNow, UserId = 1, UserName = "t", Visible = true };
-            geos.Add(Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "residential"), new Tag("name", "A-Str")));
-            geos.Add(Way(2, new long[] { 3, 6, 9 }, new Tag("highway", "primary"), new Tag("name", "B-Str")));
-            geos.Add(Way(3, new long[] { 1, 4, 7, 8, 9 }, new Tag("highway", "footway")));
-            string file = Path.Combine(folder, "grid-latest.osm.pbf");
-            using (var fs = File.Create(file))
-            {
-                var target = new PBFOsmStreamTarget(fs);
-                target.RegisterSource(geos);
-                target.Pull();
-                target.Flush();
-            }
-            return file;
+            return OsmInput.WritePbf(Path.Combine(folder, "grid-latest.osm.pbf"), OsmInput.Grid().Concat(new OsmGeo[] {
+                OsmInput.Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "residential"), new Tag("name", "A-Str")),
+                OsmInput.Way(2, new long[] { 3, 6, 9 }, new Tag("highway", "primary"), new Tag("name", "B-Str")),
+                OsmInput.Way(3, new long[] { 1, 4, 7, 8, 9 }, new Tag("highway", "footway")) }));
         }
 
         private static string NewFolder()

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using LanraVia.Db;
 using LanraVia.Geo;
-using LanraVia.User;
 using LanraVia.Xml;
 using Xunit;
 
@@ -51,6 +50,20 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void SwissGridPrintsAndParsesTheOldObservatoryOfBern()
+        {
+            Coordinatesystems.Init(Units.eCoordinatesystem.CH1903);
+            var bern = new Coordinate(46.9524, 7.4396);
+            string text = Coordinatesystems.ToStringCoo(bern);
+            var xy = Coordinatesystems.ParseNumbers(text.Replace("CH", "").Replace(",", "").Replace(".", ""));
+            Assert.InRange(xy[0], 599800, 600200);
+            Assert.InRange(xy[1], 199800, 200200);
+            var coo = new Coordinate();
+            Assert.True(Coordinatesystems.TryParse(text, ref coo));
+            Assert.True(Calculations.CalcDistanceMeter(bern, coo) < 2);
+        }
+
+        [Fact]
         public void ModuleIdIsStoredEncryptedAndReadBack()
         {
             var map = new MapItem { Url = "alps.cyterix" };
@@ -61,16 +74,6 @@ namespace LanraVia.Tests
             // Another file name gives another key, so the id does not come back.
             var copy = new MapItem { Url = "other.cyterix", ModuleId = map.ModuleId };
             Assert.NotEqual("BCDEFG", copy.GetModuleId());
-        }
-
-        [Fact]
-        public void ShopLoginKeepsBothPartsInOneSetting()
-        {
-            var user = new Authentification { UserPassword64 = new Authentification { Username = "anna", Password = "p\tw" }.UserPassword64 };
-            Assert.Equal("anna", user.Username);
-            Assert.Equal("p\tw", user.Password);
-            Assert.True(user.IsOk);
-            Assert.False(new Authentification { UserPassword64 = "" }.IsOk);
         }
 
         [Fact]

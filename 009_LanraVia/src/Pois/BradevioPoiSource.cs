@@ -123,15 +123,15 @@ namespace LanraVia.Pois
         /// Same query shape as the Cyterix source: quotes in the filter are doubled, and an empty
         /// filter adds no WHERE clause.
         /// </summary>
-        public string GetMapQuery(string categorielistcomma, object[] args)
-        {
-            throw new NotImplementedException();
-        }
         public void GetQueryParams(string filter, out string tablename, out string where, out string sql)
         {
             tablename = "Pois";
             where = !string.IsNullOrEmpty(filter) ? string.Format(" WHERE label {0} OR info {0}", "LIKE \"%" + filter.Replace("\"", "\"\"") + "%\"") : "";
             sql = "SELECT label as Name, info, lat, lon, tags FROM " + tablename + " INNER JOIN styles ON styles.Id=pois.styleid";
+        }
+        public string GetMapQuery(string categorielistcomma, object[] args)
+        {
+            throw new NotImplementedException();
         }
     }
 }

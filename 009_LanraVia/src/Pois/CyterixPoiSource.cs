@@ -122,16 +122,16 @@ namespace LanraVia.Pois
         /// quote in the filter from ending the string literal. An empty or null filter gives no
         /// WHERE clause.
         /// </summary>
-        public string GetMapQuery(string categorielistcomma, object[] args)
-        {
-            throw new NotImplementedException();
-        }
         public void GetQueryParams(string filter, out string tablename, out string where, out string sql)
         {
             tablename = "Pois";
             where = !string.IsNullOrEmpty(filter) ? string.Format(" WHERE label {0} OR info {0}", "LIKE \"%" + filter.Replace("\"", "\"\"") + "%\"") : "";
             // The query joins styles so each row carries the style's tags next to the POI.
             sql = "SELECT label as Name, info, lat, lon, tags FROM " + tablename + " INNER JOIN styles ON styles.Id=pois.styleid";
+        }
+        public string GetMapQuery(string categorielistcomma, object[] args)
+        {
+            throw new NotImplementedException();
         }
     }
 }

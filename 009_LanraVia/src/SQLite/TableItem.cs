@@ -1,8 +1,8 @@
 namespace SQLite
 {
-    /// <summary>A row of sqlite_master for a table (GetTables).</summary>
-    public class TableItem
-    {
-        public string name { get; set; }
-    }
+	/// <summary>A row of sqlite_master for a table (GetTables).</summary>
+	public class TableItem
+	{
+		public string name { get; set; }
+	}
 }

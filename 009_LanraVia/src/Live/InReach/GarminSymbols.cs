@@ -1,8 +1,8 @@
 namespace LanraVia.Live.InReach
 {
-    /// <summary>Symbol names of the Garmin symbol set (Db.Style.GarminSymbolSet) used for inReach positions.</summary>
-    public enum GarminSymbols
-    {
-        g16a_arrow2,
-    }
+	/// <summary>Symbol names of the Garmin symbol set (Db.Style.GarminSymbolSet) used for inReach positions.</summary>
+	public enum GarminSymbols
+	{
+		g16a_arrow2,
+	}
 }
