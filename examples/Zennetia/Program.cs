@@ -1,11 +1,15 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Database;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Addresses;
 using Zennetia.SyraLor.Internal;
+using Zennetia.SyraLor.Internal.Routing.ContractionHierarchy;
+using Zennetia.SyraLor.Repositories;
 using Support;
+using Exports = SyraLor.StandIn.Exports;
 
 namespace Zennetia.Example
 {
@@ -56,12 +60,6 @@ namespace Zennetia.Example
         }
 
         /// <summary>
-        /// A route with its directions. Route stops at SyraLorLicense.CheckCanRoute, as no licence is valid;
-        /// behind that check the route Home - High St - right into Park Rd - Work is turned from its links
-        /// into instructions by the directions state machine, as LocalRoute does with the links the engine's
-        /// router returns (the path search itself needs the native engine and its street data).
-        /// </summary>
-        /// <summary>
         /// Formats an address for its country and reads the one-line form back into the fields the
         /// geocoder searches by (the geocoder's own parsing, behind its licence check).
         /// </summary>
@@ -80,38 +78,50 @@ namespace Zennetia.Example
                     match.city, match.region, GeoCoderInt.LengthenState(match.region, Country.USA), match.postcode);
         }
 
+        /// <summary>
+        /// A route on a small town registered with the engine stand-in (three streets of a map file). Route
+        /// stops at SyraLorLicense.CheckCanRoute, as no licence is valid; behind that check, with each stop
+        /// reverse geocoded to its street link as a route does behind the geocoding check, the route's length,
+        /// time and the streets it drives come from the registered roads. Its turn instructions stop at the
+        /// data query's licence check, through which the directions builder reads the links at each intersection.
+        /// </summary>
         private static void PrintRouteDirections()
         {
-            try { new Route(new RouteStop(51.5000, -0.1000), new RouteStop(51.5020, -0.0980)); }
-            catch (Exception e) { Console.WriteLine("route: {0}", e.Message); }
-
-            Func<double, double, RouteStop, IntersectionAppearance, IntersectionAppearance> appearance = (lat, lon, stop, from) =>
-                new IntersectionAppearance { intersection = new StopIntersection { EndPoint = stop, Location = new LatLon(lat, lon) }, route = from };
-            Func<IntersectionAppearance, IntersectionAppearance, string, DirectionLink> link = (from, to, street) =>
-                new DirectionLink(new[] { from.Inter.Location, to.Inter.Location }, new AddressEx(-1, new[] { street }, "London", "", "", default(Country)),
-                    from, to, new Intersection.Link { flags = new RouteFlag { cflags = new char[12] } });
-            var a0 = appearance(51.5000, -0.1000, new RouteStop(51.5000, -0.1000) { Description = "Home" }, null);
-            var a1 = appearance(51.5010, -0.1000, null, a0);
-            var a2 = appearance(51.5020, -0.1000, null, a1);
-            var a3 = appearance(51.5020, -0.0980, new RouteStop(51.5020, -0.0980) { Description = "Work" }, a2);
-            var a4 = appearance(51.5020, -0.0970, null, a3);
-            DirectionLink l01 = link(a0, a1, "High St"), l12 = link(a1, a2, "High St"), l23 = link(a2, a3, "Park Rd"), l34 = link(a3, a4, "Park Rd");
-            var d0 = new IntersectionDescription(null, a0) { Type = IntersectionType.int_Departure, outbound = l01, ExitStreetName = "High St" };
-            var d1 = new IntersectionDescription(d0, a1) { Type = IntersectionType.int_Continue, inbound = l01, outbound = l12, EnterStreetName = "High St", ExitStreetName = "High St" };
-            var d2 = new IntersectionDescription(d1, a2) { Type = IntersectionType.int_T, inbound = l12, outbound = l23, EnterStreetName = "High St", ExitStreetName = "Park Rd", ExitHeading = 90, TurnRight = true };
-            var d3 = new IntersectionDescription(d2, a3) { Type = IntersectionType.int_EndPoint, inbound = l23, outbound = l34, EnterStreetName = "Park Rd", ExitStreetName = "Park Rd", EntryHeading = 90, ExitHeading = 90 };
-
-            var directions = new Directions();
-            DrivingEvent current = new DepartEvent(d0, directions), first = current;
-            DirectionState state = new DepartureState(null);
-            foreach (var description in new[] { d0, d1, d2, d3 })
-                state = state.Process(description, ref current, directions);
-            for (DrivingEvent e = first; e != null; e = e.next)
+            string map = Path.Combine(Path.GetTempPath(), "zennetia-example.gbfs");
+            File.WriteAllText(map, string.Empty);
+            Func<string, LatLon, LatLon, Exports.MapStreet> street = (name, from, to) =>
+                new Exports.MapStreet { File = map, Name = name, City = "London", Country = Country.UK, First = 1, Last = 41, Speed = 36, Points = new[] { from, to } };
+            Exports.AddStreet(street("High St", new LatLon(51.500, -0.100), new LatLon(51.502, -0.100)));
+            Exports.AddStreet(street("Park Rd", new LatLon(51.502, -0.100), new LatLon(51.502, -0.097)));
+            Exports.AddStreet(street("Church Ln", new LatLon(51.502, -0.100), new LatLon(51.502, -0.102)));
+            using (var town = new SimpleRepository(map))
+            using (new WithRepository(town))
             {
-                var movement = e is MovementEvent ? ((MovementEvent)e).CreateMovement() : null;
-                if (movement != null)
-                    Console.WriteLine("direction: {0} ({1}, {2})", movement.XmlDirectionId, movement.Street, movement.Location);
+                RouteStop home = Stop(51.5005, -0.100, "Home"), work = Stop(51.502, -0.0985, "Work");
+                try { new Route(home, work); }
+                catch (Exception e) { Console.WriteLine("route: {0}", e.Message); }
+                using (var route = new ContractionHierarchyRoute(home, work))
+                {
+                    double meters;
+                    TimeSpan time;
+                    route.GetTimeAndDistance(DistanceUnit.METERS, out meters, out time);
+                    Console.WriteLine("route from Home to Work: {0:0} m, {1:0.0} s", meters, time.TotalSeconds);
+                    for (DirectionLink link = route.GetQuickDirections().m_Start.Next; link != null; link = link.Next)
+                        Console.WriteLine("  {0}, {1} -> {2}", link.Name, link.m_From.Inter.Location, link.m_To.Inter.Location);
+                    try { route.GetDirections(); }
+                    catch (Exception e) { Console.WriteLine("directions: {0}", e.Message); }
+                }
             }
+        }
+
+        private static RouteStop Stop(double lat, double lon, string name)
+        {
+            var stop = new RouteStop(lat, lon) { Description = name };
+            var found = GBMarshalHelper.ReverseGeoCodeFull(new ReverseGeoCodeArgs(stop.Location), GBMarshalHelper.ReverseGeocodeMode.Full);
+            var full = new GeoCodeFull { Address = found.Address, StreetLink = LocalStreetLink.GetStreetLink(found.Feature, found.SlotId) };
+            typeof(RouteStop).GetField("_lastReverseGeoCodeResult", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, full);
+            typeof(RouteStop).GetField("_lastReverseGeoCodeLocation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, stop.Location);
+            return stop;
         }
     }
 }

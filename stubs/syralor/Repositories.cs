@@ -148,7 +148,7 @@ namespace SyraLor.StandIn
         internal static int _interop_IReposIsMulti(IntPtr repos, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return Repository(repos).Subs != null ? 1 : 0;
+            return repos != IntPtr.Zero && Repository(repos).Subs != null ? 1 : 0;
         }
 
         internal static void _interop_IReposAddRef(IntPtr repos, out GBError error, out IntPtr message)
@@ -252,10 +252,16 @@ namespace SyraLor.StandIn
             return hash;
         }
 
+        /// <summary>A map file holds the countries of the streets registered with it (Geocoding.cs).</summary>
         internal static int _interop_ReposGetCountryById(IntPtr repos, int countryId, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return countryId;
+            lock (padlock)
+                foreach (Repo file in MapFiles(repos))
+                    foreach (MapStreet street in streets)
+                        if ((int)street.Country == countryId && OnFile(street.File, file))
+                            return countryId;
+            return 0;
         }
 
         internal static void _interop_IReposSetDefault(IntPtr repos, out GBError error, out IntPtr message)

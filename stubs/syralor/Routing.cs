@@ -1,8 +1,8 @@
-// Stand-in for the native syralor engine: the router and strategy handles (RoutingNativeMethods) and the
-// reachable-area search (ReachableAreaNative). There is no street data here: the network is the road links
-// registered with AddRoadLink (both ways, at a speed). ComputeNetwork runs Dijkstra on travel time from the
-// node nearest the start and keeps every node within the cost limit; the polygons are the convex hull of
-// those nodes. Other routing entry points (route, directions, matrix, street links) keep their native import.
+// Stand-in for the native syralor engine: the router and strategy handles (RoutingNativeMethods), the road links
+// registered with AddRoadLink (both ways, at a speed; the links of a street added by AddStreet) and the
+// reachable-area search (ReachableAreaNative): ComputeNetwork runs the search of Route.cs on travel time from the
+// node nearest the start and keeps every node within the cost limit; the polygons are the convex hull of those
+// nodes. Routes, directions and matrices are in Route.cs.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -20,10 +20,11 @@ namespace SyraLor.StandIn
             public int To;
             public double Meters;
             public double Centiseconds;
+            public int Street = -1, LinkNo;
         }
 
         /// <summary>A router: the nodes the last network computation reached.</summary>
-        private class Router
+        private partial class Router
         {
             public List<LatLon> Reached = new List<LatLon>();
         }
@@ -31,26 +32,28 @@ namespace SyraLor.StandIn
         private static readonly List<LatLon> roadNodes = new List<LatLon>();
         private static readonly List<List<RoadLink>> roadLinks = new List<List<RoadLink>>();
 
-        /// <summary>Registers a road between two points, driven both ways at the speed given.</summary>
-        internal static void AddRoadLink(LatLon a, LatLon b, double kilometresPerHour)
+        /// <summary>Registers a road between two points, driven both ways at the speed given (link linkNo of a registered street).</summary>
+        internal static void AddRoadLink(LatLon a, LatLon b, double kilometresPerHour, int street = -1, int linkNo = 0)
         {
             lock (padlock)
             {
                 int from = RoadNode(a), to = RoadNode(b);
                 double meters = a.DistanceTo(b, DistanceUnit.METERS);
                 double centiseconds = meters / (kilometresPerHour / 3.6) * 100;
-                roadLinks[from].Add(new RoadLink { To = to, Meters = meters, Centiseconds = centiseconds });
-                roadLinks[to].Add(new RoadLink { To = from, Meters = meters, Centiseconds = centiseconds });
+                roadLinks[from].Add(new RoadLink { To = to, Meters = meters, Centiseconds = centiseconds, Street = street, LinkNo = linkNo });
+                roadLinks[to].Add(new RoadLink { To = from, Meters = meters, Centiseconds = centiseconds, Street = street, LinkNo = linkNo });
             }
         }
 
-        /// <summary>Forgets every registered road.</summary>
+        /// <summary>Forgets every registered road, street and feature.</summary>
         internal static void ClearRoadLinks()
         {
             lock (padlock)
             {
                 roadNodes.Clear();
                 roadLinks.Clear();
+                streets.Clear();
+                features.Clear();
             }
         }
 
@@ -75,20 +78,33 @@ namespace SyraLor.StandIn
         internal static void _interop_DeleteRouting(IntPtr routing, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
+            ClearNetwork(RouterOf(routing));
             GCHandle.FromIntPtr(routing).Free();
         }
 
-        /// <summary>A strategy handle: only the U-turn penalty it is given is held.</summary>
+        /// <summary>A strategy handle: the U-turn penalty it is given, and whether it routes by length rather than time.</summary>
+        private class Strategy
+        {
+            public uint UTurnPenalty;
+            public bool ByLength;
+        }
+
         internal static IntPtr _interop_RoutingUnmanagedStrategyFastest(out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return GCHandle.ToIntPtr(GCHandle.Alloc(new uint[1]));
+            return GCHandle.ToIntPtr(GCHandle.Alloc(new Strategy()));
+        }
+
+        internal static IntPtr _interop_RoutingUnmanagedStrategyShortest(out GBError error, out IntPtr message)
+        {
+            Ok(out error, out message);
+            return GCHandle.ToIntPtr(GCHandle.Alloc(new Strategy { ByLength = true }));
         }
 
         internal static void _interop_RoutingStrategySetUTurnPenalty(IntPtr strategy, uint penalty, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            ((uint[])GCHandle.FromIntPtr(strategy).Target)[0] = penalty;
+            ((Strategy)GCHandle.FromIntPtr(strategy).Target).UTurnPenalty = penalty;
         }
 
         internal static void _interop_RoutingDeleteStrategy(IntPtr strategy, out GBError error, out IntPtr message)
@@ -98,57 +114,36 @@ namespace SyraLor.StandIn
         }
 
         /// <summary>
-        /// Dijkstra on travel time from the registered node nearest the start; a node is reached when
-        /// both its time (hundredths of a second) and its distance (metres) stay within the limit.
+        /// The search of Route.cs on travel time over every registered road, from the node nearest the
+        /// start; a node is reached when both its time (hundredths of a second) and its distance (metres)
+        /// stay within the limit.
         /// </summary>
         internal static void _interop_ReachableAreaComputeNetwork(IntPtr routing, void* start, LinkCost cost, IntPtr strategy, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            var router = (Router)GCHandle.FromIntPtr(routing).Target;
+            Router router = RouterOf(routing);
             router.Reached.Clear();
-            lock (padlock)
-            {
-                if (roadNodes.Count == 0)
-                    return;
-                LatLon origin = ((RouteStopFullUnmanaged*)start)->Location;
-                int first = 0;
-                for (int i = 1; i < roadNodes.Count; i++)
-                    if (roadNodes[i].DistanceTo(origin, DistanceUnit.METERS) < roadNodes[first].DistanceTo(origin, DistanceUnit.METERS))
-                        first = i;
-                var time = new double[roadNodes.Count];
-                var meters = new double[roadNodes.Count];
-                var done = new bool[roadNodes.Count];
-                for (int i = 0; i < time.Length; i++)
-                    time[i] = double.PositiveInfinity;
-                time[first] = 0;
-                while (true)
-                {
-                    int next = -1;
-                    for (int i = 0; i < time.Length; i++)
-                        if (!done[i] && !double.IsInfinity(time[i]) && (next < 0 || time[i] < time[next]))
-                            next = i;
-                    if (next < 0)
-                        break;
-                    done[next] = true;
-                    router.Reached.Add(roadNodes[next]);
-                    foreach (RoadLink link in roadLinks[next])
-                    {
-                        double t = time[next] + link.Centiseconds, m = meters[next] + link.Meters;
-                        if (t <= cost.Time && m <= cost.Meters && t < time[link.To])
-                        {
-                            time[link.To] = t;
-                            meters[link.To] = m;
-                        }
-                    }
-                }
-            }
+            BuildNetwork(router, true);
+            if (router.Nodes.Count == 0)
+                return;
+            LatLon origin = ((RouteStopFullUnmanaged*)start)->Location;
+            int first = 0;
+            for (int i = 1; i < router.Nodes.Count; i++)
+                if (router.Nodes[i].Location.DistanceTo(origin, DistanceUnit.METERS) < router.Nodes[first].Location.DistanceTo(origin, DistanceUnit.METERS))
+                    first = i;
+            int[] via;
+            double[] meters, time;
+            Search(router, first, false, cost, out via, out meters, out time);
+            for (int i = 0; i < router.Nodes.Count; i++)
+                if (!double.IsInfinity(time[i]))
+                    router.Reached.Add(router.Nodes[i].Location);
         }
 
         /// <summary>The convex hull (monotone chain, counter-clockwise) of the reached nodes.</summary>
         internal static void _interop_ReachableAreaComputeConvexPolygon(IntPtr routing, LinkCost cost, ValueChangedCallback progress, ref void* hull, out uint hullSize, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            var points = new List<LatLon>(((Router)GCHandle.FromIntPtr(routing).Target).Reached);
+            var points = new List<LatLon>(RouterOf(routing).Reached);
             points.Sort((a, b) => a.Lon != b.Lon ? a.Lon.CompareTo(b.Lon) : a.Lat.CompareTo(b.Lat));
             var chain = new List<LatLon>();
             for (int pass = 0; pass < 2; pass++)

@@ -2,7 +2,8 @@
 // Mono of this machine (it needs TLS classes that Mono.Security no longer holds). Like xsp4 it
 // serves the ASP.NET application in --root at --address:--port: System.Web's own hosting runs
 // the application (its web.config and bin/) in an application domain of its own, and each HTTP
-// request taken by an HttpListener is handed to the ASP.NET runtime.
+// request taken by an HttpListener is handed to the ASP.NET runtime. When the application unloads its
+// domain (HttpRuntime.UnloadAppDomain), the next request gets a new application host, as in xsp4.
 using System;
 using System.IO;
 using System.Net;
@@ -14,9 +15,13 @@ namespace Xsp4
 {
     public static class Program
     {
+        private static string root;
+        private static Host host;
+
         public static int Main(string[] args)
         {
-            string address = "0.0.0.0", root = Directory.GetCurrentDirectory();
+            string address = "0.0.0.0";
+            root = Directory.GetCurrentDirectory();
             int port = 8080;
             bool nonstop = false;
             for (int i = 0; i < args.Length; i++)
@@ -40,7 +45,7 @@ namespace Xsp4
             string copy = Path.Combine(bin, Path.GetFileName(self));
             if (!File.Exists(copy) || File.GetLastWriteTimeUtc(copy) < File.GetLastWriteTimeUtc(self)) File.Copy(self, copy, true);
 
-            var host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", root);
+            host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", root);
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://{0}:{1}/", address == "0.0.0.0" ? "*" : address, port));
             listener.Start();
@@ -53,7 +58,7 @@ namespace Xsp4
                     HttpListenerContext context;
                     try { context = listener.GetContext(); }
                     catch (HttpListenerException) { return; }
-                    ThreadPool.QueueUserWorkItem(_ => Serve(host, context));
+                    ThreadPool.QueueUserWorkItem(_ => Serve(context));
                 }
             }) { IsBackground = true };
             worker.Start();
@@ -68,7 +73,29 @@ namespace Xsp4
             return 0;
         }
 
-        private static void Serve(Host host, HttpListenerContext context)
+        /// <summary>Runs the request in the application's domain, in a new one when that domain has been unloaded.</summary>
+        private static Response Process(HttpListenerRequest request, string[][] headers, byte[] body)
+        {
+            Host current = host;
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    return current.Process(request.HttpMethod, request.Url.AbsolutePath, request.Url.Query.TrimStart('?'), headers, body,
+                        request.RemoteEndPoint.Address.ToString(), request.LocalEndPoint.Port);
+                }
+                catch (AppDomainUnloadedException) when (attempt == 0)
+                {
+                    lock (typeof(Program))
+                    {
+                        if (host == current) host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", root);
+                        current = host;
+                    }
+                }
+            }
+        }
+
+        private static void Serve(HttpListenerContext context)
         {
             try
             {
@@ -83,9 +110,16 @@ namespace Xsp4
                 {
                     headers[i] = new[] { context.Request.Headers.GetKey(i), context.Request.Headers.Get(i) };
                 }
-                Response response = host.Process(context.Request.HttpMethod, context.Request.Url.AbsolutePath,
-                    context.Request.Url.Query.TrimStart('?'), headers, body,
-                    context.Request.RemoteEndPoint.Address.ToString(), context.Request.LocalEndPoint.Port);
+                Response response;
+                try
+                {
+                    response = Process(context.Request, headers, body);
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine(ex);
+                    response = new Response { Status = 500 };
+                }
                 context.Response.StatusCode = response.Status;
                 foreach (string[] header in response.Headers)
                 {
@@ -97,8 +131,8 @@ namespace Xsp4
             }
             catch (Exception ex)
             {
+                // The answer could not be sent (the client has gone): the response is closed.
                 Console.Error.WriteLine(ex);
-                context.Response.StatusCode = 500;
             }
             finally
             {

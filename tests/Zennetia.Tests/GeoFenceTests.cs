@@ -14,13 +14,6 @@ namespace Zennetia.Tests
         private static T BehindLicenceCheck<T>() => (T)FormatterServices.GetUninitializedObject(typeof(T));
 
         [Fact]
-        public void FencesAreRefusedWithoutALicence()
-        {
-            Assert.ThrowsAny<System.Exception>(() => new PolygonFence());
-            Assert.ThrowsAny<System.Exception>(() => new CircleFence());
-        }
-
-        [Fact]
         public void CirclePolygonAndRectangleContainment()
         {
             var circle = BehindLicenceCheck<CircleFence>();

@@ -1,9 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
+using Support;
 using Xunit;
 using Zennetia.SyraLor;
+using Zennetia.SyraLor.Exceptions;
+using Zennetia.SyraLor.Internationalization;
 using Zennetia.SyraLor.Navigation;
+using Zennetia.SyraLor.Routing;
 
 namespace Zennetia.Tests
 {
@@ -54,6 +61,92 @@ namespace Zennetia.Tests
                 Position f = filtered.Position;
                 Assert.True(f.IsGoodFix);
                 Assert.True(f.location.DistanceTo(p.location, DistanceUnit.METERS) < 50);
+            }
+            File.Delete(port);
+        }
+
+        /// <summary>
+        /// A route up the start's meridian to the destination's latitude ("High St"), then right along it ("Park Rd"),
+        /// made from its links by the directions state machine as IntersectionBuilder drives it.
+        /// </summary>
+        private class CornerRoute : IRouteCalculator
+        {
+            public Directions Directions { get; private set; }
+            public VehicleSpec VehicleSpec { get; set; }
+            public MessagesBundle MessagesBundle { get; set; }
+            public void UpdatePosition(Position pos) { }
+            public void Dispose() { }
+
+            public bool RecalculateRoute(RouteStop start, RouteStop dest, RoutingStrategy strategy, RouteProgress routeProgress)
+            {
+                LatLon corner = new LatLon(dest.Location.Lat, start.Location.Lon);
+                LatLon[] at = { start.Location, new LatLon((start.Location.Lat + corner.Lat) / 2, corner.Lon), corner, dest.Location, new LatLon(dest.Location.Lat, dest.Location.Lon + 0.001) };
+                var a = new IntersectionAppearance[5];
+                var l = new DirectionLink[4];
+                var d = new IntersectionDescription[4];
+                IntersectionType[] types = { IntersectionType.int_Departure, IntersectionType.int_Continue, IntersectionType.int_T, IntersectionType.int_EndPoint };
+                for (int i = 0; i < 5; i++)
+                {
+                    var inter = new StopIntersection { EndPoint = i == 0 ? start : i == 3 ? dest : null };
+                    inter.Location = at[i];
+                    a[i] = new IntersectionAppearance { intersection = inter, route = i == 0 ? null : a[i - 1] };
+                    if (i == 0) continue;
+                    var link = new Intersection.Link { flags = new RouteFlag() };
+                    link.flags.cflags = new char[12];
+                    l[i - 1] = new DirectionLink(new[] { at[i - 1], at[i] }, new AddressEx(-1, new[] { i < 3 ? "High St" : "Park Rd" }, "London", "", "", default(Country)), a[i - 1], a[i], link);
+                }
+                for (int i = 0; i < 4; i++)
+                    d[i] = new IntersectionDescription(i == 0 ? null : d[i - 1], a[i]) { Type = types[i], inbound = i == 0 ? null : l[i - 1], outbound = l[i],
+                        EnterStreetName = i == 0 ? null : l[i - 1].Name, ExitStreetName = l[i].Name, EntryHeading = i == 3 ? 90 : 0, ExitHeading = i >= 2 ? 90 : 0, TurnRight = i == 2 };
+                Directions = new Directions { MessagesBundle = MessagesBundle };
+                DrivingEvent current = new DepartEvent(d[0], Directions), first = current;
+                DirectionState state = new DepartureState(null);
+                foreach (var description in d) state = state.Process(description, ref current, Directions);
+                for (DrivingEvent e = first; e != null; e = e.next)
+                    if (e is MovementEvent) Directions.directs.Add(((MovementEvent)e).CreateMovement());
+                return true;
+            }
+        }
+
+        [Fact]
+        public void NavigatorOnAnNmeaGpsAnnouncesTheRouteItFollowsUpToTheGeocodingLicenceCheck()
+        {
+            GbInit.Initialize();
+            Zennetia.SyraLor.Repositories.Repository.Default = new Zennetia.SyraLor.Repositories.MultiRepository();
+            string port = Path.GetTempFileName();
+            using (var gps = new NMEAGps(port, 4800))
+            {
+                // The constructor runs up to its navigation licence check (which refuses); behind it, the rest of its work,
+                // with a route calculator over links in place of the repository's.
+                var navigator = (Navigator)FormatterServices.GetUninitializedObject(typeof(Navigator));
+                var refused = Assert.Throws<TargetInvocationException>(() => typeof(Navigator).GetConstructor(new[] { typeof(IGps), typeof(MessagesBundle) })
+                    .Invoke(navigator, new object[] { gps, Navigator.defaultMessagesBundle }));
+                Assert.IsType<InvalidLicenseException>(refused.InnerException);
+                navigator.AutoRaiseEvents = true;
+                navigator.Gps = gps;
+                navigator.MessagesBundle = Navigator.defaultMessagesBundle;
+                navigator.RouteCalculator = new CornerRoute();
+
+                var events = new List<string>();
+                foreach (string name in new[] { "GpsQuality", "RouteCalculating", "RouteChanged", "NewRoute", "OnCourse", "Arrived" })
+                    typeof(Navigator).GetEvent(name).AddEventHandler(navigator, (NotificationDelegate)((sender, e) => events.Add(name)));
+                navigator.AddNotification(new DepartureNotification((sender, e) => events.Add(e.ToString())));
+                navigator.Departure = new RouteStop(0, 0) { Description = "Home" };
+                navigator.Destination = new RouteStop(51.5020, -0.0980) { Description = "Work" };
+
+                // Northbound at 10 knots on the meridian 0.1 W, south of the corner.
+                File.WriteAllLines(port, new[]
+                {
+                    Nmea("GPRMC,120000.00,A,5130.0200,N,00006.0000,W,10.0,0.0,131226,,"),
+                    Nmea("GPRMC,120001.00,A,5130.0300,N,00006.0000,W,10.0,0.0,131226,,"),
+                });
+                WaitFor(() => gps.Position.PositionNumber >= 2);
+                // Every update looks up the address it is at, which stops at the geocoding licence check.
+                Assert.Throws<InvalidLicenseException>(() => navigator.AddPoint());
+                Assert.Equal(new[] { "GpsQuality", "RouteCalculating", "RouteChanged", "NewRoute", "OnCourse", "Depart on High St", "OnCourse" }, events.ToArray());
+                Assert.Equal("Depart on High St", navigator.CurrentNavigationEvent.ToString());
+                Assert.Equal("Turn right onto Park Rd", navigator.NextNavigationEvent.ToString());
+                Assert.False(navigator.IsOffCourse);
             }
             File.Delete(port);
         }

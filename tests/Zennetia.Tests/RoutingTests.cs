@@ -2,23 +2,90 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Support;
 using Xunit;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
+using Zennetia.SyraLor.Internal.Routing.ContractionHierarchy;
+using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Navigation;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Routing.ReachableArea;
 
 namespace Zennetia.Tests
 {
+    [Collection("map data")]
     public class RoutingTests
     {
-        [Fact]
-        public void RouteIsRefusedWithoutARoutingLicence()
+        /// <summary>High St north 1 to 41; from its north end Park Rd east 2 to 40 and Church Ln west; Far Rd, joined to none.</summary>
+        static SimpleRepository Town()
         {
-            Assert.Throws<InvalidLicenseException>(() => new Route(new RouteStop(51.50, -0.10), new RouteStop(51.52, -0.08)));
+            Func<string, int, int, LatLon[], global::SyraLor.StandIn.Exports.MapStreet> street = (name, first, last, points) => new global::SyraLor.StandIn.Exports.MapStreet
+                { Name = name, City = "London", Postcode = "EC1", Country = Country.UK, First = first, Last = last, Speed = 36, Points = points };
+            return GeocodingTests.Map(street("High St", 1, 41, new[] { new LatLon(51.500, -0.100), new LatLon(51.501, -0.100), new LatLon(51.502, -0.100) }),
+                street("Park Rd", 2, 40, new[] { new LatLon(51.502, -0.100), new LatLon(51.502, -0.097) }),
+                street("Church Ln", 1, 9, new[] { new LatLon(51.502, -0.100), new LatLon(51.502, -0.102) }),
+                street("Far Rd", 1, 9, new[] { new LatLon(51.510, -0.100), new LatLon(51.510, -0.095) }));
+        }
+
+        /// <summary>A stop as a route takes it behind the geocoding licence check: reverse geocoded to its street link.</summary>
+        static RouteStop Stop(double lat, double lon, string name)
+        {
+            var stop = new RouteStop(lat, lon) { Description = name };
+            var found = GBMarshalHelper.ReverseGeoCodeFull(new ReverseGeoCodeArgs(stop.Location), GBMarshalHelper.ReverseGeocodeMode.Full);
+            var full = new GeoCodeFull { Address = found.Address, StreetLink = LocalStreetLink.GetStreetLink(found.Feature, found.SlotId) };
+            typeof(RouteStop).GetField("_lastReverseGeoCodeResult", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, full);
+            typeof(RouteStop).GetField("_lastReverseGeoCodeLocation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, stop.Location);
+            return stop;
+        }
+
+        [Fact]
+        public void RouteOnRegisteredRoadsGivesItsLengthTimeAndStreets()
+        {
+            using (var town = Town())
+            using (new WithRepository(town))
+            {
+                RouteStop home = Stop(51.5005, -0.100, "Home"), work = Stop(51.502, -0.0985, "Work");
+                // Behind the routing licence check: 167 m north on High St, right, 104 m east on Park Rd, at 36 km/h.
+                using (var route = new ContractionHierarchyRoute(home, work))
+                {
+                    double meters;
+                    TimeSpan time;
+                    route.GetTimeAndDistance(DistanceUnit.METERS, out meters, out time);
+                    Assert.Equal(271, meters, 0);
+                    Assert.Equal(27.1, time.TotalSeconds, 1);
+                    var streets = new List<string>();
+                    for (DirectionLink link = route.GetQuickDirections().m_Start; link != null; link = link.Next) streets.Add(link.Name);
+                    Assert.Equal(new[] { "High St", "High St", "High St", "Park Rd" }, streets);
+                    // The directions builder asks for the links at each intersection through the data query, which checks its own licence.
+                    Assert.Throws<InvalidLicenseException>(() => route.GetDirections());
+                }
+            }
+        }
+
+        [Fact]
+        public void MatrixGivesTimesAndDistancesBetweenItsStopsAndARouteNeedsARoadJoiningThem()
+        {
+            using (var town = Town())
+            using (new WithRepository(town))
+            {
+                RouteStop home = Stop(51.5005, -0.100, "Home"), work = Stop(51.502, -0.0985, "Work"), church = Stop(51.502, -0.101, "Church"), far = Stop(51.510, -0.097, "Far");
+                using (var matrix = new RouteMatrix(new[] { home, work, church }, new RoutingStrategyShortest()))
+                {
+                    var times = matrix.Times(1, 3, LinkCost.Infinite);
+                    var meters = matrix.Distances(1, 3, LinkCost.Infinite);
+                    Assert.Equal(new[] { 271.0, 0, 173 }, meters.Select(m => Math.Round(m)).ToArray());
+                    Assert.Equal(new[] { 27.1, 0, 17.3 }, times.Select(t => Math.Round(t, 1)).ToArray());
+                }
+                using (var route = new ContractionHierarchyRoute(home, far))
+                {
+                    double meters;
+                    TimeSpan time;
+                    Assert.Throws<RouteNotFoundException>(() => route.GetTimeAndDistance(DistanceUnit.METERS, out meters, out time));
+                }
+            }
         }
 
         static IntersectionAppearance Appearance(double lat, double lon, RouteStop stop, IntersectionAppearance from)
@@ -83,8 +150,8 @@ namespace Zennetia.Tests
         public void DirectionsOfARouteWithStopsArriveAndDepartAgainAtEachStopButPassWaypoints()
         {
             // Home -> High St -> Shop (a stop) -> High St past a waypoint -> right into Park Rd -> Work: the
-            // links of the route's two legs as IntersectionBuilder describes them. (Route itself stops at its
-            // licence check, and the path search behind it needs the native engine and its street data.)
+            // links of the route's two legs as IntersectionBuilder describes them. (IntersectionBuilder itself
+            // stops at the data query's licence check.)
             var stops = new RouteStop[] { new RouteStop(51.500, -0.100) { Description = "Home" }, null, new RouteStop(51.502, -0.100) { Description = "Shop" },
                 null, new Waypoint(51.504, -0.100), null, new RouteStop(51.505, -0.098) { Description = "Work" }, null };
             var a = new IntersectionAppearance[stops.Length];
@@ -149,8 +216,6 @@ namespace Zennetia.Tests
                     if (r < 2) global::SyraLor.StandIn.Exports.AddRoadLink(at(r, c), at(r + 1, c), 36);
                 }
             global::SyraLor.StandIn.Exports.AddRoadLink(at(2, 2), at(7, 2), 36);
-
-            Assert.Throws<InvalidLicenseException>(() => ReachableArea.WithinTimeSpan(at(0, 0), TimeSpan.FromSeconds(350), new RoutingStrategyFastest()));
 
             // Behind its licence check: the constructor's work, then the hull ComputeConvexPolygon copies
             // into a PolygonFence (whose own geofence licence check stops the public call).

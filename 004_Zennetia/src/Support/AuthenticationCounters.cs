@@ -2,7 +2,6 @@ namespace Support
 {
     using System.Security.Principal;
     using Zennetia.SyraLor;
-    using Zennetia.SyraLor;
     using Zennetia.SyraLor.GeoStream.Server.Statsd;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor;
 
 namespace Support
 {

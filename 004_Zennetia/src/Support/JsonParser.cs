@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Geocoding;
-using Zennetia.SyraLor;
 
 namespace Support {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Web;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.ImageUtils;
 using Zennetia.SyraLor.Mapping;
-using Zennetia.SyraLor;
 
 namespace Support
 {

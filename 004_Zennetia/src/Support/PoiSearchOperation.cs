@@ -1,6 +1,5 @@
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 
 namespace Support
 {

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor;
 
 namespace Support
 {

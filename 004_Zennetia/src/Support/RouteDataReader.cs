@@ -4,7 +4,6 @@ namespace Support {
     using System.IO;
     using System.Xml;
     using Zennetia.SyraLor;
-    using Zennetia.SyraLor;
     using Zennetia.SyraLor.InternalAPI.Routing;
     internal static class RouteDataReader {
         internal static RoutePath[] ReadRoutes(XmlElement element) {

@@ -5,7 +5,6 @@ using Zennetia.SyraLor;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Util;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 
 namespace Support

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Navigation;
 
 

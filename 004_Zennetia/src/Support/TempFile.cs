@@ -10,16 +10,9 @@ namespace Support
 	using Zennetia.SyraLor.Geocoding;
 	using Zennetia.SyraLor.Geometry;
 	using Zennetia.SyraLor.GeoStream;
-	using Zennetia.SyraLor;
-	using Zennetia.SyraLor;
-	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.Internal;
-	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.IO;
-	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.Routing;
-	using Zennetia.SyraLor;
-	using Zennetia.SyraLor;
 	using Zennetia.SyraLor.Util;
 
 	/// <summary>

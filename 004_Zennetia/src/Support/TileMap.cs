@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoStream.Server;
-using Zennetia.SyraLor;
 using System.Linq;
 
 namespace Support

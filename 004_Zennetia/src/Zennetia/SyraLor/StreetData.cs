@@ -4,8 +4,6 @@ using System.Text;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Addresses;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Util;

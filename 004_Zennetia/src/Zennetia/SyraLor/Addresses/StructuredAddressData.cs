@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Serialization;
 using Support;
 
@@ -10,8 +11,10 @@ namespace Zennetia.SyraLor.Addresses
 	/// An address split into its parts (building, number, streets, regions, postcode), as the
 	/// geocoders build it and the structured formatter lays it out. Text fields live in a
 	/// dictionary keyed by property name so Get&lt;T&gt; and Fields reach them by name; country and
-	/// location are kept outside it, as in StreetAddressData.
+	/// location are kept outside it, as in StreetAddressData. Its parts are also the members GeoStream's JSON
+	/// formatter reads and writes.
 	/// </summary>
+	[JSONSerializable]
 	public class StructuredAddressData : IStructuredAddressData, IAddressData, IJSONSerializable
 	{
 		private Dictionary<string, string> fields = new Dictionary<string, string>();
@@ -25,6 +28,7 @@ namespace Zennetia.SyraLor.Addresses
 			Location = LatLon.Empty;
 		}
 
+		[Serialize]
 		public Country Country { get; set; }
 
 		public LatLon Location { get; set; }
@@ -35,23 +39,25 @@ namespace Zennetia.SyraLor.Addresses
 			return fields.TryGetValue(name, out v) ? v : null;
 		}
 
-		public string Building { get { return Field("Building"); } set { fields["Building"] = value; } }
-		public string Unit { get { return Field("Unit"); } set { fields["Unit"] = value; } }
-		public string StreetNumber { get { return Field("StreetNumber"); } set { fields["StreetNumber"] = value; } }
-		public string MinStreetNumber { get { return Field("MinStreetNumber"); } set { fields["MinStreetNumber"] = value; } }
-		public string MaxStreetNumber { get { return Field("MaxStreetNumber"); } set { fields["MaxStreetNumber"] = value; } }
-		public string City { get { return Field("City"); } set { fields["City"] = value; } }
-		public string PostCode { get { return Field("PostCode"); } set { fields["PostCode"] = value; } }
-		public string County { get { return Field("County"); } set { fields["County"] = value; } }
-		public string State { get { return Field("State"); } set { fields["State"] = value; } }
-		public string Suburb { get { return Field("Suburb"); } set { fields["Suburb"] = value; } }
+		[Serialize] public string Building { get { return Field("Building"); } set { fields["Building"] = value; } }
+		[Serialize] public string Unit { get { return Field("Unit"); } set { fields["Unit"] = value; } }
+		[Serialize] public string StreetNumber { get { return Field("StreetNumber"); } set { fields["StreetNumber"] = value; } }
+		[Serialize] public string MinStreetNumber { get { return Field("MinStreetNumber"); } set { fields["MinStreetNumber"] = value; } }
+		[Serialize] public string MaxStreetNumber { get { return Field("MaxStreetNumber"); } set { fields["MaxStreetNumber"] = value; } }
+		[Serialize] public string City { get { return Field("City"); } set { fields["City"] = value; } }
+		[Serialize] public string PostCode { get { return Field("PostCode"); } set { fields["PostCode"] = value; } }
+		[Serialize] public string County { get { return Field("County"); } set { fields["County"] = value; } }
+		[Serialize] public string State { get { return Field("State"); } set { fields["State"] = value; } }
+		[Serialize] public string Suburb { get { return Field("Suburb"); } set { fields["Suburb"] = value; } }
 
+		[Serialize]
 		public string[] StreetNames
 		{
 			get { return streetNames; }
 			set { streetNames = value ?? new string[0]; fields["Name"] = string.Join(" ", streetNames); }
 		}
 
+		[Serialize]
 		public string[] Subregions
 		{
 			get { return subregions; }
@@ -61,6 +67,7 @@ namespace Zennetia.SyraLor.Addresses
 		/// <summary>
 		/// The first region names the state when no State has been given.
 		/// </summary>
+		[Serialize]
 		public string[] Regions
 		{
 			get { return regions; }

@@ -3,7 +3,6 @@ using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor;
 using System.Linq;
-using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Internal
 {

@@ -12,14 +12,11 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Geocoding;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Internationalization;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Navigation;
-using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.Routing
 {

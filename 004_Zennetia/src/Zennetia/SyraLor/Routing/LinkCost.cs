@@ -2,8 +2,6 @@ using System;
 using System.Xml.Serialization;
 
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 
 namespace Zennetia.SyraLor.Routing

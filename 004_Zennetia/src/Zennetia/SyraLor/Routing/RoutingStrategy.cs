@@ -6,19 +6,12 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Repositories;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoFence;
 using Zennetia.SyraLor.Routing.LinkEdit;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Traffic;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Routing

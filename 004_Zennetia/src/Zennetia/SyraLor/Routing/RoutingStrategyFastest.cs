@@ -3,7 +3,6 @@ using System;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Routing

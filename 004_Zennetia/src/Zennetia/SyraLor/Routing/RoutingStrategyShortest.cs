@@ -2,12 +2,9 @@ using System;
 using System.Xml.Serialization;
 
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Repositories;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoFence;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 using Support;
 

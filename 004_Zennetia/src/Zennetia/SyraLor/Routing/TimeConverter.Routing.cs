@@ -489,6 +489,8 @@ namespace Zennetia.SyraLor
             estTrafficTime = seconds > 0 ? TimeSpan.FromSeconds(seconds) : TimeSpan.FromMilliseconds((last.Time - first.Time) * 10.0);
             if (dirs != null)
             {
+                // The directions of this leg are built from its first appearance.
+                dirs.StartAppearance = firstArrow;
                 AppendLinks(dirs, chain);
             }
             IsComplete = true;

@@ -10,7 +10,6 @@ using System.Reflection;
 
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Diagnostics;
 using Support;
 

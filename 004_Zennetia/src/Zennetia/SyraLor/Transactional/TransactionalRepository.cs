@@ -11,7 +11,6 @@ using Zennetia.SyraLor.Database;
 using System.Threading;
 using System.Text.RegularExpressions;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Transactional

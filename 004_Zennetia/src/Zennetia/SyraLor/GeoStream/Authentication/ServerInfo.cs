@@ -8,7 +8,6 @@ using Zennetia.SyraLor.Serialization;
 using Zennetia.SyraLor.GeoStream.Server;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Util;
-using Zennetia.SyraLor;
 using System.Security.Cryptography;
 
 namespace Zennetia.SyraLor.GeoStream.Authentication

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Net;
 using System.Web;
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.GeoStream.Server
 {

@@ -5,7 +5,6 @@ using Support;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.Internal;
-using Zennetia.SyraLor;
 namespace Zennetia.SyraLor.GeoStream.Server
 {
     /// <summary>

@@ -1,6 +1,4 @@
 using Zennetia.SyraLor;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 
 namespace Zennetia.SyraLor.GeoStream.Server {
 	/// <summary>

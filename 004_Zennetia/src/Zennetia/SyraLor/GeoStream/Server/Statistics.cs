@@ -8,12 +8,9 @@ using Zennetia.SyraLor;
 using Zennetia.SyraLor.Diagnostics;
 using Zennetia.SyraLor.Exceptions;
 using System.Text;
-using Zennetia.SyraLor;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Serialization;
 using Zennetia.SyraLor.Util;
 using Support;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Repositories;
 using System.Configuration;
 

@@ -27,7 +27,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
         static Stats()
         {
-            Statistics = null;
+            Statistics = GeoStreamStatistics.ServerStatistics;
 
             foreach (WorkerPool wp in WorkerPool.AllPools)
             {
@@ -89,8 +89,8 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
         public string GetContent()
         {
-            // Precondition: the host assigns the static Statistics before any page renders.
-            // Otherwise every request fails here.
+            // The static constructor joins Statistics to the server's (GeoStreamStatistics); a host
+            // that sets it to null makes every request fail here.
             if (Statistics == null)
             {
                 throw new Exception(

@@ -19,7 +19,6 @@ using Zennetia.SyraLor;
 using Zennetia.SyraLor.GeoStream;
 using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.GeoStream.Authentication;
-using Zennetia.SyraLor;
 using Zennetia.SyraLor.Traffic;
 using Zennetia.SyraLor.Internal;
 using Zennetia.SyraLor.Repositories;

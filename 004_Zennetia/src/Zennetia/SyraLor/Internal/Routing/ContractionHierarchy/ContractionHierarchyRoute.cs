@@ -10,7 +10,6 @@ using Zennetia.SyraLor.Internal.Routing;
 using Zennetia.SyraLor.InternalAPI.Routing;
 using Zennetia.SyraLor.Routing;
 using Zennetia.SyraLor.Util;
-using Zennetia.SyraLor;
 using Support;
 
 namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Zennetia.SyraLor.GeoStream.Server.Stats" %><%= GetContent() %>
