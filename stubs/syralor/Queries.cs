@@ -200,7 +200,7 @@ namespace SyraLor.StandIn
                 if (!NearestStreet(found[i].Points[0], out at, out point, out segment, out meters))
                     continue;
                 var feature = (GBMarshalHelper.NativeFeature*)list->items[i];
-                feature->link = ((ulong)at.offset << 32) | ((ulong)(at.file & 0xFFFF) << 16) | (uint)segment;
+                feature->link = LinkId(at, segment);
                 feature->data = (IntPtr)((GBMarshalHelper.NativeFeature*)NewFeature(handle, FeatureType.Point, IntPtr.Zero, new[] { point, found[i].Points[0] }))->data;
             }
         }

@@ -78,11 +78,11 @@ namespace SyraLor.StandIn
                 for (int i = 0; i < roadLinks.Count; i++)
                     foreach (RoadLink link in roadLinks[i])
                     {
-                        uint file;
+                        uint file = 0;
                         bool onMap = link.Street >= 0 && fileOf.TryGetValue((uint)link.Street, out file);
                         if (!onMap && !everyRoad)
                             continue;
-                        var at = onMap ? new FeatureInfo { file = fileOf[(uint)link.Street], offset = (uint)link.Street } : FeatureInfo.Empty;
+                        var at = onMap ? new FeatureInfo { file = file, offset = (uint)link.Street } : FeatureInfo.Empty;
                         AddEdge(r, new Edge { From = i, To = link.To, At = at, LinkNo = link.LinkNo, Meters = link.Meters, Centiseconds = link.Centiseconds });
                     }
             }
@@ -311,13 +311,19 @@ namespace SyraLor.StandIn
             List<int> edges = r.Nodes[edge.From].Edges;
             int next = edges.IndexOf((int)link - 1) + 1;
             distance = (uint)Math.Round(edge.Meters);
-            linkid = ((ulong)edge.At.offset << 32) | ((ulong)(edge.At.file & 0xFFFF) << 16) | (uint)edge.LinkNo;
+            linkid = LinkId(edge.At, edge.LinkNo);
             flags = edge.Flags;
             linkno = (ushort)edge.LinkNo;
             street = edge.At;
             other = (IntPtr)(edge.To + 1);
             prev = (IntPtr)(next < edges.Count ? edges[next] + 1 : 0);
             isMask = (uint)Intersection.LinkMaskFlags.LINK_MASK_ROUTABLE;
+        }
+
+        /// <summary>A link id as StreetLink.LinkId makes it: the street offset, then the file number and the link number.</summary>
+        private static ulong LinkId(FeatureInfo at, int linkNo)
+        {
+            return ((ulong)at.offset << 32) | ((ulong)(at.file & 0xFFFF) << 16) | (uint)linkNo;
         }
 
         /// <summary>There are no super links here.</summary>
@@ -401,13 +407,13 @@ namespace SyraLor.StandIn
         internal static IntPtr _interop_RoutingUnmanagedBehaviorDijkstra(out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return GCHandle.ToIntPtr(GCHandle.Alloc(new object()));
+            return NewHandle(new object());
         }
 
         internal static IntPtr _interop_RoutingUnmanagedBehaviorContractionHierarchy(ContractionHierarchyRoute.ContractionHierarchyCallback func, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return GCHandle.ToIntPtr(GCHandle.Alloc(func));
+            return NewHandle(func);
         }
 
         internal static void _interop_RoutingSetBehavior(IntPtr routing, IntPtr UnmanagedBehavior, out GBError error, out IntPtr message)

@@ -72,7 +72,7 @@ namespace SyraLor.StandIn
         internal static IntPtr _interop_CreateRouting(out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return GCHandle.ToIntPtr(GCHandle.Alloc(new Router()));
+            return NewHandle(new Router());
         }
 
         internal static void _interop_DeleteRouting(IntPtr routing, out GBError error, out IntPtr message)
@@ -92,13 +92,13 @@ namespace SyraLor.StandIn
         internal static IntPtr _interop_RoutingUnmanagedStrategyFastest(out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return GCHandle.ToIntPtr(GCHandle.Alloc(new Strategy()));
+            return NewHandle(new Strategy());
         }
 
         internal static IntPtr _interop_RoutingUnmanagedStrategyShortest(out GBError error, out IntPtr message)
         {
             Ok(out error, out message);
-            return GCHandle.ToIntPtr(GCHandle.Alloc(new Strategy { ByLength = true }));
+            return NewHandle(new Strategy { ByLength = true });
         }
 
         internal static void _interop_RoutingStrategySetUTurnPenalty(IntPtr strategy, uint penalty, out GBError error, out IntPtr message)

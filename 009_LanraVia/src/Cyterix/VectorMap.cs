@@ -488,10 +488,18 @@ namespace LanraVia.Cyterix
 				return new List<Poi>();
 			}
 
+			object[] qargs;
+			string sql = PoisInAreaQuery("Pois.*", north, south, east, west, level, poifilter, extra_where, out qargs);
+			return _connection.QueryVecPois(sql, qargs);
+		}
+
+		/// <summary>The query of the POIs in the area (through the R-tree where the map has one), selecting columns, with its arguments.</summary>
+		string PoisInAreaQuery(string columns, double north, double south, double east, double west, double level, HashSet<int> poifilter, string extra_where, out object[] qargs)
+		{
 			if (HasPoiRTree)
 			{
-				object[] qargs = new object[] { north, south, east, west, level };
-				string sql = "SELECT Pois.* FROM Pois_bb CROSS JOIN Pois WHERE " +
+				qargs = new object[] { north, south, east, west, level };
+				string sql = "SELECT " + columns + " FROM Pois_bb CROSS JOIN Pois WHERE " +
 					"   y0 < ? AND " +
 					" y1 > ? AND " +
 					" x0 < ? AND " +
@@ -500,19 +508,17 @@ namespace LanraVia.Cyterix
 					" Pois_bb.Id = Pois.Id ";
 
 				sql += PoiQuery(poifilter, extra_where);
-				return _connection.QueryVecPois(sql, qargs);
+				return sql;
 			}
 			else
 			{
-				var qargs = new object[] { level, south, north, west, east };
-				string sql = "SELECT * FROM Pois WHERE " +
+				qargs = new object[] { level, south, north, west, east };
+				string sql = "SELECT " + columns + " FROM Pois WHERE " +
 				"(Z BETWEEN 0 AND ?) AND (Lat BETWEEN ? and ?) AND (Lon BETWEEN ? and ?)";
 				sql += PoiQuery(poifilter, extra_where);
 
-				return _connection.QueryVecPois(sql, qargs);
+				return sql;
 			}
-			
-			
 		}
 
 		public int GetPoisMinLayer(HashSet<int> poifilter, string extra_where = null)
