@@ -1,8 +1,9 @@
 // Stand-in for the native syralor engine: the named points, lines and polygons a caller registers with a map
 // file and a table (AddFeature), and the data queries over the map files open in the thread's (else the
-// default) repository: the streets in a box or at points (a street query walked by NextStreet), and the features
-// of a table in a box or nearest a point (a NativeList of NativeFeature, freed by EndQuery). A point address is
-// a point of the table "addresses" named by its house number; it stands by the nearest street link.
+// default) repository: the streets meeting a box (by their bounding rectangles) or at points (a street query
+// walked by NextStreet), and the features of a table meeting a box or nearest a point (a NativeList of
+// NativeFeature, freed by EndQuery). A point address is a point of the table "addresses" named by its house
+// number; it stands by the nearest street link.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,12 +45,18 @@ namespace SyraLor.StandIn
             return found;
         }
 
+        /// <summary>Whether the bounding rectangle of the points meets the box (the managed side narrows the result).</summary>
         private static bool InBox(LatLon[] points, ref Rectangle rect)
         {
+            uint x1 = uint.MaxValue, y1 = uint.MaxValue, x2 = 0, y2 = 0;
             foreach (LatLon p in points)
-                if (p._x >= rect.x1 && p._x <= rect.x2 && p._y >= rect.y1 && p._y <= rect.y2)
-                    return true;
-            return false;
+            {
+                x1 = Math.Min(x1, p._x);
+                y1 = Math.Min(y1, p._y);
+                x2 = Math.Max(x2, p._x);
+                y2 = Math.Max(y2, p._y);
+            }
+            return x1 <= rect.x2 && x2 >= rect.x1 && y1 <= rect.y2 && y2 >= rect.y1;
         }
 
         /// <summary>The feature nearest to p (a polygon holding p is at no distance), alone in a list.</summary>
@@ -205,7 +212,7 @@ namespace SyraLor.StandIn
             }
         }
 
-        /// <summary>The open streets (of the types asked for: registered streets are STREETS) with a point in the box.</summary>
+        /// <summary>The open streets (of the types asked for: registered streets are STREETS) that meet the box.</summary>
         internal static int _interop_SyraLorQueryStreets(out void* _road, ref Rectangle rect, int types, out GBError error, out IntPtr message)
         {
             Ok(out error, out message);

@@ -36,6 +36,13 @@ namespace Zennetia.Tests
                 Assert.Equal("North School", Assert.Single(GBMarshalHelper.FindNearestPoints(new LatLon(39.806, -89.641), "schools", 0)).Name);
                 Assert.Equal("South School", Assert.Single(GBMarshalHelper.QueryPoints(box, "schools", 0)).Name);
 
+                // A box across Main St's middle holds none of its points; a point in the park finds the park as
+                // FindPolygonsContainingPointByName does behind its check: a box of the point, then the polygons holding it.
+                var middle = new BoundingBox(new LatLon(39.799, -89.646), new LatLon(39.801, -89.642));
+                Assert.Equal("Main St", Assert.Single(GBMarshalHelper.QueryStreets(middle.Rectangle, StreetType.ALL)).Names[0]);
+                var inPark = new LatLon(39.802, -89.648);
+                Assert.Equal("Lincoln Park", Assert.Single(GBMarshalHelper.QueryPolygons(new BoundingBox(new[] { inPark, inPark }), "parks", 0), p => p.Contains(inPark)).Name);
+
                 var house = Assert.Single(GBMarshalHelper.QueryPointAddressesDisplay(box));
                 Assert.Equal("42", house.AddressNumber);
                 Assert.True(house.StreetLocation.DistanceTo(new LatLon(39.80, -89.6450), DistanceUnit.METERS) < 1);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using Support;
 using Xunit;
@@ -202,39 +203,69 @@ namespace Zennetia.Tests
             }
         }
 
-        [Fact]
-        public unsafe void ReachableAreaPolygonIsBuiltFromTheNodesReachedInTime()
+        /// <summary>A reachable area's outline as ReachableArea.ComputePolygon copies it, behind the geofence licence check of its PolygonFence.</summary>
+        static unsafe LatLon[] Outline(IntPtr router, LinkCost cost, bool convex)
         {
-            GbInit.Initialize();
-            // A grid of 3 x 3 nodes, about 1 km apart at 36 km/h (100 s a side), and a spur 5 km long.
-            global::SyraLor.StandIn.Exports.ClearRoadLinks();
-            Func<int, int, LatLon> at = (row, col) => new LatLon(51.5 + 0.009 * row, -0.1 + 0.0144 * col);
-            for (int r = 0; r < 3; r++)
-                for (int c = 0; c < 3; c++)
-                {
-                    if (c < 2) global::SyraLor.StandIn.Exports.AddRoadLink(at(r, c), at(r, c + 1), 36);
-                    if (r < 2) global::SyraLor.StandIn.Exports.AddRoadLink(at(r, c), at(r + 1, c), 36);
-                }
-            global::SyraLor.StandIn.Exports.AddRoadLink(at(2, 2), at(7, 2), 36);
-
-            // Behind its licence check: the constructor's work, then the hull ComputeConvexPolygon copies
-            // into a PolygonFence (whose own geofence licence check stops the public call).
-            var calculator = new TimeConverter { Strategy = new RoutingStrategyFastest(), FullStops = new[] { new FullStop(new RouteStop(at(0, 0))) } };
-            var cost = new LinkCost(uint.MaxValue, uint.MaxValue, 350 * 100);
-            RouteStopFullUnmanaged stop = calculator.FullStops[0].NativeStop;
-            ReachableAreaNative.ComputeNetwork(calculator.Handle, &stop, cost, calculator.Strategy.UnmanagedStrategy);
-            LatLon* hull = null;
+            LatLon* corners = null;
             uint size;
-            ReachableAreaNative.ComputeConvexPolygon(calculator.Handle, cost, null, ref hull, out size);
-            var corners = new List<LatLon>();
-            for (uint i = 0; i < size; i++) corners.Add(hull[i]);
-            ReachableAreaNative.DeletePolygon(hull);
-            calculator.Dispose();
+            if (convex) ReachableAreaNative.ComputeConvexPolygon(router, cost, null, ref corners, out size);
+            else ReachableAreaNative.ComputeConcavePolygon(router, cost, null, ref corners, out size);
+            var outline = new LatLon[size];
+            for (uint i = 0; i < size; i++) outline[i] = corners[i];
+            ReachableAreaNative.DeletePolygon(corners);
+            return outline;
+        }
 
-            // Within 350 s every node up to three sides away (300 s) is reached, the far corner (400 s) and
-            // the spur are not; the hull keeps the five outer corners.
-            Assert.Equal(new[] { at(0, 0), at(2, 0), at(2, 1), at(0, 2), at(1, 2) }, corners.OrderBy(p => p.Lon).ThenBy(p => p.Lat).ToArray());
-            global::SyraLor.StandIn.Exports.ClearRoadLinks();
+        [Fact]
+        public unsafe void ReachableAreaGivesItsConvexAndConcaveOutlinesAndTheStreetLinksReached()
+        {
+            // A star of eight streets from one node, one each 45 degrees clockwise from north: North St (arm 0) at
+            // 18 km/h with a node each 250 m, the seven others at 36 km/h with a node each 500 m.
+            var centre = new LatLon(45.1, -93.45);
+            Func<int, double, LatLon> along = (arm, meters) => new LatLon(centre.Lat + meters * Math.Cos(arm * Math.PI / 4) / 111195,
+                centre.Lon + meters * Math.Sin(arm * Math.PI / 4) / (111195 * Math.Cos(centre.Lat * Math.PI / 180)));
+            var arms = Enumerable.Range(0, 8).Select(arm => new global::SyraLor.StandIn.Exports.MapStreet
+            {
+                Name = arm == 0 ? "North St" : "Arm " + arm, City = "Maple Grove", State = "MN", Postcode = "55369", Country = Country.USA, First = 1, Last = 99,
+                Speed = arm == 0 ? 18 : 36, Points = new[] { centre }.Concat(new[] { 1, 2, 3 }.Select(n => along(arm, n * (arm == 0 ? 250 : 500)))).ToArray(),
+            }).ToArray();
+            using (var map = GeocodingTests.Map(arms))
+            using (new WithRepository(map))
+            {
+                // Behind the licence check of ReachableArea's constructor: its fields and its work, for 120 s from the centre.
+                var area = (ReachableArea)FormatterServices.GetUninitializedObject(typeof(ReachableArea));
+                var calculator = new TimeConverter { Strategy = new RoutingStrategyFastest(), FullStops = new[] { new FullStop(new RouteStop(centre)) } };
+                var cost = new LinkCost(uint.MaxValue, uint.MaxValue, 120 * 100);
+                typeof(ReachableArea).GetField("calculator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(area, calculator);
+                typeof(ReachableArea).GetField("linkCost", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(area, cost);
+                RouteStopFullUnmanaged stop = calculator.FullStops[0].NativeStop;
+                ReachableAreaNative.ComputeNetwork(calculator.Handle, &stop, cost, calculator.Strategy.UnmanagedStrategy);
+
+                // Reached: 1000 m along each fast arm (100 s), 500 m along North St (100 s). The convex outline keeps
+                // the seven fast ends; its edge from north-west to north-east passes 707 m north, over North St's 500 m.
+                var fastEnds = Enumerable.Range(1, 7).Select(arm => along(arm, 1000)).ToArray();
+                Assert.Equal(fastEnds.OrderBy(p => p.Lon).ThenBy(p => p.Lat), Outline(calculator.Handle, cost, true).OrderBy(p => p.Lon).ThenBy(p => p.Lat));
+                // The concave outline, clockwise from north, follows North St in: its notch.
+                Assert.Equal(new[] { along(0, 500) }.Concat(fastEnds), Outline(calculator.Handle, cost, false));
+
+                // Three links of each street have a reached end; the times (hundredths of a second) at the ends are the
+                // distances at the street's speed, and the last link of North St is reached at its first point only.
+                var links = area.ComputeStreetLinks().Cast<StreetLinkFence>().ToList();
+                Assert.Equal(24, links.Count);
+                Func<int, double, double> centiseconds = (arm, meters) => centre.DistanceTo(along(arm, meters), DistanceUnit.METERS) / (arms[arm].Speed / 3.6) * 100;
+                var north = links.Single(l => l.Link.Names[0] == "North St" && l.Link.linkno == 2);
+                var east = links.Single(l => l.Link.Names[0] == "Arm 2" && l.Link.linkno == 1);
+                Assert.Equal(new[] { centiseconds(0, 500), centiseconds(0, 750), 0, centiseconds(2, 500), centiseconds(2, 1000), 1 }.Select(c => Math.Round(c)),
+                    new double[] { north.StartCost, north.EndCost, north.SegmentCount, east.StartCost, east.EndCost, east.SegmentCount });
+
+                // With no road at all: no corners and no links.
+                global::SyraLor.StandIn.Exports.ClearRoadLinks();
+                ReachableAreaNative.ComputeNetwork(calculator.Handle, &stop, cost, calculator.Strategy.UnmanagedStrategy);
+                Assert.Empty(Outline(calculator.Handle, cost, true));
+                Assert.Empty(Outline(calculator.Handle, cost, false));
+                Assert.Empty(area.ComputeStreetLinks());
+                area.Dispose();
+            }
         }
     }
 }
