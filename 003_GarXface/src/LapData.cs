@@ -353,7 +353,7 @@ namespace GarXface
 
 
 		/// <summary>
-		/// The method that triggered the lap. Setting it writes the track index.
+		/// The method that triggered the lap.
 		/// </summary>
 		/// <seealso cref="TriggerMethods"/>
 		/// <seealso cref="TrackIndex"/>
@@ -365,7 +365,7 @@ namespace GarXface
 			}
 			set
 			{
-				m_pLapData->TrackIndex((int)value);
+				m_pLapData->TriggerMethod((GarXface4.LapData.TriggerMethods)value);
 			}
 		}
 

@@ -205,6 +205,7 @@ namespace GarXface4
         public int TrackIndex() { return trackIndex; }
         public void TrackIndex(int v) { trackIndex = v; }
         public TriggerMethods TriggerMethod() { return triggerMethod; }
+        public void TriggerMethod(TriggerMethods v) { triggerMethod = v; }
 
         internal static readonly ElemKind Kind = ElemKind.Plain<LapData>();
     }

@@ -110,7 +110,7 @@ public class GpsTests : IDisposable
     [Fact]
     public void LapsAndRunsRecordedOnTheDeviceAreDownloaded()
     {
-        var lap = new LapData { TotalTime = 6000, Distance = 1000f, BeginLatitude = 5, Intensity = LapData.IntensityTypes.Rest };
+        var lap = new LapData { TotalTime = 6000, Distance = 1000f, BeginLatitude = 5, Intensity = LapData.IntensityTypes.Rest, TrackIndex = 7, TriggerMethod = LapData.TriggerMethods.Time };
         GarXface4.SimulatedDevice.Record("COM1", lap);
         GarXface4.SimulatedDevice.Record("COM1", new RunData { FirstLapIndex = 0, LastLapIndex = 0, SportType = RunData.SportTypes.biking });
 
@@ -118,6 +118,9 @@ public class GpsTests : IDisposable
         Assert.Equal(6000, gotLap.TotalTime);
         Assert.Equal(5, gotLap.BeginLatitude);
         Assert.Equal(LapData.IntensityTypes.Rest, gotLap.Intensity);
+        // The trigger method is kept apart from the track index.
+        Assert.Equal(LapData.TriggerMethods.Time, gotLap.TriggerMethod);
+        Assert.Equal(7, gotLap.TrackIndex);
         Assert.Equal(RunData.SportTypes.biking, gps.GetRuns()[0].SportType);
     }
 
