@@ -170,6 +170,7 @@ namespace GarXface
 				{
 					m_pRte->Close();
 					Marshal.FreeHGlobal((IntPtr)m_pRte);
+					m_pRte = null;
 				}
 			}
 		}

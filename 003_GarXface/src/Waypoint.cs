@@ -768,6 +768,7 @@ namespace GarXface
 							// the constructor's allocate-then-construct order.
 							Wpt4.destruct(pWpt);
 							Memory.Delete(pWpt);
+							m_pWpt = null;
 						}
 					}
 				}
