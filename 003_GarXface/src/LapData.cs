@@ -398,6 +398,7 @@ namespace GarXface
 				{
 					m_pLapData->Close();
 					Marshal.FreeHGlobal((IntPtr)m_pLapData);
+					m_pLapData = null;
 				}
 			}
 		}
