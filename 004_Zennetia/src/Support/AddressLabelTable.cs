@@ -27,11 +27,15 @@ namespace Support
 			{
 				foreach (XmlNode label in formats.ChildNodes)
 				{
+					if (label.NodeType != XmlNodeType.Element)
+						continue;
 					// A missing name, culture or spelling attribute throws here, and that is
 					// reported below as a ConfigurationException.
 					string name = label.Attributes["name"].Value;
 					foreach (XmlNode kernel in label.ChildNodes)
 					{
+						if (kernel.NodeType != XmlNodeType.Element)
+							continue;
 						string culture = kernel.Attributes["culture"].Value;
 						string spelling = kernel.Attributes["spelling"].Value;
 
