@@ -35,6 +35,10 @@ namespace Support
                 catch (IOException)
                 {
                 }
+                catch (BadImageFormatException)
+                {
+                    continue;
+                }
                 if (ass == null)
                 {
                     try
