@@ -27,11 +27,15 @@ namespace Support
         }
 
         /// <summary>
-        /// The inherit flag is not part of the key: after a first call with inherit false, a later
-        /// call with inherit true gets the cached non-inherited result.
+        /// The inherit flag is not part of the key, so only lookups with inherit true are cached;
+        /// lookups with inherit false are read directly each time.
         /// </summary>
         internal object[] GetAttributes(Type type, Type attributeType, bool inherit)
         {
+            if (!inherit)
+            {
+                return type.GetCustomAttributes(attributeType, false);
+            }
             var key = new Pair<Type, Type>(type, attributeType);
             // The check and the Add are not atomic, so two threads that miss on the same key can
             // both reach Add.
@@ -58,6 +62,10 @@ namespace Support
 
         internal object[] GetAttributes(MemberInfo member, Type attributeType, bool inherit)
         {
+            if (!inherit)
+            {
+                return member.GetCustomAttributes(attributeType, false);
+            }
             var key = new Pair<MemberInfo, Type>(member, attributeType);
             if (!memberAttributes.ContainsKey(key))
             {
