@@ -163,6 +163,7 @@ namespace Support
             suggestions = other.suggestions.ConvertAll(p => p.Clone());
             IsSimpleQuery = other.IsSimpleQuery;
             OriginalQuery = other.OriginalQuery;
+            SuggestionType = other.SuggestionType;
             SearchRadius = other.SearchRadius;
             SupportsPostCodePrefixMatching = other.SupportsPostCodePrefixMatching;
             CurrentRepository = other.CurrentRepository;
