@@ -69,7 +69,7 @@ namespace Support
                     "Only http URIs are supported for contraction hierarchies clients");
             }
 
-            transport = new HttpTransport2 {Uri = uri,};
+            transport = new HttpTransport2 {Uri = uri, Client = this,};
         }
    
         /// <summary>
