@@ -295,11 +295,12 @@ namespace Support
 						// If the distance is positive it counts comment markers,
 						// otherwise the target is found by its label name
 						if ( jump.Target.Distance > 0 ) {
+							int remaining = jump.Target.Distance;
 							for ( int k = j + 1 ; k < CurrentInstructions.Count ; k++ ) {
 								CamStatement next = CurrentInstructions[k] as CamStatement;
 								if ( next is CommentInstruction ) {	
-									jump.Target.Distance--;
-									if ( jump.Target.Distance == 0 ) {
+									remaining--;
+									if ( remaining == 0 ) {
 										jump.Target.Address = next.Position;
 										found = true;
 										break;
@@ -324,10 +325,12 @@ namespace Support
 				}
 
 				changed = false;
+				position = 0;
 				for ( int n = 0 ; n < CurrentInstructions.Count ; n++ ) {
 					CamStatement statement = CurrentInstructions[n] as CamStatement;
-					// Any statement still reporting IsTerminal forces another pass.
-					changed |= statement.IsTerminal();
+					// Any statement whose position would move forces another pass.
+					changed |= statement.Position != position;
+					position += statement.EncodedLength;
 				}
 			} while ( changed );
 
