@@ -336,7 +336,9 @@ namespace Support
 
 					// Any exception from the send or the response, including an error status,
 					// counts as a failed attempt.
-					request.GetResponse();
+					using (request.GetResponse())
+					{
+					}
 				}
 				catch
 				{
