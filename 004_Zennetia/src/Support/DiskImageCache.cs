@@ -333,8 +333,17 @@ namespace Support
 				string name=Path.GetFileName(e.FullPath);
 				// Deleting the whole subfolder tree fires no per-file events, so sizes tracked for
 				// those files are not subtracted.
-				if ((fi.Attributes&FileAttributes.Directory)!=0) // directories don't do any good.
+				try
+				{
+					if ((fi.Attributes&FileAttributes.Directory)!=0) // directories don't do any good.
+						return;
+				}
+				catch (IOException)
+				{
+					// The file is gone before the event arrived; its attributes are read once and
+					// cached, so the length and time below come from that same read.
 					return;
+				}
 
 				lock (mFilesHashInternalImplementation)
 				{
