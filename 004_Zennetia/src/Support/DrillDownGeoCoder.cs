@@ -11,6 +11,10 @@ namespace Support
 
         IAsyncResult HandleToResults;
 
+        IAsyncResult pendingSearch;
+
+        int abortCount;
+
         internal RegionSearchAdapter(DrillDownGeoCoder dataSource)
         {
             this.dataSource = dataSource;
@@ -22,7 +26,10 @@ namespace Support
         {
             // Level is read when the search starts, so changing it later affects only the next
             // search.
-            dataSource.BeginGetRegions(Level, query, result => {
+            int aborts = abortCount;
+            pendingSearch = dataSource.BeginGetRegions(Level, query, result => {
+                if (aborts != abortCount)
+                    return;
                 // The handle is stored before the callback runs, so a GrabResults call made from
                 // inside the callback sees this search's result.
                 HandleToResults = result;
@@ -43,7 +50,8 @@ namespace Support
 
         public void AbortSearch()
         {
-            dataSource.AbortGetRegions(HandleToResults);
+            abortCount++;
+            dataSource.AbortGetRegions(pendingSearch);
             // Clearing the handle makes any later GrabResults return the empty cancelled result
             // until a new search completes.
             HandleToResults = null;
@@ -70,6 +78,10 @@ namespace Support
 
         IAsyncResult HandleToResults;
 
+        IAsyncResult pendingSearch;
+
+        int abortCount;
+
         internal StreetSearchAdapter(DrillDownGeoCoder dataSource)
         {
             this.dataSource = dataSource;
@@ -77,8 +89,11 @@ namespace Support
 
         public void BeginSearch(string query, Action callback)
         {
-            dataSource.BeginGetStreets(query, result =>
+            int aborts = abortCount;
+            pendingSearch = dataSource.BeginGetStreets(query, result =>
                 {
+                    if (aborts != abortCount)
+                        return;
                     HandleToResults = result;
                     callback();
                 },
@@ -97,7 +112,8 @@ namespace Support
 
         public void AbortSearch()
         {
-            dataSource.AbortGetStreets(HandleToResults);
+            abortCount++;
+            dataSource.AbortGetStreets(pendingSearch);
             // After an abort, GrabResults returns the cancelled result rather than stale streets.
             HandleToResults = null;
         }
