@@ -890,7 +890,7 @@ namespace Support
 				parentLevel = parent.Level;
 			}
 			
-			int subregionLevel = parentLevel;
+			int subregionLevel = level;
 			uint regionMask = (1u << this.regionLevels) - 1u;
 			uint subregionMask = (1u << this.subregionLevels) - 1u;
 			if (parent == null)
