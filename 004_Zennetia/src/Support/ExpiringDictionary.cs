@@ -44,6 +44,11 @@ class ExpiringDictionary : System.Collections.IDictionary  {
             // The expiry is an absolute time; a one-hour lifetime added at 10:00 gives a node that
             // reads as expired after 11:00.
             node = new CacheNode(key, value, System.DateTime.Now.Add(lifetime));
+            CacheNode old = (CacheNode)table[key];
+            if (old != null) {
+                (old.Previous).Next = old.Next;
+                (old.Next).Previous = old.Previous;
+            }
             table[key] = node;
 
             // The new node goes in right after head, so it counts as the most recently used.
@@ -207,9 +212,8 @@ class ExpiringDictionary : System.Collections.IDictionary  {
 
         System.Threading.Monitor.Enter(table);
         try {
-            // Since tail.Previous is never null, on an empty list this reaches the head sentinel
-            // and removes the null key from the table.
-            if (tail.Previous != null) {
+            // On an empty list tail.Previous is the head sentinel, and nothing is removed.
+            if (tail.Previous != head) {
                 result = tail.Previous.Value;
                 table.Remove(tail.Previous.Key);
 
