@@ -423,7 +423,10 @@ namespace Support
 		/// <exception cref="T:System.ArgumentNullException"><paramref name="key"/> is null.</exception>
 		public bool ContainsKey(TKey key)
 		{
-			return entries.ContainsKey(key);
+			lock (this)
+			{
+				return entries.ContainsKey(key);
+			}
 		}
 
 		/// <summary>
@@ -448,16 +451,18 @@ namespace Support
 		/// <exception cref="T:System.ArgumentNullException"><paramref name="key"/> is null.</exception>
 		public bool TryGetValue(TKey key, out TValue value)
 		{
-			// Unlike the indexer, this method neither checks expiry nor renews the item, and it
-			// takes no lock.
-			value = default(TValue);
-			Entry item;
-			if (entries.TryGetValue(key, out item))
+			// Unlike the indexer, this method neither checks expiry nor renews the item.
+			lock (this)
 			{
-				value = item.Value;
-				return true;
+				value = default(TValue);
+				Entry item;
+				if (entries.TryGetValue(key, out item))
+				{
+					value = item.Value;
+					return true;
+				}
+				return false;
 			}
-			return false;
 		}
 
 		/// <summary>
@@ -528,9 +533,9 @@ namespace Support
 		/// <param name="arrayIndex">The zero-based index in <paramref name="array"/> at which copying begins.</param>
 		public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
 		{
-			foreach (var key in entries.Keys)
+			foreach (var pair in entries)
 			{
-				array[arrayIndex++] = new KeyValuePair<TKey, TValue>(key, this[key]);
+				array[arrayIndex++] = new KeyValuePair<TKey, TValue>(pair.Key, pair.Value.Value);
 			}
 		}
 
