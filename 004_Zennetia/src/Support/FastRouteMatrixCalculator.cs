@@ -486,7 +486,9 @@ namespace Support
 			// thrown.
 			if (m_ThreadException != null)
 			{
-				throw m_ThreadException;
+				var threadException = m_ThreadException;
+				m_ThreadException = null;
+				throw threadException;
 			}
 		}
 
@@ -519,10 +521,15 @@ namespace Support
 					{
 						journalFileName = owner.m_JournalFileName;
 						// Each thread writes its own journal, suffixed with an underscore and the
-						// thread index; an empty name gets no suffix.
+						// thread index, plus the worker offset for every worker after the first;
+						// an empty name gets no suffix.
 						if (journalFileName != String.Empty)
 						{
 							journalFileName += '_' + threadIndex.ToString();
+							if (startOffset != 0)
+							{
+								journalFileName += '_' + startOffset.ToString();
+							}
 						}
 
 						jf = owner.LoadJournalFileOrNull(journalFileName, strategy);
