@@ -176,7 +176,10 @@ namespace Support
         {
             using (Stream imageStream = CacheFileIO.GetRange(stream, 0, imageLength))
             {
-                return new Bitmap(imageStream);
+                using (Bitmap bitmap = new Bitmap(imageStream))
+                {
+                    return new Bitmap(bitmap);
+                }
             }
         }
 
