@@ -178,6 +178,8 @@ namespace Support
                 var relevantSr = ArrayUtils.FindAll(srs, s => string.IsNullOrEmpty(s) == false);
                 // start from the end, then work backwards through the array of relevant subregions, to see
                 // if it matches the end of the region-level array
+                if (relevantSr.Length == 0)
+                    return RegionIndexInvalid;
                 int iterator = relevantSr.Length - 1;
                 int index;
                 // The innermost-first list is matched from its outermost end against the address
