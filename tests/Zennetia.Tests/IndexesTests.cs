@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Support;
 using Xunit;
 using Zennetia.SyraLor.Indexes;
@@ -28,6 +29,17 @@ namespace Zennetia.Tests
             Assert.Equal(expected, found);
             Assert.Equal(16, found.Count);
             Assert.Empty(tree.Search(new RTreeRect(60, 60, 90, 90)));
+        }
+
+        [Fact]
+        public void HilbertCellsOfABoxThatIsAWholeQuadrantStopWhenNoneIsLeftToSplit()
+        {
+            // Behind GetHilbertRanges' licence check: the lower-left quadrant of the index space, with room for 10 cells.
+            var collect = typeof(HilbertCurve).GetMethod("CollectCells", BindingFlags.NonPublic | BindingFlags.Static);
+            var cells = (List<QuadCell>)collect.Invoke(null, new object[] { 0u, 0u, (uint)int.MaxValue, (uint)int.MaxValue, 10 });
+            Assert.Equal(2, cells.Count);
+            Assert.Equal(31, cells[1].Scale);
+            Assert.Equal((uint)int.MaxValue, cells[1].MaxX);
         }
 
         private static bool Meets(RTreeRect a, RTreeRect b)

@@ -149,7 +149,7 @@ namespace Support
             // Stops before a split would push queued plus finished cells past maxCells; a split
             // removes one queued cell and adds it to the list plus up to four children, hence the
             // 4.
-            while (queue.Count + list.Count + 4 <= maxCells)
+            while (queue.Count > 0 && queue.Count + list.Count + 4 <= maxCells)
             {
                 // Queue order is breadth-first, so once the front cell has scale 4 the rest cannot
                 // be split further either.
