@@ -1116,7 +1116,7 @@ namespace Support
 				// A ramp whose name contains, or is contained in, the current street name
 				// continues the same road. This applies when the only side link carries an exit
 				// number.
-				if (((NextLink.Name != null && NextLink.Name.IndexOf(currentLink.Name) != -1) || (currentLink.Name != null && currentLink.Name.IndexOf(NextLink.Name) != -1)) && currentDescription.OtherLinks.Count == 1 && currentDescription.OtherLinks[0].Flags.EXITNUMBER)
+				if (((NextLink.Name != null && currentLink.Name != null && NextLink.Name.IndexOf(currentLink.Name) != -1) || (currentLink.Name != null && NextLink.Name != null && currentLink.Name.IndexOf(NextLink.Name) != -1)) && currentDescription.OtherLinks.Count == 1 && currentDescription.OtherLinks[0].Flags.EXITNUMBER)
 				{
 					currentDescription.Type = Zennetia.SyraLor.Routing.IntersectionType.int_Continue;
 				}
@@ -1639,7 +1639,7 @@ namespace Support
 							bool matchesOutbound = false;
 							String inboundName;
 							String outboundName;
-							if (!String.IsNullOrEmpty(inboundLink.name) && inboundLink.name.IndexOf("[") > 0)
+							if (!String.IsNullOrEmpty(inboundLink.name) && inboundLink.name.IndexOf(" [") > 0)
 							{
 								inboundName = inboundLink.name.Substring(0, inboundLink.name.IndexOf(" ["));
 							}
@@ -1648,7 +1648,7 @@ namespace Support
 								inboundName = inboundLink.name;
 							}
 
-							if (!String.IsNullOrEmpty(outboundLink.name) && outboundLink.name.IndexOf("[") > 0)
+							if (!String.IsNullOrEmpty(outboundLink.name) && outboundLink.name.IndexOf(" [") > 0)
 							{
 								outboundName = outboundLink.name.Substring(0, outboundLink.name.IndexOf(" ["));
 							}
@@ -1665,7 +1665,7 @@ namespace Support
 								}
 
 								string shortName = name;
-								if (name.IndexOf("[") > 0)
+								if (name.IndexOf(" [") > 0)
 								{
 									shortName = name.Substring(0, name.IndexOf(" ["));
 								}
