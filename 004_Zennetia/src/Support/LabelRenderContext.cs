@@ -154,16 +154,16 @@ namespace Support
 			if (mode == RenderMode.PostLabelling)
 				throw new MapLabelException("Cannot test label positions after labelling");
 
-			// The result ORs together the native answers of each selected grid. With both flags
-			// set, true comes back when either grid's query returns nonzero. With neither flag
+			// The result ANDs together the native answers of each selected grid. With both flags
+			// set, true comes back only when both grids' queries return nonzero. With neither flag
 			// set, no grid is queried and the result is false.
-			bool ret = false;
+			bool ret = (which & (RenderMask.Primary | RenderMask.Overlay)) != 0;
 
 			if ((which & RenderMask.Primary) != 0)
-				ret |= NativeBindings.QueryGridCell(primaryGrid, x, y, width, height, buffer, angle) != 0;
+				ret &= NativeBindings.QueryGridCell(primaryGrid, x, y, width, height, buffer, angle) != 0;
 
 			if ((which & RenderMask.Overlay) != 0)
-				ret |= NativeBindings.QueryGridCell(overlayGrid, x, y, width, height, buffer, angle) != 0;
+				ret &= NativeBindings.QueryGridCell(overlayGrid, x, y, width, height, buffer, angle) != 0;
 
 			return ret;
 		}
