@@ -126,10 +126,16 @@ namespace Support
             _route.VehicleSpec = VehicleSpec;
 
             // Clearing first means that if GetDirections throws, Directions is left null rather
-            // than holding the previous route; the thread repository is then not restored either.
+            // than holding the previous route; the thread repository is still restored.
             Directions = null;
-            Directions = _route.GetDirections();
-            Repository.CurrentThreadRepository = oldRepository;
+            try
+            {
+                Directions = _route.GetDirections();
+            }
+            finally
+            {
+                Repository.CurrentThreadRepository = oldRepository;
+            }
 
             // Always reports true; failure shows only as an exception.
             return true;
