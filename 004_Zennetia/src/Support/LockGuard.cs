@@ -38,6 +38,12 @@ namespace Support
 				throw Activator.CreateInstance<TException>();
 			}
 
+			if (isLocked)
+			{
+				System.Threading.Monitor.Exit(this);
+				throw Activator.CreateInstance<TException>();
+			}
+
 			IsLocked = true;
 			return new LockReleaser(() =>
 			{
