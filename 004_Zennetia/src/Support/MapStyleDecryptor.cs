@@ -43,8 +43,13 @@ namespace Support
 			{
 				Stream decStyle = DecryptStream(memStr, out isSignedStyle);
 				byte[] returnedBuffer = new byte[buffer.Length];
-				decStyle.Read(returnedBuffer, 0, returnedBuffer.Length);
-				return returnedBuffer;
+				using (MemoryStream decStr = new MemoryStream())
+				{
+					int readCount;
+					while ((readCount = decStyle.Read(returnedBuffer, 0, returnedBuffer.Length)) > 0)
+						decStr.Write(returnedBuffer, 0, readCount);
+					return decStr.ToArray();
+				}
 			}
 		}
 
