@@ -150,10 +150,13 @@ namespace Support
 
                 if (style != null)
                 {
-                    // A file name with several dots keeps only the part before the first, and two
-                    // files with the same id, in any directories or extensions, make Add throw.
+                    // A file name with several dots keeps only the part before the first, and of two
+                    // files with the same id, in any directories or extensions, the first found is kept.
                     var id = file.Name.Substring(0, file.Name.IndexOf('.'));
-                    _availableStyles.Add(id, style);
+                    if (!_availableStyles.ContainsKey(id))
+                    {
+                        _availableStyles.Add(id, style);
+                    }
                 }
             }
         }
