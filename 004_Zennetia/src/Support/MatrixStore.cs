@@ -105,7 +105,7 @@ namespace Support
 			Matrix = routeMatrix;
 			using (Stream stream = new FileStream(FilePath, FileMode.Create))
 			{
-				WriteToStream(stream);
+				WriteToStream(stream, Version);
 			}
 		}
 
