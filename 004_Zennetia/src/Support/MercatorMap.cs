@@ -281,7 +281,7 @@ internal class MercatorMap : MapProjectionBase {
 			};
 
 		public override double MinLongitude {
-			get { return metersPerPixel; }
+			get { return mapQuery.query.lon1; }
 		}
 
 		public override double Resolution {
