@@ -65,6 +65,16 @@ namespace Zennetia.Tests
             File.Delete(port);
         }
 
+        [Fact]
+        public void KalmanTrackerPredictsTheFixItWasJustGiven()
+        {
+            // As KalmanFilteredGps drives it: a fix 1 s after the start, then a prediction at once.
+            var tracker = new AdaptiveTracker();
+            tracker.Initialize(0.00001, 0.00001, 0.00001, 0.00001, 0.5, 51.5);
+            tracker.Update(51.6, 1);
+            Assert.Equal(51.6, tracker.Predict(0), 9);
+        }
+
         /// <summary>
         /// A route up the start's meridian to the destination's latitude ("High St"), then right along it ("Park Rd"),
         /// made from its links by the directions state machine as IntersectionBuilder drives it.

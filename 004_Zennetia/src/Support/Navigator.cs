@@ -105,7 +105,7 @@ namespace Support
 		public void Initialize(double processNoise0, double processNoise1, double measurementNoise0, double covariance0, double maxGain0, double heading0)
 		{
 			processNoise[0] = processNoise0;
-			processNoise[1] = processNoise1;
+			processNoise[3] = processNoise1;
 			measurementNoise = measurementNoise0;
 			covariance[0] = covariance[3] = covariance0;
 			covariance[1] = covariance[2] = 0;
@@ -146,8 +146,8 @@ namespace Support
 			// The prior is predicted from the previous state before the measurement is applied.
 			// lastHeading keeps the pre-prediction heading so measuredRate spans a full dt.
 			state[0] = Predict(dt);
-			// Records the predicted heading, not z. Predict later blends toward this value.
-			lastMeasuredHeading = state[0];
+			// Records the measured heading z. Predict later blends toward this value.
+			lastMeasuredHeading = z;
 			measured = true;
 			// cube adjust
 			covariance[0] = covariance[0]
