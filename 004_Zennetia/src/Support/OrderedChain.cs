@@ -20,9 +20,11 @@ namespace Support
 
 		internal void InsertOrdered(T item)
 		{
-			// Inserts after the last item found, plus one; if none compares greater, the item goes
-			// first.
-			int i = items.FindIndex(delegate(T i3) { return place(i3, item) > 0; }) + 1;
+			// Inserts before the first item that compares greater; if none compares greater, the item goes
+			// last.
+			int i = items.FindIndex(delegate(T i3) { return place(i3, item) > 0; });
+			if (i < 0)
+				i = items.Count;
 			items.Insert(i, item);
 		}
 
