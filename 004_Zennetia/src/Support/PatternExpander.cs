@@ -114,7 +114,9 @@ namespace Support
                     if ( range != null )
                         i = range.endIndex - 1;
 
-                    if ( regex[i] == ')' )
+                    if ( IsExcluded( regex, i ) )
+                        i -= 2;
+                    else if ( regex[i] == ')' )
                         enume.AddRange( EnterParenthesizeGroup( regex, range, ref i ) );
                     else if ( regex[i] == ']' )
                         i = FindOpen( regex, i ) - 1;
