@@ -286,13 +286,14 @@ internal class PostcodeLookup : IDisposable
 		int[] buffer = new int[128];
 
 		// count goes in as the buffer's capacity and comes back as the number of ids written. It
-		// is not reset per handle: the loop stops at the first handle that returns any ids, so a
-		// handle that returns zero leaves zero as the capacity for the handles after it.
+		// is reset to the capacity before each handle; the loop stops at the first handle that
+		// returns any ids.
 		uint count = (uint)buffer.Length;
 		IntPtr nativePrefix = StringUtil.ToNativeUtf8(prefix);
 		try {
 			fixed (int* pointer = &buffer[0]) {
 				foreach(IntPtr handle in handles) {
+					count = (uint)buffer.Length;
 					NativeBindings.LookupPostcodeIds(handle, nativePrefix, (IntPtr)pointer, ref count);
 					if(count > 0) {
 						break;
@@ -397,6 +398,9 @@ internal class PostcodeLookup : IDisposable
 	/// Handles are set to zero after closing so that each is closed only once through this path.
 	/// </summary>
 	private void Dispose(bool disposing) {
+		if(handles == null) {
+			return;
+		}
 		for(int i = 0; i < handles.Length; i++) {
 			NativeBindings.ClosePostcodeIndex(handles[i]);
 			handles[i] = IntPtr.Zero;
