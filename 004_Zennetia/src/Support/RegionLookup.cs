@@ -227,7 +227,7 @@ namespace Support
                         {
                             int regionId = statement.ReadInt(0);
                             BoundingBox bounds = GetRegionBounds(regionId);
-                            if (result == null)
+                            if (result == null && bounds != null)
                             {
                                 result = new BoundingBox(bounds);
                             }
@@ -509,7 +509,11 @@ namespace Support
             {
                 var regions = ArrayUtils.FindAll(address.Regions, region => !string.IsNullOrEmpty(region));
                 regions = ArrayUtils.ConvertAll(regions, region => region.ToLower());
-                return FindExactClusters(new List<string>(regions), options);
+                var words = new List<string>(regions);
+                if (words.Count > 0)
+                {
+                    return FindExactClusters(words, options);
+                }
             }
 
             return new List<Pair<int, int>>();
@@ -818,6 +822,7 @@ namespace Support
                 StringBTreeSearcher.RowHandler processRow = (StringBTreeSearchRow row, out SearchResult result) =>
                 {
                     bool skip = false;
+                    result = SearchResult.Searching;
                     // When a street number is given and address results are excluded, rows where
                     // that number has no valid point are skipped.
                     if (query.StreetNumber != -1 && (excluded & AutocompleteGeocoder.ExcludedResults.StreetsWithoutNumberMatch) > 0)
@@ -853,7 +858,7 @@ namespace Support
                         result = SearchResult.TooManyResults;
                     }
 
-                    else
+                    else if (result != SearchResult.TooManyResults)
                     {
                         result = SearchResult.Searching;
                     }
@@ -877,6 +882,10 @@ namespace Support
             {
                 boundsStatement.Reset();
                 boundsStatement.Dispose();
+                postcodeStatement.Reset();
+                postcodeStatement.Dispose();
+                nearbyPostcodeStatement.Reset();
+                nearbyPostcodeStatement.Dispose();
                 geometryConnection.Close();
                 geometryConnection.Dispose();
                 regionPrefixStatement.Reset();
