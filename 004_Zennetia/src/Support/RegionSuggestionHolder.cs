@@ -622,9 +622,13 @@ namespace Support
                 {
                     // A held street result is skipped if an equal suggestion is already buffered
                     // or sent.
-                    if (!resultIsDuplicate(convertStreetDataToSuggestion(streetData)))
+                    AutocompleteGeocoderSuggestion candidateSuggestion = convertStreetDataToSuggestion(streetData);
+                    lock (this.sharedLock)
                     {
-                        filteredStreetDataResults.Add(streetData);
+                        if (!resultIsDuplicate(candidateSuggestion))
+                        {
+                            filteredStreetDataResults.Add(streetData);
+                        }
                     }
                 }
                 else
