@@ -88,11 +88,17 @@ namespace Support
             _route.Strategy = strategy;
             _route.VehicleSpec = _vehicleSpec;
 
-            // Cleared first so a throwing lookup leaves Directions null; in that case the thread
-            // repository stays switched to this one.
+            // Cleared first so a throwing lookup leaves Directions null; the thread
+            // repository is restored either way.
             _directions = null;
-            _directions = _route.GetDirectionsNavigation();
-            Repository.CurrentThreadRepository = oldRepository;
+            try
+            {
+                _directions = _route.GetDirectionsNavigation();
+            }
+            finally
+            {
+                Repository.CurrentThreadRepository = oldRepository;
+            }
 
             // Always returns true; errors surface only as exceptions.
             return true;
