@@ -56,16 +56,18 @@ namespace Support
 		private object theMethodString(string addr, string theMethod, GeoStreamMode mode, params object[] theArgs)
 		{
 			object theResult;
+			JSONCall call;
 			lock (this.callLock)
 			{
 				this.theCall = new JSONCall(addr);
+				call = this.theCall;
 			}
 
 			try
 			{
 				// Invoked outside the lock so that a long request does not block other threads
 				// changing theCall.
-				theResult = this.theCall.Invoke(this.theRepository, theMethod, mode, theArgs);
+				theResult = call.Invoke(this.theRepository, theMethod, mode, theArgs);
 			}
 			catch (GeoStreamRequestAbortedException)
 			{
