@@ -167,7 +167,7 @@ namespace Support
         {
             foreach (XmlElement source in parent.SelectNodes("DataSource"))
             {
-                string name = source.GetAttribute("Name");
+                string name = source.GetAttribute("Name").ToLower();
                 string type = source.GetAttribute("Type");
                 string path = source.GetAttribute("Path");
                 string localCheck = source.GetAttribute("LocalCheckTimeSpan");
