@@ -68,7 +68,7 @@ namespace Support
 					instances = new List<RollingAverage>();
 					instancesByInterval.Add(sampleInterval,
 					                                      instances);
-					new Thread(RunSamplerThread) {Priority = ThreadPriority.Lowest}.Start();
+					new Thread(RunSamplerThread) {Priority = ThreadPriority.Lowest, IsBackground = true}.Start();
 				}
 			}
 			finally
