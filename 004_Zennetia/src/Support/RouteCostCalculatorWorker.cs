@@ -72,12 +72,12 @@ namespace Support
     {
       get
       {
-        // Keys built without a time carry UnsetTime and report Active mode.
+        // Keys built without a time carry UnsetTime and report Inactive mode.
         if (Time == RouteCostCache.UnsetTime)
         {
-          return ToggleMode.Active;
+          return ToggleMode.Inactive;
         }
-        return ToggleMode.Inactive;
+        return ToggleMode.Active;
       }
     }
 
@@ -169,8 +169,9 @@ namespace Support
     double ITimeCostEstimator.EstimateCost(DateTime time, int fromIndex,
                                            int toIndex, EventKind kind, ToggleMode mode)
     {
-      // In Active mode the time is dropped, so every request for a row shares one key.
-      if (mode == ToggleMode.Active)
+      // In Inactive mode (no timed traffic) the time is dropped, so every request for a row
+      // shares one key.
+      if (mode == ToggleMode.Inactive)
       {
         time = UnsetTime;
       }
