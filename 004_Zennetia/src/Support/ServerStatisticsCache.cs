@@ -431,12 +431,15 @@ namespace Support
             string path = GetPath(bucket);
 
             // Return in memory copy
-            if (serverContentCache.ContainsKey(path))
+            lock (serverContentCache)
             {
-                // Each in-memory entry lasts one day, after which it is loaded again from storage.
-                if (UtcNow.Subtract(serverContentCache[path].ModificationDate) < serverContentLifetime)
+                if (serverContentCache.ContainsKey(path))
                 {
-                    return serverContentCache[path].Content;
+                    // Each in-memory entry lasts one day, after which it is loaded again from storage.
+                    if (UtcNow.Subtract(serverContentCache[path].ModificationDate) < serverContentLifetime)
+                    {
+                        return serverContentCache[path].Content;
+                    }
                 }
             }
 
@@ -445,7 +448,10 @@ namespace Support
             // call.
             if (content != null)
             {
-                serverContentCache[path] = new CachedContent(content, UtcNow);
+                lock (serverContentCache)
+                {
+                    serverContentCache[path] = new CachedContent(content, UtcNow);
+                }
             }
             return content;
         }
