@@ -57,7 +57,7 @@ namespace Support
 		{
 			get
 			{
-				return ((CacheNode) cEnumerator.Current).Value;
+				return Entry;
 			}
 		}
 		#endregion
