@@ -13,7 +13,7 @@ namespace Support
         /// These initializers run on first use of the class. Any failure here, such as a missing
         /// file or type, surfaces as a TypeInitializationException on the first construction.
         /// </summary>
-        static Assembly assembly = Assembly.LoadFile("syralor.linux.net.dll");
+        static Assembly assembly = Assembly.LoadFrom("syralor.linux.net.dll");
         static readonly Type type = assembly.GetType("Zennetia.SyraLor.Linux.SoundPlayer");
         static readonly ConstructorInfo constructor = type.GetConstructor(new Type[] { });
         static readonly PropertyInfo volumeProperty = type.GetProperty("Volume");
