@@ -98,7 +98,8 @@ namespace Support
 		{
 			// The current bucket is worked out from UTC time, so dates given to the constructor in
 			// local time may not match.
-			return Key.Equals(BuildKey(DateTime.UtcNow, CollationLevel));
+			DateTime now = DateTime.UtcNow;
+			return Year == now.Year && Month == now.Month && Key.Equals(BuildKey(now, CollationLevel));
 		}
 	}
 }
