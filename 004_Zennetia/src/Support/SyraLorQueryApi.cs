@@ -371,11 +371,11 @@ namespace Support
                 // the search just goes on past them, so the filter is not called a second time for
                 // the same POI.
                 bool exists = ArrayUtils.Exists<Poi>(results, found => found.Location.Equals(poi.Location) && found.Name == poi.Name);
-                // Duplicates are still added to this pass's results, so the concatenation can hold
-                // the same POI twice.
+                // Duplicates are still added to this pass's results, and are left out when the two
+                // passes are joined below.
                 return exists || filter(poi);
             });
-            return ArrayUtils.Concat<Poi>(results, remaining);
+            return ArrayUtils.Concat<Poi>(results, ArrayUtils.FindAll<Poi>(remaining, poi => !ArrayUtils.Exists<Poi>(results, found => found.Location.Equals(poi.Location) && found.Name == poi.Name)));
         }
 
         /// <summary>
