@@ -121,6 +121,7 @@ namespace Support
 				if (_thread == null)
 				{
 					_thread = GBThread.CreateThread(ThreadProc, _repository, "Route Calculation Thread", ThreadPriority.Normal);
+					_stopped.Reset();
 					_thread.Start();
 				}
 				thread = _thread;
@@ -180,6 +181,7 @@ namespace Support
 				if (_thread == null)
 				{
 					_thread = GBThread.CreateThread(ThreadProc, _repository, "Route Calculation Thread", ThreadPriority.Normal);
+					_stopped.Reset();
 					_thread.Start();
 				}
 			}
@@ -243,7 +245,9 @@ namespace Support
 			}
 			finally
 			{
-				_stopped.Set();
+				lock (this)
+					if (_thread == null || _thread == Thread.CurrentThread)
+						_stopped.Set();
 			}
 		}
 
