@@ -25,6 +25,12 @@ namespace Zennetia.Tests
                 Assert.Equal("105+04321", LinkIdToTMC.UnpackTMC(LinkIdToTMC.PackTMC(codes[0].ToString())));
                 Assert.NotEqual(LinkIdToTMC.PackTMC(codes[0].ToString()), LinkIdToTMC.PackTMC(codes[1].ToString()));
             }
+            // A location with an id but no direction has no code to pack, so it yields none.
+            using (var reader = XmlReader.Create(new StringReader("<LOCATION EBU_COUNTRY_CODE=\"1\" TABLE_ID=\"5\" LOCATION_ID=\"4322\"/>")))
+            {
+                reader.MoveToContent();
+                Assert.Empty(Support.TrafficLocationParser.ReadLocations(reader));
+            }
         }
 
         /// <summary>Speeds by link id: 30 mph on link 7, none (-1) elsewhere.</summary>

@@ -65,8 +65,8 @@ namespace Support {
 					reader.Read();
 				}
 			}
-			// A location with no id yields no codes.
-			if (locationId == String.Empty) {
+			// A location with no id or no direction yields no codes.
+			if (locationId == String.Empty || String.IsNullOrEmpty(direction)) {
 				return new TmcCode[0];
 			}
 			direction = ApplyDirectionFlags(code, direction);

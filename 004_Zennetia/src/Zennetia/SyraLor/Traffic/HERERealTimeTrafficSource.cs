@@ -104,7 +104,7 @@ namespace Zennetia.SyraLor.Traffic
 						// SwapSide form, so one CF speed is stored under both; an empty location
 						// yields none.
 						string location = TrafficLocationParser.ApplyDirectionFlags(RWLI, TMCQD);
-						if (location != String.Empty) {
+						if (!String.IsNullOrEmpty(location)) {
                             tmcs = new[] {
                                 new TmcCode(String.Empty, 
                                 EBU_COUNTRY_CODE,
