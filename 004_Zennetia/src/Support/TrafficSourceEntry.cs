@@ -99,9 +99,9 @@ namespace Support
             if(errorRefreshing && !waitForResponse && TooErrorsRefreshing)
                 return;
             fetchRequestLock.WaitOne();
-            // Because of errorRefreshing, once a background fetch fails no later call downloads
-            // again, since only a successful response clears the flag.
-            if (IsExpired && HasUrlSet && !errorRefreshing && !TooErrorsRefreshing)
+            // No call downloads within 20 seconds of a background fetch starting; once that
+            // window passes, a source left in error is downloaded again.
+            if (IsExpired && HasUrlSet && !TooErrorsRefreshing)
             {
                 WebRequest request = WebRequest.Create(Url);
                 request.Credentials = _credentials;
@@ -136,12 +136,19 @@ namespace Support
                         fetchRequestLock.Set();
                     }
                 }else{
-                    request.BeginGetResponse(GetResponse, state);
-
                     // Set before the response arrives and cleared only on success, so an
                     // unfinished or failed background fetch suppresses others.
                     errorRefreshingTimeout = DateTime.Now;
                     errorRefreshing = true;
+                    try
+                    {
+                        request.BeginGetResponse(GetResponse, state);
+                    }
+                    catch
+                    {
+                        fetchRequestLock.Set();
+                        throw;
+                    }
                 }
             }else
                 fetchRequestLock.Set();
@@ -167,9 +174,7 @@ namespace Support
             catch (Exception e)
             {
                 Logger.LogException(e, "Exception handling traffic response");
-                // Rethrowing from an async callback lands on a thread-pool thread, but the gate is
-                // still released by the finally block.
-                throw;
+                // The exception is logged only, and the gate is released by the finally block.
             }finally
             {
                 fetchRequestLock.Set();
