@@ -151,13 +151,25 @@ namespace Support
                 workerRequestThread.Start(w);
             }
 
-            // WaitAll on more than 64 handles throws on the .NET Framework, so the tile count must
-            // stay within that. A timeout fails the whole image, even if some tiles arrived.
-            bool completed = WaitHandle.WaitAll(waitHandles, TimeSpan.FromSeconds(layer.RequestTimeoutSeconds));
+            // Each handle is waited on in turn against one shared deadline. A timeout fails the
+            // whole image, even if some tiles arrived.
+            DateTime deadline = DateTime.UtcNow + TimeSpan.FromSeconds(layer.RequestTimeoutSeconds);
+            bool completed = true;
+            foreach (var handle in waitHandles)
+            {
+                TimeSpan remaining = deadline - DateTime.UtcNow;
+                if (!handle.WaitOne(remaining < TimeSpan.Zero ? TimeSpan.Zero : remaining))
+                {
+                    completed = false;
+                    break;
+                }
+            }
             if (!completed)
             {
                 throw new WmsFetchException("Timed out waiting for RequestWMSImage Threads to complete");
             }
+            foreach (var handle in waitHandles)
+                handle.Close();
 
             string[] tilingFailures = layer.TilePortionAllowedErrorStringList;
             // This stays true only if every tile failed. One successful tile means allowed
@@ -256,7 +268,10 @@ namespace Support
                              worker.Bounds.ImageRect.Height,
                              GraphicsUnit.Pixel,
                              imageAttributes);
+                img.Dispose();
             }
+            gr.Dispose();
+            imageAttributes.Dispose();
             return finalImage;
 		}
 
@@ -332,15 +347,19 @@ namespace Support
             }
             var request = (HttpWebRequest)WebRequest.Create(requestString.ToString());
             Image img = null;
+            HttpWebResponse resp = null;
 
             try
             {
                 if (!String.IsNullOrEmpty(layer.AuthUrl))
                 {
                     Cookie tempCookie = null;
-                    // The token cache is read outside tokenLock. Two threads can both authenticate
+                    // The token cache is read under tokenLock. Two threads can both authenticate
                     // the same layer, and the later one's token wins.
-                    if (!tilingAuthTokens.ContainsKey(layer.Name))
+                    bool hasToken;
+                    lock (tokenLock)
+                        hasToken = tilingAuthTokens.ContainsKey(layer.Name);
+                    if (!hasToken)
                     {
                         try
                         {
@@ -356,7 +375,10 @@ namespace Support
                         }
                     }
 
-                    tempCookie = new Cookie("a", tilingAuthTokens[layer.Name].ToString(), "/", request.RequestUri.Host);
+                    Guid token;
+                    lock (tokenLock)
+                        token = tilingAuthTokens[layer.Name];
+                    tempCookie = new Cookie("a", token.ToString(), "/", request.RequestUri.Host);
 
                     request.CookieContainer = new CookieContainer();
                     request.CookieContainer.Add(tempCookie);
@@ -365,7 +387,6 @@ namespace Support
                 GeoStreamSettings.WMSLogger.Info("Requesting {0}", request.RequestUri);
                 Log.Info("Requesting {0}", request.RequestUri);
 
-                HttpWebResponse resp = null;
 
                 try
                 {
@@ -443,7 +464,8 @@ namespace Support
                 // stitchpieces will just not draw anything. 
                 try
                 {
-                    img = Image.FromStream(resp.GetResponseStream());
+                    using (var streamImage = Image.FromStream(resp.GetResponseStream()))
+                        img = new Bitmap(streamImage);
                     GeoStreamSettings.WMSLogger.Trace("Received response");
                 }
                 catch (Exception ex)
@@ -456,6 +478,8 @@ namespace Support
             } // End try
             finally
             {
+                if (resp != null)
+                    resp.Close();
                 tw.TileImage = img;
                 tw.Done.Set();
             }
