@@ -211,12 +211,13 @@ namespace Support
 		{
 			string keyName = UseAppSettings ? Config.MakeFullKey(key, KeyName) : key;
 			XmlNode sectionHandler = GetSectionNode();
-			foreach (XmlNode node in sectionHandler.SelectNodes(
-				string.Format("add[ @key = '{0}' ]", keyName)))
+			XmlNodeList nodes = sectionHandler.SelectNodes(
+				string.Format("add[ @key = '{0}' ]", keyName));
+			for (int i = nodes.Count - 1; i >= 0; i--)
 			{
-				// SelectNodes returns a snapshot list, so removing children while iterating it
+				// Count reads the whole list before any child is removed, so removing children
 				// does not skip entries.
-				sectionHandler.RemoveChild(node);
+				sectionHandler.RemoveChild(nodes[i]);
 			}
 			// The file is saved even when no entry matched.
 			sectionHandler.OwnerDocument.Save(
