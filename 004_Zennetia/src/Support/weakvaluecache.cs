@@ -32,8 +32,8 @@ namespace Support
 
 		public void Add(K key, V value)
 		{
-			// Dead entries are pruned only when the count equals the allowance exactly.
-			if (weakRefs.Count == currentAllowance)
+			// Dead entries are pruned once the count exceeds 80% of the allowance.
+			if (weakRefs.Count > currentAllowance * relativeFill)
 			{
 				foreach (K item in new List<K>(weakRefs.Keys))
 				{
