@@ -58,7 +58,7 @@ namespace Zennetia.SyraLor
 
         /// <summary>
         /// BinaryFormatter does not run field initializers, so after deserialization this handler
-        /// is null.
+        /// is null until the MapMouseEventsHandler getter makes a new one.
         /// </summary>
         [NonSerialized]
         MapMouseEventsHandler _mouseHandler = new MapMouseEventsHandler();
@@ -127,6 +127,7 @@ namespace Zennetia.SyraLor
                     };
 
             LoadAddress(_addr);
+            _addressLocation = Location;
             _name = name;
         }
 
@@ -790,7 +791,7 @@ namespace Zennetia.SyraLor
 
       public MapMouseEventsHandler MapMouseEventsHandler
       {
-         get { return _mouseHandler; }
+         get { return _mouseHandler ?? (_mouseHandler = new MapMouseEventsHandler()); }
       }
 
       #endregion
