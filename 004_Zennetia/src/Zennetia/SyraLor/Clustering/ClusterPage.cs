@@ -157,15 +157,24 @@ namespace Zennetia.SyraLor.Clustering
                                                               var key = GetRequestValue("imageid", request);
                                                               layer.BeginGetImage(key, delegate(IAsyncResult iResult)
                                                                                                     {
+                                                                                                        Action serve;
+                                                                                                        // As in the cluster path, an exception from
+                                                                                                        // EndGetImage is logged and answered with an error status.
+                                                                                                        try
+                                                                                                        {
                                                                                                         var image = layer.EndGetImage(iResult);
 
-                                                                                                        // Unlike the cluster path, an exception from
-                                                                                                        // EndGetImage is not caught here.
-                                                                                                        Action serve = delegate
+                                                                                                        serve = delegate
                                                                                                                     {
                                                                                                                         response.StatusCode = 200;
                                                                                                                         ASPGraphicsUtils.RespondWithImage(request, response, image);
                                                                                                                     };
+                                                                                                        }
+                                                                                                        catch (Exception ex)
+                                                                                                        {
+                                                                                                            Log.LogException(ex, "Exception thrown when trying to generate image: ");
+                                                                                                            serve = delegate { response.StatusCode = 500; };
+                                                                                                        }
 
                                                                                                         result.SetResult(serve);
 
