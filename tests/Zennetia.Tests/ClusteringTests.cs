@@ -1,9 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Clustering;
 using Zennetia.SyraLor.DataSources;
+using Zennetia.SyraLor.GeoStream;
+using Zennetia.SyraLor.Internal;
 
 namespace Zennetia.Tests
 {
@@ -38,6 +43,33 @@ namespace Zennetia.Tests
                 Assert.Equal(new System.Drawing.Rectangle(175, 145, 70, 40), cluster.Rectangle);
                 Assert.Equal(new System.Drawing.Point(35, 25), cluster.CenterOfGravityOffset);
             }
+        }
+
+        [Fact]
+        public void RemoteLayerAnswersWithTheClustersItFetchedFromTheClusterPage()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add(string.Format("http://127.0.0.1:{0}/clusters/", port));
+            server.Start();
+            // The cluster page's answer, written as ClusterPage writes it.
+            server.BeginGetContext(delegate(IAsyncResult ar)
+            {
+                var context = server.EndGetContext(ar);
+                var answer = new JSONResponse(new ClusterSet { Clusters = new Cluster[0], ExpiresAfter = TimeSpan.FromSeconds(30) }, 0);
+                new InternalJSONFormatter().Serialize(context.Response.OutputStream, answer, InternalJSONFormatter.JSONFormat.Nii);
+                context.Response.Close();
+            }, null);
+            using (var layer = new RemoteClusterLayer(new Uri(string.Format("http://127.0.0.1:{0}/clusters/", port))))
+            {
+                var request = layer.BeginGetClusters(1024, new BoundingBox(new LatLon(50, 0), new LatLon(51, 1)), null, null);
+                Assert.True(request.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)));
+                Assert.Empty(layer.EndGetClusters(request).Clusters);
+            }
+            server.Close();
         }
     }
 }

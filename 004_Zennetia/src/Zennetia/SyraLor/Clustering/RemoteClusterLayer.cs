@@ -152,7 +152,19 @@ namespace Zennetia.SyraLor.Clustering
 
                 rwlock.ReleaseLock();
 
-                var clusterSet = fetchClustersForRegion(baseUri, bbox, wpx);
+                ClusterSet clusterSet;
+                try
+                {
+                    clusterSet = fetchClustersForRegion(baseUri, bbox, wpx);
+                }
+                catch (Exception)
+                {
+                    // A failed fetch clears the flag, and the next timer tick tries again.
+                    rwlock.AcquireWriterLock(-1);
+                    busy = false;
+                    rwlock.ReleaseLock();
+                    return;
+                }
 
                 var newImageCache = new Dictionary<string, Image>();
 
@@ -270,10 +282,29 @@ namespace Zennetia.SyraLor.Clustering
 
             request.BeginGetResponse(ar =>
                 {
-                    var resp = (HttpWebResponse)request.EndGetResponse(ar);
-                    var image = Image.FromStream(resp.GetResponseStream());
-                    lock (imageCache) imageCache[cluster.ImageId] = image;
-                    completeEvent.Set();
+                    try
+                    {
+                        var data = new MemoryStream();
+                        using (var resp = (HttpWebResponse)request.EndGetResponse(ar))
+                        using (var stream = resp.GetResponseStream())
+                        {
+                            var buffer = new byte[4096];
+                            int read;
+                            while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                                data.Write(buffer, 0, read);
+                        }
+                        data.Position = 0;
+                        var image = Image.FromStream(data);
+                        lock (imageCache) imageCache[cluster.ImageId] = image;
+                    }
+                    catch (Exception)
+                    {
+                        // A failed download leaves the image out of the table.
+                    }
+                    finally
+                    {
+                        completeEvent.Set();
+                    }
                 }, null);
 
             return completeEvent;
@@ -285,7 +316,7 @@ namespace Zennetia.SyraLor.Clustering
         /// </summary>
         public IAsyncResult BeginGetClusters(int worldWidthPx, BoundingBox bbox, AsyncCallback callback, object state)
         {
-            return AsyncResult<object>.Begin(callback, state, c =>
+            return AsyncResult<ClusterSet>.Begin(callback, state, c =>
                 {
                     var extendedRegion = bbox.Clone();
                     extendedRegion.InflateBy(fetchBorderAmount);
@@ -294,6 +325,7 @@ namespace Zennetia.SyraLor.Clustering
                     extendedUpdateArea.InflateBy(updateBorderAmount);
 
                     var cookie = new LockCookie();
+                    using (new ReaderLockReleaser(rwlock))
                     if (UpgradeLockHelper.TryUpgradeAndCheck(rwlock, () => !disposed && (worldWidthPx != lastWorldWidthPx || !lastBBox.Contains(extendedRegion)),
                         ref cookie))
                     {
