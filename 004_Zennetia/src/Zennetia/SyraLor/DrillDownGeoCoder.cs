@@ -382,6 +382,7 @@ namespace Zennetia.SyraLor
             regionAsyncSearcher.idleSignal.WaitOne();
             // The search object, string and level are swapped under the lock the worker reads them
             // with. The worker is signalled only after all three are in place.
+            IAsyncResult search;
             lock (regionAsyncSearcher.syncLock)
             {
                 regionAsyncSearcher.currentSearch = new AsyncSearch<RegionData>
@@ -391,11 +392,12 @@ namespace Zennetia.SyraLor
                 };
                 regionAsyncSearcher.searchString = searchstring;
                 regionAsyncSearcher.MaxLevel = level;
+                search = regionAsyncSearcher.currentSearch;
             }
             regionAsyncSearcher.searchSignal.Set();
-            // This returns whatever currentSearch is after signalling. If the worker has already
-            // finished and reset it, this may not be the object created above.
-            return regionAsyncSearcher.currentSearch;
+            // This returns the object created above, even if the worker has already finished and
+            // reset currentSearch.
+            return search;
         }
 
         /// <summary>
@@ -462,6 +464,7 @@ namespace Zennetia.SyraLor
             addressAsyncSearcher.state.Cancel();
             if (addressAsyncSearcher.currentSearch != addressAsyncSearcher.NoSearch) { Thread.Sleep(0); }
             addressAsyncSearcher.idleSignal.WaitOne();
+            IAsyncResult search;
             lock (addressAsyncSearcher.syncLock)
             {
                 addressAsyncSearcher.currentSearch = new AsyncSearch<StreetData>
@@ -470,9 +473,10 @@ namespace Zennetia.SyraLor
                                                               AsyncState = asyncstate
                                                           };
                 addressAsyncSearcher.searchString = searchstring;
+                search = addressAsyncSearcher.currentSearch;
             }
             addressAsyncSearcher.searchSignal.Set();
-            return addressAsyncSearcher.currentSearch;
+            return search;
         }
 
         /// <summary>
@@ -655,9 +659,9 @@ namespace Zennetia.SyraLor
         /// <returns>True if the level is available at given level, false otherwise.</returns>
         public bool IsSet(int level)
         {
-            // Category here is compared against public level numbers. The test relies on a lower
-            // category meaning a higher, already selected level.
-            return region != null && region.Category <= level;
+            // Category is converted to a public level before comparing. Levels at or above the
+            // current region's level count as set.
+            return region != null && LevelToRegionNameArrayIndex(region.Category) >= level;
         }
 
         /// <summary>
@@ -739,7 +743,7 @@ namespace Zennetia.SyraLor
             // the size of setRegionLevels.
             if (level < 0 || level > NumRegionLevels + AdditionalLevels - 1)
                 throw new InvalidLevelNumberException();
-            if (region == null || region.Level > level)
+            if (region == null || LevelToRegionNameArrayIndex(region.Category) < level)
             {
                 return;
             }
