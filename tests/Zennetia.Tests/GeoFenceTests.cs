@@ -32,6 +32,12 @@ namespace Zennetia.Tests
             Assert.True(fence.Contains(new LatLon(1.5, 0.5)));
             Assert.False(fence.Contains(new LatLon(1.5, 1.5)));
             Assert.False(fence.Contains(new LatLon(3, 3)));
+            // Corners set through Points, then one replaced through the indexer, are taken in by
+            // the fence's bounding box.
+            polygon.Points = new[] { new LatLon(0, 0), new LatLon(0, 4), new LatLon(4, 4), new LatLon(4, 0) };
+            Assert.True(fence.Contains(new LatLon(3, 3)));
+            polygon[2] = new LatLon(8, 8);
+            Assert.True(fence.Contains(new LatLon(5, 5)));
 
             var rectangle = BehindLicenceCheck<RectangleFence>();
             rectangle.Box = new BoundingBox(new LatLon(10, 10), new LatLon(20, 20));

@@ -231,8 +231,11 @@ namespace Zennetia.SyraLor.GeoFence
 			set
 			{
 				// Assigning a value that is not a LatLon throws InvalidCastException. The bounding
-				// box is not widened for the new value.
+				// box is widened to take in the new value.
 				m_points[index]= (LatLon)value;
+				if(boundingBox == null)
+					boundingBox = new BoundingBox();
+				boundingBox.Add((LatLon)value);
 			}
 		}
 		#endregion
@@ -382,9 +385,8 @@ namespace Zennetia.SyraLor.GeoFence
 		public LatLon[] Points
 		{
 			get { return m_points.ToArray(); }
-			// Replacing the points leaves the bounding box untouched; call RecalculateBoundingBox
-			// afterwards.
-			set { m_points = new List<LatLon>(value); }
+			// Replacing the points rebuilds the bounding box from them.
+			set { m_points = new List<LatLon>(value); RecalculateBoundingBox(); }
 		}
 
 		/// <summary>
