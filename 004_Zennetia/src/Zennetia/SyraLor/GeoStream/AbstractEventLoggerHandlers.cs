@@ -9,6 +9,8 @@ namespace Zennetia.SyraLor.GeoStream
 {
 	public abstract class AbstractEventLoggerHandlers
 	{
+		private static int liveStatsThreadStarted;
+
 		/// <summary>
 		/// Use this to hook up your eventloggers to whatever
 		/// function you make in your class.
@@ -43,8 +45,9 @@ namespace Zennetia.SyraLor.GeoStream
 			{
 				HookUpLiveStatsLogHandler(GeoStreamSettings.LiveStatsLogger);
 
-				// Starts a foreground thread that never exits, which keeps the process alive; it
+				// Starts one background thread per process that never exits; it
 				// writes live stats every 5 seconds.
+				if (Interlocked.CompareExchange(ref liveStatsThreadStarted, 1, 0) == 0)
 				new Thread(delegate()
 				{
 					while (true)
@@ -52,7 +55,7 @@ namespace Zennetia.SyraLor.GeoStream
 						Thread.Sleep(TimeSpan.FromMilliseconds(5000));
 						GeoStreamSettings.LiveStatsLogger.Info(LiveStats.GetContent());
 					}
-				}).Start();
+				}) { IsBackground = true }.Start();
 			}
 		}
 
