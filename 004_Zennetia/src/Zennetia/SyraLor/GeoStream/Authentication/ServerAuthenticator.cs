@@ -394,6 +394,9 @@ namespace Zennetia.SyraLor.GeoStream.Authentication
 				{
 					try
 					{
+						users.Clear();
+						ids2Users.Clear();
+						authList.Clear();
 						var foundUsers = authSource != null && File.Exists(authSource);
 						if (foundUsers)
 						{
