@@ -332,6 +332,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                         throw new Zennetia.SyraLor.GeoStream.Server.PermissionException(string.Format("delete layer {0}", layerName));
                     }
 
+                    DeleteDataFiles(username + layerName, null, null, null);
                     deleted = DeleteUserAndDataFiles(myLayer.Config.Users, myLayer.Config.Owner, layerName);                    
                 }
             }
@@ -745,7 +746,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                     return null;
                 }
 
-                int countLeft = objects.Length - FirstResult;
+                int countLeft = objects.Length - FirstResult + 1;
                 if (countLeft > MAXQUERYRESULTS)
                     countLeft = MAXQUERYRESULTS;
 
@@ -959,6 +960,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                 string.Format("{0}_{1}", user.UserID, gbfsfilename));
 
             string camfile_newname = string.Format("{0}_{1}.config", user.UserID, newLayer.Name);
+            GetCustomDataPath(camfile_newname);
             string configFile = Path.Combine(CustomDataFolder, user.UserID + ".config");
 
             lock (StackTile.LayerLock)
