@@ -120,10 +120,13 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
             }
 
             var config = Config;
-            var newLayerConfigFileName = string.Format("{0}_{1}.config", config.Owner, newName);
-            config.Rename(newLayerConfigFileName);
+            if (config != null)
+            {
+                var newLayerConfigFileName = string.Format("{0}_{1}.config", config.Owner, newName);
+                config.Rename(newLayerConfigFileName);
 
-            LayerConfigName = newLayerConfigFileName;
+                LayerConfigName = newLayerConfigFileName;
+            }
             LayerName = newName;
         }
 
@@ -156,6 +159,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                 Indices = Indexes.ToArray(),
                 LastUpdate = LastUpdate.ToString(),
                 Name = LayerName,
+                DisplayName = DisplayName,
                 FormatString = FormatString,
                 ReverseGeocodeTableName = ReverseGeocodeTableName,
                 Tables = Tables
