@@ -16,6 +16,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         HttpResponse clientResponse;
         HttpWebRequest httpWebRequest;
         ILogger logger;
+        Exception failure;
 
         public HttpRequestProxy() {}
 
@@ -40,26 +41,36 @@ namespace Zennetia.SyraLor.GeoStream.Server
         public void EndRedirect(IAsyncResult result)
         {
             deferred.EndWait(result);
+            // An upstream failure is raised here, so the caller does not count it as a success.
+            if (failure != null)
+                throw failure;
         }
 
         void OnServerResponse(IAsyncResult result)
         {
             try
             {
-                HttpWebResponse serverResponse = (HttpWebResponse) httpWebRequest.EndGetResponse(result);
-
-                CopyHeadersToClientResponse(clientResponse, serverResponse);
-                CopyBodyToClientResponse(serverResponse, clientResponse.OutputStream);
-                // The status code is set after the body has been written and the output stream
-                // closed.
-                clientResponse.StatusCode = Convert.ToInt32(serverResponse.StatusCode);
-                deferred.Set();
+                using (HttpWebResponse serverResponse = (HttpWebResponse) httpWebRequest.EndGetResponse(result))
+                {
+                    CopyHeadersToClientResponse(clientResponse, serverResponse);
+                    CopyBodyToClientResponse(serverResponse, clientResponse.OutputStream);
+                    // The status code is set after the body has been written and the output stream
+                    // closed.
+                    clientResponse.StatusCode = Convert.ToInt32(serverResponse.StatusCode);
+                }
             }
             catch (WebException ex)
             {
                 // Only a WebException that carries an HTTP response is handled by name here, and
-                // the exception is always rethrown after logging.
+                // the error status is passed on to the client after logging.
+                failure = ex;
                 HttpWebResponse response = ex.Response as HttpWebResponse;
+                if (response == null)
+                {
+                    logger.Error("Request to the upstream server failed: {0}", ex.Message);
+                    clientResponse.StatusCode = (int) HttpStatusCode.BadGateway;
+                    return;
+                }
                 String host = response.ResponseUri.Host;
 
                 switch (response.StatusCode)
@@ -77,10 +88,18 @@ namespace Zennetia.SyraLor.GeoStream.Server
                         break;
                 }
 
-                // Re throw the exception
-                throw ex;
+                // Pass the upstream status on to the client
+                clientResponse.StatusCode = Convert.ToInt32(response.StatusCode);
+                response.Close();
             }
-            
+            catch (Exception ex)
+            {
+                failure = ex;
+            }
+            finally
+            {
+                deferred.Set();
+            }
         }
 
         HttpWebRequest ConfigureRequest(String url, Stream postStream, HttpRequest request)
@@ -118,6 +137,11 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
         void CopyPostData(HttpWebRequest serverRequest, Stream writeStream)
         {
+            if (String.Equals(serverRequest.Method, "GET", StringComparison.OrdinalIgnoreCase) ||
+                String.Equals(serverRequest.Method, "HEAD", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             Stream readStream = serverRequest.GetRequestStream();
             int read;
 
@@ -135,9 +159,12 @@ namespace Zennetia.SyraLor.GeoStream.Server
         void CopyHeadersToClientResponse(HttpResponse clientResponse, HttpWebResponse serverResponse)
         {
             clientResponse.ContentType = serverResponse.ContentType;
-            // ContentLength is -1 when the upstream server sends no length, and that value is
-            // still copied as text.
-            SafeAddHeader(clientResponse, "Content-Length", serverResponse.ContentLength.ToString());
+            // ContentLength is -1 when the upstream server sends no length, and then no length is
+            // copied.
+            if (serverResponse.ContentLength >= 0)
+            {
+                SafeAddHeader(clientResponse, "Content-Length", serverResponse.ContentLength.ToString());
+            }
             SafeAddHeader(clientResponse, "Content-Encoding", serverResponse.Headers["Content-Encoding"]);
             SafeAddHeader(clientResponse, "Vary", serverResponse.Headers["Vary"]);
         }
@@ -157,11 +184,10 @@ namespace Zennetia.SyraLor.GeoStream.Server
             int read;
             int totalRead = 0;
 
-            // Loops until ContentLength bytes have been copied, so it relies on the upstream
-            // response giving a non-negative length.
-            while (totalRead < serverReponse.ContentLength)
+            // Loops until the upstream response stream ends, so it does not rely on the upstream
+            // response giving a length.
+            while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
             {
-                read = readStream.Read(buffer, 0, buffer.Length);
                 totalRead += read;
                 clientResponseStream.Write(buffer, 0, read);
             }
