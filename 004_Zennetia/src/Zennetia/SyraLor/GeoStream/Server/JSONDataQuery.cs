@@ -148,6 +148,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryIndex")]
         public GISObject[] QueryIndex(String index, Object query)
         {
+            CheckAuthorization();
             return DataQuery.QueryIndex(index, query);
         }
         [Unobfuscated]
@@ -155,6 +156,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryIndex")]
         public GISObject[] QueryIndex(String index, String table, Object query)
         {
+            CheckAuthorization();
             return DataQuery.QueryIndex(index, table, query);
         }
         [JsonRpcMethod("QueryIndex")]
@@ -162,6 +164,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [Unobfuscated]
         public GISObject[] QueryIndex(String index, QueryType condition, Object query)
         {
+            CheckAuthorization();
             return DataQuery.QueryIndex(index, condition, query, 0);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Index)]
@@ -169,6 +172,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryIndex")]
         public GISObject[] QueryIndex(String index, String table, QueryType condition, Object query)
         {
+            CheckAuthorization();
             return DataQuery.QueryIndex(index, table, condition, query, 0);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Index)]
@@ -176,6 +180,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryIndex")]
         public GISObject[] QueryIndex(String index, QueryType condition, Object query, double simplificationLevel)
         {
+            CheckAuthorization();
             return DataQuery.QueryIndex(index, condition, query, simplificationLevel);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Index)]
@@ -183,6 +188,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryIndex")]
         public GISObject[] QueryIndex(String index, String table, QueryType condition, Object query, double simplificationLevel)
         {
+            CheckAuthorization();
             return DataQuery.QueryIndex(index, table, condition, query, simplificationLevel);
         }
 
@@ -193,6 +199,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryPolygons")]
         public Polygon[] QueryPolygons(BoundingBox bbox, string tableName)
         {
+            CheckAuthorization();
             return DataQuery.QueryPolygons(bbox, tableName);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Region)]
@@ -200,6 +207,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryPolygons")]
         public Polygon[] QueryPolygons(BoundingBox bbox, String tableName, double simplificationLevel)
         {
+            CheckAuthorization();
             return DataQuery.QueryPolygons(bbox, tableName, simplificationLevel);
         }
         [Unobfuscated]
@@ -207,6 +215,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Point)]
         public Polygon[] QueryPolygonsAtPoint(LatLon loc, String tableName)
         {
+            CheckAuthorization();
             return DataQuery.QueryPolygonsAtPoint(loc, tableName);
         }
         [Unobfuscated]
@@ -214,6 +223,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryPolygonsAtPoint")]
         public Polygon[] QueryPolygonsAtPoint(LatLon loc, String tableName, double simplificationLevel)
         {
+            CheckAuthorization();
             return DataQuery.QueryPolygonsAtPoint(loc, tableName, simplificationLevel);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Region)]
@@ -221,6 +231,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [Unobfuscated]
         public PointFeature[] QueryPoints(BoundingBox bbox, String tableName)
         {
+            CheckAuthorization();
             return DataQuery.QueryPoints(bbox, tableName);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Region)]
@@ -228,6 +239,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryLines")]
         public Line[] QueryLines(BoundingBox bbox, String tableName, double simplificationLevel)
         {
+            CheckAuthorization();
             return DataQuery.QueryLines(bbox, tableName, simplificationLevel);
         }
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Region)]
@@ -235,6 +247,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [JsonRpcMethod("QueryLines")]
         public Line[] QueryLines(BoundingBox bbox, String tableName)
         {
+            CheckAuthorization();
             return DataQuery.QueryLines(bbox, tableName);
         }
         #endregion
@@ -252,6 +265,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Region)]
         public Poi[] QueryPoi(BoundingBox bbox, object[] type, string name)
         {
+            CheckAuthorization();
             // Put all Objects into a poi array
             PoiType[] p = null;
             if (type != null)
@@ -277,6 +291,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         [MaximumExpectedProcessingTime(MaxExpectedDataQueryTime_Region)]
         public StreetLink[] QueryLinks(BoundingBox bbox)
         {
+            CheckAuthorization();
             return DataQuery.QueryLinks(bbox);
         }
         #endregion
