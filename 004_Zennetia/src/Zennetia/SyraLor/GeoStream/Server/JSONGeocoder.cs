@@ -237,16 +237,17 @@ namespace Zennetia.SyraLor.GeoStream.Server
             // Case-insensitive; an unknown unit name throws before the lookup.
             DistanceUnit DUnits = (DistanceUnit)Enum.Parse(typeof(DistanceUnit), units, true);
     
-            double distance;
+            double distance = 0;
             GeoCodeFull full = GeoCoder.ReverseGeoCodeFull(location);
             // Distance is measured from the input point to the result's intersection, in the
             // requested unit.
-            distance = full.Intersection.DistanceTo(location, DUnits);
+            if (full != null && full.Intersection != null)
+                distance = full.Intersection.DistanceTo(location, DUnits);
 
             if (user != null && full != null)
                 user.ReverseGeoCodeDone(full.Address.Country);
             GeoStreamStatistics.IncrementReverseGeocodes();
-            return new object[] { full.Address, distance };
+            return new object[] { full != null ? full.Address : null, distance };
         }        
 
         /// <summary>
@@ -277,7 +278,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
             GeoStreamStatistics.IncrementReverseGeocodes();
 
-            return result.Address;
+            return result != null ? result.Address : null;
         }
         
         /// <summary>Performs reverse geocoding. Finds and returns the closest named location to a location.</summary>
