@@ -56,7 +56,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 				RegexOptions.Compiled);
 
 		protected static List<MethodInfo> GetMethodInfo(Type t, string methodname) {
-			if(!methodInfo.ContainsKey(t)) {
+			lock (methodInfo) {
 				lock (methodInfo) {
 					if(!methodInfo.ContainsKey(t)) {
 						var methods = t.GetMethods(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
@@ -80,12 +80,12 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 					}
 				}
 			}
-			return methodInfo[t].ContainsKey(methodname) ? methodInfo[t][methodname] : null;
+			lock (methodInfo) return methodInfo[t].ContainsKey(methodname) ? methodInfo[t][methodname] : null;
 		}
 
 		private static Object[] GetMethodAttribute(MethodInfo mi, Type t, bool inherit) {
 			Dictionary<Type, Object[]> attributes;
-			if (!attributeLookup.TryGetValue(mi, out attributes)) {
+			lock (attributeLookup) {
 				lock (attributeLookup) {
 					if (!attributeLookup.TryGetValue(mi, out attributes)) {
 						attributes = new Dictionary<Type, object[]>();
@@ -95,7 +95,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 			}
 
 			Object[] array;
-			if (!attributes.TryGetValue(t, out array)) {
+			lock (attributes) {
 				lock (attributes) {
 					if (!attributes.TryGetValue(t, out array)) {
 						array = mi.GetCustomAttributes(t, inherit);
@@ -295,7 +295,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 
 		protected Stream GetRequestStream() {
 			if (this.method.Equals("POST")) {
-				if(Request.ContentType.ToLower().Equals("application/x-www-form-urlencoded")) {
+				if(Request.ContentType.ToLower().StartsWith("application/x-www-form-urlencoded")) {
 					var sr = new StreamReader(Request.InputStream);
 					var body = sr.ReadToEnd();
 
@@ -303,12 +303,12 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 						var m = s_autodetectJson.Match(body);
 
 						if(m.Success) {
-							return new MemoryStream(Encoding.ASCII.GetBytes(body));
+							return new MemoryStream(Encoding.UTF8.GetBytes(body));
 						}
 					}
 
 					var str = Request.Form.Count == 1 ? Request.Form[0] : Request.Form["JSON-RPC"];
-					return new MemoryStream(Encoding.ASCII.GetBytes(str));
+					return new MemoryStream(Encoding.UTF8.GetBytes(str));
 
 				} else
 					return Request.InputStream;
