@@ -173,8 +173,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
             {
                 // The request is counted against the server before sending, and
                 // OnSuccessfulResponse runs only in the callback after EndRedirect returns. If
-                // EndRedirect throws, the success count never follows and result.Done is not
-                // called from the callback.
+                // EndRedirect throws, the success count never follows.
                 server.OnRequestSent();
                 proxy.BeginRedirect(
                     requestUrl,
@@ -184,8 +183,15 @@ namespace Zennetia.SyraLor.GeoStream.Server
                     logger,
                     delegate(IAsyncResult asyncResult)
                     {
-                        proxy.EndRedirect(asyncResult);
-                        server.OnSuccessfulResponse();
+                        try
+                        {
+                            proxy.EndRedirect(asyncResult);
+                            server.OnSuccessfulResponse();
+                        }
+                        catch (Exception callbackEx)
+                        {
+                            logger.LogException(callbackEx);
+                        }
                         result.Done();
                     }
                 );
@@ -234,10 +240,10 @@ namespace Zennetia.SyraLor.GeoStream.Server
             foreach (string key in request.QueryString)
             {
                 // The caller's "a" parameter is dropped and replaced by a re-issued token below.
-                // Values are passed on as read from QueryString, without re-encoding.
+                // Keys and values are URL-encoded again before being passed on.
                 if (key != "a")
                 {
-                    parameters.Add(string.Format("{0}={1}", key, request.QueryString[key]));
+                    parameters.Add(string.Format("{0}={1}", HttpUtility.UrlEncode(key), HttpUtility.UrlEncode(request.QueryString[key])));
                 }
             }
             var authenticationToken = GenerateAuthenticationToken(request);
