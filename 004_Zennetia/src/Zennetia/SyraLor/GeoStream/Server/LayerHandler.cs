@@ -79,11 +79,12 @@ namespace Zennetia.SyraLor.GeoStream.Server
                     var legendRequest = WebRequest.Create(wmsLayer.LegendUrlString);
 
                     Image image = null;
+                    HttpWebResponse resp = null;
 
                     try
                     {
                         legendRequest.Timeout = 10000;
-                        var resp = (HttpWebResponse)legendRequest.GetResponse();
+                        resp = (HttpWebResponse)legendRequest.GetResponse();
 
                         if (!resp.ContentType.ToLower().Contains("image"))
                         {
@@ -105,6 +106,10 @@ namespace Zennetia.SyraLor.GeoStream.Server
                     catch (Exception e)
                     {
                         GeoStreamSettings.GeoStreamLog.LogException(e);
+                    }
+                    finally
+                    {
+                        if (resp != null) resp.Close();
                     }        
                 }
             }
