@@ -126,13 +126,20 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
 				// Layers are drawn straight onto the downloaded basemap, so each one needs
 				// transparency wherever the layers underneath should show.
-				Graphics graphics = Graphics.FromImage(baseMapImage);
-				foreach (Image image in images)
+				using (Graphics graphics = Graphics.FromImage(baseMapImage))
 				{
-					graphics.DrawImage(image, 0, 0);
+					foreach (Image image in images)
+					{
+						graphics.DrawImage(image, 0, 0);
+					}
 				}
 
 				ASPGraphicsUtils.WriteToOutputAsPNG(baseMapImage, Response);
+				foreach (Image image in images)
+				{
+					image.Dispose();
+				}
+				baseMapImage.Dispose();
 			}
 			finally
 			{
@@ -296,7 +303,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 		internal string GetGeoStreamServer(UserConfig config)
 		{
 			// A server set per user takes precedence over the application-wide setting.
-			if (!string.IsNullOrEmpty(config.GeoStreamServer))
+			if (config != null && !string.IsNullOrEmpty(config.GeoStreamServer))
 				return config.GeoStreamServer;
 
 			string url = System.Configuration.ConfigurationManager.AppSettings["GeoStreamServer"];
@@ -310,21 +317,25 @@ namespace Zennetia.SyraLor.GeoStream.Server
 		internal Bitmap DownloadBitmap(string rawUri, out string remoteErrorMessage)
 		{
 			var request = (HttpWebRequest)WebRequest.Create(rawUri);
-			var response = (HttpWebResponse)request.GetResponse();
-
-			// The image is decoded even when the "Error" header is present; the caller checks the
-			// message first.
-			if (!string.IsNullOrEmpty(response.Headers["Error"]))
+			using (var response = (HttpWebResponse)request.GetResponse())
 			{
-				remoteErrorMessage = response.Headers["Error"];
-			}
-			else
-			{
-				remoteErrorMessage = string.Empty;
-			}
+				// The image is decoded even when the "Error" header is present; the caller checks the
+				// message first.
+				if (!string.IsNullOrEmpty(response.Headers["Error"]))
+				{
+					remoteErrorMessage = response.Headers["Error"];
+				}
+				else
+				{
+					remoteErrorMessage = string.Empty;
+				}
 
-			Image image = Image.FromStream(response.GetResponseStream());
-			return new Bitmap(image);
+				using (Stream stream = response.GetResponseStream())
+				using (Image image = Image.FromStream(stream))
+				{
+					return new Bitmap(image);
+				}
+			}
 		}
 
 		#endregion
