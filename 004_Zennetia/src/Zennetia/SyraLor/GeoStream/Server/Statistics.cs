@@ -315,7 +315,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
                     // Today, or any day still without a day file, is built from the two-hour
                     // buckets; otherwise the day file is read.
-                    if (date >= Now.Date && !IsTwoHourFileRecorded(date, server))
+                    if (date >= Now.Date || !IsTwoHourFileRecorded(date, server))
                     {
                         intervalBuilder = GetIntervalBuilderFrom5MinuteFiles(date, intervalsPerResult, server);
                     }
