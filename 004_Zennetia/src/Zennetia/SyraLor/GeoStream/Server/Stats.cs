@@ -367,8 +367,8 @@ namespace Zennetia.SyraLor.GeoStream.Server
             // Subtracting Day-1 gives the first of the current month, e.g. the 15th goes back 14
             // days.
             WritePreset(sb, "This month", when.AddDays(-when.Day + 1), when, 60*24);
-            WritePreset(sb, "Last month", when.AddDays(-when.Day).AddMonths(-1),
-                                 when.AddDays(-when.Day - 1), 60*24);
+            WritePreset(sb, "Last month", when.AddDays(-when.Day + 1).AddMonths(-1),
+                                 when.AddDays(-when.Day), 60*24);
             // Subtracting DayOfYear-1 lands on 1 January.
             WritePreset(sb, "This year", when.AddDays(-when.DayOfYear + 1), when, 60*24);
             sb.Append("</form>");
