@@ -33,7 +33,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
     ev.Set();
     this.cSync = Thread.CurrentThread == th;
     this.IsCompleted = true;
-    cb.Invoke(this);
+    if (cb != null) cb.Invoke(this);
    }
   }
   #region IAsyncResult Members
