@@ -176,7 +176,8 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
         protected TimeSpan GetEstimatedTimeRemainingForInProgressTask()
         {
-            return DateTime.Now - ServiceTime;            
+            TimeSpan remaining = GetEstimatedTotalExecutionTime() - (DateTime.Now - ServiceTime);
+            return remaining > TimeSpan.Zero ? remaining : TimeSpan.Zero;
         }
 
         protected TimeSpan GetEstimatedTotalExecutionTime()
