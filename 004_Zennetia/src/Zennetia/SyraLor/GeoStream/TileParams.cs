@@ -126,11 +126,11 @@ namespace Zennetia.SyraLor.GeoStream
                     : string.Empty,
                 originalTileParams.IgnoreCache)
         {
-            // Dividing by DisplayScale undoes the scale, so the copy asks for the base-size tile
-            // at scale 1. Example: a 512 tile at scale 2 becomes a 256 tile at scale 1.
+            // Multiplying by DisplayScale applies the scale, so the copy asks for the scaled tile
+            // at scale 1. Example: a 256 tile at scale 2 becomes a 512 tile at scale 1.
             if (forceScaling && DisplayScale != 1)
             {
-                TileSize /= DisplayScale;
+                TileSize *= DisplayScale;
                 DisplayScale = 1;
             }
         }
