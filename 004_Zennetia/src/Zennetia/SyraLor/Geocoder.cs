@@ -217,13 +217,15 @@ namespace Zennetia.SyraLor
             this.OnFoundResults(result);
             // The cache is cleared after the results were copied into an array, so subscribers
             // keep their snapshot.
-            _cachedResults.Clear();
+            lock (_cachedResults)
+                _cachedResults.Clear();
             // A Found status means the filtered cache is complete. The filtered results become the
             // new cache and no background search runs.
             if (result.Status == SearchResult.FilteringComplete)
             {
                 _lastQuery = query;
-                _cachedResults.AddRange(result.Results);
+                lock (_cachedResults)
+                    _cachedResults.AddRange(result.Results);
                 return;
             }
             Searchable.BeginSearch(query, this.HandleResults);
@@ -244,9 +246,13 @@ namespace Zennetia.SyraLor
                 var search = Searchable.GrabResults();
                 // The lock matches the FindAll in ChangeSearchTerm, because both threads touch the
                 // cache.
+                ResultElementT[] snapshot;
                 lock (_cachedResults)
+                {
                     _cachedResults.AddRange(search.Results);
-                var toReturn = new ResultT { Status = search.Status, Results = _cachedResults.ToArray() };
+                    snapshot = _cachedResults.ToArray();
+                }
+                var toReturn = new ResultT { Status = search.Status, Results = snapshot };
                 result = toReturn.Status;
                 OnFoundResults(toReturn);
             }
