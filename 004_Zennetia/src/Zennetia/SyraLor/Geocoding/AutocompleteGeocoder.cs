@@ -841,8 +841,8 @@ namespace Zennetia.SyraLor.Geocoding
 
                 Set<int> homeRegions = matchedSubregion.GetPostcodeRegions(queryFormMatch.Locality, true);
                 // The alternative regions are looked up only when allowAlternativeGeography is
-                // false; when it is true the set is left empty.
-                Set<int> altRegions = allowAlternativeGeography ? new Set<int>() : matchedSubregion.GetPostcodeRegions(queryFormMatch.Locality, false);
+                // true; when it is false the set is left empty.
+                Set<int> altRegions = allowAlternativeGeography ? matchedSubregion.GetPostcodeRegions(queryFormMatch.Locality, false) : new Set<int>();
 
                 if (!homeRegions.Contains(suggestion.Index) && !altRegions.Contains(suggestion.Index))
                 {
