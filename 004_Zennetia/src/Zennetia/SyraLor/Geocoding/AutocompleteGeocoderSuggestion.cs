@@ -273,7 +273,7 @@ namespace Zennetia.SyraLor.Geocoding
 
 		public override int GetHashCode()
 		{
-			return ToString().GetHashCode() + Location.GetHashCode()
+			return ToString().GetHashCode()
 				+ (BoundingBox != null ? BoundingBox.GetHashCode() : 0);
 		
 		}
