@@ -92,9 +92,9 @@ namespace Zennetia.SyraLor.Geocoding
             // removed; with name "X", "XFoo" becomes "Foo".
             clone.CustomArgs = new Dictionary<string, object>();
             if(source != null)
-                foreach (var key in CustomArgs.Keys)
+                foreach (var key in parentArgs.CustomArgs.Keys)
                     if(key.StartsWith(source.Name))
-                        clone.CustomArgs[key.Substring(source.Name.Length)] = CustomArgs[key];
+                        clone.CustomArgs[key.Substring(source.Name.Length)] = parentArgs.CustomArgs[key];
             return clone;
         }
 
