@@ -97,7 +97,7 @@ namespace Zennetia.SyraLor.ImageUtils
 
 			foreach (Color c in pallette.Entries) {
 				//Alpha Blending doesnt work with GIF, so we'll have to make do with simple (0 or 255) Alpha
-				if (c.Equals(transColors[0])) {
+				if (c.ToArgb() == transColors[0].ToArgb()) {
 					// Entries equal to the transparent colour keep their RGB but get alpha 0.
 					pallette.Entries[i] = Color.FromArgb(0, c);
 				}
