@@ -225,6 +225,8 @@ namespace Zennetia.SyraLor.ImageUtils
             DrawIcon(g, x, y, number, selection);
             // The caller's transform is restored so that later drawing on g is not rotated.
             g.Transform = original;
+            original.Dispose();
+            m1.Dispose();
 
             CachedIcon cd3 = LoadIcon(number);
 
@@ -238,6 +240,8 @@ namespace Zennetia.SyraLor.ImageUtils
             
             // The rotated copy keeps the original size, so any corners rotated outside that area
             // are clipped before the anchors are searched for.
+            lock (cd3)
+            {
             Bitmap rotatedImage = new Bitmap(cd3.Picture.Width, cd3.Picture.Height);
             Graphics rotatedImageGraphics = Graphics.FromImage(rotatedImage);
             Matrix m2 = new Matrix();
@@ -258,6 +262,10 @@ namespace Zennetia.SyraLor.ImageUtils
             // Example: with the hotspot at (8,8) on a 16x16 icon the pivot equals the hotspot, so
             // the offset is zero.
             SetIconBalloonAnchors(cd3, rotatedImage, new Size(cd3.HotspotX-translatedHotSpot[0].X, cd3.HotspotY-translatedHotSpot[0].Y));
+            m2.Dispose();
+            rotatedImageGraphics.Dispose();
+            rotatedImage.Dispose();
+            }
         }
 
 		/// <summary>
@@ -310,8 +318,8 @@ namespace Zennetia.SyraLor.ImageUtils
 
         public static int LoadIcon(Image anIcon, int hotspot_x, int hotspot_y)
         {
-            // This locks the array object, not sync_root, and the array is replaced when it grows.
-            lock (icons)
+            // This locks sync_root, the same lock used for built-in icons, because the array is replaced when it grows.
+            lock (sync_root)
             {
                 if (icon_count == icons.Length)
                 {
