@@ -232,9 +232,8 @@ namespace Zennetia.SyraLor.Internal
         static void ExportToRaw(string fileName, ICollection<Street> streets)
         {
             string idxFileName = String.Format("{0}.raw", fileName);
-            // OpenWrite does not truncate, so writing over a longer existing file leaves stale
-            // trailing bytes that a later import would read as records.
-            using (var stream = File.OpenWrite(idxFileName))
+            // Create truncates any existing file, so no stale trailing bytes remain.
+            using (var stream = File.Create(idxFileName))
             {
                 using (var writer = new BinaryWriter(stream))
                 {
