@@ -226,7 +226,7 @@ namespace Zennetia.SyraLor.Internal
                         // of nested wide boxes is filled by the first narrow descendants.
                         foreach (uint r in levelsToRemove)
                         {
-                            if (r <= maxDepth)
+                            if (r <= maxDepth && depth == levelsToRemove[0] + 1)
                                 rects[(int)r-1].Add(rect);
                         }
                     }
@@ -250,6 +250,7 @@ namespace Zennetia.SyraLor.Internal
             File.Copy(_RSTreeName + ".datapd", name + ".datapd", true);
             File.Copy(_RSTreeName + ".dirpd", name + ".dirpd", true);
             RStarTreeInterop.OpenRStarTree(ref _RSTree, name, 0);
+            _RSTreeName = name;
         }
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -298,6 +299,8 @@ namespace Zennetia.SyraLor.Internal
                 // The handle is closed before the files are removed by name.
                 RStarTreeInterop.CloseRStarTree(ref _RSTree);
                 RStarTreeInterop.RemoveRStarTree(_RSTreeName);
+                _RSTree = IntPtr.Zero;
+                _disposed = true;
             }
         }
 
