@@ -79,6 +79,7 @@ namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy
                     {
                         // The new handle wraps the same delegate that the constructors keep alive.
                         behavior = new NativeRouteHandle(chDelegate);
+                        RoutingNativeMethods.BehaviorSetProperties(behavior.Handle, _allowsFallback, _allowsDetour);
                     }
                     else
                     {
@@ -253,7 +254,7 @@ namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy
                 }
                 foreach (var violation in toReturn.Violations)
                 {
-                    if (violation.milesPerHour == 0 || violation.TimePenalty.TotalMilliseconds > maxPenalty)
+                    if (violation.milesPerHour == 0 || violation.TimePenalty.TotalMilliseconds > maxPenalty * 10.0)
                     {
                         onlyAllowV6s = false;
                         break;
