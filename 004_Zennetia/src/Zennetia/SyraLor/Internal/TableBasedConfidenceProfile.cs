@@ -294,7 +294,7 @@ namespace Zennetia.SyraLor.Internal
             return confidenceScores["SearchedNumButStripped"];
         }
 
-        public Pair<ConfidencePart, int>[] TypeBefAndAftAreSwapped() { return confidenceScores["TypBefAbsenceImplies"]; }
+        public Pair<ConfidencePart, int>[] TypeBefAndAftAreSwapped() { return confidenceScores["TypeBefAndAftAreSwapped"]; }
 
         public Pair<ConfidencePart, int>[] CityEditDistance(int dist)
         {
