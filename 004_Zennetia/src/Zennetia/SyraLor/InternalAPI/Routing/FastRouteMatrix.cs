@@ -198,17 +198,25 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
 
         private static void OnRowCalculatedCallback(IAsyncResult ar)
         {
-            var del = ((AsyncResult)ar).AsyncDelegate as EventHandler;
-            if (del != null)
+            var asyncDelegate = ((AsyncResult)ar).AsyncDelegate;
+            var rowDel = asyncDelegate as EventHandler<RowCalculatedEventArgs>;
+            var matrixDel = asyncDelegate as EventHandler<MatrixEventArgs>;
+            if (rowDel != null || matrixDel != null)
             {
                 try
                 {
-                    del.EndInvoke(ar);
+                    if (rowDel != null)
+                    {
+                        rowDel.EndInvoke(ar);
+                    }
+                    else
+                    {
+                        matrixDel.EndInvoke(ar);
+                    }
                 }
                 catch (Exception ex)
                 {
                     Logger.Error("Unable to end asynchronous event invoke. {0}", ex.Message);
-                    throw;
                 }
             }
         }
@@ -570,7 +578,17 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
             var repo = Repository.CurrentThreadRepository;
             // The lambda reads the volatile range fields when the thread runs, not when it is
             // created, so a later call can change the range this thread uses.
-            var thread = new Thread(() => CreateSync(repo, _currentRecalculateStopNumber, _currentRecalculateEndStopNumber)) { Name = "FastRouteMatrix Factory" };
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    CreateSync(repo, _currentRecalculateStopNumber, _currentRecalculateEndStopNumber);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error("Unable to create matrix asynchronously. {0}", ex.Message);
+                }
+            }) { Name = "FastRouteMatrix Factory" };
             thread.Start();
             return thread;
         }
@@ -939,7 +957,11 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         /// </summary>
         public void Cancel()
         {
-            _matrixOperations.Cancel();
+            var operations = _matrixOperations;
+            if (operations != null)
+            {
+                operations.Cancel();
+            }
         }
 
         /// <summary>
@@ -1057,7 +1079,12 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         public LatLon[][] GetOrderedLocations()
         {
             int[] partitions = ArrayUtils.Distinct(_partitions);
-            var partitionedStops = new List<LatLon>[partitions.Length];
+            int partitionCount = 0;
+            foreach (int p in partitions)
+            {
+                partitionCount = Math.Max(partitionCount, p + 1);
+            }
+            var partitionedStops = new List<LatLon>[partitionCount];
             for (int i = 0; i < partitionedStops.Length; i++)
             {
                 partitionedStops[i] = new List<LatLon>();
@@ -1112,9 +1139,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
                     foreach (EventHandler<RowCalculatedEventArgs> del in handler.GetInvocationList())
                     {
                         // In async mode each handler runs through a delegate BeginInvoke call and
-                        // the callback ends it. OnRowCalculatedCallback casts AsyncDelegate to the
-                        // non-generic EventHandler, which these generic handlers are not, so
-                        // EndInvoke is never reached there.
+                        // the callback ends it.
                         del.BeginInvoke(this, args, OnRowCalculatedCallback, del);
                     }
                 }
@@ -1430,8 +1455,8 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         {
             lock (Sync)
             {
-                // Dropping the calculator means Cancel will fail with a null reference until the
-                // next calculation sets it again.
+                // Dropping the calculator means Cancel does nothing until the next calculation
+                // sets it again.
                 _matrixOperations = null;
                 // After a successful calculation the result is written to the configured file, and
                 // the type then becomes FileMatrix. If that fails, the file is deleted and the
@@ -1646,10 +1671,15 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         /// </summary>
         private List<int>[] GetPartitionStopLists()
         {
-            // Partition numbers are used directly as array indexes, so they must run from 0 with
-            // no gaps; partitions 0 and 2 without 1 would index past the end.
+            // Partition numbers are used directly as array indexes; a partition number with no
+            // stops leaves an empty list at its index.
             int[] partitions = ArrayUtils.Distinct(_partitions);
-            var partitionedStops = new List<int>[partitions.Length];
+            int partitionCount = 0;
+            foreach (int p in partitions)
+            {
+                partitionCount = Math.Max(partitionCount, p + 1);
+            }
+            var partitionedStops = new List<int>[partitionCount];
             for (int i = 0; i < partitionedStops.Length; i++)
             {
                 partitionedStops[i] = new List<int>();
