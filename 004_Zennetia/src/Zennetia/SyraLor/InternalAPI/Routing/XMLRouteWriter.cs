@@ -217,11 +217,11 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
             directionsNode.AppendChild(repositories);
 
             // If the document has no root yet, the directions node becomes the root; otherwise it
-            // is appended under the existing root, so a document prepared by Route.ToXmlString
-            // keeps its own root.
+            // is appended under the existing root (unless it already is the root), so a document
+            // prepared by Route.ToXmlString keeps its own root.
             if (doc.DocumentElement == null)
                 doc.AppendChild(directionsNode);
-            else
+            else if (doc.DocumentElement != directionsNode)
                 doc.DocumentElement.AppendChild(directionsNode);
             return directionsNode;
 		}
@@ -254,10 +254,11 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
 			directionsNode.AppendChild(failNode);
             
             // The directions node is appended again here. Appending a node that already has a
-            // parent moves it rather than copying it, so it ends up as the last child of the root.
+            // parent moves it rather than copying it, so it ends up as the last child of the root
+            // (unless it already is the root).
             if (doc.DocumentElement == null)
 				doc.AppendChild(directionsNode);
-			else
+			else if (doc.DocumentElement != directionsNode)
                 doc.DocumentElement.AppendChild(directionsNode);
         }
 
