@@ -143,8 +143,11 @@ namespace Zennetia.SyraLor.Internationalization
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
-                // Unlike GetAvailableCultures, every subfolder must contain the bundle file, or
-                // Load throws.
+                // As in GetAvailableCultures, folders without the bundle file are skipped.
+                if (!File.Exists(dir.FullName + Path.DirectorySeparatorChar + bundleFilename))
+                {
+                    continue;
+                }
                 xmlDoc.Load(dir.FullName + Path.DirectorySeparatorChar + bundleFilename);
 
                 XmlNodeList listOfCultures = xmlDoc.SelectNodes("Lang/Cultures/Culture");
