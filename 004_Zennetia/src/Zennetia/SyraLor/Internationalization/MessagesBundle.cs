@@ -428,7 +428,7 @@ namespace Zennetia.SyraLor.Internationalization
 			// gives "1.5". The default format "0" rounds to a whole number.
 			double toDisplay=Convert.ToDouble(value);
 			if(memNode.Attributes["DivideBy"]!=null)
-				toDisplay/=Convert.ToDouble(memNode.Attributes["DivideBy"].Value);
+				toDisplay/=Convert.ToDouble(memNode.Attributes["DivideBy"].Value, CultureInfo.InvariantCulture);
 
 			string format="0";
 			if(memNode.Attributes["Format"]!=null)
@@ -847,9 +847,9 @@ namespace Zennetia.SyraLor.Internationalization
 				double min=NOT_PRESENT;
 				double max=double.MaxValue;
 				if(cNode.Attributes["Min"]!=null)
-					min=Convert.ToDouble(cNode.Attributes["Min"].Value);
+					min=Convert.ToDouble(cNode.Attributes["Min"].Value, CultureInfo.InvariantCulture);
 				if(cNode.Attributes["Max"]!=null)
-					max=Convert.ToDouble(cNode.Attributes["Max"].Value);
+					max=Convert.ToDouble(cNode.Attributes["Max"].Value, CultureInfo.InvariantCulture);
 
 				// A node with neither Min nor Max is the fallback, and the last such node wins.
 				// Ranges are inclusive at both ends, and the first matching node in document order
