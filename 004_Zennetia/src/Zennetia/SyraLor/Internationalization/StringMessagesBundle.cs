@@ -19,9 +19,9 @@ namespace Zennetia.SyraLor.Internationalization
             sourceName = "<StringMessagesBundle>";
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
-            // The string is encoded as UTF-8 bytes and loaded from a stream, so an encoding named
-            // in the XML declaration is read against those bytes.
-            xmlDoc.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(XmlString)));
+            // The string is loaded through a text reader, so its characters are used as they are
+            // and an encoding named in the XML declaration does not change how they are read.
+            xmlDoc.Load(new StringReader(XmlString));
             Load(xmlDoc);
         }
     }
