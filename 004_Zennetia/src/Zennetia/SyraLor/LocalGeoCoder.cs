@@ -132,11 +132,14 @@ namespace Zennetia.SyraLor
 
 		/// <summary>
 		/// The result of ReverseGeoCodeDetailed can be null, and StreetLink is set only for
-		/// unresolved results. Either case reaches LogicalStreetLink.Get with null or throws.
+		/// unresolved results. A null result returns null, and an unset StreetLink reaches
+		/// LogicalStreetLink.Get as null.
 		/// </summary>
 		internal static LogicalStreetLink GetReverseLogicalStreetLink(ReverseGeoCodeArgs reverseGeocodeArgs)
 		{
 			GeoCodeFull full = ReverseGeoCodeDetailed(reverseGeocodeArgs);
+			if (full == null)
+				return null;
 			return LogicalStreetLink.Get(full.StreetLink);
 		}
 
@@ -576,7 +579,7 @@ namespace Zennetia.SyraLor
 						SyraLorLicense.CheckCanGeocode();
 
 						msg = string.Empty;
-						res = TryParseCoordinates(cachableGeoCodeArgs.OneLineAddress);
+						res = TryParseCoordinates(cachableGeoCodeArgs.OneLineAddress ?? string.Empty);
 						if (res != null)
 							return;
 
@@ -1191,7 +1194,7 @@ namespace Zennetia.SyraLor
 					{
 						res = null;
 						msg = string.Empty;
-						res = TryParseCoordinates(cachableGeoCodeArgs.Address);
+						res = TryParseCoordinates(cachableGeoCodeArgs.Address ?? string.Empty);
 						if (res != null)
 							return;
 
