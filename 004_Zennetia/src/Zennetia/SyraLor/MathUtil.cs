@@ -1365,6 +1365,8 @@ namespace Zennetia.SyraLor
                 // - Asin covers the X < 0 half. Dividing by planar is NaN at the poles, where
                 // planar is 0.
                 var phi = X >= 0 ? Math.Asin(Y / planar) : Math.PI - Math.Asin(Y / planar);
+                if (phi < 0)
+                    phi += 2 * Math.PI;
                 // Inverts ToUnitVector: theta is the colatitude, so theta*180/PI - 90 is minus the
                 // latitude, and the next line flips the sign. The -180 undoes the +180 longitude
                 // offset.
