@@ -148,7 +148,9 @@ namespace Zennetia.SyraLor.Navigation.Announcements
 					{
 						// The next link is read only after the item is played, so items appended
 						// by Play while it was speaking are still reached in this pass.
-						toPlay = item.next;
+						if (toPlay == item)
+							toPlay = item.next;
+						item.next = null;
 						if (toPlay == null)
 						{
 							lastToPlay = null;
@@ -379,6 +381,13 @@ namespace Zennetia.SyraLor.Navigation.Announcements
         {
             lock (this.syncObj)
             {
+                for (PlayItem p = this.toPlay; p != null; )
+                {
+                    PlayItem n = p.next;
+                    p.next = null;
+                    p.isQueued = false;
+                    p = n;
+                }
                 this.toPlay = this.lastToPlay = null;
             }
         }
