@@ -172,6 +172,7 @@ namespace Zennetia.SyraLor.Navigation
             }
 
             Thread thread = GBThread.CreateThread(new ThreadStart(Go), Repository.ThreadRepositoryValue, "CEGps Thread", ThreadPriority.Normal);
+            pollThread = thread;
             // Set before Start so the loop in Go does not exit on its first check.
             updateThreadIsRunning = true;
             thread.Start();
@@ -210,6 +211,9 @@ namespace Zennetia.SyraLor.Navigation
             // Cleared first so the loop ends at its next check. The catch in Go then returns
             // instead of restarting.
             updateThreadIsRunning = false;
+            Thread poller = pollThread;
+            if (poller != null && poller != Thread.CurrentThread)
+                poller.Join();
             GPSCloseDevice(hGpsDevice);
         }
 
@@ -245,7 +249,7 @@ namespace Zennetia.SyraLor.Navigation
                         var newSequence = GetDeviceState();
                         // Only a newer LastDataReceived counts as an update. Only that increments
                         // positionCount and raises Update.
-                        if (newSequence.LastDataReceived > deviceState.LastDataReceived)
+                        if (newSequence != null && (deviceState == null || newSequence.LastDataReceived > deviceState.LastDataReceived))
                         {
                             lastUpdate = Environment.TickCount;
                             somethingChanged = true;
@@ -360,6 +364,7 @@ namespace Zennetia.SyraLor.Navigation
             }
         }
         volatile bool updateThreadIsRunning;
+        Thread pollThread;
         DateTime fixTimeUtc = new DateTime(0, DateTimeKind.Utc);
         LatLon lastLatLon;
         double lastSpeed;
