@@ -101,6 +101,11 @@ namespace Zennetia.SyraLor.Navigation
         /// </summary>
         private volatile bool stop = true;
 
+        /// <summary>
+        /// The reader thread started by the latest PowerUp; older threads end when they see it changed.
+        /// </summary>
+        private volatile Thread worker;
+
         public void PowerUp()
         {
             lock (this)
@@ -130,6 +135,7 @@ namespace Zennetia.SyraLor.Navigation
                 // loop.
                 Thread thread = GBThread.CreateThread(stream as Stream == Stream.Null ? new ThreadStart(ReadingThread) : new ThreadStart(ReadStreamingThread), Repository.ComputeThreadsCoord, "NMEAGps Thread", ThreadPriority.Normal);
                 // Cleared before Start so the new thread's loop does not exit at once.
+                worker = thread;
                 stop = false;
                 _quality.Mode = GpsFixType.FixType3d;
                 thread.Start();
@@ -172,13 +178,13 @@ namespace Zennetia.SyraLor.Navigation
             try
             {
                 BinaryReader reader = new BinaryReader(stream, System.Text.Encoding.ASCII);
-                while (!stop)
+                while (!stop && Thread.CurrentThread == worker)
                 {
                     StringBuilder sb = new StringBuilder();
                     char c = reader.ReadChar();
                     // A line ends at '\n'. '\r' is dropped, so CRLF and LF input both work.
                     // Checking stop here abandons a partial line on PowerDown.
-                    while (c != '\n' && !stop)
+                    while (c != '\n' && !stop && Thread.CurrentThread == worker)
                     {
                         if (c != '\r')
                             sb.Append(c);
@@ -206,11 +212,17 @@ namespace Zennetia.SyraLor.Navigation
                     }
                 }
             }
-            catch // the second powerup shouldn't throw exceptions, but we just to make sure we don't destroy gb altogether
+            catch (Exception readError) // the second powerup shouldn't throw exceptions, but we just to make sure we don't destroy gb altogether
             {
                 // After PowerDown the port is closed on purpose and the read failure is expected.
-                if (stop)
+                if (stop || Thread.CurrentThread != worker)
                     return;
+                // A plain stream that has ended cannot be read again, so reading stops.
+                if (readError is EndOfStreamException && sp == null && stream as NativeSerialPort == null)
+                {
+                    PowerDown();
+                    return;
+                }
                 // On timeout or read error, restart: PowerDown sets stop, so PowerUp starts a new
                 // thread and this one ends. Failures of the restart go to GPSException.
                 PowerDown();
@@ -288,7 +300,7 @@ namespace Zennetia.SyraLor.Navigation
         /// </summary>
         private void ReadingThread()
         {
-            while (!stop)
+            while (!stop && Thread.CurrentThread == worker)
             {
                 bool done = false;
                 while (!done)
