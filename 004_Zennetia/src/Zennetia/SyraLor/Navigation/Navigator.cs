@@ -129,9 +129,9 @@ namespace Zennetia.SyraLor.Navigation
             // The license is checked here and again in the chained constructor, before the bundle
             // is replaced.
             SyraLorLicense.CheckCanUseNavigation();
-            // Overwrites the null bundle that the chained constructor stored; a calculator created
-            // there was built with that null bundle.
-            messagesBundle = new DirectoryMessagesBundle(langPath, "lang.xml", culture, debugMode);
+            // Overwrites the null bundle that the chained constructor stored; the setter also passes
+            // it to the calculator created there.
+            MessagesBundle = new DirectoryMessagesBundle(langPath, "lang.xml", culture, debugMode);
         }
 
         /// <summary>
@@ -1237,8 +1237,8 @@ namespace Zennetia.SyraLor.Navigation
             RaiseEvent(onCourse ? OnCourse : OffCourse);
         }
 
-        // No recalculation while the geocoded road is still within OffRouteSearchMeters of the
-        // position, nor within the grace time.
+        // Recalculation only once the grace time has passed, and only while a geocoded road is
+        // within OffRouteSearchMeters of the position; far from any road there is none to route from.
         if (!GeoCodeIsOffRoute && !onCourse && !inGraceTime)
             recalc = true;
     }
