@@ -374,7 +374,12 @@ namespace Zennetia.SyraLor.Navigation
 				}
 			}
 
-			// inx can still be -1 here if no spoke was found, and then the indexer throws.
+			// inx can still be -1 here if no spoke was found; then only the route is drawn.
+			if (inx < 0)
+			{
+				DrawRoundaboutOut(graphics, ptsPerM, .35f, 0, Oxy, Oyy);
+				return inHeadings;
+			}
 			LatLon cPoint = (LatLon)inHeadings[inx];
 
 			// Spokes are drawn relative to the entry spoke's direction, so the entry always comes
