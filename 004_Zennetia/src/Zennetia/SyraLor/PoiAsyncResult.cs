@@ -261,6 +261,12 @@ namespace Zennetia.SyraLor
             // The loop and AddResults check this flag, so the thread posts nothing more and exits
             // after its current query; wait blocks until it has ended.
             this.running = false;
+            lock (this.resultsLock)
+            {
+                this.isCompleted = true;
+                this.waitHandle.Set();
+            }
+
             if (wait)
             {
                 this.queryThread.Join();
