@@ -188,10 +188,9 @@ namespace Zennetia.SyraLor
 
                     foreach (var entry in merged.entriesByKey)
                     {
-                        // Sorts each store's entries by box area, smallest first. The area
-                        // difference is cast to int, so fractional differences below one truncate
-                        // to zero and compare as equal.
-                        entry.Value.Sort(sortBySize ?? (sortBySize = (first, second) => (int)(first.Bounds.Height * first.Bounds.Width - second.Bounds.Height * second.Bounds.Width)));
+                        // Sorts each store's entries by box area, smallest first. The areas are
+                        // compared directly, so fractional differences keep their order.
+                        entry.Value.Sort(sortBySize ?? (sortBySize = (first, second) => (first.Bounds.Height * first.Bounds.Width).CompareTo(second.Bounds.Height * second.Bounds.Width)));
                     }
                 }
                 groups.Clear();
