@@ -46,6 +46,10 @@ namespace Zennetia.SyraLor.Repositories
             for (int i = 0; i < count; ++i)
             {
                 LocalRepository repo = LocalRepository.GetRepositoryByPtr(SyraLorNative2.ReposGetRepository(Native, i));
+                lock (LocalRepository.padlock)
+                {
+                    repo.IncrementMultiUsage();
+                }
                 try
                 {
                     CheckRegions(repo);
