@@ -244,10 +244,12 @@ namespace Zennetia.SyraLor.Repositories
         private static JSONObject GetJSONResponse(string request)
         {
             System.Net.WebRequest rq = System.Net.WebRequest.Create(request);
-            WebResponse rp = rq.GetResponse();
-
-            object e = JSONTokenizer.Tokenize(rp.GetResponseStream());
-            return (JSONObject)e;
+            using (WebResponse rp = rq.GetResponse())
+            using (Stream rs = rp.GetResponseStream())
+            {
+                object e = JSONTokenizer.Tokenize(rs);
+                return (JSONObject)e;
+            }
         }
         private SimpleRepository CreateRepository(JSONObject o)
         {
