@@ -737,8 +737,8 @@ namespace Zennetia.SyraLor
                 int x, y;
                 aMap.LatLontoXY(out x, out y, Location);
 
-                // This uses the raw Heading without subtracting the map heading, unlike Render.
-                double offsetAngle = (Heading + 270) * (Math.PI / 180);
+                // Like Render, the heading is made relative to the map's own heading.
+                double offsetAngle = (MathUtil.NormalizeDegrees(Heading - aMap.Heading) + 270) * (Math.PI / 180);
                 double xOffset = m_handleRadius * Math.Cos(offsetAngle);
                 double yOffset = m_handleRadius * Math.Sin(offsetAngle);
                 var rect = new System.Drawing.Rectangle(x + (int)xOffset - m_handleWidth / 2, y + (int)yOffset - m_handleWidth / 2,
