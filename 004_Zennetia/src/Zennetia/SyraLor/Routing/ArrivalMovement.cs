@@ -37,7 +37,7 @@ namespace Zennetia.SyraLor.Routing
             else
             {
                 IntersectionDescription inter;
-                if (movement.inter.next != null)
+                if (movement.interDesc.next != null)
                 {
                     inter = movement.interDesc.next;
                 }
