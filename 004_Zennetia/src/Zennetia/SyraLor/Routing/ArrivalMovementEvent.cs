@@ -44,7 +44,7 @@ namespace Zennetia.SyraLor.Routing
                 if (string.IsNullOrEmpty(this.TargetStreet))
                 {
                     Address a = GeoCoder.ReverseGeoCode(idesc.last.loc);
-                    this.TargetStreet = a.Names.Length > 0 ? a.Names[0] : this.TargetStreet;
+                    this.TargetStreet = a != null && a.Names.Length > 0 ? a.Names[0] : this.TargetStreet;
                 }
                 this.heading = idesc.ExitHeading;
 
@@ -127,7 +127,7 @@ namespace Zennetia.SyraLor.Routing
                     idesc = this.idesc;
                 }
                 Address a = GeoCoder.ReverseGeoCode(idesc.loc);
-                if (a != null)
+                if (a != null && a.Names.Length > 0)
                 {
                     // The result is "number name" when a house number exists (0 or more),
                     // otherwise just the first street name.
