@@ -924,6 +924,7 @@ namespace Zennetia.SyraLor.Routing
             m_CurMoveType		= oType;
             // A depart never carries a note.
             m_CurNoteType       = null;
+            m_FirstPointIndex   = startPointIndex;
             
         }
 
