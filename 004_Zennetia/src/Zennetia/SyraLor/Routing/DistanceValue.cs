@@ -31,7 +31,7 @@ namespace Zennetia.SyraLor.Routing
 			if (unit == DistanceUnit.METERS)
 			{
 				// round to the nearest 10m
-				Value = (int)(displayDistance / 10.0) * 10;
+				Value = (int)Math.Round(displayDistance / 10.0) * 10;
 			}
 			else
 			{
