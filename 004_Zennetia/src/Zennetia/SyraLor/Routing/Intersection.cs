@@ -173,7 +173,7 @@ namespace Zennetia.SyraLor.Routing
 								other = route.NearestIntersection(link.LastPoint);
 							}
 
-							if(inter.IsJoinedByLink(link, other))
+							if(other != null && inter.IsJoinedByLink(link, other))
 							{
 								if(links != null)
 								{
@@ -433,8 +433,8 @@ namespace Zennetia.SyraLor.Routing
 			int count = 0;
 			foreach(var l in Links)
 			{
-				// Counts only links that differ from link in both LinkId and LinkNo.
-				if(l.LinkId != link.LinkId && l.LinkNo != link.LinkNo)
+				// Counts only links that differ from link in LinkId or LinkNo.
+				if(l.LinkId != link.LinkId || l.LinkNo != link.LinkNo)
 				{
 					count++;
 				}
