@@ -51,7 +51,7 @@ namespace Zennetia.SyraLor.Routing.LinkEdit
 			int mph;
 			var hasOverride = RoutingNativeMethods.LinkEditLookup(handle, linkid, direction, out mph) != 0;
 		    // Stored speeds are in miles per hour; when there is no override, speed is -1.
-		    speed = hasOverride ? MathUtil.ConvertUnits(mph, SpeedUnit.MilesPerHour, units) : -1;
+		    speed = hasOverride && mph != -1 ? MathUtil.ConvertUnits(mph, SpeedUnit.MilesPerHour, units) : -1;
 		    return hasOverride;
 		}
 
