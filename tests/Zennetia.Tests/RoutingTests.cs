@@ -31,12 +31,12 @@ namespace Zennetia.Tests
                 street("Far Rd", 1, 9, new[] { new LatLon(51.510, -0.100), new LatLon(51.510, -0.095) }));
         }
 
-        /// <summary>A stop as a route takes it behind the geocoding licence check: reverse geocoded to its street link.</summary>
+        /// <summary>A stop (a waypoint when name is null) as a route takes it behind the geocoding licence check: reverse geocoded to its street link.</summary>
         static RouteStop Stop(double lat, double lon, string name)
         {
-            var stop = new RouteStop(lat, lon) { Description = name };
+            var stop = name == null ? new Waypoint(lat, lon) : new RouteStop(lat, lon) { Description = name };
             var found = GBMarshalHelper.ReverseGeoCodeFull(new ReverseGeoCodeArgs(stop.Location), GBMarshalHelper.ReverseGeocodeMode.Full);
-            var full = new GeoCodeFull { Address = found.Address, StreetLink = LocalStreetLink.GetStreetLink(found.Feature, found.SlotId) };
+            var full = new GeoCodeFull { Address = found.Address, Intersection = found.Intersection, StreetLink = LocalStreetLink.GetStreetLink(found.Feature, found.SlotId) };
             typeof(RouteStop).GetField("_lastReverseGeoCodeResult", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, full);
             typeof(RouteStop).GetField("_lastReverseGeoCodeLocation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, stop.Location);
             return stop;
@@ -85,6 +85,28 @@ namespace Zennetia.Tests
                     double meters;
                     TimeSpan time;
                     Assert.Throws<RouteNotFoundException>(() => route.GetTimeAndDistance(DistanceUnit.METERS, out meters, out time));
+                }
+            }
+        }
+
+        [Fact]
+        public void RouteTimeAddsTheWaitAtTheStopThatEndsALegButNoneAtItsWaypoints()
+        {
+            using (var town = Town())
+            using (new WithRepository(town))
+            {
+                // Home, a waypoint, the shop (10 minutes there), all on High St, then Work on Park Rd: 27.1 s of driving.
+                RouteStop home = Stop(51.5005, -0.100, "Home"), waypoint = Stop(51.501, -0.100, null), shop = Stop(51.5015, -0.100, "Shop"), work = Stop(51.502, -0.0985, "Work");
+                shop.AverageTime = TimeSpan.FromMinutes(10);
+                using (var route = new ContractionHierarchyRoute(home, work))
+                {
+                    route.AddStop(waypoint, 0);
+                    route.AddStop(shop, 1);
+                    double meters;
+                    TimeSpan time;
+                    route.GetTimeAndDistance(DistanceUnit.METERS, out meters, out time);
+                    Assert.Equal(271, meters, 0);
+                    Assert.Equal(627.1, time.TotalSeconds, 1);
                 }
             }
         }

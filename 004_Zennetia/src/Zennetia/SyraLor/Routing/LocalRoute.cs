@@ -810,7 +810,7 @@ namespace Zennetia.SyraLor.Routing
                         // stop between them, the total is 30 minutes.
                         if (i < legs.Count - 1)
                         {
-                            int nextStop = legs[i].StartStop + 1;
+                            int nextStop = legs[i].StartStop + legs[i].NumLegs;
                             totaltime = totaltime + FullStops[nextStop].stop.AverageTime;
                         }
 
