@@ -143,7 +143,7 @@ namespace Zennetia.SyraLor.Routing
 		{
 			// The keys are converted from flag values each time they are read.
 			get { return Route.ConvertCustomRoutingAccessKeysToStrings( customRoutingAccessFlags ); }
-			set { customRoutingAccessFlags = Route.ConvertCustomRoutingAccessKeysFromStrings( value ); }
+			set { customRoutingAccessFlags = Route.ConvertCustomRoutingAccessKeysFromStrings( value ); routeMatrix.CustomRoutingAccessKeys = value; }
 		}
 	}
 }
