@@ -456,7 +456,15 @@ namespace Zennetia.SyraLor.Routing
 			// its stops.
 			var data = new RouteHighlightData(dataUrl, Strategy, CustomRoutingAccessKeys);
 
-			return GetRouteHighlight(data, cancelToken ?? new CancellationToken());
+			// The result does not describe this route's stops, so it is not kept as its directions.
+			using (_queryLock.Enter())
+			using (_cancellationLock.Enter())
+			{
+				var highlight = (Directions)QueryHelper("Route.ashx", "GetRouteHighlightStateless",
+				                                        cancelToken ?? new CancellationToken(), new object[] { data });
+				highlight.Remote = true;
+				return highlight;
+			}
 		}
 
 		Directions GetRouteHighlight(RouteHighlightData data, CancellationToken cancelToken)
