@@ -140,10 +140,13 @@ namespace Zennetia.SyraLor.Routing
             var stops = new List<RouteStop>();
             try
             {
-                var sr = new StreamReader(new FileStream(csvFilename, FileMode.Open, FileAccess.Read));
-                // Splitting on both '\r' and '\n' leaves an empty entry between each CRLF pair;
-                // the blank-line check below skips these.
-                var line = sr.ReadToEnd().Split('\r', '\n');
+                string[] line;
+                using (var sr = new StreamReader(new FileStream(csvFilename, FileMode.Open, FileAccess.Read)))
+                {
+                    // Splitting on both '\r' and '\n' leaves an empty entry between each CRLF pair;
+                    // the blank-line check below skips these.
+                    line = sr.ReadToEnd().Split('\r', '\n');
+                }
                 // The header must be the first line. Columns are found by name, so their order in
                 // the file is free.
                 var columns = line[0].Split(',');
