@@ -459,7 +459,7 @@ namespace Zennetia.SyraLor.Routing
                     // Without an End, the last stop is nearest. Its preceding stop is the
                     // reference.
                     RouteStop endCompare = m_Stops[MinIndex];
-                    RouteStop prevCheck = (MinIndex > 0) ? m_Stops[preIndex] : Start;
+                    RouteStop prevCheck = (preIndex >= 0) ? m_Stops[preIndex] : Start;
                     double endCompareDist = endCompare.Location.DistanceTo(prevCheck.Location, DistanceUnit.RADIANS);
                     double stopCompareDist = stop.Location.DistanceTo(prevCheck.Location, DistanceUnit.RADIANS);
                     if (stopCompareDist > endCompareDist)
@@ -586,6 +586,7 @@ namespace Zennetia.SyraLor.Routing
         /// </summary>
         public virtual void ClearStops()
 		{
+			bCalculated = false;
 			NetworkValid = false;
 			m_Stops.Clear();
             NumberStops();
