@@ -110,9 +110,10 @@ namespace Zennetia.SyraLor.Routing
                 {
                     var request = (HttpWebRequest)WebRequest.Create(DataUrl);
                     request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
-                    var response = (HttpWebResponse)request.GetResponse();
-                    var stream = response.GetResponseStream();
-                    var reader = new StreamReader(stream);
+                    using (var response = (HttpWebResponse)request.GetResponse())
+                    using (var stream = response.GetResponseStream())
+                    using (var reader = new StreamReader(stream))
+                    {
 
                     var parseRowNum = 1;
 
@@ -150,6 +151,7 @@ namespace Zennetia.SyraLor.Routing
                         result.AddStopAtEnd(stop);
 
                         parseRowNum++;
+                    }
                     }
                 }
                 catch (Exception e)
