@@ -151,8 +151,8 @@ namespace Zennetia.SyraLor.Routing
 
 	            if (m_EndOfStreet && m_IntersectionType == IntersectionType.int_T)
 	            {
-	                // Trim throws if m_EnterStreetName is null.
-	                if (!string.IsNullOrEmpty(m_EnterStreetName.Trim()))
+	                // A null or blank m_EnterStreetName falls back to the unnamed street text.
+	                if (m_EnterStreetName != null && !string.IsNullOrEmpty(m_EnterStreetName.Trim()))
 	                {
 	                    return "gb_turn_at_end_of_x";
 	                }
