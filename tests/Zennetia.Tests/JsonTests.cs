@@ -60,6 +60,11 @@ namespace Zennetia.Tests
 
             var nested = new JSONObject(new JsonDocument(JSONFormatter.Serialize(new Pin { Label = "outer", Child = pin })));
             Assert.Equal("TestPin", ((JSONObject)nested["child"]).Get("__n", ""));
+
+            var list = new JSONObject();
+            list["pins"] = new JSONArray { pin };
+            var inArray = new JSONObject(new JsonDocument(JSONFormatter.Serialize(list)));
+            Assert.Equal("Quay \u00e9", JSONFormatter.Deserialize<Pin>(((JSONArray)inArray["pins"])[0].ToString()).Label);
         }
 
         [Fact]

@@ -304,7 +304,15 @@ namespace Zennetia.SyraLor.Serialization
                 // Calculate the new JSONValue.
                 var newjsonValue = jsonValue;
                 // Other element values are copied unchanged.
-                if (newjsonValue is JSONObject)
+                if (newjsonValue is IJSONSerializable)
+                {
+                    var jsonSerializableValue = newjsonValue as IJSONSerializable;
+                    var serializableObjectJSON = jsonSerializableValue.ToJSON();
+                    CheckJSONObject(serializableObjectJSON);
+                    serializableObjectJSON[JSONTypeNameString] = jsonSerializableValue.JSONName;
+                    newjsonValue = ParseJSONObject(referenceList, serializableObjectJSON);
+                }
+                else if (newjsonValue is JSONObject)
                 {
                     newjsonValue = ParseJSONObject(referenceList, newjsonValue as JSONObject);
                 }
