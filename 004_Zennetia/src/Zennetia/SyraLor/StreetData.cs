@@ -677,9 +677,11 @@ namespace Zennetia.SyraLor
 				Set<string> lRangeLinked = new Set<string>();
 				foreach (string lPostcode in postcodes)
 				{
-					// The postcode string is never freed here, only the name string in the finally
-					// block.
+					// The postcode string is freed after all names, the name string in the inner
+					// finally block.
 					IntPtr lPostcodePtr = Support.NativeMemory.AllocAnsiString(lPostcode);
+					try
+					{
 					foreach (string lName in Names)
 					{
 						IntPtr lNamePtr = Support.NativeMemory.AllocAnsiString(lName);
@@ -725,6 +727,11 @@ namespace Zennetia.SyraLor
 						{
 							Support.NativeMemory.FreeGlobal(lNamePtr);
 						}
+					}
+					}
+					finally
+					{
+						Support.NativeMemory.FreeGlobal(lPostcodePtr);
 					}
 				}
 				// When linked ranges are found they replace the plain postcodes as the shown
@@ -1312,6 +1319,10 @@ namespace Zennetia.SyraLor
 		{
 			GeocodeAddress lResult = new Support.GeocodeAddressReverse();
 			string lStreetName = CollatedName;
+			if (region == null)
+			{
+				return lResult;
+			}
 
 			List<Support.MileMarkerLocator.MileMarkerEntry> lNearbyAddresses = Support.MileMarkerLocator.FindMileMarkers(Repository.CurrentThreadRepository, Country, lStreetName, region.Name,
 				mileMarkerNumber);
