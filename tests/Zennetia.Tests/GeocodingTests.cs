@@ -30,6 +30,10 @@ namespace Zennetia.Tests
             Assert.Equal(5, de.StreetNumber);
             Assert.Equal("hauptstraße", de.PrimaryQuery);
 
+            // Hangul syllables decompose into several letters each; the whole name is kept.
+            var kr = new Support.AutocompleteQuery("세종대로 175", AddressConvention.StreetNumLast);
+            Assert.Equal("세종대로", kr.PrimaryQuery);
+
             // Splitting at the cursor moves the text after it into every candidate's words.
             var split = uk.SplitAt(8);
             Assert.Equal("street", split.PrimarySuggestion.Words[0]);

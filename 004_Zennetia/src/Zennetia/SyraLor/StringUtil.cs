@@ -75,16 +75,16 @@ namespace Zennetia.SyraLor
             //Normalize let's us split all combining glyphs, to do it we need to non latin to be in composed form
             string formD = str.Normalize(NormalizationForm.FormD);
             StringBuilder finalString = new StringBuilder();
-            // orgPos counts characters kept from the decomposed text. Because it is also used to
-            // index str, the loop stops once that count reaches the original length.
-            for(int i = 0; i < formD.Length && orgPos < str.Length; i++)
+            // orgPos counts characters kept from the decomposed text. The loop walks the whole
+            // decomposed text.
+            for(int i = 0; i < formD.Length; i++)
             {
                 UnicodeCategory uc = CharUnicodeInfo.GetUnicodeCategory(formD[i]);
-                // Kana are copied from the original string at orgPos rather than from formD. This
-                // keeps voiced kana composed, since FormD would split off their voicing mark.
+                // Kana are copied from formD together with their voicing marks, which fall in
+                // this range, so FormC below recomposes voiced kana.
                 if (formD[i]>= 0x3040 && formD[i]<= 0x30FF)/* Katakana and Hiragana */
                 {
-                    finalString.Append(str[orgPos]);
+                    finalString.Append(formD[i]);
                     orgPos++;
                     continue;
                 }
