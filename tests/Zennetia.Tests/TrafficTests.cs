@@ -33,6 +33,19 @@ namespace Zennetia.Tests
             }
         }
 
+        [Fact]
+        public void HereFlowFeedOfTheOlderLayoutIsReadWithoutAVersionOrWhitespace()
+        {
+            GbInit.Initialize();
+            // The 2.0 layout, with no VERSION and each element right after the last: 57.9 mph on TMC 105+04321.
+            const string feed = "<TRAFFICML_REALTIME TIMESTAMP=\"2026-01-01T10:00:00UTC\"><ID>105+04321</ID><LOCATION><EBU_COUNTRY_CODE>1</EBU_COUNTRY_CODE>" +
+                                "<TABLE_ID>5</TABLE_ID><RDS_DIRECTION>+</RDS_DIRECTION><LOCATION_ID>4321</LOCATION_ID></LOCATION>" +
+                                "<TRAVEL_TIME TYPE=\"current\"><AVERAGE_SPEED>57.9</AVERAGE_SPEED></TRAVEL_TIME></TRAFFICML_REALTIME>";
+            var flow = new HERERealTimeTrafficSource(XmlReader.Create(new StringReader(feed)));
+            Assert.Equal(57, flow.GetTrafficInfo("105+04321", DateTime.UtcNow).GetSpeed(SpeedUnit.MilesPerHour));
+            Assert.Equal(57, flow.GetTrafficInfo("105P04321", DateTime.UtcNow).GetSpeed(SpeedUnit.MilesPerHour));
+        }
+
         /// <summary>Speeds by link id: 30 mph on link 7, none (-1) elsewhere.</summary>
         private class LinkSpeeds : ILinkTrafficSource
         {

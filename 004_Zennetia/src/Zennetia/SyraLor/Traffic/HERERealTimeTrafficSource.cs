@@ -63,13 +63,13 @@ namespace Zennetia.SyraLor.Traffic
 				switch (xml.Name) {
 					case "TRAFFICML_REALTIME": {
 						string strVersion = xml.GetAttribute("VERSION");
-						if (strVersion != String.Empty) {
+						if (!String.IsNullOrEmpty(strVersion)) {
 							CheckVersion(new Version(strVersion));
 						}
 						DateTime time;
                         // Major version 3 and above carries CREATED_TIMESTAMP; older feeds use
                         // TIMESTAMP with a trailing "UTC".
-                        if (realReadVersion.Major >= syraLorVersion.Major) {
+                        if (realReadVersion != null && realReadVersion.Major >= syraLorVersion.Major) {
                             string creationTimeProp = xml.GetAttribute("CREATED_TIMESTAMP");
                             time = DateTime.Parse(creationTimeProp, CultureInfo.InvariantCulture);
                         }
@@ -134,7 +134,10 @@ namespace Zennetia.SyraLor.Traffic
                         CheckVersion(syraLorVersion);
 						break;
 					case "ID":
-						RWLI = xml.ReadElementContentAsString();
+						using (XmlReader idReader = xml.ReadSubtree()) {
+							idReader.Read();
+							RWLI = idReader.ReadElementContentAsString();
+						}
 						CheckVersion(baseVersion);
 						break;
 					case "LOCATION":
