@@ -178,7 +178,8 @@ namespace Zennetia.SyraLor.Traffic
                     }catch(Exception e){
                         // Errors is shared by all worker threads. The first collected exception
                         // becomes the inner exception of the thrown TrafficException.
-                        Errors.Add(e);
+                        lock (Errors)
+                            Errors.Add(e);
                         Sources[SourceIndex].Logger.LogException(e, "Exception fetching traffic");
                     }
                 };
