@@ -42,9 +42,25 @@ namespace Zennetia.SyraLor.Transactional
 
 	public class RangedIndexColumn : IndexColumn
 	{
+		string maxColumn;
 		public RangedIndexColumn(string minCol, string maxCol)
 			: base(minCol)
 		{
+			maxColumn = maxCol;
+		}
+
+		internal override string BuildColumnClause(DataType type)
+		{
+			switch(type)
+			{
+				case DataType.String:
+				case DataType.Time:
+				case DataType.Integer:
+					return string.Format(", {0}, {1}", ColumnName, maxColumn);
+
+				default:
+					return base.BuildColumnClause(type);
+			}
 		}
 	}
 }
