@@ -217,7 +217,16 @@ namespace Zennetia.SyraLor.Transactional
                 }
                 else
                 {
-                    Connection.Execute("BEGIN");
+                    try
+                    {
+                        Connection.Execute("BEGIN");
+                    }
+                    catch
+                    {
+                        mTransactionLock.Remove(thread);
+                        mGetLock.Set();
+                        throw;
+                    }
                     // Records the connection's change counter at BEGIN so EndTransaction can tell
                     // whether anything was written.
                     mTotalChanges = Connection.GetTotalChanges();
