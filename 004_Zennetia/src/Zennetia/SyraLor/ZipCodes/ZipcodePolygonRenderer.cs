@@ -221,7 +221,7 @@ namespace Zennetia.SyraLor.ZipCodes
                 builder.AppendFormat(", LABEL<FONT<\"{0}{1}{2}\",{3},({4},{5},{6})",
                     this.font.Name,
                     this.font.Bold ? String.Empty : "[-bold]",
-                    this.font.Italic ? String.Empty : "[italic]",
+                    this.font.Italic ? "[italic]" : String.Empty,
                     this.font.Size,
                     this.fontColor.R,
                     this.fontColor.G,
