@@ -184,9 +184,8 @@ namespace Zennetia.SyraLor
                 vertex.X = latLon.x;
                 vertex.Y = latLon.y;
                 Marshal.StructureToPtr(vertex, vertexPtr, false);
-                // Pointers are advanced through ToInt32, which only holds addresses that fit in 32
-                // bits.
-                vertexPtr = (IntPtr)(vertexPtr.ToInt32() + Marshal.SizeOf(vertex));
+                // Pointers are advanced through ToInt64, which holds addresses of any width.
+                vertexPtr = (IntPtr)(vertexPtr.ToInt64() + Marshal.SizeOf(vertex));
             }
             Marshal.StructureToPtr(gpcContour, contour, false);
             // The hole array has one entry, and 0 marks the contour as outer.
@@ -222,14 +221,14 @@ namespace Zennetia.SyraLor
                     {
                         GpcWrapper.GpcVertex vertex = (GpcWrapper.GpcVertex)Marshal.PtrToStructure(intPtr2, typeof(GpcWrapper.GpcVertex));
                         arrayList.Add(new LatLon(vertex.Y, vertex.X));
-                        intPtr2 = (IntPtr)(intPtr2.ToInt32() + Marshal.SizeOf(vertex));
+                        intPtr2 = (IntPtr)(intPtr2.ToInt64() + Marshal.SizeOf(vertex));
                     }
                     arrayList.Add(arrayList[0]);
                     return arrayList;
                 }
                 // The pointer only moves past hole contours, because the outer branch returns
                 // before reaching this line.
-                intPtr = (IntPtr)(intPtr.ToInt32() + Marshal.SizeOf(gpcContour));
+                intPtr = (IntPtr)(intPtr.ToInt64() + Marshal.SizeOf(gpcContour));
             }
             return null;
         }
@@ -286,7 +285,7 @@ namespace Zennetia.SyraLor
             {
                 GpcWrapper.GpcContour gpcContour = (GpcWrapper.GpcContour)Marshal.PtrToStructure(intPtr, typeof(GpcWrapper.GpcContour));
                 Support.NativeMemory.FreeCoTask(gpcContour.Vertices);
-                intPtr = (IntPtr)(intPtr.ToInt32() + Marshal.SizeOf(gpcContour));
+                intPtr = (IntPtr)(intPtr.ToInt64() + Marshal.SizeOf(gpcContour));
             }
             Support.NativeMemory.FreeCoTask(gpc_pol.contour);
         }
