@@ -399,6 +399,9 @@ namespace Zennetia.UI
                     text += " ";
 
                     break;
+                case ' ':
+                    // Blank keys are not drawn and do nothing.
+                    return;
                 default:
                     //key is disabled
                     if (!String.IsNullOrEmpty(enabledKeys) && enabledKeys.IndexOf(key) == -1)
