@@ -26,5 +26,18 @@ namespace Zennetia.Tests
                 Assert.Equal(new Rectangle(100, 10, 300, 190), label.Bounds);
             }
         }
+
+        [Fact]
+        public void AnAutoFilteredListWithNoFilterTextShowsEveryEntryAdded()
+        {
+            using (var list = new SmartListBox { AutoFilter = true })
+            {
+                list.AddItem("Paris", 1);
+                list.AddItem("Lyon, Rhone", 2);
+                Assert.Equal(2, list.Count);
+                list.HilightText = "ly";
+                Assert.Equal(1, list.Count);
+            }
+        }
     }
 }

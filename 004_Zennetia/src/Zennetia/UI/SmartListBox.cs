@@ -170,9 +170,8 @@ namespace Zennetia.UI
 
                     if (list[i].FirstMatchCharIndex > 0)
                     {
-                        // This searches for HilightText, not the current filter, so with several
-                        // filters only the first is handled correctly here.
-                        list[i].FirstMatchCharIndex = currentTag.IndexOf(" " + HilightText) + 1;
+                        // This searches for the current filter at the start of a later word.
+                        list[i].FirstMatchCharIndex = currentTag.IndexOf(" " + filter) + 1;
 
                         if (list[i].FirstMatchCharIndex == 0)
                         {
@@ -230,7 +229,7 @@ namespace Zennetia.UI
             Pair p = new Pair(text, value);
             p.FirstMatchCharIndex = FirstMatchChar;
             fullList.Add(p);
-            if (_AutoFilter == true)
+            if (_AutoFilter == true && !(HilightTextList.Count == 0 || (HilightTextList.Count == 1 && string.IsNullOrEmpty(HilightTextList[0]))))
             {
                 // With filtering on, a new entry appears only if it passes the current filter; its
                 // FirstMatchChar is used as given and is not recomputed.
@@ -521,6 +520,8 @@ namespace Zennetia.UI
             int newSelectedIndex = getRealIndex(e);
             // Resetting the zone here stops further drag handling until the next press.
             moveOnTopOfAnItem = ScrollZone.None;
+            if (repeat != null)
+                repeat.Enabled = false;
 
             // A tap below the last entry raises nothing, though getRealIndex has already clamped
             // the selection.
