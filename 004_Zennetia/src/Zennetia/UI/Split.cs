@@ -154,6 +154,7 @@ namespace Zennetia.UI
 
         protected override void OnVisibleChanged(EventArgs e)
         {
+            base.OnVisibleChanged(e);
             if (Parent == null)
                 return;
 
