@@ -148,7 +148,7 @@ namespace Zennetia.UI
                         {
                             sizes[i] = pixels;
                             if (vertical)
-                                sizes[i] += info.LeftMargin + info.LeftMargin;
+                                sizes[i] += info.LeftMargin + info.RightMargin;
                             else
                                 sizes[i] += info.TopMargin + info.BottomMargin;
                         }
