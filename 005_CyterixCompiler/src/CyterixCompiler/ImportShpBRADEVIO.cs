@@ -85,6 +85,7 @@ namespace CyterixCompiler
 				string filenametag = Path.GetFileNameWithoutExtension(path);
 
 				TGIS_ViewerBmp ViewerMap = new TGIS_ViewerBmp();
+				bool transactionOpen = false;
 				try
 					{
 						ViewerMap.Open(path);
@@ -117,6 +118,7 @@ namespace CyterixCompiler
 
 						//transaction for faster
 						_vecMap.Connection.Execute("BEGIN TRANSACTION");
+						transactionOpen = true;
 						TGIS_CSCoordinateSystem WGS84 = new TGIS_CSCoordinateSystem(4326, "WGS_84");
 						// An EPSG of 0 is taken as already being WGS84, so those coordinates are
 						// used as read.
@@ -227,6 +229,7 @@ namespace CyterixCompiler
 							}
 
 						_vecMap.Connection.Execute("COMMIT TRANSACTION");
+						transactionOpen = false;
 
 						// Simplification runs only after the commit, when every line is already in
 						// the table.
@@ -234,6 +237,8 @@ namespace CyterixCompiler
 					}
 				catch (Exception ex)
 					{
+						if (transactionOpen)
+							_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 						_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.NONE);
 						throw;
 					}
@@ -259,6 +264,7 @@ namespace CyterixCompiler
 				// Attribute strings are decoded as UTF-8 so that names and descriptions keep
 				// characters outside ASCII.
 				ViewerMap.CodePage = System.Text.Encoding.UTF8.CodePage;
+				bool transactionOpen = false;
 				try
 					{
 						ViewerMap.Open(path);
@@ -284,6 +290,7 @@ namespace CyterixCompiler
 
 						//transaction for faster
 						_vecMap.Connection.Execute("BEGIN TRANSACTION");
+						transactionOpen = true;
 						TGIS_CSCoordinateSystem WGS84 = new TGIS_CSCoordinateSystem(4326, "WGS_84");
 						bool fromWGS84 = L.CS.EPSG == 0 || L.CS.EPSG == 4326;
 
@@ -297,7 +304,8 @@ namespace CyterixCompiler
 									pnt = shape.CreateCopyCS(WGS84);
 
 								//fields
-								string key = pnt.GetField("TYPE").ToString();
+								object keyObj = pnt.GetField("TYPE");
+								string key = keyObj == null ? filenametag : keyObj.ToString();
 
 								StyleTags tag;
 								// Points are looked up in the "ways" tag group, the same group
@@ -344,11 +352,14 @@ namespace CyterixCompiler
 							}
 
 						_vecMap.Connection.Execute("COMMIT TRANSACTION");
+						transactionOpen = false;
 
 
 					}
 				catch (Exception ex)
 					{
+						if (transactionOpen)
+							_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 						_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.NONE);
 						throw;
 					}
