@@ -58,6 +58,7 @@ namespace CyterixCompiler
 			TGIS_ViewerBmp viewer = new TGIS_ViewerBmp();
 			// Attribute text is read as UTF-8.
 			viewer.CodePage = 65001; // https://en.wikipedia.org/wiki/Code_page_65001
+			bool inTransaction = false;
 			try
 			{
 				viewer.Open(path);
@@ -81,6 +82,7 @@ namespace CyterixCompiler
 					_id = _vecMap.Connection.ExecuteScalar<Int64>("SELECT MAX(Id) FROM Pois");
 
 				_vecMap.Connection.Execute("BEGIN TRANSACTION");
+				inTransaction = true;
 
 				// daj geo coordinate
 				TGIS_CSCoordinateSystem csPseudoMercator =
@@ -155,10 +157,13 @@ namespace CyterixCompiler
 				}
 
 				_vecMap.Connection.Execute("COMMIT TRANSACTION");
+				inTransaction = false;
 			}
 			catch (Exception ex)
 			{
 				_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.error, 0);
+				if (inTransaction)
+					_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 				throw;
 			}
 			finally

@@ -55,6 +55,7 @@ namespace CyterixCompiler
 		{
 			var viewer = new TGIS_ViewerBmp();
 			viewer.CodePage = 65001; // UTF8
+			bool inTransaction = false;
 			try
 			{
 				viewer.Open(path);
@@ -77,8 +78,9 @@ namespace CyterixCompiler
 
 
 					// All inserts run in one transaction; on an exception it is never committed,
-					// so the rethrow leaves it open for the caller.
+					// and it is rolled back before the rethrow.
 					_vecMap.Connection.Execute("BEGIN TRANSACTION");
+					inTransaction = true;
 
 					var CSnative = new TGIS_CSCoordinateSystem(4326, "WGS_84");
 					// EPSG 0 (no projection given) is treated as plain WGS 84 lat/lon, so such
@@ -138,11 +140,14 @@ namespace CyterixCompiler
 					}
 
 					_vecMap.Connection.Execute("COMMIT TRANSACTION");
+					inTransaction = false;
 				}
 			}
 			catch (Exception e)
 			{
 				_reportProgress(e.CreateExeptionMessage(), eReportStatus.NotSet, 0);
+				if (inTransaction)
+					_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 				throw;
 			}
 			finally
