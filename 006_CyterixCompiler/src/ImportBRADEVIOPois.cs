@@ -63,6 +63,8 @@ namespace CyterixCompiler
                         // A bare "_" right before the dot (j == i + 1) is also removed.
                         int i = iconfile.LastIndexOf('_');
                         int j = iconfile.LastIndexOf('.');
+                        if (j < i)
+                            j = iconfile.Length;
                         int n = 0;
                         if (int.TryParse(iconfile.Substring(i + 1, j - i - 1), out n) || j == i + 1)
                         {

@@ -75,5 +75,16 @@ namespace CyterixCompiler.Tests
                 Assert.NotEmpty(tile.Bitmap);
             }
         });
+
+        [Fact]
+        public void Sqlite_IconNameWithoutExtension_PoiIsImported() => Run(() =>
+        {
+            string dir = Inputs.NewFolder();
+            string sqlite = Inputs.BradevioSqlite(dir);
+            using (var db = new SQLiteConnection(sqlite))
+                db.Execute("UPDATE p_points SET pic_url = 'icons/camp_3'");
+            using (var map = CompileFromWindow(dir, "TM_sources.xml", sqlite))
+                Assert.Single(map.GetPoisByLabel("Camp Sqlite"));
+        });
     }
 }

@@ -90,6 +90,8 @@ namespace CyterixCompiler
 							{
 								int i = p.LastIndexOf('_');
 								int j = p.LastIndexOf('.');
+								if (j < i)
+									j = p.Length;
 								int dum;
 								// Strips a trailing "_<number>" from the icon name, or a lone "_"
 								// before the extension. Example: "hotel_3.png" becomes
