@@ -87,14 +87,13 @@ namespace LanraVia.Db.New.SQLite
                 // back to IEnumerable<T> holds because T is Line.
                 if (typeof(T) == typeof(Line))
                 {
-                    return (IEnumerable<T>)this._nativeConnection.DeferredQueryLines(query, args);
+                    return new List<T>((IEnumerable<T>)this._nativeConnection.DeferredQueryLines(query, args));
                 }
                 else
                 {
 
-                    // The sequence is deferred, so rows are read after the lock is released, when
-                    // the caller enumerates.
-                    return this._nativeConnection.DeferredQuery<T>(query, args);
+                    // The rows are read into a list while the lock is held.
+                    return new List<T>(this._nativeConnection.DeferredQuery<T>(query, args));
                 }
             }
         }
