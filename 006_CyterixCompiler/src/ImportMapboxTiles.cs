@@ -50,6 +50,7 @@ namespace CyterixCompiler
 		void ImportPoints(string path)
 		{
 			MapBoxTileManager mbtm = null;
+			bool inTransaction = false;
 			try
 			{
 				_start = DateTime.Now;
@@ -68,6 +69,7 @@ namespace CyterixCompiler
 				StyleTags sd = AddStyleTag();
 
 				_vecMap.Connection.Execute("BEGIN TRANSACTION");
+				inTransaction = true;
 
 				foreach (MapBoxTile mbt in mbtm.GetAllTiles())
 				{
@@ -104,9 +106,15 @@ namespace CyterixCompiler
 				}
 
 				_vecMap.Connection.Execute("COMMIT TRANSACTION");
+				inTransaction = false;
 			}
 			catch (Exception ex)
 			{
+				if (inTransaction)
+				{
+					try { _vecMap.Connection.Execute("ROLLBACK TRANSACTION"); }
+					catch { }
+				}
 				_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.error, 0);
 				throw;
 			}

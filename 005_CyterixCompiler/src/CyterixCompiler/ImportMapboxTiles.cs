@@ -48,6 +48,7 @@ namespace CyterixCompiler
 		void ImportPoints(string path)
 		{
 			MapBoxTileManager tmm = null;
+			bool inTransaction = false;
 			try
 			{
 				_start = DateTime.Now;
@@ -72,6 +73,7 @@ namespace CyterixCompiler
 
 				// Start updates
 				_vecMap.Connection.Execute("BEGIN TRANSACTION");
+				inTransaction = true;
 
 				foreach (var tile in tmm.GetAllTiles())
 				{
@@ -108,6 +110,7 @@ namespace CyterixCompiler
 				}
 
 				_vecMap.Connection.Execute("COMMIT TRANSACTION");
+				inTransaction = false;
 				// Saves the render theme after the tiles. This throws if no rendertheme file was
 				// processed before this file.
 				_renderThemeex.Save(_vecMap);
@@ -115,6 +118,8 @@ namespace CyterixCompiler
 			catch (Exception e)
 			{
 				_reportProgress(e.CreateExeptionMessage(), eReportStatus.NotSet, 0);
+				if (inTransaction)
+					_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 				throw;
 			}
 			finally
