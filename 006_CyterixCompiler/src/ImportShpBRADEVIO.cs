@@ -67,6 +67,7 @@ namespace CyterixCompiler
 		{
 			string filename = Path.GetFileNameWithoutExtension(path);
 			var gisviewer = new TGIS_ViewerBmp();
+			bool inTransaction = false;
 
 			try
 			{
@@ -96,6 +97,7 @@ namespace CyterixCompiler
 					SimplifacionIDs s = new SimplifacionIDs();
 
 					_vecMap.Connection.Execute("BEGIN TRANSACTION");
+					inTransaction = true;
 
 					var gcs = new TatukGIS.NDK.TGIS_CSCoordinateSystem(4326, "WGS_84");
 					// EPSG 0 (no coordinate system) is also treated as WGS84. Any other system is
@@ -199,6 +201,7 @@ namespace CyterixCompiler
 					}
 
 					_vecMap.Connection.Execute("COMMIT TRANSACTION");
+					inTransaction = false;
 
 
 					// This runs after COMMIT, so it sees every line written from this file.
@@ -208,6 +211,10 @@ namespace CyterixCompiler
 			}
 			catch (Exception ex)
 			{
+				if (inTransaction)
+				{
+					try { _vecMap.Connection.Execute("ROLLBACK TRANSACTION"); } catch (Exception) { }
+				}
 				// The message goes to the progress delegate first, and the exception still reaches
 				// the caller.
 				_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.Nothing, 0);
@@ -226,6 +233,7 @@ namespace CyterixCompiler
 			string filename = Path.GetFileNameWithoutExtension(path);
 			// The extractor builds each point. A null result drops that point from the map.
 			ImportBRADEVIOPois poiextractor = new ImportBRADEVIOPois(_styleTags, _tagMapping, _renderThemeex);
+			bool inTransaction = false;
 
 
 
@@ -254,6 +262,7 @@ namespace CyterixCompiler
 
 
 					_vecMap.Connection.Execute("BEGIN TRANSACTION");
+					inTransaction = true;
 
 					var gcs = new TatukGIS.NDK.TGIS_CSCoordinateSystem(4326, "WGS_84");
 					bool lay_is_wgs84 = layer.CS.EPSG == 0 || layer.CS.EPSG == 4326;
@@ -310,6 +319,7 @@ namespace CyterixCompiler
 					}
 
 					_vecMap.Connection.Execute("COMMIT TRANSACTION");
+					inTransaction = false;
 					// Only the point path saves the render theme, and it does so after the commit.
 					_renderThemeex.Save(_vecMap);
 
@@ -318,6 +328,10 @@ namespace CyterixCompiler
 			}
 			catch (Exception ex)
 			{
+				if (inTransaction)
+				{
+					try { _vecMap.Connection.Execute("ROLLBACK TRANSACTION"); } catch (Exception) { }
+				}
 				_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.Nothing, 0);
 				throw;
 			}
