@@ -80,6 +80,7 @@ namespace CyterixCompiler
 		{
 			TGIS_ViewerBmp viewer = new TGIS_ViewerBmp();
 			bool nameColumnOk = false;
+			bool inTransaction = false;
 
 			try
 			{
@@ -106,6 +107,7 @@ namespace CyterixCompiler
 				// One transaction for the whole file; a cancel or error throws before COMMIT, so
 				// nothing from this file is committed.
 				_vecMap.Connection.Execute("BEGIN TRANSACTION");
+				inTransaction = true;
 
 				// daj geo coordinate
 				TGIS_CSCoordinateSystem csPseudoMercator =
@@ -208,10 +210,13 @@ namespace CyterixCompiler
 				}
 
 				_vecMap.Connection.Execute("COMMIT TRANSACTION");
+				inTransaction = false;
 			}
 			catch (Exception ex)
 			{
 				// The error is reported and rethrown; the finally block still closes the viewer.
+				if (inTransaction)
+					_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 				_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.error, 0);
 				throw;
 			}

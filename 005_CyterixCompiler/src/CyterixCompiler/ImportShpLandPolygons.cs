@@ -79,6 +79,7 @@ namespace CyterixCompiler
         {
             var CoverageViewer = new TGIS_ViewerBmp();
             bool isname = false;
+            bool inTransaction = false;
             try
             {
                 CoverageViewer.Open(path);
@@ -100,6 +101,7 @@ namespace CyterixCompiler
                     if (_vecMap.Connection.ExecuteScalar<long>("SELECT COUNT(*) FROM Lines") == 0) _id = 1000;
                     else _id = _vecMap.Connection.ExecuteScalar<long>("SELECT MAX(Id) FROM Lines");
                     _vecMap.Connection.Execute("BEGIN TRANSACTION");
+                    inTransaction = true;
                     TatukGIS.NDK.TGIS_CSCoordinateSystem objGeoCS_WGS84 = new TatukGIS.NDK.TGIS_CSCoordinateSystem(4326, "WGS_84");
                     // EPSG 0 (unknown) is treated as degrees; any other system is converted to
                     // geographic coordinates.
@@ -180,11 +182,14 @@ namespace CyterixCompiler
                         }
                     }
                     _vecMap.Connection.Execute("COMMIT TRANSACTION");
+                    inTransaction = false;
                 }
             }
             catch (Exception exp)
             {
                 _reportProgress(exp.CreateExeptionMessage(false), eReportStatus.Info, 0);
+                if (inTransaction)
+                    _vecMap.Connection.Execute("ROLLBACK TRANSACTION");
                 throw;
             }
             finally
