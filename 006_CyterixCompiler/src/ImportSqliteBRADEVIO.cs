@@ -56,6 +56,7 @@ namespace CyterixCompiler
 		void ImportPoints(string path)
 		{
 			SQLiteConnectionEx sqlcon = null;
+			bool inTransaction = false;
 			ImportBRADEVIOPois importPois = new ImportBRADEVIOPois(_styleTags, _tagMapping, _renderThemeex);
 			try
 			{
@@ -72,6 +73,7 @@ namespace CyterixCompiler
 					_id = _vecMap.Connection.ExecuteScalar<Int64>("SELECT MAX(Id) FROM Pois");
 
 				_vecMap.Connection.Execute("BEGIN TRANSACTION");
+				inTransaction = true;
 
 				// foreach ide od 0  do _last
 				_shapes = 0;
@@ -91,6 +93,7 @@ namespace CyterixCompiler
 				}
 
 				_vecMap.Connection.Execute("COMMIT TRANSACTION");
+				inTransaction = false;
 
 				// The theme is saved only after a successful commit, so it reflects the imported
 				// styles.
@@ -99,6 +102,8 @@ namespace CyterixCompiler
 			catch (Exception ex)
 			{
 				_reportProgress(HelperX.CreateExeptionMessage(ex), eReportStatus.error, 0);
+				if (inTransaction)
+					_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 				throw;
 			}
 			finally

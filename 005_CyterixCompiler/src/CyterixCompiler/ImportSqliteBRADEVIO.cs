@@ -52,6 +52,7 @@ namespace CyterixCompiler
 		void ImportPoints(string path)
 		{
 			SQLiteConnection connection = null;
+			bool inTransaction = false;
 			try
 			{
 				connection = new SQLiteConnection(path, false);
@@ -73,6 +74,7 @@ namespace CyterixCompiler
 
 
 					_vecMap.Connection.Execute("BEGIN TRANSACTION");
+					inTransaction = true;
 
 					_shapes = 0;
 					foreach (var shape in pois)
@@ -135,11 +137,14 @@ namespace CyterixCompiler
 					}
 
 					_vecMap.Connection.Execute("COMMIT TRANSACTION");
+					inTransaction = false;
 					_renderThemeex.Save(_vecMap);
 			}
 			catch (Exception e)
 			{
 				_reportProgress(e.CreateExeptionMessage(), eReportStatus.NotSet, 0);
+				if (inTransaction)
+					_vecMap.Connection.Execute("ROLLBACK TRANSACTION");
 				throw;
 			}
 			finally
