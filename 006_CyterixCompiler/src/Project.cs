@@ -89,6 +89,8 @@ namespace CyterixCompiler
         public void Save(string project_file)
         {
             string xml = HelperX.SerialiseXmlString<Project>(this, out Exception ex);
+            if (ex != null)
+                throw ex;
             File.WriteAllText(project_file, xml);
         }
         public async Task Compile(ReportProgressDelegate reportprogress, string projectpath, string xmlroot)
@@ -350,8 +352,9 @@ namespace CyterixCompiler
                         else if (xml.ContainsCaseInvariant("<tag-mapping") && xml.ContainsCaseInvariant("mapsforge.org/tag-mapping"))
                         {
                             tagmapping = new TagMappingEx(xml);
-                            // Throws when LabelLanguages is null.
-                            tagmapping.LabelKeys.AddRange(LabelLanguages.Distinct());
+                            // Skipped when LabelLanguages is null.
+                            if (LabelLanguages is object)
+                                tagmapping.LabelKeys.AddRange(LabelLanguages.Distinct());
                             _vecMap.AddTagmapping(xml, filename);
                             cc++;
                         }

@@ -76,6 +76,8 @@ namespace CyterixCompiler
 		{
 			Exception error;
 			string xml = HelperX.SerialiseXmlString<Project>(this, out error);
+			if (error != null)
+				throw error;
 			File.WriteAllText(project_file, xml);
 		}
 

@@ -78,13 +78,15 @@ namespace CyterixCompiler
         }
 
         /// <summary>
-        /// Writes the project as XML, overwriting the file; the serialisation error output is not
-        /// checked, so a failure here goes unreported.
+        /// Writes the project as XML, overwriting the file; a serialisation error is thrown and
+        /// the file is left as it was.
         /// </summary>
         public void Save(string project_file)
         {
             Exception ex;
             string filedata = LanraVia.HelperX.SerialiseXmlString<Project>(this, out ex);
+            if (ex != null)
+                throw ex;
             System.IO.File.WriteAllText(project_file, filedata);
         }
 
@@ -295,9 +297,9 @@ namespace CyterixCompiler
                             else if (content.ContainsCaseInvariant("<tag-mapping") && content.ContainsCaseInvariant("mapsforge.org/tag-mapping"))
                             {
                                 tagMapping = new LanraVia.Cyterix.TagMappingEx(content);
-                                // LabelLanguages must not be null; an empty list compiles but the
-                                // map gets no extra label keys.
-                                if (LabelLanguages.Count == 0)
+                                // A null or empty list compiles, but the map gets no extra label
+                                // keys.
+                                if (LabelLanguages == null || LabelLanguages.Count == 0)
                                 {
                                     _reportProgress("Warning: no labels selected", LanraVia.eReportStatus.Working, 0);
                                 }
