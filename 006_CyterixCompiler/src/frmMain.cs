@@ -542,6 +542,8 @@ namespace CyterixCompiler
             }
             catch(Exception ex)
             {
+                btnStart.Enabled = true;
+                btnCancel.Enabled = false;
                 AddMessage(ex.Message);
             }
         }

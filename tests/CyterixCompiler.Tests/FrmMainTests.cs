@@ -119,6 +119,18 @@ namespace CyterixCompiler.Tests
         });
 
         [Fact]
+        public void Batch_MissingProjectFile_ErrorShownAndStartUsableAgain() => Run(() =>
+        {
+            string file = Path.Combine(Inputs.NewFolder(), "gone" + Project.Extension);
+            using (frmMain form = Start())
+            {
+                Get<TextBox>(form, "txtFiles").Lines = new[] { file };
+                Assert.Contains(file, Compile(form));
+                Assert.False(Get<Button>(form, "btnCancel").Enabled);
+            }
+        });
+
+        [Fact]
         public void AddButtonAndDrop_AddListedTypes_RefuseOthers() => Run(() =>
         {
             string dir = Inputs.NewFolder();
