@@ -228,6 +228,26 @@ namespace CyterixViewer.Tests
         }
 
         [Fact]
+        public void ReloadEditedTheme_TwoMapsOpen_EachMapGetsTheTheme()
+        {
+            string first = Copy(".cyterix"), second = Copy(".cyterix");
+            using (var form = new frmMain())
+            {
+                Open(form, first);
+                Open(form, second);
+                Call(form, "btnEditXml_Click", null, EventArgs.Empty);
+                string xml = Path.ChangeExtension(first, null) + "__RT_easyROUTES_land.xml";
+                File.WriteAllText(xml, File.ReadAllText(xml).Replace("#f8d86a", "#0000ff"));
+                Call(form, "btnStyle_Click", null, EventArgs.Empty);
+            }
+            using (var map = new LanraVia.Cyterix.VectorMap(new SQLiteConnectionEx(second, true)))
+            {
+                map.OpenForRead();
+                Assert.Contains("#0000ff", map.GetRenderTheme("RT_easyROUTES_land", false)?.Xml);
+            }
+        }
+
+        [Fact]
         public void OpenPbfWithDefaultMapcss_QmzTiles_WebTiles_AreInTheScene()
         {
             string folder = NewFolder();

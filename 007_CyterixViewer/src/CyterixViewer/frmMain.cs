@@ -264,7 +264,6 @@ namespace CyterixViewer
             if (string.IsNullOrEmpty(file))
                 return null;
             ReportProgress("Loading....", eReportStatus.Busy);
-            groupBoxTest.Enabled = true;
             Layer layer = null;
             MapItem mi = new MapItem
             {
@@ -335,6 +334,7 @@ namespace CyterixViewer
                 }
                 btnEditXml.Enabled = true;
                 btnStyle.Enabled = true;
+                groupBoxTest.Enabled = true;
             }
             else if (mi.Url.EndsWith(".qmz", StringComparison.CurrentCultureIgnoreCase))
             {
@@ -713,6 +713,7 @@ namespace CyterixViewer
                     {
                         foreach (SingleCyterix cyterix in _layerCyterixRouting.AllQmvs)
                         {
+                            fs.Position = 0;
                             cyterix._vecMap.ImportRenderTheme(fs, cmbThemes.Text);
                         }
                     }
