@@ -167,9 +167,10 @@ namespace OsmSharp.UI.Map.Layers
         // clear everything
         public void Clear()
         {
-            // Only the scene is emptied: the id list and bounding box keep their values, so IsOk
-            // and Envelope still reflect the old lines.
+            // The scene, the id list and the bounding box are all emptied.
             _scene.Clear();
+            _allPointsId.Clear();
+            _boundingbox = new LocationArea();
         }
 
         // Returns a geo-coordinate box inside of which the layer contains data.
