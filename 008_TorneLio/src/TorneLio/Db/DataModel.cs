@@ -97,17 +97,16 @@ namespace TorneLio.Db {
 
 		internal int DeleteMarks<T>( int idcat ) where T : IMark, new() { 
 			lock( locker ) {
-				// Only IdCat is set on this instance, and Delete receives the instance itself, so
-				// which rows go depends on how Delete matches it.
-				var i = new T { IdCat = idcat };
-				return Database.Delete( i ); 
+				// Every row whose idcat equals the given category is deleted.
+				string cmd = string.Format( "DELETE FROM \"{0}\" WHERE [idcat]={1}", typeof( T ).Name, idcat );
+				return Database.Execute( cmd, emptyargs ); 
 			}
 		}
 
 		internal int DeletePoints<T>( int idparent ) where T : IMarkPoint, new() { 
 			lock( locker ) {
-				var i = new T { IdParent = idparent };
-				return Database.Delete( i );
+				string cmd = string.Format( "DELETE FROM \"{0}\" WHERE [idparent]={1}", typeof( T ).Name, idparent );
+				return Database.Execute( cmd, emptyargs );
 			}
 		}
 
