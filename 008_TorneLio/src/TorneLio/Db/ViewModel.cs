@@ -892,7 +892,8 @@ namespace TorneLio.Db
 
         public int NewItemCategorieId(EnumsConsts.eDatatypes datatype)
         {
-            var newcatid = Datamodel.GetCategories(datatype).FirstOrDefault().Id;
+            var newcat = Datamodel.GetCategories(datatype).FirstOrDefault();
+            var newcatid = newcat != null ? newcat.Id : GetOrCreateCategorieId(null, datatype);
             return newcatid;
         }
 
