@@ -395,7 +395,7 @@ namespace TorneLio.Geo
                 value = value.Replace(".", "");
                 value = value.Replace(",", "");
 
-                List<double> ParseNumbers = Coordinatesystems.ParseNumbers(value);
+                List<double> ParseNumbers = Coordinatesystems.ParseNumbers(value.ToLower().Replace(" s ", " "));
 
                 if (ParseNumbers.Count == 3)
                 {
