@@ -98,15 +98,15 @@ namespace TorneLio.Db {
 		internal int DeleteMarks<T>( int idcat ) where T : IMark, new() { 
 			lock( locker ) {
 				// Every row whose idcat equals the given category is deleted.
-				string cmd = string.Format( "DELETE FROM \"{0}\" WHERE [idcat]={1}", typeof( T ).Name, idcat );
-				return Database.Execute( cmd, emptyargs ); 
+				string cmd = string.Format( "DELETE FROM \"{0}\" WHERE [idcat]=?", typeof( T ).Name );
+				return Database.Execute( cmd, idcat ); 
 			}
 		}
 
 		internal int DeletePoints<T>( int idparent ) where T : IMarkPoint, new() { 
 			lock( locker ) {
-				string cmd = string.Format( "DELETE FROM \"{0}\" WHERE [idparent]={1}", typeof( T ).Name, idparent );
-				return Database.Execute( cmd, emptyargs );
+				string cmd = string.Format( "DELETE FROM \"{0}\" WHERE [idparent]=?", typeof( T ).Name );
+				return Database.Execute( cmd, idparent );
 			}
 		}
 
