@@ -44,11 +44,7 @@ class ExpiringDictionary : System.Collections.IDictionary  {
             // The expiry is an absolute time; a one-hour lifetime added at 10:00 gives a node that
             // reads as expired after 11:00.
             node = new CacheNode(key, value, System.DateTime.Now.Add(lifetime));
-            CacheNode old = (CacheNode)table[key];
-            if (old != null) {
-                (old.Previous).Next = old.Next;
-                (old.Next).Previous = old.Previous;
-            }
+            Remove(key);
             table[key] = node;
 
             // The new node goes in right after head, so it counts as the most recently used.

@@ -1116,7 +1116,7 @@ namespace Support
 				// A ramp whose name contains, or is contained in, the current street name
 				// continues the same road. This applies when the only side link carries an exit
 				// number.
-				if (((NextLink.Name != null && currentLink.Name != null && NextLink.Name.IndexOf(currentLink.Name) != -1) || (currentLink.Name != null && NextLink.Name != null && currentLink.Name.IndexOf(NextLink.Name) != -1)) && currentDescription.OtherLinks.Count == 1 && currentDescription.OtherLinks[0].Flags.EXITNUMBER)
+				if (NextLink.Name != null && currentLink.Name != null && (NextLink.Name.IndexOf(currentLink.Name) != -1 || currentLink.Name.IndexOf(NextLink.Name) != -1) && currentDescription.OtherLinks.Count == 1 && currentDescription.OtherLinks[0].Flags.EXITNUMBER)
 				{
 					currentDescription.Type = Zennetia.SyraLor.Routing.IntersectionType.int_Continue;
 				}

@@ -42,12 +42,9 @@ namespace Support
 			using (MemoryStream memStr = new MemoryStream(buffer))
 			{
 				Stream decStyle = DecryptStream(memStr, out isSignedStyle);
-				byte[] returnedBuffer = new byte[buffer.Length];
 				using (MemoryStream decStr = new MemoryStream())
 				{
-					int readCount;
-					while ((readCount = decStyle.Read(returnedBuffer, 0, returnedBuffer.Length)) > 0)
-						decStr.Write(returnedBuffer, 0, readCount);
+					decStyle.CopyTo(decStr);
 					return decStr.ToArray();
 				}
 			}

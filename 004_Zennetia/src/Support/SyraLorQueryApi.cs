@@ -365,17 +365,16 @@ namespace Support
                     return results;
                 }
             }
+            // POIs already returned by the first pass are matched on location and name.
+            Func<Poi, bool> returnedBefore = poi => ArrayUtils.Exists<Poi>(results, found => found.Location.Equals(poi.Location) && found.Name == poi.Name);
             var remaining = QueryPoisFromRepositories(rect, types, name, countries, poi =>
             {
-                // POIs already returned by the first pass are matched on location and name, and
-                // the search just goes on past them, so the filter is not called a second time for
-                // the same POI.
-                bool exists = ArrayUtils.Exists<Poi>(results, found => found.Location.Equals(poi.Location) && found.Name == poi.Name);
-                // Duplicates are still added to this pass's results, and are left out when the two
-                // passes are joined below.
-                return exists || filter(poi);
+                // The search just goes on past a POI returned before, so the filter is not called a
+                // second time for it. Duplicates are still added to this pass's results, and are
+                // left out when the two passes are joined below.
+                return returnedBefore(poi) || filter(poi);
             });
-            return ArrayUtils.Concat<Poi>(results, ArrayUtils.FindAll<Poi>(remaining, poi => !ArrayUtils.Exists<Poi>(results, found => found.Location.Equals(poi.Location) && found.Name == poi.Name)));
+            return ArrayUtils.Concat<Poi>(results, ArrayUtils.FindAll<Poi>(remaining, poi => !returnedBefore(poi)));
         }
 
         /// <summary>

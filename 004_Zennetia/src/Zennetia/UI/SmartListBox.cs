@@ -197,6 +197,14 @@ namespace Zennetia.UI
             set { allFilteredText = value; }
         }
 
+        /// <summary>
+        /// False when the filter list is empty or holds only an empty string.
+        /// </summary>
+        private bool HasFilterText
+        {
+            get { return !(HilightTextList.Count == 0 || (HilightTextList.Count == 1 && string.IsNullOrEmpty(HilightTextList[0]))); }
+        }
+
         private void autoFilter()
         {
             // HilightTextList.Equals compares references, not contents, so this filter pass is
@@ -204,7 +212,7 @@ namespace Zennetia.UI
             // since that method always stores a copy, every call with AutoFilter on re-filters.
             if (_AutoFilter == true && !HilightTextList.Equals(oldHilightTextList))
             {
-                if (HilightTextList.Count == 0 || (HilightTextList.Count == 1 && string.IsNullOrEmpty(HilightTextList[0])))
+                if (!HasFilterText)
                 {
                     filteredList = new System.Collections.Generic.List<Pair>(fullList);
                 }
@@ -229,7 +237,7 @@ namespace Zennetia.UI
             Pair p = new Pair(text, value);
             p.FirstMatchCharIndex = FirstMatchChar;
             fullList.Add(p);
-            if (_AutoFilter == true && !(HilightTextList.Count == 0 || (HilightTextList.Count == 1 && string.IsNullOrEmpty(HilightTextList[0]))))
+            if (_AutoFilter == true && HasFilterText)
             {
                 // With filtering on, a new entry appears only if it passes the current filter; its
                 // FirstMatchChar is used as given and is not recomputed.

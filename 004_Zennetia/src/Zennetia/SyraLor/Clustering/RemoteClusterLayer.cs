@@ -287,12 +287,7 @@ namespace Zennetia.SyraLor.Clustering
                         var data = new MemoryStream();
                         using (var resp = (HttpWebResponse)request.EndGetResponse(ar))
                         using (var stream = resp.GetResponseStream())
-                        {
-                            var buffer = new byte[4096];
-                            int read;
-                            while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
-                                data.Write(buffer, 0, read);
-                        }
+                            stream.CopyTo(data);
                         data.Position = 0;
                         var image = Image.FromStream(data);
                         lock (imageCache) imageCache[cluster.ImageId] = image;

@@ -457,17 +457,10 @@ namespace Zennetia.SyraLor.Routing
 			var data = new RouteHighlightData(dataUrl, Strategy, CustomRoutingAccessKeys);
 
 			// The result does not describe this route's stops, so it is not kept as its directions.
-			using (_queryLock.Enter())
-			using (_cancellationLock.Enter())
-			{
-				var highlight = (Directions)QueryHelper("Route.ashx", "GetRouteHighlightStateless",
-				                                        cancelToken ?? new CancellationToken(), new object[] { data });
-				highlight.Remote = true;
-				return highlight;
-			}
+			return GetRouteHighlight(data, cancelToken ?? new CancellationToken(), false);
 		}
 
-		Directions GetRouteHighlight(RouteHighlightData data, CancellationToken cancelToken)
+		Directions GetRouteHighlight(RouteHighlightData data, CancellationToken cancelToken, bool keepAsDirections = true)
 		{
 			object result;
 
@@ -476,10 +469,13 @@ namespace Zennetia.SyraLor.Routing
 			using (_cancellationLock.Enter())
 			{
 				result = QueryHelper("Route.ashx", "GetRouteHighlightStateless", cancelToken, new object[] { data });
+				var highlight = (Directions)result;
+				highlight.Remote = true;
+				if (!keepAsDirections)
+					return highlight;
 				lock (_padlock)
 				{
-					directions = (Directions)result;
-					directions.Remote = true;
+					directions = highlight;
 					bCalculated = true;
 					return directions;
 				}

@@ -182,13 +182,11 @@ namespace Zennetia.SyraLor.GeoStream.Server
         {
             Stream readStream = serverReponse.GetResponseStream();
             int read;
-            int totalRead = 0;
 
             // Loops until the upstream response stream ends, so it does not rely on the upstream
             // response giving a length.
             while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
             {
-                totalRead += read;
                 clientResponseStream.Write(buffer, 0, read);
             }
 

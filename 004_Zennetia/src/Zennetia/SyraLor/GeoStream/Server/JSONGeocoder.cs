@@ -241,7 +241,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
             GeoCodeFull full = GeoCoder.ReverseGeoCodeFull(location);
             // Distance is measured from the input point to the result's intersection, in the
             // requested unit.
-            if (full != null && full.Intersection != null)
+            if (full != null)
                 distance = full.Intersection.DistanceTo(location, DUnits);
 
             if (user != null && full != null)

@@ -57,50 +57,44 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 
 		protected static List<MethodInfo> GetMethodInfo(Type t, string methodname) {
 			lock (methodInfo) {
-				lock (methodInfo) {
-					if(!methodInfo.ContainsKey(t)) {
-						var methods = t.GetMethods(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+				if(!methodInfo.ContainsKey(t)) {
+					var methods = t.GetMethods(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
 
-						var dico = new Dictionary<string, List<MethodInfo>>();
-						foreach(var m in methods) {
-							if(!m.IsAbstract) {
-								var ma = ((JsonRpcMethodAttribute[])m.GetCustomAttributes(typeof(JsonRpcMethodAttribute),true));
-								if(ma.Length > 0) {
-									var name = ma[0].Name;
+					var dico = new Dictionary<string, List<MethodInfo>>();
+					foreach(var m in methods) {
+						if(!m.IsAbstract) {
+							var ma = ((JsonRpcMethodAttribute[])m.GetCustomAttributes(typeof(JsonRpcMethodAttribute),true));
+							if(ma.Length > 0) {
+								var name = ma[0].Name;
 
-									List<MethodInfo> list;
-									if(!dico.TryGetValue(name, out list))
-										dico.Add(name, list = new List<MethodInfo>());
+								List<MethodInfo> list;
+								if(!dico.TryGetValue(name, out list))
+									dico.Add(name, list = new List<MethodInfo>());
 
-									list.Add(m);
-								}
+								list.Add(m);
 							}
 						}
-						methodInfo.Add(t, dico);
 					}
+					methodInfo.Add(t, dico);
 				}
+				return methodInfo[t].ContainsKey(methodname) ? methodInfo[t][methodname] : null;
 			}
-			lock (methodInfo) return methodInfo[t].ContainsKey(methodname) ? methodInfo[t][methodname] : null;
 		}
 
 		private static Object[] GetMethodAttribute(MethodInfo mi, Type t, bool inherit) {
 			Dictionary<Type, Object[]> attributes;
 			lock (attributeLookup) {
-				lock (attributeLookup) {
-					if (!attributeLookup.TryGetValue(mi, out attributes)) {
-						attributes = new Dictionary<Type, object[]>();
-						attributeLookup.Add(mi, attributes);
-					}
+				if (!attributeLookup.TryGetValue(mi, out attributes)) {
+					attributes = new Dictionary<Type, object[]>();
+					attributeLookup.Add(mi, attributes);
 				}
 			}
 
 			Object[] array;
 			lock (attributes) {
-				lock (attributes) {
-					if (!attributes.TryGetValue(t, out array)) {
-						array = mi.GetCustomAttributes(t, inherit);
-						attributes.Add(t, array);
-					}
+				if (!attributes.TryGetValue(t, out array)) {
+					array = mi.GetCustomAttributes(t, inherit);
+					attributes.Add(t, array);
 				}
 			}
 			return array;

@@ -1079,12 +1079,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         public LatLon[][] GetOrderedLocations()
         {
             int[] partitions = ArrayUtils.Distinct(_partitions);
-            int partitionCount = 0;
-            foreach (int p in partitions)
-            {
-                partitionCount = Math.Max(partitionCount, p + 1);
-            }
-            var partitionedStops = new List<LatLon>[partitionCount];
+            var partitionedStops = new List<LatLon>[PartitionCount(partitions)];
             for (int i = 0; i < partitionedStops.Length; i++)
             {
                 partitionedStops[i] = new List<LatLon>();
@@ -1674,12 +1669,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
             // Partition numbers are used directly as array indexes; a partition number with no
             // stops leaves an empty list at its index.
             int[] partitions = ArrayUtils.Distinct(_partitions);
-            int partitionCount = 0;
-            foreach (int p in partitions)
-            {
-                partitionCount = Math.Max(partitionCount, p + 1);
-            }
-            var partitionedStops = new List<int>[partitionCount];
+            var partitionedStops = new List<int>[PartitionCount(partitions)];
             for (int i = 0; i < partitionedStops.Length; i++)
             {
                 partitionedStops[i] = new List<int>();
@@ -1690,6 +1680,20 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
                 partitionedStops[partition].Add(i);
             }
             return partitionedStops;
+        }
+
+        /// <summary>
+        /// One more than the highest partition number, so that partition numbers index the result
+        /// directly, gaps included.
+        /// </summary>
+        private static int PartitionCount(int[] partitions)
+        {
+            int partitionCount = 0;
+            foreach (int p in partitions)
+            {
+                partitionCount = Math.Max(partitionCount, p + 1);
+            }
+            return partitionCount;
         }
 
         /// <summary>
