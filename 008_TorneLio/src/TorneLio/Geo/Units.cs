@@ -169,12 +169,13 @@ namespace TorneLio.Geo
             double s = s_meter / Units.dist_fact / 1000d;
 
 
-            // A zero distance gives "0" only when empty_if_0 is set; otherwise the result is just
-            // the unit text.
+            // A zero distance gives an empty string when empty_if_0 is set; otherwise "0" with the
+            // unit text.
             if (s == 0)
             {
                 if (empty_if_0)
-                    res = "0";
+                    return "";
+                res = "0";
             }
             else if (s < 1)
             {
@@ -377,7 +378,7 @@ namespace TorneLio.Geo
             if (s_squaremeter == 0)
                 return "";
 
-            res = (s_squaremeter / area_fact).ToString("#,#");
+            res = (s_squaremeter / 1000000.0 / area_fact).ToString("#,#");
 
 
             if (string.IsNullOrEmpty(res))
