@@ -1,7 +1,7 @@
 using System;
 using TorneLio.Db;
 using TorneLio.Geo;
-using HelperWeb;
+using static TorneLio.HelperWeb;
 using System.Xml.Linq;
 
 namespace TorneLio.Portal

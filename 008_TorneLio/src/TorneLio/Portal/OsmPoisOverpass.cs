@@ -3,7 +3,7 @@ using System.Linq;
 
 using TorneLio.Db;
 using TorneLio.Geo;
-using HelperWeb;
+using static TorneLio.HelperWeb;
 using System.Xml.Linq;
 
 namespace TorneLio.Portal
