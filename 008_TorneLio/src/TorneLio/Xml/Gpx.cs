@@ -305,13 +305,13 @@ namespace TorneLio.Xml
 
                     int rid = viewmodel.SaveRoute(route);
                     // Route points are added only after the route has been saved with a positive
-                    // id. A null rtept list throws here.
+                    // id.
                     if (rid > 0)
                     {
                         count++;
                         // Route points start with no Info set, so unlike the other items the first
                         // value is compared against whatever default RouteWaypoint gives.
-                        foreach (OsmSharp.IO.Xml.Gpx.v1_0.gpxRteRtept rp in rt.rtept)
+                        foreach (OsmSharp.IO.Xml.Gpx.v1_0.gpxRteRtept rp in rt.rtept ?? new OsmSharp.IO.Xml.Gpx.v1_0.gpxRteRtept[0])
                         {
                             RouteWaypoint rtep = new RouteWaypoint()
                             {
@@ -376,7 +376,7 @@ namespace TorneLio.Xml
                         List<Trackpoint> trkp = new List<Trackpoint>();
                         // In this version each trkseg element is read directly as a single track
                         // point, so every point ends up in one list with Fp left unset.
-                        foreach (gpxTrkTrksegTrkpt tp in trk.trkseg)
+                        foreach (gpxTrkTrksegTrkpt tp in trk.trkseg ?? new gpxTrkTrksegTrkpt[0])
                         {
                             Trackpoint p = new Trackpoint()
                             {
@@ -461,7 +461,7 @@ namespace TorneLio.Xml
                     if (rid > 0)
                     {
                         count++;
-                        foreach (wptType rp in rt.rtept)
+                        foreach (wptType rp in rt.rtept ?? new wptType[0])
                         {
                             RouteWaypoint rtep = new RouteWaypoint()
                             {
@@ -518,7 +518,7 @@ namespace TorneLio.Xml
                         List<Trackpoint> trkp = new List<Trackpoint>();
                         // Segments are flattened into one list. Fp is true only on the first point
                         // of each segment, which keeps the segment breaks that export rebuilds.
-                        foreach (trksegType ts in trk.trkseg)
+                        foreach (trksegType ts in trk.trkseg ?? new trksegType[0])
                         {
                             bool fp = true;
                             // A segment without a point list throws here. An empty segment adds
