@@ -41,6 +41,15 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void LineCutWithOnePointPerSegmentGivesTwoPointPieces()
+        {
+            var ll = new ListLatLon { new LatLon { Lat = 48.10f, Lon = 11.50f }, new LatLon { Lat = 48.20f, Lon = 11.60f }, new LatLon { Lat = 48.25f, Lon = 11.70f } };
+            var cut = System.Threading.Tasks.Task.Run(() => ll.Cut(1));
+            Assert.True(cut.Wait(10000), "Cut did not end");
+            Assert.Equal(new[] { 2, 2 }, cut.Result.Select(p => p.Count));
+        }
+
+        [Fact]
         public void CyterixMapWrittenAndReadBack()
         {
             var file = WriteSampleMap("vmtest");

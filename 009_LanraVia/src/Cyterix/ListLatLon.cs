@@ -327,7 +327,7 @@ namespace LanraVia.Cyterix
 
             var cuts = Count / (int)points_per_segment + 1;
             // The extra +1 makes sure a short list still yields a segment of at least two points.
-            var len = Count / cuts + 1; // +1 (need middle for only 2 points cuts)
+            var len = Math.Max(2, Count / cuts + 1); // +1 (need middle for only 2 points cuts)
 
             for (int i = 0; i < Count - 1; i += (len - 1)) // - 1 == overlap
             {
