@@ -62,6 +62,15 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void NegatedValueListExcludesEveryAlternative()
+        {
+            var ex = new RenderThemeEx(new StyleTags[0]);
+            ex.SetRenderTheme(new RenderTheme { Name = "neg", Xml = Theme.Replace(@"v=""primary|secondary""", @"v=""!track|path""") });
+            Assert.Empty(ex.MapsforgeGetStyle("highway=track", "way").Styles ?? new System.Collections.Generic.List<SingleStyle>());
+            Assert.Single(ex.MapsforgeGetStyle("highway=primary", "way").Styles, s => s.IsLine);
+        }
+
+        [Fact]
         public void TagMappingGivesZoomLevels()
         {
             var tm = new TagMappingEx(TagMapping);

@@ -549,8 +549,8 @@ namespace LanraVia.Cyterix
 				return true;
 			if (values.StartsWith("!"))
 			{
-				var ms_n = values.Split('|');
-				// The "!" stays on the first alternative, so "!a|b" excludes only b.
+				var ms_n = values.Substring(1).Split('|');
+				// The "!" is dropped first, so "!a|b" excludes both a and b.
 				var contains_n = ms_n.Contains(v);
 				return !contains_n;
 			}
