@@ -204,7 +204,7 @@ namespace LanraVia.Cyterix
                 zoom = _maxZoomsWays;
 
             foreach (var t in zoom)
-                if (tags.Contains($"{t.Item1},") || tags.Contains(t.Item1.Replace("=*", "=")))
+                if (tags.Contains($"{t.Item1},") || (t.Item1.Contains("*") && tags.Contains(t.Item1.Replace("=*", "="))))
                     return t.Item2 - 0.0001f;
             return 32;
         }
