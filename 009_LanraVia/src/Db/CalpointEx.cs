@@ -97,8 +97,8 @@ namespace LanraVia.Db
 
         public int CompareTo(object obj)
         {
-            // Expects obj to be a MapEx.
-            return Mark.Name.CompareTo((obj as MapEx).Mark.Name);
+            // Expects obj to be an IMarkEx, such as a MapEx or another CalpointEx.
+            return Mark.Name.CompareTo((obj as IMarkEx).Mark.Name);
         }
 
         public void Save(bool full_save)
