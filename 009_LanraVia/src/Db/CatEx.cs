@@ -85,7 +85,7 @@ namespace LanraVia.Db
 
         public int CompareTo(object obj)
         {
-            return Mark.Name.CompareTo((obj as MapEx).Mark.Name);
+            return Mark.Name.CompareTo((obj as IMarkEx).Mark.Name);
         }
     }
 }
