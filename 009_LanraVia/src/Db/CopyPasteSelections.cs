@@ -211,9 +211,9 @@ namespace LanraVia.Db
                 if (conn != null && insertindex == -1)
                 {
                     // Only a plain paste (insertindex -1) into a destination with a connection
-                    // runs inside one transaction. The lambda is async, so the transaction scope
-                    // may end before the awaited work completes.
-                    conn.RunInTransaction(async () => result = await DoPaste(source_selection, dest_selection, pasteaction, insertindex, reportprogress));
+                    // runs inside one transaction. The paste is waited for inside the transaction
+                    // scope.
+                    conn.RunInTransaction(() => result = DoPaste(source_selection, dest_selection, pasteaction, insertindex, reportprogress).GetAwaiter().GetResult());
                 }
                 else
                     result = await DoPaste(source_selection, dest_selection, pasteaction, insertindex, reportprogress);
