@@ -78,7 +78,10 @@ namespace LanraVia.Db
             // the sequence is read again.
             int delcount = Viewmodel.DeleteItem(id, Iter.Current.GetType(), DeleteMode.MarkAsDeleted);
             if (delcount == 1)
+            {
+                mCount = 0;
                 ReCreate();
+            }
 
             return delcount;
         }
@@ -91,6 +94,8 @@ namespace LanraVia.Db
                 Type t = Iter.Current.GetType();
                 foreach (var id in ids)
                     delcount += Viewmodel.DeleteItem(id, t, DeleteMode.MarkAsDeleted);
+                if (delcount > 0)
+                    mCount = 0;
                 // Rebuilds only when more than one row is deleted, so a single delete from this
                 // list keeps the old iterator.
                 if (delcount > 1)
@@ -151,6 +156,7 @@ namespace LanraVia.Db
                     // The iterator is drained and dropped after saving, so the next positioning
                     // call needs ReCreate or a SetPositionId reset.
                     FinalizeIter();
+                    current_position = 0;
                     result = true;
                 }
             }
@@ -221,8 +227,8 @@ namespace LanraVia.Db
             if (CurrentItem != null && ((IMarkPoint)CurrentItem).Id == id)
                 return CurrentPosition;
 
-            // Searches from the start, numbering items from 1. A miss leaves the iterator
-            // exhausted and the position at 0.
+            // Searches from the start, numbering items from 1. A miss rebuilds the iterator
+            // and leaves the position at 0.
             Iter = Source.GetEnumerator();
             current_position = 0;
             while (Iter.MoveNext())
@@ -232,7 +238,7 @@ namespace LanraVia.Db
                     return current_position; // record found
             }
 
-            current_position = 0;
+            ReCreate();
             return 0; // nothing found
         }
 
@@ -242,7 +248,19 @@ namespace LanraVia.Db
                 return (IMarkPoint)CurrentItem; // cursor still has the item doesnt need to go to the database
 
             // then its the original database
-            return Viewmodel.GetPoint(id, Iter.Current.GetType());
+            Type t;
+            if (current_position > 0)
+                t = Iter.Current.GetType();
+            else
+            {
+                // before the first item: take the type from the first item of the source
+                IEnumerator e = Source.GetEnumerator();
+                t = e.MoveNext() ? e.Current.GetType() : null;
+                (e as IDisposable)?.Dispose();
+                if (t == null)
+                    return null;
+            }
+            return Viewmodel.GetPoint(id, t);
         }
 
         public int GetNewPosAtEnd()
@@ -296,7 +314,7 @@ namespace LanraVia.Db
                     return current_position; // record found
             }
 
-            current_position = 0;
+            ReCreate();
             return 0; // nothing found
         }
 

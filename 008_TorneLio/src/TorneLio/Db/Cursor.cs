@@ -73,7 +73,7 @@ namespace TorneLio.Db
         {
             int ret = Viewmodel.DeleteItem(id, Iter.Current.GetType());
             // On success the cursor is reset to position 0, so the caller must position it again.
-            if (ret == 1) ReCreate();
+            if (ret == 1) { mCount = 0; ReCreate(); }
             return ret;
         }
         public int DeleteItems(List<int> ids)
@@ -90,7 +90,10 @@ namespace TorneLio.Db
                 // ret is the sum of the per-item results, so a partial success still resets the
                 // cursor.
                 if (ret > 0)
+                {
+                    mCount = 0;
                     ReCreate();
+                }
             }
             return ret;
         }
@@ -100,8 +103,8 @@ namespace TorneLio.Db
             get
             {
                 // Zero counts as "not computed yet", so an empty source is walked again on every
-                // call. The cached value is not refreshed after a delete. Reading Count resets the
-                // cursor to position 0.
+                // call. A delete clears the cached value. Reading Count resets the cursor to
+                // position 0.
                 if (mCount == 0)
                 {
                     ReCreate();
@@ -135,8 +138,8 @@ namespace TorneLio.Db
                 if (pinf != null)
                 {
                     pinf.SetValue(item, value, null);
-                    // The item is saved right after the change. KillMe then sets Iter to null, so
-                    // further positioning fails until the cursor is rebuilt.
+                    // The item is saved right after the change. KillMe then sets Iter to null and
+                    // the position to 0, so further positioning fails until the cursor is rebuilt.
                     Save(item);
                     KillMe();
                     ret = true;
@@ -162,6 +165,7 @@ namespace TorneLio.Db
         private void KillMe()
         {
             Iter = null;
+            current_position = 0;
         }
 
     }

@@ -53,7 +53,7 @@ namespace TorneLio.Db
                 if (((IMark)Iter.Current).Id == id)
                     return current_position;
             }
-            current_position = 0;
+            ReCreate();
             return 0;
         }
 

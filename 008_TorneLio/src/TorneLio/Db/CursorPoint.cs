@@ -52,7 +52,7 @@ namespace TorneLio.Db
                 if (((IMarkPoint)Iter.Current).Id == id)
                     return current_position;
             }
-            current_position = 0;
+            ReCreate();
             return 0;
         }
 
@@ -60,9 +60,20 @@ namespace TorneLio.Db
         {
             if (CurrentItem != null && ((IMarkPoint)CurrentItem).Id == id)
                 return (IMarkPoint)CurrentItem;
-            // Iter.Current must be valid, because its runtime type chooses which point type is
-            // loaded.
-            return Viewmodel.GetPoint(id, Iter.Current.GetType());
+            // The runtime type of an item chooses which point type is loaded.
+            System.Type t;
+            if (current_position > 0)
+                t = Iter.Current.GetType();
+            else
+            {
+                // before the first item: take the type from the first item of the source
+                IEnumerator e = Source.GetEnumerator();
+                t = e.MoveNext() ? e.Current.GetType() : null;
+                (e as System.IDisposable)?.Dispose();
+                if (t == null)
+                    return null;
+            }
+            return Viewmodel.GetPoint(id, t);
         }
 
         /// <summary>
