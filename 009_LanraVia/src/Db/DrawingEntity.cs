@@ -223,12 +223,12 @@ namespace LanraVia.Db
         [SQLite.Ignore]
         public Geo.Coordinate Coordinate
         {
-            get => Segment.FirstOrDefault()?.Coordinate;
+            get => Segment?.FirstOrDefault()?.Coordinate;
             // Setting moves the whole shape by the difference to the old first point rather than
             // replacing any point; with no points the call does nothing.
             set
             {
-                var old = Segment.FirstOrDefault()?.Coordinate;
+                var old = Segment?.FirstOrDefault()?.Coordinate;
                 if (old == null)
                     return;
 
@@ -314,9 +314,8 @@ namespace LanraVia.Db
         /// </summary>
         public Segment SegmentFullGeometrie()
         {
-            // A null Segment also returns here, because the lifted comparison is false and then
-            // the switch returns Segment as it is.
-            if (Segment?.Count < 2)
+            // A null Segment also returns here, as it is.
+            if (Segment == null || Segment.Count < 2)
                 return Segment;
 
             switch (EntityType)
