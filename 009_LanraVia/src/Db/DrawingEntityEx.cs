@@ -77,19 +77,19 @@ namespace LanraVia.Db
             Viewmodel = parent.Viewmodel;
         }
 
+        ViewModel _viewmodel;
         /// <summary>
-        /// Always read from Parent and the setter ignores the value, so the first constructor's
-        /// view model is lost and reading throws without a Parent.
+        /// Read from Parent when there is one; otherwise the view model given to the constructor is used.
         /// </summary>
         public ViewModel Viewmodel
         {
             get
             {
-                return Parent.Viewmodel;
+                return Parent != null ? Parent.Viewmodel : _viewmodel;
             }
             set
             {
-
+                _viewmodel = value;
             }
         }
         public bool IsReadOnly
