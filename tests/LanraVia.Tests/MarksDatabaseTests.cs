@@ -49,5 +49,15 @@ namespace LanraVia.Tests
                 Assert.Equal(17, vm.GetMaps(mapcat).Single().MaxZoomLevel);
             }
         }
+
+        [Fact]
+        public void DrawingKeepsPointsAddedAfterClear()
+        {
+            var drawing = new DrawingEx { NewEntityType = DrawingEntityType.Polyline, NewEntityStyle = new MarkStyle() };
+            drawing.AddPoint(new Trackpoint { Lat = 47.40, Lon = 10.90 });
+            drawing.ClearPoints();
+            drawing.AddPoint(new Trackpoint { Lat = 47.41, Lon = 10.91 });
+            Assert.Equal(47.41, drawing.DREs.Single().Segment.Single().Lat, 6);
+        }
     }
 }

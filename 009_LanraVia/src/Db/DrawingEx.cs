@@ -205,6 +205,7 @@ namespace LanraVia.Db
         public void ClearPoints()
         {
             DREs.Clear(); 
+            _currentDrex = null;
         }
 
         public void ReloadAfterChange()
@@ -256,7 +257,8 @@ namespace LanraVia.Db
 
         public int CompareTo(object obj)
         {
-            return Mark.Name.CompareTo((obj as MapEx).Mark.Name);
+            var otherName = obj is DrawingEx drex ? drex.Mark.Name : (obj as MapEx).Mark.Name;
+            return Mark.Name.CompareTo(otherName);
         }
     }
 
