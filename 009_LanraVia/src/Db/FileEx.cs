@@ -102,7 +102,8 @@ namespace LanraVia.Db
         /// </summary>
         public void SetReadonly(bool read_only)
         {
-            (Mark as FileItem).Properties.ReadOnly = read_only;
+            if ((Mark as FileItem).Properties != null)
+                (Mark as FileItem).Properties.ReadOnly = read_only;
             _dbOperations.SetReadonly(Mark.Source, read_only);
         }
         public bool IsReadOnly
