@@ -40,7 +40,7 @@ namespace LanraVia.Db
         /// <summary>
         /// Copies or moves each selected file into this folder, keeping its name and extension.
         /// With duplicate, the localized duplicate text is added after the name. An item with an
-        /// empty source ends the whole loop, so later items are skipped.
+        /// empty source is skipped, and later items are still copied.
         /// </summary>
         public async Task CopyMoveFiles(Selection source_selection, bool movefile, bool duplicate)
         {
@@ -49,7 +49,7 @@ namespace LanraVia.Db
             {
                 string from_file = file.Mark.Source;
                 if (string.IsNullOrEmpty(from_file))
-                    return;
+                    continue;
                 string name_without_ext = Path.GetFileNameWithoutExtension(from_file);
                 string extension = Path.GetExtension(from_file);
                 if(duplicate)
