@@ -30,7 +30,17 @@ namespace LanraVia.Db
             var andpos = query.IndexOfCaseInvariant(" WHERE ");
             string result;
             if (andpos < 0)
-                result = query + " WHERE " + deletedstr;
+            {
+                // Without WHERE the condition must precede any GROUP BY, ORDER BY or LIMIT clause.
+                var endpos = new[] { " GROUP BY ", " ORDER BY ", " LIMIT " }
+                    .Select(k => query.IndexOfCaseInvariant(k))
+                    .Where(p => p >= 0)
+                    .DefaultIfEmpty(-1)
+                    .Min();
+                result = endpos < 0
+                    ? query + " WHERE " + deletedstr
+                    : query.Insert(endpos, " WHERE " + deletedstr);
+            }
             else
                 result = query.Insert(andpos + 7, deletedstr + " AND ");
 
