@@ -21,11 +21,12 @@ namespace LanraVia.Tests
         }
 
         /// <summary>Writes a map the way the compiler's Project does and reads it back.</summary>
-        internal static string WriteSampleMap(string name)
+        internal static string WriteSampleMap(string name, VecmapSettings settings = null)
         {
             var file = NewFile(name + ".cyterix");
             var map = new MapItem { Name = name, Info = "test map", Source = "unit test", Flags = 1, Datetime = DateTime.UtcNow };
             map.Url = name + ".cyterix";
+            if (settings != null) map.Vecmapsettings = settings;
             using (var vm = new VectorMap(new SQLiteConnectionEx(file)))
             {
                 vm.CreateNew(map);
@@ -70,6 +71,17 @@ namespace LanraVia.Tests
                 Assert.Equal("Cafe Central", poi.Label);
                 Assert.Equal(1, vm.GetPoisInAreaCount(48.3, 48.0, 11.8, 11.4, 10));
                 Assert.Equal("amenity=cafe", vm.GetStyle(102).Tags);
+            }
+        }
+
+        [Fact]
+        public void CyterixMapKeepsItsSettings()
+        {
+            var file = WriteSampleMap("vmsettings", new VecmapSettings { AreaTransparency = 0.25f });
+            using (var vm = new VectorMap(new SQLiteConnectionEx(file, true)))
+            {
+                vm.OpenForRead();
+                Assert.Equal(0.25f, vm.Map.Vecmapsettings.AreaTransparency);
             }
         }
     }

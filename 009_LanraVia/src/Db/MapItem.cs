@@ -229,8 +229,8 @@ namespace LanraVia.Db
         {
             return new MapItem
                    {
-                       Calibration = null,
                        Url = path,
+                       Calibration = null,
                        Name = Path.GetFileNameWithoutExtension(path)
                    };
         }
@@ -546,6 +546,8 @@ namespace LanraVia.Db
         Modified , 
         Url       , 
         Params    , 
+        SettingsXml , 
+        CalibrationInfoXml , 
         MinZoomLevel , 
         MaxZoomLevel , 
         AreaNorth    , 
@@ -558,7 +560,7 @@ namespace LanraVia.Db
         /// Fields must match SqlInsertArgs one to one and in the same order; Modified goes into the
         /// LastUsed column.
         /// </summary>
-        private static string _sqlInsert = "INSERT INTO {0} (IdCat, Name, Info, Visible, Source, Flags, Rating, Layer, Datetime, LastUsed, Url, Params, MinZoomLevel, MaxZoomLevel, AreaNorth, AreaSouth, AreaWest, AreaEast, ModuleId) VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)";
+        private static string _sqlInsert = "INSERT INTO {0} (IdCat, Name, Info, Visible, Source, Flags, Rating, Layer, Datetime, LastUsed, Url, Params, SettingsXml, CalibrationInfoXml, MinZoomLevel, MaxZoomLevel, AreaNorth, AreaSouth, AreaWest, AreaEast, ModuleId) VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)";
 
         /// <summary>
         /// Used for tables made by hand outside sqlite-net; {0} is the table name.
