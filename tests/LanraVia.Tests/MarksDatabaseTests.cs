@@ -59,5 +59,15 @@ namespace LanraVia.Tests
             drawing.AddPoint(new Trackpoint { Lat = 47.41, Lon = 10.91 });
             Assert.Equal(47.41, drawing.DREs.Single().Segment.Single().Lat, 6);
         }
+
+        [Fact]
+        public void TrackAndRouteEditsHitTheGivenPoint()
+        {
+            var track = new TrackEx(new Track()) { Track = new Segments() };
+            track.AddPoint(new Trackpoint { Lat = 47.0, Lon = 11.0 });
+            track.AddPoint(new Trackpoint { Lat = 47.2, Lon = 11.0 });
+            Assert.True(track.AddPoint(new Trackpoint { Lat = 47.1, Lon = 11.0 }, 1));
+            Assert.Equal(new[] { 47.0, 47.1, 47.2 }, Enumerable.Range(0, 3).Select(i => track.Track.GetPoint(i).Lat));
+        }
     }
 }

@@ -261,12 +261,15 @@ namespace LanraVia.Db
                 var t = DbExtensions.ToTrp(point);
                 // A non-trackpoint goes through AppendPoint with resolution 0. Its info, links and
                 // flags are copied onto the new trackpoint.
-                if (!(point is Trackpoint))
+                if (insert_at < this.Track.CountPoints)
+                    InsertPoint(t, insert_at);
+                else if (!(point is Trackpoint))
                     AppendPoint(point.Coordinate, false, 0, false, t);
                 else
                     this.Track.AddPoint(t);
+                return true;
             }
-            // This returns false on every path.
+            // This returns false only when no point is given.
             return false;
         }
 
