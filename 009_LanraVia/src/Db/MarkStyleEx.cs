@@ -164,9 +164,11 @@ namespace LanraVia.Db
             /// </summary>
             public override bool Equals(object obj)
             {
-                // Equality is decided by the hash alone, so two styles whose hashes coincide count
-                // as equal.
-                return this.GetHashCode() == obj?.GetHashCode();
+                // Equality compares the durations, the unit, the override flag and the mark style.
+                var other = obj as BreaksStyle;
+                return other != null && this.Unit == other.Unit && this.Duration == other.Duration
+                    && this.DurationMax == other.DurationMax && this.OverrideStyle == other.OverrideStyle
+                    && Equals(this.MarkStyle, other.MarkStyle);
             }
 
             public BreaksStyle Clone()
