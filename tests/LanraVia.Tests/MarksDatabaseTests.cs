@@ -12,7 +12,7 @@ namespace LanraVia.Tests
         public void WaypointsTracksAndRoutesAreStoredAndRead()
         {
             var file = VectorMapTests.NewFile("marks.qvmdb");
-            var tables = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.Track | EnumsConsts.eDatatypes.Route | EnumsConsts.eDatatypes.Map;
+            var tables = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.Track | EnumsConsts.eDatatypes.Route | EnumsConsts.eDatatypes.Map | EnumsConsts.eDatatypes.Photo;
             using (var conn = new SQLiteConnectionEx(file))
             {
                 var vm = new ViewModel(conn, file, "marks", tables);
@@ -47,6 +47,12 @@ namespace LanraVia.Tests
                 int mapcat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Map);
                 vm.SaveMap(new MapItem { Name = "Topo", Url = "http://127.0.0.1:1/{0}/{1}/{2}.png", IdCat = mapcat, MaxZoomLevel = 17 });
                 Assert.Equal(17, vm.GetMaps(mapcat).Single().MaxZoomLevel);
+
+                int phcat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Photo);
+                vm.SaveMark(new Photo { Name = "Hut", IdCat = phcat, Layer = 3, PhotoDataEx = new PhotoDataExType { Rotation = 90 } });
+                var photo = (Photo)vm.GetCategorieRecords(EnumsConsts.eDatatypes.Photo, phcat).Single();
+                Assert.Equal(3, photo.Layer);
+                Assert.Equal(90, photo.PhotoDataEx.Rotation);
             }
         }
 

@@ -26,7 +26,7 @@ namespace LanraVia.Db
         /// </summary>
         public static string SqlSelectAll
         {
-            get { return "Id,IdCat,Lat,Lon,Alt,Datetime,Flags,Info,LinksXml,Name,Color1,Color2,Size1,Size2,Symbol,Flagstyle,Visible,Rating,Modified,Created,Continent,CountryCode,Country,City,Drive,Path,Filename,SizeBytes,Thumb512,Thumb128,Thumb32,Exif,Tags"; }
+            get { return "Id,IdCat,Lat,Lon,Alt,Datetime,Flags,Info,LinksXml,Name,Color1,Color2,Size1,Size2,Symbol,Flagstyle,Visible,Rating,Modified,Created,Continent,CountryCode,Country,City,Drive,Path,Filename,SizeBytes,Thumb512,Thumb128,Thumb32,Exif,Tags,Deleted,Layer,MarkStyleExXml,PhotoDataExXml"; }
         }
 
         public int Color1 { get; set; }
