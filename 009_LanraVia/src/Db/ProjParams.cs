@@ -122,8 +122,8 @@ namespace LanraVia.Db
 
 		public int CompareTo(Object obj)
 			{
-			// The argument is cast to MapEx; any other type becomes null and throws here.
-			return Mark.Name.CompareTo((obj as MapEx).Mark.Name); 
+			// The argument is cast to IMarkEx; any other type becomes null and throws here.
+			return Mark.Name.CompareTo((obj as IMarkEx).Mark.Name); 
 			}
 		}
 	}
