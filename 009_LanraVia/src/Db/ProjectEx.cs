@@ -50,7 +50,7 @@ namespace LanraVia.Db
         }
 
         /// <summary>
-        /// Each item is stored only as a relative UID. Its other fields keep their defaults.
+        /// Each item is stored as a relative UID and its visibility. Its other fields keep their defaults.
         /// </summary>
         public void Add(Selection selection)
         {
@@ -60,6 +60,7 @@ namespace LanraVia.Db
                 ProjectItem projectitem = new ProjectItem()
                 {
                     RelativeUid = uid.ToStringRelativePath(_dbOperations),
+                    Visible = !item.Hidden,
                 };
 
                 ProjectItems.Add(projectitem);
