@@ -74,6 +74,12 @@ namespace LanraVia.Tests
             track.AddPoint(new Trackpoint { Lat = 47.2, Lon = 11.0 });
             Assert.True(track.AddPoint(new Trackpoint { Lat = 47.1, Lon = 11.0 }, 1));
             Assert.Equal(new[] { 47.0, 47.1, 47.2 }, Enumerable.Range(0, 3).Select(i => track.Track.GetPoint(i).Lat));
+
+            // The waypoint is deleted through an equal copy, not the instance the route holds.
+            var route = new RouteEx(new Route { Name = "Tour" });
+            route.RWPs.AddRange(new[] { new RouteWaypoint { Id = 1, Name = "A" }, new RouteWaypoint { Id = 2, Name = "B" } });
+            Assert.True(route.DeleteRouteWp(new RouteWaypoint { Id = 1, Name = "A" }));
+            Assert.Equal("B", route.RWPs.Single().Name);
         }
     }
 }

@@ -584,8 +584,9 @@ namespace LanraVia.Db
             if (ContainsRwp(rwp) && newpos > 0 && newpos <= RWPs.Count)
             {
                 Undo.SaveState(this);
-                RWPs.Remove(rwp);
-                RWPs.Insert(newpos-1, rwp);
+                RouteWaypoint held = FindRwp(rwp);
+                RWPs.Remove(held);
+                RWPs.Insert(newpos-1, held);
                 NeedRecalc = true;
 
                 SaveAndRenumberPoints(); //renumber others
@@ -624,7 +625,7 @@ namespace LanraVia.Db
             if (ContainsRwp(rwp))
             {
                 Undo.SaveState(this);
-                RWPs.Remove(rwp);
+                RWPs.Remove(FindRwp(rwp));
                 SaveAndRenumberPoints();
                 NeedRecalc = true;
                 return true;
