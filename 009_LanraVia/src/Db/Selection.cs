@@ -764,7 +764,7 @@ namespace LanraVia.Db
                     {
                         // Items are grouped by viewmodel; items without a viewmodel are never
                         // matched.
-                        if (markex.Viewmodel.Equals(viewmodel))
+                        if (markex.Viewmodel != null && markex.Viewmodel.Equals(viewmodel))
                         {
                             markex.Viewmodel.DeleteItemKeepId(markex.Mark, deletemode);
 
