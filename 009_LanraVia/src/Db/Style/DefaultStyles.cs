@@ -318,13 +318,13 @@ namespace LanraVia.Db.Style
                 case DrawingEntityType.Ellipse:
                     ChangeDefaultStyle(StyleTypes.DrawingArea, mark);
                     break;
-                // MarkY and Symbol both map to DrawHighlight, not DrawingSymbol. The getter below
+                // MarkY maps to DrawHighlight and Symbol maps to DrawingSymbol. The getter below
                 // maps them the same way, so setting and reading stay consistent.
                 case DrawingEntityType.MarkY:
                     ChangeDefaultStyle(StyleTypes.DrawHighlight, mark);
                     break;
                 case DrawingEntityType.Symbol:
-                    ChangeDefaultStyle(StyleTypes.DrawHighlight, mark);
+                    ChangeDefaultStyle(StyleTypes.DrawingSymbol, mark);
                     break;
                 case DrawingEntityType.Text:
                     ChangeDefaultStyle(StyleTypes.DrawingLabel, mark);
@@ -349,7 +349,7 @@ namespace LanraVia.Db.Style
                 case DrawingEntityType.MarkY:
                     return GetDefaultStyle(StyleTypes.DrawHighlight);
                 case DrawingEntityType.Symbol:
-                    return GetDefaultStyle(StyleTypes.DrawHighlight);
+                    return GetDefaultStyle(StyleTypes.DrawingSymbol);
                 case DrawingEntityType.Text:
                     return GetDefaultStyle(StyleTypes.DrawingLabel);
                 default:
