@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace LanraVia.Db.Style
@@ -355,6 +356,10 @@ namespace LanraVia.Db.Style
       var m = base.MatchWithSymbol(symbol, markstyle_symbol);
       if (m) return m;
 
+      // A name that equals an alternate name of some entry in the list belongs to that entry only.
+      if (!string.IsNullOrEmpty(markstyle_symbol) && Symbols.Exists(s => IsAltName(s, markstyle_symbol)))
+        return IsAltName(symbol, markstyle_symbol);
+
       // Strips the short-name prefixes and the image extension so that "g16a_airport", "g16_Green
       // Diamond.png" and "Airport" all reduce to a bare name. The order matters: "g16a_" is
       // removed before "g16_", because removing "g16_" first would not touch "g16a_" anyway but
@@ -368,6 +373,12 @@ namespace LanraVia.Db.Style
       if (symbol.AltName1.ContainsCaseInvariant(unified_symbol)) return true;
       if (symbol.AltName2.ContainsCaseInvariant(unified_symbol)) return true;
       return false;
+    }
+
+    private static bool IsAltName(Symbol symbol, string name)
+    {
+      return string.Equals(symbol.AltName1, name, StringComparison.OrdinalIgnoreCase)
+          || string.Equals(symbol.AltName2, name, StringComparison.OrdinalIgnoreCase);
     }
   }
 }
