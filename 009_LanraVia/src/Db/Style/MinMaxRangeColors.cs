@@ -91,8 +91,8 @@ namespace LanraVia.Db.Style
         {
           var val1 = GetValue(point);
           // Values outside min..max are not clamped, so the hue can leave 0..225; a zero range
-          // divides by zero here.
-          var d = (val1 - min) / (max - min);
+          // gives every point the color of min.
+          var d = range > 0 ? (val1 - min) / (max - min) : 0;
           var d2 = Math.Round(d.Value, 2); // nur 2 nachkommastellen
           color = HelperX.Hsb2Color(225 - (float)d2 * 225, 1, 1, 1);
           // One color per point in track order across all segments; GetColor1 indexes this list.
