@@ -97,9 +97,12 @@ namespace LanraVia.Db
 
         public string ToStringRelativePath(IDbOperations dboperations)
         {
-            // Path is rewritten in place, so the UID keeps the relative path after this call.
+            // Path is swapped for the relative path only while the string is built, then restored.
+            var originalpath = this.Path;
             this.Path = Rootfolder.ToQvmPath(this.Path);
-            return this.ToString();
+            var result = this.ToString();
+            this.Path = originalpath;
+            return result;
         }
 
         /// <summary>
