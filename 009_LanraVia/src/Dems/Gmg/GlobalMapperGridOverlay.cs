@@ -116,7 +116,7 @@ namespace LanraVia.Dems.Gmg
     {
         private Stream stream;
         public int gFileOffset;
-        static UInt32 lastoffset_ushort;
+        UInt32 lastoffset_ushort;
 
         public MemoryMappedFile_t(Stream filestream)
         {
@@ -439,6 +439,10 @@ namespace LanraVia.Dems.Gmg
                 pcE.mStartRow = (aRow >> mTilePowerY) << mTilePowerY;
 
                 // Add the tile into the cache
+                if (mTileCache.Count >= mTileCacheSize)
+                {
+                    mTileCache.Clear();
+                }
                 mTileCache.Add(tileIdx, pcE);
             }
             else
