@@ -147,6 +147,15 @@ namespace LanraVia.Tests
             Assert.Equal(2 * track.ToInnerLineStyle(0.5f).Size, inner.Size, 3);
         }
 
+        [Fact]
+        public void CopyFromAMissingFileKeepsTheDestination()
+        {
+            var dest = VectorMapTests.NewFile("kept.gpx");
+            File.WriteAllText(dest, "<gpx />");
+            Assert.Equal("", new Files.BasicFileOperations().CopyFile(dest + ".missing", dest, false, true));
+            Assert.Equal("<gpx />", File.ReadAllText(dest));
+        }
+
         class LoopbackPlatform : IWorkerPlatform
         {
             public List<DropPackage> Received = new List<DropPackage>();

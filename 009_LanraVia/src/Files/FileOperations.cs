@@ -24,9 +24,9 @@ namespace LanraVia.Files
     {
       try
       {
-        // An existing destination is removed before the source is checked. This means File.Move
+        // An existing destination is removed only when the source exists. This means File.Move
         // and File.Copy never meet an existing target.
-        if (File.Exists(destpathfile))
+        if (File.Exists(destpathfile) && File.Exists(sourcepathfile))
         {
           if (overwrite_if_exists)
             File.Delete(destpathfile);
