@@ -148,6 +148,15 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void PhotosAreNeitherRoutingNorPoiFiles()
+        {
+            Assert.True(Navi.RouterDbFactory.IsRouterDb("alps.qmr"));
+            Assert.False(Navi.RouterDbFactory.IsRouterDb("summit.jpg"));
+            Assert.False(PoiManager.IsPoi("summit.nef"));
+            Assert.Contains(".jpg", Files.Filetypes.DialogExtensions(Files.Subtype.Photo));
+        }
+
+        [Fact]
         public void CopyFromAMissingFileKeepsTheDestination()
         {
             var dest = VectorMapTests.NewFile("kept.gpx");

@@ -31,10 +31,9 @@ namespace LanraVia.Files
         OsmPbf = 0x400,
         Symbol = 0x800,
         /// <summary>
-        /// This value spans several bits, so a test with HasFlag also matches other subtypes whose
-        /// bits it contains.
+        /// This value uses a single bit of its own, so a test with HasFlag matches no other subtype.
         /// </summary>
-        Photo = 0x0fd0,
+        Photo = 0x1000,
         RAW = 0x2000,
         Video = 0x4000
     }

@@ -31,11 +31,9 @@ namespace LanraVia.Files
         /// so where an extension appears more than once (.qmz, .zip, .pbf) the earlier entry wins.
         /// The .zip package entry comes before the rendertheme entry, so Find(".zip") gives the
         /// package. DialogExtensions and GetFiletypes take every matching entry, so a duplicated
-        /// extension can appear twice in their results. The .jpg entry and the raw photo entries
-        /// carry many subtype flags, so they are returned for Qv5db, Package, Routing, Poi,
-        /// RenderthemeZip, OsmPbf and Symbol queries as well. The rendertheme entry reads a
-        /// localized resource, so the list depends on that resource being available when the class
-        /// is first used.
+        /// extension can appear twice in their results. The rendertheme entry reads a localized
+        /// resource, so the list depends on that resource being available when the class is first
+        /// used.
         /// </summary>
         public static List<Filetype> All { get; } = new List<Filetype>
         {
@@ -52,7 +50,7 @@ namespace LanraVia.Files
 
 
             new Filetype(".ecw", "ErMapper ECW", Subtype.Rastermap, EnumsConsts.eDatatypes.Map),
-            new Filetype(".jpg", "JPG image", Subtype.Rastermap | Subtype.MarksImport | Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol, EnumsConsts.eDatatypes.Map,EnumsConsts.eDatatypes.Waypoint,EnumsConsts.eDatatypes.Photo),
+            new Filetype(".jpg", "JPG image", Subtype.Rastermap | Subtype.MarksImport | Subtype.Photo, EnumsConsts.eDatatypes.Map,EnumsConsts.eDatatypes.Waypoint,EnumsConsts.eDatatypes.Photo),
             new Filetype(".png", "PNG map", Subtype.Rastermap | Subtype.Symbol, EnumsConsts.eDatatypes.Map),
             new Filetype(".qmz", "QVM Qmz", Subtype.Rastermap, EnumsConsts.eDatatypes.Map),
             new Filetype(".qbr", "QV Qbr", Subtype.Rastermap, EnumsConsts.eDatatypes.Map),
@@ -91,24 +89,24 @@ namespace LanraVia.Files
             new Filetype(".pbf", "OSM-pbf", Subtype.OsmPbf),
 
             // Raw photos
-            new Filetype(".nef", "Nikon Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".nrw", "Nikon Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".arw", "Sony Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".orf", "Olympus Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".pef", "Pentax Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".raf", "Fujifilm Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".cr2", "Canon Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".cr3", "Canon Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".crw", "Canon Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".chdk", "Canon Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".heic", "HEIF ", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".heif", "HEIC", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".dng", "Adobe Digital Negative", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".nef", "Nikon Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".nrw", "Nikon Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".arw", "Sony Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".orf", "Olympus Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".pef", "Pentax Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".raf", "Fujifilm Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".cr2", "Canon Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".cr3", "Canon Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".crw", "Canon Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".chdk", "Canon Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".heic", "HEIF ", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".heif", "HEIC", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".dng", "Adobe Digital Negative", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
 
-            new Filetype(".raw", "Casio Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".rw2", "Leica, Panasonic Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".rwl", "Leica Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
-            new Filetype(".srw", "Samsung Raw format", Subtype.Qv5db | Subtype.Package |Subtype.Routing |Subtype.Poi |Subtype.RenderthemeZip |Subtype.OsmPbf | Subtype.Symbol  | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".raw", "Casio Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".rw2", "Leica, Panasonic Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".rwl", "Leica Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
+            new Filetype(".srw", "Samsung Raw format", Subtype.Photo | Subtype.RAW, EnumsConsts.eDatatypes.Photo),
 
             // Video
             new Filetype(".mp4", "Video", Subtype.Video, EnumsConsts.eDatatypes.Photo) 
