@@ -142,15 +142,15 @@ namespace LanraVia.Geo
 
         public void Normalize()
         {
-            // Only runs when IsOk is false. Stepping by 90 instead of 180 or 360 makes a value
-            // land in range without keeping the same geographic position, for example latitude 100
-            // becomes 10.
+            // Only runs when IsOk is false. A latitude past a pole is mirrored back with the
+            // longitude moved by 180, and longitude is wrapped by 360, so the position is kept.
             if (!IsOk)
             {
-                while (Latitude < -90.0) Latitude += 90.0;
-                while (Latitude > 90.0) Latitude -= 90.0;
-                while (Longitude < -180.0) Longitude += 180.0;
-                while (Longitude > 180.0) Longitude -= 180.0;
+                while (Latitude < -90.0) Latitude += 360.0;
+                while (Latitude > 270.0) Latitude -= 360.0;
+                if (Latitude > 90.0) { Latitude = 180.0 - Latitude; Longitude += 180.0; }
+                while (Longitude < -180.0) Longitude += 360.0;
+                while (Longitude > 180.0) Longitude -= 360.0;
             }
         }
 
