@@ -664,7 +664,7 @@ namespace LanraVia.Geo
 
             private Coordinate UTM2Latlon()
             {
-                string sb = string.Format("+proj=utm +ellps=WGS84 +zone={0} {1}", Zone.ToString(), (Southern ? "southern" : ""));
+                string sb = string.Format("+proj=utm +ellps=WGS84 +zone={0} {1}", Zone.ToString(), (Southern ? "+southern" : ""));
                 Proj4 = Proj4.CreateProj4(sb);
                 return Proj4.XY2LatLon(Easting, Northing);
             }
