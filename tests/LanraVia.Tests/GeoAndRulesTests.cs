@@ -40,6 +40,31 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void TrackTimesFollowEachLegOfTheRoute()
+        {
+            // A leg of about 7.6 km in 10 minutes, then one as long in 20 minutes.
+            Func<double[], Segment> track = lons => { var s = new Segment(); foreach (var lon in lons) s.Add(new Trackpoint { Lat = 47.0, Lon = lon }); s.RecalcDistanceCourse(); return s; };
+            Func<System.Collections.Generic.List<RouteWaypoint>> legs = () => new System.Collections.Generic.List<RouteWaypoint>
+            {
+                new RouteWaypoint { Lat = 47.0, Lon = 11.0, Datetime = new DateTime(2024, 5, 1, 10, 0, 0) },
+                new RouteWaypoint { Lat = 47.0, Lon = 11.1, TotalMeters = 7590, TotalSeconds = 600 },
+                new RouteWaypoint { Lat = 47.0, Lon = 11.2, TotalMeters = 15180, TotalSeconds = 1800 },
+            };
+            var fine = track(new[] { 11.0, 11.05, 11.1, 11.15, 11.2 });
+            fine.RecalcTimes(legs());
+            Assert.Equal(new[] { 0, 300, 600, 1200, 1800 }, fine.Select(p => (int)Math.Round(p.TotalSeconds)));
+            var coarse = track(new[] { 11.0, 11.1, 11.2 });
+            coarse.RecalcTimes(legs());
+            Assert.Equal(new[] { 0, 600, 1800 }, coarse.Select(p => (int)Math.Round(p.TotalSeconds)));
+            // A stop listed twice makes a leg without time.
+            var twice = track(new[] { 11.0, 11.1, 11.1, 11.2 });
+            var stops = legs();
+            stops.Insert(2, new RouteWaypoint { Lat = 47.0, Lon = 11.1, TotalMeters = 7590, TotalSeconds = 600 });
+            twice.RecalcTimes(stops);
+            Assert.Equal(new[] { 0, 600, 600, 1800 }, twice.Select(p => (int)Math.Round(p.TotalSeconds)));
+        }
+
+        [Fact]
         public void UtmTextIsParsedThroughTheProjection()
         {
             Coordinatesystems.Init(Units.eCoordinatesystem.UTM);

@@ -276,9 +276,10 @@ namespace LanraVia.Geo
                     list.Add(this[i]);
                 }
             }
-            // Clear and AddRange are the base List methods and do not call SetDirty, so cached
-            // length, box and reduction stay as they were.
+            // Clear and AddRange are the base List methods and do not call SetDirty, so it is
+            // called here to reset cached length, box and reduction.
             Clear(); AddRange(list);
+            SetDirty();
         }
 
         public int GetNextRwpIdx(int trp_idx) {
@@ -302,10 +303,10 @@ namespace LanraVia.Geo
             try {
                 if (_trprwpidx == null) {
                     _trprwpidx = new List<int>();     // list of trackpoint-index / point-index, where a new rwp is taken
-                    // Same count as waypoints: point i maps to waypoint i+1, i.e. the waypoint
-                    // that the leg starting at point i heads to.
+                    // Same count as waypoints: point i maps to waypoint i, i.e. the waypoint
+                    // that the leg ending at point i reaches.
                     if (rwps.Count == this.Count) {
-                        for (int i = 1; i <= Count; i++)
+                        for (int i = 0; i < Count; i++)
                             _trprwpidx.Add(i);
                     } else {
                         double dist_meter;
@@ -357,13 +358,14 @@ namespace LanraVia.Geo
             DateTime startdate = rwps[0].Datetime;
             for (int i = 1; i < rwps.Count; i++) {
                 RouteWaypoint rwp = rwps[i];
-                // Each leg uses the waypoint's cumulative meters over cumulative seconds as its
-                // constant speed.
-                double speed = rwp.TotalMeters / rwp.TotalSeconds;  // in meters/second!
+                // Each leg uses the meters over seconds between the previous waypoint and this
+                // one as its constant speed. A leg without a speed of its own, such as a stop
+                // listed twice, adds no time.
+                double speed = (rwp.TotalMeters - rwps[i - 1].TotalMeters) / (rwp.TotalSeconds - rwps[i - 1].TotalSeconds);  // in meters/second!
                 IMarkPoint trp = null;
                 for (; trpctr < Count && GetNextRwpIdx(trpctr) == i; trpctr++) {
                     trp = this[trpctr];
-                    segment_time += (trp.TotalMeters - this[trpctr - 1].TotalMeters) / speed;   // assume the same speed in the entire segment
+                    segment_time += speed > 0 ? (trp.TotalMeters - this[trpctr - 1].TotalMeters) / speed : 0;   // assume the same speed in the entire segment
                     trp.TotalSeconds = segment_time;
                     trp.Datetime = startdate.AddSeconds(segment_time);
                 }
