@@ -132,6 +132,7 @@ namespace LanraVia.Tests
                 Assert.Equal("250m", Units.ToStringDist(260, meter_below_1km: true));
                 Assert.Equal("1,000m", Units.ToStringAlt(1000));
                 Assert.False(Units.ParseAlt("high", out double alt));
+                Assert.Equal("1h0m", Units.ToStringDuration(3600));
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }

@@ -635,11 +635,11 @@ namespace LanraVia.Geo
     public static string ToStringDuration(TimeSpan t)
     {
       // The first matching unit wins: 90 minutes gives "1h30m" and 45 seconds gives "45s".
-      if (t.TotalDays > 1)
+      if (t.TotalDays >= 1)
         return (t.ToString(@"d\d\-h\hm\m"));
-      if (t.TotalHours > 1)
+      if (t.TotalHours >= 1)
         return (t.ToString(@"h\hm\m"));
-      if (t.TotalMinutes > 1)
+      if (t.TotalMinutes >= 1)
         return (t.ToString(@"m\ms\s"));
       else
         return (t.ToString(@"s\s"));

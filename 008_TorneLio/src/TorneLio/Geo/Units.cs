@@ -392,13 +392,11 @@ namespace TorneLio.Geo
 
         public static string ToStringDuration(TimeSpan t)
         {
-            // The thresholds use ">" so exactly one day falls into the hours format, where h shows
-            // only the hour part of the time.
-            if (t.TotalDays > 1)
+            if (t.TotalDays >= 1)
                 return t.ToString(@"d\d\-h\hm\m");
-            else if (t.TotalHours > 1)
+            else if (t.TotalHours >= 1)
                 return t.ToString(@"h\hm\m");
-            else if (t.TotalMinutes > 1)
+            else if (t.TotalMinutes >= 1)
                 return t.ToString(@"m\ms\s");
             else
                 return t.ToString(@"s\s");
