@@ -101,9 +101,9 @@ namespace LanraVia
                         }
                         else
                         {
-                            // Divides by elapsed milliseconds, which can be zero for very fast
+                            // Divides by elapsed milliseconds, counted as at least one for very fast
                             // downloads.
-                            t0.PrintElapsed($"Download time {(bytesread * 1000 / t0.ElapsedMilliseconds).ToString()} bytes/sec");
+                            t0.PrintElapsed($"Download time {(bytesread * 1000 / Math.Max(1L, t0.ElapsedMilliseconds)).ToString()} bytes/sec");
                         }
                     }
                 }
@@ -428,15 +428,17 @@ namespace LanraVia
         }
 
         /// <summary>
-        /// Relies on the response stream reporting a length, which a streamed body may not support.
+        /// Uses the Content-Length header of a successful response, reading the body when the
+        /// header is missing.
         /// </summary>
         public static async Task<long> DownloadFileSize(string url)
         {
             try
             {
-                using (var stream = await MyHttpClient.GetInstance().GetStreamAsync(url))
+                using (var response = await MyHttpClient.GetInstance().GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
                 {
-                    return stream.Length;
+                    response.EnsureSuccessStatusCode();
+                    return response.Content.Headers.ContentLength ?? (await response.Content.ReadAsByteArrayAsync()).LongLength;
                 }
             }
             catch (Exception)
