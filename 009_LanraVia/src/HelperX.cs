@@ -793,6 +793,7 @@ namespace LanraVia
                 JsonSerializerSettings jsonSettings = new JsonSerializerSettings
                 {
                     TypeNameHandling = TypeNameHandling.Auto,
+                    SerializationBinder = new AppTypesBinder(typeof(T).GetTypeInfo().Assembly),
                     NullValueHandling = NullValueHandling.Ignore
                 };
 
@@ -801,6 +802,29 @@ namespace LanraVia
             catch (Exception )
             {
                 return default(T);
+            }
+        }
+        private class AppTypesBinder : DefaultSerializationBinder
+        {
+            private readonly Assembly allowed;
+            public AppTypesBinder(Assembly allowed) { this.allowed = allowed; }
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                    throw new JsonSerializationException("Type not allowed: " + typeName);
+                return type;
+            }
+            private bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                TypeInfo info = type.GetTypeInfo();
+                if (info.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime))
+                    return true;
+                if (info.Assembly == allowed || info.Assembly == typeof(HelperX).GetTypeInfo().Assembly)
+                    return true;
+                return info.IsGenericType && info.Assembly == typeof(List<>).GetTypeInfo().Assembly && type.GenericTypeArguments.All(IsAllowed);
             }
         }
         private class SkipReadonlyPropertiesResolver : DefaultContractResolver
