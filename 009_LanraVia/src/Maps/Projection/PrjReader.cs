@@ -66,9 +66,8 @@ namespace LanraVia.Maps.Projection
             projparams = projparams.Replace("Meter", "m");
 
             bool hadellipsoid = false;
-            // A missing SPHEROID gives null here, and ToUpper on null throws, so a file without a
-            // spheroid entry fails with an exception.
-            string spheroid = GetPrjValue(values, "SPHEROID", 0, out valueatindex).ToUpper();
+            // A missing SPHEROID gives null here, which is treated as an empty name.
+            string spheroid = (GetPrjValue(values, "SPHEROID", 0, out valueatindex) ?? "").ToUpper();
             switch (spheroid)
             {
                 case "BESSEL_1841":
@@ -85,7 +84,7 @@ namespace LanraVia.Maps.Projection
             // both +ellps and +datum from this file.
             if (!hadellipsoid)
             {
-                string datum = GetPrjValue(values, "DATUM", 0, out valueatindex).ToUpper();
+                string datum = (GetPrjValue(values, "DATUM", 0, out valueatindex) ?? "").ToUpper();
                 switch (datum)
                 {
                     case "D_DEUTSCHES_HAUPTDREIECKSNETZ":
