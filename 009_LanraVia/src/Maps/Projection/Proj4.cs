@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using LanraVia.Geo;
 
 namespace LanraVia.Maps.Projection
@@ -156,7 +157,7 @@ namespace LanraVia.Maps.Projection
         /// </summary>
         public static bool IsWgs(string parameter)
         {
-            if (parameter.ContainsCaseInvariant("wgs84")) return true;
+            if (Regex.Replace(parameter, "towgs84", "", RegexOptions.IgnoreCase).ContainsCaseInvariant("wgs84")) return true;
             if ((parameter.ContainsCaseInvariant("a=6378137") && parameter.ContainsCaseInvariant("b=6378137"))) return true;
             if ((parameter.ContainsCaseInvariant("a=6378137") && parameter.ContainsCaseInvariant("rf=298.2572"))) return true;
             if (parameter.ContainsCaseInvariant("towgs=0,0,0")) return true;
