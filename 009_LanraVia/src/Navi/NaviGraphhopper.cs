@@ -393,7 +393,7 @@ namespace LanraVia.Navi
         {
             get
             {
-                if (_resultTrack == null && _routingResult != null)
+                if (_resultTrack == null && _routingResult?.paths?.Length > 0)
                 {
                     _resultTrack = new Segment();
 
@@ -454,7 +454,7 @@ namespace LanraVia.Navi
                     int TotalSeconds = 0;
                     _resultDirectons = new List<RouteWaypoint>();
                     RouteWaypoint r = null;
-                    if (_routingResult != null)
+                    if (_routingResult?.paths?.Length > 0)
                     {
                         int currentstation = 0;
                         int ri = 0;
