@@ -106,6 +106,8 @@ namespace LanraVia.NetDrop
                         if (_udpListener.Available > 0)
                         {
                             UdpReceiveResult res = await _udpListener.ReceiveAsync();
+                            try
+                            {
                             if (!res.RemoteEndPoint.Address.Equals(_myIp))
                             {
                                 DropPackage recvd_package = DropPackage.DeSerialize(res.Buffer);
@@ -141,6 +143,11 @@ namespace LanraVia.NetDrop
                                         }
                                     }
                                 }
+                            }
+                            }
+                            catch (Exception ex)
+                            {
+                                _diagnose.AddEvent(_myIp.ToString(), EventType.Error, ex.Message);
                             }
                         }
                         else
