@@ -58,6 +58,7 @@ namespace LanraVia.NetDrop.Tcp
             catch (Exception ex)
             {
                 Console.WriteLine("Tcp.Client exception: {0}", HelperX.CreateExeptionMessage(ex));
+                throw;
             }        
         }
     }
