@@ -67,6 +67,8 @@ namespace LanraVia.Tests
             var dest = Path.Combine(dir, "pkg_unpacked");
             if (Directory.Exists(dest)) Directory.Delete(dest, true);
             Directory.CreateDirectory(dest);
+            // an older, longer copy of the map is overwritten whole
+            File.WriteAllBytes(Path.Combine(dest, "pkg.cyterix"), new byte[new FileInfo(map).Length + 100]);
             Assert.True(await PackageManager.UnpackAll(Path.Combine(dir, "pkg.qmp"), dest, (m, s, p) => true));
             Assert.Equal(File.ReadAllBytes(map), File.ReadAllBytes(Path.Combine(dest, "pkg.cyterix")));
             Assert.Contains("<PackageInfo", File.ReadAllText(Path.Combine(dest, "pkg.xml")));

@@ -343,7 +343,7 @@ namespace LanraVia.Packages
                         if (!progress(string.Format(AppResources.TextUnpacking, entryname), eReportStatus.Busy))
                             throw new Exception("cancelled");
 
-                        using (FileStream dest_str = File.OpenWrite(file))
+                        using (FileStream dest_str = File.Create(file))
                         {
                             using (Stream source_str = entry.Open())
                             {
@@ -420,7 +420,7 @@ namespace LanraVia.Packages
                             // write real import time into xml file
                             using (MemoryStream source_str = new MemoryStream())
                             {
-                                _packageInfo.DateInstalled = DateTime.UtcNow;
+                                Info.DateInstalled = DateTime.UtcNow;
                                 XmlSerializer xs = new XmlSerializer(typeof(PackageInfo));
                                 xs.Serialize(source_str, _packageInfo);
                                 source_str.Seek(0, SeekOrigin.Begin);
