@@ -58,6 +58,7 @@ namespace LanraVia.Tests
                 // an empty search: nothing found, the status says so
                 var none = new MultiSearch();
                 none.AddDatabaseSearch(new List<ViewModel> { vm }, "Atlantis", null, Freiburg, eSearchInWhichDbs.Wps, eSearchDbFieldsFlags.Name);
+                none.AddPortalSearch(eSearchWhere.None, "Atlantis"); // a job without a server finds nothing
                 var empty = await none.AsyncSearchAllJobs();
                 Assert.False(empty.HasResult);
                 Assert.Equal(Localization.AppResources.TextNotFound, empty.Status);

@@ -21,9 +21,7 @@ namespace LanraVia.Portal
 
         public async Task<SearchResults> Search(SearchJob search)
         {
-            // The phrase is inserted raw and only escaped later as a whole URL, so characters such
-            // as & or # in the phrase are not encoded as query data.
-            var url = $"{AppSettings.UrlGoogleMaps}/maps/api/geocode/json?address={search.Phrase}&language={AppResources.ResourceLanguage}&key=YOUR_GOOGLE_MAPS_KEY";
+            var url = $"{AppSettings.UrlGoogleMaps}/maps/api/geocode/json?address={Uri.EscapeDataString(search.Phrase ?? "")}&language={AppResources.ResourceLanguage}&key=YOUR_GOOGLE_MAPS_KEY";
 
             //https://developers.google.com/maps/documentation/geocoding/intro
             if (search.Radius_meter > 0 && Coordinate.IsCoordinateOk(search.Center))
@@ -36,7 +34,7 @@ namespace LanraVia.Portal
                 url += $"&bounds={Units.FormatDouble5US(bounds.South)}|{Units.FormatDouble5US(bounds.West)}|{Units.FormatDouble5US(bounds.North)}|{Units.FormatDouble5US(bounds.East)}";
             }
 
-            var result = await HelperWeb.DownloadAsyncResult(Uri.EscapeUriString(url), HelperWeb.eWhat.text);
+            var result = await HelperWeb.DownloadAsyncResult(url, HelperWeb.eWhat.text);
 
             SearchResults portresult;
             if (result.IsOk)

@@ -35,12 +35,12 @@ namespace LanraVia.Portal
             var keytype = BuildKeyType(thissearch.Key, thissearch.Phrase);
 
             // Radius is formatted without decimals, e.g. 2500.4 m becomes "2500".
-            var result = await HelperWeb.DownloadAsyncResult(Uri.EscapeUriString(string.Format(url, keytype,
+            var result = await HelperWeb.DownloadAsyncResult(string.Format(url, keytype,
                 Units.FormatDouble5US(thissearch.Center.Latitude),
                 Units.FormatDouble5US(thissearch.Center.Longitude),
                 thissearch.Radius_meter.ToString("0"),
                 AppResources.ResourceLanguage,
-                "YOUR_GOOGLE_MAPS_KEY")),
+                "YOUR_GOOGLE_MAPS_KEY"),
                  HelperWeb.eWhat.text);
 
             SearchResults results;
@@ -98,10 +98,8 @@ namespace LanraVia.Portal
                     break;
             }
 
-            // Phrase is trimmed but not encoded here; encoding relies on the later whole-URL
-            // escape.
             if (!string.IsNullOrEmpty(phrase))
-                keytype += "&keyword=" + phrase.Trim();
+                keytype += "&keyword=" + Uri.EscapeDataString(phrase.Trim());
 
             return keytype;
         }

@@ -67,11 +67,11 @@ namespace LanraVia.Portal
                 url += "&trackTypes=" + thissearch.Key.ToLower();
 
             if (!string.IsNullOrEmpty(thissearch.Phrase))
-                url += "&searchText=" + thissearch.Phrase;
+                url += "&searchText=" + Uri.EscapeDataString(thissearch.Phrase);
 
-            // The escaped URL is stored on the job so callers can see or reuse the request
+            // The URL is stored on the job so callers can see or reuse the request
             // actually sent.
-            thissearch.Url = Uri.EscapeUriString(url);
+            thissearch.Url = url;
             var result = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 
             SearchResults portresult;

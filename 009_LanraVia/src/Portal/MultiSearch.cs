@@ -218,7 +218,9 @@ namespace LanraVia.Portal
                         break; // break/cancel button
 
                 querycounter++;
-                thisresult.MaybeMoreHits = thisresult.Marks.Count >= job.MaxResults;
+                if (thisresult == null)
+                    continue;
+                thisresult.MaybeMoreHits = thisresult.Marks != null && thisresult.Marks.Count >= job.MaxResults;
 
                 if (results == null)
                     results = thisresult;
@@ -382,7 +384,7 @@ namespace LanraVia.Portal
             LocationArea area = new LocationArea(thissearch.Center, thissearch.Radius_meter);
             string url = UrlApi + string.Format("&bbox={0},{1},{2},{3}&limit={4}", Units.FormatDouble5US(area.West), Units.FormatDouble5US(area.South), Units.FormatDouble5US(area.East), Units.FormatDouble5US(area.North), thissearch.MaxResults);
             if (!string.IsNullOrEmpty(thissearch.Phrase))
-                url += "&searchText=" + thissearch.Phrase;
+                url += "&searchText=" + System.Uri.EscapeDataString(thissearch.Phrase);
             if (!string.IsNullOrEmpty(thissearch.Key))
             {
                 if (thissearch.Key == "2")
@@ -394,9 +396,9 @@ namespace LanraVia.Portal
             { 
                 string[] aa = thissearch.UserId.Split('\t');
                 if (aa.Length == 2)
-                    url += "&username=" + aa[0] + "&password=" + aa[1];
+                    url += "&username=" + System.Uri.EscapeDataString(aa[0]) + "&password=" + System.Uri.EscapeDataString(aa[1]);
             }
-            thissearch.Url = System.Uri.EscapeUriString(url);
+            thissearch.Url = url;
             var response = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 
             SearchResults resultnew;

@@ -88,10 +88,10 @@ namespace LanraVia.Portal
             thissearch.MaxResults = 1000; // hard coded, due to long query time
             query = query + " LIMIT " + thissearch.MaxResults.ToString();
 
-            string phrase = AppSettings.UrlWikidata + "/sparql?format=json&query=" + query;
+            string phrase = AppSettings.UrlWikidata + "/sparql?format=json&query=" + System.Uri.EscapeDataString(query);
             // The whole query text is escaped into the URL and stored on the job, so the caller
             // can see the exact request.
-            thissearch.Url = System.Uri.EscapeUriString(phrase);
+            thissearch.Url = phrase;
 
 
             HelperWeb.DownloadResult result = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
