@@ -856,10 +856,10 @@ namespace LanraVia.Portal.OSM
             new poigroup("Tower lattice", "The tower is constructed from steel lattice", "man_made=tower + tower:construction=lattice");
 
             // Towers
-            new poigroup("Tower dish", "The 'communication tower' is a dish", "man_made=tower + tower:construction=dome");
+            new poigroup("Tower dish", "The 'communication tower' is a dish", "man_made=tower + tower:construction=dish");
 
             // Towers
-            new poigroup("Tower dome", "The 'communication tower' is a dome", "man_made=tower + tower:construction=dish");
+            new poigroup("Tower dome", "The 'communication tower' is a dome", "man_made=tower + tower:construction=dome");
 
             // Towers
             new poigroup("Tower lattice communication", "Lattice communication towers", "man_made=tower + tower:type=communication + tower:construction=lattice");
