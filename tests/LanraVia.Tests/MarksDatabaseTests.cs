@@ -34,6 +34,8 @@ namespace LanraVia.Tests
                 var wp = vm.GetWaypoints(wpcat).Single();
                 Assert.Equal("Summit", wp.Name);
                 Assert.Equal(2962, wp.Alt, 3);
+                vm.SaveWaypoint(new Waypoint { Name = "Hut", Lat = 47.41, Lon = 10.97, IdCat = wpcat });
+                Assert.Equal("Hut", conn.QuerySimple<Waypoint>("SELECT * FROM Waypoint WHERE Name = ?", "Hut").Single().Name);
 
                 var stored = vm.GetTracks(trcat).Single();
                 // The third point starts a second segment.

@@ -282,6 +282,10 @@ namespace SQLite
 			lock (_lock)
 			{
 				// The column-list paths pass no args, so args only reach the plain path.
+				if (args?.Length > 0)
+				{
+					return _nativeConnection.DeferredQuery<T>(query, args);
+				}
 				if (typeof (T) == typeof (Trackpoint) && query.ContainsCaseInvariant ("*"))
 				{
 					var query1 = query.Replace ("*", Trackpoint.SqlSelectAll);
@@ -372,10 +376,12 @@ namespace SQLite
 
 		public IEnumerable< LanraVia.Cyterix.Line > QueryVecLines (string query, params object[] args)
 		{
+			AutoCloseReset ();
 			return _nativeConnection.DeferredQueryLines(query, args);
 		}
 		public IEnumerable< LanraVia.Cyterix.Poi > QueryVecPois (string query, params object[] args)
 		{
+			AutoCloseReset ();
 			return _nativeConnection.DeferredQueryPois (query, args);
 		}
 
