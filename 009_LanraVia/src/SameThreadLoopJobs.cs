@@ -11,6 +11,7 @@ namespace LanraVia
         private CancellationTokenSource _cancelTokenSource;
         private AutoResetEvent _signalLoop ; 
         private AutoResetEvent _signalJob;
+        private volatile Exception _loopError;
 
 
         public void Dispose()
@@ -39,12 +40,18 @@ namespace LanraVia
 
         /// <summary>
         /// Wakes the loop task and blocks the calling thread until RenderJob calls ReportJobDone.
-        /// If that never happens, the caller waits forever.
+        /// If that never happens while the loop runs, the caller waits forever; if the loop has failed, it throws.
         /// </summary>
         protected void ReportNewJob()
         {
+            if (_loopError != null) { throw new InvalidOperationException("The job loop has stopped.", _loopError); }
             _signalLoop.Set();
             _signalJob.WaitOne();
+            if (_loopError != null)
+            {
+                _signalJob.Set();
+                throw new InvalidOperationException("The job loop has stopped.", _loopError);
+            }
     
         }
         protected void ReportJobDone()
@@ -62,6 +69,7 @@ namespace LanraVia
             CancellationToken canceltoken = _cancelTokenSource.Token;
             _signalLoop = new AutoResetEvent(false);
             _signalJob = new AutoResetEvent(false);
+            _loopError = null;
 
             Task.Run(() =>
             {
@@ -78,6 +86,11 @@ namespace LanraVia
             }, canceltoken).ContinueWith(t =>
             {
                 t.Status.ToString();
+                if (t.IsFaulted)
+                {
+                    _loopError = t.Exception;
+                    _signalJob.Set();
+                }
             });
             
         }
