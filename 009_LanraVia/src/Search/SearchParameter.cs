@@ -274,7 +274,7 @@ namespace LanraVia.Search
             What = eWhat.Tours,
             WhatPickerOptions = new List<eWhat> { eWhat.Tours },
             WhatPickerOptionsVisible = false,
-            Where = eWhere.DbCurrent,
+            Where = eWhere.easyROUTES,
             WherePickerOptions = new List<eWhere> { eWhere.easyROUTES },
             WherePickerOptionsVisible = true,
             Filter = eFilter.MapDetail | eFilter.Name,
