@@ -226,8 +226,9 @@ namespace LanraVia.Search
                 _status.ReportProgress(Results.Status + (string.IsNullOrEmpty(Results.Suffix) ? "" : "\n" + Results.Suffix.Trim()) + currdbinfo, eReportStatus.Done, 0);
                 return SearchParameter.eSearchResult.NoResults;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _status.ReportProgress("Search failed: " + ex.Message, eReportStatus.Done, 0);
             }
             return SearchParameter.eSearchResult.NoResults;
         }
