@@ -197,7 +197,7 @@ namespace LanraVia.Tiles
             // inclusive, hence the +1.
             pixelwidth = ((((tileB.X + padding) - (tileA.X - padding)) + 1) * tilesize);
             pixelheight = ((((tileB.Y + padding) - (tileA.Y - padding)) + 1) * tilesize);
-            var sw = FromPixelToLatLng(FromTileXYToPixel(new WebTiles.Point(tileB.X + tilesize, tileB.Y + tilesize)), zoom);
+            var sw = FromPixelToLatLng(FromTileXYToPixel(new WebTiles.Point(tileB.X + 1, tileB.Y + 1)), zoom);
             south = sw.Lat;
             east = sw.Lon;
             var nw = FromPixelToLatLng(FromTileXYToPixel(new WebTiles.Point(tileA.X, tileA.Y)), zoom);
