@@ -323,7 +323,7 @@ namespace LanraVia.Xy
             List<Curve> result = new List<Curve>();
             foreach (var d in datas)
             {
-                Curve c = new Curve(markex.Mark, d.Data, s.XAxisMode, s.YAxisMode, s.Y0);
+                Curve c = new Curve(markex.Mark.Clone, d.Data, s.XAxisMode, s.YAxisMode, s.Y0);
                 c.Visible = d.Visible;
                 result.Add(c);
             }
