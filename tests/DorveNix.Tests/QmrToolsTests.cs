@@ -70,6 +70,20 @@ namespace DorveNix.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task CompileQmrMulti_NotJoined_EachInputKeepsItsOwnFile()
+        {
+            string folder = NewFolder();
+            string pbf = WriteGridPbf(folder);
+            string pbf2 = Path.Combine(folder, "town-latest.osm.pbf");
+            File.Copy(pbf, pbf2);
+            string result = await QmrTools.CompileQmrMulti(new List<string> { pbf, pbf2 }, Path.Combine(folder, "x.qmr"), true, false, false, false, false, false, (m, s, p) => true);
+
+            Assert.Contains("Ok, " + Path.Combine(folder, "Grid_nc.qmr"), result);
+            Assert.Contains("Ok, " + Path.Combine(folder, "Town_nc.qmr"), result);
+            Assert.True(File.Exists(Path.Combine(folder, "Grid_nc.qmr")) && File.Exists(Path.Combine(folder, "Town_nc.qmr")));
+        }
+
+        [Fact]
         public void CreateItineroNavi_RefusesOtherVersions()
         {
             string folder = NewFolder();

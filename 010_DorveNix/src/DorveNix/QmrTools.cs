@@ -61,9 +61,10 @@ namespace DorveNix
             }
             else
             {
+                string fileoutpath = (infiles.Count > 1 && outpath.EndsWithCaseInvariant(".qmr")) ? (Path.GetDirectoryName(outpath) ?? "") : outpath;
                 foreach (string filename in infiles)
                 {
-                    string result1 = await CompileQmrMulti(new List<string>() { filename }, outpath, vehiclesarray, contract, progress);
+                    string result1 = await CompileQmrMulti(new List<string>() { filename }, fileoutpath, vehiclesarray, contract, progress);
                     LanraVia.HelperX.AddLine(ref result, result1);
                 }
             }
