@@ -166,7 +166,7 @@ namespace Support
 			if (Zennetia.SyraLor.Settings.LoadError == null) {
 				GBError error;
 				System.IntPtr errorDetail;
-				NativeApplyOptions.Invoke(callback, out error, out errorDetail);
+				SetGetPostcodeSplitterFunction.Invoke(callback, out error, out errorDetail);
 				NativeErrorChecker.CheckErrors(error, errorDetail);
 			} else {
 				throw Zennetia.SyraLor.Settings.LoadError;
@@ -277,7 +277,7 @@ namespace Support
 				uint result = 0;
 				GBError error;
 				System.IntPtr errorDetail;
-				result = NativeGetLastStatus.Invoke(out error, out errorDetail);
+				result = SyraLorGetVersion.Invoke(out error, out errorDetail);
 				NativeErrorChecker.CheckErrors(error, errorDetail);
 				return result;
 			} else {
@@ -293,7 +293,7 @@ namespace Support
 			if (Zennetia.SyraLor.Settings.LoadError == null) {
 				GBError error;
 				System.IntPtr errorDetail;
-				NativeSetDebugLogCallback.Invoke(callback, out error, out errorDetail);
+				InitLogFunction.Invoke(callback, out error, out errorDetail);
 				NativeErrorChecker.CheckErrors(error, errorDetail);
 			} else {
 				throw Zennetia.SyraLor.Settings.LoadError;
@@ -308,7 +308,7 @@ namespace Support
 			if (Zennetia.SyraLor.Settings.LoadError == null) {
 				GBError error;
 				System.IntPtr errorDetail;
-				NativeSetStackExtractor.Invoke(stackTraceDelegate, out error, out errorDetail);
+				RegisterStackExtractor.Invoke(stackTraceDelegate, out error, out errorDetail);
 				NativeErrorChecker.CheckErrors(error, errorDetail);
 			} else {
 				throw Zennetia.SyraLor.Settings.LoadError;
@@ -415,7 +415,7 @@ namespace Support
 			if (Zennetia.SyraLor.Settings.LoadError == null) {
 				GBError error;
 				System.IntPtr errorDetail;
-				NativeGetFeatureNames.Invoke(info, ref names, out error, out errorDetail);
+				GetStreetBasenames.Invoke(info, ref names, out error, out errorDetail);
 				NativeErrorChecker.CheckErrors(error, errorDetail);
 			} else {
 				throw Zennetia.SyraLor.Settings.LoadError;

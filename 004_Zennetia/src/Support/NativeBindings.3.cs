@@ -120,7 +120,7 @@ namespace Support
             IntPtr delegateErrorMessage;
             // result is filled by the native routine. When the error check throws, the caller
             // never sees the partially set value.
-            getLinkExtraDataNative.Invoke(
+            GetLinkExtraData2.Invoke(
                 linkId,
                 linkNo,
                 out result,
@@ -367,7 +367,7 @@ namespace Support
             IntPtr delegateErrorMessage;
             // The returned handle is native memory. It is only usable after the error check passes
             // and must be closed through the native API rather than by the garbage collector.
-            retVal = createHandleNative.Invoke(
+            retVal = SyraLorUtilSanityCheckStructUnpacking.Invoke(
                 out delegateError,
                 out delegateErrorMessage);
             NativeErrorChecker.ThrowIfError(delegateError, delegateErrorMessage);
@@ -614,7 +614,7 @@ namespace Support
             IntPtr delegateErrorMessage;
             // Resets the engine's global state. Handles and cursors obtained earlier may depend on
             // that state.
-            resetStateNative.Invoke(
+            NativeResetState.Invoke(
                 out delegateError,
                 out delegateErrorMessage);
             NativeErrorChecker.ThrowIfError(delegateError, delegateErrorMessage);

@@ -8,7 +8,8 @@ namespace Support
 {
     /// <summary>
     /// The native imports that the wrappers of NativeBindings.2.cs and NativeBindings.3.cs call,
-    /// each with the delegate type its call needs.
+    /// each with the delegate type its call needs. Entry points NativeBindings.cs already imports
+    /// are called through its fields and not imported again here.
     /// </summary>
     internal partial class NativeBindings
     {
@@ -52,10 +53,6 @@ namespace Support
         private static NativeGetNameListDelegate NativeGetNameList;
         private unsafe delegate char** NativeGetNameListDelegate(System.IntPtr handle, out GBError error, out System.IntPtr errorDetail);
 
-        [DelegateImport("syralor", EntryPoint = "_interop_SetGetPostcodeSplitterFunction", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeApplyOptionsDelegate NativeApplyOptions;
-        private delegate void NativeApplyOptionsDelegate(PostcodeLookup.NativeLookupDelegate callback, out GBError error, out System.IntPtr errorDetail);
-
         [DelegateImport("syralor", EntryPoint = "_interop_OpenFile", CallingConvention = CallingConvention.Cdecl)]
         private static NativeOpenFileDelegate NativeOpenFile;
         private unsafe delegate System.IntPtr NativeOpenFileDelegate(byte* pathBytes, out GBError error, out System.IntPtr errorDetail);
@@ -80,18 +77,6 @@ namespace Support
         private static NativeMeasureTextDelegate NativeMeasureText;
         private unsafe delegate uint NativeMeasureTextDelegate(byte* textBytes, out GBError error, out System.IntPtr errorDetail);
 
-        [DelegateImport("syralor", EntryPoint = "_interop_SyraLorGetVersion", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeGetLastStatusDelegate NativeGetLastStatus;
-        private delegate uint NativeGetLastStatusDelegate(out GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_InitLogFunction", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeSetDebugLogCallbackDelegate NativeSetDebugLogCallback;
-        private delegate void NativeSetDebugLogCallbackDelegate(DebugLogTypes.DebugLogCallback callback, out GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_RegisterStackExtractor", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeSetStackExtractorDelegate NativeSetStackExtractor;
-        private delegate void NativeSetStackExtractorDelegate(Zennetia.SyraLor.GBMarshalHelper.ExtractStackDelegate stackTraceDelegate, out GBError error, out System.IntPtr errorDetail);
-
         [DelegateImport("syralor", EntryPoint = "_interop_CreateFeature", CallingConvention = CallingConvention.Cdecl)]
         private static NativeCreateFeatureDelegate NativeCreateFeature;
         private delegate System.IntPtr NativeCreateFeatureDelegate(Zennetia.SyraLor.FeatureInfo info, out GBError error, out System.IntPtr errorDetail);
@@ -115,10 +100,6 @@ namespace Support
         [DelegateImport("syralor", EntryPoint = "_interop_FreeArrowPath", CallingConvention = CallingConvention.Cdecl)]
         private static NativeFreeArrowPathDelegate NativeFreeArrowPath;
         private delegate void NativeFreeArrowPathDelegate(System.IntPtr arrowPath, out GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_GetStreetBasenames", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeGetFeatureNamesDelegate NativeGetFeatureNames;
-        private delegate void NativeGetFeatureNamesDelegate(Zennetia.SyraLor.FeatureInfo info, ref Zennetia.SyraLor.GBMarshalHelper.Names names, out GBError error, out System.IntPtr errorDetail);
 
         [DelegateImport("syralor", EntryPoint = "_interop_ResetState", CallingConvention = CallingConvention.Cdecl)]
         private static NativeResetStateDelegate NativeResetState;
@@ -197,10 +178,6 @@ namespace Support
         private static SetTrackedAllocHookNativeDelegate setTrackedAllocHookNative;
         private delegate void SetTrackedAllocHookNativeDelegate(GetTrackedAllocDelegate callback, out GBError delegateError, out IntPtr delegateErrorMessage);
 
-        [DelegateImport("syralor", EntryPoint = "_interop_GetLinkExtraData", CallingConvention = CallingConvention.Cdecl)]
-        private static GetLinkExtraDataNativeDelegate getLinkExtraDataNative;
-        private delegate void GetLinkExtraDataNativeDelegate(FeatureInfo linkId, uint linkNo, out LinkExtraData result, out GBError delegateError, out IntPtr delegateErrorMessage);
-
         [DelegateImport("syralor", EntryPoint = "_interop_LookupIndex", CallingConvention = CallingConvention.Cdecl)]
         private static LookupIndexNativeDelegate lookupIndexNative;
         private unsafe delegate int LookupIndexNativeDelegate(int reposNo, byte* _name, int key, out GBError delegateError, out IntPtr delegateErrorMessage);
@@ -232,10 +209,6 @@ namespace Support
         [DelegateImport("syralor", EntryPoint = "_interop_GetRangeWithData", CallingConvention = CallingConvention.Cdecl)]
         private static GetRangeWithDataNativeDelegate getRangeWithDataNative;
         private delegate void GetRangeWithDataNativeDelegate(IntPtr handle, out int start, out int end, out IntPtr data, out GBError delegateError, out IntPtr delegateErrorMessage);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_SyraLor_Util_SanityCheckStructUnpacking", CallingConvention = CallingConvention.Cdecl)]
-        private static CreateHandleNativeDelegate createHandleNative;
-        private delegate IntPtr CreateHandleNativeDelegate(out GBError delegateError, out IntPtr delegateErrorMessage);
 
         [DelegateImport("syralor", EntryPoint = "_interop_OpenHandle", CallingConvention = CallingConvention.Cdecl)]
         private static OpenHandleNativeDelegate openHandleNative;
@@ -280,10 +253,6 @@ namespace Support
         [DelegateImport("syralor", EntryPoint = "_interop_SetTimeout", CallingConvention = CallingConvention.Cdecl)]
         private static SetTimeoutNativeDelegate setTimeoutNative;
         private delegate void SetTimeoutNativeDelegate(uint timeout, out GBError delegateError, out IntPtr delegateErrorMessage);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_ResetState", CallingConvention = CallingConvention.Cdecl)]
-        private static ResetStateNativeDelegate resetStateNative;
-        private delegate void ResetStateNativeDelegate(out GBError delegateError, out IntPtr delegateErrorMessage);
 
         [DelegateImport("syralor", EntryPoint = "_interop_SetKeyPair", CallingConvention = CallingConvention.Cdecl)]
         private static SetKeyPairNativeDelegate setKeyPairNative;
@@ -357,22 +326,6 @@ namespace Support
         [DelegateImport("syralor", EntryPoint = "_interop_CompareNames", CallingConvention = CallingConvention.Cdecl)]
         private static NativeCompareNamesDelegate NativeCompareNames;
         private unsafe delegate int NativeCompareNamesDelegate(byte* firstBytes, byte* secondBytes, out Zennetia.SyraLor.Internal.GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_GBToStringPointer", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeCreateNativeStringDelegate NativeCreateNativeString;
-        private delegate System.IntPtr NativeCreateNativeStringDelegate(Zennetia.SyraLor.GBMarshalHelper.gb_string value, out Zennetia.SyraLor.Internal.GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_gpc_polygon_clip_thread", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeApplyPolygonOperationDelegate NativeApplyPolygonOperation;
-        private delegate void NativeApplyPolygonOperationDelegate(int mode, Zennetia.SyraLor.GpcWrapper.GpcOperation operation, ref Zennetia.SyraLor.GpcWrapper.gpc_polygon subject, ref Zennetia.SyraLor.GpcWrapper.gpc_polygon clip, ref Zennetia.SyraLor.GpcWrapper.gpc_polygon result, out Zennetia.SyraLor.Internal.GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_gpc_polygon_clip", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeApplyPolygonOperationInPlaceDelegate NativeApplyPolygonOperationInPlace;
-        private delegate void NativeApplyPolygonOperationInPlaceDelegate(Zennetia.SyraLor.GpcWrapper.GpcOperation operation, ref Zennetia.SyraLor.GpcWrapper.gpc_polygon subject, ref Zennetia.SyraLor.GpcWrapper.gpc_polygon clip, ref Zennetia.SyraLor.GpcWrapper.gpc_polygon result, out Zennetia.SyraLor.Internal.GBError error, out System.IntPtr errorDetail);
-
-        [DelegateImport("syralor", EntryPoint = "_interop_gpc_free_polygon", CallingConvention = CallingConvention.Cdecl)]
-        private static NativeReleasePolygonDelegate NativeReleasePolygon;
-        private delegate void NativeReleasePolygonDelegate(ref Zennetia.SyraLor.GpcWrapper.gpc_polygon polygon, out Zennetia.SyraLor.Internal.GBError error, out System.IntPtr errorDetail);
 
         [DelegateImport("syralor", EntryPoint = "_interop_CompressImage", CallingConvention = CallingConvention.Cdecl)]
         private static NativeCompressImageDelegate NativeCompressImage;

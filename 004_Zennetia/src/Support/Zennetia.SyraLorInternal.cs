@@ -374,7 +374,7 @@ namespace Support
                 result = default(System.IntPtr);
                 Zennetia.SyraLor.Internal.GBError error;
                 System.IntPtr errorDetail;
-                result = NativeCreateNativeString.Invoke(value, out error, out errorDetail);
+                result = GbToStringPointer.Invoke(value, out error, out errorDetail);
                 NativeErrorChecker.CheckError(error, errorDetail);
                 return result;
             }
@@ -394,7 +394,7 @@ namespace Support
             {
                 Zennetia.SyraLor.Internal.GBError error;
                 System.IntPtr errorDetail;
-                NativeApplyPolygonOperation.Invoke(mode, operation, ref subject, ref clip, ref result, out error, out errorDetail);
+                GpcPolygonClipThread.Invoke(mode, operation, ref subject, ref clip, ref result, out error, out errorDetail);
                 NativeErrorChecker.CheckError(error, errorDetail);
             }
             else
@@ -412,7 +412,7 @@ namespace Support
             {
                 Zennetia.SyraLor.Internal.GBError error;
                 System.IntPtr errorDetail;
-                NativeApplyPolygonOperationInPlace.Invoke(operation, ref subject, ref clip, ref result, out error, out errorDetail);
+                GpcPolygonClip.Invoke(operation, ref subject, ref clip, ref result, out error, out errorDetail);
                 NativeErrorChecker.CheckError(error, errorDetail);
             }
             else
@@ -431,7 +431,7 @@ namespace Support
             {
                 Zennetia.SyraLor.Internal.GBError error;
                 System.IntPtr errorDetail;
-                NativeReleasePolygon.Invoke(ref polygon, out error, out errorDetail);
+                GpcFreePolygon.Invoke(ref polygon, out error, out errorDetail);
                 NativeErrorChecker.CheckError(error, errorDetail);
             }
             else
