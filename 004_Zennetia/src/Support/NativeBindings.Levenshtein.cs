@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Text;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Internal;
 
@@ -15,7 +14,7 @@ namespace Support
         {
             if (Settings.LoadError != null)
                 throw Settings.LoadError;
-            var text = Utf8Copy(query);
+            var text = StringUtil.ToNativeUtf8(query ?? string.Empty);
             try
             {
                 GBError error;
@@ -34,7 +33,7 @@ namespace Support
         {
             if (Settings.LoadError != null)
                 throw Settings.LoadError;
-            var text = Utf8Copy(test);
+            var text = StringUtil.ToNativeUtf8(test ?? string.Empty);
             try
             {
                 GBError error;
@@ -57,15 +56,6 @@ namespace Support
             IntPtr errorDetail;
             FreeWordLevenshtein(matcher, out error, out errorDetail);
             NativeErrorChecker.CheckErrors(error, errorDetail);
-        }
-
-        private static IntPtr Utf8Copy(string text)
-        {
-            var bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
-            var mem = Marshal.AllocHGlobal(bytes.Length + 1);
-            Marshal.Copy(bytes, 0, mem, bytes.Length);
-            Marshal.WriteByte(mem, bytes.Length, 0);
-            return mem;
         }
     }
 }
