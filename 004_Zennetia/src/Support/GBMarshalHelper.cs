@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.Text;
 using Support;
 using Zennetia.SyraLor.Internal;
 
@@ -98,22 +97,10 @@ namespace Zennetia.SyraLor
             /// </summary>
             internal static string[] ExtractConsecutiveNativeStrings(uint count, IntPtr ptr)
             {
+                // A null ptr gives count empty strings.
                 var result = new string[count];
-                if (ptr == IntPtr.Zero)
-                {
-                    for (int i = 0; i < count; i++)
-                        result[i] = string.Empty;
-                    return result;
-                }
-                byte* p = (byte*)ptr.ToPointer();
                 for (int i = 0; i < count; i++)
-                {
-                    int len = 0;
-                    while (p[len] != 0)
-                        len++;
-                    result[i] = Encoding.UTF8.GetString(p, len);
-                    p += len + 1;
-                }
+                    result[i] = StringUtil.FromNativeUtf8Advance(ptr, out ptr);
                 return result;
             }
         }
