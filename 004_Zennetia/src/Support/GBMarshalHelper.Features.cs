@@ -140,7 +140,11 @@ namespace Zennetia.SyraLor
 
         internal static AddressEx gb_addressToAddressEx(gb_address address)
         {
-            var a = new Address(address);
+            return ToAddressEx(new Address(address));
+        }
+
+        private static AddressEx ToAddressEx(Address a)
+        {
             return new AddressEx(a.Number, Array.ConvertAll(a.ExtendedNameInfo, n => new AddressEx.NameDesc(n.Name, n.IsHighwayName ? 1 : 0)),
                 a.City, a.Region, a.PostalCode, a.Country);
         }
@@ -165,10 +169,12 @@ namespace Zennetia.SyraLor
             var interop = new ReverseGeocodeInteropArgs { location = args.Location, mode = mode };
             if (NativeBindings.ReverseGeocodeFull(ref address, ref edge, ref interop) == 0)
                 return null;
+            // The native strings are read once; the extended address is taken from the same Address.
+            Address plain = gb_addressToAddress(address);
             return new ReverseGeocodeResult
             {
-                Address = gb_addressToAddress(address),
-                ExtendedAddress = gb_addressToAddressEx(address),
+                Address = plain,
+                ExtendedAddress = ToAddressEx(plain),
                 Position = edge.snapped,
                 Feature = edge.link,
                 Id = edge.linkNo,
