@@ -1078,8 +1078,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         /// <returns>All calculated locations</returns>
         public LatLon[][] GetOrderedLocations()
         {
-            int[] partitions = ArrayUtils.Distinct(_partitions);
-            var partitionedStops = new List<LatLon>[PartitionCount(partitions)];
+            var partitionedStops = new List<LatLon>[PartitionCount(_partitions)];
             for (int i = 0; i < partitionedStops.Length; i++)
             {
                 partitionedStops[i] = new List<LatLon>();
@@ -1668,8 +1667,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
         {
             // Partition numbers are used directly as array indexes; a partition number with no
             // stops leaves an empty list at its index.
-            int[] partitions = ArrayUtils.Distinct(_partitions);
-            var partitionedStops = new List<int>[PartitionCount(partitions)];
+            var partitionedStops = new List<int>[PartitionCount(_partitions)];
             for (int i = 0; i < partitionedStops.Length; i++)
             {
                 partitionedStops[i] = new List<int>();
