@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Text;
 using Support;
 
 namespace Zennetia.SyraLor.Database
@@ -118,9 +117,9 @@ namespace Zennetia.SyraLor.Database
         public void Bind(int index, string value)
         {
             if (value == null) { connection.Check(NativeSyraLor.BindNull(stmt, index)); return; }
-            var bytes = Encoding.UTF8.GetBytes(value);
-            var mem = StringToUtf8(bytes);
-            try { connection.Check(NativeSyraLor.BindText(stmt, index, mem, bytes.Length)); }
+            int length;
+            var mem = StringUtil.ToNativeUtf8(value, out length);
+            try { connection.Check(NativeSyraLor.BindText(stmt, index, mem, length)); }
             finally { Marshal.FreeHGlobal(mem); }
         }
 
@@ -136,9 +135,9 @@ namespace Zennetia.SyraLor.Database
         public void Bind(string name, string value)
         {
             if (value == null) { BindNull(name); return; }
-            var bytes = Encoding.UTF8.GetBytes(value);
-            var mem = StringToUtf8(bytes);
-            try { connection.Check(NativeSyraLor.BindTextByName(stmt, ParameterName(name), mem, bytes.Length)); }
+            int length;
+            var mem = StringUtil.ToNativeUtf8(value, out length);
+            try { connection.Check(NativeSyraLor.BindTextByName(stmt, ParameterName(name), mem, length)); }
             finally { Marshal.FreeHGlobal(mem); }
         }
 
@@ -291,26 +290,12 @@ namespace Zennetia.SyraLor.Database
             stmt = IntPtr.Zero;
         }
 
-        private static IntPtr StringToUtf8(byte[] bytes)
-        {
-            var mem = Marshal.AllocHGlobal(bytes.Length + 1);
-            Marshal.Copy(bytes, 0, mem, bytes.Length);
-            Marshal.WriteByte(mem, bytes.Length, 0);
-            return mem;
-        }
-
+        /// <summary>The UTF-8 text at the pointer (zero-terminated when length is negative); null for a null pointer.</summary>
         internal static string Utf8ToString(IntPtr text, int length)
         {
             if (text == IntPtr.Zero)
                 return null;
-            if (length < 0)
-            {
-                length = 0;
-                while (Marshal.ReadByte(text, length) != 0) length++;
-            }
-            var bytes = new byte[length];
-            Marshal.Copy(text, bytes, 0, length);
-            return Encoding.UTF8.GetString(bytes);
+            return length < 0 ? StringUtil.FromNativeUtf8(text) : StringUtil.FromNativeUtf8(text, length);
         }
     }
 }
