@@ -89,24 +89,16 @@ namespace Zennetia.SyraLor.Geocoding
                     applicable.Add(source);
             }
             // Stable order: by descending priority, then by registration order.
-            var ordered = new List<KeyValuePair<int, LocationSearchSource>>();
-            for (int i = 0; i < applicable.Count; i++)
-                ordered.Add(new KeyValuePair<int, LocationSearchSource>(i, applicable[i]));
-            ordered.Sort((a, b) =>
-            {
-                int c = b.Value.PriorityForSearch(args).CompareTo(a.Value.PriorityForSearch(args));
-                return c != 0 ? c : a.Key.CompareTo(b.Key);
-            });
+            var ordered = ArrayUtils.StableSort(applicable, (a, b) => b.PriorityForSearch(args).CompareTo(a.PriorityForSearch(args)));
 
-            foreach (var pair in ordered)
-                wanted &= ~pair.Value.GetIgnoredTypesForApplicableSearches(args);
+            foreach (var source in ordered)
+                wanted &= ~source.GetIgnoredTypesForApplicableSearches(args);
 
             var merged = new List<LocationSearchSuggestion>();
             var errors = new List<string>();
             var status = SearchResult.SearchCompleted;
-            foreach (var pair in ordered)
+            foreach (var source in ordered)
             {
-                var source = pair.Value;
                 if ((source.HandledResultTypes & wanted) == 0)
                     continue;
                 var operation = source.CreateSearchOperation(args);
