@@ -44,7 +44,7 @@ namespace Zennetia.SyraLor.Repositories
         {
             foreach (var repository in GetRepositoriesForCountry(country))
             {
-                var value = repository.GetMetadata(country + " Address Convention") ?? repository.GetMetadata("Address Convention");
+                var value = repository.GetCountryMetadata(country, "Address Convention");
                 AddressConvention convention;
                 if (value != null && EnumHelper<Enum>.TryParse(value, out convention))
                     return convention;

@@ -137,7 +137,8 @@ namespace Zennetia.SyraLor.Repositories
             }
         }
 
-        private string GetCountryMetadata(Country country, string name)
+        /// <summary>The value stored for the country ("&lt;country&gt; name"), else the file-wide value.</summary>
+        internal string GetCountryMetadata(Country country, string name)
         {
             return GetMetadata(country + " " + name) ?? GetMetadata(name);
         }
