@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -49,19 +48,7 @@ namespace Zennetia.SyraLor.Authentication
 			var web = (HttpWebRequest)WebRequest.Create(url);
 			web.Method = "POST";
 			web.ContentType = "application/json";
-			using (Stream stream = web.GetRequestStream())
-			{
-				stream.Write(body, 0, body.Length);
-			}
-			using (WebResponse response = web.GetResponse())
-			{
-				var reply = (JSONResponse)formatter.Deserialize(response.GetResponseStream());
-				if (reply.errorInfo != null)
-				{
-					throw reply.errorInfo.GetRPCException();
-				}
-				return reply.result;
-			}
+			return IWebDownloader.PostJSONRequest(web, body, formatter);
 		}
 	}
 }

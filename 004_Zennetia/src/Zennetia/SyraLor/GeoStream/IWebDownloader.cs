@@ -121,19 +121,7 @@ namespace Zennetia.SyraLor.GeoStream
                 }
                 try
                 {
-                    using (Stream stream = web.GetRequestStream())
-                    {
-                        stream.Write(body, 0, body.Length);
-                    }
-                    using (WebResponse response = web.GetResponse())
-                    {
-                        var reply = (JSONResponse)formatter.Deserialize(response.GetResponseStream());
-                        if (reply.errorInfo != null)
-                        {
-                            throw reply.errorInfo.GetRPCException();
-                        }
-                        return reply.result;
-                    }
+                    return PostJSONRequest(web, body, formatter);
                 }
                 catch (WebException ex) when (ex.Status == WebExceptionStatus.ConnectFailure || ex.Status == WebExceptionStatus.NameResolutionFailure || ex.Status == WebExceptionStatus.Timeout)
                 {
@@ -152,6 +140,27 @@ namespace Zennetia.SyraLor.GeoStream
                 }
             }
             throw new GeoStreamRPCException("No GeoStream server could be reached", lastError);
+        }
+
+        /// <summary>
+        /// Sends the serialized JSON-RPC request with the prepared web request and gives the
+        /// result of the reply; a reply that carries an error throws it.
+        /// </summary>
+        internal static object PostJSONRequest(HttpWebRequest web, byte[] body, InternalJSONFormatter formatter)
+        {
+            using (Stream stream = web.GetRequestStream())
+            {
+                stream.Write(body, 0, body.Length);
+            }
+            using (WebResponse response = web.GetResponse())
+            {
+                var reply = (JSONResponse)formatter.Deserialize(response.GetResponseStream());
+                if (reply.errorInfo != null)
+                {
+                    throw reply.errorInfo.GetRPCException();
+                }
+                return reply.result;
+            }
         }
     }
 }
