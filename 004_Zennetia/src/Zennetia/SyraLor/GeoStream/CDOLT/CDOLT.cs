@@ -769,9 +769,10 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
 
             foreach(GISObject obj in results.result)
             {
-                if (obj.m_columns != null && Array.IndexOf(obj.m_columns, LayerMap) >= 0) // the values are kept by column index
+                int layerMapIndex = obj.m_columns == null ? -1 : Array.IndexOf(obj.m_columns, LayerMap);
+                if (layerMapIndex >= 0) // the values are kept by column index
                 {
-                    obj.m_values = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(obj.m_values, (v, i) => i != Array.IndexOf(obj.m_columns, LayerMap)));
+                    obj.m_values = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(obj.m_values, (v, i) => i != layerMapIndex));
                     string[] columns = new string[obj.m_columns.Length - 1];
                     int c = 0;
                     foreach (string col in obj.m_columns)
