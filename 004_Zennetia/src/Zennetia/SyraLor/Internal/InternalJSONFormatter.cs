@@ -315,9 +315,7 @@ namespace Zennetia.SyraLor.Internal
         /// <summary>Writes the value as JSON (UTF-8) to the stream, leaving the stream open.</summary>
         public void Serialize(Stream stream, object value, JSONFormat format)
         {
-            var sb = new StringBuilder();
-            Write(sb, value, format == JSONFormat.Full || format == JSONFormat.Nii, 0);
-            byte[] bytes = new UTF8Encoding(false).GetBytes(sb.ToString());
+            byte[] bytes = new UTF8Encoding(false).GetBytes(Serialize(value, format));
             stream.Write(bytes, 0, bytes.Length);
             stream.Flush();
         }
