@@ -73,9 +73,7 @@ namespace Zennetia.SyraLor.ShapeUI
         public List<ShapeEntity> QueryShapes(BoundingBox box)
         {
             var area = new RTreeRect(box);
-            return shapes.FindAll(shape => shape.BoundingBox != null
-                && shape.BoundingBox.X.LowerBound <= area.X.UpperBound && area.X.LowerBound <= shape.BoundingBox.X.UpperBound
-                && shape.BoundingBox.Y.LowerBound <= area.Y.UpperBound && area.Y.LowerBound <= shape.BoundingBox.Y.UpperBound);
+            return shapes.FindAll(shape => shape.BoundingBox != null && shape.BoundingBox.Intersects(area));
         }
 
         /// <summary>Asks the map control showing the layer to draw again.</summary>
