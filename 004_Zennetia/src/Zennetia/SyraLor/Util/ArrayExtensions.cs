@@ -18,9 +18,7 @@ namespace Zennetia.SyraLor.Util
 		/// <summary>The length elements from start.</summary>
 		public static T[] SubArray<T>(this T[] array, int start, int length)
 		{
-			var result = new T[length];
-			Array.Copy(array, start, result, 0, length);
-			return result;
+			return ArrayUtils.SubArray(array, start, length);
 		}
 
 		/// <summary>All elements but the first.</summary>
@@ -31,7 +29,7 @@ namespace Zennetia.SyraLor.Util
 
 		public static T[] ToArray<T>(this IEnumerable<T> items)
 		{
-			return new List<T>(items).ToArray();
+			return ArrayUtils.ToArray(items);
 		}
 
 		public static TOut[] ConvertAll<TIn, TOut>(this TIn[] array, Func<TIn, TOut> convert)
