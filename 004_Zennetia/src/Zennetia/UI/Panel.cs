@@ -48,7 +48,7 @@ namespace Zennetia.UI {
 		
 		public int NumOfSplits {
 			get {
-				return splitRoot.c324dc94bafc8c1631e8e92d5d0bd7c50.Count;
+				return splitRoot.SplitList.Count;
 			}
 		}
 		
@@ -70,7 +70,7 @@ namespace Zennetia.UI {
 				splitRoot = (Splits)child;
 				
 				Register(child, info);
-				splitRoot.cf8a6deebfad11e85d81e9aace071116c = this;
+				splitRoot.containerPanel = this;
 				return;
 			}
 			
@@ -121,7 +121,7 @@ namespace Zennetia.UI {
 				// index must exist.
 				if (c4f07da1aa92a46531a4976be4026c221(child)) {
 					var info = GetInfo(child);
-					var split = splitRoot.c324dc94bafc8c1631e8e92d5d0bd7c50[info.Split];
+					var split = splitRoot.SplitList[info.Split];
 					ControlBase.c311f57ccca9947e60400a9295cce2db2(child, info, split.Location.X, split.Location.Y, split.Width, split.Height);
 				}
 			}
@@ -131,7 +131,7 @@ namespace Zennetia.UI {
 			base.Dispose(disposing);
 			if (disposing) {
 				if (splitRoot != null) {
-					foreach (var split in splitRoot.c324dc94bafc8c1631e8e92d5d0bd7c50) {
+					foreach (var split in splitRoot.SplitList) {
 						split.Dispose();
 					}
 					splitRoot = null;

@@ -33,17 +33,6 @@ namespace Zennetia.UI
             get { return splits; }
         }
 
-        internal List<Split> c324dc94bafc8c1631e8e92d5d0bd7c50
-        {
-            get { return splits; }
-        }
-
-        internal Panel cf8a6deebfad11e85d81e9aace071116c
-        {
-            get { return containerPanel; }
-            set { containerPanel = value; }
-        }
-
         public Split GetSplit(int index)
         {
             return splits[index];
