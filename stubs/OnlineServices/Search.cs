@@ -361,10 +361,9 @@ namespace OnlineServices
             double lat = r.Num("lat", 0), lon = r.Num("lon", 0), radius = r.Num("radius", 0);
             string cat = r["category"], q = r["q"];
             TourenfahrerCategories.TryGetValue(cat ?? "", out string[] values);
-            var found = d.Places.Where(p => p.IsPoi)
+            var found = d.Match(q).Where(p => p.IsPoi)
                 .Where(p => radius <= 0 || Distance(lat, lon, p.Lat, p.Lon) <= radius)
                 .Where(p => string.IsNullOrEmpty(cat) || (values != null && p.Tags.Values.Any(values.Contains)))
-                .Where(p => string.IsNullOrEmpty(q) || Words(q).All(w => p.SearchText.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0))
                 .OrderBy(p => Distance(lat, lon, p.Lat, p.Lon)).Take((int)r.Num("limit", 100));
             return Reply.Json(new JArray(found.Select(p => new JObject
             {
