@@ -9,6 +9,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using Support;
+using Zennetia.SyraLor;
 using Zennetia.SyraLor.Database;
 using Zennetia.SyraLor.Internal;
 
@@ -202,11 +203,7 @@ namespace SyraLor.StandIn
             lock (padlock)
             {
                 if (repo.FileNameUtf8 == IntPtr.Zero && repo.FileName != null)
-                {
-                    byte[] bytes = Encoding.UTF8.GetBytes(repo.FileName + '\0');
-                    repo.FileNameUtf8 = Marshal.AllocHGlobal(bytes.Length);
-                    Marshal.Copy(bytes, 0, repo.FileNameUtf8, bytes.Length);
-                }
+                    repo.FileNameUtf8 = StringUtil.ToNativeUtf8(repo.FileName);
                 return repo.FileNameUtf8;
             }
         }
