@@ -326,8 +326,7 @@ namespace SyraLor.StandIn
             int rc = sqlite3_open_v2(filename, out db, flags, IntPtr.Zero);
             if (rc != 0)
             {
-                error = GBError.CouldNotOpenFile;
-                message = Marshal.StringToHGlobalAnsi(Marshal.PtrToStringAnsi(sqlite3_errmsg(db)));
+                Fail(GBError.CouldNotOpenFile, Marshal.PtrToStringAnsi(sqlite3_errmsg(db)), out error, out message);
                 sqlite3_close_v2(db);
                 return IntPtr.Zero;
             }
