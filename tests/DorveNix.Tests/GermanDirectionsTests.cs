@@ -4,7 +4,6 @@ using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
 using OsmSharp;
-using OsmSharp.Streams;
 using OsmSharp.Tags;
 using System;
 using System.Collections.Generic;
@@ -20,24 +19,15 @@ namespace DorveNix.Tests
         [Fact]
         public async System.Threading.Tasks.Task RouteOnQmrFromSmallOsmFile_HasGermanInstructions()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "dorvenix-de-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = QmrToolsTests.NewFolder();
             // an L of two streets: "Ringstraße" east, then "Bergweg" north
             var geos = new List<OsmGeo>();
-            var t = new DateTime(2024, 1, 1);
             double[][] pts = { new[] { 50.0, 8.0 }, new[] { 50.0, 8.001 }, new[] { 50.0, 8.002 }, new[] { 50.001, 8.002 }, new[] { 50.002, 8.002 } };
             for (int i = 0; i < pts.Length; i++)
-                geos.Add(new Node { Id = i + 1, Latitude = pts[i][0], Longitude = pts[i][1], Version = 1, ChangeSetId = 1, TimeStamp = t, UserId = 1, UserName = "t", Visible = true });
-            geos.Add(new Way { Id = 1, Nodes = new long[] { 1, 2, 3 }, Tags = new TagsCollection(new Tag("highway", "residential"), new Tag("name", "Ringstraße")), Version = 1, ChangeSetId = 1, TimeStamp = t, UserId = 1, UserName = "t", Visible = true });
-            geos.Add(new Way { Id = 2, Nodes = new long[] { 3, 4, 5 }, Tags = new TagsCollection(new Tag("highway", "residential"), new Tag("name", "Bergweg")), Version = 1, ChangeSetId = 1, TimeStamp = t, UserId = 1, UserName = "t", Visible = true });
-            string pbf = Path.Combine(folder, "dorf-latest.osm.pbf");
-            using (var fs = File.Create(pbf))
-            {
-                var target = new PBFOsmStreamTarget(fs);
-                target.RegisterSource(geos);
-                target.Pull();
-                target.Flush();
-            }
+                geos.Add(OsmInput.Node(i + 1, pts[i][0], pts[i][1]));
+            geos.Add(OsmInput.Way(1, new long[] { 1, 2, 3 }, new Tag("highway", "residential"), new Tag("name", "Ringstraße")));
+            geos.Add(OsmInput.Way(2, new long[] { 3, 4, 5 }, new Tag("highway", "residential"), new Tag("name", "Bergweg")));
+            string pbf = OsmInput.WritePbf(Path.Combine(folder, "dorf-latest.osm.pbf"), geos);
             string result = await QmrTools.CompileQmrMulti(new List<string> { pbf }, folder, true, false, true, false, true, true, (m, s, p) => true);
             Assert.StartsWith("Ok, ", result);
 

@@ -28,7 +28,7 @@ namespace DorveNix.Tests
                 OsmInput.Way(3, new long[] { 1, 4, 7, 8, 9 }, new Tag("highway", "footway")) }));
         }
 
-        private static string NewFolder()
+        internal static string NewFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), "dorvenix-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
