@@ -1,6 +1,5 @@
 using LanraVia.Cyterix;
 using LanraVia.Localization;
-using SQLite;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,13 +13,6 @@ namespace CyterixCompiler.Tests
     /// <summary>The window's own jobs: start, project files, source list, admin, options, bad input.</summary>
     public class FrmMainTests
     {
-        private static VectorMap Read(string file)
-        {
-            var map = new VectorMap(new SQLiteConnectionEx(file, true));
-            map.OpenForRead();
-            return map;
-        }
-
         [Fact]
         public void Start_ShowsNewProjectWithTagmappingAndThemes() => Run(() =>
         {

@@ -16,9 +16,7 @@ namespace CyterixCompiler.Tests
             var p = new Project { Name = "map", Files = files, Tagmapping = tagmapping, Renderthemes = new List<string> { "RT_easyROUTES_land.xml", "RT_easyROUTES_land_HC.xml" } };
             using (frmMain form = Open(dir, p))
                 Assert.DoesNotContain("ERROR", Compile(form));
-            var map = new VectorMap(new SQLiteConnectionEx(Path.Combine(dir, "map.cyterix"), true));
-            map.OpenForRead();
-            return map;
+            return Read(Path.Combine(dir, "map.cyterix"));
         }
 
         private static string[] Styles(VectorMap map) => map.GetAllStyles().Select(s => s.Tags).ToArray();

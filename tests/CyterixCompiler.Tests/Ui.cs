@@ -1,4 +1,6 @@
+using LanraVia.Cyterix;
 using Microsoft.Win32;
+using SQLite;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -84,6 +86,14 @@ namespace CyterixCompiler.Tests
             string file = Path.Combine(dir, p.Name + Project.Extension);
             p.Save(file);
             return Start(file);
+        }
+
+        /// <summary>Opens a compiled map for reading.</summary>
+        public static VectorMap Read(string file)
+        {
+            var map = new VectorMap(new SQLiteConnectionEx(file, true));
+            map.OpenForRead();
+            return map;
         }
 
         /// <summary>Presses Start and waits until the compile gives the button back; returns the status log.</summary>
