@@ -97,13 +97,9 @@ namespace Zennetia.Tests
                 IntersectionType[] types = { IntersectionType.int_Departure, IntersectionType.int_Continue, IntersectionType.int_T, IntersectionType.int_EndPoint };
                 for (int i = 0; i < 5; i++)
                 {
-                    var inter = new StopIntersection { EndPoint = i == 0 ? start : i == 3 ? dest : null };
-                    inter.Location = at[i];
-                    a[i] = new IntersectionAppearance { intersection = inter, route = i == 0 ? null : a[i - 1] };
-                    if (i == 0) continue;
-                    var link = new Intersection.Link { flags = new RouteFlag() };
-                    link.flags.cflags = new char[12];
-                    l[i - 1] = new DirectionLink(new[] { at[i - 1], at[i] }, new AddressEx(-1, new[] { i < 3 ? "High St" : "Park Rd" }, "London", "", "", default(Country)), a[i - 1], a[i], link);
+                    a[i] = RoutingTests.Appearance(at[i].Lat, at[i].Lon, i == 0 ? start : i == 3 ? dest : null, i == 0 ? null : a[i - 1]);
+                    if (i > 0)
+                        l[i - 1] = RoutingTests.Link(a[i - 1], a[i], i < 3 ? "High St" : "Park Rd");
                 }
                 for (int i = 0; i < 4; i++)
                     d[i] = new IntersectionDescription(i == 0 ? null : d[i - 1], a[i]) { Type = types[i], inbound = i == 0 ? null : l[i - 1], outbound = l[i],

@@ -111,14 +111,14 @@ namespace Zennetia.Tests
             }
         }
 
-        static IntersectionAppearance Appearance(double lat, double lon, RouteStop stop, IntersectionAppearance from)
+        internal static IntersectionAppearance Appearance(double lat, double lon, RouteStop stop, IntersectionAppearance from)
         {
             var inter = new StopIntersection { EndPoint = stop };
             inter.Location = new LatLon(lat, lon);
             return new IntersectionAppearance { intersection = inter, route = from };
         }
 
-        static DirectionLink Link(IntersectionAppearance from, IntersectionAppearance to, string street)
+        internal static DirectionLink Link(IntersectionAppearance from, IntersectionAppearance to, string street)
         {
             var link = new Intersection.Link { flags = new RouteFlag() };
             link.flags.cflags = new char[12];
