@@ -91,7 +91,7 @@ namespace GarXface
 
         public bool IsOpen
         {
-            get { return Module1.GpsGetFlag1(m_pGps); }
+            get { return Module1.GpsIsOpen(m_pGps); }
         }
 
         /// <summary>Opens the device on a serial port, e.g. "COM1".</summary>
@@ -134,7 +134,7 @@ namespace GarXface
 
         public void Close()
         {
-            Check(Module1.GpsCommand3(m_pGps));
+            Check(Module1.GpsClose(m_pGps));
             ReleaseDevice();
         }
 
@@ -160,17 +160,17 @@ namespace GarXface
 
         public string ProductDescription
         {
-            get { return new String(Module1.ProductDataGetText1(Module1.GpsGetProductData(m_pGps))); }
+            get { return new String(Module1.ProductDataGetDescription(Module1.GpsGetProductData(m_pGps))); }
         }
 
         public int ProductId
         {
-            get { return Module1.ProductDataGetInt1(Module1.GpsGetProductData(m_pGps)); }
+            get { return Module1.ProductDataGetProductId(Module1.GpsGetProductData(m_pGps)); }
         }
 
         public float SoftwareVersion
         {
-            get { return Module1.ProductDataGetFloat1(Module1.GpsGetProductData(m_pGps)); }
+            get { return Module1.ProductDataGetSoftwareVersion(Module1.GpsGetProductData(m_pGps)); }
         }
 
         #endregion
@@ -208,71 +208,71 @@ namespace GarXface
 
         public Waypoints GetWaypoints()
         {
-            Check(Module1.GpsCommand1(m_pGps, Notifier));
+            Check(Module1.GpsDownloadWaypoints(m_pGps, Notifier));
             return Waypoints;
         }
 
         public void SendWaypoints()
         {
-            Check(Module1.GpsCommand2(m_pGps, Notifier));
+            Check(Module1.GpsUploadWaypoints(m_pGps, Notifier));
         }
 
         public WaypointCategories GetWaypointCategories()
         {
-            Check(Module1.GpsCommand4(m_pGps));
+            Check(Module1.GpsDownloadWaypointCategories(m_pGps));
             return new WaypointCategories(Module1.GpsGetWaypointCategories(m_pGps));
         }
 
         public Routes GetRoutes()
         {
-            Check(Module1.GpsCommand5(m_pGps, Notifier));
+            Check(Module1.GpsDownloadRoutes(m_pGps, Notifier));
             return Routes;
         }
 
         public void SendRoutes()
         {
-            Check(Module1.GpsCommand6(m_pGps, Notifier));
+            Check(Module1.GpsUploadRoutes(m_pGps, Notifier));
         }
 
         public TrackLogs GetTrackLogs()
         {
-            Check(Module1.GpsCommand7(m_pGps, Notifier));
+            Check(Module1.GpsDownloadTrackLogs(m_pGps, Notifier));
             return TrackLogs;
         }
 
         public void SendTrackLogs()
         {
-            Check(Module1.GpsCommand8(m_pGps, Notifier));
+            Check(Module1.GpsUploadTrackLogs(m_pGps, Notifier));
         }
 
         public Laps GetLaps()
         {
-            Check(Module1.GpsCommand9(m_pGps, Notifier));
+            Check(Module1.GpsDownloadLapData(m_pGps, Notifier));
             return new Laps(Module1.GpsGetLapData(m_pGps));
         }
 
         public Runs GetRuns()
         {
-            Check(Module1.GpsCommand10(m_pGps, Notifier));
+            Check(Module1.GpsDownloadRunData(m_pGps, Notifier));
             return new Runs(Module1.GpsGetRunData(m_pGps));
         }
 
         /// <summary>Downloads the workouts and their occurances.</summary>
         public Workouts GetWorkouts()
         {
-            Check(Module1.GpsCommand11(m_pGps, Notifier));
+            Check(Module1.GpsDownloadWorkouts(m_pGps, Notifier));
             return Workouts;
         }
 
         /// <summary>Sends Workouts and WorkoutOccurances.</summary>
         public void SendWorkouts()
         {
-            Check(Module1.GpsCommand12(m_pGps, Notifier));
+            Check(Module1.GpsUploadWorkouts(m_pGps, Notifier));
         }
 
         public Course[] GetCourses()
         {
-            Check(Module1.GpsCommand13(m_pGps, Notifier));
+            Check(Module1.GpsDownloadCourses(m_pGps, Notifier));
             Courses lst = new Courses(m_pGps->Courses());
             Course[] result = new Course[lst.Count];
             for (int i = 0; i < result.Length; i++)
@@ -301,12 +301,12 @@ namespace GarXface
             if (points != null)
                 foreach (CoursePoint p in points)
                     pts.Add(p);
-            Check(Module1.GpsCommand14(m_pGps, Notifier));
+            Check(Module1.GpsUploadCourses(m_pGps, Notifier));
         }
 
         public FlightBookRecords GetFlightBook()
         {
-            Check(Module1.GpsCommand15(m_pGps, Notifier));
+            Check(Module1.GpsDownloadFlightBookRecords(m_pGps, Notifier));
             return new FlightBookRecords(Module1.GpsGetFlightBookRecords(m_pGps));
         }
 
@@ -316,18 +316,18 @@ namespace GarXface
 
         public void StartPVT()
         {
-            Check(Module1.GpsCommand16(m_pGps));
+            Check(Module1.GpsStartPvt(m_pGps));
         }
 
         public void StopPVT()
         {
-            Check(Module1.GpsCommand17(m_pGps));
+            Check(Module1.GpsStopPvt(m_pGps));
         }
 
         /// <summary>Reads one position, velocity and time record (after StartPVT).</summary>
         public PVTdata GetPVTData()
         {
-            Check(Module1.GpsCommand18(m_pGps));
+            Check(Module1.GpsDownloadPvtData(m_pGps));
             return new PVTdata(Module1.GpsGetPvtData(m_pGps));
         }
 

@@ -430,7 +430,7 @@ extern internal static uint GpsGetValue1(GarXface4.Gps* gps);
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 [return: MarshalAs(UnmanagedType.U1)]
-internal static partial bool GpsGetFlag1(GarXface4.Gps* gps);
+internal static partial bool GpsIsOpen(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -1190,15 +1190,15 @@ extern internal static GarXface4.ProtocolCapabilities* ProductDataGetProtocolCap
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial float ProductDataGetFloat1(GarXface4.ProductData* product);
+internal static partial float ProductDataGetSoftwareVersion(GarXface4.ProductData* product);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int ProductDataGetInt1(GarXface4.ProductData* product);
+internal static partial int ProductDataGetProductId(GarXface4.ProductData* product);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial sbyte* ProductDataGetText1(GarXface4.ProductData* product);
+internal static partial sbyte* ProductDataGetDescription(GarXface4.ProductData* product);
 
 /// <summary>
 /// The zone name is owned by the zone.
@@ -1317,82 +1317,82 @@ internal static partial GarXface4.FlightBookRecord* FlightBookRecordCreate(GarXf
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand1(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadWaypoints(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand2(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsUploadWaypoints(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 /// <summary>
 /// These commands take no notifier and so report no progress.
 /// </summary>
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand3(GarXface4.Gps* gps);
+internal static partial int GpsClose(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand4(GarXface4.Gps* gps);
+internal static partial int GpsDownloadWaypointCategories(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand5(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadRoutes(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand6(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsUploadRoutes(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand7(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadTrackLogs(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand8(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsUploadTrackLogs(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand9(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadLapData(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand10(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadRunData(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand11(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadWorkouts(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand12(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsUploadWorkouts(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand13(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadCourses(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand14(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsUploadCourses(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand15(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
+internal static partial int GpsDownloadFlightBookRecords(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand16(GarXface4.Gps* gps);
+internal static partial int GpsStartPvt(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand17(GarXface4.Gps* gps);
+internal static partial int GpsStopPvt(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand18(GarXface4.Gps* gps);
+internal static partial int GpsDownloadPvtData(GarXface4.Gps* gps);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int GpsCommand19(GarXface4.Gps* gps);
+internal static partial int GpsDownloadDateTime(GarXface4.Gps* gps);
 
 /// <summary>
 /// Opens the device on gps and returns a status code rather than throwing.

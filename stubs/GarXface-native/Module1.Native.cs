@@ -1,9 +1,7 @@
 // Stand-in for the native entry points of GarXface4 that Module1 declares (the C++ half of the
 // mixed-mode assembly): the bodies of the Module1 calls the wrapper makes, run against the native
-// records and the simulated device (Sim.cs). GpsCommand numbers: 1/2 waypoints down/up, 3 close,
-// 4 waypoint categories down, 5/6 routes, 7/8 track logs, 9 laps down, 10 runs down, 11/12
-// workouts and their occurances, 13/14 courses and course points, 15 flight book down, 16/17 PVT
-// on/off, 18 read one PVT record, 19 read the device clock. A nonzero result is a GX_ERR code.
+// records and the simulated device (Sim.cs). Workouts travel with their occurances and courses
+// with their course points. A nonzero result is a GX_ERR code.
 using System;
 using System.Runtime.InteropServices;
 using GarXface4;
@@ -44,7 +42,7 @@ internal unsafe partial class Module1
         return Sim.Open(Session.Of(gps), device);
     }
 
-    internal static partial bool GpsGetFlag1(GarXface4.Gps* gps) { return Session.Of(gps).Unit != null; }
+    internal static partial bool GpsIsOpen(GarXface4.Gps* gps) { return Session.Of(gps).Unit != null; }
 
     internal static partial GarXface4.GpsComPortDevice* GpsComPortDeviceCreate(GarXface4.GpsComPortDevice* device, sbyte* portName, bool option)
     {
@@ -118,46 +116,46 @@ internal unsafe partial class Module1
     internal static partial GarXface4.PVTdata* GpsGetPvtData(GarXface4.Gps* gps) { return Session.Of(gps).Pvt; }
     internal static partial GarXface4.ProductData* GpsGetProductData(GarXface4.Gps* gps) { return Session.Of(gps).Product; }
 
-    internal static partial float ProductDataGetFloat1(GarXface4.ProductData* product) { return product->softwareVersion; }
-    internal static partial int ProductDataGetInt1(GarXface4.ProductData* product) { return product->productId; }
-    internal static partial sbyte* ProductDataGetText1(GarXface4.ProductData* product) { return NText.Get(product->description); }
+    internal static partial float ProductDataGetSoftwareVersion(GarXface4.ProductData* product) { return product->softwareVersion; }
+    internal static partial int ProductDataGetProductId(GarXface4.ProductData* product) { return product->productId; }
+    internal static partial sbyte* ProductDataGetDescription(GarXface4.ProductData* product) { return NText.Get(product->description); }
 
     // Transfers and device commands.
-    internal static partial int GpsCommand1(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Waypoints, l => (IntPtr)l.Waypoints, notifier); }
-    internal static partial int GpsCommand2(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Up(gps, DataKind.Waypoints, l => (IntPtr)l.Waypoints, notifier); }
-    internal static partial int GpsCommand3(GarXface4.Gps* gps) { return Sim.Close(Session.Of(gps)); }
-    internal static partial int GpsCommand4(GarXface4.Gps* gps) { return Down(gps, DataKind.Categories, l => (IntPtr)l.Categories, null); }
-    internal static partial int GpsCommand5(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Routes, l => (IntPtr)l.Routes, notifier); }
-    internal static partial int GpsCommand6(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Up(gps, DataKind.Routes, l => (IntPtr)l.Routes, notifier); }
-    internal static partial int GpsCommand7(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.TrackLogs, l => (IntPtr)l.TrackLogs, notifier); }
-    internal static partial int GpsCommand8(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Up(gps, DataKind.TrackLogs, l => (IntPtr)l.TrackLogs, notifier); }
-    internal static partial int GpsCommand9(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Laps, l => (IntPtr)l.Laps, notifier); }
-    internal static partial int GpsCommand10(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Runs, l => (IntPtr)l.Runs, notifier); }
+    internal static partial int GpsDownloadWaypoints(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Waypoints, l => (IntPtr)l.Waypoints, notifier); }
+    internal static partial int GpsUploadWaypoints(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Up(gps, DataKind.Waypoints, l => (IntPtr)l.Waypoints, notifier); }
+    internal static partial int GpsClose(GarXface4.Gps* gps) { return Sim.Close(Session.Of(gps)); }
+    internal static partial int GpsDownloadWaypointCategories(GarXface4.Gps* gps) { return Down(gps, DataKind.Categories, l => (IntPtr)l.Categories, null); }
+    internal static partial int GpsDownloadRoutes(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Routes, l => (IntPtr)l.Routes, notifier); }
+    internal static partial int GpsUploadRoutes(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Up(gps, DataKind.Routes, l => (IntPtr)l.Routes, notifier); }
+    internal static partial int GpsDownloadTrackLogs(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.TrackLogs, l => (IntPtr)l.TrackLogs, notifier); }
+    internal static partial int GpsUploadTrackLogs(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Up(gps, DataKind.TrackLogs, l => (IntPtr)l.TrackLogs, notifier); }
+    internal static partial int GpsDownloadLapData(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Laps, l => (IntPtr)l.Laps, notifier); }
+    internal static partial int GpsDownloadRunData(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.Runs, l => (IntPtr)l.Runs, notifier); }
 
-    internal static partial int GpsCommand11(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier)
+    internal static partial int GpsDownloadWorkouts(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier)
     {
         int rc = Down(gps, DataKind.Workouts, l => (IntPtr)l.Workouts, notifier);
         return rc != 0 ? rc : Down(gps, DataKind.Workouts, l => (IntPtr)l.Occurances, null);
     }
 
-    internal static partial int GpsCommand12(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier)
+    internal static partial int GpsUploadWorkouts(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier)
     {
         int rc = Up(gps, DataKind.Workouts, l => (IntPtr)l.Workouts, notifier);
         return rc != 0 ? rc : Up(gps, DataKind.Workouts, l => (IntPtr)l.Occurances, null);
     }
 
-    internal static partial int GpsCommand13(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier)
+    internal static partial int GpsDownloadCourses(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier)
     {
         int rc = Down(gps, DataKind.Courses, l => (IntPtr)l.Courses, notifier);
         return rc != 0 ? rc : Down(gps, DataKind.Courses, l => (IntPtr)l.CoursePoints, null);
     }
 
-    internal static partial int GpsCommand14(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Sim.SendCourses(Session.Of(gps), notifier); }
-    internal static partial int GpsCommand15(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.FlightBook, l => (IntPtr)l.FlightBook, notifier); }
-    internal static partial int GpsCommand16(GarXface4.Gps* gps) { return Sim.StartPvt(Session.Of(gps), true); }
-    internal static partial int GpsCommand17(GarXface4.Gps* gps) { return Sim.StartPvt(Session.Of(gps), false); }
-    internal static partial int GpsCommand18(GarXface4.Gps* gps) { return Sim.ReadPvt(Session.Of(gps)); }
-    internal static partial int GpsCommand19(GarXface4.Gps* gps) { return Sim.ReadClock(Session.Of(gps)); }
+    internal static partial int GpsUploadCourses(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Sim.SendCourses(Session.Of(gps), notifier); }
+    internal static partial int GpsDownloadFlightBookRecords(GarXface4.Gps* gps, GarXface4.ProgressNotifier* notifier) { return Down(gps, DataKind.FlightBook, l => (IntPtr)l.FlightBook, notifier); }
+    internal static partial int GpsStartPvt(GarXface4.Gps* gps) { return Sim.StartPvt(Session.Of(gps), true); }
+    internal static partial int GpsStopPvt(GarXface4.Gps* gps) { return Sim.StartPvt(Session.Of(gps), false); }
+    internal static partial int GpsDownloadPvtData(GarXface4.Gps* gps) { return Sim.ReadPvt(Session.Of(gps)); }
+    internal static partial int GpsDownloadDateTime(GarXface4.Gps* gps) { return Sim.ReadClock(Session.Of(gps)); }
 
     // Courses and course points: Course keeps +8 index, +12 id, +16 interned name.
     internal static partial GarXface4.Course* CourseCreate(GarXface4.Course* course) { *course = default(GarXface4.Course); return course; }

@@ -79,7 +79,7 @@ namespace GarXface4
         }
     }
 
-    /// <summary>The simulated link: ports, units and the transfers the GpsCommand calls run.</summary>
+    /// <summary>The simulated link: ports, units and the transfers the Gps download and upload calls run.</summary>
     internal static unsafe class Sim
     {
         /// <summary>Serial ports of this machine as the simulation offers them; a unit sits on COM1.</summary>
