@@ -51,15 +51,15 @@ namespace GarXface
         /// <summary>Index of the course the point belongs to.</summary>
         public uint CourseIndex
         {
-            get { return Module1.CoursePointGetValue1(m_pPoint); }
-            set { Module1.CoursePointSetValue1(m_pPoint, value); }
+            get { return Module1.CoursePointGetCourseIndex(m_pPoint); }
+            set { Module1.CoursePointSetCourseIndex(m_pPoint, value); }
         }
 
         /// <summary>Time of the track point the course point lies on.</summary>
         public uint TrackPointTime
         {
-            get { return Module1.CoursePointGetValue2(m_pPoint); }
-            set { Module1.CoursePointSetValue2(m_pPoint, value); }
+            get { return Module1.CoursePointGetTrackPointTime(m_pPoint); }
+            set { Module1.CoursePointSetTrackPointTime(m_pPoint, value); }
         }
 
         public CoursePointTypes Type

@@ -31,37 +31,37 @@ namespace GarXface
 
         public uint TakeoffTime
         {
-            get { return Module1.FlightBookRecordGetUInt1(m_pRecord); }
-            set { Module1.FlightBookRecordSetUInt1(m_pRecord, value); }
+            get { return Module1.FlightBookRecordGetTakeoffTime(m_pRecord); }
+            set { Module1.FlightBookRecordSetTakeoffTime(m_pRecord, value); }
         }
 
         public uint LandingTime
         {
-            get { return Module1.FlightBookRecordGetUInt2(m_pRecord); }
-            set { Module1.FlightBookRecordSetUInt2(m_pRecord, value); }
+            get { return Module1.FlightBookRecordGetLandingTime(m_pRecord); }
+            set { Module1.FlightBookRecordSetLandingTime(m_pRecord, value); }
         }
 
         public float MaxAltitude
         {
-            get { return Module1.FlightBookRecordGetFloat1(m_pRecord); }
-            set { Module1.FlightBookRecordSetFloat1(m_pRecord, value); }
+            get { return Module1.FlightBookRecordGetMaxAltitude(m_pRecord); }
+            set { Module1.FlightBookRecordSetMaxAltitude(m_pRecord, value); }
         }
 
         public int NumberOfLandings
         {
-            get { return Module1.FlightBookRecordGetInt2(m_pRecord); }
-            set { Module1.FlightBookRecordSetInt2(m_pRecord, value); }
+            get { return Module1.FlightBookRecordGetNumberOfLandings(m_pRecord); }
+            set { Module1.FlightBookRecordSetNumberOfLandings(m_pRecord, value); }
         }
 
         public string DepartureName
         {
-            get { return new String(Module1.FlightBookRecordGetText1(m_pRecord)); }
+            get { return new String(Module1.FlightBookRecordGetDepartureName(m_pRecord)); }
             set
             {
                 IntPtr p = Marshal.StringToHGlobalAnsi(value);
                 if (p != IntPtr.Zero)
                 {
-                    Module1.FlightBookRecordSetText1(m_pRecord, (sbyte*)p);
+                    Module1.FlightBookRecordSetDepartureName(m_pRecord, (sbyte*)p);
                     Marshal.FreeHGlobal(p);
                 }
             }
@@ -69,13 +69,13 @@ namespace GarXface
 
         public string ArrivalName
         {
-            get { return new String(Module1.FlightBookRecordGetText3(m_pRecord)); }
+            get { return new String(Module1.FlightBookRecordGetArrivalName(m_pRecord)); }
             set
             {
                 IntPtr p = Marshal.StringToHGlobalAnsi(value);
                 if (p != IntPtr.Zero)
                 {
-                    Module1.FlightBookRecordSetText3(m_pRecord, (sbyte*)p);
+                    Module1.FlightBookRecordSetArrivalName(m_pRecord, (sbyte*)p);
                     Marshal.FreeHGlobal(p);
                 }
             }

@@ -198,19 +198,19 @@ internal static partial void CoursePointSetType(GarXface4.CoursePoint* point, Ga
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial uint CoursePointGetValue1(GarXface4.CoursePoint* point);
+internal static partial uint CoursePointGetCourseIndex(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void CoursePointSetValue1(GarXface4.CoursePoint* point, uint value);
+internal static partial void CoursePointSetCourseIndex(GarXface4.CoursePoint* point, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial uint CoursePointGetValue2(GarXface4.CoursePoint* point);
+internal static partial uint CoursePointGetTrackPointTime(GarXface4.CoursePoint* point);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void CoursePointSetValue2(GarXface4.CoursePoint* point, uint value);
+internal static partial void CoursePointSetTrackPointTime(GarXface4.CoursePoint* point, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -462,27 +462,27 @@ extern internal static GarXface4.SemicirclePosition* FlightBookRecordGetPosition
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial uint FlightBookRecordGetUInt1(GarXface4.FlightBookRecord* record);
+internal static partial uint FlightBookRecordGetTakeoffTime(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void FlightBookRecordSetUInt1(GarXface4.FlightBookRecord* record, uint value);
+internal static partial void FlightBookRecordSetTakeoffTime(GarXface4.FlightBookRecord* record, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial uint FlightBookRecordGetUInt2(GarXface4.FlightBookRecord* record);
+internal static partial uint FlightBookRecordGetLandingTime(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void FlightBookRecordSetUInt2(GarXface4.FlightBookRecord* record, uint value);
+internal static partial void FlightBookRecordSetLandingTime(GarXface4.FlightBookRecord* record, uint value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial float FlightBookRecordGetFloat1(GarXface4.FlightBookRecord* record);
+internal static partial float FlightBookRecordGetMaxAltitude(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void FlightBookRecordSetFloat1(GarXface4.FlightBookRecord* record, float value);
+internal static partial void FlightBookRecordSetMaxAltitude(GarXface4.FlightBookRecord* record, float value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -494,11 +494,11 @@ extern internal static void FlightBookRecordSetFloat2(GarXface4.FlightBookRecord
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial int FlightBookRecordGetInt2(GarXface4.FlightBookRecord* record);
+internal static partial int FlightBookRecordGetNumberOfLandings(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void FlightBookRecordSetInt2(GarXface4.FlightBookRecord* record, int value);
+internal static partial void FlightBookRecordSetNumberOfLandings(GarXface4.FlightBookRecord* record, int value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -514,11 +514,11 @@ extern internal static void FlightBookRecordSetFloat3(GarXface4.FlightBookRecord
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial sbyte* FlightBookRecordGetText1(GarXface4.FlightBookRecord* record);
+internal static partial sbyte* FlightBookRecordGetDepartureName(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void FlightBookRecordSetText1(GarXface4.FlightBookRecord* record, sbyte* value);
+internal static partial void FlightBookRecordSetDepartureName(GarXface4.FlightBookRecord* record, sbyte* value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -539,11 +539,11 @@ extern internal static void FlightBookRecordSetFlag(GarXface4.FlightBookRecord* 
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial sbyte* FlightBookRecordGetText3(GarXface4.FlightBookRecord* record);
+internal static partial sbyte* FlightBookRecordGetArrivalName(GarXface4.FlightBookRecord* record);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-internal static partial void FlightBookRecordSetText3(GarXface4.FlightBookRecord* record, sbyte* value);
+internal static partial void FlightBookRecordSetArrivalName(GarXface4.FlightBookRecord* record, sbyte* value);
 
 [SuppressUnmanagedCodeSecurity]
 [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]

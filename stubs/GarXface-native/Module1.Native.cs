@@ -170,26 +170,26 @@ internal unsafe partial class Module1
     internal static partial void CoursePointDestroy(GarXface4.CoursePoint* point) { NText.Free(ref point->name); }
     internal static partial GarXface4.CoursePoint.CoursePointTypes CoursePointGetType(GarXface4.CoursePoint* point) { return point->type; }
     internal static partial void CoursePointSetType(GarXface4.CoursePoint* point, GarXface4.CoursePoint.CoursePointTypes value) { point->type = value; }
-    internal static partial uint CoursePointGetValue1(GarXface4.CoursePoint* point) { return point->courseIndex; }
-    internal static partial void CoursePointSetValue1(GarXface4.CoursePoint* point, uint value) { point->courseIndex = value; }
-    internal static partial uint CoursePointGetValue2(GarXface4.CoursePoint* point) { return point->time; }
-    internal static partial void CoursePointSetValue2(GarXface4.CoursePoint* point, uint value) { point->time = value; }
+    internal static partial uint CoursePointGetCourseIndex(GarXface4.CoursePoint* point) { return point->courseIndex; }
+    internal static partial void CoursePointSetCourseIndex(GarXface4.CoursePoint* point, uint value) { point->courseIndex = value; }
+    internal static partial uint CoursePointGetTrackPointTime(GarXface4.CoursePoint* point) { return point->time; }
+    internal static partial void CoursePointSetTrackPointTime(GarXface4.CoursePoint* point, uint value) { point->time = value; }
     internal static partial sbyte* CoursePointGetName(GarXface4.CoursePoint* point) { return NText.Get(point->name); }
     internal static partial void CoursePointSetName(GarXface4.CoursePoint* point, sbyte* value) { NText.Set(ref point->name, value); }
 
     // Flight book records.
     internal static partial GarXface4.FlightBookRecord* FlightBookRecordCreate(GarXface4.FlightBookRecord* record) { *record = default(GarXface4.FlightBookRecord); return record; }
     internal static partial void FlightBookRecordDestroy(GarXface4.FlightBookRecord* record) { GarXface4.FlightBookRecord.Destruct(record); }
-    internal static partial uint FlightBookRecordGetUInt1(GarXface4.FlightBookRecord* record) { return record->takeoffTime; }
-    internal static partial void FlightBookRecordSetUInt1(GarXface4.FlightBookRecord* record, uint value) { record->takeoffTime = value; }
-    internal static partial uint FlightBookRecordGetUInt2(GarXface4.FlightBookRecord* record) { return record->landingTime; }
-    internal static partial void FlightBookRecordSetUInt2(GarXface4.FlightBookRecord* record, uint value) { record->landingTime = value; }
-    internal static partial float FlightBookRecordGetFloat1(GarXface4.FlightBookRecord* record) { return record->maxAltitude; }
-    internal static partial void FlightBookRecordSetFloat1(GarXface4.FlightBookRecord* record, float value) { record->maxAltitude = value; }
-    internal static partial int FlightBookRecordGetInt2(GarXface4.FlightBookRecord* record) { return record->landings; }
-    internal static partial void FlightBookRecordSetInt2(GarXface4.FlightBookRecord* record, int value) { record->landings = value; }
-    internal static partial sbyte* FlightBookRecordGetText1(GarXface4.FlightBookRecord* record) { return NText.Get(record->text1); }
-    internal static partial void FlightBookRecordSetText1(GarXface4.FlightBookRecord* record, sbyte* value) { NText.Set(ref record->text1, value); }
-    internal static partial sbyte* FlightBookRecordGetText3(GarXface4.FlightBookRecord* record) { return NText.Get(record->text3); }
-    internal static partial void FlightBookRecordSetText3(GarXface4.FlightBookRecord* record, sbyte* value) { NText.Set(ref record->text3, value); }
+    internal static partial uint FlightBookRecordGetTakeoffTime(GarXface4.FlightBookRecord* record) { return record->takeoffTime; }
+    internal static partial void FlightBookRecordSetTakeoffTime(GarXface4.FlightBookRecord* record, uint value) { record->takeoffTime = value; }
+    internal static partial uint FlightBookRecordGetLandingTime(GarXface4.FlightBookRecord* record) { return record->landingTime; }
+    internal static partial void FlightBookRecordSetLandingTime(GarXface4.FlightBookRecord* record, uint value) { record->landingTime = value; }
+    internal static partial float FlightBookRecordGetMaxAltitude(GarXface4.FlightBookRecord* record) { return record->maxAltitude; }
+    internal static partial void FlightBookRecordSetMaxAltitude(GarXface4.FlightBookRecord* record, float value) { record->maxAltitude = value; }
+    internal static partial int FlightBookRecordGetNumberOfLandings(GarXface4.FlightBookRecord* record) { return record->landings; }
+    internal static partial void FlightBookRecordSetNumberOfLandings(GarXface4.FlightBookRecord* record, int value) { record->landings = value; }
+    internal static partial sbyte* FlightBookRecordGetDepartureName(GarXface4.FlightBookRecord* record) { return NText.Get(record->text1); }
+    internal static partial void FlightBookRecordSetDepartureName(GarXface4.FlightBookRecord* record, sbyte* value) { NText.Set(ref record->text1, value); }
+    internal static partial sbyte* FlightBookRecordGetArrivalName(GarXface4.FlightBookRecord* record) { return NText.Get(record->text3); }
+    internal static partial void FlightBookRecordSetArrivalName(GarXface4.FlightBookRecord* record, sbyte* value) { NText.Set(ref record->text3, value); }
 }
