@@ -37,17 +37,16 @@ namespace GarXface
                     // The count is re-read on each access. With 3 items, index 3 throws
                     // IndexOutOfRangeException.
                     int nCount = (int) ListLen (( GarXface4.GxList *) m_pLst);
-                    if (index >= ( int ) nCount)
+                    if (index >= nCount)
                         throw new System.IndexOutOfRangeException ();
-                    int lic = ( int ) index;
                     // Each read wraps the native item in a new CoursePoint, so two reads of one
                     // index give distinct wrappers over the same item.
-                    return new CoursePoint (ListItem (m_pLst, ( uint ) lic));
+                    return new CoursePoint (ListItem (m_pLst, ( uint ) index));
                 }
                 set
                 {
                     int nCount = (int) ListLen (( GarXface4.GxList *) m_pLst);
-                    if (index >= ( int ) nCount)
+                    if (index >= nCount)
                         throw new System.IndexOutOfRangeException ();
                     
                     // The existing slot is overwritten in place, first the shared GxObject part
@@ -65,7 +64,7 @@ namespace GarXface
             {
                 // The index must be below the count at the moment of the call.
                 int nCount = (int) ListLen (( GarXface4.GxList *) m_pLst);
-                if (index >= ( int ) nCount)
+                if (index >= nCount)
                     throw new System.IndexOutOfRangeException ();
                 
                 ListRemove (( GarXface4.GxList *) m_pLst, ( uint ) index);
@@ -112,13 +111,12 @@ namespace GarXface
                     {
                         if (index < 0)
                             throw new System.InvalidOperationException ();
-                        int i = ( int ) index;
                         // The length is read again here, so items removed after MoveNext make
                         // Current throw.
                         int len = ( int ) ListLen (( GarXface4.GxList *) m_pLst.m_pLst);
-                        if (i >= len)
+                        if (index >= len)
                             throw new System.InvalidOperationException ();
-                        return new CoursePoint (ListItem (m_pLst.m_pLst, ( uint ) i));
+                        return new CoursePoint (ListItem (m_pLst.m_pLst, ( uint ) index));
                     }
                 }
                 public virtual void Reset ()
@@ -130,8 +128,8 @@ namespace GarXface
                 {
                     // With 2 items, MoveNext returns true, true, then false, and the index keeps
                     // rising on later calls until Reset.
-                    index = ( int ) index + 1;
-                    return ( bool ) ( (bool) ( index < ( int ) ListLen (( GarXface4.GxList *) m_pLst.m_pLst)) );
+                    index = index + 1;
+                    return index < ( int ) ListLen (( GarXface4.GxList *) m_pLst.m_pLst);
                 }
             }
         }

@@ -37,17 +37,16 @@ namespace GarXface
                     // The count is re-read on each access. With 3 courses, index 3 throws
                     // IndexOutOfRangeException.
                     int nCount = (int) ListLen (( GarXface4.GxList *) m_pLst);
-                    if (index >= ( int ) nCount)
+                    if (index >= nCount)
                         throw new System.IndexOutOfRangeException ();
-                    int lic = ( int ) index;
                     // Each read wraps the native item in a new Course, so repeated reads give
                     // distinct wrappers over the same item.
-                    return new Course (ListItem (m_pLst, ( uint ) lic));
+                    return new Course (ListItem (m_pLst, ( uint ) index));
                 }
                 set
                 {
                     int nCount = (int) ListLen (( GarXface4.GxList *) m_pLst);
-                    if (index >= ( int ) nCount)
+                    if (index >= nCount)
                         throw new System.IndexOutOfRangeException ();
                     
                     // The slot is updated in place: the shared GxObject part, then three 4-byte
@@ -64,7 +63,7 @@ namespace GarXface
             {
                 // The index must be below the count at the moment of the call.
                 int nCount = (int) ListLen (( GarXface4.GxList *) m_pLst);
-                if (index >= ( int ) nCount)
+                if (index >= nCount)
                     throw new System.IndexOutOfRangeException ();
                 
                 ListRemove (( GarXface4.GxList *) m_pLst, ( uint ) index);
@@ -111,13 +110,12 @@ namespace GarXface
                     {
                         if (index < 0)
                             throw new System.InvalidOperationException ();
-                        int i = ( int ) index;
                         // The length is read again here, so courses removed after MoveNext make
                         // Current throw.
                         int len = ( int ) ListLen (( GarXface4.GxList *) m_pLst.m_pLst);
-                        if (i >= len)
+                        if (index >= len)
                             throw new System.InvalidOperationException ();
-                        return new Course (ListItem (m_pLst.m_pLst, ( uint ) i));
+                        return new Course (ListItem (m_pLst.m_pLst, ( uint ) index));
                     }
                 }
                 public virtual void Reset ()
@@ -129,8 +127,8 @@ namespace GarXface
                 {
                     // With 2 courses, MoveNext returns true, true, then false, and the index keeps
                     // rising until Reset.
-                    index = ( int ) index + 1;
-                    return ( bool ) ( (bool) ( index < ( int ) ListLen (( GarXface4.GxList *) m_pLst.m_pLst)) );
+                    index = index + 1;
+                    return index < ( int ) ListLen (( GarXface4.GxList *) m_pLst.m_pLst);
                 }
             }
         }

@@ -14,7 +14,7 @@ public class TrackLog : ICloneable
 		try {
 			m_pTL = (pTL != null) ? GarXface4.Module1.trklog_ctor1(pTL) : null;
 		} catch {
-			GarXface4.Module1.delete((void*)pTL);
+			GarXface4.Module1.delete(pTL);
 			throw;
 		}
 	}
@@ -91,7 +91,7 @@ public class TrackLog : ICloneable
 	virtual unsafe public Object Clone() {
 		TrackLog newTL = new TrackLog();
 		GarXface4.Module1.trklogcpy1(newTL.m_pTL,m_pTL);
-		return (Object)newTL;        
+		return newTL;
 	}
 	
 	unsafe public void CopyTo(TrackLog other) {
