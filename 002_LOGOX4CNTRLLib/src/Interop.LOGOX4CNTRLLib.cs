@@ -832,18 +832,16 @@ namespace LOGOX4CNTRLLib
             // The Guid constructor requires exactly 16 bytes.
             System.Guid guid = new System.Guid(
                 new byte[] {
-                    (byte)182, (byte)239, (byte)113, (byte)233,
-                    (byte)82, (byte)44,   (byte)140, (byte)75,
-                    (byte)175,(byte)211,  (byte)86,  (byte)99,
-                    (byte)191,(byte)44,   (byte)13,  (byte)196
+                    182, 239, 113, 233,
+                    82, 44, 140, 75,
+                    175, 211, 86, 99,
+                    191, 44, 13, 196
                 });
             // Init runs only while the connection point is null, so it never replaces a live
             // connection point. It also replaces the list, which is null at that time.
             this.m_ConnectionPointContainer.FindConnectionPoint(
                 ref guid, out cpInner);
-            this.m_ConnectionPoint = 
-                (System.Runtime.InteropServices.ComTypes.
-                    IConnectionPoint)cpInner;
+            this.m_ConnectionPoint = cpInner;
             // The list is created only together with the connection point, so adds never see a
             // null list after Init returns.
             this.m_aEventSinkHelpers = 
