@@ -522,12 +522,12 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
 				// StringToHGlobalAnsi returns IntPtr.Zero for a null value, so assigning null
 				// leaves the field unchanged.
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.address_set4(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.address_set4(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -554,10 +554,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.city_set4(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.city_set4(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -583,10 +583,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.comment_set(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.comment_set(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -599,10 +599,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.country_code_set(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.country_code_set(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -626,10 +626,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.facility_name_set4(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.facility_name_set4(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -642,10 +642,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.identifier_set(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.identifier_set(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -657,10 +657,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.link_id_set(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.link_id_set(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
@@ -695,10 +695,10 @@ namespace GarXface
            }
            set
            {
-	     		IntPtr MyIntPtr1 = Marshal.StringToHGlobalAnsi(value);
-				if(MyIntPtr1 != IntPtr.Zero){ 
-					Wpt4.state_set(m_pWpt, (sbyte*)MyIntPtr1.ToPointer());
-					Marshal.FreeHGlobal(MyIntPtr1);
+	     		IntPtr pString = Marshal.StringToHGlobalAnsi(value);
+				if(pString != IntPtr.Zero){ 
+					Wpt4.state_set(m_pWpt, (sbyte*)pString.ToPointer());
+					Marshal.FreeHGlobal(pString);
 				}
            }
 	    }
