@@ -124,10 +124,7 @@ namespace GarXface
 			// An empty comment falls back to the number, e.g. route 7 gives "Route # 7".
 			if (new String(m_pRte->Comment()) == "")
 			{
-				System.String retVal = "";
-				System.Int16 nn = m_pRte->Number();
-				retVal = String.Format("Route # {0:D}", nn);
-				return retVal;
+				return String.Format("Route # {0:D}", m_pRte->Number());
 			}
 			else
 			{
