@@ -8,7 +8,7 @@ using System.Security;
 using System.Security.Permissions;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	/// <summary>
 	/// Handlers are kept on a Stack, so on unload they run in the reverse of the order they were
