@@ -66,7 +66,7 @@ namespace V4NET
 		/// Finalization is suppressed first, so the runtime will not queue this object's finalizer
 		/// again after Finalize has run here.
 		/// </summary>
-		public void bsm()
+		public void SuppressFinalizeAndDispose()
 		{
 			System.GC.SuppressFinalize(this);
 			this.Dispose();
