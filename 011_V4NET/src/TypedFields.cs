@@ -67,7 +67,7 @@ namespace V4NET
 			{
 				var codec = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == System.Drawing.Imaging.ImageFormat.Jpeg.Guid);
 				var ps = new System.Drawing.Imaging.EncoderParameters(1);
-				ps.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)inQuality);
+				ps.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, inQuality);
 				img.Save(ms, codec, ps);
 			}
 			WriteData(ms.ToArray());
@@ -201,7 +201,7 @@ namespace V4NET
 				owner.Load(id);
 				uint target = fk.Value == null ? 0 : pk.Find(pk.Equal(fk.Value), null, true, 1).Items.FirstOrDefault();
 				owner.Load(id);
-				D.SetValue(target == 0 ? null : (object)target);
+				D.SetValue(target == 0 ? null : target);
 				owner.UpdateRecord();
 			}
 		}

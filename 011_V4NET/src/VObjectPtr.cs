@@ -177,8 +177,7 @@ namespace V4NET
 		//------------------------------------------------------------------------
 		public virtual IVTable Table(uint inIndex)
 		{
-			// The cast is redundant because inIndex is already uint.
-			return mpVNETLink.Table((uint)inIndex);
+			return mpVNETLink.Table(inIndex);
 		}
 		//------------------------------------------------------------------------ 
 		//   IsLinked
@@ -265,11 +264,9 @@ namespace V4NET
 
 		public virtual void LinkRecords(uint[] inKeys)
 		{
-			// Array and recursive overloads are called on the VLink base; if the cast fails the
-			// call does nothing.
-			VLink tmpLink = mpVNETLink as VLink;
-			if (tmpLink != null)
-				tmpLink.LinkRecords(inKeys);
+			// Without a link the call does nothing.
+			if (mpVNETLink != null)
+				mpVNETLink.LinkRecords(inKeys);
 		}
 
 		//------------------------------------------------------------------------
@@ -282,24 +279,21 @@ namespace V4NET
 
 		public virtual void UnlinkRecords(uint inRecID, IVTable inTableA)
 		{
-			VLink tmpLink = mpVNETLink as VLink;
 			// Defaults to parent-to-child recursion.
-			if (tmpLink != null)
-				tmpLink.UnlinkRecords(inRecID, inTableA, EVRecursionDirection.kFromParentToChild);
+			if (mpVNETLink != null)
+				mpVNETLink.UnlinkRecords(inRecID, inTableA, EVRecursionDirection.kFromParentToChild);
 		}
 
 		public virtual void UnlinkRecords(uint inRecID, IVTable inTableA, EVRecursionDirection inRecursionDirection)
 		{
-			VLink tmpLink = mpVNETLink as VLink;
-			if (tmpLink != null)
-				tmpLink.UnlinkRecords(inRecID, inTableA, inRecursionDirection);
+			if (mpVNETLink != null)
+				mpVNETLink.UnlinkRecords(inRecID, inTableA, inRecursionDirection);
 		}
 
 		public virtual void UnlinkRecords(uint[] inKeys)
 		{
-			VLink tmpLink = mpVNETLink as VLink;
-			if (tmpLink != null)
-				tmpLink.UnlinkRecords(inKeys);
+			if (mpVNETLink != null)
+				mpVNETLink.UnlinkRecords(inKeys);
 		}
 
 		//------------------------------------------------------------------------
