@@ -657,9 +657,9 @@ namespace OsmSharp.UI.Map.Layers
                 if(l != null)
                 {
                     var tmp = _selectedItem.StyleId;
-                    // Style id 100002 is set for the duration of the call, then restored, so only
+                    // STYLEID_SELECTED is set for the duration of the call, then restored, so only
                     // the highlight uses it. The line is not reduced, so it keeps full detail.
-                    _selectedItem.StyleId = 100002;
+                    _selectedItem.StyleId = LanraVia.Cyterix.Style.STYLEID_SELECTED;
                     AddToScene(l, false);
                     _selectedItem.StyleId = tmp;
                 }

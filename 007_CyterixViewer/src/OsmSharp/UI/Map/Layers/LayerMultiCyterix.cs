@@ -948,7 +948,7 @@ namespace OsmSharp.UI.Map.Layers
                     // restored afterwards so the cache keeps the normal style. Only lines already
                     // in the line cache get highlighted; a selected line outside the loaded area
                     // is not drawn.
-                    _lineCache[_selectedItem.Id].StyleId = 100002;
+                    _lineCache[_selectedItem.Id].StyleId = Style.STYLEID_SELECTED;
                     AddToScene(_selectedItem.Id, AllQmvs[0]);
                     _lineCache[_selectedItem.Id].StyleId = styleid;
                 }
