@@ -275,7 +275,7 @@ namespace DorveNix
                                 string text = turn == eManeuver.Straight
                                     ? string.Format(language["go {0} on {1}."], language[direction], name)
                                     : string.Format(language["turn {0} on {1}."], language[direction], name);
-                                _resultDirectons.Add(new RouteWaypoint { Name = "rwp_" + i.ToString(), Lat = at.Latitude, Lon = at.Longitude, Flags = 262144, TotalMeters = before.Distance, TotalSeconds = before.Time, Maneuver = (int)turn, Info = text });
+                                _resultDirectons.Add(new RouteWaypoint { Name = "rwp_" + i.ToString(), Lat = at.Latitude, Lon = at.Longitude, Flags = (int)EnumsConsts.eFlags.RouteWPDontShow, TotalMeters = before.Distance, TotalSeconds = before.Time, Maneuver = (int)turn, Info = text });
                             }
                             if (!string.IsNullOrEmpty(name))
                                 lastName = name;
