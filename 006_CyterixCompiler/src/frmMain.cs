@@ -461,7 +461,7 @@ namespace CyterixCompiler
                     if(string.IsNullOrEmpty(s) || s.StartsWith("//"))
                         continue;
 
-                    if(System.IO.Path.GetExtension(s) == ".qmvprj")
+                    if(System.IO.Path.GetExtension(s) == Project.Extension)
                         hasQmvprj = true;
                     else
                     {
@@ -671,7 +671,7 @@ namespace CyterixCompiler
 
         private void loadProjectToolStripMenuItem_Click(object sender , EventArgs e)
         {
-            string f = GetFileLoad("Project files (*.qmvprj)|*.qmvprj" , _prjFile);
+            string f = GetFileLoad(Project.Filter , _prjFile);
             LoadProject(f);
         }
 
@@ -706,7 +706,7 @@ namespace CyterixCompiler
 
         private void saveProjectToolStripMenuItem_Click(object sender , EventArgs e)
         {
-            string f = GetFileSave("Project files (*.qmvprj)|*.qmvprj" , _prjFile);
+            string f = GetFileSave(Project.Filter , _prjFile);
             if(!string.IsNullOrEmpty(f))
             {
                 Current.Save(f);
