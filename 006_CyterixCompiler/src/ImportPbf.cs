@@ -543,23 +543,22 @@ namespace CyterixCompiler
 
                 if (key == "population")
                 {
-                    string xxx = value;
                     int val;
-                    if (int.TryParse(xxx, out val))
+                    if (int.TryParse(value, out val))
                     {
                         // Population values are rounded down to a few steps so that town sizes
                         // group into a small number of style keys. For example, 1234567 becomes
                         // 1200000, 45678 becomes 40000, and anything under 100 becomes 90.
                         if (val >= 1000000)
-                            value = xxx.Substring(0, 2) + "00000";
+                            value = value.Substring(0, 2) + "00000";
                         else if (val >= 100000)
-                            value = xxx.Substring(0, 1) + "00000";
+                            value = value.Substring(0, 1) + "00000";
                         else if (val >= 10000)
-                            value = xxx.Substring(0, 1) + "0000";
+                            value = value.Substring(0, 1) + "0000";
                         else if (val >= 1000)
-                            value = xxx.Substring(0, 1) + "000";
+                            value = value.Substring(0, 1) + "000";
                         else if (val >= 100)
-                            value = xxx.Substring(0, 1) + "00";
+                            value = value.Substring(0, 1) + "00";
                         else value = "90";
                     }
                 }

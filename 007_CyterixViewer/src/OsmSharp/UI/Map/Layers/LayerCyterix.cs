@@ -419,8 +419,7 @@ namespace OsmSharp.UI.Map.Layers
             string rslt = "";
             foreach (var lb in llabels)
             {
-                var kk = k;
-                if (lb.StartsWith(kk))
+                if (lb.StartsWith(k))
                 {
                     int p = lb.IndexOf("=") + 1;
                     string ss = lb.Substring(p);
