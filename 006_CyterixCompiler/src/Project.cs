@@ -190,7 +190,7 @@ namespace CyterixCompiler
                 TagMappingEx tagmapping = null;
                 _styleTags = new Dictionary<string, StyleTags>();
                 IProjectImporter part = null;
-                int cc = 0;
+                int handledFiles = 0;
                 int rendertheme_count = 0;
                 RenderThemeEx renderthemeex = null;
                 bool catch_dbFile = false;
@@ -280,7 +280,7 @@ namespace CyterixCompiler
                     }
 
                     string extension = Path.GetExtension(filename);
-                    _reportProgress($"{cc + 1} / {files.Count()} ---------------------------------------- ", eReportStatus.Processing);
+                    _reportProgress($"{handledFiles + 1} / {files.Count()} ---------------------------------------- ", eReportStatus.Processing);
                     _reportProgress("Processing " + filename, eReportStatus.Processing);
 
                     part = null;
@@ -346,7 +346,7 @@ namespace CyterixCompiler
                             renderthemeex = new RenderThemeEx(filename, xml, getIcon);
 
                             renderthemeex.Save(_vecMap);
-                            cc++;
+                            handledFiles++;
                             rendertheme_count++;
                         }
                         else if (xml.ContainsCaseInvariant("<tag-mapping") && xml.ContainsCaseInvariant("mapsforge.org/tag-mapping"))
@@ -356,7 +356,7 @@ namespace CyterixCompiler
                             if (LabelLanguages is object)
                                 tagmapping.LabelKeys.AddRange(LabelLanguages.Distinct());
                             _vecMap.AddTagmapping(xml, filename);
-                            cc++;
+                            handledFiles++;
                         }
                         else
                         {
@@ -395,8 +395,8 @@ namespace CyterixCompiler
                         {
                             throw new Exception("Please add a tag-mapping file before any other file.");
                         }
-                        // cc counts handled files and is used only in the progress line.
-                        cc++;
+                        // handledFiles is used only in the progress line.
+                        handledFiles++;
                         part.Import(filename, _reportProgress);
                         _reportProgress(part.Summary, eReportStatus.Processing);
                     }

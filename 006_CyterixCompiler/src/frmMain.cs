@@ -29,11 +29,11 @@ namespace CyterixCompiler
             InitializeComponent();
 
             // Appended to the window title next to the product version.
-            string test = "Itinero.dll 1.6.0-pre031, rdb v=9";
+            string routingVersion = "Itinero.dll 1.6.0-pre031, rdb v=9";
 
             chkContractCarShortest.Enabled = false;
 
-            Text = "DrasaZa Map- and Routing Compiler (" + Application.ProductVersion + ", " + test + ")";
+            Text = "DrasaZa Map- and Routing Compiler (" + Application.ProductVersion + ", " + routingVersion + ")";
             // Order matters. InitPath sets _xmlRoot, which InitXmls reads. InitLanguage runs first
             // and indexes the split NaviProfile and NaviOptions resources, which need at least 5
             // and 3 parts. Any exception skips the remaining steps and is only shown in a message
@@ -223,8 +223,8 @@ namespace CyterixCompiler
         /// </summary>
         private void InitXmls()
         {
-            List<XmlItem> xth = new List<XmlItem>();
-            List<XmlItem> xmh = new List<XmlItem>();
+            List<XmlItem> themes = new List<XmlItem>();
+            List<XmlItem> tagmappings = new List<XmlItem>();
 
             // The "none" File value is the marker the Current getter tests to mean no tag mapping.
             lstTagmapping.Items.Add(new XmlItem() { Name = "- none -" , File = "none" });
@@ -240,7 +240,7 @@ namespace CyterixCompiler
                     {
                         // Name is the path relative to _xmlRoot, e.g. "sub\\x.xml". Projects store
                         // this form.
-                        xth.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + System.IO.Path.DirectorySeparatorChar , "") , Info = res.ThemeInfo});
+                        themes.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + System.IO.Path.DirectorySeparatorChar , "") , Info = res.ThemeInfo});
                     }
                     continue;
                 }
@@ -250,21 +250,21 @@ namespace CyterixCompiler
                     tagmapping res = HelperX.DeserialiseXmlString<tagmapping>(txt , out deser);
                     if(deser == null && res != null)
                     {
-                        xmh.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + System.IO.Path.DirectorySeparatorChar , "") , Info = res.profilename});
+                        tagmappings.Add(new XmlItem() { File = s , Name = s.Replace(_xmlRoot + System.IO.Path.DirectorySeparatorChar , "") , Info = res.profilename});
                     }
                     continue;
                 }
             }
 
 
-            lstTagmapping.Items.AddRange(xmh.ToArray());
+            lstTagmapping.Items.AddRange(tagmappings.ToArray());
             lstTagmapping.SelectedIndexChanged += (s , e) =>
            {
                XmlItem item = (XmlItem)lstTagmapping.SelectedItem;
                lblTagmappinginfo.Text = item.Info;
            };
 
-            lstRenderthemes.Items.AddRange(xth.ToArray());
+            lstRenderthemes.Items.AddRange(themes.ToArray());
 
             lstRenderthemes.SelectedIndexChanged += (s , e) =>
             {
@@ -657,9 +657,9 @@ namespace CyterixCompiler
                 return;
             }
 
-            foreach(var db in _dragFiles)
+            foreach(var file in _dragFiles)
             {
-                string ext = System.IO.Path.GetExtension(db);
+                string ext = System.IO.Path.GetExtension(file);
                 if(!_dropExtensions.ContainsCaseInvariant(ext))
                 {
                     _dropOk = false;
