@@ -198,16 +198,16 @@ namespace CyterixViewer
         private void LoadMaps()
         {
             // AddMap returns a layer only for the first .cyterix file and for other map types. Later
-            // .cyterix files are merged into _layerCyterixRouting and return null, so they only need a
+            // .cyterix files are merged into _layerMultiCyterix and return null, so they only need a
             // refresh.
             Layer layer = AddMap(txtInputFile2.Text);
             if (layer != null)
             {
                 mapControl1.Map.AddLayer(layer);
             }
-            else if (_layerCyterixRouting != null)
+            else if (_layerMultiCyterix != null)
             {
-                _layerCyterixRouting.NeedRefresh();
+                _layerMultiCyterix.NeedRefresh();
             }
             mapControl1.NotifyMapViewChanged();
             mapControl1.Focus();
@@ -308,18 +308,18 @@ namespace CyterixViewer
 
                 // All .cyterix files share one LayerMultiCyterix. For the second and later files, layer
                 // stays null when passed to AddCyterix.
-                if (_layerCyterixRouting == null)
+                if (_layerMultiCyterix == null)
                 {
-                    _layerCyterixRouting = new LayerMultiCyterix(ReportProgress, 1f);
-                    layer = _layerCyterixRouting;
+                    _layerMultiCyterix = new LayerMultiCyterix(ReportProgress, 1f);
+                    layer = _layerMultiCyterix;
                 }
-                _layerCyterixRouting.AddCyterix(vecMap, layer);
+                _layerMultiCyterix.AddCyterix(vecMap, layer);
                 // The handler is detached while the list is rebound, so setting DataSource and
                 // SelectedIndex does not call ReloadTheme. An empty theme list makes SelectedIndex
                 // = 0 throw.
                 cmbThemes.SelectedIndexChanged -= CmbThemes_SelectedIndexChanged;
                 cmbThemes.DataSource = null;
-                cmbThemes.DataSource = _layerCyterixRouting.GetAllRenderThemeNamesDistinct();
+                cmbThemes.DataSource = _layerMultiCyterix.GetAllRenderThemeNamesDistinct();
                 cmbThemes.SelectedIndex = 0;
                 cmbThemes.SelectedIndexChanged += CmbThemes_SelectedIndexChanged;
                 // A latitude of exactly 0 means the initial center set in CreateMap is still in
@@ -360,14 +360,14 @@ namespace CyterixViewer
             // SelectedItem must be set. Callers run only after the theme list has been bound.
             string theme = cmbThemes.SelectedItem.ToString();
             ReportProgress("Loading rendertheme " + theme, eReportStatus.Busy);
-            _layerCyterixRouting.SetRenderThemeByName(theme, string.Empty);
-            _layerCyterixRouting.NeedRefresh();
+            _layerMultiCyterix.SetRenderThemeByName(theme, string.Empty);
+            _layerMultiCyterix.NeedRefresh();
             mapControl1.NotifyMapViewChanged();
             mapControl1.Focus();
             ReportProgress("Rendertheme \"" + theme + "\" loaded " + DateTime.Now, eReportStatus.Ready);
         }
 
-        LayerMultiCyterix _layerCyterixRouting;
+        LayerMultiCyterix _layerMultiCyterix;
 
         #region GUI
 
@@ -395,7 +395,7 @@ namespace CyterixViewer
                 _rwps.Add(new RouteWaypoint { Name = "rwp_" + _rwps.Count, Lat = e.Position.Latitude, Lon = e.Position.Longitude });
                 CalcRoute();
             }
-            else if (_layerCyterixRouting != null)
+            else if (_layerMultiCyterix != null)
             {
                 var lArea = CurrentVisibleMapDetail;
                 // The hit tolerance is ten pixels expressed in degrees. For example, a view 0.5°
@@ -404,13 +404,13 @@ namespace CyterixViewer
                 // The first map that has a hit wins, and within one map a POI is preferred over a
                 // line. The return leaves the whole handler. MapStatus is shown only for maps
                 // without a hit, and each such map overwrites the previous message.
-                foreach (var cyterix in _layerCyterixRouting.AllQmvs)
+                foreach (var cyterix in _layerMultiCyterix.AllQmvs)
                 {
                     IVectorMapItem item = await cyterix._vecMap.GetClosestPoiAsync(e.Position.Latitude, e.Position.Longitude, mapControl1.MapZoom + (int)nudZoomOffset.Value, res);
                     if (item != null)
                     {
-                        _layerCyterixRouting.SelectedItem = item;
-                        _layerCyterixRouting.SelectedItemVectorMap = cyterix._vecMap;
+                        _layerMultiCyterix.SelectedItem = item;
+                        _layerMultiCyterix.SelectedItemVectorMap = cyterix._vecMap;
                         ReportProgress(SelectedElementInfo);
                         return;
                     }
@@ -418,12 +418,12 @@ namespace CyterixViewer
                     item = await cyterix._vecMap.GetClosestLineAsync(e.Position.Latitude, e.Position.Longitude, mapControl1.MapZoom + (int)nudZoomOffset.Value, res);
                     if (item != null)
                     {
-                        _layerCyterixRouting.SelectedItem = item;
-                        _layerCyterixRouting.SelectedItemVectorMap = cyterix._vecMap;
+                        _layerMultiCyterix.SelectedItem = item;
+                        _layerMultiCyterix.SelectedItemVectorMap = cyterix._vecMap;
                         ReportProgress(SelectedElementInfo);
                         return;
                     }
-                    ReportProgress(_layerCyterixRouting.MapStatus);
+                    ReportProgress(_layerMultiCyterix.MapStatus);
                 }
             }
         }
@@ -443,14 +443,14 @@ namespace CyterixViewer
             get
             {
                 string msg = "";
-                if (_layerCyterixRouting != null && _layerCyterixRouting.SelectedItem != null)
+                if (_layerMultiCyterix != null && _layerMultiCyterix.SelectedItem != null)
                 {
-                    Style style = _layerCyterixRouting.SelectedItemStyle;
-                    msg = _layerCyterixRouting.SelectedItemVectorMap.GetUrlItem(_layerCyterixRouting.SelectedItem)
-                              + (string.IsNullOrEmpty(_layerCyterixRouting.SelectedItem.Label)
+                    Style style = _layerMultiCyterix.SelectedItemStyle;
+                    msg = _layerMultiCyterix.SelectedItemVectorMap.GetUrlItem(_layerMultiCyterix.SelectedItem)
+                              + (string.IsNullOrEmpty(_layerMultiCyterix.SelectedItem.Label)
                                   ? ""
-                                  : " Label=" + _layerCyterixRouting.SelectedItem.Label)
-                              + " Styleid=" + _layerCyterixRouting.SelectedItem.StyleId
+                                  : " Label=" + _layerMultiCyterix.SelectedItem.Label)
+                              + " Styleid=" + _layerMultiCyterix.SelectedItem.StyleId
                               + " " + style.Tags.Tags
                               + (style.Unknown ? " (style unknown)" : "");
                 }
@@ -523,12 +523,12 @@ namespace CyterixViewer
         private void btnFind_Click(object sender, EventArgs e)
         {
             // A search needs text, at least one loaded .cyterix file and a chosen search type.
-            if (string.IsNullOrEmpty(txtFind.Text) || _layerCyterixRouting == null || cmbFind.SelectedItem == null)
+            if (string.IsNullOrEmpty(txtFind.Text) || _layerMultiCyterix == null || cmbFind.SelectedItem == null)
                 return;
             ReportProgress("searching..", eReportStatus.Busy);
             int count = 0;
             StringBuilder sb = new StringBuilder();
-            foreach (var q in _layerCyterixRouting.AllQmvs)
+            foreach (var q in _layerMultiCyterix.AllQmvs)
             {
                 // Indexes 0, 1 and 2 follow the item order of cmbFind: Line Label, Poi Label, Poi
                 // Info. Reordering the items changes which search runs.
@@ -565,11 +565,11 @@ namespace CyterixViewer
 
         private void chkDontLoadfromDb_CheckedChanged(object sender, EventArgs e)
         {
-            _layerCyterixRouting.DontLoadFromDb = chkDontLoadfromDb.Checked;
+            _layerMultiCyterix.DontLoadFromDb = chkDontLoadfromDb.Checked;
             // Only switching database loading back on forces a redraw.
-            if (!_layerCyterixRouting.DontLoadFromDb)
+            if (!_layerMultiCyterix.DontLoadFromDb)
             {
-                _layerCyterixRouting.NeedRefresh();
+                _layerMultiCyterix.NeedRefresh();
                 mapControl1.NotifyMapViewChanged();
             }
             mapControl1.Focus();
@@ -577,10 +577,10 @@ namespace CyterixViewer
 
         private void chkDontRender_CheckedChanged(object sender, EventArgs e)
         {
-            _layerCyterixRouting.DontRender = chkDontRender.Checked;
-            if (!_layerCyterixRouting.DontRender)
+            _layerMultiCyterix.DontRender = chkDontRender.Checked;
+            if (!_layerMultiCyterix.DontRender)
             {
-                _layerCyterixRouting.NeedRefresh();
+                _layerMultiCyterix.NeedRefresh();
                 mapControl1.NotifyMapViewChanged();
             }
             mapControl1.Focus();
@@ -588,8 +588,8 @@ namespace CyterixViewer
 
         private void chkHideNoStyle_CheckedChanged(object sender, EventArgs e)
         {
-            _layerCyterixRouting.RenderUnknown = chkRenderUnknown.Checked;
-            _layerCyterixRouting.NeedRefresh();
+            _layerMultiCyterix.RenderUnknown = chkRenderUnknown.Checked;
+            _layerMultiCyterix.NeedRefresh();
             mapControl1.NotifyMapViewChanged();
             mapControl1.Focus();
         }
@@ -598,13 +598,13 @@ namespace CyterixViewer
         {
             // Each map's settings are read, changed and assigned back, so the setter receives the
             // new zoom offset.
-            foreach (SingleCyterix cyterix in _layerCyterixRouting.AllQmvs)
+            foreach (SingleCyterix cyterix in _layerMultiCyterix.AllQmvs)
             {
                 var settings = cyterix._map.Vecmapsettings;
                 settings.ZoomOffset = (int)nudZoomOffset.Value;
                 cyterix._map.Vecmapsettings = settings;
             }
-            _layerCyterixRouting.NeedRefresh();
+            _layerMultiCyterix.NeedRefresh();
             mapControl1.NotifyMapViewChanged();
             mapControl1.Focus();
         }
@@ -616,34 +616,34 @@ namespace CyterixViewer
             // integer value is stored.
             if (Enum.TryParse(cmbPois.SelectedItem.ToString(), out poiGroup))
             {
-                foreach (SingleCyterix cyterix in _layerCyterixRouting.AllQmvs)
+                foreach (SingleCyterix cyterix in _layerMultiCyterix.AllQmvs)
                 {
                     var settings = cyterix._map.Vecmapsettings;
                     settings.PoiGroupsVisible = (int)poiGroup;
                     cyterix._map.Vecmapsettings = settings;
                 }
-                _layerCyterixRouting.NeedRefresh();
+                _layerMultiCyterix.NeedRefresh();
                 mapControl1.NotifyMapViewChanged();
             }
         }
 
         private void nudLinewitdhFactor_ValueChanged(object sender, EventArgs e)
         {
-            foreach (SingleCyterix cyterix in _layerCyterixRouting.AllQmvs)
+            foreach (SingleCyterix cyterix in _layerMultiCyterix.AllQmvs)
             {
                 var settings = cyterix._map.Vecmapsettings;
                 settings.LineFactor = (float)nudLinewitdhFactor.Value;
                 cyterix._map.Vecmapsettings = settings;
             }
-            _layerCyterixRouting.NeedRefresh();
+            _layerMultiCyterix.NeedRefresh();
             mapControl1.NotifyMapViewChanged();
             mapControl1.Focus();
         }
 
         private void nudMaxElementsStyle_ValueChanged(object sender, EventArgs e)
         {
-            _layerCyterixRouting.MaxElementesPerStyle = (int)nudMaxElementsStyle.Value;
-            _layerCyterixRouting.NeedRefresh();
+            _layerMultiCyterix.MaxElementesPerStyle = (int)nudMaxElementsStyle.Value;
+            _layerMultiCyterix.NeedRefresh();
             mapControl1.NotifyMapViewChanged();
             mapControl1.Focus();
         }
@@ -682,10 +682,10 @@ namespace CyterixViewer
                 // The export file name and the theme come from the first loaded map.
                 // FileMode.Create overwrites an earlier export, and any failure, including no map
                 // being loaded, is reported in the status box.
-                string filename = _layerCyterixRouting.AllQmvs[0]._vecMap.GetFilenameForEditingRenderTheme(cmbThemes.Text);
+                string filename = _layerMultiCyterix.AllQmvs[0]._vecMap.GetFilenameForEditingRenderTheme(cmbThemes.Text);
                 using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write))
                 {
-                    _layerCyterixRouting.AllQmvs[0]._vecMap.ExportRenderTheme(fs, cmbThemes.Text);
+                    _layerMultiCyterix.AllQmvs[0]._vecMap.ExportRenderTheme(fs, cmbThemes.Text);
                 }
                 ReportProgress("Rendertheme-XML extracted to" + Environment.NewLine + filename + Environment.NewLine + "Edit this file in an editor of your choice, save it and click Reload.");
             }
@@ -706,12 +706,12 @@ namespace CyterixViewer
             {
                 // The edited file is looked up under the first map's file name, imported into
                 // every loaded map, and then applied through ReloadTheme.
-                string filename = _layerCyterixRouting.AllQmvs[0]._vecMap.GetFilenameForEditingRenderTheme(cmbThemes.Text);
+                string filename = _layerMultiCyterix.AllQmvs[0]._vecMap.GetFilenameForEditingRenderTheme(cmbThemes.Text);
                 if (File.Exists(filename))
                 {
                     using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
                     {
-                        foreach (SingleCyterix cyterix in _layerCyterixRouting.AllQmvs)
+                        foreach (SingleCyterix cyterix in _layerMultiCyterix.AllQmvs)
                         {
                             fs.Position = 0;
                             cyterix._vecMap.ImportRenderTheme(fs, cmbThemes.Text);
@@ -734,8 +734,8 @@ namespace CyterixViewer
         {
             // The counts are read before the refresh, so they describe the render that is
             // currently on screen.
-            string counts = _layerCyterixRouting.StyleCounts;
-            _layerCyterixRouting.NeedRefresh();
+            string counts = _layerMultiCyterix.StyleCounts;
+            _layerMultiCyterix.NeedRefresh();
             mapControl1.NotifyMapViewChanged();
             richTextBox1.Text += Environment.NewLine + counts;
         }
