@@ -500,18 +500,17 @@ namespace OsmSharp.UI.Map.Layers
             _l2++;
             _p2 += lc;
 
-            double[] lat = new double[lc];
-            double[] lon = new double[lc];
+            double[] pixelX = new double[lc];
+            double[] pixelY = new double[lc];
             for (int ln = 0;ln < lc; ln++)
             {
-                var l0 = _projection.ToPixel(line.LatLons[ln].Lat, line.LatLons[ln].Lon);
-                // Named lat/lon, but they hold pixel x and y.
-                lat[ln] = l0[0];
-                lon[ln] = l0[1];
+                var pixel = _projection.ToPixel(line.LatLons[ln].Lat, line.LatLons[ln].Lon);
+                pixelX[ln] = pixel[0];
+                pixelY[ln] = pixel[1];
             }
 
             // add points to scene.
-            var idx = _scene.AddPointsQvm(lat, lon);
+            var idx = _scene.AddPointsQvm(pixelX, pixelY);
             if (idx != null)
             {
                 foreach(var sg in style.Styles)
@@ -544,7 +543,7 @@ namespace OsmSharp.UI.Map.Layers
                         {
                             var label = GetLabel(line.Label, sg.K);
                             uint labeIdx;
-                            if (DoDrawLabel(line.LatLons, label, sg.K, lat.Length, anywithStyleArea, out labeIdx))
+                            if (DoDrawLabel(line.LatLons, label, sg.K, pixelX.Length, anywithStyleArea, out labeIdx))
                             {
                                 _scene.AddText(labeIdx, (uint)sg.Draworder, float.MinValue, float.MaxValue, sg.Size * _vmapsettings.FontFactor, label,
                                     sg.Color, sg.Color2, sg.Size2, "Arial", sg.Bold, sg.Dy, sg.Image);
@@ -556,7 +555,7 @@ namespace OsmSharp.UI.Map.Layers
                         uint poiIdx;
                         // "dummy" only gets past the empty-label check; with k empty the function
                         // always returns true.
-                        if (sg.IsPoi && DoDrawLabel(line.LatLons, "dummy", "", lat.Length, anywithStyleArea, out poiIdx))
+                        if (sg.IsPoi && DoDrawLabel(line.LatLons, "dummy", "", pixelX.Length, anywithStyleArea, out poiIdx))
                         {
                             ushort iidx = _scene.AddImage(sg.Image);
                             _scene.AddIcon(poiIdx, (uint)sg.Draworder, float.MinValue, float.MaxValue, iidx, _vmapsettings.IconFactor);

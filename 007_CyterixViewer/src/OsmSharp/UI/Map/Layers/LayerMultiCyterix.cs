@@ -708,17 +708,17 @@ namespace OsmSharp.UI.Map.Layers
             // add points for the way
             _p2 += count;
             _l2++;
-            double[] stagip1x = new double[count];
-            double[] stagip1y = new double[count];
+            double[] pixelX = new double[count];
+            double[] pixelY = new double[count];
 
             for (int p = 0; p < count; p++)
             {
                 double[] pt = _projection.ToPixel(cyterixLine.LatLons[p].Lat, cyterixLine.LatLons[p].Lon);
-                stagip1x[p] = pt[0];
-                stagip1y[p] = pt[1];
+                pixelX[p] = pt[0];
+                pixelY[p] = pt[1];
             }
             // When no point id comes back, no style is attached to this line.
-            uint? lineId = _scene.AddPointsQvm(stagip1x, stagip1y);
+            uint? lineId = _scene.AddPointsQvm(pixelX, pixelY);
             if (lineId != null)
             {
                 foreach (SingleStyle styleLines in style.Styles)
@@ -780,7 +780,7 @@ namespace OsmSharp.UI.Map.Layers
                     {
                         string label = CyterixHelper.GetLabelK(cyterixLine, styleLines.K);
                         uint idx;
-                        if (DoDrawLabel(cyterixLine.LatLons, label, styleLines.K, stagip1x.Length, isarea, out idx))
+                        if (DoDrawLabel(cyterixLine.LatLons, label, styleLines.K, pixelX.Length, isarea, out idx))
                         {
                             _scene.AddText(idx, (uint)styleLines.Draworder, float.MinValue, float.MaxValue,
                                            styleLines.Size * vmap._vmapsettings.FontFactor,
@@ -799,7 +799,7 @@ namespace OsmSharp.UI.Map.Layers
                         // A non-empty placeholder label with an empty key skips the name/ref size
                         // test. The icon is therefore placed whenever the line has at least two
                         // points.
-                        if (DoDrawLabel(cyterixLine.LatLons, "dummy", "", stagip1x.Length, isarea, out idx))
+                        if (DoDrawLabel(cyterixLine.LatLons, "dummy", "", pixelX.Length, isarea, out idx))
                         {
                             ushort image = _scene.AddImage(styleLines.Image);
                             _scene.AddIcon(idx, (uint)styleLines.Draworder, float.MinValue, float.MaxValue, image, vmap._vmapsettings.IconFactor);
