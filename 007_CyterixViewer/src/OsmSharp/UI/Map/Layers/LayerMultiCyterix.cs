@@ -321,8 +321,8 @@ namespace OsmSharp.UI.Map.Layers
             // Both values use the enlarged box, so each pixel covers 1.2 times the visible span.
             // For example, 0.1° of visible latitude becomes 0.12° over 600 px, which gives 0.0002°
             // per pixel at density 1. These values drive line thinning and the label size test.
-            _latPerPixel = ((double)_currentBox.MaxLat - (double)_currentBox.MinLat) / height * _displayDensity;
-            _lonPerPixel = ((double)_currentBox.MaxLon - (double)_currentBox.MinLon) / width * _displayDensity;
+            _latPerPixel = (_currentBox.MaxLat - _currentBox.MinLat) / height * _displayDensity;
+            _lonPerPixel = (_currentBox.MaxLon - _currentBox.MinLon) / width * _displayDensity;
 
             const float factor = 1.0f;
             // This scales line widths with zoom. For example, zoom 15.5 gives 1.2, so a style of
@@ -477,7 +477,7 @@ namespace OsmSharp.UI.Map.Layers
                     _reportProgress(AllQmvs[i]._map.Name, eReportStatus.Info, 0);
                     if (AllQmvs[i]._vecMap.HasTiles)
                     {
-                        IEnumerable<Tile> tiles = AllQmvs[i]._vecMap.GetTilesIntersectingArea((double)_currentBox.MaxLat, (double)_currentBox.MinLat, (double)_currentBox.MaxLon, (double)_currentBox.MinLon, visibleZoom);
+                        IEnumerable<Tile> tiles = AllQmvs[i]._vecMap.GetTilesIntersectingArea(_currentBox.MaxLat, _currentBox.MinLat, _currentBox.MaxLon, _currentBox.MinLon, visibleZoom);
                         foreach (Tile tile in tiles)
                         {
                             AddToScene(tile, AllQmvs[i]);
@@ -487,7 +487,7 @@ namespace OsmSharp.UI.Map.Layers
                                 break;
                         }
                     }
-                    IEnumerable<Line> cyterixLines = AllQmvs[i]._vecMap.GetLinesInArea((double)_currentBox.MaxLat, (double)_currentBox.MinLat, (double)_currentBox.MaxLon, (double)_currentBox.MinLon, visibleZoom, false, null, true);
+                    IEnumerable<Line> cyterixLines = AllQmvs[i]._vecMap.GetLinesInArea(_currentBox.MaxLat, _currentBox.MinLat, _currentBox.MaxLon, _currentBox.MinLon, visibleZoom, false, null, true);
                     foreach (Line cyterixLine in cyterixLines)
                     {
                         AddToScene(cyterixLine.Id, AllQmvs[i]);
@@ -499,7 +499,7 @@ namespace OsmSharp.UI.Map.Layers
                     if (AllQmvs[i]._vmapsettings.PoiGroupsVisible != -1)
                     {
                         HashSet<int> poifilter = Pois.GetStylePoiFilter((PoiGroup)AllQmvs[i]._vmapsettings.PoiGroupsVisible, AllQmvs[i]._vecMap, new LanraVia.Pois.CyterixPoiSource(AllQmvs[i]._map, AllQmvs[i]._vecMap.Connection.DatabasePath));
-                        IEnumerable<Poi> pois = AllQmvs[i]._vecMap.GetPoisInArea((double)_currentBox.MaxLat, (double)_currentBox.MinLat, (double)_currentBox.MaxLon, (double)_currentBox.MinLon, visibleZoom, poifilter);
+                        IEnumerable<Poi> pois = AllQmvs[i]._vecMap.GetPoisInArea(_currentBox.MaxLat, _currentBox.MinLat, _currentBox.MaxLon, _currentBox.MinLon, visibleZoom, poifilter);
 
                         foreach (Poi poi in pois)
                         {
