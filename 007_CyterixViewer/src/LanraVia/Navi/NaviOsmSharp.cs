@@ -565,7 +565,7 @@ namespace LanraVia.Navi
                                             // its segment's position, and IdParent holds that
                                             // segment index.
                                             rwp = new RouteWaypoint() { Lat = rs.Latitude, Lon = rs.Longitude, Flags = 0, IdParent = instr.Segment };
-                                            rwp.Flags = 262144;
+                                            rwp.Flags = (int)EnumsConsts.eFlags.RouteWPDontShow;
                                            
                                             break;
                                     }   
