@@ -85,7 +85,7 @@ namespace CyterixCompiler
 				inTransaction = true;
 
 				// daj geo coordinate
-				TGIS_CSCoordinateSystem csPseudoMercator =
+				TGIS_CSCoordinateSystem csWgs84 =
 					new TGIS_CSCoordinateSystem(4326, "WGS_84");
 
 				// provjera da li shp file ima projected coords, ako ima, onda ugasi , inače transformiraj
@@ -101,7 +101,7 @@ namespace CyterixCompiler
 					// A projected shape is copied into WGS 84 before reading, so the geometry
 					// branches get geographic points.
 					if (!shapeInGeocs)
-						shape = shape.CreateCopyCS(csPseudoMercator);
+						shape = shape.CreateCopyCS(csWgs84);
 
 					string val = shape.GetField(tag_column).ToString();
 					StyleTags sd = AddStyleTag(tag_column, val, "pois");

@@ -110,7 +110,7 @@ namespace CyterixCompiler
 				inTransaction = true;
 
 				// daj geo coordinate
-				TGIS_CSCoordinateSystem csPseudoMercator =
+				TGIS_CSCoordinateSystem csWgs84 =
 					new TGIS_CSCoordinateSystem(4326, "WGS_84");
 
 				// provjera da li shp file ima projected coords, ako ima, onda ugasi , inače transformiraj
