@@ -383,9 +383,9 @@ namespace CyterixCompiler
 						if (!lay_is_wgs84) { shp = shp.CreateCopyCS(gcs); }
 
 
-						string st2 = shp.GetField("TYPE").ToString();
+						string type = shp.GetField("TYPE").ToString();
 
-						StyleTags style = AddStyleTag(filename, st2, null, "pois");
+						StyleTags style = AddStyleTag(filename, type, null, "pois");
 
 						if (style != null)
 						{

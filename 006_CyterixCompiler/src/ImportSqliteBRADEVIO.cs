@@ -77,13 +77,13 @@ namespace CyterixCompiler
 
 				// foreach ide od 0  do _last
 				_shapes = 0;
-				foreach (BRADEVIOPois do1 in poiss)
+				foreach (BRADEVIOPois record in poiss)
 				{
 					_shapes++;
 
 					// A null result means the record has no usable style and is skipped, still
 					// counting toward progress.
-					Poi pnew = importPois.CreatePoi(do1);
+					Poi pnew = importPois.CreatePoi(record);
 					if (pnew != null)
 						_vecMap.AddPoi(pnew);
 
