@@ -102,7 +102,7 @@ namespace LanraVia.Cyterix
         /// <summary>
         /// unchecked is needed because 1 &lt;&lt; 31 gives a negative int.
         /// </summary>
-        Entertainment = unchecked((int)1 << 31), //opt AllOhters
+        Entertainment = unchecked(1 << 31), //opt AllOhters
 
         Lodging = 0, // Unbenutzt alle Items belegt
         LandMark = 1 << 1, //USED in: Camping

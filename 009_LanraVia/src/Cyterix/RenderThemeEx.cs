@@ -108,7 +108,7 @@ namespace LanraVia.Cyterix
       {
          var style = new SingleStyle
          {
-            Color = (int)HelperX.Rgb2Color(255, 0, 0),
+            Color = HelperX.Rgb2Color(255, 0, 0),
             Size = 5f,
             Flagstyle = 0,
             Draworder = 100
@@ -267,7 +267,7 @@ namespace LanraVia.Cyterix
          CollectAllRenderInstructions(ris, way_or_node, tagsList, _renderThemeMapsforge.rule);
          // The layer tag shifts line draw orders in steps of 100. For example, layer=-1 lowers an
          // order of 10005 to 9905.
-         var draworder_bylayer = (int)(tagsList.GetValueInt("layer") * Style.DRAWORDER_LAYER_OFFSET);
+         var draworder_bylayer = tagsList.GetValueInt("layer") * Style.DRAWORDER_LAYER_OFFSET;
          foreach (var hrmr in ris)
          {
             var minzoom = (float)hrmr.Item2;
@@ -287,7 +287,7 @@ namespace LanraVia.Cyterix
 							Image = ToImage(inst.src),
 							Size = ToSize(inst.strokewidth),
 							Flagstyle = 0,
-							Draworder = (int)inst.Draworder + draworder_bylayer,
+							Draworder = inst.Draworder + draworder_bylayer,
 							MinZoom = minzoom,
 							MaxZoom = maxzoom
 						}, way_or_node);
@@ -301,7 +301,7 @@ namespace LanraVia.Cyterix
 							Dashes =Name.ContainsCaseInvariant("easyroutes") && styles.Tags.Tags.ContainsCaseInvariant("highway=track, tracktype=grade1")? null: ToDashes(inst.strokedasharray),
 							Linecap = ToLinecap(inst.strokelinecap),
 							Flagstyle = 0,
-							Draworder = (int)inst.Draworder + draworder_bylayer,
+							Draworder = inst.Draworder + draworder_bylayer,
 							MinZoom = minzoom,
 							MaxZoom = maxzoom
 						}, way_or_node);
@@ -333,7 +333,7 @@ namespace LanraVia.Cyterix
 							Color = ToIntARGB(inst.stroke),
 							Size = ToSize(inst.strokewidth),
 							Flagstyle = 11,
-							Draworder = (int)inst.Draworder,
+							Draworder = inst.Draworder,
 							MinZoom = minzoom,
 							MaxZoom = maxzoom
 						}, way_or_node);
@@ -345,7 +345,7 @@ namespace LanraVia.Cyterix
 							Color = ToIntARGB(inst.fill),
 							Size = 1f,
 							Flagstyle = 1,
-							Draworder = (int)inst.Draworder,
+							Draworder = inst.Draworder,
 							MinZoom = minzoom,
 							MaxZoom = maxzoom
 						}, way_or_node);
@@ -358,7 +358,7 @@ namespace LanraVia.Cyterix
 							Image = ToImage(inst.src),
 							Size = 1f,
 							Flagstyle = 1,
-							Draworder = (int)inst.Draworder,
+							Draworder = inst.Draworder,
 							MinZoom = minzoom,
 							MaxZoom = maxzoom
 						}, way_or_node);

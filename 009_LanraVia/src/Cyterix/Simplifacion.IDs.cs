@@ -112,7 +112,7 @@ namespace LanraVia.Cyterix
 		/// </summary>
 		public int LineIdxNodeMatchStart(int idx, long nodeid)
 		{
-			for (var i = (int)idx + 1; i < Count; i++)
+			for (var i = idx + 1; i < Count; i++)
 			{
 				if (_flagsF[i] != 0 && _node1F[i] == nodeid)
 					return i;
@@ -122,7 +122,7 @@ namespace LanraVia.Cyterix
 
 		public int LineIdxNodeMatchEnd(int idx, long nodeid)
 		{
-			for (var i = (int)idx + 1; i < Count; i++)
+			for (var i = idx + 1; i < Count; i++)
 			{
 				if (_flagsF[i] != 0 && _node2F[i] == nodeid)
 					return i;

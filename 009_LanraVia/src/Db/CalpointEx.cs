@@ -40,8 +40,8 @@ namespace LanraVia.Db
 
             var calpoint = calInfo.CalibrationPoints[_calPointIndex];
             // Pixels are cut to whole numbers, so 12.7 becomes 12.
-            calpoint.MapPoint.X = (double)(int)newpixel.Item1;
-            calpoint.MapPoint.Y = (double)(int)newpixel.Item2;
+            calpoint.MapPoint.X = (int)newpixel.Item1;
+            calpoint.MapPoint.Y = (int)newpixel.Item2;
             // The calibration is assigned back so that the map registers the change before saving.
             mapitem.Calibration = calInfo;
             ParentMap.Save(true);

@@ -329,7 +329,7 @@ namespace LanraVia.Db
                                 var items = (markex as CatEx).GetAllItems();
                                 if (items.Count > 0)
                                 {
-                                    var newselctionx = new Selection((IMarkEx)cat);
+                                    var newselctionx = new Selection(cat);
                                     // The source category is deleted only when it had items. An
                                     // empty category is copied but never removed on a cut.
                                     await DoPaste(items, newselctionx, pasteaction, insertindex, reportprogress);

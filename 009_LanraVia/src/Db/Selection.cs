@@ -59,7 +59,7 @@ namespace LanraVia.Db
         /// The cast picks the IEnumerable&lt;IMarkEx&gt; constructor; the result is a new list
         /// holding the same item objects.
         /// </summary>
-        public Selection Clone { get { return new Selection((IEnumerable<IMarkEx>) this); } }
+        public Selection Clone { get { return new Selection(this); } }
 
         public Selection Parent
         {
@@ -666,7 +666,7 @@ namespace LanraVia.Db
                 if (!(markex is IMarkPointEx)) 
                     return false;
                 IMarkPointEx markpoint = markex as IMarkPointEx;
-                if (!((IMarkEx) markpoint.Parent).IsSame(MarkExFirstItem))
+                if (!markpoint.Parent.IsSame(MarkExFirstItem))
                     return false;
             }
             return true;

@@ -229,7 +229,7 @@ namespace LanraVia.Geo
                     {
                         // The route is built with a null viewmodel, and every track point becomes
                         // one route waypoint.
-                        var rtx1 = new RouteEx(new Route { Info = tx.Mark.Info, Name = tx.Mark.Name }, (ViewModel)null);
+                        var rtx1 = new RouteEx(new Route { Info = tx.Mark.Info, Name = tx.Mark.Name }, null);
                         foreach (Segment s in tx.Track)
                             foreach (IMarkPoint tp in s)
                             {

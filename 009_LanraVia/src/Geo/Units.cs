@@ -344,7 +344,7 @@ namespace LanraVia.Geo
       if (scale == 0)
         return "";
       // At scale 1:n, 10 cm covers n/10000 km: 1:50000 gives "10cm=5.0km".
-      return string.Format("10cm={0}km", ((float)scale / 10000f).ToString("0.0"));
+      return string.Format("10cm={0}km", (scale / 10000f).ToString("0.0"));
     }
 
     public static string ToStringInclination(Int32 inclination_percent, bool only_if_not_zero)
@@ -777,11 +777,11 @@ namespace LanraVia.Geo
       switch (unit)
       {
         case eSizeUnit.Gigabytes:
-          return ((double)f / (double)(1 << 30)).ToString("0.0 GB");
+          return ((double)f / (1 << 30)).ToString("0.0 GB");
         case eSizeUnit.Megabytes:
-          return ((double)f / (double)(1 << 20)).ToString("0.0 MB");
+          return ((double)f / (1 << 20)).ToString("0.0 MB");
         case eSizeUnit.Kilobytes:
-          return ((double)f / (double)(1 << 10)).ToString("0.0 KB");
+          return ((double)f / (1 << 10)).ToString("0.0 KB");
         case eSizeUnit.Bytes:
           if (f != 0)
             return f.ToString("#,# byte");
@@ -789,7 +789,7 @@ namespace LanraVia.Geo
             return "0 byte";
         case eSizeUnit.MegaPixel:
           if (f != 0)
-            return ((double)f / (double)(1 << 20)).ToString("0.0 MPixel");
+            return ((double)f / (1 << 20)).ToString("0.0 MPixel");
           else
             return "empty";
       }

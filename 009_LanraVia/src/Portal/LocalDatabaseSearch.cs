@@ -31,7 +31,7 @@ namespace LanraVia.Portal
                     var waypoints = thissearch.Viewmodel.GetWaypoints(0, null, thissearch.Phrase);
                     foreach (var db in waypoints)
                     {
-                        marks.Marks.Add(new WaypointEx((Waypoint)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new WaypointEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Route)
@@ -50,7 +50,7 @@ namespace LanraVia.Portal
                     var routes = thissearch.Viewmodel.GetRoutes(0, null, thissearch.Phrase);
                     foreach (var db in routes)
                     {
-                        marks.Marks.Add(new RouteEx((Route)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new RouteEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Track)
@@ -67,7 +67,7 @@ namespace LanraVia.Portal
                     var tracks = thissearch.Viewmodel.GetTracks(0, null, thissearch.Phrase);
                     foreach (var db in tracks)
                     {
-                        marks.Marks.Add(new TrackEx((Track)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new TrackEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Drawing)
@@ -77,7 +77,7 @@ namespace LanraVia.Portal
                     var drawings = thissearch.Viewmodel.GetMarks<Drawing>(0, null, thissearch.Phrase);
                     foreach (var db in drawings)
                     {
-                        marks.Marks.Add(new DrawingEx((Drawing)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new DrawingEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Map)
@@ -85,7 +85,7 @@ namespace LanraVia.Portal
                     var maps = thissearch.Viewmodel.GetMaps(0, null, thissearch.Phrase);
                     foreach (var db in maps)
                     {
-                        marks.Marks.Add(new MapEx((MapItem)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new MapEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Photo)
@@ -93,7 +93,7 @@ namespace LanraVia.Portal
                     var photos = thissearch.Viewmodel.GetMarks<Photo>(0, null, thissearch.Phrase);
                     foreach (var db in photos)
                     {
-                        marks.Marks.Add(new PhotoEx((Photo)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new PhotoEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Categorie)
@@ -101,7 +101,7 @@ namespace LanraVia.Portal
                     var categories = thissearch.Viewmodel.GetCategories(0, null, thissearch.Phrase);
                     foreach (var db in categories)
                     {
-                        marks.Marks.Add(new CatEx((Categorie)db, thissearch.Viewmodel));
+                        marks.Marks.Add(new CatEx(db, thissearch.Viewmodel));
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Database)

@@ -424,7 +424,7 @@ namespace LanraVia.Search
                 case EnumsConsts.eDatatypes.Map:
                     return eWhat.Maps;
                 default:
-                    return (eWhat)0;
+                    return 0;
             }
         }
 

@@ -262,7 +262,7 @@ namespace LanraVia.Tiles
                 {
                     foreach (var newtile in newtiles)
                     {
-                        var oldtile = destviewmodel.GetMapTile((int)newtile.Z, (int)newtile.X, (int)newtile.Y);
+                        var oldtile = destviewmodel.GetMapTile(newtile.Z, newtile.X, newtile.Y);
                         if (oldtile != null)
                         {
                             cupdate++;

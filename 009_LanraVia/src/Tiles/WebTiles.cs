@@ -410,7 +410,7 @@ namespace LanraVia.Tiles
         internal static WebTile FromPixelToTileXY(Point p)
         {
             // Integer division floors pixel to tile index; Z is left 0 for the caller to set.
-            return new WebTile(0, (int)(p.X / TileSize.Width), (int)(p.Y / TileSize.Height));
+            return new WebTile(0, p.X / TileSize.Width, p.Y / TileSize.Height);
         }
 
         internal static Point FromTileXYToPixel(Point p)
@@ -440,7 +440,7 @@ namespace LanraVia.Tiles
         internal static int GetTileMatrixItemCount(int zoom)
         {
             Size size = GetTileMatrixSizeXY(zoom);
-            return (int)size.Width * (int)size.Height;
+            return size.Width * size.Height;
         }
 
         internal static Size GetTileMatrixSizePixel(int zoom)

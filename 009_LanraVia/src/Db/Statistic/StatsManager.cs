@@ -122,10 +122,10 @@ namespace LanraVia.Db.Statistic
                     if (istrack)
                     {
                         Trackpoint t = points[i] as Trackpoint;
-                        this.Statistics.HeartbeatsMax = Math.Max(this.Statistics.HeartbeatsMax, (int)t.HeartBeatsPerMinute);
-                        this.Statistics.HeartbeatsMin = HelperX.MinIfNotNull(this.Statistics.HeartbeatsMin,(int)t.HeartBeatsPerMinute);
-                        this.Statistics.StepsMax = Math.Max(this.Statistics.StepsMax, (int)t.StepsPerMinute);
-                        this.Statistics.StepsMin = HelperX.MinIfNotNull(this.Statistics.StepsMin, (int)t.StepsPerMinute);
+                        this.Statistics.HeartbeatsMax = Math.Max(this.Statistics.HeartbeatsMax, t.HeartBeatsPerMinute);
+                        this.Statistics.HeartbeatsMin = HelperX.MinIfNotNull(this.Statistics.HeartbeatsMin,t.HeartBeatsPerMinute);
+                        this.Statistics.StepsMax = Math.Max(this.Statistics.StepsMax, t.StepsPerMinute);
+                        this.Statistics.StepsMin = HelperX.MinIfNotNull(this.Statistics.StepsMin, t.StepsPerMinute);
 
                         heartbeats_sum += t.HeartBeatsPerMinute;
                         steps_sum += t.StepsPerMinute;

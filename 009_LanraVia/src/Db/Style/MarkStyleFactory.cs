@@ -120,7 +120,7 @@ namespace LanraVia.Db.Style
                     if (HelperX.IsFlagNotSet(style.Flagstyle, 1)) // not resize flag
                     {
                         int color1 = style.RenderInnerColor() ? style.Color1 : 0;
-                        int? color2 = style.RenderOuterColor() ? style.Color2 : (int?)null;
+                        int? color2 = style.RenderOuterColor() ? style.Color2 : null;
                         bitmap = _changeColorsFunc.Invoke(bitmap, color1, color2);
                     }
                 }

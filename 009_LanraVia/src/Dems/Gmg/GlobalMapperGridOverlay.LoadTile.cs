@@ -30,7 +30,7 @@ namespace LanraVia.Dems.Gmg
             }
             for (UInt32 i = 0; i < mTileSamples; i++)
             {
-                if (aDataBuf[i] == (float)mcNoDataValue)
+                if (aDataBuf[i] == mcNoDataValue)
                     aDataBuf[i] = mcNoDataValueFloat;
             }
         }

@@ -469,7 +469,7 @@ namespace LanraVia.Dems.Gmg
 
         unsafe void LoadDeltaPackedTile(Byte* aTileData, float* aDataBuf, Int32 aStartVal)
         {
-            *aDataBuf = (Single)aStartVal;
+            *aDataBuf = aStartVal;
 
             Byte bitIdx = 0;
 
@@ -511,7 +511,7 @@ namespace LanraVia.Dems.Gmg
                                                            //Case 1: isOdd = even row
                                                            //Case 2: isOdd = odd row - even column
                                                            //both need same row writing
-                    tOutIndex += ((r & (UInt32)1) != 0) ? ((UInt32)1 << mTilePowerX) - c - (UInt32)1 : c;
+                    tOutIndex += ((r & 1) != 0) ? ((UInt32)1 << mTilePowerX) - c - 1 : c;
 
                     *(aDataBuf + tOutIndex) = curVal;
                 }
