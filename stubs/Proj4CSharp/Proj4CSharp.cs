@@ -178,7 +178,7 @@ namespace Proj4CSharp
             public Projection(string init, string wkt)
             {
                 InitParameter = init;
-                _cs = (CoordinateSystem)new CoordinateSystemFactory().CreateFromWkt(wkt);
+                _cs = new CoordinateSystemFactory().CreateFromWkt(wkt);
             }
 
             public string InitParameter { get; }
