@@ -445,14 +445,12 @@ namespace LanraVia
         public static int ApplyAlpha2Color(int color, double alpha)
         {
             var cbytesa = Color2Argb(color);
-            int ret = Argb2Color((int)((1 - alpha) * 255), cbytesa[2], cbytesa[1], cbytesa[0]);
-            return ret;
+            return Argb2Color((int)((1 - alpha) * 255), cbytesa[2], cbytesa[1], cbytesa[0]);
         }
 
         public static byte[] Color2Argb(int color)
         {
-            byte[] bytes = BitConverter.GetBytes(color);
-            return bytes;
+            return BitConverter.GetBytes(color);
         }
         public static float[] Color2FloatRGBA(int color)
         {
@@ -682,8 +680,7 @@ namespace LanraVia
                 using (MemoryStream ms = new MemoryStream(new UTF8Encoding().GetBytes(xml)))
                 {
                     var ser = new XmlSerializer(typeof(T));
-                    var pump = (T)ser.Deserialize(ms);
-                    return pump;
+                    return (T)ser.Deserialize(ms);
                 }
             }
             catch (Exception e)
@@ -702,8 +699,7 @@ namespace LanraVia
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(T));
                     serializer.Serialize(ms, data);
-                    string xml = new UTF8Encoding().GetString(ms.ToArray(), 0, (int)ms.Length);
-                    return xml;
+                    return new UTF8Encoding().GetString(ms.ToArray(), 0, (int)ms.Length);
                 }
             }
             catch (Exception e)
@@ -724,8 +720,7 @@ namespace LanraVia
                         serializer.Serialize(ms, data);
                     else 
                         serializer.Serialize(ms, data, namespaces);
-                    string xml = new UTF8Encoding().GetString(ms.ToArray(), 0, (int)ms.Length);
-                    return xml;
+                    return new UTF8Encoding().GetString(ms.ToArray(), 0, (int)ms.Length);
                 }
             }
             catch (Exception e)
@@ -1037,8 +1032,7 @@ namespace LanraVia
         {
             try
             {
-                string wpname = number.ToString(format);
-                return wpname;
+                return number.ToString(format);
             }
             catch (Exception)
             {

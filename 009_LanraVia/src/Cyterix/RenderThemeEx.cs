@@ -559,8 +559,7 @@ namespace LanraVia.Cyterix
 				return v.StartsWith(values.Replace("*", ""));
 			}
 			var ms = values.Split('|');  // for delimited tags (highway=ddd|fff) either of them
-			var contains = ms.Contains(v);
-			return contains;
+			return ms.Contains(v);
 		}
 
 		private int ToIntARGB(string hex)

@@ -96,14 +96,12 @@ namespace LanraVia.Cyterix
 
 		public long NodeStart(int line_idx)
 		{
-			var a = _node1F[line_idx];
-			return a;
+			return _node1F[line_idx];
 		}
 
 		public long NodeEnd(int line_idx)
 		{
-			var a = _node2F[line_idx];
-			return a;
+			return _node2F[line_idx];
 		}
 
 		/// <summary>

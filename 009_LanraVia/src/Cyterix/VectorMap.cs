@@ -526,22 +526,19 @@ namespace LanraVia.Cyterix
 			string sql = "SELECT MIN(Z) FROM Pois WHERE z>=0  ";
 			sql += PoiQuery(poifilter, extra_where);
 			
-			int minz = (int)_connection.ExecuteScalar<long>(sql);
-			return minz;
+			return (int)_connection.ExecuteScalar<long>(sql);
 		}
 
 		public IEnumerable<StyleTags> GetAllStyles()
 		{
 			string sql = "SELECT * FROM Styles";
-			var styles = _connection.QueryVec<StyleTags>(sql);
-			return styles;
+			return _connection.QueryVec<StyleTags>(sql);
 		}
 
 		public StyleTags GetStyle(int styleid)
 		{
 			string sql = "SELECT * FROM Styles WHERE Id=" + styleid;
-			var style = _connection.QueryVec<StyleTags>(sql).ToList().FirstOrDefault();
-			return style;
+			return _connection.QueryVec<StyleTags>(sql).ToList().FirstOrDefault();
 		}
 		public IEnumerable<StyleTags> GetStylesContainingTags(string[] tags, string[] tagsmustnotcontain, bool notin = false)
 		{
@@ -565,8 +562,7 @@ namespace LanraVia.Cyterix
 
 				sql += $" AND NOT ({string.Join(" OR ", tagsql2)}) ";
 			}
-			var styles = _connection.QueryVec<StyleTags>(sql);
-			return styles;
+			return _connection.QueryVec<StyleTags>(sql);
 		}
 
 		string QvShopLockedImportError
@@ -1257,8 +1253,7 @@ namespace LanraVia.Cyterix
 		string ColorToXml(int col)
 		{
 			HelperX.Color2Argb(col);
-			string aa3 = "#" + ((UInt32)col).ToString("X6");
-			return aa3;
+			return "#" + ((UInt32)col).ToString("X6");
 		}
 
 
@@ -1464,8 +1459,7 @@ namespace LanraVia.Cyterix
 		}
 		RenderThemeEx GetRenderThemeEx()
 		{
-			RenderThemeEx ret = new RenderThemeEx(this.GetAllStyles());
-			return ret;
+			return new RenderThemeEx(this.GetAllStyles());
 		}
 
 		RenderThemeEx _rt;

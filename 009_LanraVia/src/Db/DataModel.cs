@@ -443,8 +443,7 @@ namespace LanraVia.Db
                 string.Format("UPDATE      {0} SET [Deleted]=1 WHERE [{1}]={2}", tablename, idfield, id)
                 :
                 string.Format("DELETE FROM {0}                 WHERE [{1}]={2}", tablename, idfield, id);
-            var res = _conn.Execute(sql);
-            return res;
+            return _conn.Execute(sql);
         }
 
         internal int RestoreItem<T>(int id) where T : IMark, new()

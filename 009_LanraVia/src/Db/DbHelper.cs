@@ -206,8 +206,7 @@ namespace LanraVia.Db
                 // The extra character skips the separator after the root. With root "C:\Data", the
                 // path "C:\Data\Camera\x.jpg" becomes "Camera\x.jpg". A path outside the root is
                 // returned unchanged.
-                string strip2 = file.Substring(strip1.Length + 1);
-                return strip2;
+                return file.Substring(strip1.Length + 1);
             }
             return file;
         }

@@ -70,8 +70,7 @@ namespace LanraVia.Db
             var es = GetExtraStyle(whichextra);
             // Without an override the caller's parent style is used unchanged.
             if (!es.OverrideStyle) return parentstyle;
-            var result = es.MarkStyle;
-            return result;
+            return es.MarkStyle;
         }
 
         /// <summary>

@@ -67,8 +67,7 @@ namespace LanraVia.Db
 
             // The RWPs carry IdParent 1, which matches the route Id.
             var routeex = new RouteEx(route) { RWPs = trackpoints };
-            var result = new Selection(routeex);
-            return result;
+            return new Selection(routeex);
         }
 
     }

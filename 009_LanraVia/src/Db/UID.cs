@@ -225,8 +225,7 @@ namespace LanraVia.Db
                         case EnumsConsts.eDatatypes.Photo:
                             return new UID() { Path = this.Path, Id = this.IdCat, IdCat = this.IdCat, Datatype = EnumsConsts.eDatatypes.Categorie };
                         case EnumsConsts.eDatatypes.Categorie:
-                            var vm = new UID() { Path = this.Path, Datatype = EnumsConsts.eDatatypes.Database };
-                            return vm;
+                            return new UID() { Path = this.Path, Datatype = EnumsConsts.eDatatypes.Database };
                         default:
                             return UID.Empty;
                     }

@@ -492,8 +492,7 @@ namespace LanraVia.Db
 		{
 			// The sequence is materialized once before saving, so a lazy source is enumerated only
 			// one time.
-			var ok = Datamodel!.SaveItems<Db.PoiMark>(pois.ToList());
-			return ok;
+			return Datamodel!.SaveItems<Db.PoiMark>(pois.ToList());
 		}
 
 
@@ -761,8 +760,7 @@ namespace LanraVia.Db
 				{
 					// The ids are integers taken from the points, so they are joined directly into
 					// the SQL text.
-					string str = "(+Id IN (" + string.Join(",", list) + "))";
-					return str;
+					return "(+Id IN (" + string.Join(",", list) + "))";
 				}
 			}
 			catch (Exception)
@@ -1234,8 +1232,7 @@ namespace LanraVia.Db
 			// The table name is the runtime class name, which relies on sqlite-net's default of
 			// naming tables after the class.
 			string tablename = mark.GetType().Name;
-			int res = Datamodel!.RestoreItem(mark.Id, tablename);
-			return res;
+			return Datamodel!.RestoreItem(mark.Id, tablename);
 		}
 		//----------------------------------------------------------------------------
 		//Points

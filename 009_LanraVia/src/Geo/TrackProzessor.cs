@@ -405,8 +405,7 @@ namespace LanraVia.Geo
             rtx1.Mark.Name += "-1";
             m2.Name += "-2";
             m2.IdCat = rtx1.Mark.IdCat;
-            var rtx2 = new RouteEx(m2 as Route, rtx1.Viewmodel) { RWPs = rwps2 };
-            return rtx2;
+            return new RouteEx(m2 as Route, rtx1.Viewmodel) { RWPs = rwps2 };
         }
 
         /// join two tracks inserting retaining order of tp2 at tp1 and closing inner fp's

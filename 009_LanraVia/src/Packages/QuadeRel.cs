@@ -206,8 +206,7 @@ namespace LanraVia.Packages
                     qmap2
                 }
             };
-            var xml = info.SerialiseXmlString(out Exception ex);
-            return xml;
+            return info.SerialiseXmlString(out Exception ex);
         }
 
         public HelperWeb.DownloadResult RawData { get; private set; }

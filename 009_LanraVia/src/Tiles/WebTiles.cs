@@ -263,8 +263,7 @@ namespace LanraVia.Tiles
             var tileB = FromPixelToTileXY(FromLatLngToPixel(area.South, area.East, zoom));
             // Products of differences without +1, so this does not match the number TileListArea
             // produces for the same area.
-            var count = ((tileB.X + padding) - (tileA.X - padding)) * ((tileB.Y + padding) - (tileA.Y - padding));
-            return count;
+            return ((tileB.X + padding) - (tileA.X - padding)) * ((tileB.Y + padding) - (tileA.Y - padding));
         }
 
         public static void SetTileSize(int width, int height)
@@ -455,8 +454,7 @@ namespace LanraVia.Tiles
         {
             var tileA = FromPixelToTileXY(FromLatLngToPixel(topleft, zoom));
             var tileB = FromPixelToTileXY(FromLatLngToPixel(bottomright, zoom));
-            var count = ((tileB.X + padding) - (tileA.X - padding)) * ((tileB.Y + padding) - (tileA.Y - padding));
-            return count;
+            return ((tileB.X + padding) - (tileA.X - padding)) * ((tileB.Y + padding) - (tileA.Y - padding));
         }
     }
 }

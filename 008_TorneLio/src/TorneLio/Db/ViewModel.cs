@@ -578,8 +578,7 @@ namespace TorneLio.Db
         }
         public int DeleteMap(int id)
         {
-            var marks = Datamodel.DeleteItem<MapItem>(id);
-            return marks;
+            return Datamodel.DeleteItem<MapItem>(id);
         }
 
         /// <summary>
@@ -893,8 +892,7 @@ namespace TorneLio.Db
         public int NewItemCategorieId(EnumsConsts.eDatatypes datatype)
         {
             var newcat = Datamodel.GetCategories(datatype).FirstOrDefault();
-            var newcatid = newcat != null ? newcat.Id : GetOrCreateCategorieId(null, datatype);
-            return newcatid;
+            return newcat != null ? newcat.Id : GetOrCreateCategorieId(null, datatype);
         }
 
         /// <summary>

@@ -72,8 +72,7 @@ namespace LanraVia.Navi.Profiles
         public OptionFlags Vehicle { get { return Flags & OptionFlags.VehicleMask; } }
         public bool HasFlag(OptionFlags flag)
         {
-            bool ok1 = HelperX.IsFlagSet((int)Flags, (int)flag);
-            return ok1;
+            return HelperX.IsFlagSet((int)Flags, (int)flag);
         }
         public bool HasOption(MoreOptionFlags flag)
         {
