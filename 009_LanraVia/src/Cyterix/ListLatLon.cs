@@ -392,8 +392,8 @@ namespace LanraVia.Cyterix
                 ||
                 (a.Lat == b.Lat && a.Lon == b.Lon))
             {
-                var aaa = this.Center;
-                return new Coordinate(aaa.Lat, aaa.Lon);
+                var center = this.Center;
+                return new Coordinate(center.Lat, center.Lon);
             }
             else
             {

@@ -275,10 +275,10 @@ namespace LanraVia.Cyterix
             // A maximum zoom of 0 means the rule had no upper bound, and it is widened to 32.
             if (maxzoom == 0)
                maxzoom = 32;
-            var x = hrmr.Item1;
-            if (x.GetType() == typeof(renderthemeRuleLine) && !islanpolygon)
+            var instruction = hrmr.Item1;
+            if (instruction.GetType() == typeof(renderthemeRuleLine) && !islanpolygon)
             {
-               var inst = x as renderthemeRuleLine;
+               var inst = instruction as renderthemeRuleLine;
                if (!string.IsNullOrEmpty(inst.src))
                {
 						styles.AddStyle(new SingleStyle
@@ -307,9 +307,9 @@ namespace LanraVia.Cyterix
 						}, way_or_node);
 				}
             }
-            else if (x.GetType() == typeof(renderthemeRuleLineSymbol))
+            else if (instruction.GetType() == typeof(renderthemeRuleLineSymbol))
             {
-               var inst = x as renderthemeRuleLineSymbol;
+               var inst = instruction as renderthemeRuleLineSymbol;
 					if (!string.IsNullOrEmpty(inst.src))
 					{
 						styles.AddStyle(new SingleStyle
@@ -323,9 +323,9 @@ namespace LanraVia.Cyterix
 						}, way_or_node);
 					}
             }
-            else if (x.GetType() == typeof(renderthemeRuleArea))
+            else if (instruction.GetType() == typeof(renderthemeRuleArea))
             {
-               var inst = x as renderthemeRuleArea;
+               var inst = instruction as renderthemeRuleArea;
                if (inst.stroke != null && !islanpolygon)
                {
 						styles.AddStyle(new SingleStyle
@@ -364,9 +364,9 @@ namespace LanraVia.Cyterix
 						}, way_or_node);
 				}
             }
-            else if (x.GetType() == typeof(renderthemeRuleSymbol))
+            else if (instruction.GetType() == typeof(renderthemeRuleSymbol))
             {
-               var inst = x as renderthemeRuleSymbol;
+               var inst = instruction as renderthemeRuleSymbol;
                if (!string.IsNullOrEmpty(inst.src))
                {
                   var src = inst.src;
@@ -385,9 +385,9 @@ namespace LanraVia.Cyterix
 						}, way_or_node);
 					}
             }
-            else if (x.GetType() == typeof(renderthemeRulePathText))
+            else if (instruction.GetType() == typeof(renderthemeRulePathText))
             {
-               var inst = x as renderthemeRulePathText;
+               var inst = instruction as renderthemeRulePathText;
 					// This one stroke-only path text style is turned into dark text with a white
 					// halo.
 					if (inst.fill == null && inst.stroke == "#3a3836" && (float)inst.strokewidth == .9f)
@@ -410,9 +410,9 @@ namespace LanraVia.Cyterix
 						K = inst.k
 					}, way_or_node);
 				}
-            else if (x is renderthemeRuleCaption[])
+            else if (instruction is renderthemeRuleCaption[])
             {
-               var insts = x as renderthemeRuleCaption[];
+               var insts = instruction as renderthemeRuleCaption[];
                foreach (var inst in insts)
                {
 						var style = new SingleStyle

@@ -23,8 +23,8 @@ namespace LanraVia.Cyterix
             {
                 var info = qvfile.Info;
                 var cmd = "UPDATE MapInfo SET Info=? WHERE Id=?";
-                var obj = new object[] { info, mapinfo.Id };
-                conn.ExecuteNoInject(cmd, obj);
+                var args = new object[] { info, mapinfo.Id };
+                conn.ExecuteNoInject(cmd, args);
             }
 
             conn.Dispose();

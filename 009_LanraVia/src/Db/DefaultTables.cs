@@ -56,11 +56,11 @@ namespace LanraVia.Db
         /// </summary>
         static IMarkEx GetDefaultCatex(EnumsConsts.eDatatypes dt)
         {
-            string text;
-            if (DefaultTablesUid.TryGetValue((int)dt, out text))
+            string uidtext;
+            if (DefaultTablesUid.TryGetValue((int)dt, out uidtext))
             {
                 string missingname;
-                var markex =  _dbOperations.CreateFromUid(UID.Create(text, _dbOperations), out missingname);
+                var markex =  _dbOperations.CreateFromUid(UID.Create(uidtext, _dbOperations), out missingname);
                 if (markex != null) return markex;
                 
             }
@@ -120,10 +120,10 @@ namespace LanraVia.Db
         {
             if (!(cat?.Mark is Categorie)) return false;
             var dt = ((Categorie)cat.Mark).Datatype;
-            string text;
-            if (DefaultTablesUid.TryGetValue((int)dt, out text))
+            string uidtext;
+            if (DefaultTablesUid.TryGetValue((int)dt, out uidtext))
             {
-                UID defaultcatuid = UID.Create(text, _dbOperations);
+                UID defaultcatuid = UID.Create(uidtext, _dbOperations);
                 UID catuid = UID.Create(cat);
                 return defaultcatuid.IsEqual(catuid);
             }

@@ -74,11 +74,11 @@ namespace LanraVia.Db
         {
             if (Mark.Id != 0)
             {
-                int num = 0;
+                int pos = 0;
                 foreach (var pin in DREs)
                 {
                     pin.IdParent = Mark.Id;
-                    pin.Pos = ++num;
+                    pin.Pos = ++pos;
                 }
                 Viewmodel.DeleteDrawingEntities(Mark.Id, DeleteMode.Delete);
                 Viewmodel.SavePointsAdd<DrawingEntity>(DREs);

@@ -151,10 +151,10 @@ namespace LanraVia.Db
             if (Mark.Id != 0)               // Datensätze löschen, Projektsätze der neuen Einträge speichern
                 Viewmodel.DeleteProjectItems(Mark.Id, DeleteMode.Delete);
 
-            int xx = 0;
+            int pos = 0;
             foreach(var pi in ProjectItems)
             {
-                pi.Pos = ++xx;
+                pi.Pos = ++pos;
                 pi.Id = 0;
                 pi.IdParent = id;
                 Viewmodel.SavePoint(pi);

@@ -26,10 +26,10 @@ namespace LanraVia.Dems
                 var kom = coo.Select(c => Units.FormatLatLon5US(c));
                 var all = $"points=" + string.Join(",", kom);
                 // All points are sent in one GET query, so very long lists produce very long URLs.
-                var xx = await HelperWeb.DownloadAsyncResult(string.Format(BASEURL, all), HelperWeb.eWhat.text);
-                if (xx.IsOk)
+                var response = await HelperWeb.DownloadAsyncResult(string.Format(BASEURL, all), HelperWeb.eWhat.text);
+                if (response.IsOk)
                 {
-                    var r = HelperX.DeserialiseJsonString<Rootobject>(xx.ResultAsString);
+                    var r = HelperX.DeserialiseJsonString<Rootobject>(response.ResultAsString);
                     for (int i = 0; i < coo.Length; i++)
                     {
                         // The service returns elevations in the same order as the requested

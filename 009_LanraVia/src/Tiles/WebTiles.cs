@@ -58,9 +58,9 @@ namespace LanraVia.Tiles
                     if (response.IsOk) { sqlitecache.SaveMapTile(tile.Z, tile.X, tile.Y, response.ResultAsBytes); }
                 };
 
-                var x =
+                var cached =
                 sqlitecache.GetMapTile(tile.Z, tile.X, tile.Y);
-                if (x == null || x.Id == 0 || !only_new_tiles)
+                if (cached == null || cached.Id == 0 || !only_new_tiles)
                 {
                     await HelperWeb.DownloadAsync(string.Format(url, tile.Z, tile.X, tile.Y), HelperWeb.eWhat.image, onresult);
                 }
@@ -82,8 +82,8 @@ namespace LanraVia.Tiles
                     else { error = response.ErrorMessage; }
                 };
 
-                var x = sqlitecache.GetMapTile(tile.Z, tile.X, tile.Y);
-                if (x == null || x.Id == 0 || !only_new_tiles)
+                var cached = sqlitecache.GetMapTile(tile.Z, tile.X, tile.Y);
+                if (cached == null || cached.Id == 0 || !only_new_tiles)
                 {
                     string _url = "";
                     if (_wms != null) { _url = _wms.GetUriString(tile.X, tile.Y, tile.Z); }
