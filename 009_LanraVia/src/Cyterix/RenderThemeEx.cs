@@ -34,7 +34,7 @@ namespace LanraVia.Cyterix
 			_renderStyles = new Dictionary<int, Style>();
 			// The bounding box and selection styles are added before the caller's tags, so a
 			// caller entry with the same id is skipped by the ContainsKey check below.
-			AddLineStyle(new StyleTags { Id = 100001, Tags = "map_boundingbox" }, HelperX.Rgb2Color(0, 255, 0), 1, 0); // 100001 == DIM_STYLEID_BOUNDINGBOX
+			AddLineStyle(new StyleTags { Id = Style.STYLEID_BOUNDINGBOX, Tags = "map_boundingbox" }, HelperX.Rgb2Color(0, 255, 0), 1, 0); // 100001 == DIM_STYLEID_BOUNDINGBOX
 			AddLineStyle(new StyleTags { Id = Style.STYLEID_SELECTED, Tags = "selected" }, HelperX.Argb2Color(128, 0, 0, 255), 15, Style.DRAWORDER_SELECTED); // 100002 == DIM_STYLEID_SELECTED
 			_defaultImage = HelperX.ReadImageFromResource("LanraVia.Cyterix.default_undefined.png");
 			foreach (var styletag in styletags)
@@ -662,7 +662,7 @@ namespace LanraVia.Cyterix
 						// The running counter gives later rules a higher order. Lines start at
 						// 10001 and areas at 1001, so areas stay below lines while the counter
 						// stays under 9000.
-						l.Draworder = 10000 + draworder;
+						l.Draworder = Style.DRAWORDER_LINES + draworder;
 					}
 				}
 				if (rule.area != null)
@@ -670,7 +670,7 @@ namespace LanraVia.Cyterix
 					foreach (var a in rule.area)
 					{
 						draworder += 1;
-						a.Draworder = 1000 + draworder;
+						a.Draworder = Style.DRAWORDER_AREAS + draworder;
 					}
 				}
 				if (rule.rule != null)

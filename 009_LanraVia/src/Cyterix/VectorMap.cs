@@ -109,7 +109,7 @@ namespace LanraVia.Cyterix
 			{
 				if (item.GetType() == typeof(Line))
 				{
-					if (item.StyleId < 10000000)
+					if (item.StyleId < Style.STYLEID_SIMPLIFIED_FIRST)
 					{
 						ret = _map.Source + "/way/" + item.Id;
 					}
@@ -768,7 +768,7 @@ namespace LanraVia.Cyterix
 				}
 			}
 		}
-		int new_styleid = 10000000;
+		int new_styleid = Style.STYLEID_SIMPLIFIED_FIRST;
 		string cmd1 = "CREATE TABLE templines (Id  INT PRIMARY KEY, Z   INT, )";
 		private void Simplify(SimplifacionIDs simple, SimplificationRule rule, ReportProgressDelegate reportprogress, string progressmessage)
 		{
@@ -990,7 +990,7 @@ namespace LanraVia.Cyterix
 			ll.Add(new LatLon() { Lat = bb.Y1, Lon = bb.X1, Alt = bb.Z1 });
 			ll.Add(new LatLon() { Lat = bb.Y1, Lon = bb.X0, Alt = bb.Z1 });
 			ll.Add(new LatLon() { Lat = bb.Y0, Lon = bb.X0, Alt = bb.Z1 });
-			Line rect = new Line() { Id = 1, Label = _map.Name, StyleId = 100001 };
+			Line rect = new Line() { Id = 1, Label = _map.Name, StyleId = Style.STYLEID_BOUNDINGBOX };
 			rect.LatLons = ll;
 			AddLine(rect);
 			

@@ -203,7 +203,7 @@ namespace LanraVia.Geo
                                 else
                                     ptcurrent.Course = s[i - 1].Course;
                                 if (i > 0)
-                                    ptcurrent.Speed = Calculations.CalSpeedMeterSec(s[i - 1].Coordinate, ptcurrent.Coordinate, 0) * 3.6;
+                                    ptcurrent.Speed = Calculations.CalSpeedMeterSec(s[i - 1].Coordinate, ptcurrent.Coordinate, 0) * Units.MS2KMH;
                                 else
                                     ptcurrent.Speed = 0f;
                             }

@@ -96,7 +96,7 @@ namespace LanraVia.Navi
             _status.DestDistMeter = _status.TotalDistMeter - Maneuvers[_status.NextManeuverIndex].TotalMeters + _status.NextDistMeter;
             if (mposcoo.Speed>1)
             {
-                _status.NextSeconds = (int)(_status.NextDistMeter / (mposcoo.Speed / 3.6d));
+                _status.NextSeconds = (int)(_status.NextDistMeter / (mposcoo.Speed / Units.MS2KMH));
             }
             else
             {

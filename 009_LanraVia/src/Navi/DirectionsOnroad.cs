@@ -215,7 +215,7 @@ namespace LanraVia.Navi
 			// calculate remaining time to next maneuver		
 
 			if (mposcoo.Speed > 1 && _track[_status.NextTrpIndex].TotalMeters > 0)
-				_status.NextSeconds = (int)(_status.NextDistMeter / (mposcoo.Speed / 3.6));
+				_status.NextSeconds = (int)(_status.NextDistMeter / (mposcoo.Speed / Units.MS2KMH));
 			else
 				_status.NextSeconds = 60;			// assume 1 min when not moving
 

@@ -335,7 +335,7 @@ namespace LanraVia.Navi
               foreach (gmStep step in leg.steps)
               {
                 if (step.duration.seconds > 0)
-                  speed = ((double)step.distance.meter / step.duration.seconds) * 3.6;
+                  speed = ((double)step.distance.meter / step.duration.seconds) * Units.MS2KMH;
                 temp.Append(step.polyline.points + "\n");
                 foreach (IMarkPoint markpoint in GooglePoly.DecodePolyline(step.polyline.points))
                 {
@@ -400,7 +400,7 @@ namespace LanraVia.Navi
               foreach (gmStep step in leg.steps)
               {
                 if (step.duration.seconds > 0)
-                  speed = ((double)step.distance.meter / step.duration.seconds) * 3.6;
+                  speed = ((double)step.distance.meter / step.duration.seconds) * Units.MS2KMH;
                 temp.Append(step.polyline.points + "\n");
                 foreach (IMarkPoint markpoint in GooglePoly.DecodePolyline(step.polyline.points))
                 {

@@ -64,7 +64,7 @@ namespace LanraVia.Navi
                 return;
             }
 
-            double speed_ms = SpeedKmh(profile) / 3.6;
+            double speed_ms = SpeedKmh(profile) / Units.MS2KMH;
             double meters = 0;
             for (int i = 0; i < stations.Count; i++)
             {

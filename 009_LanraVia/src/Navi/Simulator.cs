@@ -62,7 +62,7 @@ namespace LanraVia.Navi
                 segment[i - 1].Course = course;
                 // The speed in km/h is divided by 3.6 to give m/s. Example: 100 m at 50 km/h adds
                 // 100 / 13.89 = 7.2 s.
-                delay += distance / (speed_kmh / 3.6);
+                delay += distance / (speed_kmh / Units.MS2KMH);
                 segment[i].Datetime = start.AddSeconds(delay);
             }
         }
@@ -137,7 +137,7 @@ namespace LanraVia.Navi
                 {
                     return SpeedFactor.ToString();
                 }
-                return Units.ToStringSpeed(_speed_ms * 3.6);
+                return Units.ToStringSpeed(_speed_ms * Units.MS2KMH);
             }
         }
         public void Start()
