@@ -160,10 +160,8 @@ namespace LanraVia.Cyterix
             var n = "";
             foreach (var p in parts)
             {
-                var ccc = k;
-
                 // This is a prefix match, so a k of "name" also matches "name:de=...".
-                if (p.StartsWith(ccc))
+                if (p.StartsWith(k))
                 {
                     var idx = p.IndexOf("=") + 1;
                     var pp = p.Substring(idx);

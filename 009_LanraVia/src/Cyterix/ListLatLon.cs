@@ -399,8 +399,7 @@ namespace LanraVia.Cyterix
             {
                 var l = this.Count/2;
                 var v = this[l];
-                var aaa = v;
-                return new Coordinate(aaa.Lat, aaa.Lon);
+                return new Coordinate(v.Lat, v.Lon);
             }
         }
 

@@ -268,14 +268,14 @@ namespace LanraVia.Cyterix
          // The layer tag shifts line draw orders in steps of 100. For example, layer=-1 lowers an
          // order of 10005 to 9905.
          var draworder_bylayer = tagsList.GetValueInt("layer") * Style.DRAWORDER_LAYER_OFFSET;
-         foreach (var hrmr in ris)
+         foreach (var ri in ris)
          {
-            var minzoom = (float)hrmr.Item2;
-            var maxzoom = (float)hrmr.Item3;
+            var minzoom = (float)ri.Item2;
+            var maxzoom = (float)ri.Item3;
             // A maximum zoom of 0 means the rule had no upper bound, and it is widened to 32.
             if (maxzoom == 0)
                maxzoom = 32;
-            var instruction = hrmr.Item1;
+            var instruction = ri.Item1;
             if (instruction.GetType() == typeof(renderthemeRuleLine) && !islanpolygon)
             {
                var inst = instruction as renderthemeRuleLine;
