@@ -39,7 +39,7 @@ namespace LanraVia.Db
                 // In these URLs {0}, {1} and {2} take the tile numbers in the order the templates
                 // use them, and {3} cycles through the comma-separated Params values, e.g. "a,b,c"
                 // gives a, b or c.
-                vm.SaveMap(new MapItem { IdCat = id, Layer = 10, Name = "Bing " + Localization.AppResources.MapDisplayTraffic, Flags = 4096, Url = "http://t{3}.tiles.virtualearth.net/tiles/dp/content?p=tf&a={4}", Info = "(c) www.bing.com", Params = "0,1,2,3" });
+                vm.SaveMap(new MapItem { IdCat = id, Layer = 10, Name = "Bing " + Localization.AppResources.MapDisplayTraffic, Flags = (int)EnumsConsts.eFlagsMap.MapNeedsRegularyRefresh, Url = "http://t{3}.tiles.virtualearth.net/tiles/dp/content?p=tf&a={4}", Info = "(c) www.bing.com", Params = "0,1,2,3" });
                 // The German and English URLs differ only in the mkt value, chosen once at seed
                 // time by HelperX.IsGerman.
                 vm.SaveMap(new MapItem { IdCat = id, Layer = 0, Name = "Bing Hybrid", Url = HelperX.IsGerman ? "http://ak.dynamic.t{3}.tiles.virtualearth.net/comp/ch/{4}?mkt=de&it=A,G,L,LA&shading=hill&og=123&n=z" : "http://ak.dynamic.t{3}.tiles.virtualearth.net/comp/ch/{4}?mkt=en&it=A,G,L,LA&shading=hill&og=123&n=z", Info = "(c) www.bing.com", Params = "0,1,2,3" });
@@ -65,10 +65,10 @@ namespace LanraVia.Db
                 vm.SaveMap(new MapItem { IdCat = idosm, Layer = 20, Name = "OpenSeaMap Labels", Url = "http://tiles.openseamap.org/seamark/{0}/{1}/{2}.png", Info = "(c) www.openseamap.org", MinZoomLevel = 7, MaxZoomLevel = 18 });
 
                 var idweather = vm.GetOrCreateCategorieId(Localization.AppResources.TextWeather, EnumsConsts.eDatatypes.Map);
-                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Clouds, Rain", Info = "(c) www.openweathermap.org", Flags = 4096, Url = "http://tile.openweathermap.org/map/precipitation/{0}/{1}/{2}.png" });
-                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Wind", Info = "(c) www.openweathermap.org", Flags = 4096, Url = "http://tile.openweathermap.org/map/wind/{0}/{1}/{2}.png" });
-                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Temp.", Info = "(c) www.openweathermap.org", Flags = 4096, Url = "http://tile.openweathermap.org/map/temp/{0}/{1}/{2}.png" });
-                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Snow", Info = "(c) www.openweathermap.org", Flags = 4096, Url = "http://tile.openweathermap.org/map/snow/{0}/{1}/{2}.png" });
+                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Clouds, Rain", Info = "(c) www.openweathermap.org", Flags = (int)EnumsConsts.eFlagsMap.MapNeedsRegularyRefresh, Url = "http://tile.openweathermap.org/map/precipitation/{0}/{1}/{2}.png" });
+                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Wind", Info = "(c) www.openweathermap.org", Flags = (int)EnumsConsts.eFlagsMap.MapNeedsRegularyRefresh, Url = "http://tile.openweathermap.org/map/wind/{0}/{1}/{2}.png" });
+                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Temp.", Info = "(c) www.openweathermap.org", Flags = (int)EnumsConsts.eFlagsMap.MapNeedsRegularyRefresh, Url = "http://tile.openweathermap.org/map/temp/{0}/{1}/{2}.png" });
+                vm.SaveMap(new MapItem { IdCat = idweather, Layer = 10, Name = "OpenWeather, Snow", Info = "(c) www.openweathermap.org", Flags = (int)EnumsConsts.eFlagsMap.MapNeedsRegularyRefresh, Url = "http://tile.openweathermap.org/map/snow/{0}/{1}/{2}.png" });
 
                 var idg = vm.GetOrCreateCategorieId("Google", EnumsConsts.eDatatypes.Map);
                 vm.SaveMap(new MapItem { IdCat = idg, Name = "Google Satellite", Url = "http://mt{3}.google.com/vt/lyrs=s&z={0}&x={1}&y={2}", Info = "(c) www.google.com", Params = "0,1,2,3" });
@@ -154,7 +154,7 @@ namespace LanraVia.Db
                 {
                     // Google Traffic
                     var idg = vm.GetOrCreateCategorieId("Google", EnumsConsts.eDatatypes.Map);
-                    vm.SaveMap(new MapItem { IdCat = idg, Name = "Google Street Traffic", Url = "https://mt{3}.google.com/vt/lyrs=m,traffic&hl={5}&x={1}&y={2}&z={0}", Info = "(c) www.google.com", Params = "0,1,2,3", Flags = 4096, Layer = 20 });
+                    vm.SaveMap(new MapItem { IdCat = idg, Name = "Google Street Traffic", Url = "https://mt{3}.google.com/vt/lyrs=m,traffic&hl={5}&x={1}&y={2}&z={0}", Info = "(c) www.google.com", Params = "0,1,2,3", Flags = (int)EnumsConsts.eFlagsMap.MapNeedsRegularyRefresh, Layer = 20 });
                     vm.SaveMap(new MapItem { IdCat = idg, Name = "Google Street Public Transport", Url = "https://mt{3}.google.com/vt/lyrs=m,transit&hl={5}&x={1}&y={2}&z={0}", Info = "(c) www.google.com", Params = "0,1,2,3", Layer = 20 });
 
                     version = CURRV;
