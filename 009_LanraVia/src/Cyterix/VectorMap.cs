@@ -1321,7 +1321,7 @@ namespace LanraVia.Cyterix
 				};
 				rl.Add(rule1);
 			}
-			if (HelperX.IsFlagNotSet(style.Flagstyle, 2))
+			if (HelperX.IsFlagNotSet(style.Flagstyle, (int)EnumsConsts.eFlagsStyle.HideName))
 			{
 				rlt = new renderthemeRulePathText  
 				{ 

@@ -162,18 +162,18 @@ namespace LanraVia.Db
 		[Ignore]
 		public bool IsIntermediatePoint
 			{
-			get { return HelperX.IsFlagSet(Flags, 4194304); }
+			get { return HelperX.IsFlagSet(Flags, (int)EnumsConsts.eFlags.IntermediatePoint); }
 			// Flags goes through a local because an auto-property cannot be passed by ref.
-			set { int flags = Flags; HelperX.FlagSet(ref flags, 4194304, value); Flags = flags; }
+			set { int flags = Flags; HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.IntermediatePoint, value); Flags = flags; }
 			}
 		[Ignore]
 		public bool IsStartpointRoundtrip
 			{
-			get { return HelperX.IsFlagSet(Flags, 8388608); }
+			get { return HelperX.IsFlagSet(Flags, (int)EnumsConsts.eFlags.StartpointRoundtrip); }
 			set 
 				{ 
 				int flags = Flags;
-				HelperX.FlagSet(ref flags, 8388608, value);
+				HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.StartpointRoundtrip, value);
 				Flags = flags;
 				// Clearing the roundtrip start also resets its distance and course to 0; setting
 				// it leaves both unchanged.
@@ -186,7 +186,7 @@ namespace LanraVia.Db
 			int flags = Flags;
 			// A station is neither an intermediate point nor marked irrelevant; every other bit is
 			// kept.
-			HelperX.FlagClear(ref flags, 4194304);
+			HelperX.FlagClear(ref flags, (int)EnumsConsts.eFlags.IntermediatePoint);
 			HelperX.FlagClear(ref flags, 262144);
 			Flags = flags;
 			}

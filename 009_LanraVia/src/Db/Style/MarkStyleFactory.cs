@@ -117,7 +117,7 @@ namespace LanraVia.Db.Style
                     // Flag bit 1 marks icons that keep their own colours. Without it, the inner
                     // colour is Color1 or 0, and the outer colour is Color2 or null when that
                     // colour is not rendered.
-                    if (HelperX.IsFlagNotSet(style.Flagstyle, 1)) // not resize flag
+                    if (HelperX.IsFlagNotSet(style.Flagstyle, (int)EnumsConsts.eFlagsStyle.UseBitmapColors)) // not resize flag
                     {
                         int color1 = style.RenderInnerColor() ? style.Color1 : 0;
                         int? color2 = style.RenderOuterColor() ? style.Color2 : null;

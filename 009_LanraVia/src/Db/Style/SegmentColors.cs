@@ -90,7 +90,7 @@ namespace LanraVia.Db.Style
     {
       int iStyle = ((IMarkStyle)mark).Flagstyle;
       // Master switch bit; the kind of coloring is chosen separately by the eFlagsStyle flags.
-      return HelperX.IsFlagSet(iStyle, 131072);
+      return HelperX.IsFlagSet(iStyle, (int)EnumsConsts.eFlagsStyle.UseSegmentcolors);
     }
 
 
