@@ -7,7 +7,7 @@ namespace Support {
 	/// </summary>
 	class AcgcLocationSearchSource : Geocoding.LocationSearchSource {
 		public override Geocoding.LocationSearchOperation CreateSearchOperation(Geocoding.LocationSearchArgs args) {
-			return new cb495f2ba53aeb1d60081bcde5bda55f8(args);
+			return new AcgcSearchOperation(args);
 		}
 		public override bool IsApplicableToSearch(Geocoding.LocationSearchArgs args) {
 			// Applies when the query is in normal form or the search is shallow; either condition

@@ -73,7 +73,7 @@ namespace Support {
             }
             
             public string GetLazyRequestId() {
-                return this.lazyRequestId.ccafadf6b2b333e9d3a076c5ef39c8a39;
+                return this.lazyRequestId.Value;
             }
             
             public Zennetia.SyraLor.Diagnostics.ILogger ApplyRequest(Zennetia.SyraLor.Diagnostics.ILogger logger) {

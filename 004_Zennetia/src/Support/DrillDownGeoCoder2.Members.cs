@@ -93,35 +93,8 @@ namespace Support
 			return TrimSpaces(address.Trim());
 		}
 
-		// Region2's calls on its store.
-
-		internal int c86373b81c30370ce903e68d9b4551797
-		{
-			get { return this.RegionLevels; }
-		}
-
-		internal Region2 cc19fe8c17dc579a52ae1f335cf8dd630(Region2 region)
-		{
-			return this.GetParent(region);
-		}
-
-		internal BoundingBox[] c7af3712c7aedd56635c7164c5c6dfd16(Region2 region)
-		{
-			return this.GetBoundingBoxes(region);
-		}
-
-		internal uint[] c7aff0938c43bd6495a739556e6345f33(Region2 region)
-		{
-			return this.GetItems(region);
-		}
-
-		internal uint[] c88d901529b1e9cfab4daf2f8260c96d8(Region2 region)
-		{
-			return this.GetExtraItems(region);
-		}
-
 		/// <summary>The number of regions at a level.</summary>
-		internal int c36370bf813dbb2284eef4ef14ce8fd23(int level)
+		internal int CountRegionsAtLevel(int level)
 		{
 			this.CheckDisposed();
 			if (this.countAtLevelStatement == null)

@@ -134,7 +134,7 @@ namespace Support
             else
             {
                 SimpleRepository r = repository as SimpleRepository;
-                if (r.c43eb60a57bdbfd3c6aa0f2096bd172cc(path))
+                if (r.HasFile(path))
                 {
                     repos[new NativeRepository(path, (int)r.Id)] = r.Id;
                 }
@@ -153,7 +153,7 @@ namespace Support
             else
             {
                 SimpleRepository r = repository as SimpleRepository;
-                if ((Zennetia.SyraLor.ArrayUtils.Contains<Zennetia.SyraLor.Country>(r.Countries, country) && r.c43eb60a57bdbfd3c6aa0f2096bd172cc(path)))
+                if ((Zennetia.SyraLor.ArrayUtils.Contains<Zennetia.SyraLor.Country>(r.Countries, country) && r.HasFile(path)))
                 {
                     repos[new NativeRepository(path, (int)r.Id)] = r.Id;
                 }

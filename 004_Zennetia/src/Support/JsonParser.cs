@@ -24,7 +24,7 @@ namespace Support {
             parser.SkipWhitespace();
             // Anything left after the value and trailing whitespace, other than '\0', rejects the
             // whole input with FormatException.
-            if (textScanner.cfbe620953e5db40759bed967af37249c() != 0)
+            if (textScanner.Peek() != 0)
                 throw new FormatException();
 
             return result;
@@ -35,16 +35,16 @@ namespace Support {
             SkipWhitespace();
             // Only '[' and '{' open containers. Every other character, including a quote, is read
             // by ParseToken.
-            if (this.scanner.cfbe620953e5db40759bed967af37249c() == '[')
+            if (this.scanner.Peek() == '[')
                 return this.ParseArray();
-            if (this.scanner.cfbe620953e5db40759bed967af37249c() == '{')
+            if (this.scanner.Peek() == '{')
                 return this.ParseObject();
             return this.ParseToken();
         }
 
         private List<object> ParseArray()
         {
-            this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+            this.scanner.Read();
             List<object> items = new List<object>();
             // "[]" does not give an empty list. The first ParseValue returns an empty token, so
             // the result holds one empty string.
@@ -53,22 +53,22 @@ namespace Support {
                 object item = this.ParseValue();
                 items.Add(item);
                 SkipWhitespace();
-                if (this.scanner.cfbe620953e5db40759bed967af37249c() == ']')
+                if (this.scanner.Peek() == ']')
                 {
-                    this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                    this.scanner.Read();
                     return items;
                 }
-                else if (this.scanner.cfbe620953e5db40759bed967af37249c() != ',')
+                else if (this.scanner.Peek() != ',')
                 {
                     throw new FormatException();
                 }
-                this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                this.scanner.Read();
             } while (true);
         }
 
         private Dictionary<string, object> ParseObject()
         {
-            this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+            this.scanner.Read();
             Dictionary<string, object> members = new Dictionary<string, object>();
             do
             {
@@ -76,30 +76,30 @@ namespace Support {
                 StringBuilder key = new StringBuilder();
                 // Keys are unquoted and end at whitespace, ':', '{' or '\0'. An empty key is
                 // accepted, and a repeated key keeps its last value.
-                while (!char.IsWhiteSpace(this.scanner.cfbe620953e5db40759bed967af37249c()) && this.scanner.cfbe620953e5db40759bed967af37249c() != ':' && this.scanner.cfbe620953e5db40759bed967af37249c() != '\0' && this.scanner.cfbe620953e5db40759bed967af37249c() != '{')
+                while (!char.IsWhiteSpace(this.scanner.Peek()) && this.scanner.Peek() != ':' && this.scanner.Peek() != '\0' && this.scanner.Peek() != '{')
                 {
-                    key.Append(this.scanner.ca989bad97c91fad6c1a94d8add9d4eee());
+                    key.Append(this.scanner.Read());
                 }
                 SkipWhitespace();
-                if (this.scanner.cfbe620953e5db40759bed967af37249c() != ':')
+                if (this.scanner.Peek() != ':')
                 {
                     throw new FormatException();
                 }
-                this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                this.scanner.Read();
                 object value = this.ParseValue();
                 members[key.ToString()] = value;
                 SkipWhitespace();
-                if (this.scanner.cfbe620953e5db40759bed967af37249c() == '}')
+                if (this.scanner.Peek() == '}')
                 {
-                    this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                    this.scanner.Read();
                     return members;
                 }
                 else
-                if (this.scanner.cfbe620953e5db40759bed967af37249c() != ',')
+                if (this.scanner.Peek() != ',')
                 {
                     throw new FormatException();
                 }
-                this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                this.scanner.Read();
             } while (true);
         }
 
@@ -108,9 +108,9 @@ namespace Support {
             StringBuilder token = new StringBuilder();
             // Tokens stop at ')', ']', '}', ',' or '\0' but not at whitespace, so "a b" stays one
             // token and inner spaces are kept.
-            while (this.scanner.cfbe620953e5db40759bed967af37249c() != '\0' && this.scanner.cfbe620953e5db40759bed967af37249c() != ')' && this.scanner.cfbe620953e5db40759bed967af37249c() != ']' && this.scanner.cfbe620953e5db40759bed967af37249c() != '}' && this.scanner.cfbe620953e5db40759bed967af37249c() != ',')
+            while (this.scanner.Peek() != '\0' && this.scanner.Peek() != ')' && this.scanner.Peek() != ']' && this.scanner.Peek() != '}' && this.scanner.Peek() != ',')
             {
-                char character = this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                char character = this.scanner.Read();
                 token.Append(character);
                 // A '(' pulls in everything up to its closing ')', so commas inside parentheses do
                 // not split the token: "f(a,b)" is one value.
@@ -127,7 +127,7 @@ namespace Support {
             StringBuilder enclosed = new StringBuilder();
             // Nested parentheses recurse through ParseToken. An empty part is allowed only at a
             // comma, so text ending before the terminator throws.
-            while (this.scanner.cfbe620953e5db40759bed967af37249c() != terminator)
+            while (this.scanner.Peek() != terminator)
             {
                 string part = ParseToken();
                 if (!string.IsNullOrEmpty(part))
@@ -135,9 +135,9 @@ namespace Support {
                     enclosed.Append(part);
                 }
                 else
-                if (this.scanner.cfbe620953e5db40759bed967af37249c() == ',')
+                if (this.scanner.Peek() == ',')
                 {
-                    enclosed.Append(this.scanner.ca989bad97c91fad6c1a94d8add9d4eee());
+                    enclosed.Append(this.scanner.Read());
                 }
                 else
                 {
@@ -145,15 +145,15 @@ namespace Support {
                 }
             }
             // The terminator is appended so the token keeps its closing ')'.
-            enclosed.Append(this.scanner.ca989bad97c91fad6c1a94d8add9d4eee());
+            enclosed.Append(this.scanner.Read());
             return enclosed.ToString();
         }
 
         private void SkipWhitespace()
         {
-            while (char.IsWhiteSpace(this.scanner.cfbe620953e5db40759bed967af37249c()))
+            while (char.IsWhiteSpace(this.scanner.Peek()))
             {
-                this.scanner.ca989bad97c91fad6c1a94d8add9d4eee();
+                this.scanner.Read();
             }
         }
     }

@@ -94,7 +94,7 @@ namespace Support
          highwayName.Trim();
          regionName =
          regionName.Trim();
-         foreach (Repository child in repository.c8cae191603b0811f4c4b6ca212171a34())
+         foreach (Repository child in repository.GetReferencedRepositories())
          {
             SimpleRepository simpleRepository = (child as SimpleRepository);
             if (simpleRepository != null)
@@ -140,7 +140,7 @@ namespace Support
          double mileMarker)
       {
          List<MileMarkerEntry> entries = new List<MileMarkerEntry>();
-         if (repository.c43eb60a57bdbfd3c6aa0f2096bd172cc(MileMarkerDatabaseName))
+         if (repository.HasFile(MileMarkerDatabaseName))
          {
             DBConnection connection =
             new DBConnection(
@@ -225,7 +225,7 @@ namespace Support
       {
          List<string[]> nameGroups =
          GroupStreetNames(
-         repository.cead18c4d299dd13476da39eb4bbba13d(
+         repository.GetStreetTypeWords(
          entry.Country),
          entry.StreetName);
          LatLon markerPoint =
@@ -332,7 +332,7 @@ namespace Support
          ";"+regionName.Trim(';')+";";
          List<MileMarkerEntry> entries =
          new List<MileMarkerEntry>();
-         foreach (Repository child in repository.c8cae191603b0811f4c4b6ca212171a34())
+         foreach (Repository child in repository.GetReferencedRepositories())
          {
             SimpleRepository simpleRepository = (child as SimpleRepository);
             if (simpleRepository != null)

@@ -431,7 +431,7 @@ namespace Support
         /// Fills features with the links inside rect; count goes in as the capacity of the buffer
         /// and comes back as the number written, or negative when the buffer was too small.
         /// </summary>
-        internal static unsafe void ce5e6b7fb0371e70e30cf1cfdd578bd47(ref Rectangle rect, FeatureInfo* features, ref int count)
+        internal static unsafe void QueryLinks(ref Rectangle rect, FeatureInfo* features, ref int count)
         {
             if (Settings.LoadError != null)
                 throw Settings.LoadError;

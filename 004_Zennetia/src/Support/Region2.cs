@@ -26,12 +26,12 @@ namespace Support {
                 if (parent == null) {
                     // Returns null without caching when Level + 1 equals that store value, so the
                     // region is treated as the top with no parent and each call checks again.
-                    if (Store.c86373b81c30370ce903e68d9b4551797 == Level + 1) {
+                    if (Store.RegionLevels == Level + 1) {
                         return null;
                     }
                     // The parent is loaded only on first use and then kept, so later calls skip
                     // the store.
-                    parent = Store.cc19fe8c17dc579a52ae1f335cf8dd630(this);
+                    parent = Store.GetParent(this);
                 }
                 return parent;
             }
@@ -42,17 +42,17 @@ namespace Support {
             // empty BoundingBox.
             get { if (bounds == null) {
                     bounds = new BoundingBox();
-                    foreach (BoundingBox box in Store.c7af3712c7aedd56635c7164c5c6dfd16(this))
+                    foreach (BoundingBox box in Store.GetBoundingBoxes(this))
                         bounds.Add(box);
                 }
                 return bounds;
             }
         }
 
-        public uint[] ChildIds { get { return Store.c7aff0938c43bd6495a739556e6345f33(this); } }
-        public uint[] SiblingIds { get { return Store.c88d901529b1e9cfab4daf2f8260c96d8(this); } }
+        public uint[] ChildIds { get { return Store.GetItems(this); } }
+        public uint[] SiblingIds { get { return Store.GetExtraItems(this); } }
         public int CountAtLevel {
-            get { return Store.c36370bf813dbb2284eef4ef14ce8fd23(Level); }
+            get { return Store.CountRegionsAtLevel(Level); }
         }
         /// <summary>
         /// Equality rests on Id alone, so two loaded copies of one region compare equal and share a

@@ -266,7 +266,7 @@ namespace Support
       cache = owner;
       CopyRoute(sourceRoute, out route);
 
-      thread = GBThread.CreateThread(Run, Repository.c231dce5387557a154b7727ab56f7f0c2, "RouteCostWorker", ThreadPriority.Normal);
+      thread = GBThread.CreateThread(Run, Repository.CurrentThreadRepository, "RouteCostWorker", ThreadPriority.Normal);
       thread.Start();
     }
 

@@ -16,7 +16,7 @@ namespace Support {
 		
 		internal SuperTileCacheTask(SuperTile superTile)
 		: base(WorkerPoolType.WorkIntensive, GeoStreamSettings.GeoStreamLog, TimeSpan.Zero) {
-			superTileKey = superTile.cbfbb8ac6d1b03775556716f72d499c59;
+			superTileKey = superTile.CacheKey;
 			superTileReference = new WeakReference(superTile);
 		}
 		public override string RequestKey {
@@ -30,7 +30,7 @@ namespace Support {
 				Logger.Info("SuperTile {0} had been finalized and wasn't cached", superTileKey);
 				return;
 			}
-			if (!supertile.c33a400a308cc6b278f08ac94917241d9) {
+			if (!supertile.IsDisposed) {
 				// Slicing must run first so GetTile has sub tile images for the caching pass.
 				SliceSuperTile(supertile);
 				CacheSuperTile(supertile);
@@ -47,10 +47,10 @@ namespace Support {
 			WorkerPool.DoForCurrentTask(SetCachingStatus);
 			ForEachSubTile(superTile, CacheSubTile);
 			void CacheSubTile(SubTile subTile, Image image) {
-				Tile.AddTileToCache(superTile.cbfbb8ac6d1b03775556716f72d499c59,
+				Tile.AddTileToCache(superTile.CacheKey,
 					subTile.X, subTile.Y,
 					subTile.BasemapLayer,
-					superTile.c7ba56d2575d23da7e72b1a1b3998e96d,
+					superTile.CreatedTime,
 					image);
 				subTile.HasPersistentCacheEntry = true;
 			}
@@ -62,7 +62,7 @@ namespace Support {
 		void ForEachSubTile(SuperTile superTile, Action<SubTile, Image> action = null) {
 			bool discarded;
 			Image image;
-			foreach (var subTile in superTile.c48cfa6f8001ebfba2ac780ddaf17df21)
+			foreach (var subTile in superTile.SubTiles)
 			{
 				image = superTile.GetTile(subTile, out discarded);
 				if (image != null && action != null) {

@@ -537,7 +537,7 @@ namespace Support
                     // every pass has.
                     fixed (Zennetia.SyraLor.FeatureInfo* featuresPointer = &features[0])
                     {
-                        NativeBindings.ce5e6b7fb0371e70e30cf1cfdd578bd47(ref rect, featuresPointer, ref count);
+                        NativeBindings.QueryLinks(ref rect, featuresPointer, ref count);
                     }
 
                     if (count >= 0)

@@ -14,14 +14,14 @@ namespace Support
             this.text = text ?? string.Empty;
         }
 
-        public char cfbe620953e5db40759bed967af37249c()
+        public char Peek()
         {
             return position < text.Length ? text[position] : '\0';
         }
 
-        public char ca989bad97c91fad6c1a94d8add9d4eee()
+        public char Read()
         {
-            char current = cfbe620953e5db40759bed967af37249c();
+            char current = Peek();
             if (position < text.Length)
                 position++;
             return current;

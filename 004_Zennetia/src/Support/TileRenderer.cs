@@ -60,8 +60,8 @@ namespace Support
 		/// <summary>A requested layer and the renderer that fetches its imagery.</summary>
 		internal class LayerRequest
 		{
-			internal WmsLayer c2041a5beffb28686d3281dda9c99aac2;
-			internal TileRenderer c4fdd1049920ac5fade30a3f29337257b;
+			internal WmsLayer Layer;
+			internal TileRenderer Renderer;
 		}
 
 		/// <summary>The cache path of the tile type and layers, e.g. "WMSOverlay/roads_rivers".</summary>
@@ -73,28 +73,16 @@ namespace Support
 		}
 
 		/// <summary>The requested layers that the server knows.</summary>
-		protected System.Collections.Generic.List<LayerRequest> c6957c5a516618f38dfbda142fbf9c33c
+		protected System.Collections.Generic.List<LayerRequest> RequestedLayers
 		{
 			get
 			{
-				return LayerEntries.ConvertAll(entry => new LayerRequest { c2041a5beffb28686d3281dda9c99aac2 = entry.Layer, c4fdd1049920ac5fade30a3f29337257b = entry.Renderer });
+				return LayerEntries.ConvertAll(entry => new LayerRequest { Layer = entry.Layer, Renderer = entry.Renderer });
 			}
 		}
 
-		/// <summary>Fetches one layer's super tile, cached under the key for the minutes given.</summary>
-		protected SuperTile c3dd0b3eca27ef2431da710bc034cec43(string name, TileRenderer renderer, string key, int minutes)
-		{
-			return FetchSuperTile(name, renderer, key, minutes);
-		}
-
-		/// <summary>The shorter of two expiry times, a zero meaning none.</summary>
-		protected int c7fee25552f5a501805baf88bfc0e86ae(int first, int second)
-		{
-			return MinNonZero(first, second);
-		}
-
 		/// <summary>The key of a merged image: the request key with its expiry in minutes.</summary>
-		protected string cb51cc2cc7cb2faa13c3c91006b753b2a(string key, int minutes)
+		protected string GetImageKey(string key, int minutes)
 		{
 			return string.Format("{0}/{1}", key, minutes);
 		}

@@ -27,27 +27,27 @@ namespace Support {
             WmsTileBase.LayerRequest layer;
             // With one layer, the tile is fetched under RequestKey, and the per-layer cache lookup
             // below is skipped.
-            if (c6957c5a516618f38dfbda142fbf9c33c.Count == 1) {
+            if (RequestedLayers.Count == 1) {
                 // Just one layer, fetch the super tile directly.
-                layer = c6957c5a516618f38dfbda142fbf9c33c[0];
-                return this.c3dd0b3eca27ef2431da710bc034cec43(layer.c2041a5beffb28686d3281dda9c99aac2.Name, layer.c4fdd1049920ac5fade30a3f29337257b, this.RequestKey, layer.c2041a5beffb28686d3281dda9c99aac2.ExpiryMinutes);
+                layer = RequestedLayers[0];
+                return this.FetchSuperTile(layer.Layer.Name, layer.Renderer, this.RequestKey, layer.Layer.ExpiryMinutes);
             }
             System.Collections.Generic.List<Zennetia.SyraLor.GeoStream.Server.SuperTile> superTiles = new System.Collections.Generic.List<Zennetia.SyraLor.GeoStream.Server.SuperTile>();
             // Starts at 0 and is combined with each layer's ExpiryMinutes, including layers that
             // fail. The result is used only for the merged image key.
             int expiryMinutes = 0;
             System.Exception exception = null;
-            foreach (WmsTileBase.LayerRequest layer2 in c6957c5a516618f38dfbda142fbf9c33c) {
+            foreach (WmsTileBase.LayerRequest layer2 in RequestedLayers) {
                 // Merge a single WMS layer with the specified WMS key to form the cache key.
-                int expiryMinutes2 = layer2.c2041a5beffb28686d3281dda9c99aac2.ExpiryMinutes;
-                expiryMinutes = this.c7fee25552f5a501805baf88bfc0e86ae(expiryMinutes2, expiryMinutes);
+                int expiryMinutes2 = layer2.Layer.ExpiryMinutes;
+                expiryMinutes = this.MinNonZero(expiryMinutes2, expiryMinutes);
                 // Each layer has its own cache key, so a layer cached by an earlier request is
                 // reused instead of fetched again.
-                string key = base.GetKey(string.Format("{0}/{1}", TileType, layer2.c2041a5beffb28686d3281dda9c99aac2.Name));
+                string key = base.GetKey(string.Format("{0}/{1}", TileType, layer2.Layer.Name));
                 try {
                     Zennetia.SyraLor.GeoStream.Server.SuperTile superTile;
                     if (!Zennetia.SyraLor.GeoStream.Server.Tile.superTileCache.TryGetSuperTile(key, out superTile)) {
-                        superTile = this.c3dd0b3eca27ef2431da710bc034cec43(layer2.c2041a5beffb28686d3281dda9c99aac2.Name, layer2.c4fdd1049920ac5fade30a3f29337257b, key, expiryMinutes2);
+                        superTile = this.FetchSuperTile(layer2.Layer.Name, layer2.Renderer, key, expiryMinutes2);
                     }
                     superTiles.Add(superTile);
                 } catch (Zennetia.SyraLor.GeoStream.Server.WmsFetchException ex) {
@@ -60,7 +60,7 @@ namespace Support {
                     }
                     // A failed layer is logged and skipped, and the tile is built from the layers
                     // that succeeded.
-                    Logger.LogException(e, string.Format("Error fetching imagery for layer {0}", layer2.c2041a5beffb28686d3281dda9c99aac2.Name), new object[0]);
+                    Logger.LogException(e, string.Format("Error fetching imagery for layer {0}", layer2.Layer.Name), new object[0]);
                 }
             }
             // Fails only when no layer succeeded. An empty layer list also ends here, with a null
@@ -74,7 +74,7 @@ namespace Support {
             }
             // Two or more layers are merged under a key made from RequestKey and the combined
             // expiry.
-            string imageKey = this.cb51cc2cc7cb2faa13c3c91006b753b2a(this.RequestKey, expiryMinutes);
+            string imageKey = this.GetImageKey(this.RequestKey, expiryMinutes);
             return this.GetSuperTile(imageKey, superTiles.ToArray());
         }
     }

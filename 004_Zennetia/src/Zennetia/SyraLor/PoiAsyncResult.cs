@@ -104,7 +104,7 @@ namespace Zennetia.SyraLor
             // nearby results arrive first.
             a.Inflate(MathUtil.ConvertUnits(1.5, DistanceUnit.KILOMETERS, DistanceUnit.DEGREES));
             const UInt32 expandStep = 107200;
-            var bp = a.c48fd561f8bb394420626d422750e48e5(this.searchBox);
+            var bp = a.SidesReached(this.searchBox);
             var pois = DataQuery.QueryPoi(a, this.poiTypes, this.name);
             // If the check against searchBox already gives RouteFlags.All, this first batch marks
             // the query complete.
@@ -137,10 +137,10 @@ namespace Zennetia.SyraLor
                                               });
 
                 bp = RouteFlags.None;
-                bp |= bbC.c48fd561f8bb394420626d422750e48e5(this.searchBox);
-                bp |= bbE.c48fd561f8bb394420626d422750e48e5(this.searchBox);
-                bp |= bbA.c48fd561f8bb394420626d422750e48e5(this.searchBox);
-                bp |= bbB.c48fd561f8bb394420626d422750e48e5(this.searchBox);
+                bp |= bbC.SidesReached(this.searchBox);
+                bp |= bbE.SidesReached(this.searchBox);
+                bp |= bbA.SidesReached(this.searchBox);
+                bp |= bbB.SidesReached(this.searchBox);
 
                 var hasPoiOfType = bp == RouteFlags.All;
                 System.Int32 idx = 0;

@@ -48,7 +48,7 @@ namespace Zennetia.UI
         }
 
         /// <summary>Whether the child was added through AddChild (it has layout info here).</summary>
-        protected bool c4f07da1aa92a46531a4976be4026c221(Control child)
+        protected bool IsRegistered(Control child)
         {
             return infos.ContainsKey(child);
         }
@@ -85,7 +85,7 @@ namespace Zennetia.UI
 
         protected void SetControlPos(Control control, ControlInfo info, int x, int y, int width, int height)
         {
-            c311f57ccca9947e60400a9295cce2db2(control, info, x, y, width, height);
+            PlaceControl(control, info, x, y, width, height);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Zennetia.UI
         /// a fixed Width/Height (ControlInfo) is aligned in what is left, a size of -1 stretches.
         /// Top and Left, when set, are offsets inside the box.
         /// </summary>
-        internal static void c311f57ccca9947e60400a9295cce2db2(Control control, ControlInfo info, int x, int y, int width, int height)
+        internal static void PlaceControl(Control control, ControlInfo info, int x, int y, int width, int height)
         {
             x += info.LeftMargin;
             y += info.TopMargin;

@@ -111,7 +111,7 @@ namespace Zennetia.UI {
 				}
 				else {
 					var info = GetInfo(splitRoot);
-					ControlBase.c311f57ccca9947e60400a9295cce2db2(splitRoot, info, Left, Top, Width, Height);
+					ControlBase.PlaceControl(splitRoot, info, Left, Top, Width, Height);
 				}
 			}
 			
@@ -119,10 +119,10 @@ namespace Zennetia.UI {
 				var child = Controls[i];
 				// Children picked by this check are placed in the split their info names, so that
 				// index must exist.
-				if (c4f07da1aa92a46531a4976be4026c221(child)) {
+				if (IsRegistered(child)) {
 					var info = GetInfo(child);
 					var split = splitRoot.SplitList[info.Split];
-					ControlBase.c311f57ccca9947e60400a9295cce2db2(child, info, split.Location.X, split.Location.Y, split.Width, split.Height);
+					ControlBase.PlaceControl(child, info, split.Location.X, split.Location.Y, split.Width, split.Height);
 				}
 			}
 		}

@@ -246,7 +246,7 @@ namespace Zennetia.SyraLor
         /// Tolls the low-x (west) side, Ferries the high-x (east), Highways the low-y (south),
         /// Unpaved the high-y (north). All means this box covers the other box's extent.
         /// </summary>
-        internal Support.RouteFlags c48fd561f8bb394420626d422750e48e5(BoundingBox other)
+        internal Support.RouteFlags SidesReached(BoundingBox other)
         {
             var flags = Support.RouteFlags.None;
             if (_p1._x <= other._p1._x) flags |= Support.RouteFlags.Tolls;

@@ -28,12 +28,6 @@ namespace Zennetia.SyraLor
             _factory = () => (T)factory.DynamicInvoke();
         }
 
-        /// <summary>The value, made on first use (the name the obfuscated callers use).</summary>
-        public T ccafadf6b2b333e9d3a076c5ef39c8a39
-        {
-            get { return Value; }
-        }
-
         public DeferredValue(T value)
         {
             _value = value;

@@ -119,7 +119,7 @@ namespace Zennetia.SyraLor
         }
 
         /// <summary>The folder holding the spoken announcement sounds.</summary>
-        public static string c90f835e418d47b3a771193b25a8984c4()
+        public static string GetSoundsPath()
         {
             return Path.Combine(GetApplicationDataDirectory(), "sounds");
         }

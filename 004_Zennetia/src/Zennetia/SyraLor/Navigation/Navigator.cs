@@ -1042,7 +1042,7 @@ namespace Zennetia.SyraLor.Navigation
         if (curInstr != null)
         {
             // Switch to the next instruction once the end of the current movement has been passed
-            if (GetMetersToTime(curInstr.Dir.LastNode.c25f48782d0ef3c13d422b72b8674ae1f.IntersectionAppearance) <= 0.0)
+            if (GetMetersToTime(curInstr.Dir.LastNode.Description.IntersectionAppearance) <= 0.0)
             {
                 s_logger.Debug("Finished instruction: {0}", curInstr);
 

@@ -15,7 +15,6 @@ namespace Zennetia.SyraLor.Repositories
         internal static Repository ComputeThreadsCoord { get { return CurrentThreadRepository; } }
         internal static Repository SearchingPriority { get { return CurrentThreadRepository; } }
         internal static Repository UseThreadStaticRepository { get { return CurrentThreadRepository; } }
-        internal static Repository c231dce5387557a154b7727ab56f7f0c2 { get { return CurrentThreadRepository; } }
 
         public static Repository DefaultRepository { get { return Default; } }
 
@@ -56,11 +55,6 @@ namespace Zennetia.SyraLor.Repositories
 
         /// <summary>This repository and every repository it is made of.</summary>
         internal IEnumerable<Repository> GetReferencedRepositories()
-        {
-            return EnumerateSelf();
-        }
-
-        internal IEnumerable<Repository> c8cae191603b0811f4c4b6ca212171a34()
         {
             return EnumerateSelf();
         }

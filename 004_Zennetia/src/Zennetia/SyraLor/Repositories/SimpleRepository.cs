@@ -81,8 +81,6 @@ namespace Zennetia.SyraLor.Repositories
         public static SimpleRepository ForFile(int file) { return GetRepository((uint)file); }
         public static SimpleRepository GetRepositoryForFile(uint file) { return GetRepository(file); }
         public static SimpleRepository GetRepositoryForFile(int file) { return GetRepository((uint)file); }
-        internal static SimpleRepository c9d3a5c23052ebf46c0cb992e4bf1be45(uint file) { return GetRepository(file); }
-        internal static SimpleRepository c9d3a5c23052ebf46c0cb992e4bf1be45(int file) { return GetRepository((uint)file); }
 
         #endregion
 
@@ -99,7 +97,7 @@ namespace Zennetia.SyraLor.Repositories
         /// <summary>
         /// Whether the map file holds the named inner file or database.
         /// </summary>
-        internal bool c43eb60a57bdbfd3c6aa0f2096bd172cc(string name)
+        internal bool HasFile(string name)
         {
             return SyraLorNative2.ReposHasFile(Native, name) != 0;
         }
@@ -122,7 +120,7 @@ namespace Zennetia.SyraLor.Repositories
                 if (metadataCache.TryGetValue(name, out value))
                     return value;
                 value = null;
-                if (c43eb60a57bdbfd3c6aa0f2096bd172cc(MetadataDatabaseName))
+                if (HasFile(MetadataDatabaseName))
                 {
                     using (var connection = new DBConnection(FileName + "!" + MetadataDatabaseName, DBOpenFlags.OPEN_READONLY))
                     using (var statement = connection.Prepare(MetadataQuery))
@@ -203,7 +201,7 @@ namespace Zennetia.SyraLor.Repositories
         /// <summary>
         /// The street-type words of the country, as the mile marker lookup groups names by them.
         /// </summary>
-        internal List<string> cead18c4d299dd13476da39eb4bbba13d(Country country)
+        internal List<string> GetStreetTypeWords(Country country)
         {
             var words = GetPrefixes(country);
             words.AddRange(GetSuffixes(country));
@@ -232,7 +230,7 @@ namespace Zennetia.SyraLor.Repositories
         /// The name in the wording of the country's language data; the full name when there is
         /// none.
         /// </summary>
-        internal string ccdf074912a7237eda6c454aa9357c83f(NameInformation nameInfo, Country country)
+        internal string GetLocalizedName(NameInformation nameInfo, Country country)
         {
             return GetCountryMetadata(country, "Name " + nameInfo.FullName) ?? nameInfo.FullName;
         }
@@ -360,7 +358,7 @@ namespace Zennetia.SyraLor.Repositories
 
         public override bool HasGlobalData
         {
-            get { return c43eb60a57bdbfd3c6aa0f2096bd172cc("global.gbdb"); }
+            get { return HasFile("global.gbdb"); }
         }
 
         public override List<SimpleRepository> GetRepositoriesForCountry(Country country)
@@ -412,7 +410,7 @@ namespace Zennetia.SyraLor.Repositories
         /// </summary>
         internal override TransactionalRepository[] OpenTransactionalRepositories(string origin, bool sticky, Country[] countries, BoundingBox boundingBox)
         {
-            if (!c43eb60a57bdbfd3c6aa0f2096bd172cc(origin))
+            if (!HasFile(origin))
                 return new TransactionalRepository[0];
             if (countries != null && countries.Length > 0 && !ArrayUtils.Exists(countries, HasCountry))
                 return new TransactionalRepository[0];

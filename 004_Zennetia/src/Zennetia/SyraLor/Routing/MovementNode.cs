@@ -79,10 +79,5 @@ namespace Zennetia.SyraLor.Routing
         {
             get { return IntersectionDesc; }
         }
-
-        internal IntersectionDescription c25f48782d0ef3c13d422b72b8674ae1f
-        {
-            get { return IntersectionDesc; }
-        }
     }
 }

@@ -34,13 +34,10 @@ namespace Zennetia.SyraLor.GeoStream.Server
 		/// <summary>When a tile was last taken from this super tile; the cache drops the least recent first.</summary>
 		internal DateTime LastAccessed { get; private set; }
 
-		// The names the super tile cache and its caching task use: the cache key, whether the
-		// super tile is gone, its creation time and its sub tiles.
+		// The names the super tile cache and its caching task use: the cache key and the
+		// creation time.
 		internal string Key { get { return CacheKey; } }
-		internal string cbfbb8ac6d1b03775556716f72d499c59 { get { return CacheKey; } }
-		internal bool c33a400a308cc6b278f08ac94917241d9 { get { return IsDisposed; } }
-		internal DateTime c7ba56d2575d23da7e72b1a1b3998e96d { get { return createdTime; } }
-		internal IEnumerable<SubTile> c48cfa6f8001ebfba2ac780ddaf17df21 { get { return SubTiles; } }
+		internal DateTime CreatedTime { get { return createdTime; } }
 
 		/// <summary>The number of layer images this super tile brings to a merge (at least one).</summary>
 		internal int GetMergeImagesShift()

@@ -27,7 +27,6 @@ namespace Zennetia.SyraLor.Navigation.Announcements
 
 			// A built announcement or cue: its text is both the transcript and, for wave announcers, the files.
 			internal LazyString tts { get { return text; } set { text = value; files = value; } }
-			internal LazyString c098435a51794b49393f1717842954a7a { get { return text; } set { text = value; files = value; } }
 
             internal PlayItem()
             {

@@ -42,7 +42,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
                 {
                     if (geocode.StreetLink.Street.NameInformation.Length > 0)
                     {
-                        SimpleRepository repository = SimpleRepository.c9d3a5c23052ebf46c0cb992e4bf1be45(geocode.StreetLink.Street.FeatureInfo.file);
+                        SimpleRepository repository = SimpleRepository.GetRepositoryForFile(geocode.StreetLink.Street.FeatureInfo.file);
 
                         foreach (NameInformation nameInfo in geocode.StreetLink.Street.NameInformation)
                         {
@@ -50,7 +50,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
                             // replaced; otherwise the plain name is returned.
                             if (nameInfo.HasDetail && nameInfo.FullName.Equals(street, StringComparison.InvariantCulture))
                             {
-                                street = repository.ccdf074912a7237eda6c454aa9357c83f(nameInfo, geocode.Address.Country);
+                                street = repository.GetLocalizedName(nameInfo, geocode.Address.Country);
 
                                 return street;
                             }

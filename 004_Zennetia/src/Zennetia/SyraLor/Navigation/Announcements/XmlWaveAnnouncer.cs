@@ -10,13 +10,13 @@ namespace Zennetia.SyraLor.Navigation.Announcements
         private MessagesBundle bundle;
 
         // The announcement builder of this announcer, which also builds its movement announcements.
-        internal StandardAnnouncementBuilder cfb92fe4065b62748259bedf3ed918580 { get { return (StandardAnnouncementBuilder)InstructionFactory; } set { InstructionFactory = value; } }
+        internal StandardAnnouncementBuilder AnnouncementBuilder { get { return (StandardAnnouncementBuilder)InstructionFactory; } set { InstructionFactory = value; } }
 
         /// <summary>
         /// Uses the configured default announcement directory and the current thread culture.
         /// </summary>
         public XmlWaveAnnouncer()
-            : this(Settings.c90f835e418d47b3a771193b25a8984c4(), CultureInfo.CurrentCulture)
+            : this(Settings.GetSoundsPath(), CultureInfo.CurrentCulture)
         {
         }
 
@@ -45,7 +45,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
             // path passed in.
             basePath = ((DirectoryMessagesBundle) bundle).Directory;
 
-            cfb92fe4065b62748259bedf3ed918580 = new StandardAnnouncementBuilder()
+            AnnouncementBuilder = new StandardAnnouncementBuilder()
                                                     {
                                                         Messages = bundle
                                                     };
@@ -68,7 +68,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
 
         public static Dictionary<string, string> GetAvailableCultures()
         {
-            return GetAvailableCultures(Settings.c90f835e418d47b3a771193b25a8984c4());
+            return GetAvailableCultures(Settings.GetSoundsPath());
         }
 
         public static Dictionary<string, string> GetAvailableCultures(string path)
@@ -79,7 +79,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
 
         public static string GetDefaultCulture()
         {
-            return GetDefaultCulture(Settings.c90f835e418d47b3a771193b25a8984c4());
+            return GetDefaultCulture(Settings.GetSoundsPath());
         }
 
         public static string GetDefaultCulture(string path)
@@ -98,8 +98,8 @@ namespace Zennetia.SyraLor.Navigation.Announcements
                 return;
             }
 
-            LazyString cue = cfb92fe4065b62748259bedf3ed918580.BellCue();
-            Play(new PlayItem() {c098435a51794b49393f1717842954a7a = cue});
+            LazyString cue = AnnouncementBuilder.BellCue();
+            Play(new PlayItem() {tts = cue});
         }
 
         public override void Click()
@@ -109,8 +109,8 @@ namespace Zennetia.SyraLor.Navigation.Announcements
                 return;
             }
 
-            LazyString cue = cfb92fe4065b62748259bedf3ed918580.ClickCue();
-            Play(new PlayItem() { c098435a51794b49393f1717842954a7a = cue});
+            LazyString cue = AnnouncementBuilder.ClickCue();
+            Play(new PlayItem() { tts = cue});
         }
 
         internal override Instruction CreateInstruction()
