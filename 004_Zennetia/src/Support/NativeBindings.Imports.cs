@@ -7,9 +7,10 @@ using Zennetia.SyraLor.Internal;
 namespace Support
 {
     /// <summary>
-    /// The native imports that the wrappers of NativeBindings.2.cs and NativeBindings.3.cs call,
-    /// each with the delegate type its call needs. Entry points NativeBindings.cs already imports
-    /// are called through its fields and not imported again here.
+    /// The native imports that the wrappers of NativeBindings.HandlesAndFiles.cs and
+    /// NativeBindings.IndexesAndRecords.cs call, each with the delegate type its call needs. Entry
+    /// points NativeBindings.cs already imports are called through its fields and not imported
+    /// again here.
     /// </summary>
     internal partial class NativeBindings
     {
