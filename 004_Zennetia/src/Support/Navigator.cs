@@ -178,8 +178,8 @@ namespace Support
 			double blendedRate = measuredRate * (1 - RateWeight) + v * RateWeight;
 			double rateError = blendedRate - state[1];
 			double accelError = rateError / dt - state[2];
-			double num2 = covariance[0] + measurementNoise;
-			double gain = covariance[0] / num2;
+			double innovationVariance = covariance[0] + measurementNoise;
+			double gain = covariance[0] / innovationVariance;
 			// Capping the gain bounds how far a single fix can move the estimate, whatever the
 			// covariance says.
 			if (gain > maxGain)
@@ -191,8 +191,8 @@ namespace Support
 			state[1] += rateError * gain;
 			// When the rate error opposes the updated rate, the full acceleration error is applied
 			// instead of the gain-scaled one.
-			bool flag = rateError * state[1] < 0;
-			state[2] += accelError * (flag ? 1 : gain);
+			bool rateOpposes = rateError * state[1] < 0;
+			state[2] += accelError * (rateOpposes ? 1 : gain);
 			for (int i = 0; i < 4; i++)
 			{
 				// The same scalar gain shrinks every covariance entry by a factor of (1 - gain).

@@ -17,21 +17,21 @@ namespace Support {
             BinaryReader reader = new BinaryReader(input);
             List<RoutePath> list = new List<RoutePath>();
             while (input.Position < input.Length) {
-                List<LatLon> list2 = new List<LatLon>();
+                List<LatLon> points = new List<LatLon>();
                 while (true) {
                     ulong rawCoordinate = reader.ReadUInt64();
                     if (rawCoordinate == 0) {
                         break;
                     }
-                    list2.Add(new LatLon(rawCoordinate));
+                    points.Add(new LatLon(rawCoordinate));
                 }
-                ulong num2 = reader.ReadUInt64();
-                ulong num3 = reader.ReadUInt64();
+                ulong timeSeconds = reader.ReadUInt64();
+                ulong distanceMeters = reader.ReadUInt64();
                 list.Add(new RoutePath {
-                    Points = list2.ToArray(),
+                    Points = points.ToArray(),
                     Cost = new CostProfile(new CostType[0]) {
-                        TimeSeconds = num2,
-                        DistanceMeters = num3
+                        TimeSeconds = timeSeconds,
+                        DistanceMeters = distanceMeters
                     }
                 });
             }

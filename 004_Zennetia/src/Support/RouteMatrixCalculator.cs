@@ -151,19 +151,19 @@ namespace Support
             double[] times = new double[origins.Length];
             for (int i = 0; i < origins.Length; i++)
             {
-                double num2 = row[i].GetDistance(DistanceUnit.METERS);
-                double num3 = row[i].TravelTime.TotalSeconds;
+                double meters = row[i].GetDistance(DistanceUnit.METERS);
+                double seconds = row[i].TravelTime.TotalSeconds;
                 // Time limit is divided by 100 before comparing with seconds, so costLimit.Time is
                 // read in hundredths of a second; e.g. a limit of 36000 allows 360 s. Exceeding
                 // either limit marks both cost values infinite, so a cell counts as unreachable
                 // for both distance and time.
-                if ((num2 > costLimit.Meters) || (num3 > ((float)costLimit.Time / 100f)))
+                if ((meters > costLimit.Meters) || (seconds > ((float)costLimit.Time / 100f)))
                 {
-                    num2 = double.PositiveInfinity;
-                    num3 = double.PositiveInfinity;
+                    meters = double.PositiveInfinity;
+                    seconds = double.PositiveInfinity;
                 }
-                distances[i] = num2;
-                times[i] = num3;
+                distances[i] = meters;
+                times[i] = seconds;
             }
             // The arrays are cloned before raising the event, so each listener gets its own
             // copies.
@@ -185,15 +185,15 @@ namespace Support
             {
                 for (int j = 0; j < origins.Length; j++)
                 {
-                    double num2 = matrix[i, j].GetDistance(DistanceUnit.METERS);
-                    double num3 = matrix[i, j].TravelTime.TotalSeconds;
-                    if ((num2 > costLimit.Meters) || (num3 > ((float)costLimit.Time / 100f)))
+                    double meters = matrix[i, j].GetDistance(DistanceUnit.METERS);
+                    double seconds = matrix[i, j].TravelTime.TotalSeconds;
+                    if ((meters > costLimit.Meters) || (seconds > ((float)costLimit.Time / 100f)))
                     {
-                        num2 = double.PositiveInfinity;
-                        num3 = double.PositiveInfinity;
+                        meters = double.PositiveInfinity;
+                        seconds = double.PositiveInfinity;
                     }
-                    distances[j] = num2;
-                    times[j] = num3;
+                    distances[j] = meters;
+                    times[j] = seconds;
                 }
                 OnRowCalculated(this, i, origins[i], (double[])distances.Clone(), (double[])times.Clone());
             }

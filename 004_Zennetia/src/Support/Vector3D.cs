@@ -33,31 +33,31 @@ namespace Support
 		{
 			// Colatitude in radians (0.0174... is pi/180); latitude 90 maps to 0, so the north
 			// pole gives Z = 1.
-			double num = 0.017453292519943295 * (90.0 - location.Lat);
+			double colatitude = 0.017453292519943295 * (90.0 - location.Lat);
 			// Longitude is shifted by 180 degrees before use, so longitude 0 lands on the negative
 			// X axis; ToLatLon undoes this shift.
-			double num2 = 0.017453292519943295 * (location.Lon + 180.0);
+			double longitude = 0.017453292519943295 * (location.Lon + 180.0);
 			return new Vector3D
 			{
-				X = Math.Sin(num) * Math.Cos(num2),
-				Y = Math.Sin(num) * Math.Sin(num2),
-				Z = Math.Cos(num)
+				X = Math.Sin(colatitude) * Math.Cos(longitude),
+				Y = Math.Sin(colatitude) * Math.Sin(longitude),
+				Z = Math.Cos(colatitude)
 			};
 		}
 
 		public Zennetia.SyraLor.LatLon ToLatLon()
 		{
 			Zennetia.SyraLor.LatLon result = default(Zennetia.SyraLor.LatLon);
-			double num = Math.Sqrt(this.X * this.X + this.Y * this.Y);
-			double num2 = Math.Acos(this.Z);
+			double radius = Math.Sqrt(this.X * this.X + this.Y * this.Y);
+			double colatitude = Math.Acos(this.Z);
 			// Asin only covers -90..90 degrees, so for negative X the angle is mirrored through pi
-			// to reach the other half circle. At the poles num is zero and this divides by zero.
-			double num3 = (this.X >= 0.0) ? Math.Asin(this.Y / num) : (3.1415926535897931 - Math.Asin(this.Y / num));
-			result.Lat = num2 / 3.1415926535897931 * 180.0 - 90.0;
+			// to reach the other half circle. At the poles radius is zero and this divides by zero.
+			double longitude = (this.X >= 0.0) ? Math.Asin(this.Y / radius) : (3.1415926535897931 - Math.Asin(this.Y / radius));
+			result.Lat = colatitude / 3.1415926535897931 * 180.0 - 90.0;
 			// Acos gives colatitude, so 90 minus it is latitude; the two lines above compute its
 			// negation and flip the sign here.
 			result.Lat *= -1.0;
-			result.Lon = num3 / 3.1415926535897931 * 180.0 - 180.0;
+			result.Lon = longitude / 3.1415926535897931 * 180.0 - 180.0;
 			return result;
 		}
 
@@ -108,13 +108,13 @@ namespace Support
 
 		public bool TryNormalize()
 		{
-			double num = this.Length();
+			double length = this.Length();
 			// A zero vector cannot be normalised; it is left unchanged and false is returned.
-			if (num == 0.0)
+			if (length == 0.0)
 			{
 				return false;
 			}
-			this.Scale(1.0 / num);
+			this.Scale(1.0 / length);
 			return true;
 		}
 

@@ -39,24 +39,24 @@ namespace Support {
             System.Exception exception = null;
             foreach (WmsTileBase.LayerRequest layer2 in RequestedLayers) {
                 // Merge a single WMS layer with the specified WMS key to form the cache key.
-                int expiryMinutes2 = layer2.Layer.ExpiryMinutes;
-                expiryMinutes = this.MinNonZero(expiryMinutes2, expiryMinutes);
+                int layerExpiryMinutes = layer2.Layer.ExpiryMinutes;
+                expiryMinutes = this.MinNonZero(layerExpiryMinutes, expiryMinutes);
                 // Each layer has its own cache key, so a layer cached by an earlier request is
                 // reused instead of fetched again.
                 string key = base.GetKey(string.Format("{0}/{1}", TileType, layer2.Layer.Name));
                 try {
                     Zennetia.SyraLor.GeoStream.Server.SuperTile superTile;
                     if (!Zennetia.SyraLor.GeoStream.Server.Tile.superTileCache.TryGetSuperTile(key, out superTile)) {
-                        superTile = this.FetchSuperTile(layer2.Layer.Name, layer2.Renderer, key, expiryMinutes2);
+                        superTile = this.FetchSuperTile(layer2.Layer.Name, layer2.Renderer, key, layerExpiryMinutes);
                     }
                     superTiles.Add(superTile);
                 } catch (Zennetia.SyraLor.GeoStream.Server.WmsFetchException ex) {
                     Zennetia.SyraLor.GeoStream.Server.WmsFetchException e = ex;
-                    Exception exception2 = (e.InnerException ?? e);
+                    Exception cause = (e.InnerException ?? e);
                     // The first error is kept, but a kept WmsDataUnavailableException is replaced
                     // by the next error.
                     if (exception == null || exception is Zennetia.SyraLor.GeoStream.Server.WmsDataUnavailableException) {
-                        exception = exception2;
+                        exception = cause;
                     }
                     // A failed layer is logged and skipped, and the tile is built from the layers
                     // that succeeded.
