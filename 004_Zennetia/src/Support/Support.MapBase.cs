@@ -131,8 +131,8 @@ namespace Support
 		/// </summary>
 		internal static BoundingBox ComputeBoundingBox(int x1, int y1, int x2, int y2, ILocationGrid grid) 
 		{
-			double cos = Math.Cos(grid.MinLatitude * 3.1415926535897931 / 180.0);
-			double sin = Math.Sin(grid.MinLatitude * 3.1415926535897931 / 180.0);
+			double cos = Math.Cos(grid.MinLatitude * Math.PI / 180.0);
+			double sin = Math.Sin(grid.MinLatitude * Math.PI / 180.0);
 			int left = Math.Min(x1, x2);
 			int top = Math.Min(y1, y2);
 			int right = Math.Max(x1, x2);

@@ -52,12 +52,12 @@ namespace Support
 			double colatitude = Math.Acos(this.Z);
 			// Asin only covers -90..90 degrees, so for negative X the angle is mirrored through pi
 			// to reach the other half circle. At the poles radius is zero and this divides by zero.
-			double longitude = (this.X >= 0.0) ? Math.Asin(this.Y / radius) : (3.1415926535897931 - Math.Asin(this.Y / radius));
-			result.Lat = colatitude / 3.1415926535897931 * 180.0 - 90.0;
+			double longitude = (this.X >= 0.0) ? Math.Asin(this.Y / radius) : (Math.PI - Math.Asin(this.Y / radius));
+			result.Lat = colatitude / Math.PI * 180.0 - 90.0;
 			// Acos gives colatitude, so 90 minus it is latitude; the two lines above compute its
 			// negation and flip the sign here.
 			result.Lat *= -1.0;
-			result.Lon = longitude / 3.1415926535897931 * 180.0 - 180.0;
+			result.Lon = longitude / Math.PI * 180.0 - 180.0;
 			return result;
 		}
 
