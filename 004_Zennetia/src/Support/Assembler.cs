@@ -155,7 +155,7 @@ namespace Support
 
             // Reaching the requested limit is reported as exceeded, since more results may exist
             // beyond it.
-            result.Status = results.Length < (int)this.coords.ResultsLimit
+            result.Status = results.Length < this.coords.ResultsLimit
                 ? Zennetia.SyraLor.SearchResult.SearchCompleted
                 : Zennetia.SyraLor.SearchResult.TooManyResults;
 

@@ -1316,7 +1316,7 @@ namespace Support
 				matchText = new Function<string, DrillDownIndex.DrillDownMatch>(MatchText);
 			}
 			
-			string[] texts = ArrayUtils.ConvertAll<DrillDownIndex.DrillDownMatch, string>((IEnumerable<DrillDownIndex.DrillDownMatch>)matches, matchText);
+			string[] texts = ArrayUtils.ConvertAll<DrillDownIndex.DrillDownMatch, string>(matches, matchText);
 			Action<string, Set<string>> handler = delegate(string streetName, Set<string> names)
 			{
 				Set<int> clusters = new Set<int>();
@@ -1576,7 +1576,7 @@ namespace Support
 				zipMatchText = new Function<string, DrillDownIndex.DrillDownMatch>(ZipMatchText);
 			}
 			
-			string[] texts = ArrayUtils.ConvertAll<DrillDownIndex.DrillDownMatch, string>((IEnumerable<DrillDownIndex.DrillDownMatch>)matches, zipMatchText);
+			string[] texts = ArrayUtils.ConvertAll<DrillDownIndex.DrillDownMatch, string>(matches, zipMatchText);
 			foreach (string text in texts)
 			{
 				string upper = text.ToUpper();

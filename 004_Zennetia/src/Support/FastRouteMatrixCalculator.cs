@@ -423,7 +423,7 @@ namespace Support
 			// No more threads are started than there are rows. Thread i takes rows firstRow + i,
 			// firstRow + i + threadCount and so on, so with rows 0 to 9 and 3 threads, thread 1
 			// takes rows 1, 4 and 7.
-			var totalRowsToCalculate = (uint)Math.Min(lastRowToCalculate - firstRowToCalculate + 1, m_ThreadsToUse);
+			var totalRowsToCalculate = Math.Min(lastRowToCalculate - firstRowToCalculate + 1, m_ThreadsToUse);
 
 			for (uint i = 0; i < totalRowsToCalculate; i++)
 			{

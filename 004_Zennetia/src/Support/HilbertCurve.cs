@@ -102,7 +102,7 @@ namespace Support
             }
             // Low bits carry the scale so keys of different cell sizes with the same prefix stay
             // distinct.
-            return key | (ulong)scale;
+            return key | scale;
         }
 
         internal static List<HilbertRange> GetHilbertRanges(uint minX, uint minY, uint maxX, uint maxY, int maxRanges)
@@ -171,7 +171,7 @@ namespace Support
                     Key = (parent.Key | (ulong)parent.Scale),
                     Scale = 0
                 });
-                int scale = (int)(parent.Scale - 1);
+                int scale = parent.Scale - 1;
                 // Each child covers 2^scale units per axis; for scale 31 the extent is 2^31 - 1,
                 // giving halves 0..2^31-1 and 2^31..uint.MaxValue.
                 uint extent = (uint)((1L << (scale & 31)) - 1L);

@@ -1052,7 +1052,7 @@ namespace Support
 							{
 								int vertexCount = 0;
 								Zennetia.SyraLor.GBMarshalHelper.gb_address address = default(Zennetia.SyraLor.GBMarshalHelper.gb_address);
-								RoutingNativeBridge.QueryLinkInfo(link.Street, (uint)link.LinkNo, ref address, linkVertices, ref vertexCount);
+								RoutingNativeBridge.QueryLinkInfo(link.Street, link.LinkNo, ref address, linkVertices, ref vertexCount);
 								Zennetia.SyraLor.LatLon latLon;
 								// Picks the vertex next to the far end of the side link. If the
 								// link's first vertex is at its other node, the second-to-last

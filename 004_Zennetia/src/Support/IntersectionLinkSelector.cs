@@ -23,7 +23,7 @@ namespace Support
             // Reset on every call, so an early return leaves it false.
             description.TakingThroughLink = false;
 
-            IntersectionBuilder.LinkHeading result = null as IntersectionBuilder.LinkHeading;
+            IntersectionBuilder.LinkHeading result = null;
 
             // Both offstreet.. don't show it
             if (inbound.OffStreet && outbound.OffStreet)
@@ -76,8 +76,7 @@ namespace Support
             var sameNameAsNext = description.LinksWithSameNameAsNext;
 
             IntersectionBuilder.LinkHeading
-                throughLink = null as
-                              IntersectionBuilder.LinkHeading; // The thru link
+                throughLink = null; // The thru link
 
             var inboundRank =
                 GetRoadRank(inbound.Flags);
@@ -111,8 +110,7 @@ namespace Support
                 {
                     //	Calculate how straight the other link is.
 
-                    IntersectionBuilder.LinkHeading found = null as
-                                                            IntersectionBuilder.LinkHeading /* found */;
+                    IntersectionBuilder.LinkHeading found = null;
 
                     // try to use name to hunt down the through link
                     if (sameNameAsCurrent == 0 &&
@@ -315,8 +313,7 @@ namespace Support
             var outbound = description.outbound;
             var inbound = description.inbound;
 
-            IntersectionBuilder.LinkHeading result = null as
-                                                     IntersectionBuilder.LinkHeading;
+            IntersectionBuilder.LinkHeading result = null;
 
             if (description.Intersection.isRealIntersection == false)
             {

@@ -315,7 +315,7 @@ namespace Support
 			{
 				// Spreads the arc evenly from -90 to 90 degrees, so five steps give -90, -45, 0,
 				// 45 and 90.
-				angle = 180d * ((double)step / (double)(arcSteps - 1)) - 90d;
+				angle = 180d * ((double)step / (arcSteps - 1)) - 90d;
 				points[step + 1] = OffsetToScreen(to, heading, angle, _halfWidth);
 			}
 			AddPolygon(points);

@@ -171,7 +171,7 @@ internal class LayeredImage {
 			// and 255 leaves pixels unchanged.
 			var colorMatrix = new ColorMatrix
 			{
-				Matrix33 = (float)alpha / 255f
+				Matrix33 = alpha / 255f
 			};
 			using (var imageAttributes = new ImageAttributes())
 			{

@@ -31,12 +31,12 @@ namespace Support
             {
                 // do the search within the location of the point
                 LatLon location = LocationOrMidPoint(innerSuggestion);
-                outerResults = PoiSearchHelper.Search(null, location, m_poiTypes, SearchArgs.Countries, (int)SearchArgs.ResultsLimit, LocationSearch.ResultType.RelativeLocalPointOfInterest);
+                outerResults = PoiSearchHelper.Search(null, location, m_poiTypes, SearchArgs.Countries, SearchArgs.ResultsLimit, LocationSearch.ResultType.RelativeLocalPointOfInterest);
             }
             else
             {
                 // do the search within the bounding box
-                outerResults = PoiSearchHelper.Search(null, innerSuggestion.BoundingBox, m_poiTypes, SearchArgs.Countries, (int)SearchArgs.ResultsLimit, LocationSearch.ResultType.RelativeLocalPointOfInterest);
+                outerResults = PoiSearchHelper.Search(null, innerSuggestion.BoundingBox, m_poiTypes, SearchArgs.Countries, SearchArgs.ResultsLimit, LocationSearch.ResultType.RelativeLocalPointOfInterest);
             }
 
 			return outerResults;	

@@ -96,7 +96,7 @@ namespace Support
             foreach (PoiType poiType in Enum.GetValues(typeof(PoiType)))
             {
                 // The zero enum value is skipped and gets no name entries.
-                if ((int)poiType == 0)
+                if (poiType == 0)
                 {
                     continue;
                 }
@@ -187,7 +187,7 @@ namespace Support
             BoundingBox pointBox = new BoundingBox { P1 = location, P2 = location };
             // An empty query searches a 5 mile radius instead of 10 miles.
             int radiusMiles = string.IsNullOrEmpty(query) ? EmptyQueryRadiusMiles : QueryRadiusMiles;
-            double radiusDegrees = MathUtil.ConvertUnits((double)radiusMiles, DistanceUnit.MILES, DistanceUnit.DEGREES);
+            double radiusDegrees = MathUtil.ConvertUnits(radiusMiles, DistanceUnit.MILES, DistanceUnit.DEGREES);
             // The search box is the point inflated by the radius, while scoring uses the bare
             // point so confidence reflects distance from it.
             BoundingBox searchBox = new BoundingBox(pointBox);

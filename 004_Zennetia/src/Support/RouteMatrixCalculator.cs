@@ -157,7 +157,7 @@ namespace Support
                 // read in hundredths of a second; e.g. a limit of 36000 allows 360 s. Exceeding
                 // either limit marks both cost values infinite, so a cell counts as unreachable
                 // for both distance and time.
-                if ((meters > costLimit.Meters) || (seconds > ((float)costLimit.Time / 100f)))
+                if ((meters > costLimit.Meters) || (seconds > (costLimit.Time / 100f)))
                 {
                     meters = double.PositiveInfinity;
                     seconds = double.PositiveInfinity;
@@ -187,7 +187,7 @@ namespace Support
                 {
                     double meters = matrix[i, j].GetDistance(DistanceUnit.METERS);
                     double seconds = matrix[i, j].TravelTime.TotalSeconds;
-                    if ((meters > costLimit.Meters) || (seconds > ((float)costLimit.Time / 100f)))
+                    if ((meters > costLimit.Meters) || (seconds > (costLimit.Time / 100f)))
                     {
                         meters = double.PositiveInfinity;
                         seconds = double.PositiveInfinity;

@@ -25,14 +25,14 @@ namespace Support
 		/// </summary>
 		public int GetOrAddString( string text )
 		{ 
-			object existing = (object)StringIndexes[text];
+			object existing = StringIndexes[text];
 			if ( existing != null ) {
 				return (int)existing;
 			}
 	
 			int offset = nextOffset;
 			StringList.Add( text );
-			StringIndexes[text] = (object)offset;
+			StringIndexes[text] = offset;
 			// Each string takes its length plus a terminating zero, e.g. "abc" at offset 1 moves
 			// the next offset to 5.
 			nextOffset += text.Length + 1;
@@ -48,13 +48,13 @@ namespace Support
 				// WriteStrings writes.
 				int size = nextOffset;
 				while ( size % 4 != 0 ) size++;
-				return (int)size;
+				return size;
 			}
 		}
 
 		public void WriteStrings( Stream stream )
 		{
-			stream.WriteByte((byte)0);
+			stream.WriteByte(0);
 
 			// Write strings as zero terminated strings
 			foreach ( string text in StringList) {
@@ -62,14 +62,14 @@ namespace Support
 				// here for them to line up.
 				byte[] bytes = System.Text.ASCIIEncoding.ASCII.GetBytes(text);
 				stream.Write(bytes,0,bytes.Length);
-				stream.WriteByte((byte)0);
+				stream.WriteByte(0);
 			}
 
 			// Align on a word boundary
 			int size = nextOffset;
 			while ( size % 4 != 0) {
 				size++;
-				stream.WriteByte((byte)0);
+				stream.WriteByte(0);
 			}
 		}
 	}

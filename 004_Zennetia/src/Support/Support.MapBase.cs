@@ -111,7 +111,7 @@ namespace Support
 				displayEngine.DisplayScale = value;
 				// The label font is rebuilt at 9 px times the scale, so a scale of 2 gives 18 px
 				// labels.
-				LabelFont = new Font("Arial", (float)(9 * displayEngine.DisplayScale), FontStyle.Bold, GraphicsUnit.Pixel);
+				LabelFont = new Font("Arial", 9 * displayEngine.DisplayScale, FontStyle.Bold, GraphicsUnit.Pixel);
 			}
 		}
 

@@ -61,7 +61,7 @@ namespace Support
             var renderingArguments = string.Empty; // No custom rendering arguments.
             var renderer = _renderer;
 
-            var superTile = base.GetSuperTile ((Dictionary<string, float>) null, renderingArguments, renderer, 
+            var superTile = base.GetSuperTile (null, renderingArguments, renderer, 
                 new TileCacheSettings { Key = RequestKey, Expiry = expiryTime, TileRequestType = TileRequestType.GSRenderer});
 
             // Make sure that if the bounds of the renderer are specified that they intersect to tile request

@@ -130,7 +130,7 @@ namespace Support
 			get
 			{
 				// The native time is Unix seconds, converted as a double.
-				return TimeConverter.UnixTimeToDateTime((double)link->time);
+				return TimeConverter.UnixTimeToDateTime(link->time);
 			}
 		}
 

@@ -56,7 +56,7 @@ namespace Support {
 			}
 
 			set {
-				uint leftChannel = (uint)value;
+				uint leftChannel = value;
 				// The same level is written to both channels. Example: 0x4000 becomes 0x40004000.
 				uint rightChannel = (uint)value << 16;
 				uint volume = leftChannel | rightChannel;

@@ -147,7 +147,7 @@ namespace Support
                 workers.Add(w);
                 // The worker thread gets no repository of its own; GetOneTileImage installs the
                 // caller's repository from the request.
-                var workerRequestThread = GBThread.CreateThread(GetOneTileImage, (Repository)null, "RequestWMSImage Thread", ThreadPriority.Normal);
+                var workerRequestThread = GBThread.CreateThread(GetOneTileImage, null, "RequestWMSImage Thread", ThreadPriority.Normal);
                 workerRequestThread.Start(w);
             }
 
