@@ -226,9 +226,7 @@ namespace Support {
 
         // Only the long-line format is checked, so a field that appears only in the multi-line
         // layout counts as absent.
-        bool output = formats.LongLineFormat.Exists(delegate(String o) { return o.IndexOf(match) >= 0; });
-
-        return output;
+        return formats.LongLineFormat.Exists(delegate(String o) { return o.IndexOf(match) >= 0; });
       }
 
 

@@ -979,8 +979,7 @@ namespace Support
 				this.metaRegionById.Reset();
 				this.metaRegionById.Bind("id", region.Rank);
 				this.metaRegionById.Read();
-				var parent = new Region2(this, this.metaRegionById);
-				return parent;
+				return new Region2(this, this.metaRegionById);
 			}
 			
 			PreparedStatement statement;
@@ -1705,8 +1704,7 @@ namespace Support
 		
 		private static RegionData ToRegionData(Region2 region)
 		{
-			RegionData data = new RegionData(region);
-			return data;
+			return new RegionData(region);
 		}
 		
 		private static string MatchText(DrillDownIndex.DrillDownMatch match)

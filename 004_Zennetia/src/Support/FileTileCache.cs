@@ -167,9 +167,7 @@ namespace Support
             // The metadata is written as UTF-8 but read as ASCII, so the two agree only while the
             // JSON holds ASCII characters.
             string json = Encoding.ASCII.GetString(CacheFileIO.Slice(stream, imageLength, metadataLength));
-            TileMetaData metadata = JSONFormatter.Deserialize<TileMetaData>(json);
-
-            return metadata;
+            return JSONFormatter.Deserialize<TileMetaData>(json);
         }
 
         Image ReadImage(Stream stream, int imageLength)

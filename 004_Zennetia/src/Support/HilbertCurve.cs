@@ -128,8 +128,7 @@ namespace Support
                 cells.AddRange(HilbertCurve.CollectCells(new LatLon(0.0, -180.0)._x, minY, maxX, maxY, maxRanges / 2));
                 cells.AddRange(HilbertCurve.CollectCells(minX, minY, new LatLon(0.0, 180.0)._x, maxY, maxRanges / 2));
             }
-            List<HilbertRange> result = HilbertCurve.BuildRanges(cells);
-            return result;
+            return HilbertCurve.BuildRanges(cells);
         }
 
         private static List<QuadCell> CollectCells(uint minX, uint minY, uint maxX, uint maxY, int maxCells)

@@ -42,8 +42,7 @@ namespace Support
 				{
 					var stream = new JsonDocument(regionDoc);
 					var jsonRoot = new JSONObject(stream);
-					var region = jsonRoot.Get<string>("region", null);
-					return region;
+					return jsonRoot.Get<string>("region", null);
 				}
 				return null;
 			}

@@ -473,9 +473,7 @@ namespace Support
 
 		internal override Instruction CreateInstruction()
 		{
-			XmlInstruction r = new XmlInstruction(new PhraseFormatter(GetMessage));
-
-			return r;
+			return new XmlInstruction(new PhraseFormatter(GetMessage));
 		}
 
 		internal virtual LazyString GetMessage(string messageId, object parameter)

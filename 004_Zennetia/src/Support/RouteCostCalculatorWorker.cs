@@ -162,8 +162,7 @@ namespace Support
     {
       // Drops the remainder past the last 15-minute boundary and keeps the Kind, so 10:37:20
       // becomes 10:30:00. UnsetTime has zero ticks and stays unchanged.
-      var truncated = new DateTime(time.Ticks - time.Ticks%BucketSize.Ticks, time.Kind);
-      return truncated;
+      return new DateTime(time.Ticks - time.Ticks%BucketSize.Ticks, time.Kind);
     }
 
     double ITimeCostEstimator.EstimateCost(DateTime time, int fromIndex,

@@ -164,11 +164,7 @@ namespace Support
 
     internal static int CountInRectangle(Zennetia.SyraLor.Rectangle bounds, RouteLinkCallback callback) 
     {
-      int res = 0;
-      
-      res = RoutingNativeMethods.QueryStreetLinksWithinRectangle(ref bounds, callback, IntPtr.Zero);
-
-      return res;
+      return RoutingNativeMethods.QueryStreetLinksWithinRectangle(ref bounds, callback, IntPtr.Zero);
     }
   }
 }

@@ -489,9 +489,7 @@ namespace Support {
                 // 0.025 gives sqrt(0.25) = 0.5, and any area of 0.1 or more gives 1.0.
                 if (suggestion.ResultType == AutocompleteGeocoder.ResultType.Region && suggestion.RegionLevel <= 0 && suggestion.BoundingBox != null) {
                     double area = suggestion.BoundingBox.Width * suggestion.BoundingBox.Height;
-                    double score = System.Math.Sqrt(System.Math.Min(1.0, area / IntermediatePrecision));
-                    
-                    return score;
+                    return System.Math.Sqrt(System.Math.Min(1.0, area / IntermediatePrecision));
                 }
 
                 return 1.0;
@@ -565,9 +563,7 @@ namespace Support {
                 var nameScore = 1.0 / (nameDistance * SuffixRelativeImportance + 1.0);
                 var suffixScore = 1.0 / (suffixDistance * SuffixRelativeImportance + 1.0);
 
-                var score = nameScore * PrimaryQueryRelativeImportance + suffixScore * SuffixRelativeImportance;
-                
-                return score;
+                return nameScore * PrimaryQueryRelativeImportance + suffixScore * SuffixRelativeImportance;
             }
         }
 
