@@ -36,12 +36,12 @@ namespace Support {
         }
 
         public void Dispose() {
-            this.Dispose7(true);
+            this.Dispose(true);
             System.GC.SuppressFinalize(this);
         }
         
         ~FullStop() {
-            this.Dispose7(false);
+            this.Dispose(false);
         }
         
         /// <summary>
@@ -49,7 +49,7 @@ namespace Support {
         /// any later call do nothing, so Dispose followed by the finalizer frees each buffer only
         /// once.
         /// </summary>
-        protected virtual void Dispose7(bool disposing) {
+        protected virtual void Dispose(bool disposing) {
             if (this.disposed) {
                 return;
             }

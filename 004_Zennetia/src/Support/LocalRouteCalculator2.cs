@@ -155,14 +155,14 @@ using System.Collections.Generic;
             }
         }
         public void Dispose() {
-            this.Dispose6(true);
+            this.Dispose(true);
             GC.SuppressFinalize(this);
         }
         /// <summary>
         /// Safe to call more than once. The route is disposed only on an explicit Dispose, never
         /// from the finalizer.
         /// </summary>
-        protected virtual void Dispose6(bool disposing) {
+        protected virtual void Dispose(bool disposing) {
             if (this.disposed) {
                 return;
             }
@@ -174,7 +174,7 @@ using System.Collections.Generic;
             this.builder = null;
         }
         ~LocalRouteCalculator2() {
-            this.Dispose6(false);
+            this.Dispose(false);
         }
         internal void CancelCalculation() {
             this.cancellationToken.Cancel();

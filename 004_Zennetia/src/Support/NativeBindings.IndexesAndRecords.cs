@@ -120,7 +120,7 @@ namespace Support
             IntPtr delegateErrorMessage;
             // result is filled by the native routine. When the error check throws, the caller
             // never sees the partially set value.
-            GetLinkExtraData2.Invoke(
+            getLinkExtraDataNative.Invoke(
                 linkId,
                 linkNo,
                 out result,

@@ -302,12 +302,8 @@ namespace Support
         private static GetAllocatorInformationDelegate GetAllocatorInformation;
         [DelegateImport("syralor", EntryPoint = "_interop_GetTrackedAllocs", CallingConvention = CallingConvention.Cdecl)]
         private static GetTrackedAllocsDelegate GetTrackedAllocs;
-        /// <summary>
-        /// The field ends in 2 but binds the plain _interop_GetLinkExtraData export; only the
-        /// string decides which function is reached.
-        /// </summary>
         [DelegateImport("syralor", EntryPoint = "_interop_GetLinkExtraData", CallingConvention = CallingConvention.Cdecl)]
-        private static GetLinkExtraDataDelegate GetLinkExtraData2;
+        private static GetLinkExtraDataDelegate getLinkExtraDataNative;
         [DelegateImport("syralor", EntryPoint = "_interop_StringBTreeHasTree", CallingConvention = CallingConvention.Cdecl)]
         private static LoadTreeDelegate StringBTreeHasTree;
         /// <summary>

@@ -24,9 +24,9 @@ namespace Support
 		/// </summary>
 		~NativeHandle()
 		{
-			// Finalizer calls Dispose2(false).
+			// Finalizer calls Dispose(false).
 			// This must be a destructor, because we are cleaning up unmanaged resources.
-			Dispose2(false);
+			Dispose(false);
 		}
 
 		#region Disposable...
@@ -36,7 +36,7 @@ namespace Support
 		/// </summary>
 		public void Dispose()
 		{
-			Dispose2(true);
+			Dispose(true);
 			// Suppressing finalization after an explicit dispose keeps the allocator from being
 			// released a second time from the finalizer thread.
 			GC.SuppressFinalize(this);
@@ -50,7 +50,7 @@ namespace Support
 		/// <summary>
 		/// Disposable pattern.
 		/// </summary>
-		protected virtual void Dispose2(bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			// Check that we havent yet released the allocator.
 			if (!disposed)
