@@ -208,7 +208,7 @@ namespace SyraLor.StandIn
                     continue;
                 var feature = (GBMarshalHelper.NativeFeature*)list->items[i];
                 feature->link = LinkId(at, segment);
-                feature->data = (IntPtr)((GBMarshalHelper.NativeFeature*)NewFeature(handle, FeatureType.Point, IntPtr.Zero, new[] { point, found[i].Points[0] }))->data;
+                feature->data = ((GBMarshalHelper.NativeFeature*)NewFeature(handle, FeatureType.Point, IntPtr.Zero, new[] { point, found[i].Points[0] }))->data;
             }
         }
 
