@@ -50,8 +50,7 @@ namespace Support {
                         superTile = this.FetchSuperTile(layer2.Layer.Name, layer2.Renderer, key, layerExpiryMinutes);
                     }
                     superTiles.Add(superTile);
-                } catch (Zennetia.SyraLor.GeoStream.Server.WmsFetchException ex) {
-                    Zennetia.SyraLor.GeoStream.Server.WmsFetchException e = ex;
+                } catch (Zennetia.SyraLor.GeoStream.Server.WmsFetchException e) {
                     Exception cause = (e.InnerException ?? e);
                     // The first error is kept, but a kept WmsDataUnavailableException is replaced
                     // by the next error.
