@@ -36,8 +36,8 @@ namespace Zennetia.SyraLor
         {
             GpcWrapper.gpc_polygon result;
             result = default(GpcWrapper.gpc_polygon);
-            GpcWrapper.gpc_polygon gpc_polygon = PolygonTo_gpc_polygon(subject_polygon);
-            GpcWrapper.gpc_polygon gpc_polygon2 = PolygonTo_gpc_polygon(clip_polygon);
+            GpcWrapper.gpc_polygon gpc_subject = PolygonTo_gpc_polygon(subject_polygon);
+            GpcWrapper.gpc_polygon gpc_clip = PolygonTo_gpc_polygon(clip_polygon);
             Console.Write("op:{0} p1:{1} p2:{2} ({3})", new object[]
             {
                 operation,
@@ -47,17 +47,16 @@ namespace Zennetia.SyraLor
             });
             // The result is read out before any of the three polygons is freed, because the
             // conversion dereferences native memory.
-            Support.NativeBindings.ApplyPolygonOperationInPlace(operation, ref gpc_polygon, ref gpc_polygon2, ref result);
-            ArrayList arrayList = gpc_polygon_ToPolygon(result);
-            Free_gpc_polygon(gpc_polygon);
-            Free_gpc_polygon(gpc_polygon2);
+            Support.NativeBindings.ApplyPolygonOperationInPlace(operation, ref gpc_subject, ref gpc_clip, ref result);
+            ArrayList polygon = gpc_polygon_ToPolygon(result);
+            Free_gpc_polygon(gpc_subject);
+            Free_gpc_polygon(gpc_clip);
             Support.NativeBindings.ReleasePolygon(ref result);
-            bool flag = arrayList != null;
-            if (flag)
+            if (polygon != null)
             {
-                Console.WriteLine(" = {0}", arrayList.Count);
+                Console.WriteLine(" = {0}", polygon.Count);
             }
-            return arrayList;
+            return polygon;
         }
         /// <summary>
         /// A null argument counts as an empty polygon, so the other argument is returned as the
@@ -65,16 +64,14 @@ namespace Zennetia.SyraLor
         /// </summary>
         public static ArrayList unionPolygons(ArrayList polygon1, ArrayList polygon2)
         {
-            bool flag = polygon1 == null;
             ArrayList result;
-            if (flag)
+            if (polygon1 == null)
             {
                 result = polygon2;
             }
             else
             {
-                bool flag2 = polygon2 == null;
-                if (flag2)
+                if (polygon2 == null)
                 {
                     result = polygon1;
                 }
@@ -87,8 +84,7 @@ namespace Zennetia.SyraLor
         }
         public static ArrayList unionPolygons(ArrayList[] polygons)
         {
-            bool flag = polygons == null || polygons.Length == 0;
-            if (flag)
+            if (polygons == null || polygons.Length == 0)
             {
                 return null;
             }
@@ -107,8 +103,7 @@ namespace Zennetia.SyraLor
         }
         public static ArrayList[] unionToMultiPolygon(ArrayList[] polygons)
         {
-            bool flag = polygons == null || polygons.Length == 0;
-            if (flag)
+            if (polygons == null || polygons.Length == 0)
             {
                 return new ArrayList[0];
             }
@@ -130,25 +125,24 @@ namespace Zennetia.SyraLor
         /// </summary>
         private static GpcWrapper.PolygonHolder unionPolygons(GpcWrapper.PolygonHolder[] polys, int first, int last)
         {
-            bool flag = first + 1 == last;
             GpcWrapper.PolygonHolder result;
-            if (flag)
+            if (first + 1 == last)
             {
                 result = polys[first];
             }
             else
             {
-                int num = (first + last) / 2;
-                GpcWrapper.PolygonHolder left = GpcWrapper.unionPolygons(polys, first, num);
-                GpcWrapper.PolygonHolder right = GpcWrapper.unionPolygons(polys, num, last);
-                GpcWrapper.gpc_polygon result2;
-                result2 = default(GpcWrapper.gpc_polygon);
-                GpcWrapper.gpc_polygon gpc_polygon = left.GetPolygon();
-                GpcWrapper.gpc_polygon gpc_polygon2 = right.GetPolygon();
-                Support.NativeBindings.ApplyPolygonOperationInPlace(GpcWrapper.GpcOperation.Union, ref gpc_polygon, ref gpc_polygon2, ref result2);
+                int middle = (first + last) / 2;
+                GpcWrapper.PolygonHolder left = GpcWrapper.unionPolygons(polys, first, middle);
+                GpcWrapper.PolygonHolder right = GpcWrapper.unionPolygons(polys, middle, last);
+                GpcWrapper.gpc_polygon mergedPolygon;
+                mergedPolygon = default(GpcWrapper.gpc_polygon);
+                GpcWrapper.gpc_polygon leftPolygon = left.GetPolygon();
+                GpcWrapper.gpc_polygon rightPolygon = right.GetPolygon();
+                Support.NativeBindings.ApplyPolygonOperationInPlace(GpcWrapper.GpcOperation.Union, ref leftPolygon, ref rightPolygon, ref mergedPolygon);
                 // The merged result was allocated by the native side, so it is marked false and
                 // Release uses ReleasePolygon.
-                GpcWrapper.PolygonHolder merged = new GpcWrapper.PolygonHolder(result2, false);
+                GpcWrapper.PolygonHolder merged = new GpcWrapper.PolygonHolder(mergedPolygon, false);
                 left.Release();
                 right.Release();
                 result = merged;
@@ -165,8 +159,8 @@ namespace Zennetia.SyraLor
             GpcWrapper.gpc_polygon result;
             result = default(GpcWrapper.gpc_polygon);
             result.num_contours = 1;
-            int[] array = new int[1];
-            array[0] = 0;
+            int[] holeFlags = new int[1];
+            holeFlags[0] = 0;
             result.contour = Support.NativeMemory.AllocCoTask(Marshal.SizeOf(default(GpcWrapper.GpcContour)));
             IntPtr contour = result.contour;
             GpcWrapper.GpcContour gpcContour;
@@ -189,46 +183,44 @@ namespace Zennetia.SyraLor
             }
             Marshal.StructureToPtr(gpcContour, contour, false);
             // The hole array has one entry, and 0 marks the contour as outer.
-            result.hole = Support.NativeMemory.AllocCoTask(Marshal.SizeOf(array[0]));
-            Marshal.Copy(array, 0, result.hole, 1);
+            result.hole = Support.NativeMemory.AllocCoTask(Marshal.SizeOf(holeFlags[0]));
+            Marshal.Copy(holeFlags, 0, result.hole, 1);
             return result;
         }
         /// <summary>
         /// Returns only the first outer contour as a closed ring by appending the first point
         /// again; any other contours are ignored. A zero hole pointer means an empty result and
-        /// gives null. When the result is nonempty, it has at least one vertex, or arrayList[0]
+        /// gives null. When the result is nonempty, it has at least one vertex, or polygon[0]
         /// would throw.
         /// </summary>
         private static ArrayList gpc_polygon_ToPolygon(GpcWrapper.gpc_polygon gpc_polygon)
         {
-            bool flag = gpc_polygon.hole == IntPtr.Zero;
-            if (flag)
+            if (gpc_polygon.hole == IntPtr.Zero)
             {
                 return null;
             }
-            int[] array = new int[gpc_polygon.num_contours];
-            Marshal.Copy(gpc_polygon.hole, array, 0, gpc_polygon.num_contours);
-            ArrayList arrayList = new ArrayList();
-            IntPtr intPtr = gpc_polygon.contour;
+            int[] holeFlags = new int[gpc_polygon.num_contours];
+            Marshal.Copy(gpc_polygon.hole, holeFlags, 0, gpc_polygon.num_contours);
+            ArrayList polygon = new ArrayList();
+            IntPtr contourPtr = gpc_polygon.contour;
             for (int i = 0; i < gpc_polygon.num_contours; i++)
             {
-                GpcWrapper.GpcContour gpcContour = (GpcWrapper.GpcContour)Marshal.PtrToStructure(intPtr, typeof(GpcWrapper.GpcContour));
-                bool flag2 = array[i] == 0;
-                if (flag2)
+                GpcWrapper.GpcContour gpcContour = (GpcWrapper.GpcContour)Marshal.PtrToStructure(contourPtr, typeof(GpcWrapper.GpcContour));
+                if (holeFlags[i] == 0)
                 {
-                    IntPtr intPtr2 = gpcContour.Vertices;
+                    IntPtr vertexPtr = gpcContour.Vertices;
                     for (int j = 0; j < gpcContour.VertexCount; j++)
                     {
-                        GpcWrapper.GpcVertex vertex = (GpcWrapper.GpcVertex)Marshal.PtrToStructure(intPtr2, typeof(GpcWrapper.GpcVertex));
-                        arrayList.Add(new LatLon(vertex.Y, vertex.X));
-                        intPtr2 = (IntPtr)(intPtr2.ToInt64() + Marshal.SizeOf(vertex));
+                        GpcWrapper.GpcVertex vertex = (GpcWrapper.GpcVertex)Marshal.PtrToStructure(vertexPtr, typeof(GpcWrapper.GpcVertex));
+                        polygon.Add(new LatLon(vertex.Y, vertex.X));
+                        vertexPtr = (IntPtr)(vertexPtr.ToInt64() + Marshal.SizeOf(vertex));
                     }
-                    arrayList.Add(arrayList[0]);
-                    return arrayList;
+                    polygon.Add(polygon[0]);
+                    return polygon;
                 }
                 // The pointer only moves past hole contours, because the outer branch returns
                 // before reaching this line.
-                intPtr = (IntPtr)(intPtr.ToInt64() + Marshal.SizeOf(gpcContour));
+                contourPtr = (IntPtr)(contourPtr.ToInt64() + Marshal.SizeOf(gpcContour));
             }
             return null;
         }
@@ -239,36 +231,34 @@ namespace Zennetia.SyraLor
         /// </summary>
         private unsafe static ArrayList[] gpc_polygon_ToMultiPolygon(GpcWrapper.gpc_polygon gpc_polygon)
         {
-            bool flag = gpc_polygon.hole == IntPtr.Zero;
             ArrayList[] result;
-            if (flag)
+            if (gpc_polygon.hole == IntPtr.Zero)
             {
                 result = null;
             }
             else
             {
-                int[] array = new int[gpc_polygon.num_contours];
-                Marshal.Copy(gpc_polygon.hole, array, 0, gpc_polygon.num_contours);
-                ArrayList arrayList = new ArrayList();
-                GpcWrapper.GpcContour* ptr = (GpcWrapper.GpcContour*)gpc_polygon.contour.ToPointer();
+                int[] holeFlags = new int[gpc_polygon.num_contours];
+                Marshal.Copy(gpc_polygon.hole, holeFlags, 0, gpc_polygon.num_contours);
+                ArrayList rings = new ArrayList();
+                GpcWrapper.GpcContour* contours = (GpcWrapper.GpcContour*)gpc_polygon.contour.ToPointer();
                 for (int i = 0; i < gpc_polygon.num_contours; i++)
                 {
-                    GpcWrapper.GpcContour* ptr2 = ptr + i;
-                    bool flag2 = array[i] == 0;
-                    if (flag2)
+                    GpcWrapper.GpcContour* contour = contours + i;
+                    if (holeFlags[i] == 0)
                     {
-                        ArrayList arrayList2 = new ArrayList();
-                        GpcWrapper.GpcVertex* ptr3 = (GpcWrapper.GpcVertex*)(*ptr2).Vertices.ToPointer();
-                        for (int j = 0; j < (*ptr2).VertexCount; j++)
+                        ArrayList ring = new ArrayList();
+                        GpcWrapper.GpcVertex* vertices = (GpcWrapper.GpcVertex*)(*contour).Vertices.ToPointer();
+                        for (int j = 0; j < (*contour).VertexCount; j++)
                         {
-                            GpcWrapper.GpcVertex* ptr4 = ptr3 + j;
-                            arrayList2.Add(new LatLon((*ptr4).Y, (*ptr4).X));
+                            GpcWrapper.GpcVertex* vertex = vertices + j;
+                            ring.Add(new LatLon((*vertex).Y, (*vertex).X));
                         }
-                        arrayList2.Add(arrayList2[0]);
-                        arrayList.Add(arrayList2);
+                        ring.Add(ring[0]);
+                        rings.Add(ring);
                     }
                 }
-                result = (ArrayList[])arrayList.ToArray(typeof(ArrayList));
+                result = (ArrayList[])rings.ToArray(typeof(ArrayList));
             }
             return result;
         }
@@ -280,12 +270,12 @@ namespace Zennetia.SyraLor
         private static void Free_gpc_polygon(GpcWrapper.gpc_polygon gpc_pol)
         {
             Support.NativeMemory.FreeCoTask(gpc_pol.hole);
-            IntPtr intPtr = gpc_pol.contour;
+            IntPtr contourPtr = gpc_pol.contour;
             for (int i = 0; i < gpc_pol.num_contours; i++)
             {
-                GpcWrapper.GpcContour gpcContour = (GpcWrapper.GpcContour)Marshal.PtrToStructure(intPtr, typeof(GpcWrapper.GpcContour));
+                GpcWrapper.GpcContour gpcContour = (GpcWrapper.GpcContour)Marshal.PtrToStructure(contourPtr, typeof(GpcWrapper.GpcContour));
                 Support.NativeMemory.FreeCoTask(gpcContour.Vertices);
-                intPtr = (IntPtr)(intPtr.ToInt64() + Marshal.SizeOf(gpcContour));
+                contourPtr = (IntPtr)(contourPtr.ToInt64() + Marshal.SizeOf(gpcContour));
             }
             Support.NativeMemory.FreeCoTask(gpc_pol.contour);
         }
