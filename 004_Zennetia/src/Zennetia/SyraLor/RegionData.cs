@@ -145,7 +145,7 @@ namespace Zennetia.SyraLor
                 }
             }
 
-            var list2 = new List<RegionData>(regions.Length);
+            var mergedRegions = new List<RegionData>(regions.Length);
             var groups = new List<List<Region2>>();
             // Overlap grouping is done only among entries with the same name and category key, and
             // groups are cleared after each key so different names are never merged.
@@ -184,7 +184,7 @@ namespace Zennetia.SyraLor
                     {
                         merged.SortIndexAndHandle(rInfo);
                     }
-                    list2.Add(merged);
+                    mergedRegions.Add(merged);
 
                     foreach (var entry in merged.entriesByKey)
                     {
@@ -196,7 +196,7 @@ namespace Zennetia.SyraLor
                 groups.Clear();
             }
 
-            return list2.ToArray();
+            return mergedRegions.ToArray();
         }
 
         static string StringKey(RegionData value)

@@ -273,20 +273,20 @@ namespace Zennetia.SyraLor
 		                                                 uint targetIndex, uint otherIndex)
 		{
 			// Not found counts as position zero, so the other list is then inserted at the front.
-			int lInitialIndex1 = Math.Max(target.IndexOf(targetIndex), 0);
-			int lInitialIndex2 = Math.Max(other.IndexOf(otherIndex), 0);
+			int lTargetPosition = Math.Max(target.IndexOf(targetIndex), 0);
+			int lOtherPosition = Math.Max(other.IndexOf(otherIndex), 0);
 			var lReversedOther = new List<uint>(other);
 			// The other list is reversed when both joining ends are at the start or both are
 			// inside, so the chain keeps running in one direction.
-			if (!((lInitialIndex1 == 0) ^ (lInitialIndex2 == 0)))
+			if (!((lTargetPosition == 0) ^ (lOtherPosition == 0)))
 			{
 				lReversedOther.Reverse();
 			}
-			if (lInitialIndex1 > 0)
+			if (lTargetPosition > 0)
 			{
-				lInitialIndex1++;
+				lTargetPosition++;
 			}
-			target.InsertRange(lInitialIndex1, lReversedOther);
+			target.InsertRange(lTargetPosition, lReversedOther);
 		}
 
 		private Set<uint> FindConnectedStreets(IList<LatLon> points,
@@ -1110,31 +1110,31 @@ namespace Zennetia.SyraLor
 		/// <returns>The collated name.</returns>
 		private string GetCollatedName()
 		{
-			Set<string> lReturn1 = new Set<string>();
-			Set<string> lReturn2 = new Set<string>();
+			Set<string> lPrefixes = new Set<string>();
+			Set<string> lSuffixes = new Set<string>();
 			// The display name's length marks where the prefix ends and the suffix begins in each
 			// primary name, e.g. "North Main Street" with "Main" gives prefix "North" and suffix
 			// "Street".
 			int count = DisplayName.Length;
 			string lEndSpace = null;
 			string lFirstSpace = null;
-			CollectAffixes(lReturn1, lReturn2, count, ref lFirstSpace, ref lEndSpace);
-			string[] lReturn1Str = lReturn1.ToArray();
-			string[] lReturn2Str = lReturn2.ToArray();
-			Array.Sort(lReturn1Str);
-			Array.Sort(lReturn2Str);
+			CollectAffixes(lPrefixes, lSuffixes, count, ref lFirstSpace, ref lEndSpace);
+			string[] lPrefixesStr = lPrefixes.ToArray();
+			string[] lSuffixesStr = lSuffixes.ToArray();
+			Array.Sort(lPrefixesStr);
+			Array.Sort(lSuffixesStr);
 
 			// A space is forced when several alternatives are joined with "/", e.g. "N/S Main".
-			if (lReturn1Str.Length > 1)
+			if (lPrefixesStr.Length > 1)
 			{
 				lFirstSpace = " ";
 			}
-			if (lReturn2Str.Length > 1)
+			if (lSuffixesStr.Length > 1)
 			{
 				lEndSpace = " ";
 			}
 
-			string[] lFinalList = { String.Join("/", lReturn1Str), lFirstSpace, DisplayName, lEndSpace, String.Join("/", lReturn2Str) };
+			string[] lFinalList = { String.Join("/", lPrefixesStr), lFirstSpace, DisplayName, lEndSpace, String.Join("/", lSuffixesStr) };
 			string sFinalString = string.Empty;
 
 			return String.Join(sFinalString, ArrayUtils.FindAll(lFinalList, pCurrent => !String.IsNullOrEmpty(pCurrent)));
@@ -1195,13 +1195,13 @@ namespace Zennetia.SyraLor
 		{
 			get
 			{
-				Set<string> lReturn1 = new Set<string>();
-				Set<string> lReturn2 = new Set<string>();
+				Set<string> lPrefixes = new Set<string>();
+				Set<string> lSuffixes = new Set<string>();
 				int count = DisplayName.Length;
 				string lEndSpace = null;
 				string lFirstSpace = null;
-				CollectAffixes(lReturn1, lReturn2, count, ref lFirstSpace, ref lEndSpace);
-				return lReturn1.Count > 0;
+				CollectAffixes(lPrefixes, lSuffixes, count, ref lFirstSpace, ref lEndSpace);
+				return lPrefixes.Count > 0;
 			}
 		}
 
@@ -1209,13 +1209,13 @@ namespace Zennetia.SyraLor
 		{
 			get
 			{
-				Set<string> lReturn1 = new Set<string>();
-				Set<string> lReturn2 = new Set<string>();
+				Set<string> lPrefixes = new Set<string>();
+				Set<string> lSuffixes = new Set<string>();
 				int count = DisplayName.Length;
 				string lEndSpace = null;
 				string lFirstSpace = null;
-				CollectAffixes(lReturn1, lReturn2, count, ref lFirstSpace, ref lEndSpace);
-				return lReturn2.Count > 0;
+				CollectAffixes(lPrefixes, lSuffixes, count, ref lFirstSpace, ref lEndSpace);
+				return lSuffixes.Count > 0;
 			}
 		}
 

@@ -37,8 +37,8 @@ namespace Zennetia.SyraLor.Clustering
         private JSONObject userObject;
 
         // Images are kept in two tables, seeing as some clusters can remain static between updates.
-        private Dictionary<string, Image> imageCache1;
-        private Dictionary<string, Image> imageCache2;
+        private Dictionary<string, Image> currentImageCache;
+        private Dictionary<string, Image> previousImageCache;
 
         readonly TimeSpan INITIAL_UPDATE = TimeSpan.FromSeconds(60);
         readonly TimeSpan MIN_EXPIRY = TimeSpan.FromSeconds(5);
@@ -57,8 +57,8 @@ namespace Zennetia.SyraLor.Clustering
             baseUri = uri;
             fetchImages = true;
             updateHandler = new Deferred();
-            imageCache1 = new Dictionary<string, Image>();
-            imageCache2 = new Dictionary<string, Image>();
+            currentImageCache = new Dictionary<string, Image>();
+            previousImageCache = new Dictionary<string, Image>();
 
             // Fires at once and then every minute, but updates return early until BeginGetClusters
             // has stored a region and width.
@@ -179,8 +179,8 @@ namespace Zennetia.SyraLor.Clustering
 
                         // Images found in either table go into the new table, so images still in
                         // use survive the rotation below.
-                        if (!(imageCache1.TryGetValue(cluster.ImageId, out existing) || 
-                              imageCache2.TryGetValue(cluster.ImageId, out existing)))
+                        if (!(currentImageCache.TryGetValue(cluster.ImageId, out existing) || 
+                              previousImageCache.TryGetValue(cluster.ImageId, out existing)))
                         {
                             // Missing images download in parallel, and each one signals its own
                             // handle.
@@ -218,8 +218,8 @@ namespace Zennetia.SyraLor.Clustering
 
                 // The previous set's images stay readable for one more update. Older ones are
                 // dropped.
-                imageCache2 = imageCache1;
-                imageCache1 = newImageCache;
+                previousImageCache = currentImageCache;
+                currentImageCache = newImageCache;
 
                 expiryTime = DateTime.Now + clusterSet.ExpiresAfter + period + MIN_EXPIRY;
                 // The next update comes when the data expires, then every minute after that.
@@ -367,7 +367,7 @@ namespace Zennetia.SyraLor.Clustering
                 rwlock.AcquireReaderLock(-1);
 
                 Image image;
-                if (!(imageCache1.TryGetValue(imageId, out image) || imageCache2.TryGetValue(imageId, out image)))
+                if (!(currentImageCache.TryGetValue(imageId, out image) || previousImageCache.TryGetValue(imageId, out image)))
                     image = new Bitmap(1, 1, PixelFormat.Format32bppArgb);
 
                 return new SyncResult<Image>(callback, state, image);

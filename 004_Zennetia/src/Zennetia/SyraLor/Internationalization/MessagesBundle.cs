@@ -829,12 +829,12 @@ namespace Zennetia.SyraLor.Internationalization
 			double fromValue;
 
 			type_t t;
-			object val2;
+			object fromMemberValue;
 
 			if(!string.IsNullOrEmpty(group.m_from))
 			{
-				GetContextMemberAndTypeFromPath(value, group.m_from, out t, out val2);
-				fromValue=Convert.ToDouble(val2);
+				GetContextMemberAndTypeFromPath(value, group.m_from, out t, out fromMemberValue);
+				fromValue=Convert.ToDouble(fromMemberValue);
 			}
 			else
 				fromValue=Convert.ToDouble(value);

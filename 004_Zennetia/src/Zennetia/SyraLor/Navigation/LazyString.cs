@@ -39,28 +39,28 @@ namespace Zennetia.SyraLor.Navigation
         /// Each operator copies both part lists into a new instance, so the operands are never
         /// modified.
         /// </summary>
-        public static LazyString operator +(LazyString str1, LazyString str2)
+        public static LazyString operator +(LazyString left, LazyString right)
         {
-            LazyString string1 = LazyString.Empty;
-            string1._strings.AddRange(str1._strings);
-            string1._strings.AddRange(str2._strings);
-            return string1;
+            LazyString result = LazyString.Empty;
+            result._strings.AddRange(left._strings);
+            result._strings.AddRange(right._strings);
+            return result;
         }
 
-        public static LazyString operator +(LazyString str1, string str2)
+        public static LazyString operator +(LazyString left, string right)
         {
-            LazyString string1 = LazyString.Empty;
-            string1._strings.AddRange(str1._strings);
-            string1._strings.Add(str2);
-            return string1;
+            LazyString result = LazyString.Empty;
+            result._strings.AddRange(left._strings);
+            result._strings.Add(right);
+            return result;
         }
 
-        public static LazyString operator +(LazyString str1, Function<string> str2)
+        public static LazyString operator +(LazyString left, Function<string> right)
         {
-            LazyString string1 = LazyString.Empty;
-            string1._strings.AddRange(str1._strings);
-            string1._strings.Add(str2);
-            return string1;
+            LazyString result = LazyString.Empty;
+            result._strings.AddRange(left._strings);
+            result._strings.Add(right);
+            return result;
         }
 
         #region IEnumerable<string> Members
