@@ -62,7 +62,7 @@ namespace Zennetia.SyraLor
 			public Dictionary<uint, bool> VisitedNodes = new Dictionary<uint, bool>();
 			public Dictionary<ulong, bool> VisitedLinks = new Dictionary<ulong, bool>();
 			public Graphics Graphics;
-			public double Heading2;
+			public double HeadingRadians;
 			public RenderContext Context;
 
 			public double SinHeading;
@@ -92,11 +92,11 @@ namespace Zennetia.SyraLor
 			rco.VisitedLinks = new Dictionary<ulong, bool>();
 			rco.Graphics = g;
 			rco.Context = rc;
-			rco.Heading2 = MathUtil.ConvertUnits(rco.Context.Map.Heading, DistanceUnit.DEGREES, DistanceUnit.RADIANS);
+			rco.HeadingRadians = MathUtil.ConvertUnits(rco.Context.Map.Heading, DistanceUnit.DEGREES, DistanceUnit.RADIANS);
 			// The rotation uses the negated map heading, turning the geographic offset into screen
 			// direction when the map is rotated.
-			rco.SinHeading = Math.Sin(-rco.Heading2);
-			rco.CosHeading = Math.Cos(-rco.Heading2);
+			rco.SinHeading = Math.Sin(-rco.HeadingRadians);
+			rco.CosHeading = Math.Cos(-rco.HeadingRadians);
 
 			// With no tracked positions, labelling falls back to the map centre and the map's own
 			// heading.

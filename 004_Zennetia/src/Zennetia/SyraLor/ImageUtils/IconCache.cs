@@ -196,12 +196,12 @@ namespace Zennetia.SyraLor.ImageUtils
 
 		public static void DrawIcon( Graphics g, int x, int y, int number, bool selection )
 		{
-			CachedIcon cd3 = LoadIcon(number);
+			CachedIcon icon = LoadIcon(number);
 			// Callers lock on the individual icon rather than sync_root, so drawing different
 			// icons does not serialise. Anchor updates elsewhere do not take this lock.
-			lock (cd3)
+			lock (icon)
 			{
-				g.DrawImage(cd3.Picture, x-cd3.HotspotX, y-cd3.HotspotY);
+				g.DrawImage(icon.Picture, x-icon.HotspotX, y-icon.HotspotY);
 				if (selection)
 				{
 					// The white frame is drawn on the icon's bounds and the black frame one pixel
@@ -228,27 +228,27 @@ namespace Zennetia.SyraLor.ImageUtils
             original.Dispose();
             m1.Dispose();
 
-            CachedIcon cd3 = LoadIcon(number);
+            CachedIcon icon = LoadIcon(number);
 
             // At zero degrees the anchors are recomputed from the unrotated picture. This undoes
             // any offset left by an earlier rotated draw.
             if (angle == 0)
             {
-                SetIconBalloonAnchors(cd3, cd3.Picture, new Size(0,0));
+                SetIconBalloonAnchors(icon, icon.Picture, new Size(0,0));
                 return;
             }
             
             // The rotated copy keeps the original size, so any corners rotated outside that area
             // are clipped before the anchors are searched for.
-            lock (cd3)
+            lock (icon)
             {
-            Bitmap rotatedImage = new Bitmap(cd3.Picture.Width, cd3.Picture.Height);
+            Bitmap rotatedImage = new Bitmap(icon.Picture.Width, icon.Picture.Height);
             Graphics rotatedImageGraphics = Graphics.FromImage(rotatedImage);
             Matrix m2 = new Matrix();
             // Integer halves are used here, so for a 17x17 icon the pivot is (8,8).
-            m2.RotateAt(angle, new System.Drawing.PointF((cd3.Picture.Width/2), (cd3.Picture.Height/2)));
+            m2.RotateAt(angle, new System.Drawing.PointF((icon.Picture.Width/2), (icon.Picture.Height/2)));
             rotatedImageGraphics.Transform = m2;
-            rotatedImageGraphics.DrawImage(cd3.Picture, new PointF(0,0));
+            rotatedImageGraphics.DrawImage(icon.Picture, new PointF(0,0));
 
             // This changes the hotspot to the hotspot of the rotated icon. 
             //
@@ -257,11 +257,11 @@ namespace Zennetia.SyraLor.ImageUtils
             // the rotated icon will also move relative to the centre but that causes a bug where the 
             // arrow will not stay pointing in the same direction
 
-            Point[] translatedHotSpot = { new Point(cd3.HotspotX, cd3.HotspotY) };
+            Point[] translatedHotSpot = { new Point(icon.HotspotX, icon.HotspotY) };
             m2.TransformPoints(translatedHotSpot);
             // Example: with the hotspot at (8,8) on a 16x16 icon the pivot equals the hotspot, so
             // the offset is zero.
-            SetIconBalloonAnchors(cd3, rotatedImage, new Size(cd3.HotspotX-translatedHotSpot[0].X, cd3.HotspotY-translatedHotSpot[0].Y));
+            SetIconBalloonAnchors(icon, rotatedImage, new Size(icon.HotspotX-translatedHotSpot[0].X, icon.HotspotY-translatedHotSpot[0].Y));
             m2.Dispose();
             rotatedImageGraphics.Dispose();
             rotatedImage.Dispose();
@@ -293,8 +293,8 @@ namespace Zennetia.SyraLor.ImageUtils
 		/// <returns>A System.Drawing.Rectangle representing the dimensions of the icon.</returns>
 		public static Rectangle Rectangle( int Icon, int x, int y )
 		{
-			CachedIcon cd2 = LoadIcon(Icon);
-			return new Rectangle(x-cd2.HotspotX, y-cd2.HotspotY, cd2.Width, cd2.Height);
+			CachedIcon icon = LoadIcon(Icon);
+			return new Rectangle(x-icon.HotspotX, y-icon.HotspotY, icon.Width, icon.Height);
 		}
 
 		/// <summary>
@@ -351,9 +351,9 @@ namespace Zennetia.SyraLor.ImageUtils
 
         public static void ResetBalloonAnchors(int number)
         {
-            CachedIcon cd3 = LoadIcon(number);
+            CachedIcon icon = LoadIcon(number);
             // This discards anchors set with SetBalloonAnchor and any offset left by rotation.
-            SetIconBalloonAnchors(cd3, cd3.Picture, new Size(0,0));
+            SetIconBalloonAnchors(icon, icon.Picture, new Size(0,0));
         }
 
         /// <summary>
@@ -362,46 +362,46 @@ namespace Zennetia.SyraLor.ImageUtils
         /// </summary>
         public static void SetBalloonAnchor(int number, int x, int y, BalloonLocation location)
         {
-            CachedIcon cd3 = LoadIcon(number);
+            CachedIcon icon = LoadIcon(number);
 
             switch(location)
             {
                 case BalloonLocation.NorthEast:
-                    cd3.NorthEastAnchor.X = x;
-                    cd3.NorthEastAnchor.Y = y;
+                    icon.NorthEastAnchor.X = x;
+                    icon.NorthEastAnchor.Y = y;
                     break;
                 case BalloonLocation.NorthWest:
-                    cd3.NorthWestAnchor.X = x;
-                    cd3.NorthWestAnchor.Y = y;
+                    icon.NorthWestAnchor.X = x;
+                    icon.NorthWestAnchor.Y = y;
                     break;
                 case BalloonLocation.SouthEast:
-                    cd3.SouthEastAnchor.X = x;
-                    cd3.SouthEastAnchor.Y = y;
+                    icon.SouthEastAnchor.X = x;
+                    icon.SouthEastAnchor.Y = y;
                     break;
                 case BalloonLocation.SouthWest:
-                    cd3.SouthWestAnchor.X = x;
-                    cd3.SouthWestAnchor.Y = y;
+                    icon.SouthWestAnchor.X = x;
+                    icon.SouthWestAnchor.Y = y;
                     break;
             }
         }
 
         public static System.Drawing.Point GetBalloonAnchor(int number, BalloonLocation location)
         {
-            CachedIcon cd3 = LoadIcon(number);
+            CachedIcon icon = LoadIcon(number);
 
             switch(location)
             {
                 case BalloonLocation.NorthEast:
-                    return cd3.NorthEastAnchor;
+                    return icon.NorthEastAnchor;
                 case BalloonLocation.NorthWest:
-                    return cd3.NorthWestAnchor;
+                    return icon.NorthWestAnchor;
                 case BalloonLocation.SouthEast:
-                    return cd3.SouthEastAnchor;
+                    return icon.SouthEastAnchor;
                 case BalloonLocation.SouthWest:
-                    return cd3.SouthWestAnchor;
+                    return icon.SouthWestAnchor;
             }
             // Any BalloonLocation value not matched above falls back to the north-west anchor.
-            return cd3.NorthWestAnchor;
+            return icon.NorthWestAnchor;
         }
 
         class CachedIcon

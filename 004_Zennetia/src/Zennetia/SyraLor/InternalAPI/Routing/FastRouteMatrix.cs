@@ -720,9 +720,9 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
                 _currentRecalculateStopNumber = 0;
             }
             var repo = Repository.CurrentThreadRepository;
-            var thread2 = new Thread(() => CreateSync(repo, _currentRecalculateStopNumber, _currentRecalculateEndStopNumber)) { Name = "FastRouteMatrix Factory" };
-            thread2.Start();
-            return thread2;
+            var recalculateThread = new Thread(() => CreateSync(repo, _currentRecalculateStopNumber, _currentRecalculateEndStopNumber)) { Name = "FastRouteMatrix Factory" };
+            recalculateThread.Start();
+            return recalculateThread;
         }
 
         /// <summary>
@@ -751,9 +751,9 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
                 _currentRecalculateStopNumber = 0;
             }
             var repo = Repository.CurrentThreadRepository;
-            var thread2 = new Thread(() => CreateSync(repo, _currentRecalculateStopNumber, _currentRecalculateEndStopNumber)){Name="FastRouteMatrix Factory"};
-            thread2.Start();
-            return thread2;
+            var recalculateThread = new Thread(() => CreateSync(repo, _currentRecalculateStopNumber, _currentRecalculateEndStopNumber)){Name="FastRouteMatrix Factory"};
+            recalculateThread.Start();
+            return recalculateThread;
         }
 
         /// <summary>
