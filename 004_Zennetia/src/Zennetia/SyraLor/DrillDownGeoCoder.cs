@@ -237,7 +237,7 @@ namespace Zennetia.SyraLor
         internal RegionSearchResult SearchRegions(int level, string searchTerm)
         {
             // Internal searches have no cap and use Step.Second whether or not a term is given.
-            return SearchForRegions(level, searchTerm, (uint)NoResultLimit, Step.Second);
+            return SearchForRegions(level, searchTerm, NoResultLimit, Step.Second);
         }
 
         /// <summary>

@@ -159,7 +159,7 @@ namespace Zennetia.SyraLor
                 var native = new GBMarshalHelper.NativeLine();
 
                 // This pointer is valid only while the fixed block keeps the managed array pinned.
-                native.polylines = (IntPtr*)nativeLinesPtr;
+                native.polylines = nativeLinesPtr;
                 // LongLength is used so that the count matches the native field's width without a
                 // narrowing cast.
                 native.count = nativeLines.LongLength;

@@ -164,7 +164,7 @@ namespace Zennetia.SyraLor
             // any slicing.
             if (mno.prefix.len != 0)
             {
-                matcher.prefix = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, (int)mno.prefix.pos, (int)mno.prefix.len)));
+                matcher.prefix = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, mno.prefix.pos, mno.prefix.len)));
             }
             else
             {
@@ -173,7 +173,7 @@ namespace Zennetia.SyraLor
 
             if (mno.typBef.len != 0)
             {
-                matcher.bf_type = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, (int)mno.typBef.pos, (int)mno.typBef.len)));
+                matcher.bf_type = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, mno.typBef.pos, mno.typBef.len)));
             }
             else
             {
@@ -191,7 +191,7 @@ namespace Zennetia.SyraLor
 
             if (mno.typAft.len != 0)
             {
-                matcher.af_type = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, (int)mno.typAft.pos, (int)mno.typAft.len)));
+                matcher.af_type = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, mno.typAft.pos, mno.typAft.len)));
             }
             else
             {
@@ -200,7 +200,7 @@ namespace Zennetia.SyraLor
 
             if (mno.suffix.len != 0)
             {
-                matcher.suffix = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, (int)mno.suffix.pos, (int)mno.suffix.len)));
+                matcher.suffix = normalize(Encoding.UTF8.GetString(ByteString.Substring(wholeBytes, mno.suffix.pos, mno.suffix.len)));
             }
             else
             {
@@ -230,10 +230,10 @@ namespace Zennetia.SyraLor
             var whole = Encoding.UTF8.GetBytes(name);
             if (ninfo.hasNameInfo != 0)
             {
-                prefix = Encoding.UTF8.GetString(ByteString.Substring(whole, (int)ninfo.mno.prefix.pos, (int)ninfo.mno.prefix.len));
-                typbef = Encoding.UTF8.GetString(ByteString.Substring(whole, (int)ninfo.mno.typBef.pos, (int)ninfo.mno.typBef.len));
-                typaft = Encoding.UTF8.GetString(ByteString.Substring(whole, (int)ninfo.mno.typAft.pos, (int)ninfo.mno.typAft.len));
-                suffix = Encoding.UTF8.GetString(ByteString.Substring(whole, (int)ninfo.mno.suffix.pos, (int)ninfo.mno.suffix.len));
+                prefix = Encoding.UTF8.GetString(ByteString.Substring(whole, ninfo.mno.prefix.pos, ninfo.mno.prefix.len));
+                typbef = Encoding.UTF8.GetString(ByteString.Substring(whole, ninfo.mno.typBef.pos, ninfo.mno.typBef.len));
+                typaft = Encoding.UTF8.GetString(ByteString.Substring(whole, ninfo.mno.typAft.pos, ninfo.mno.typAft.len));
+                suffix = Encoding.UTF8.GetString(ByteString.Substring(whole, ninfo.mno.suffix.pos, ninfo.mno.suffix.len));
             }
             bn = Encoding.UTF8.GetString(ByteString.Substring(whole, ninfo.baseLoc, ninfo.baseLen));
         }

@@ -10,14 +10,14 @@ namespace Zennetia.SyraLor
         /// <summary>
         /// Seconds
         /// </summary>
-        SECOND = (Int32)0x00010000,
+        SECOND = 0x00010000,
         /// <summary>
         /// Minutes
         /// </summary>
-        MINUTE = (Int32)0x00020000,
+        MINUTE = 0x00020000,
         /// <summary>
         /// Hours
         /// </summary>
-        HOUR   = (Int32)0x00040000
+        HOUR   = 0x00040000
     }
 }

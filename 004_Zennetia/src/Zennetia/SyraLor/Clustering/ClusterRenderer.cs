@@ -217,7 +217,7 @@ namespace Zennetia.SyraLor.Clustering
         {
             const int baseClusterDimension = 1200;
 
-            double pixelsPerMeter = ((double)map.Size.Width / (map.Zoom * 0.02));
+            double pixelsPerMeter = (map.Size.Width / (map.Zoom * 0.02));
             int pixelsInGlobe = (int)(pixelsPerMeter * 360);
 
             double numPowers = 50;

@@ -33,7 +33,7 @@ namespace Zennetia.SyraLor.Database
         {
             var rc = NativeSyraLor.OpenDatabase(path, ref handle, flags, IntPtr.Zero);
             ownsHandle = true;
-            if ((int)rc != StatusOk)
+            if (rc != StatusOk)
                 throw new IOException(string.Format("Cannot open database {0} ({1})", path, (int)rc));
         }
 

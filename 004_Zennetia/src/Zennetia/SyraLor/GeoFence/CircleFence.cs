@@ -105,7 +105,7 @@ namespace Zennetia.SyraLor.GeoFence
 				//Render a 16 sided polygon.
 				for (int i = 0; i <= step; i++)
 				{
-					double angle = ((double)i) / ((double)step) * 360;
+					double angle = i / ((double)step) * 360;
 						
 					// add a point
 					renderPoints.Add(CalculatePoint(map, angle));

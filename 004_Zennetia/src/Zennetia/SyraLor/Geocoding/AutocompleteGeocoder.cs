@@ -967,7 +967,7 @@ namespace Zennetia.SyraLor.Geocoding
             }
             else if (query.HasSearchRadius)
             {
-                var mileMarkers = MileMarkerLocator.FindMileMarkers((Repository)repo, country, query.PrimaryQuery, query.SearchRadius);
+                var mileMarkers = MileMarkerLocator.FindMileMarkers(repo, country, query.PrimaryQuery, query.SearchRadius);
                 var suggestions = ArraySuggestions(mileMarkers, query.SearchRadius, query);
                 // The taken results are the first ones returned by the locator and are only scored
                 // and sorted afterwards. The cut-off is therefore not based on rank.
@@ -1249,7 +1249,7 @@ namespace Zennetia.SyraLor.Geocoding
             names.AddRange(subregions);
             names.AddRange(regions);
             names.Add(CountryToString.ToString(country));
-            return ContainsAllTokens(words, (IEnumerable<string>)names, country, 0);
+            return ContainsAllTokens(words, names, country, 0);
         }
 
         /// <summary>

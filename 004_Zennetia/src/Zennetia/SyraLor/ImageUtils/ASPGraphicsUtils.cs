@@ -129,7 +129,7 @@ namespace Zennetia.SyraLor.ImageUtils
 
 			System.Drawing.Bitmap img = BitmapFactory.CreateBitmap(size.Width, size.Height);
 
-			using (Graphics g = System.Drawing.Graphics.FromImage((System.Drawing.Image) img)) {
+			using (Graphics g = System.Drawing.Graphics.FromImage(img)) {
 				// Images are drawn in array order, so later ones cover earlier ones wherever they
 				// are opaque.
 				foreach (System.Drawing.Image img_loopVariable in images) {

@@ -166,7 +166,7 @@ namespace Zennetia.SyraLor.ImageUtils
 					above = -1;
 				}
 				// Shifting left by the text width right-aligns each label so it ends at its tick.
-				g.DrawString(labelText, _font, _fontBrush, (float) startOffset - (labelStringSize.Width - 1.0F), (float) startPixelY - (float) above);
+				g.DrawString(labelText, _font, _fontBrush, (float) startOffset - (labelStringSize.Width - 1.0F), startPixelY - (float) above);
 				g.FillRectangle(_fontBrush, (int) startOffset, lineTop, 1, lineHeight);
 				startOffset = startOffset + unitPixels;
 				labelValue = labelValue + nextUnit;
@@ -224,8 +224,8 @@ namespace Zennetia.SyraLor.ImageUtils
 				string farLabel = _abbrev[_farUnit];
 
 				int fontHeight = _font.Height;
-				g.DrawString(nearLabel, _font, textBrush, (float) 3, (float) (lineMidpointY - fontHeight));
-				g.DrawString(farLabel, _font, textBrush, (float) 3, (float) (lineMidpointY));
+				g.DrawString(nearLabel, _font, textBrush, 3, lineMidpointY - fontHeight);
+				g.DrawString(farLabel, _font, textBrush, 3, lineMidpointY);
 				g.FillRectangle(textBrush, labelWidth + 6, lineMidpointY, width - (labelWidth + 9), 1);
 				// This is the start tick, 12 pixels tall and centred on the line.
 				g.FillRectangle(textBrush, labelWidth + 6, lineMidpointY - 6, 1, 12);

@@ -83,7 +83,7 @@ namespace Zennetia.SyraLor.Internal
 				// Position and length are unsigned native values cast to int. The slice is taken
 				// on the UTF-8 bytes and then decoded, so "E Pecos St" with prefix position 0 and
 				// length 1 gives "E".
-				byte[] b = ByteString.Substring(fullName, (int)nameInfo.mno.prefix.pos, (int)nameInfo.mno.prefix.len);
+				byte[] b = ByteString.Substring(fullName, nameInfo.mno.prefix.pos, nameInfo.mno.prefix.len);
 				return Encoding.UTF8.GetString(b, 0, b.Length);
 			}
 		}
@@ -98,7 +98,7 @@ namespace Zennetia.SyraLor.Internal
 			{
 				if (nameInfo.hasNameInfo == 0)
 					return string.Empty;
-				byte[] b = ByteString.Substring(fullName, (int)nameInfo.mno.typAft.pos, (int)nameInfo.mno.typAft.len);
+				byte[] b = ByteString.Substring(fullName, nameInfo.mno.typAft.pos, nameInfo.mno.typAft.len);
 				return Encoding.UTF8.GetString(b, 0, b.Length);
 			}
 		}
@@ -130,7 +130,7 @@ namespace Zennetia.SyraLor.Internal
 			{
 				if (nameInfo.hasNameInfo == 0)
 					return string.Empty;
-				byte[] b = ByteString.Substring(fullName, (int)nameInfo.mno.typBef.pos, (int)nameInfo.mno.typBef.len);
+				byte[] b = ByteString.Substring(fullName, nameInfo.mno.typBef.pos, nameInfo.mno.typBef.len);
 				return Encoding.UTF8.GetString(b, 0, b.Length);
 			}
 		}
@@ -145,7 +145,7 @@ namespace Zennetia.SyraLor.Internal
 			{
 				if (nameInfo.hasNameInfo == 0)
 					return string.Empty;
-				byte[] b = ByteString.Substring(fullName, (int)nameInfo.mno.suffix.pos, (int)nameInfo.mno.suffix.len);
+				byte[] b = ByteString.Substring(fullName, nameInfo.mno.suffix.pos, nameInfo.mno.suffix.len);
 				return Encoding.UTF8.GetString(b, 0, b.Length);
 			}
 		}
@@ -167,7 +167,7 @@ namespace Zennetia.SyraLor.Internal
 			// native call throws.
 			try
 			{
-				NativeBindings.SetRecordData(fileNo, source, dest, (uint)StringLength);
+				NativeBindings.SetRecordData(fileNo, source, dest, StringLength);
 
 				return StringUtil.FromNativeUtf8(dest);
 			}

@@ -269,7 +269,7 @@ namespace Zennetia.SyraLor.Internal
             newDists.ForEach(x=>total+=x);
             var avg = total/newDists.Count;
 
-            var conv = (double)avg/(double)PerfectConfidence[ConfidencePart.subregion];
+            var conv = avg / (double)PerfectConfidence[ConfidencePart.subregion];
             return confidenceScores["SuburbEditDistances"]
                 .ConvertAll(pair => new Pair<ConfidencePart, int>(pair.first, (int)(pair.second * conv)));
         }

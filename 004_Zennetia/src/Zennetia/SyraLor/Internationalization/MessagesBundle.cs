@@ -218,7 +218,7 @@ namespace Zennetia.SyraLor.Internationalization
 		/// <param name="obj">Extra data passed into the phrase.</param>
 		public string GetString(string type, string phrase, object obj)
 		{
-			string res= ResolvePhrase((string)type, (string)phrase, obj).ToString();
+			string res= ResolvePhrase(type, phrase, obj).ToString();
 
 			//want to remove octopus tentacles
 			return octopusEaterRE.Replace(res.Trim(), " ");
@@ -239,7 +239,7 @@ namespace Zennetia.SyraLor.Internationalization
 		#region Generation
 		internal LazyString ResolvePhrase(string type, string phrase, object obj)
 		{
-			if(!bundles.ContainsKey((string)type))
+			if(!bundles.ContainsKey(type))
 			{
 				if(type=="Directions")
 					throw new TextDirectionsNotSupportedException("Text directions aren't supported for the chosen culture.");
@@ -254,14 +254,14 @@ namespace Zennetia.SyraLor.Internationalization
 			}
 
 			// Phrases is loaded with the key "Phrases" because that element has no Id.
-			if(!bundles[(string)type].m_groups.ContainsKey("Phrases"))
+			if(!bundles[type].m_groups.ContainsKey("Phrases"))
 			{
 				RaiseError("No Phrases node");
 				return LazyString.Empty;
 			}
 
-			if(bundles[(string)type].m_groups["Phrases"].m_idNodes.ContainsKey(phrase))
-				return DisplayPhrase(bundles[(string)type].m_groups,bundles[(string)type].m_groups["Phrases"],bundles[(string)type].m_groups["Phrases"].m_idNodes[phrase],obj,null);
+			if(bundles[type].m_groups["Phrases"].m_idNodes.ContainsKey(phrase))
+				return DisplayPhrase(bundles[type].m_groups,bundles[type].m_groups["Phrases"],bundles[type].m_groups["Phrases"].m_idNodes[phrase],obj,null);
 			else
 			{
 				RaiseError("No Phrase node '" + phrase + "'");

@@ -84,7 +84,7 @@ namespace Zennetia.SyraLor.Mapping {
                 xypoints.Add(new Point(x, y));
             }
 
-            using (Pen linepen = new Pen(m_linecolor, (float)m_linewidth)) {
+            using (Pen linepen = new Pen(m_linecolor, m_linewidth)) {
                 Point[] points = xypoints.ToArray();
                 // only draw the lines if they have a width, otherwise a nasty artifact is drawn instead
                 if (m_linewidth > 0) graphics.DrawLines(linepen, points);
@@ -169,14 +169,14 @@ namespace Zennetia.SyraLor.Mapping {
             double arrowSpacing = arrowProperties.Spacing;
             var arrowLines = new List<ArrowSegment>();
             for (int i = 1; i < points.Length; i++) {
-                var lineStart = new PlanarPoint((double)points[i - 1].X, (double)points[i - 1].Y);
-                var lineEnd = new PlanarPoint((double)points[i].X, (double)points[i].Y);
+                var lineStart = new PlanarPoint(points[i - 1].X, points[i - 1].Y);
+                var lineEnd = new PlanarPoint(points[i].X, points[i].Y);
 
                 double distanceFromStartToEnd = MathUtil.DistanceBetween(lineEnd, lineStart);
                 // while the next arrow fits inside this line continue trying to fit arrows in the line
                 // also ensure that a zero length line is not processed in error.
                 while (distanceFromStartToEnd > arrowSpacing && distanceFromStartToEnd > 0) {
-                    lineEnd = new PlanarPoint((double)points[i].X, (double)points[i].Y);
+                    lineEnd = new PlanarPoint(points[i].X, points[i].Y);
                     PlanarPoint uv = MathUtil.UnitDirection(lineEnd, lineStart);
                     PlanarPoint nextAvaialableSpacingPoint = new PlanarPoint(lineStart.X + arrowSpacing * uv.X, lineStart.Y + arrowSpacing * uv.Y);
                     PlanarPoint lineArrowEndPoint = new PlanarPoint();
@@ -202,7 +202,7 @@ namespace Zennetia.SyraLor.Mapping {
                     arrowLines.Add(new ArrowSegment {  Start = nextAvaialableSpacingPoint, 
                         End = lineArrowEndPoint});
 
-                    lineEnd = new PlanarPoint((double)points[i].X, (double)points[i].Y);
+                    lineEnd = new PlanarPoint(points[i].X, points[i].Y);
                     // The next spacing is measured from the arrow tip, so arrows sit Length plus
                     // Spacing apart. With Spacing 40 and Length 10, arrows start at 40, 90, 140
                     // pixels along a straight line.

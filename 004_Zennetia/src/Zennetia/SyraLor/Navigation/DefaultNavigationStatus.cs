@@ -411,31 +411,31 @@ public class RemoteAddressFormatter {
   /// <summary>
   /// A null remote result throws NullReferenceException at ToString rather than returning null.
   /// </summary>
-  public string GetLongLineForm(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetLongLineForm", new object[] {(object)address, (object)cultureName}).ToString();
-  public string GetLongLineFormWithCountry(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetLongLineFormWithCountry", new object[] {(object)address, (object)cultureName}).ToString();
-  public string GetShortLineForm(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetShortLineForm", new object[] {(object)address, (object)cultureName}).ToString();
-  public string GetShortLineFormWithCity(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetShortLineFormWithCity", new object[] {(object)address, (object)cultureName}).ToString();
+  public string GetLongLineForm(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetLongLineForm", new object[] { address, cultureName }).ToString();
+  public string GetLongLineFormWithCountry(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetLongLineFormWithCountry", new object[] { address, cultureName }).ToString();
+  public string GetShortLineForm(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetShortLineForm", new object[] { address, cultureName }).ToString();
+  public string GetShortLineFormWithCity(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) => _repository.Invoke("Address.ashx", "GetShortLineFormWithCity", new object[] { address, cultureName }).ToString();
   public System.Collections.Generic.IEnumerable<string> GetLines(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) {
-    object target = _repository.Invoke("Address.ashx", "GetLines", new object[] {(object)address, (object)cultureName});
+    object target = _repository.Invoke("Address.ashx", "GetLines", new object[] { address, cultureName });
     // The remote result must be an IEnumerable<object>, or this cast throws InvalidCastException.
     // Each element is turned into text with ToString.
     System.Collections.Generic.IEnumerable<object> source = (System.Collections.Generic.IEnumerable<object>)target;
     return ArrayUtils.ConvertAll(source, (f => f.ToString()));
   }
   public System.Collections.Generic.IEnumerable<string> GetLinesWithCountry(Zennetia.SyraLor.Addresses.IAddressData address, string cultureName) {
-    object target = _repository.Invoke("Address.ashx", "GetLinesWithCountry", new object[] {(object)address, (object)cultureName});
+    object target = _repository.Invoke("Address.ashx", "GetLinesWithCountry", new object[] { address, cultureName });
     System.Collections.Generic.IEnumerable<object> source = (System.Collections.Generic.IEnumerable<object>)target;
     return ArrayUtils.ConvertAll(source, (f => f.ToString()));
   }
-  public string GetCountryString(Zennetia.SyraLor.Country country, string cultureName) => _repository.Invoke("Address.ashx", "GetCountryString", new object[] {(object)country, (object)cultureName}).ToString();
+  public string GetCountryString(Zennetia.SyraLor.Country country, string cultureName) => _repository.Invoke("Address.ashx", "GetCountryString", new object[] { country, cultureName }).ToString();
   public System.Collections.Generic.IDictionary<string, string> GetLabelNames(string cultureName) {
     System.Collections.Generic.IDictionary<string, string> ret = new System.Collections.Generic.Dictionary<string, string>();
     // The "en-US" call supplies the dictionary keys and is fixed regardless of cultureName, so the
     // keys stay the same across cultures and only the values are localised.
-    object unknown1 = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] {(object)"en-US"});
+    object unknown1 = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] { "en-US" });
     System.Collections.Generic.IEnumerable<object> e1 = (System.Collections.Generic.IEnumerable<object>)unknown1;
     string[] t1 = ArrayUtils.ConvertAll(e1, (e => e.ToString()));
-    object unknown2 = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] {(object)cultureName});
+    object unknown2 = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] { cultureName });
     System.Collections.Generic.IEnumerable<object> e2 = (System.Collections.Generic.IEnumerable<object>)unknown2;
     string[] t2 = ArrayUtils.ConvertAll(e2, (e => e.ToString()));
     // Labels are paired by position: the first call's names become the keys and the second call's
@@ -451,7 +451,7 @@ public class RemoteAddressFormatter {
     return ret;
   }
   public System.Collections.Generic.IEnumerable<string> GetOrderedComponents(string cultureName) {
-    object target = _repository.Invoke("Address.ashx", "GetOrderedComponents", new object[] {(object)cultureName});
+    object target = _repository.Invoke("Address.ashx", "GetOrderedComponents", new object[] { cultureName });
     System.Collections.Generic.IEnumerable<object> source = (System.Collections.Generic.IEnumerable<object>)target;
     return ArrayUtils.ConvertAll(source, (f => f.ToString()));
   }

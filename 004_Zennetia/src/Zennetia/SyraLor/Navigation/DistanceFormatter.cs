@@ -52,16 +52,16 @@ namespace Zennetia.SyraLor.Navigation
 			string strFeet = feet.ToString();
 
 			if (strFeet.Length > 3)
-				feet /= Math.Pow(10d, (double)(strFeet.Length - 3));
+				feet /= Math.Pow(10d, strFeet.Length - 3);
 			else
-				feet /= Math.Pow(10d, (double)Math.Max(strFeet.Length - 2, 1));
+				feet /= Math.Pow(10d, Math.Max(strFeet.Length - 2, 1));
 
 			feet = Math.Round(feet);
 
 			if (strFeet.Length > 3)
-				feet *= Math.Pow(10d, (double)(strFeet.Length - 3));
+				feet *= Math.Pow(10d, strFeet.Length - 3);
 			else
-				feet *= Math.Pow(10d, (double)Math.Max(strFeet.Length - 2, 1));
+				feet *= Math.Pow(10d, Math.Max(strFeet.Length - 2, 1));
 
 
 			return feet.ToString();

@@ -227,7 +227,7 @@ namespace Zennetia.SyraLor.Navigation
 			// + 8.
 			float textHeight = cachedMajorSize.Height + cachedMinorSize.Height;
 
-			float height = (float)(Height - (Buffer * 2));
+			float height = Height - (Buffer * 2);
 			RectangleF MajorTextLayout = new RectangleF(offx + Buffer, offy + Buffer + (height - textHeight) / 2, Width - (Buffer * 2), cachedMajorSize.Height);
 			RectangleF MinorTextLayout = new RectangleF(offx + Buffer, offy + Buffer + ((height - textHeight) / 2) +   cachedMajorSize.Height, Width - (Buffer * 2), cachedMinorSize.Height);
 

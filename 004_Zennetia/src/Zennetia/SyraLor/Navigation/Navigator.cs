@@ -102,7 +102,7 @@ namespace Zennetia.SyraLor.Navigation
         /// </summary>
         /// <param name="gps"></param>
         [Obsolete]
-        public Navigator(IGps gps) : this(gps, (MessagesBundle)defaultMessagesBundle) { }
+        public Navigator(IGps gps) : this(gps, defaultMessagesBundle) { }
 
         /// <summary>
         /// <para>
@@ -124,7 +124,7 @@ namespace Zennetia.SyraLor.Navigation
         /// <param name="culture">Culture for temporal ie. displaying distance according to Metric or Imperial system.</param>
         /// <param name="debugMode"></param>
         public Navigator(IGps gps, String langPath, System.Globalization.CultureInfo culture, bool debugMode)
-            : this(gps, (MessagesBundle)null)
+            : this(gps, null)
         {
             // The license is checked here and again in the chained constructor, before the bundle
             // is replaced.

@@ -146,7 +146,7 @@ namespace Zennetia.SyraLor.Navigation
 
 			for (int i = 0; i < inter.OtherHeadings.Count; i++)
 			{
-				StreetLink link = (StreetLink)inter.OtherLinks[i];
+				StreetLink link = inter.OtherLinks[i];
 
 				if (link.Flags.FUNC_CLASS > minLoad)
 					minLoad = link.Flags.FUNC_CLASS;
@@ -158,7 +158,7 @@ namespace Zennetia.SyraLor.Navigation
 			double ang;
 			for (int i = 0; i < inter.OtherHeadings.Count; i++)
 			{
-				StreetLink link = (StreetLink)inter.OtherLinks[i];
+				StreetLink link = inter.OtherLinks[i];
 				double heading = (double)inter.OtherHeadings[i];
 				// Angles are relative to the entry heading, so straight ahead points up. For
 				// example, a heading of 350 with an entry of 10 gives -20.

@@ -257,7 +257,7 @@ namespace Zennetia.SyraLor.Repositories
                 datasetNames[i] = datasets[i].Name;
             }
 
-            UseDataSets((string[])datasetNames);
+            UseDataSets(datasetNames);
         }
 
         /// <summary>

@@ -240,7 +240,7 @@ namespace Zennetia.SyraLor.Repositories
         {
             var isMulti = SyraLorNative2.ReposIsMulti(ptr);
             // Any non-zero native flag means a multi-repository.
-            return isMulti != 0 ? new MultiRepository(ptr) : (LocalRepository)new SimpleRepository(ptr);
+            return isMulti != 0 ? new MultiRepository(ptr) : new SimpleRepository(ptr);
         }
 
         /// <summary>

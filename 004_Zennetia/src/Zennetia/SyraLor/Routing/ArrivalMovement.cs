@@ -108,7 +108,7 @@ namespace Zennetia.SyraLor.Routing
             // Adds up exit distances from the previous side-street intersection forward until the
             // arrival intersection is reached. If that chain never reaches it, the loop runs until
             // next is null.
-            while (desc != null && (object)desc != movement.interDesc)
+            while (desc != null && desc != movement.interDesc)
             {
                 prevDist += desc.ExitDistance;
                 desc = desc.next;

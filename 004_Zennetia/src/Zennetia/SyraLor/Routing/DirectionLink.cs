@@ -204,7 +204,7 @@ namespace Zennetia.SyraLor.Routing
             get
             {
                 // m_time counts hundredths of a second. For example, 12345 gives 123.45 seconds.
-                return TimeSpan.FromSeconds((double)m_time / 100.0);
+                return TimeSpan.FromSeconds(m_time / 100.0);
             }
         }
 

@@ -43,7 +43,7 @@ namespace Zennetia.SyraLor.Routing
         /// <summary>
         /// Creates an empty Directions collection.
         /// </summary>
-        public Directions() : this((MessagesBundle)null) {
+        public Directions() : this(null) {
         }
 
         /// <summary>
@@ -590,7 +590,7 @@ namespace Zennetia.SyraLor.Routing
                         if (d.Dir != null && d.Dir.LastLink != null) {
                             // Time is scaled by 10 into milliseconds, so Time 150 adds 1.5
                             // seconds.
-                            toReturn += TimeSpan.FromMilliseconds((double)(d.Dir.LastLink.Time * 10));
+                            toReturn += TimeSpan.FromMilliseconds(d.Dir.LastLink.Time * 10);
                         } else {
                             // m_legTimes needs one entry per arrival up to this point, or indexing
                             // throws.
@@ -665,7 +665,7 @@ namespace Zennetia.SyraLor.Routing
                 foreach (Direction d in this) {
                     if (d.IsArrival) {
                         if (d.Dir != null && d.Dir.LastLink != null) {
-                            legTimes.Add(TimeSpan.FromMilliseconds((double)(d.Dir.LastLink.Time * 10)));
+                            legTimes.Add(TimeSpan.FromMilliseconds(d.Dir.LastLink.Time * 10));
                         } else {
                             legTimes.Add(m_legTimes[legsIndex]);
                         }
@@ -854,7 +854,7 @@ namespace Zennetia.SyraLor.Routing
             while (dirGen.Build()) {
                 currCount++;
                 if (rp != null && (currCount % numSuccessCheckes) == 0) {
-                    rp(routing.ProgressOffset + routing.Distance * ((double)currCount / (double)this.wp_count), progressString);
+                    rp(routing.ProgressOffset + routing.Distance * (currCount / (double)this.wp_count), progressString);
                 }
                 // The handler is called only when directs has grown since the last call. Aborting
                 // stops generation by throwing.
@@ -1142,7 +1142,7 @@ namespace Zennetia.SyraLor.Routing
         }
 
         IEnumerator<Direction> IEnumerable<Direction>.GetEnumerator() {
-            return ((IEnumerable<Direction>)ArrayUtils.Cast<Direction>((IList)directs)).GetEnumerator();
+            return ((IEnumerable<Direction>)ArrayUtils.Cast<Direction>(directs)).GetEnumerator();
         }
 
         public bool IsSynchronized {

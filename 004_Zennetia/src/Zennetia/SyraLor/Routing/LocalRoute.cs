@@ -729,12 +729,12 @@ namespace Zennetia.SyraLor.Routing
         internal enum RouteCalcMode : byte { None = 0, Optimise = 1, GetDirections2 = 2 }
         internal void Calculate(RouteCalcMode mode, RouteTypes routeType, out TimeSpan totaltime, out double totaldist, LinkCost maxCost, IAsyncDirectionsHandler handler)
         {
-            Calculate(mode, routeType, out totaltime, out totaldist, maxCost, handler, (MessagesBundle)null, new CancellationToken());
+            Calculate(mode, routeType, out totaltime, out totaldist, maxCost, handler, null, new CancellationToken());
         }
 
         internal void Calculate(RouteCalcMode mode, RouteTypes routeType, out TimeSpan totaltime, out double totaldist, LinkCost maxCost, IAsyncDirectionsHandler handler, CancellationToken cancelToken)
         {
-            Calculate(mode, routeType, out totaltime, out totaldist, maxCost, handler, (MessagesBundle)null, cancelToken ?? new CancellationToken());
+            Calculate(mode, routeType, out totaltime, out totaldist, maxCost, handler, null, cancelToken ?? new CancellationToken());
         }
 
         internal void Calculate(RouteCalcMode mode, RouteTypes routeType,

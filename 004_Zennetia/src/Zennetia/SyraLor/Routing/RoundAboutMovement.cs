@@ -75,7 +75,7 @@ namespace Zennetia.SyraLor.Routing
 			// The created movement is also stored in m_Direction, so the event keeps a reference
 			// to what it returned.
 			m_Direction = new RoundAboutMovement(this);
-			return (Movement)m_Direction;
+			return m_Direction;
 		}
 
 		internal RoundAboutTurnDirection TurnDirection { get; set; }

@@ -1055,7 +1055,7 @@ namespace Zennetia.SyraLor.Routing
             if(link.Flags.SpeedLimitSource == SpeedLimitSource.Posted)
             {
                 // SPEED_UNITS of 0 is read as miles per hour.
-                speedMph = MathUtil.ConvertUnits(link.Flags.SPEED_LIM, (int)link.Flags.SPEED_UNITS == 0 ? SpeedUnit.MilesPerHour : link.Flags.SPEED_UNITS, SpeedUnit.MilesPerHour);
+                speedMph = MathUtil.ConvertUnits(link.Flags.SPEED_LIM, link.Flags.SPEED_UNITS == 0 ? SpeedUnit.MilesPerHour : link.Flags.SPEED_UNITS, SpeedUnit.MilesPerHour);
             }
 
             constraints.ForEach(cd => 

@@ -197,7 +197,7 @@ namespace Zennetia.SyraLor.Routing
                 m_keepOut = value;
                 // If there is a new ignore link function set it
                 m_keepOutDelegate = (m_keepOut == null)
-                    ? null : (StrategyCostFunc)(loc => m_keepOut.Contains(loc) ? 1 : 0);
+                    ? null : (loc => m_keepOut.Contains(loc) ? 1 : 0);
                 // The delegate passed here is also held in m_keepOutDelegate, so it stays
                 // reachable while native code keeps the function pointer. A delegate that is only
                 // passed as an argument could be garbage-collected.
@@ -360,7 +360,7 @@ namespace Zennetia.SyraLor.Routing
 
             // Compares references through object casts, so an overloaded == on RoutingProfile is
             // not used. Assigning the same instance again skips the native call.
-            if (!_profiles.TryGetValue(country, out existing) || (object)existing != (object)profile)
+            if (!_profiles.TryGetValue(country, out existing) || existing != profile)
             {
                 _profiles[country] = profile;
                 RoutingNativeMethods.SetStrategyProfile(UnmanagedStrategy, country, profile.UnmanagedProfile);
@@ -532,7 +532,7 @@ namespace Zennetia.SyraLor.Routing
         {
             // Returns 1 only when a predicate is set and it returns true. The native time value
             // goes through TimeConverter.FromUnixTime first.
-            return (KeyAccessPredicate == null || !KeyAccessPredicate(constraintStart, constraintEnd, linkId, TimeConverter.FromUnixTime((double)time), timezone)) ? 0 : 1;
+            return (KeyAccessPredicate == null || !KeyAccessPredicate(constraintStart, constraintEnd, linkId, TimeConverter.FromUnixTime(time), timezone)) ? 0 : 1;
         }
 
         protected RoutingStrategy()

@@ -205,7 +205,7 @@ namespace Zennetia.SyraLor.Traffic
                 throw new TrafficException(string.Format("Error fetching traffic\n{0}",GetSourceFetchProblemsErrorMessage(Results)),Errors[0]);
             // Null slots are dropped, so sources that have no data are left out of the returned
             // snapshot.
-            return new Traffic((IGenericTrafficSource[])ArrayUtils.FindAll(Results, item => item != null), GetExpiry());
+            return new Traffic(ArrayUtils.FindAll(Results, item => item != null), GetExpiry());
         }
 
         /// <summary>

@@ -260,7 +260,7 @@ namespace Zennetia.SyraLor.Traffic
         {
             // If limit is 0 this is a double division, so it gives Infinity or NaN rather than
             // throwing. NaN fails every comparison below and ends up in the top band.
-            double ratio = (double)speedMph / limit;
+            double ratio = speedMph / limit;
                         
             List<double> ranges = new List<double>();
             for (int i = 0; i < trafficLimitsMph.Count; i++)

@@ -683,16 +683,16 @@ namespace Zennetia.SyraLor.Transactional
 							// Besides the serialized polygon, its bounding box is written into the
 							// four helper columns that R-tree indexes can use.
 							stmt.Bind(field.Key, _insert.WritePolygon(poly));
-							stmt.Bind(field.Key + "_minx", (long)bounding.Rectangle.x1);
-							stmt.Bind(field.Key + "_maxx", (long)bounding.Rectangle.x2);
-							stmt.Bind(field.Key + "_miny", (long)bounding.Rectangle.y1);
-							stmt.Bind(field.Key + "_maxy", (long)bounding.Rectangle.y2);
+							stmt.Bind(field.Key + "_minx", bounding.Rectangle.x1);
+							stmt.Bind(field.Key + "_maxx", bounding.Rectangle.x2);
+							stmt.Bind(field.Key + "_miny", bounding.Rectangle.y1);
+							stmt.Bind(field.Key + "_maxy", bounding.Rectangle.y2);
 							break;
 						case DataType.LatLon:
 							// A LatLon binds only its _x/_y parameters, since no parameter carries
 							// the base name.
-							stmt.Bind(field.Key+"_x", (long)((LatLon)record[field.Key])._x);
-							stmt.Bind(field.Key+"_y", (long)((LatLon)record[field.Key])._y);
+							stmt.Bind(field.Key+"_x", ((LatLon)record[field.Key])._x);
+							stmt.Bind(field.Key+"_y", ((LatLon)record[field.Key])._y);
 
 							break;
 					}

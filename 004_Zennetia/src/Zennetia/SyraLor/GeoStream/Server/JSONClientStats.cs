@@ -48,7 +48,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
 		private static void ReportStatsGroup(JSONObject groups, IStatsdClient client, string groupName)
 		{
-			JSONObject group = groups.Get<JSONObject>(groupName, (JSONObject)null);
+			JSONObject group = groups.Get<JSONObject>(groupName, null);
 			// Example: group "tile load!" becomes "tile-load." and a timing "first  byte" then
 			// yields the stat "tile-load.first-byte".
 			string prefix = SanitizeName(groupName) + ".";
@@ -70,13 +70,13 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
 		private static void ReportTimings(IStatsdClient client, JSONObject group, string prefix, string timingName)
 		{
-			JSONArray timings = group.Get<JSONArray>(timingName, (JSONArray)null);
+			JSONArray timings = group.Get<JSONArray>(timingName, null);
 			string statName = prefix + SanitizeName(timingName);
 			// Each element is cast to int, so a non-integer timing value throws and the whole
 			// report is dropped by the catch in ReportClientStats.
 			foreach (int milliseconds in timings)
 			{
-				client.AddTiming(statName, TimeSpan.FromMilliseconds((double)milliseconds));
+				client.AddTiming(statName, TimeSpan.FromMilliseconds(milliseconds));
 			}
 		}
 	}

@@ -466,7 +466,7 @@ namespace Zennetia.SyraLor.GeoStream.Server {
 					parameters[i] = Enum.Parse (infoParams [i].ParameterType,wrapped [i] as string,true);
 				}
 				else if(infoParams[i].ParameterType.FullName == "System.TimeSpan" && wrapped[i] is Int32) {
-					parameters [i] = new TimeSpan ((long)(Int32)wrapped [i]);
+					parameters [i] = new TimeSpan ((Int32)wrapped[i]);
 				}
 				else if(infoParams[i].ParameterType == typeof(JSONObject) && wrapped[i] is String) {
 					parameters[i] = new JSONObject(new JsonDocument(wrapped[i] as String));

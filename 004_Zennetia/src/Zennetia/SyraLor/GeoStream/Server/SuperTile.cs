@@ -551,7 +551,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 			}
 			else
 			{
-				images = ArrayUtils.ConvertAll((Map.MapObject as ArrowDrawer).GetLayers(),
+				images = ArrayUtils.ConvertAll(Map.MapObject.GetLayers(),
 					x => new ImageTile(BitmapFactory.CreateBitmap(x.Image), x.IsBlank));
 			}
 		}

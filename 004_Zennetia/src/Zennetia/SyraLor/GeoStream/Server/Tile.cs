@@ -539,7 +539,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
                 int imageSizeBytes;
                 // The Image object is locked while it is encoded, so two threads never use it at
                 // once.
-                lock(bitmap) request.Page.WritePNGToResponse((Bitmap)bitmap, out imageSizeBytes);
+                lock(bitmap) request.Page.WritePNGToResponse(bitmap, out imageSizeBytes);
                 ServedTile(request, imageSizeBytes);
             }
             else if(request.Page.Response.StatusCode == 200)

@@ -451,7 +451,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
                 "Request timed out: task was queued for longer than {0} and was aborted.",
                 task.QueueTimeout.TotalSeconds);
 
-            ((IFailable) task).Fail(message, 503);
+            task.Fail(message, 503);
         }
 
         internal TimeSpan GetMaxQueueTime()

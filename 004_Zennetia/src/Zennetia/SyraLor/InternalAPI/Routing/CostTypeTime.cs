@@ -33,7 +33,7 @@ namespace Zennetia.SyraLor.InternalAPI.Routing
 
         unsafe internal override void WriteValue<T>(BinaryWriter stream, T value)
         {
-            stream.Write(Convert.ToSingle((object)value));
+            stream.Write(Convert.ToSingle(value));
         }
     }
 }

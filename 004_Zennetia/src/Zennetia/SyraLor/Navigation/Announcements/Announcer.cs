@@ -240,7 +240,7 @@ namespace Zennetia.SyraLor.Navigation.Announcements
         public int GetMaxAnnouncementDistance(DistanceUnit units)
         {
             // The int cast truncates, so the default 3000 m read back in miles gives 1.
-            return (int)MathUtil.ConvertUnits((double)maxAnnouncementDistance, DistanceUnit.METERS, units);
+            return (int)MathUtil.ConvertUnits(maxAnnouncementDistance, DistanceUnit.METERS, units);
         }
 
         /// <summary>

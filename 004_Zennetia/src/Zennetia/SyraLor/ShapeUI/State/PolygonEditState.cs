@@ -47,7 +47,7 @@ namespace Zennetia.SyraLor.ShapeUI.State
         {
             // The edited polygon is skipped here and drawn after the others so it and its
             // highlight sit on top, but only if it was in the rendered set.
-            var rendered = RenderShapesExcept(graphics, rc, s => (object)s == (object)m_polygon);
+            var rendered = RenderShapesExcept(graphics, rc, s => s == m_polygon);
             
             if (rendered.Contains(m_polygon)){
                 m_polygon.Render(graphics, rc);

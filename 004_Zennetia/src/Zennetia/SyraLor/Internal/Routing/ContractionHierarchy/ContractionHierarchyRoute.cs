@@ -313,11 +313,11 @@ namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy
                         toConvert = new Int64[directionLinks.Length > 0 ? directionLinks.Length + 2 : 1];
                         for (int i = 0; i < directionLinks.Length; i++)
                         {
-                            toConvert[i] = (Int64)directionLinks[i].FirstPoint.AsInt64;
+                            toConvert[i] = directionLinks[i].FirstPoint.AsInt64;
                         }
                         if (directionLinks.Length > 0)
                         {
-                            toConvert[directionLinks.Length] = (Int64)directionLinks[directionLinks.Length - 1].LastPoint.AsInt64;
+                            toConvert[directionLinks.Length] = directionLinks[directionLinks.Length - 1].LastPoint.AsInt64;
                         }
                     }
                 }
@@ -578,7 +578,7 @@ namespace Zennetia.SyraLor.Internal.Routing.ContractionHierarchy
 
             public static bool IsEqualKey(RouteEndpointsKey<TFirst, TSecond> left, RouteEndpointsKey<TFirst, TSecond> right)
             {
-                return left.first.Equals((object)right.first) && left.second.Equals((object)right.second);
+                return left.first.Equals(right.first) && left.second.Equals(right.second);
             }
 
             public static bool IsNotEqualKey(RouteEndpointsKey<TFirst, TSecond> left, RouteEndpointsKey<TFirst, TSecond> right)
