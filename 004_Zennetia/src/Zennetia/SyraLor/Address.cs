@@ -91,7 +91,7 @@ namespace Zennetia.SyraLor
 		//of more details; It's not guaranteed to find anything.
 		internal StructuredAddressData GetStructuredAddress()
 		{
-			var sn = new StructuredAddressData
+			return new StructuredAddressData
 			{
 				Building = string.Empty,
 				Unit = string.Empty,
@@ -106,8 +106,6 @@ namespace Zennetia.SyraLor
 				Country = Country,
 				Location = RawAddress != null ? RawAddress.Location : LatLon.Empty
 			};
-
-			return sn;
 		}
 
 		public string[] Names

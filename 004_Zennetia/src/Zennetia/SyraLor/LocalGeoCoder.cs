@@ -1339,9 +1339,7 @@ namespace Zennetia.SyraLor
 			// The trailing -1 appears to act as the end marker of the list for native code.
 			repositories.Add(-1);
 
-			int[] ret = repositories.ToArray();
-
-			return ret;
+			return repositories.ToArray();
 		}
 
 		private void SetupForForwardGeocoder(Country country, out int[] fileTypes,

@@ -469,11 +469,10 @@ namespace Zennetia.SyraLor
                 // The constructor fills every slot with the unset marker; the initializer then
                 // replaces that array with the saved values, so parameters set before saving come
                 // back as set.
-                var ret = new MapStyle(instr, st, symbolLookup, properties)
+                return new MapStyle(instr, st, symbolLookup, properties)
                 {
                     ParameterValues = paramValues.ToArray()
                 };
-                return ret;
             }
         }
 

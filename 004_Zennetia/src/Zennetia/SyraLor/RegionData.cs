@@ -327,8 +327,7 @@ namespace Zennetia.SyraLor
             var results = new List<StreetData>();
             // The maxLevel, searchId and searchMaximum arguments are not used here; the street
             // search always runs with 220 as its level and a new cancel flag.
-            var tmp = new StreetSearchResult { Status = SearchStreets(search, 220, searchContext.NewCancelFlag(), results), Results = results.ToArray() };
-            return tmp;
+            return new StreetSearchResult { Status = SearchStreets(search, 220, searchContext.NewCancelFlag(), results), Results = results.ToArray() };
         }
 
         public RegionData[] GetParentRegions()

@@ -1099,8 +1099,7 @@ namespace Zennetia.SyraLor
 			{
 				Zennetia.SyraLor.Addresses.IGeocodeResult lResult = ToGeocodeResult();
 				Zennetia.SyraLor.Addresses.IStructuredAddressData lAddress = lResult.FoundAddress;
-				string lBack = Zennetia.SyraLor.Addresses.AddressFormatter.Default.GetLongLineForm(lAddress, string.Empty);
-				return lBack;
+				return Zennetia.SyraLor.Addresses.AddressFormatter.Default.GetLongLineForm(lAddress, string.Empty);
 			}
 		}
 
@@ -1699,9 +1698,8 @@ namespace Zennetia.SyraLor
 				// Names are compared first; the NameKinds difference times ten pushes results with
 				// more match flags ahead. Because CompareTo results are only read by sign, the two
 				// terms can cancel or dominate one another.
-				int lResult = (Names[0].CompareTo(lOther.Names[0])) +
+				return (Names[0].CompareTo(lOther.Names[0])) +
 				              ((int)lOther.NameKinds - (int)NameKinds)*10;
-				return lResult;
 			}
 		}
 

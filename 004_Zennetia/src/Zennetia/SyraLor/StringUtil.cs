@@ -290,8 +290,7 @@ namespace Zennetia.SyraLor
             last++;
             char[] chars = input.ToCharArray();
             chars[input.Length - 1] = last;
-            string str = new string(chars);
-            return str;
+            return new string(chars);
         }
 
 

@@ -109,13 +109,12 @@ namespace Zennetia.SyraLor.Addresses
 		/// </summary>
 		public JSONObject ToJSON()
 		{
-			var obj = new JSONObject {
+			return new JSONObject {
 				{ "f", FullAddress }, // 0
 				{ "c", Country.ToString() }, // 1
 				{ "lat", Location.Lat }, // 2
 				{ "lon", Location.Lon }, // 3
             };
-			return obj;
 		}
 
 		/// <summary>

@@ -649,10 +649,8 @@ namespace Zennetia.SyraLor.Routing
             startLink.flags.mSpeedUnits = oInfo.SpeedLimitUnit;
             startLink.flags.cflags = new char[12];
             LatLon[] interPoints = new LatLon[] { interDesc.Inter.Location };
-            WayPointLink wpl = new WayPointLink(ridxWpStop,
+            return new WayPointLink(ridxWpStop,
                     interDesc, interDesc, toAddress, interPoints, startLink);
-
-            return wpl;
         }
 
         /// <summary>  This method creates a new link between two intersections

@@ -461,8 +461,7 @@ namespace Zennetia.SyraLor.Routing
             // Full stops are rebuilt with duplicates removed so that they match the new order.
             CreateFullStops(true);
 
-            var optimResult = new OptimizeResult(results.ToArray());
-            return optimResult;
+            return new OptimizeResult(results.ToArray());
         }
 
         protected override void ValidateStop(RouteStop stop, RouteStop prev, RouteStop next)

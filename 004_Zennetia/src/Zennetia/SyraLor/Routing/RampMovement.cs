@@ -130,9 +130,8 @@ namespace Zennetia.SyraLor.Routing {
         internal override MovementType GetMovementType() {
             // A left exit reports only ChangeFreeway. Any other exit also adds TurnOntoStreet and
             // the side worked out by TurnDirection.
-            MovementType rep = MovementType.ChangeFreeways
+            return MovementType.ChangeFreeways
                             | (this.LeftExit ? MovementType.None : (MovementType.TurnOntoStreet | this.TurnDirection));
-            return rep;
         }
 
         /// <summary>
@@ -207,9 +206,8 @@ namespace Zennetia.SyraLor.Routing {
         
         internal override MovementType GetMovementType() {
             // Same rule as the freeway-to-freeway case, with LeaveFreeway as the base type.
-            MovementType rep = MovementType.LeaveFreeway
+            return MovementType.LeaveFreeway
                             | (this.LeftExit ? MovementType.None : (MovementType.TurnOntoStreet | this.TurnDirection));
-            return rep;
         }
  
         public override Movement CreateMovement() {
@@ -253,8 +251,7 @@ namespace Zennetia.SyraLor.Routing {
         
         internal override MovementType GetMovementType() {
             // Joining a freeway never adds TurnOntoStreet, only the turn side, which may be None.
-            MovementType rep = MovementType.JoinFreeway | this.TurnDirection;
-            return rep;
+            return MovementType.JoinFreeway | this.TurnDirection;
         }
 
         public override Movement CreateMovement() {

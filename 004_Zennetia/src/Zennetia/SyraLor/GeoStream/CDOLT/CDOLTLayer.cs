@@ -150,7 +150,7 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
 
         public Zennetia.SyraLor.GeoStream.Server.CustomLayer ToCustomLayer()
         {
-            var cl = new Zennetia.SyraLor.GeoStream.Server.CustomLayer() 
+            return new Zennetia.SyraLor.GeoStream.Server.CustomLayer() 
             {
                 BoundingRegion = BoundingRegion,
                 Columns = Columns,
@@ -164,8 +164,6 @@ namespace Zennetia.SyraLor.GeoStream.CDOLT
                 ReverseGeocodeTableName = ReverseGeocodeTableName,
                 Tables = Tables
             };
-
-            return cl;
         }
     }
 }

@@ -374,9 +374,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
                                     x,
                                     y
                                     );
-            var fn = Path.Combine(baseDirectory, np);
-
-            return fn;
+            return Path.Combine(baseDirectory, np);
         }
         #endregion
 

@@ -869,8 +869,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
             // collation a period holds 120/5 = 24 slots, so index 165 gives 165/24*24 = 144.
             int collationIndex = (int)collation / Statistics.IntervalSizeMinutes;
             int index = GetIndexForDateTime(date);
-            int result = index / collationIndex * collationIndex;
-            return result;
+            return index / collationIndex * collationIndex;
         }
 
         private string ReadAllDataOfToken(StatsBucket token)
