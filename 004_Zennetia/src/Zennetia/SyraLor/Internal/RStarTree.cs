@@ -10,7 +10,7 @@ namespace Zennetia.SyraLor.Internal
     internal class RStarTree : IDisposable
     {
         /// <summary>
-        /// Not read by the code shown here; GetRects compares widths against a literal 180.
+        /// GetRects skips boxes wider than this many degrees.
         /// </summary>
         private const int HemisphereDegrees = 180;
 
@@ -213,7 +213,7 @@ namespace Zennetia.SyraLor.Internal
                     if (depth <= maxDepth  || (levelsToRemove.Count > 0 && depth == levelsToRemove[0]+1))
                     {
                         var rect = new BoundingBox { P1 = new LatLon(longitude(rectangle.ly), longitude(rectangle.lx)), P2 = new LatLon(longitude(rectangle.hy), longitude(rectangle.hx)) };
-                        if (rect.Width > 180)
+                        if (rect.Width > HemisphereDegrees)
                         {
                             // The wide box itself is never added. Its children stand in for it at
                             // its level.

@@ -80,7 +80,7 @@ namespace Zennetia.SyraLor.Routing
         internal uint LoadCount;
         [OptionalMember]
         [CustomNativeName("Load", true)]
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst=20)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst=LoadLength)]
         [Serialize]
         internal LoadElementType[] Load;
 

@@ -191,7 +191,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetQuickDirections", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetQuickDirections(string guid)
         {
             Route route = GetRouteByGuid(guid);
@@ -203,7 +203,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetQuickDirectionsStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetQuickDirectionsStateless(Route r)
         {
             Directions ret = GetShortDirectionRequest(r);
@@ -213,7 +213,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetPath", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetPath(string guid)
         {
             Route route = GetRouteByGuid(guid);
@@ -225,7 +225,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetPathStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetPathStateless(Route r)
         {
             Directions direction = BasicDirectionsRequest(r);
@@ -296,7 +296,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetDirections", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirections(string guid)
         {
             Route route = GetRouteByGuid(guid);
@@ -322,7 +322,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetHumanDirections", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public HumanDirection[] GetHumanDirections(string guid, string units)
         {
             // Case-insensitive. An unknown unit name throws before the route is looked up.
@@ -349,7 +349,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("OptimizeStops", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public void OptimizeStops(string guid)
         {
             Route route = GetRouteByGuid(guid);
@@ -409,7 +409,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetRouteStopWithAccessPaths", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         internal RouteStop CreateRouteStopWithAccessPaths(AccessPathRequest[] r)
         {
             // Throws if the array is empty. Every request must have the same stop location as the
@@ -434,7 +434,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetAccessPaths", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         internal AccessPath[] GetAccessPathsInternal(AccessPathRequest[] r)
         {
             // The access paths are returned in request order, with an approach placed before a
@@ -455,7 +455,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetDirectionsStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirectionsStateless(Route r)
         {
             // Traffic is set up before the directions are calculated, so the result reflects it.
@@ -467,11 +467,11 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetDirectionsStatelessNavigation", false, GeoStreamMode = GeoStreamMode.Navigation)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirectionsStatelessNavigation(Route r) { return GetDirectionsStateless(r); }
 
         [JsonRpcMethod("GetDirectionsStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirectionsStateless(Route r, UnitSystem units)
         {
             r.SetUpGeoStreamTraffic();
@@ -482,11 +482,11 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetDirectionsStatelessNavigation", false, GeoStreamMode = GeoStreamMode.Navigation)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirectionsStatelessNavigation(Route r, UnitSystem units) { return GetDirectionsStateless(r, units); }
 
         [JsonRpcMethod("GetDirectionsStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirectionsStateless(Route r, UnitSystem units, string culture)
         {
             r.SetUpGeoStreamTraffic();
@@ -497,11 +497,11 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("GetDirectionsStatelessNavigation", false, GeoStreamMode = GeoStreamMode.Navigation)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetDirectionsStatelessNavigation(Route r, UnitSystem units, string culture) { return GetDirectionsStateless(r, units, culture); }
 
         [JsonRpcMethod("OptimizeStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public RouteStop[] OptimizeStateless(Route r)
         {
             r.SetUpGeoStreamTraffic();
@@ -520,7 +520,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         }
 
         [JsonRpcMethod("OptimizeStatelessWithWindows", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         internal OptimizeResult OptimizeStatelessWithWindowsInternal(Route r, string start, OptimizeStopOptions ctx)
         {
             r.SetUpGeoStreamTraffic();
@@ -544,7 +544,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
         /// <param name="rhd">The route highlight data object used to specify conditions and routing options.</param>
         /// <returns>A Directions object of the highlighted route.</returns>
         [JsonRpcMethod("GetRouteHighlightStateless", false)]
-        [MaximumExpectedProcessingTime(45000)]
+        [MaximumExpectedProcessingTime(MaximumProcessingTimeMs)]
         public Directions GetRouteHighlightStateless(RouteHighlightData rhd)
         {
             Route r = rhd.GetRouteData(Logger, RequestId);
