@@ -120,9 +120,9 @@ namespace Zennetia.SyraLor.Geocoding
         /// Performs the geocode based on which repository is current for this thread.
         /// </summary>
         /// <param name="args"></param>
-        /// <param name="state0"></param>
+        /// <param name="context"></param>
         /// <returns></returns>
-        internal static AutocompleteGeocoderResult RunSearch(AutocompleteGeocoderArgs args, GeocodeContext state0)
+        internal static AutocompleteGeocoderResult RunSearch(AutocompleteGeocoderArgs args, GeocodeContext context)
         {
             // The limit is used as a divisor basis and as a slice length further down, so zero or
             // a negative value is rejected up front.
@@ -149,7 +149,7 @@ namespace Zennetia.SyraLor.Geocoding
                        		Suggestions = new AutocompleteGeocoderSuggestion[] {}
                        	};
             }
-            GeocodeContext.CancelFlag cancelFlag = state0.CreateCancelFlag();
+            GeocodeContext.CancelFlag cancelFlag = context.CreateCancelFlag();
             // A zero Timeout means the search runs on the calling thread with no timer thread at
             // all, so it is bounded only by Cancel or by finishing.
             if (args.Timeout == TimeSpan.Zero)
@@ -158,7 +158,7 @@ namespace Zennetia.SyraLor.Geocoding
             }
             else
             {
-                var result = GeocodeWithCustomTimeout(repo, args, state0, cancelFlag);
+                var result = GeocodeWithCustomTimeout(repo, args, context, cancelFlag);
                 return result;
             }
         }
@@ -197,10 +197,10 @@ namespace Zennetia.SyraLor.Geocoding
         /// </summary>
         /// <param name="repo"></param>
         /// <param name="args"></param>
-        /// <param name="state0"></param>
+        /// <param name="context"></param>
         /// <param name="cancelFlag"></param>
         /// <returns></returns>
-        private static AutocompleteGeocoderResult GeocodeWithCustomTimeout(LocalRepository repo, AutocompleteGeocoderArgs args, GeocodeContext state0, GeocodeContext.CancelFlag cancelFlag)
+        private static AutocompleteGeocoderResult GeocodeWithCustomTimeout(LocalRepository repo, AutocompleteGeocoderArgs args, GeocodeContext context, GeocodeContext.CancelFlag cancelFlag)
         {
             bool hasReachedTimeout = false;
             AutocompleteGeocoderResult result;
@@ -217,7 +217,7 @@ namespace Zennetia.SyraLor.Geocoding
                     hasReachedTimeout = true;
                     // Setting the shared context's abort request stops every search using this
                     // context, not only the one this timer belongs to.
-                    state0.AbortRequested(); // Abort any geocoding in progress
+                    context.AbortRequested(); // Abort any geocoding in progress
                 }
                 catch (ThreadAbortException) { Thread.ResetAbort(); }
             }) {Name = "AutocompleteGeocoder Timeout Thread", IsBackground = true, Priority = ThreadPriority.Normal};

@@ -432,21 +432,21 @@ public class RemoteAddressFormatter {
     System.Collections.Generic.IDictionary<string, string> ret = new System.Collections.Generic.Dictionary<string, string>();
     // The "en-US" call supplies the dictionary keys and is fixed regardless of cultureName, so the
     // keys stay the same across cultures and only the values are localised.
-    object unknown1 = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] { "en-US" });
-    System.Collections.Generic.IEnumerable<object> e1 = (System.Collections.Generic.IEnumerable<object>)unknown1;
-    string[] t1 = ArrayUtils.ConvertAll(e1, (e => e.ToString()));
-    object unknown2 = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] { cultureName });
-    System.Collections.Generic.IEnumerable<object> e2 = (System.Collections.Generic.IEnumerable<object>)unknown2;
-    string[] t2 = ArrayUtils.ConvertAll(e2, (e => e.ToString()));
+    object keyResult = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] { "en-US" });
+    System.Collections.Generic.IEnumerable<object> keyItems = (System.Collections.Generic.IEnumerable<object>)keyResult;
+    string[] keys = ArrayUtils.ConvertAll(keyItems, (e => e.ToString()));
+    object valueResult = _repository.Invoke("Address.ashx", "GetLabelNames", new object[] { cultureName });
+    System.Collections.Generic.IEnumerable<object> valueItems = (System.Collections.Generic.IEnumerable<object>)valueResult;
+    string[] values = ArrayUtils.ConvertAll(valueItems, (e => e.ToString()));
     // Labels are paired by position: the first call's names become the keys and the second call's
     // names become the values. Both lists must therefore have the same length and order. For
     // example, if the first call returns ["Street","City"] and the second returns ["Rue","Ville"],
     // the result is Street→Rue and City→Ville. A length mismatch throws instead of returning a
     // partial map. If the first list repeats a name, the later pair overwrites the earlier one
     // through the indexer.
-    if (t1.Length != t2.Length) throw new System.InvalidOperationException("GetLabelsNames is incorrectly configured on server.");
-    for (int i = 0; i < t1.Length; i++) {
-      ret[t1[i]] = t2[i];
+    if (keys.Length != values.Length) throw new System.InvalidOperationException("GetLabelsNames is incorrectly configured on server.");
+    for (int i = 0; i < keys.Length; i++) {
+      ret[keys[i]] = values[i];
     }
     return ret;
   }

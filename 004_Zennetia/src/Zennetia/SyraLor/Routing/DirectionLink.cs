@@ -42,17 +42,17 @@ namespace Zennetia.SyraLor.Routing
         /// </summary>
         /// <param name="addr">The <see cref="AddressEx"/> of the link.</param>
         /// <param name="interApp">The <see cref="IntersectionAppearance"/> that the link starts at.</param>
-        /// <param name="interApp1">The <see cref="IntersectionAppearance"/> that the link ends at.</param>
-        internal DirectionLink(AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance interApp1)
+        /// <param name="toInterApp">The <see cref="IntersectionAppearance"/> that the link ends at.</param>
+        internal DirectionLink(AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance toInterApp)
         {
             // This overload sets no geometry, so points stays null until a subclass assigns it;
             // AddPoints reads points.Length and needs that first.
             this.m_From = interApp;
-            this.m_To = interApp1;
+            this.m_To = toInterApp;
 
             // m_time is taken from the end intersection's cost, so it is the time on the route at
             // the end of this link, not the time spent on the link.
-            m_time = interApp1.Cost.Time;
+            m_time = toInterApp.Cost.Time;
             if (addr.Names != null && addr.Names.Length > 0)
                 name = addr.CatName;
             else
@@ -64,12 +64,12 @@ namespace Zennetia.SyraLor.Routing
         /// <summary>
         /// Initializes an instance of the <see cref="DirectionLink"/> class.
         /// </summary>
-        /// <param name="pnts">The points that the direction link contains. These points represent all the points on the road from <paramref name="interApp"/> to <paramref name="interApp1"/>.</param>
+        /// <param name="pnts">The points that the direction link contains. These points represent all the points on the road from <paramref name="interApp"/> to <paramref name="toInterApp"/>.</param>
         /// <param name="addr">The <see cref="AddressEx"/> of the link.</param>
         /// <param name="interApp">The <see cref="IntersectionAppearance"/> that the link starts at.</param>
-        /// <param name="interApp1">The <see cref="IntersectionAppearance"/> that the link ends at.</param>
-        /// <param name="link">The <see cref="Intersection.Link"/> between <paramref name="interApp"/> and <paramref name="interApp1"/>.</param>
-        internal DirectionLink(LatLon[] pnts, AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance interApp1, Intersection.Link link)
+        /// <param name="toInterApp">The <see cref="IntersectionAppearance"/> that the link ends at.</param>
+        /// <param name="link">The <see cref="Intersection.Link"/> between <paramref name="interApp"/> and <paramref name="toInterApp"/>.</param>
+        internal DirectionLink(LatLon[] pnts, AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance toInterApp, Intersection.Link link)
         {
             // The geometry always starts at the start intersection's location, and the road shape
             // is appended after it. AddPoints can reverse the road shape or drop a repeated first
@@ -78,9 +78,9 @@ namespace Zennetia.SyraLor.Routing
             AddPoints(pnts);
 
             m_From = interApp;
-            m_To = interApp1;
+            m_To = toInterApp;
 
-            m_time = interApp1.Cost.Time;
+            m_time = toInterApp.Cost.Time;
 
             SourceLink = link;
 
@@ -88,13 +88,13 @@ namespace Zennetia.SyraLor.Routing
             // leave a stop onto an on-street connection, and it does not reach a stop from an
             // on-street approach.
             bool fromIsStop = interApp.Inter is StopIntersection;
-            bool toIsStop = interApp1.Inter is StopIntersection;
+            bool toIsStop = toInterApp.Inter is StopIntersection;
             bool fromOnOffStreet = interApp.RouteTo != null && !interApp.RouteTo.IsOffStreet;
             // This stays true unless the link leaves a stop into a ComplexIntersection. In that
             // case it follows whether the link to that intersection's connecting intersection is
             // on-street.
             bool toOnOffStreet = true;
-            ComplexIntersection iinfo = interApp1.intersection as ComplexIntersection;
+            ComplexIntersection iinfo = toInterApp.intersection as ComplexIntersection;
             if (fromIsStop && iinfo != null)
                 toOnOffStreet = !iinfo.LinkTo(iinfo.FindConnectingIntersection()).IsOffStreet;
 
@@ -415,10 +415,10 @@ namespace Zennetia.SyraLor.Routing
             return m_Next;
         }
 
-        internal virtual DirectionLink AddLink(LatLon[] points, AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance interApp1, Intersection.Link link)
+        internal virtual DirectionLink AddLink(LatLon[] points, AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance toInterApp, Intersection.Link link)
         {
             // The new link is chained both ways, with Next set here and its Prev set to this link.
-            m_Next = new DirectionLink(points, addr, interApp, interApp1, link);
+            m_Next = new DirectionLink(points, addr, interApp, toInterApp, link);
             m_Next.m_Prev = this;
             return m_Next;
         }

@@ -774,9 +774,9 @@ namespace Zennetia.SyraLor.Routing
         /// <summary>
         /// m_Current must already be set, so a waypoint has to be added first.
         /// </summary>
-        internal void AddLink(LatLon[] points, AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance interApp1, Intersection.Link link) {
+        internal void AddLink(LatLon[] points, AddressEx addr, IntersectionAppearance interApp, IntersectionAppearance toInterApp, Intersection.Link link) {
             wp_count++;
-            m_Current = m_Current.AddLink(points, addr, interApp, interApp1, link);
+            m_Current = m_Current.AddLink(points, addr, interApp, toInterApp, link);
         }
 
         /// <summary>

@@ -396,17 +396,17 @@ namespace Zennetia.SyraLor.Routing
                 // are restored on the local route only, with an empty follow-on link list.
                 foreach ( XmlNode scan in node.SelectNodes ( "Link" ) )
                 {
-                    XmlNode node2 = scan.SelectSingleNode("FirstLinkID");
-                    ulong fromLink = ulong.Parse ( node2.Attributes ["id"].Value );
+                    XmlNode child = scan.SelectSingleNode("FirstLinkID");
+                    ulong fromLink = ulong.Parse ( child.Attributes ["id"].Value );
 
-                    node2 = scan.SelectSingleNode ( "StartLocation" );
-                    var start = new LatLon ( node2.Attributes ["start"].Value );
+                    child = scan.SelectSingleNode ( "StartLocation" );
+                    var start = new LatLon ( child.Attributes ["start"].Value );
 
-                    node2 = scan.SelectSingleNode("FirstLocation");
-                    var firstInter = new LatLon ( node2.Attributes ["first"].Value );
+                    child = scan.SelectSingleNode("FirstLocation");
+                    var firstInter = new LatLon ( child.Attributes ["first"].Value );
 
-                    node2 = scan.SelectSingleNode ( "EndLocation" );
-                    var end = new LatLon ( node2.Attributes ["end"].Value );
+                    child = scan.SelectSingleNode ( "EndLocation" );
+                    var end = new LatLon ( child.Attributes ["end"].Value );
 
                     local.AddConstraint(fromLink, new List<ulong>(), start, firstInter, end);
                 }
