@@ -139,7 +139,7 @@ namespace Zennetia.SyraLor
 		private void compassrose_MouseMove(Object sender, MouseEventArgs e)
 		{
 		    if (mousedown)
-		        compassrose_MapMouse1(sender, e);
+		        compassrose_SetHeadingFromMouse(sender, e);
 		}
 
 		private void compassrose_MouseDown(Object sender, MouseEventArgs e)
@@ -147,7 +147,7 @@ namespace Zennetia.SyraLor
 		    // With EnableGui off, mousedown never becomes true, so moves are ignored as well.
 		    if (!EnableGui) return;
             mousedown = true;
-		    compassrose_MapMouse1(sender, e);
+		    compassrose_SetHeadingFromMouse(sender, e);
 		}
 
 	    internal static double AngleBetween(Point p1, Point p2, Point p3)
@@ -176,7 +176,7 @@ namespace Zennetia.SyraLor
 			return radians * 180 / Math.PI;
 		}
 
-		private void compassrose_MapMouse1(object sender, EventArgs e)
+		private void compassrose_SetHeadingFromMouse(object sender, EventArgs e)
 		{
 			var args = sender as SenderObjects;
 			var mouse = e as MouseEventArgs;
