@@ -44,63 +44,63 @@ namespace RALVEVEX
 
 		public unsafe void SetLightPosition(int iLight, float x, float y, float z)
 		{
-            Module1.bjk(this.pLightEngine, iLight, x, y, z);
+            Module1.TVLightEngine_SetLightPosition(this.pLightEngine, iLight, x, y, z);
 		}
 
 		public unsafe void SetLightAttenuation(int iLight, float attenuation0, float attenuation1, float attenuation2)
 		{
-            Module1.bjj(this.pLightEngine, iLight, attenuation0, attenuation1, attenuation2);
+            Module1.TVLightEngine_SetLightAttenuation(this.pLightEngine, iLight, attenuation0, attenuation1, attenuation2);
 		}
 
 		public unsafe void SetLightColor(int iLight, float red, float green, float blue)
 		{
-            Module1.bji(this.pLightEngine, iLight, red, green, blue);
+            Module1.TVLightEngine_SetLightColor(this.pLightEngine, iLight, red, green, blue);
 		}
 
 		public unsafe void SetLightSpecularColor(int iLight, float red, float green, float blue)
 		{
-            Module1.bjh(this.pLightEngine, iLight, red, green, blue);
+            Module1.TVLightEngine_SetLightSpecularColor(this.pLightEngine, iLight, red, green, blue);
 		}
 
 		public unsafe void SetLightAmbientColor(int iLight, float red, float green, float blue)
 		{
-            Module1.bjg(this.pLightEngine, iLight, red, green, blue);
+            Module1.TVLightEngine_SetLightAmbientColor(this.pLightEngine, iLight, red, green, blue);
 		}
 
 		public unsafe void SetLightDiffuseColor(int iLight, float red, float green, float blue)
 		{
-            Module1.bjf(this.pLightEngine, iLight, red, green, blue);
+            Module1.TVLightEngine_SetLightDiffuseColor(this.pLightEngine, iLight, red, green, blue);
 		}
 
 		public unsafe void SetLightRange(int iLight, float radius)
 		{
-            Module1.bje(this.pLightEngine, iLight, radius);
+            Module1.TVLightEngine_SetLightRange(this.pLightEngine, iLight, radius);
 		}
 
 		public unsafe void SetLightDirection(int iLight, float x, float y, float z)
 		{
-            Module1.bjd(this.pLightEngine, iLight, x, y, z);
+            Module1.TVLightEngine_SetLightDirection(this.pLightEngine, iLight, x, y, z);
 		}
 
 		public unsafe void SetLightProperties(int iLight, [MarshalAs(UnmanagedType.U1)] bool bManagedLight, [MarshalAs(UnmanagedType.U1)] bool bCastShadows, [MarshalAs(UnmanagedType.U1)] bool bUseForLightmapping)
 		{
-            Module1.bja(this.pLightEngine, iLight, bManagedLight, bCastShadows, bUseForLightmapping);
+            Module1.TVLightEngine_SetLightProperties(this.pLightEngine, iLight, bManagedLight, bCastShadows, bUseForLightmapping);
 		}
 
 		public unsafe void SetBumpLightProperties(int iLight, [MarshalAs(UnmanagedType.U1)] bool bSpecular, [MarshalAs(UnmanagedType.U1)] bool bApproximatePointLightByDirLight)
 		{
-            Module1.biz(this.pLightEngine, iLight, bSpecular, bApproximatePointLightByDirLight);
+            Module1.TVLightEngine_SetBumpLightProperties(this.pLightEngine, iLight, bSpecular, bApproximatePointLightByDirLight);
 		}
 
 		public unsafe void EnableLight(int iLight, [MarshalAs(UnmanagedType.U1)] bool bEnable)
 		{
-            Module1.biy(this.pLightEngine, iLight, bEnable);
+            Module1.TVLightEngine_EnableLight(this.pLightEngine, iLight, bEnable);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsLightEnabled(int iLight)
 		{
-			return Module1.bix(this.pLightEngine, iLight);
+			return Module1.TVLightEngine_IsLightEnabled(this.pLightEngine, iLight);
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace RALVEVEX
 		public unsafe int GetLightFromName(string lightName)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(lightName);
-			int result = Module1.biw(this.pLightEngine, ptr);
+			int result = Module1.TVLightEngine_GetLightFromName(this.pLightEngine, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -120,12 +120,12 @@ namespace RALVEVEX
 
 		public unsafe int DeleteAllLights()
 		{
-            return Module1.biv(this.pLightEngine);
+            return Module1.TVLightEngine_DeleteAllLights(this.pLightEngine);
 		}
 
 		public unsafe int DeleteLight(int iLight)
 		{
-            return Module1.biu(this.pLightEngine, iLight);
+            return Module1.TVLightEngine_DeleteLight(this.pLightEngine, iLight);
 		}
 
 		/// <summary>
@@ -134,58 +134,58 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetSpecularLighting()
 		{
-            Module1.bit(this.pLightEngine, false);
+            Module1.TVLightEngine_SetSpecularLighting(this.pLightEngine, false);
 		}
 
 		public unsafe void SetSpecularLighting([MarshalAs(UnmanagedType.U1)] bool bEnable)
 		{
-            Module1.bit(this.pLightEngine, bEnable);
+            Module1.TVLightEngine_SetSpecularLighting(this.pLightEngine, bEnable);
 		}
 
 		public unsafe void SetLightCubeMap(int iLightID, int iCubeTextureMap)
 		{
-            Module1.bis(this.pLightEngine, iLightID, iCubeTextureMap);
+            Module1.TVLightEngine_SetLightCubeMap(this.pLightEngine, iLightID, iCubeTextureMap);
 		}
 
 		public unsafe void SetGlobalAmbient(float fRed, float fGreen, float fBlue)
 		{
-            Module1.bir(this.pLightEngine, fRed, fGreen, fBlue);
+            Module1.TVLightEngine_SetGlobalAmbient(this.pLightEngine, fRed, fGreen, fBlue);
 		}
 
 		public unsafe int GetCount()
 		{
-            return Module1.biq(this.pLightEngine);
+            return Module1.TVLightEngine_GetCount(this.pLightEngine);
 		}
 
 		public unsafe int GetActiveCount()
 		{
-            return Module1.bip(this.pLightEngine);
+            return Module1.TVLightEngine_GetActiveCount(this.pLightEngine);
 		}
 
 		public unsafe string GetLightName(int iLight)
 		{
-			return Module1.ConvertCharToString(Module1.bio(this.pLightEngine, iLight));
+			return Module1.ConvertCharToString(Module1.TVLightEngine_GetLightName(this.pLightEngine, iLight));
 		}
 
 		public unsafe void SetLightSpotAngles(int iLight, float fPhi, float fTheta)
 		{
-            Module1.bin(this.pLightEngine, iLight, fPhi, fTheta);
+            Module1.TVLightEngine_SetLightSpotAngles(this.pLightEngine, iLight, fPhi, fTheta);
 		}
 
 		public unsafe void SetLightType(int iLight, CONST_TV_LIGHTTYPE eType)
 		{
-            Module1.bim(this.pLightEngine, iLight, (cCONST_TV_LIGHTTYPE)eType);
+            Module1.TVLightEngine_SetLightType(this.pLightEngine, iLight, (cCONST_TV_LIGHTTYPE)eType);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsLightActive(int iLightID)
 		{
-			return Module1.bil(this.pLightEngine, iLightID);
+			return Module1.TVLightEngine_IsLightActive(this.pLightEngine, iLightID);
 		}
 
 		public unsafe void SetLightSpotFalloff(int iLight, float fFalloff)
 		{
-            Module1.bik(this.pLightEngine, iLight, fFalloff);
+            Module1.TVLightEngine_SetLightSpotFalloff(this.pLightEngine, iLight, fFalloff);
 		}
 
 		/// <summary>
@@ -193,12 +193,12 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetProjectiveShadowsProperties(int iLight, CONST_TV_LIGHTSHADOW eShadow)
 		{
-            Module1.bih(this.pLightEngine, iLight, (cCONST_TV_LIGHTSHADOW)eShadow, 512);
+            Module1.TVLightEngine_SetProjectiveShadowsProperties(this.pLightEngine, iLight, (cCONST_TV_LIGHTSHADOW)eShadow, 512);
 		}
 
 		public unsafe void SetProjectiveShadowsProperties(int iLight, CONST_TV_LIGHTSHADOW eShadow, int iMapSize)
 		{
-            Module1.bih(this.pLightEngine, iLight, (cCONST_TV_LIGHTSHADOW)eShadow, iMapSize);
+            Module1.TVLightEngine_SetProjectiveShadowsProperties(this.pLightEngine, iLight, (cCONST_TV_LIGHTSHADOW)eShadow, iMapSize);
 		}
 
         /// <summary>

@@ -45,13 +45,13 @@ namespace RALVEVEX
         public unsafe int CreateMaterial()
         {
             // Passes a null name, leaving naming to the native side.
-            return Module1.bks(this.pMaterialFactory, null);
+            return Module1.TVMaterialFactory_CreateMaterial(this.pMaterialFactory, null);
         }
 
         public unsafe int CreateMaterial(string matname)
         {
             sbyte* ptr = Module1.ConvertStringToChar(matname);
-            int result = Module1.bks(this.pMaterialFactory, ptr);
+            int result = Module1.TVMaterialFactory_CreateMaterial(this.pMaterialFactory, ptr);
             if (ptr != null)
             {
                 Module1.delete((void*)ptr);
@@ -65,17 +65,17 @@ namespace RALVEVEX
         /// </summary>
         public unsafe int CreateLightMaterial(float red, float green, float blue, float alpha)
         {
-            return Module1.bkr(this.pMaterialFactory, red, green, blue, alpha, 0.4f, 0.3f, null);
+            return Module1.TVMaterialFactory_CreateLightMaterial(this.pMaterialFactory, red, green, blue, alpha, 0.4f, 0.3f, null);
         }
 
         public unsafe int CreateLightMaterial(float red, float green, float blue, float alpha, float fAmbientLevel)
         {
-            return Module1.bkr(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, 0.3f, null);
+            return Module1.TVMaterialFactory_CreateLightMaterial(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, 0.3f, null);
         }
 
         public unsafe int CreateLightMaterial(float red, float green, float blue, float alpha, float fAmbientLevel, float fSpecularLevel)
         {
-            return Module1.bkr(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, fSpecularLevel, null);
+            return Module1.TVMaterialFactory_CreateLightMaterial(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, fSpecularLevel, null);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace RALVEVEX
         public unsafe int CreateLightMaterial(float red, float green, float blue, float alpha, float fAmbientLevel, float fSpecularLevel, string name)
         {
             sbyte* ptr = Module1.ConvertStringToChar(name);
-            int result = Module1.bkr(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, fSpecularLevel, ptr);
+            int result = Module1.TVMaterialFactory_CreateLightMaterial(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, fSpecularLevel, ptr);
             if (ptr != null)
             {
                 Module1.delete((void*)ptr);
@@ -96,7 +96,7 @@ namespace RALVEVEX
         public unsafe int CreateMaterialQuick(float r, float g, float b, float a, string matname)
         {
             sbyte* ptr = Module1.ConvertStringToChar(matname);
-            int result = Module1.bkq(this.pMaterialFactory, r, g, b, a, ptr);
+            int result = Module1.TVMaterialFactory_CreateMaterialQuick(this.pMaterialFactory, r, g, b, a, ptr);
             if (ptr != null)
             {
                 Module1.delete((void*)ptr);
@@ -106,48 +106,48 @@ namespace RALVEVEX
 
         public unsafe void SetSpecular(int iMaterialIndex, float r, float g, float b, float a)
         {
-            Module1.bkp(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
+            Module1.TVMaterialFactory_SetSpecular(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
         }
 
         public unsafe void SetAmbient(int iMaterialIndex, float r, float g, float b, float a)
         {
-            Module1.bko(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
+            Module1.TVMaterialFactory_SetAmbient(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
         }
 
         public unsafe void SetDiffuse(int iMaterialIndex, float r, float g, float b, float a)
         {
-            Module1.bkn(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
+            Module1.TVMaterialFactory_SetDiffuse(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
         }
 
         public unsafe void SetEmissive(int iMaterialIndex, float r, float g, float b, float a)
         {
-            Module1.bkm(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
+            Module1.TVMaterialFactory_SetEmissive(this.pMaterialFactory, iMaterialIndex, r, g, b, a);
         }
 
         public unsafe void SetPower(int iMaterialIndex, float power)
         {
-            Module1.bkl(this.pMaterialFactory, iMaterialIndex, power);
+            Module1.TVMaterialFactory_SetPower(this.pMaterialFactory, iMaterialIndex, power);
         }
 
         public unsafe float GetPower(int iMaterialIndex)
         {
-            return Module1.bkg(this.pMaterialFactory, iMaterialIndex);
+            return Module1.TVMaterialFactory_GetPower(this.pMaterialFactory, iMaterialIndex);
         }
 
         public unsafe void DeleteAllMaterials()
         {
-            Module1.bkf(this.pMaterialFactory);
+            Module1.TVMaterialFactory_DeleteAllMaterials(this.pMaterialFactory);
         }
 
         public unsafe void DeleteMaterial(int iMaterialIndex)
         {
-            Module1.bke(this.pMaterialFactory, iMaterialIndex);
+            Module1.TVMaterialFactory_DeleteMaterial(this.pMaterialFactory, iMaterialIndex);
         }
 
         public unsafe int GetMaterialByName(string matName)
         {
             sbyte* ptr = Module1.ConvertStringToChar(matName);
-            int result = Module1.bkd(this.pMaterialFactory, ptr);
+            int result = Module1.TVMaterialFactory_GetMaterialByName(this.pMaterialFactory, ptr);
             if (ptr != null)
             {
                 Module1.delete((void*)ptr);
@@ -157,53 +157,53 @@ namespace RALVEVEX
 
         public unsafe int GetCount()
         {
-            return Module1.bkc(this.pMaterialFactory);
+            return Module1.TVMaterialFactory_GetCount(this.pMaterialFactory);
         }
 
         public unsafe int GetActiveCount()
         {
-            return Module1.bkb(this.pMaterialFactory);
+            return Module1.TVMaterialFactory_GetActiveCount(this.pMaterialFactory);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsMaterialActive(int iMaterialIndex)
         {
-            return Module1.bka(this.pMaterialFactory, iMaterialIndex);
+            return Module1.TVMaterialFactory_IsMaterialActive(this.pMaterialFactory, iMaterialIndex);
         }
 
         public unsafe string GetMaterialName(int iMaterialIndex)
         {
-            return Module1.ConvertCharToString(Module1.bjz(this.pMaterialFactory, iMaterialIndex));
+            return Module1.ConvertCharToString(Module1.TVMaterialFactory_GetMaterialName(this.pMaterialFactory, iMaterialIndex));
         }
 
         public unsafe void SetOpacity(int iMaterial, float fAlpha)
         {
-            Module1.bjy(this.pMaterialFactory, iMaterial, fAlpha);
+            Module1.TVMaterialFactory_SetOpacity(this.pMaterialFactory, iMaterial, fAlpha);
         }
 
         public unsafe float GetOpacity(int iMaterial)
         {
-            return Module1.bjx(this.pMaterialFactory, iMaterial);
+            return Module1.TVMaterialFactory_GetOpacity(this.pMaterialFactory, iMaterial);
         }
 
         public unsafe void EnablePRTSubSurface(int iMaterial, [MarshalAs(UnmanagedType.U1)] bool bEnablePRTSubS)
         {
-            Module1.bjw(this.pMaterialFactory, iMaterial, bEnablePRTSubS);
+            Module1.TVMaterialFactory_EnablePRTSubSurface(this.pMaterialFactory, iMaterial, bEnablePRTSubS);
         }
 
         public unsafe void SetPRTSubSurfAbsorption(int iMaterial, float fRed, float fGreen, float fBlue)
         {
-            Module1.bjv(this.pMaterialFactory, iMaterial, fRed, fGreen, fBlue);
+            Module1.TVMaterialFactory_SetPRTSubSurfAbsorption(this.pMaterialFactory, iMaterial, fRed, fGreen, fBlue);
         }
 
         public unsafe void SetPRTSubSurfReducedScattering(int iMaterial, float fRed, float fGreen, float fBlue)
         {
-            Module1.bju(this.pMaterialFactory, iMaterial, fRed, fGreen, fBlue);
+            Module1.TVMaterialFactory_SetPRTSubSurfReducedScattering(this.pMaterialFactory, iMaterial, fRed, fGreen, fBlue);
         }
 
         public unsafe void SetPRTSubSurfRefractionIndexRatio(int iMaterial, float fRatio)
         {
-            Module1.bjt(this.pMaterialFactory, iMaterial, fRatio);
+            Module1.TVMaterialFactory_SetPRTSubSurfRefractionIndexRatio(this.pMaterialFactory, iMaterial, fRatio);
         }
 
         /// <summary>
@@ -211,13 +211,13 @@ namespace RALVEVEX
         /// </summary>
         public unsafe int Duplicate(int iMaterial)
         {
-            return Module1.bjs(this.pMaterialFactory, iMaterial, null);
+            return Module1.TVMaterialFactory_Duplicate(this.pMaterialFactory, iMaterial, null);
         }
 
         public unsafe int Duplicate(int iMaterial, string sNewMaterialName)
         {
             sbyte* ptr = Module1.ConvertStringToChar(sNewMaterialName);
-            int result = Module1.bjs(this.pMaterialFactory, iMaterial, ptr);
+            int result = Module1.TVMaterialFactory_Duplicate(this.pMaterialFactory, iMaterial, ptr);
             if (ptr != null)
             {
                 Module1.delete((void*)ptr);
@@ -232,7 +232,7 @@ namespace RALVEVEX
         public unsafe void SetMaterialName(int iMaterialIndex, string sMaterialName)
         {
             sbyte* ptr = Module1.ConvertStringToChar(sMaterialName);
-            Module1.bjr(this.pMaterialFactory, iMaterialIndex, ptr);
+            Module1.TVMaterialFactory_SetMaterialName(this.pMaterialFactory, iMaterialIndex, ptr);
             if (ptr != null)
             {
                 Module1.delete((void*)ptr);

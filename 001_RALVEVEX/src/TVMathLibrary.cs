@@ -43,27 +43,27 @@ namespace RALVEVEX
 
         public unsafe float GetDistance2D(float fX1, float fY1, float fX2, float fY2)
         {
-            return Module1.bmi(this.pMathLibrary, fX1, fY1, fX2, fY2);
+            return Module1.TVMathLibrary_GetDistance2D(this.pMathLibrary, fX1, fY1, fX2, fY2);
         }
 
         public unsafe float GetDistance3D(float fX1, float fY1, float fZ1, float fX2, float fY2, float fZ2)
         {
-            return Module1.bmh(this.pMathLibrary, fX1, fY1, fZ1, fX2, fY2, fZ2);
+            return Module1.TVMathLibrary_GetDistance3D(this.pMathLibrary, fX1, fY1, fZ1, fX2, fY2, fZ2);
         }
 
         public unsafe float Direction2Ang(float fX, float fZ)
         {
-            return Module1.bme(this.pMathLibrary, fX, fZ);
+            return Module1.TVMathLibrary_Direction2Ang(this.pMathLibrary, fX, fZ);
         }
 
         public unsafe float Deg2Rad(float fAngleInDegrees)
         {
-            return Module1.bmd(this.pMathLibrary, fAngleInDegrees);
+            return Module1.TVMathLibrary_Deg2Rad(this.pMathLibrary, fAngleInDegrees);
         }
 
         public unsafe float Rad2Deg(float fAngleInRadians)
         {
-            return Module1.bmc(this.pMathLibrary, fAngleInRadians);
+            return Module1.TVMathLibrary_Rad2Deg(this.pMathLibrary, fAngleInRadians);
         }
 
         /// <summary>
@@ -71,22 +71,22 @@ namespace RALVEVEX
         /// </summary>
         public unsafe float ATan2(float fY, float fX)
         {
-            return Module1.blq(this.pMathLibrary, fY, fX);
+            return Module1.TVMathLibrary_ATan2(this.pMathLibrary, fY, fX);
         }
 
         public unsafe float ASin(float fX)
         {
-            return Module1.blp(this.pMathLibrary, fX);
+            return Module1.TVMathLibrary_ASin(this.pMathLibrary, fX);
         }
 
         public unsafe float ACos(float fX)
         {
-            return Module1.blo(this.pMathLibrary, fX);
+            return Module1.TVMathLibrary_ACos(this.pMathLibrary, fX);
         }
 
         public unsafe float ATan(float fX)
         {
-            return Module1.bln(this.pMathLibrary, fX);
+            return Module1.TVMathLibrary_ATan(this.pMathLibrary, fX);
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace RALVEVEX
 		public unsafe int CreatePackage(string sPackageName)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sPackageName);
-			int result = Module1.cad(this.pPackage, ptr);
+			int result = Module1.TVPackage_CreatePackage(this.pPackage, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -65,7 +65,7 @@ namespace RALVEVEX
 		public unsafe int OpenPackage(string sPackageName)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sPackageName);
-			int result = Module1.cac(this.pPackage, ptr);
+			int result = Module1.TVPackage_OpenPackage(this.pPackage, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -75,12 +75,12 @@ namespace RALVEVEX
 
 		public unsafe void ClosePackage(int iPackageID)
 		{
-			Module1.cab(this.pPackage, iPackageID);
+			Module1.TVPackage_ClosePackage(this.pPackage, iPackageID);
 		}
 
 		public unsafe void CloseAllPackages()
 		{
-			Module1.caa(this.pPackage);
+			Module1.TVPackage_CloseAllPackages(this.pPackage);
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace RALVEVEX
 			string result = null;
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
 			 // The returned string is converted before the name buffer is freed.
-			 result = Module1.ConvertCharToString(Module1.bzz(this.pPackage, ptr, -1));
+			 result = Module1.ConvertCharToString(Module1.TVPackage_GetFile(this.pPackage, ptr, -1));
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -104,7 +104,7 @@ namespace RALVEVEX
 		{
 			string result = null;
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
-            result = Module1.ConvertCharToString(Module1.bzz(this.pPackage, ptr, iPackageID));
+            result = Module1.ConvertCharToString(Module1.TVPackage_GetFile(this.pPackage, ptr, iPackageID));
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -116,7 +116,7 @@ namespace RALVEVEX
 		{
 			string result = null;
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
-			result = Module1.ConvertCharToString(Module1.bzy(this.pPackage, ptr, -1));
+			result = Module1.ConvertCharToString(Module1.TVPackage_GetFileBuffer(this.pPackage, ptr, -1));
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -128,7 +128,7 @@ namespace RALVEVEX
 		{
 			string result = null;
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
-			result = Module1.ConvertCharToString(Module1.bzy(this.pPackage, ptr, iPackageID));
+			result = Module1.ConvertCharToString(Module1.TVPackage_GetFileBuffer(this.pPackage, ptr, iPackageID));
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -139,7 +139,7 @@ namespace RALVEVEX
 		public unsafe int GetFileIndex(string sSourceFilename)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
-			int result = Module1.bzx(this.pPackage, ptr, -1);
+			int result = Module1.TVPackage_GetFileIndex(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -150,7 +150,7 @@ namespace RALVEVEX
 		public unsafe int GetFileIndex(string sSourceFilename, int iPackageID)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
-			int result = Module1.bzx(this.pPackage, ptr, iPackageID);
+			int result = Module1.TVPackage_GetFileIndex(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -167,7 +167,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
 			sbyte* ptr2 = Module1.ConvertStringToChar(sDestinationFile);
-			bool result = Module1.bzw(this.pPackage, ptr, ptr2, -1);
+			bool result = Module1.TVPackage_ExtractFile(this.pPackage, ptr, ptr2, -1);
 			if (ptr2 != null)
 			{
 				Module1.delete((void*)ptr2);
@@ -184,7 +184,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
 			sbyte* ptr2 = Module1.ConvertStringToChar(sDestinationFile);
-			bool result = Module1.bzw(this.pPackage, ptr, ptr2, iPackageID);
+			bool result = Module1.TVPackage_ExtractFile(this.pPackage, ptr, ptr2, iPackageID);
 			if (ptr2 != null)
 			{
 				Module1.delete((void*)ptr2);
@@ -200,7 +200,7 @@ namespace RALVEVEX
 		public unsafe bool FileExists(string sFilename)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFilename);
-			bool result = Module1.bzv(this.pPackage, ptr, -1);
+			bool result = Module1.TVPackage_FileExists(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -212,7 +212,7 @@ namespace RALVEVEX
 		public unsafe bool FileExists(string sFilename, int iPackageID)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFilename);
-			bool result = Module1.bzv(this.pPackage, ptr, iPackageID);
+			bool result = Module1.TVPackage_FileExists(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -222,7 +222,7 @@ namespace RALVEVEX
 
 		public unsafe void SetCheckCRC32([MarshalAs(UnmanagedType.U1)] bool bCheckCRC32)
 		{
-			Module1.bzu(this.pPackage, bCheckCRC32);
+			Module1.TVPackage_SetCheckCRC32(this.pPackage, bCheckCRC32);
 		}
 
 		/// <summary>
@@ -234,7 +234,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sSourceFilename);
 			sbyte* ptr2 = Module1.ConvertStringToChar(sPackFilename);
-			bool result = Module1.bzt(this.pPackage, ptr, ptr2, iPackageID);
+			bool result = Module1.TVPackage_AddFile(this.pPackage, ptr, ptr2, iPackageID);
 			if (ptr2 != null)
 			{
 				Module1.delete((void*)ptr2);
@@ -253,7 +253,7 @@ namespace RALVEVEX
 		public unsafe void SetArchivePassword(string cPassword)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(cPassword);
-			Module1.bzs(this.pPackage, ptr, -1);
+			Module1.TVPackage_SetArchivePassword(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -263,7 +263,7 @@ namespace RALVEVEX
 		public unsafe void SetArchivePassword(string cPassword, int iPackageID)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(cPassword);
-			Module1.bzs(this.pPackage, ptr, iPackageID);
+			Module1.TVPackage_SetArchivePassword(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -272,22 +272,22 @@ namespace RALVEVEX
 
 		public unsafe void CleanUp()
 		{
-			Module1.bzr(this.pPackage, -1);
+			Module1.TVPackage_CleanUp(this.pPackage, -1);
 		}
 
 		public unsafe void CleanUp(int iPackageID)
 		{
-			Module1.bzr(this.pPackage, iPackageID);
+			Module1.TVPackage_CleanUp(this.pPackage, iPackageID);
 		}
 
 		public unsafe int GetFileCount()
 		{
-			return Module1.bzq(this.pPackage, -1);
+			return Module1.TVPackage_GetFileCount(this.pPackage, -1);
 		}
 
 		public unsafe int GetFileCount(int iPackageID)
 		{
-			return Module1.bzq(this.pPackage, iPackageID);
+			return Module1.TVPackage_GetFileCount(this.pPackage, iPackageID);
 		}
 
 		/// <summary>
@@ -296,25 +296,25 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe string GetFileName(int iPackageID, int iFileIndex)
 		{
-			return Module1.ConvertCharToString(Module1.bzp(this.pPackage, iPackageID, iFileIndex));
+			return Module1.ConvertCharToString(Module1.TVPackage_GetFileName(this.pPackage, iPackageID, iFileIndex));
 		}
 
 		public unsafe int GetFileSize(int iPackageID, int iFileIndex)
 		{
-			return Module1.bzo(this.pPackage, iPackageID, iFileIndex);
+			return Module1.TVPackage_GetFileSize(this.pPackage, iPackageID, iFileIndex);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetFileProtected(int iPackageID, int iFileIndex)
 		{
-			return Module1.bzn(this.pPackage, iPackageID, iFileIndex);
+			return Module1.TVPackage_GetFileProtected(this.pPackage, iPackageID, iFileIndex);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool RemoveFile(string sFilename)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFilename);
-			bool result = Module1.bzm(this.pPackage, ptr, -1);
+			bool result = Module1.TVPackage_RemoveFile(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -326,7 +326,7 @@ namespace RALVEVEX
 		public unsafe bool RemoveFile(string sFilename, int iPackageID)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFilename);
-			bool result = Module1.bzm(this.pPackage, ptr, iPackageID);
+			bool result = Module1.TVPackage_RemoveFile(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -337,18 +337,18 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool CompactPackage()
 		{
-			return Module1.bzl(this.pPackage, -1);
+			return Module1.TVPackage_CompactPackage(this.pPackage, -1);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool CompactPackage(int iPackageID)
 		{
-			return Module1.bzl(this.pPackage, iPackageID);
+			return Module1.TVPackage_CompactPackage(this.pPackage, iPackageID);
 		}
 
 		public unsafe void SetArchiveCompressed([MarshalAs(UnmanagedType.U1)] bool EnableCompression, int iPackageID)
 		{
-			Module1.bzk(this.pPackage, EnableCompression, iPackageID);
+			Module1.TVPackage_SetArchiveCompressed(this.pPackage, EnableCompression, iPackageID);
 		}
 
         /// <summary>

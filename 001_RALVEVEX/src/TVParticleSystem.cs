@@ -74,7 +74,7 @@ namespace RALVEVEX
 			{
 				// The native result is passed back unchanged; false is left for the caller to
 				// handle.
-				bool num = Module1.cdk(pParticleSystem, ptr);
+				bool num = Module1.TVParticleSystem_Load(pParticleSystem, ptr);
 				result = num;
 			}
 			finally
@@ -96,7 +96,7 @@ namespace RALVEVEX
 			{
 				// This overload always passes true for the texture flag, matching Save(place,
 				// true).
-				bool num = Module1.cdj(pParticleSystem, ptr, true);
+				bool num = Module1.TVParticleSystem_Save(pParticleSystem, ptr, true);
 				result = num;
 			}
 			finally
@@ -116,7 +116,7 @@ namespace RALVEVEX
 			bool result = default(bool);
 			try
 			{
-				bool num = Module1.cdj(pParticleSystem, ptr, bSaveTextures);
+				bool num = Module1.TVParticleSystem_Save(pParticleSystem, ptr, bSaveTextures);
 				result = num;
 			}
 			finally
@@ -135,28 +135,28 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe int GetEmitterCount()
 		{
-			int num = Module1.cdi(pParticleSystem);
+			int num = Module1.TVParticleSystem_GetEmitterCount(pParticleSystem);
 			int result = num;
 			return result;
 		}
 
 		public unsafe int GetAttractorCount()
 		{
-			int num = Module1.cdh(pParticleSystem);
+			int num = Module1.TVParticleSystem_GetAttractorCount(pParticleSystem);
 			int result = num;
 			return result;
 		}
 
 		public unsafe int GetGlobalParticleCount()
 		{
-			int num = Module1.cdg(pParticleSystem);
+			int num = Module1.TVParticleSystem_GetGlobalParticleCount(pParticleSystem);
 			int result = num;
 			return result;
 		}
 
 		public unsafe int GetEmitterParticleCount(int iEmitter)
 		{
-			int num = Module1.cdf(pParticleSystem, iEmitter);
+			int num = Module1.TVParticleSystem_GetEmitterParticleCount(pParticleSystem, iEmitter);
 			int result = num;
 			return result;
 		}
@@ -168,21 +168,21 @@ namespace RALVEVEX
 		public unsafe int CreateEmitter()
 		{
 			// The returned int is the emitter index used by every per-emitter setter.
-			int num = Module1.cde(pParticleSystem, (cCONST_TV_EMITTERTYPE)0, 64);
+			int num = Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)0, 64);
 			int result = num;
 			return result;
 		}
 
 		public unsafe int CreateEmitter(CONST_TV_EMITTERTYPE eEmitterType)
 		{
-			int num = Module1.cde(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, 64);
+			int num = Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, 64);
 			int result = num;
 			return result;
 		}
 
 		public unsafe int CreateEmitter(CONST_TV_EMITTERTYPE eEmitterType, int iMaxParticles)
 		{
-			int num = Module1.cde(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, iMaxParticles);
+			int num = Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, iMaxParticles);
 			int result = num;
 			return result;
 		}
@@ -193,27 +193,27 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetBillboard(int iEmitter, int iTexture)
 		{
-			Module1.cdd(pParticleSystem, iEmitter, iTexture, 1f, 1f, 0f, 0f);
+			Module1.TVParticleSystem_SetBillboard(pParticleSystem, iEmitter, iTexture, 1f, 1f, 0f, 0f);
 		}
 
 		public unsafe void SetBillboard(int iEmitter, int iTexture, float fDefaultWidth)
 		{
-			Module1.cdd(pParticleSystem, iEmitter, iTexture, fDefaultWidth, 1f, 0f, 0f);
+			Module1.TVParticleSystem_SetBillboard(pParticleSystem, iEmitter, iTexture, fDefaultWidth, 1f, 0f, 0f);
 		}
 
 		public unsafe void SetBillboard(int iEmitter, int iTexture, float fDefaultWidth, float fDefaultHeight)
 		{
-			Module1.cdd(pParticleSystem, iEmitter, iTexture, fDefaultWidth, fDefaultHeight, 0f, 0f);
+			Module1.TVParticleSystem_SetBillboard(pParticleSystem, iEmitter, iTexture, fDefaultWidth, fDefaultHeight, 0f, 0f);
 		}
 
 		public unsafe void SetBillboard(int iEmitter, int iTexture, float fDefaultWidth, float fDefaultHeight, float fDefaultWidthRandom)
 		{
-			Module1.cdd(pParticleSystem, iEmitter, iTexture, fDefaultWidth, fDefaultHeight, fDefaultWidthRandom, 0f);
+			Module1.TVParticleSystem_SetBillboard(pParticleSystem, iEmitter, iTexture, fDefaultWidth, fDefaultHeight, fDefaultWidthRandom, 0f);
 		}
 
 		public unsafe void SetBillboard(int iEmitter, int iTexture, float fDefaultWidth, float fDefaultHeight, float fDefaultWidthRandom, float fDefaultHeightRandom)
 		{
-			Module1.cdd(pParticleSystem, iEmitter, iTexture, fDefaultWidth, fDefaultHeight, fDefaultWidthRandom, fDefaultHeightRandom);
+			Module1.TVParticleSystem_SetBillboard(pParticleSystem, iEmitter, iTexture, fDefaultWidth, fDefaultHeight, fDefaultWidthRandom, fDefaultHeightRandom);
 		}
 
 		/// <summary>
@@ -226,7 +226,7 @@ namespace RALVEVEX
 			{
 				ptr = pShader.GetCorePointer();
 			}
-			Module1.cdc(pParticleSystem, iEmitter, ptr);
+			Module1.TVParticleSystem_SetBillboardShader(pParticleSystem, iEmitter, ptr);
 		}
 
 		/// <summary>
@@ -239,7 +239,7 @@ namespace RALVEVEX
 			{
 				ptr = pMiniMesh.GetCorePointer();
 			}
-			Module1.cdb(pParticleSystem, iEmitter, ptr);
+			Module1.TVParticleSystem_SetMiniMesh(pParticleSystem, iEmitter, ptr);
 		}
 
 		/// <summary>
@@ -247,32 +247,32 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetPointSprite(int iEmitter, int iTexture)
 		{
-			Module1.cda(pParticleSystem, iEmitter, iTexture, 32f, true, 0f, 0f, 1f);
+			Module1.TVParticleSystem_SetPointSprite(pParticleSystem, iEmitter, iTexture, 32f, true, 0f, 0f, 1f);
 		}
 
 		public unsafe void SetPointSprite(int iEmitter, int iTexture, float fDefaultSize)
 		{
-			Module1.cda(pParticleSystem, iEmitter, iTexture, fDefaultSize, true, 0f, 0f, 1f);
+			Module1.TVParticleSystem_SetPointSprite(pParticleSystem, iEmitter, iTexture, fDefaultSize, true, 0f, 0f, 1f);
 		}
 
 		public unsafe void SetPointSprite(int iEmitter, int iTexture, float fDefaultSize, [MarshalAs(UnmanagedType.U1)] bool bAutoScale)
 		{
-			Module1.cda(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, 0f, 0f, 1f);
+			Module1.TVParticleSystem_SetPointSprite(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, 0f, 0f, 1f);
 		}
 
 		public unsafe void SetPointSprite(int iEmitter, int iTexture, float fDefaultSize, [MarshalAs(UnmanagedType.U1)] bool bAutoScale, float fScaleA)
 		{
-			Module1.cda(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, fScaleA, 0f, 1f);
+			Module1.TVParticleSystem_SetPointSprite(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, fScaleA, 0f, 1f);
 		}
 
 		public unsafe void SetPointSprite(int iEmitter, int iTexture, float fDefaultSize, [MarshalAs(UnmanagedType.U1)] bool bAutoScale, float fScaleA, float fScaleB)
 		{
-			Module1.cda(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, fScaleA, fScaleB, 1f);
+			Module1.TVParticleSystem_SetPointSprite(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, fScaleA, fScaleB, 1f);
 		}
 
 		public unsafe void SetPointSprite(int iEmitter, int iTexture, float fDefaultSize, [MarshalAs(UnmanagedType.U1)] bool bAutoScale, float fScaleA, float fScaleB, float fScaleC)
 		{
-			Module1.cda(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, fScaleA, fScaleB, fScaleC);
+			Module1.TVParticleSystem_SetPointSprite(pParticleSystem, iEmitter, iTexture, fDefaultSize, bAutoScale, fScaleA, fScaleB, fScaleC);
 		}
 
 		/// <summary>
@@ -280,17 +280,17 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetEmitterShape(int iEmitter)
 		{
-			Module1.ccz(pParticleSystem, iEmitter, (cCONST_TV_EMITTERSHAPE)0);
+			Module1.TVParticleSystem_SetEmitterShape(pParticleSystem, iEmitter, (cCONST_TV_EMITTERSHAPE)0);
 		}
 
 		public unsafe void SetEmitterShape(int iEmitter, CONST_TV_EMITTERSHAPE eShape)
 		{
-			Module1.ccz(pParticleSystem, iEmitter, (cCONST_TV_EMITTERSHAPE)eShape);
+			Module1.TVParticleSystem_SetEmitterShape(pParticleSystem, iEmitter, (cCONST_TV_EMITTERSHAPE)eShape);
 		}
 
 		public unsafe void SetEmitterSphereRadius(int iEmitter, float fRadius)
 		{
-			Module1.ccx(pParticleSystem, iEmitter, fRadius);
+			Module1.TVParticleSystem_SetEmitterSphereRadius(pParticleSystem, iEmitter, fRadius);
 		}
 
 		/// <summary>
@@ -299,22 +299,22 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetEmitterPower(int iEmitter, float fPower, float fParticleLifeTime)
 		{
-			Module1.ccv(pParticleSystem, iEmitter, fPower, fParticleLifeTime, 0f, 0f);
+			Module1.TVParticleSystem_SetEmitterPower(pParticleSystem, iEmitter, fPower, fParticleLifeTime, 0f, 0f);
 		}
 
 		public unsafe void SetEmitterPower(int iEmitter, float fPower, float fParticleLifeTime, float fPowerRandom)
 		{
-			Module1.ccv(pParticleSystem, iEmitter, fPower, fParticleLifeTime, fPowerRandom, 0f);
+			Module1.TVParticleSystem_SetEmitterPower(pParticleSystem, iEmitter, fPower, fParticleLifeTime, fPowerRandom, 0f);
 		}
 
 		public unsafe void SetEmitterPower(int iEmitter, float fPower, float fParticleLifeTime, float fPowerRandom, float fParticleLifeTimeRandom)
 		{
-			Module1.ccv(pParticleSystem, iEmitter, fPower, fParticleLifeTime, fPowerRandom, fParticleLifeTimeRandom);
+			Module1.TVParticleSystem_SetEmitterPower(pParticleSystem, iEmitter, fPower, fParticleLifeTime, fPowerRandom, fParticleLifeTimeRandom);
 		}
 
 		public unsafe void SetEmitterSpeed(int iEmitter, float fGenerationSpeedMS)
 		{
-			Module1.ccu(pParticleSystem, iEmitter, fGenerationSpeedMS);
+			Module1.TVParticleSystem_SetEmitterSpeed(pParticleSystem, iEmitter, fGenerationSpeedMS);
 		}
 
 		/// <summary>
@@ -322,17 +322,17 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetEmitterAlphaBlending(int iEmitter)
 		{
-			Module1.ccr(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)1, (cCONST_TV_BLENDINGMODE)1);
+			Module1.TVParticleSystem_SetEmitterAlphaBlending(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)1, (cCONST_TV_BLENDINGMODE)1);
 		}
 
 		public unsafe void SetEmitterAlphaBlending(int iEmitter, CONST_TV_PARTICLECHANGE eChange)
 		{
-			Module1.ccr(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDINGMODE)1);
+			Module1.TVParticleSystem_SetEmitterAlphaBlending(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDINGMODE)1);
 		}
 
 		public unsafe void SetEmitterAlphaBlending(int iEmitter, CONST_TV_PARTICLECHANGE eChange, CONST_TV_BLENDINGMODE eBlending)
 		{
-			Module1.ccr(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDINGMODE)eBlending);
+			Module1.TVParticleSystem_SetEmitterAlphaBlending(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDINGMODE)eBlending);
 		}
 
 		/// <summary>
@@ -341,22 +341,22 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetEmitterAlphaBlendingEx(int iEmitter)
 		{
-			Module1.ccq(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)1, (cCONST_TV_BLENDEX)5, (cCONST_TV_BLENDEX)6);
+			Module1.TVParticleSystem_SetEmitterAlphaBlendingEx(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)1, (cCONST_TV_BLENDEX)5, (cCONST_TV_BLENDEX)6);
 		}
 
 		public unsafe void SetEmitterAlphaBlendingEx(int iEmitter, CONST_TV_PARTICLECHANGE eChange)
 		{
-			Module1.ccq(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDEX)5, (cCONST_TV_BLENDEX)6);
+			Module1.TVParticleSystem_SetEmitterAlphaBlendingEx(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDEX)5, (cCONST_TV_BLENDEX)6);
 		}
 
 		public unsafe void SetEmitterAlphaBlendingEx(int iEmitter, CONST_TV_PARTICLECHANGE eChange, CONST_TV_BLENDEX eBlendingSrc)
 		{
-			Module1.ccq(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDEX)eBlendingSrc, (cCONST_TV_BLENDEX)6);
+			Module1.TVParticleSystem_SetEmitterAlphaBlendingEx(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDEX)eBlendingSrc, (cCONST_TV_BLENDEX)6);
 		}
 
 		public unsafe void SetEmitterAlphaBlendingEx(int iEmitter, CONST_TV_PARTICLECHANGE eChange, CONST_TV_BLENDEX eBlendingSrc, CONST_TV_BLENDEX eBlendingDest)
 		{
-			Module1.ccq(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDEX)eBlendingSrc, (cCONST_TV_BLENDEX)eBlendingDest);
+			Module1.TVParticleSystem_SetEmitterAlphaBlendingEx(pParticleSystem, iEmitter, (cCONST_TV_PARTICLECHANGE)eChange, (cCONST_TV_BLENDEX)eBlendingSrc, (cCONST_TV_BLENDEX)eBlendingDest);
 		}
 
 		/// <summary>
@@ -364,17 +364,17 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetEmitterAlphaTest(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bAlphaTest)
 		{
-			Module1.ccp(pParticleSystem, iEmitter, bAlphaTest, 8, false);
+			Module1.TVParticleSystem_SetEmitterAlphaTest(pParticleSystem, iEmitter, bAlphaTest, 8, false);
 		}
 
 		public unsafe void SetEmitterAlphaTest(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bAlphaTest, int iAlphaRef)
 		{
-			Module1.ccp(pParticleSystem, iEmitter, bAlphaTest, iAlphaRef, false);
+			Module1.TVParticleSystem_SetEmitterAlphaTest(pParticleSystem, iEmitter, bAlphaTest, iAlphaRef, false);
 		}
 
 		public unsafe void SetEmitterAlphaTest(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bAlphaTest, int iAlphaRef, [MarshalAs(UnmanagedType.U1)] bool bDepthWrite)
 		{
-			Module1.ccp(pParticleSystem, iEmitter, bAlphaTest, iAlphaRef, bDepthWrite);
+			Module1.TVParticleSystem_SetEmitterAlphaTest(pParticleSystem, iEmitter, bAlphaTest, iAlphaRef, bDepthWrite);
 		}
 
 		/// <summary>
@@ -383,12 +383,12 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void Update()
 		{
-			Module1.cck(pParticleSystem);
+			Module1.TVParticleSystem_Update(pParticleSystem);
 		}
 
 		public unsafe void Render()
 		{
-			Module1.ccj(pParticleSystem);
+			Module1.TVParticleSystem_Render(pParticleSystem);
 		}
 
 		/// <summary>
@@ -396,14 +396,14 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe int CreateAttractor()
 		{
-			int num = Module1.cci(pParticleSystem, false);
+			int num = Module1.TVParticleSystem_CreateAttractor(pParticleSystem, false);
 			int result = num;
 			return result;
 		}
 
 		public unsafe int CreateAttractor([MarshalAs(UnmanagedType.U1)] bool bDirectionalField)
 		{
-			int num = Module1.cci(pParticleSystem, bDirectionalField);
+			int num = Module1.TVParticleSystem_CreateAttractor(pParticleSystem, bDirectionalField);
 			int result = num;
 			return result;
 		}
@@ -413,22 +413,22 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetAttractorParameters(int iAttractor, float fAttractionRepulsionConstant)
 		{
-			Module1.ccg(pParticleSystem, iAttractor, fAttractionRepulsionConstant, (cCONST_TV_ATTRACTORVELOCITYPOWER)0);
+			Module1.TVParticleSystem_SetAttractorParameters(pParticleSystem, iAttractor, fAttractionRepulsionConstant, (cCONST_TV_ATTRACTORVELOCITYPOWER)0);
 		}
 
 		public unsafe void SetAttractorParameters(int iAttractor, float fAttractionRepulsionConstant, CONST_TV_ATTRACTORVELOCITYPOWER eVelocityDependency)
 		{
-			Module1.ccg(pParticleSystem, iAttractor, fAttractionRepulsionConstant, (cCONST_TV_ATTRACTORVELOCITYPOWER)eVelocityDependency);
+			Module1.TVParticleSystem_SetAttractorParameters(pParticleSystem, iAttractor, fAttractionRepulsionConstant, (cCONST_TV_ATTRACTORVELOCITYPOWER)eVelocityDependency);
 		}
 
 		public unsafe void SetAttractorEnable(int iAttractor, [MarshalAs(UnmanagedType.U1)] bool bEnable)
 		{
-			Module1.cce(pParticleSystem, iAttractor, bEnable);
+			Module1.TVParticleSystem_SetAttractorEnable(pParticleSystem, iAttractor, bEnable);
 		}
 
 		public unsafe void SetAttractorRadius(int iAttractor, float fRadius)
 		{
-			Module1.ccc(pParticleSystem, iAttractor, fRadius);
+			Module1.TVParticleSystem_SetAttractorRadius(pParticleSystem, iAttractor, fRadius);
 		}
 
 		/// <summary>
@@ -437,7 +437,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void Destroy()
 		{
-			Module1.ccb(pParticleSystem);
+			Module1.TVParticleSystem_Destroy(pParticleSystem);
 		}
 
 		/// <summary>
@@ -445,17 +445,17 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void AttachTo(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex)
 		{
-			Module1.cca(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, true);
+			Module1.TVParticleSystem_AttachTo(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, true);
 		}
 
 		public unsafe void AttachTo(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, [MarshalAs(UnmanagedType.U1)] bool bKeepMatrix)
 		{
-			Module1.cca(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, bKeepMatrix);
+			Module1.TVParticleSystem_AttachTo(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, bKeepMatrix);
 		}
 
 		public unsafe void SetParent(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex)
 		{
-			Module1.cbz(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex);
+			Module1.TVParticleSystem_SetParent(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex);
 		}
 
 		/// <summary>
@@ -464,111 +464,111 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, 0f, 0f, 0f, 0f, 0f, 0f);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, 0f, 0f, 0f, 0f, 0f, 0f);
 		}
 
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, float fTranslationOffsetX)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, 0f, 0f, 0f, 0f, 0f);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, 0f, 0f, 0f, 0f, 0f);
 		}
 
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, float fTranslationOffsetX, float fTranslationOffsetY)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, 0f, 0f, 0f, 0f);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, 0f, 0f, 0f, 0f);
 		}
 
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, float fTranslationOffsetX, float fTranslationOffsetY, float fTranslationOffsetZ)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, 0f, 0f, 0f);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, 0f, 0f, 0f);
 		}
 
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, float fTranslationOffsetX, float fTranslationOffsetY, float fTranslationOffsetZ, float fRotationOffsetX)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, fRotationOffsetX, 0f, 0f);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, fRotationOffsetX, 0f, 0f);
 		}
 
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, float fTranslationOffsetX, float fTranslationOffsetY, float fTranslationOffsetZ, float fRotationOffsetX, float fRotationOffsetY)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, fRotationOffsetX, fRotationOffsetY, 0f);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, fRotationOffsetX, fRotationOffsetY, 0f);
 		}
 
 		public unsafe void SetParentEx(int iEmitter, CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, float fTranslationOffsetX, float fTranslationOffsetY, float fTranslationOffsetZ, float fRotationOffsetX, float fRotationOffsetY, float fRotationOffsetZ)
 		{
-			Module1.cby(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, fRotationOffsetX, fRotationOffsetY, fRotationOffsetZ);
+			Module1.TVParticleSystem_SetParentEx(pParticleSystem, iEmitter, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, fTranslationOffsetX, fTranslationOffsetY, fTranslationOffsetZ, fRotationOffsetX, fRotationOffsetY, fRotationOffsetZ);
 		}
 
 		public unsafe void SetEmitterEnable(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnable)
 		{
-			Module1.cbw(pParticleSystem, iEmitter, bEnable);
+			Module1.TVParticleSystem_SetEmitterEnable(pParticleSystem, iEmitter, bEnable);
 		}
 
 		public unsafe void DestroyEmitter(int iEmitterIndex)
 		{
-			Module1.cbv(pParticleSystem, iEmitterIndex);
+			Module1.TVParticleSystem_DestroyEmitter(pParticleSystem, iEmitterIndex);
 		}
 
 		public unsafe void DestroyAttractor(int iAttractor)
 		{
-			Module1.cbu(pParticleSystem, iAttractor);
+			Module1.TVParticleSystem_DestroyAttractor(pParticleSystem, iAttractor);
 		}
 
 		public unsafe void SetEmitterLooping(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bLooping)
 		{
-			Module1.cbt(pParticleSystem, iEmitter, bLooping);
+			Module1.TVParticleSystem_SetEmitterLooping(pParticleSystem, iEmitter, bLooping);
 		}
 
 		public unsafe void ResetEmitter(int iEmitter)
 		{
-			Module1.cbs(pParticleSystem, iEmitter);
+			Module1.TVParticleSystem_ResetEmitter(pParticleSystem, iEmitter);
 		}
 
 		public unsafe void ResetAll()
 		{
-			Module1.cbr(pParticleSystem);
+			Module1.TVParticleSystem_ResetAll(pParticleSystem);
 		}
 
 		public unsafe void UpdateEx(int iEmitter, float fTimeSeconds)
 		{
-			Module1.cbo(pParticleSystem, iEmitter, fTimeSeconds);
+			Module1.TVParticleSystem_UpdateEx(pParticleSystem, iEmitter, fTimeSeconds);
 		}
 
 		public unsafe void PreGenerate(int iEmitter, int iNumParticles)
 		{
-			Module1.cbn(pParticleSystem, iEmitter, iNumParticles);
+			Module1.TVParticleSystem_PreGenerate(pParticleSystem, iEmitter, iNumParticles);
 		}
 
 		public unsafe void SetEmitterDirectionCubeMask(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnableCubeTextureMask, int iCubeTextureMask)
 		{
-			Module1.cbm(pParticleSystem, iEmitter, bEnableCubeTextureMask, iCubeTextureMask);
+			Module1.TVParticleSystem_SetEmitterDirectionCubeMask(pParticleSystem, iEmitter, bEnableCubeTextureMask, iCubeTextureMask);
 		}
 
 		public unsafe float GetAttractorRadius(int iAttractor)
 		{
-			float num = Module1.cbj(pParticleSystem, iAttractor);
+			float num = Module1.TVParticleSystem_GetAttractorRadius(pParticleSystem, iAttractor);
 			float result = num;
 			return result;
 		}
 
 		public unsafe CONST_TV_EMITTERTYPE GetEmitterType(int iEmitter)
 		{
-			cCONST_TV_EMITTERTYPE num = Module1.cbh(pParticleSystem, iEmitter);
+			cCONST_TV_EMITTERTYPE num = Module1.TVParticleSystem_GetEmitterType(pParticleSystem, iEmitter);
 			CONST_TV_EMITTERTYPE result = (CONST_TV_EMITTERTYPE)num;
 			return result;
 		}
 
 		public unsafe void SetGlobalPosition(float fX, float fY, float fZ)
 		{
-			Module1.cbe(pParticleSystem, fX, fY, fZ);
+			Module1.TVParticleSystem_SetGlobalPosition(pParticleSystem, fX, fY, fZ);
 		}
 
 		public unsafe void SetGlobalRotation(float fAngleX, float fAngleY, float fAngleZ)
 		{
-			Module1.cbd(pParticleSystem, fAngleX, fAngleY, fAngleZ);
+			Module1.TVParticleSystem_SetGlobalRotation(pParticleSystem, fAngleX, fAngleY, fAngleZ);
 		}
 
 		public unsafe int GetEmitterTexture(int iEmitter)
 		{
-			int num = Module1.cay(pParticleSystem, iEmitter);
+			int num = Module1.TVParticleSystem_GetEmitterTexture(pParticleSystem, iEmitter);
 			int result = num;
 			return result;
 		}
@@ -581,7 +581,7 @@ namespace RALVEVEX
 		public unsafe TVShader GetBillboardShader(int iEmitter)
 		{
 			TVShader tVShader = null;
-			CTVShader* ptr = Module1.cax(pParticleSystem, iEmitter);
+			CTVShader* ptr = Module1.TVParticleSystem_GetBillboardShader(pParticleSystem, iEmitter);
 			TVShader result;
 			if (ptr == null)
 			{
@@ -603,7 +603,7 @@ namespace RALVEVEX
 		{
 			string text = null;
 			text = null;
-			text = Module1.ConvertCharToString(Module1.caw(pParticleSystem));
+			text = Module1.ConvertCharToString(Module1.TVParticleSystem_GetName(pParticleSystem));
 			string result = text;
 			return result;
 		}
@@ -613,7 +613,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sNewName);
 			try
 			{
-				Module1.cav(pParticleSystem, ptr);
+				Module1.TVParticleSystem_SetName(pParticleSystem, ptr);
 			}
 			finally
 			{
@@ -631,7 +631,7 @@ namespace RALVEVEX
 		public unsafe TVParticleSystem Duplicate()
 		{
 			TVParticleSystem tVParticleSystem = null;
-			CTVParticleSystem* ptr = Module1.cau(pParticleSystem, (sbyte*)null);
+			CTVParticleSystem* ptr = Module1.TVParticleSystem_Duplicate(pParticleSystem, (sbyte*)null);
 			TVParticleSystem result;
 			if (ptr == null)
 			{
@@ -657,7 +657,7 @@ namespace RALVEVEX
 			TVParticleSystem result;
 			try
 			{
-				CTVParticleSystem* ptr2 = Module1.cau(pParticleSystem, ptr);
+				CTVParticleSystem* ptr2 = Module1.TVParticleSystem_Duplicate(pParticleSystem, ptr);
 				if (ptr2 != null)
 				{
 					tVParticleSystem = new TVParticleSystem();
@@ -685,7 +685,7 @@ namespace RALVEVEX
 		public unsafe TVShader GetShader(int iEmitter)
 		{
 			TVShader tVShader = null;
-			CTVShader* ptr = Module1.cat(pParticleSystem, iEmitter);
+			CTVShader* ptr = Module1.TVParticleSystem_GetShader(pParticleSystem, iEmitter);
 			TVShader result;
 			if (ptr == null)
 			{
@@ -704,14 +704,14 @@ namespace RALVEVEX
 		{
 			string text = null;
 			text = null;
-			text = Module1.ConvertCharToString(Module1.caq(pParticleSystem));
+			text = Module1.ConvertCharToString(Module1.TVParticleSystem_GetTag(pParticleSystem));
 			string result = text;
 			return result;
 		}
 
 		public unsafe int GetUserData()
 		{
-			int num = Module1.cap(pParticleSystem);
+			int num = Module1.TVParticleSystem_GetUserData(pParticleSystem);
 			int result = num;
 			return result;
 		}
@@ -721,7 +721,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetUserData(int i32bitsData)
 		{
-			Module1.cao(pParticleSystem, i32bitsData);
+			Module1.TVParticleSystem_SetUserData(pParticleSystem, i32bitsData);
 		}
 
 		public unsafe void SetTag(string sTag)
@@ -729,7 +729,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sTag);
 			try
 			{
-				Module1.can(pParticleSystem, ptr);
+				Module1.TVParticleSystem_SetTag(pParticleSystem, ptr);
 			}
 			finally
 			{
@@ -742,12 +742,12 @@ namespace RALVEVEX
 
 		public unsafe void Enable([MarshalAs(UnmanagedType.U1)] bool bEnable)
 		{
-			Module1.cam(pParticleSystem, bEnable);
+			Module1.TVParticleSystem_Enable(pParticleSystem, bEnable);
 		}
 
 		public unsafe float GetEmitterKeyFrame(int iEmitter)
 		{
-			float num = Module1.cal(pParticleSystem, iEmitter);
+			float num = Module1.TVParticleSystem_GetEmitterKeyFrame(pParticleSystem, iEmitter);
 			float result = num;
 			return result;
 		}
@@ -757,27 +757,27 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetBillboardRotation(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnable, float fAngularSpeed)
 		{
-			Module1.caj(pParticleSystem, iEmitter, bEnable, fAngularSpeed, 0f, 0f, 0f, 0f);
+			Module1.TVParticleSystem_SetBillboardRotation(pParticleSystem, iEmitter, bEnable, fAngularSpeed, 0f, 0f, 0f, 0f);
 		}
 
 		public unsafe void SetBillboardRotation(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnable, float fAngularSpeed, float fAngularSpeedRandom)
 		{
-			Module1.caj(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, 0f, 0f, 0f);
+			Module1.TVParticleSystem_SetBillboardRotation(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, 0f, 0f, 0f);
 		}
 
 		public unsafe void SetBillboardRotation(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnable, float fAngularSpeed, float fAngularSpeedRandom, float fAirFriction)
 		{
-			Module1.caj(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, fAirFriction, 0f, 0f);
+			Module1.TVParticleSystem_SetBillboardRotation(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, fAirFriction, 0f, 0f);
 		}
 
 		public unsafe void SetBillboardRotation(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnable, float fAngularSpeed, float fAngularSpeedRandom, float fAirFriction, float fStartAngle)
 		{
-			Module1.caj(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, fAirFriction, fStartAngle, 0f);
+			Module1.TVParticleSystem_SetBillboardRotation(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, fAirFriction, fStartAngle, 0f);
 		}
 
 		public unsafe void SetBillboardRotation(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnable, float fAngularSpeed, float fAngularSpeedRandom, float fAirFriction, float fStartAngle, float fStartAngleRandom)
 		{
-			Module1.caj(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, fAirFriction, fStartAngle, fStartAngleRandom);
+			Module1.TVParticleSystem_SetBillboardRotation(pParticleSystem, iEmitter, bEnable, fAngularSpeed, fAngularSpeedRandom, fAirFriction, fStartAngle, fStartAngleRandom);
 		}
 
 		/// <summary>
@@ -785,17 +785,17 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetGlobalScale(float fScaleX, float fScaleY, float fScaleZ)
 		{
-			Module1.cai(pParticleSystem, fScaleX, fScaleY, fScaleZ, 1f);
+			Module1.TVParticleSystem_SetGlobalScale(pParticleSystem, fScaleX, fScaleY, fScaleZ, 1f);
 		}
 
 		public unsafe void SetGlobalScale(float fScaleX, float fScaleY, float fScaleZ, float fAdditionalBillboardScale)
 		{
-			Module1.cai(pParticleSystem, fScaleX, fScaleY, fScaleZ, fAdditionalBillboardScale);
+			Module1.TVParticleSystem_SetGlobalScale(pParticleSystem, fScaleX, fScaleY, fScaleZ, fAdditionalBillboardScale);
 		}
 
 		public unsafe float GetEmitterSpeed(int iEmitter)
 		{
-			float num = Module1.cah(pParticleSystem, iEmitter);
+			float num = Module1.TVParticleSystem_GetEmitterSpeed(pParticleSystem, iEmitter);
 			float result = num;
 			return result;
 		}
@@ -805,12 +805,12 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetMiniMeshRotationScale(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnableRotationScale)
 		{
-			Module1.cag(pParticleSystem, iEmitter, bEnableRotationScale, 0, 0, 0, 0, 0, 0);
+			Module1.TVParticleSystem_SetMiniMeshRotationScale(pParticleSystem, iEmitter, bEnableRotationScale, 0, 0, 0, 0, 0, 0);
 		}
 
 		public unsafe void SetEmitterSpawnInterpolation(int iEmitter, [MarshalAs(UnmanagedType.U1)] bool bEnableInterpolation)
 		{
-			Module1.caf(pParticleSystem, iEmitter, bEnableInterpolation);
+			Module1.TVParticleSystem_SetEmitterSpawnInterpolation(pParticleSystem, iEmitter, bEnableInterpolation);
 		}
 
 		/// <summary>
@@ -819,7 +819,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void GetEmitterPower(int iEmitter)
 		{
-			Module1.cae(pParticleSystem, iEmitter, null, null, null, null);
+			Module1.TVParticleSystem_GetEmitterPower(pParticleSystem, iEmitter, null, null, null, null);
 		}
 
 		/// <summary>

@@ -55,7 +55,7 @@ namespace RALVEVEX
 			int result;
 			// Both converted strings stay alive until the native call returns and are freed only
 			// afterwards, in reverse order of allocation.
-			int num = Module1.cpz(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic);
+			int num = Module1.TVScreen2DText_NormalFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic);
 			if (ptr2 != null)
 			{
 				Module1.delete((void*)ptr2);
@@ -75,7 +75,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
 			// A font number of 0 is what the shorter overloads pass, so this draws with whatever
 			// font 0 selects in the engine.
-			Module1.cpy(pScreen2DText, ptr, x, y, iColor, 0);
+			Module1.TVScreen2DText_NormalFont_DrawText(pScreen2DText, ptr, x, y, iColor, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -86,7 +86,7 @@ namespace RALVEVEX
 		public unsafe void NormalFont_DrawText(string sText, float x, float y, int iColor, int iNFont)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cpy(pScreen2DText, ptr, x, y, iColor, iNFont);
+			Module1.TVScreen2DText_NormalFont_DrawText(pScreen2DText, ptr, x, y, iColor, iNFont);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -102,7 +102,7 @@ namespace RALVEVEX
 			int result;
 			// Passes false for the last flag, which the longer overload exposes as ClearType
 			// antialiasing.
-			int num = Module1.cpx(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, false);
+			int num = Module1.TVScreen2DText_TextureFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, false);
 			if (ptr2 != null)
 			{
 				Module1.delete((void*)ptr2);
@@ -123,7 +123,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
 			ptr2 = Module1.ConvertStringToChar(sFontName);
 			int result;
-			int num = Module1.cpx(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, bUseClearTypeAntialiasing);
+			int num = Module1.TVScreen2DText_TextureFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, bUseClearTypeAntialiasing);
 			if (ptr2 != null)
 			{
 				Module1.delete((void*)ptr2);
@@ -143,7 +143,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
 			// Both billboard scales default to 1 and the font to 0; each longer overload replaces
 			// one more of these defaults.
-			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, 0, 1f, 1f);
+			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, 0, 1f, 1f);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -154,7 +154,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor, int iFontID)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, iFontID, 1f, 1f);
+			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, iFontID, 1f, 1f);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -165,7 +165,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor, int iFontID, float fBillboardScaleX)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, 1f);
+			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, 1f);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -176,7 +176,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor, int iFontID, float fBillboardScaleX, float fBillboardScaleY)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cpv(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, fBillboardScaleY);
+			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, fBillboardScaleY);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -187,7 +187,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawText(string sText, float x, float y, int iColor)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cpu(pScreen2DText, ptr, x, y, iColor, 0);
+			Module1.TVScreen2DText_TextureFont_DrawText(pScreen2DText, ptr, x, y, iColor, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -198,7 +198,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawText(string sText, float x, float y, int iColor, int iTFont)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cpu(pScreen2DText, ptr, x, y, iColor, iTFont);
+			Module1.TVScreen2DText_TextureFont_DrawText(pScreen2DText, ptr, x, y, iColor, iTFont);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -211,7 +211,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
 			// Scale 1 on both axes with font 0, matching what the longer overloads take as their
 			// trailing defaults.
-			Module1.cps(pScreen2DText, ptr, x, y, iColor, 1f, 1f, 0);
+			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, 1f, 1f, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -222,7 +222,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor, float fScaleX)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cps(pScreen2DText, ptr, x, y, iColor, fScaleX, 1f, 0);
+			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, fScaleX, 1f, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -233,7 +233,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor, float fScaleX, float fScaleY)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cps(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, 0);
+			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -244,7 +244,7 @@ namespace RALVEVEX
 		public unsafe void TextureFont_DrawTextScaled(string sText, float x, float y, int iColor, float fScaleX, float fScaleY, int iTFont)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sText);
-			Module1.cps(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, iTFont);
+			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, iTFont);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -254,18 +254,18 @@ namespace RALVEVEX
 
 		public unsafe int TextureFont_GetTexture(int iFontId)
 		{
-			int result = Module1.cpr(pScreen2DText, iFontId);
+			int result = Module1.TVScreen2DText_TextureFont_GetTexture(pScreen2DText, iFontId);
 			return result;
 		}
 
 		public unsafe void Font_DeleteAll()
 		{
-			Module1.cpp(pScreen2DText);
+			Module1.TVScreen2DText_Font_DeleteAll(pScreen2DText);
 		}
 
 		public unsafe void Font_Delete(int iIndex)
 		{
-			Module1.cpo(pScreen2DText, iIndex);
+			Module1.TVScreen2DText_Font_Delete(pScreen2DText, iIndex);
 		}
 
 		/// <summary>
@@ -273,24 +273,24 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void Action_BeginText()
 		{
-			Module1.cpn(pScreen2DText, false);
+			Module1.TVScreen2DText_Action_BeginText(pScreen2DText, false);
 		}
 
 		public unsafe void Action_BeginText([MarshalAs(UnmanagedType.U1)] bool bUseScreen2D)
 		{
-			Module1.cpn(pScreen2DText, bUseScreen2D);
+			Module1.TVScreen2DText_Action_BeginText(pScreen2DText, bUseScreen2D);
 		}
 
 		public unsafe void Action_EndText()
 		{
-			Module1.cpm(pScreen2DText);
+			Module1.TVScreen2DText_Action_EndText(pScreen2DText);
 		}
 
 		public unsafe int NormalFont_GetFontByName(string sFontName)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFontName);
 			int result;
-			int num = Module1.cpl(pScreen2DText, ptr);
+			int num = Module1.TVScreen2DText_NormalFont_GetFontByName(pScreen2DText, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -304,7 +304,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFontName);
 			int result;
-			int num = Module1.cpk(pScreen2DText, ptr);
+			int num = Module1.TVScreen2DText_TextureFont_GetFontByName(pScreen2DText, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -319,7 +319,7 @@ namespace RALVEVEX
 			// Uses the wide-character conversion instead of ConvertStringToChar, so the text is
 			// not narrowed to single bytes before drawing.
 			char* ptr = Module1.ConvertStringToCharUnicode(sUnicodeText);
-			Module1.cph(pScreen2DText, ptr, x, y, iColor, iNFont);
+			Module1.TVScreen2DText_NormalFont_DrawTextUnicode(pScreen2DText, ptr, x, y, iColor, iNFont);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -333,7 +333,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
 			bool result;
 			// Includes the texture by default; use the three-argument overload to leave it out.
-			bool flag = Module1.cpf(pScreen2DText, iTextureFontID, ptr, true);
+			bool flag = Module1.TVScreen2DText_TextureFont_Save(pScreen2DText, iTextureFontID, ptr, true);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -348,7 +348,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
 			bool result;
-			bool flag = Module1.cpf(pScreen2DText, iTextureFontID, ptr, bIncludeTexture);
+			bool flag = Module1.TVScreen2DText_TextureFont_Save(pScreen2DText, iTextureFontID, ptr, bIncludeTexture);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -363,7 +363,7 @@ namespace RALVEVEX
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
 			int result;
 			// Loads the texture by default and passes 0 as the default texture.
-			int num = Module1.cpe(pScreen2DText, ptr, true, 0);
+			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, true, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -377,7 +377,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
 			int result;
-			int num = Module1.cpe(pScreen2DText, ptr, bLoadTexture, 0);
+			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, bLoadTexture, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
@@ -391,7 +391,7 @@ namespace RALVEVEX
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
 			int result;
-			int num = Module1.cpe(pScreen2DText, ptr, bLoadTexture, iDefaultTexture);
+			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, bLoadTexture, iDefaultTexture);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);

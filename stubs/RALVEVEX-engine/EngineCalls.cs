@@ -454,233 +454,233 @@ namespace RALVEVEX
 		internal static void ahk(CTVParticleSystem* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
 		internal static void* ahp(CTVScreen2DText* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); return (void*)a0; }
 		internal static void AttachCameraTo(CTVCamera* a0, cCONST_TV_NODETYPE a1, int a2, int a3, bool a4) { NativeState.Of(a0, "CTVCamera").Call("AttachCameraTo", a1, a2, a3, a4); }
-		internal static void bih(CTVLightEngine* a0, int a1, cCONST_TV_LIGHTSHADOW a2, int a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("ProjectiveShadowsProperties", a1, a2, a3); }
-		internal static void bik(CTVLightEngine* a0, int a1, float a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpotFalloff", a1, a2); }
-		internal static void bim(CTVLightEngine* a0, int a1, cCONST_TV_LIGHTTYPE a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightType", a1, a2); }
-		internal static void bin(CTVLightEngine* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpotAngles", a1, a2, a3); }
-		internal static sbyte* bio(CTVLightEngine* a0, int a1) { return NativeState.Str(NativeState.Of(a0, "CTVLightEngine").GetAt("LightName", a1)); }
-		internal static void bir(CTVLightEngine* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVLightEngine").Set("GlobalAmbient", a1, a2, a3); }
-		internal static void bis(CTVLightEngine* a0, int a1, int a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightCubeMap", a1, a2); }
-		internal static void bit(CTVLightEngine* a0, bool a1) { NativeState.Of(a0, "CTVLightEngine").Set("SpecularLighting", a1); }
-		internal static int biw(CTVLightEngine* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVLightEngine").Get("LightFromName", NativeState.S(a1))); }
-		internal static void biy(CTVLightEngine* a0, int a1, bool a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("Light", a1, a2); }
-		internal static void biz(CTVLightEngine* a0, int a1, bool a2, bool a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("BumpLightProperties", a1, a2, a3); }
-		internal static void bja(CTVLightEngine* a0, int a1, bool a2, bool a3, bool a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightProperties", a1, a2, a3, a4); }
-		internal static void bjd(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightDirection", a1, a2, a3, a4); }
-		internal static void bje(CTVLightEngine* a0, int a1, float a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightRange", a1, a2); }
-		internal static void bjf(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightDiffuseColor", a1, a2, a3, a4); }
-		internal static void bjg(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightAmbientColor", a1, a2, a3, a4); }
-		internal static void bjh(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpecularColor", a1, a2, a3, a4); }
-		internal static void bji(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightColor", a1, a2, a3, a4); }
-		internal static void bjj(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightAttenuation", a1, a2, a3, a4); }
-		internal static void bjk(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightPosition", a1, a2, a3, a4); }
-		internal static void bjr(CTVMaterialFactory* a0, int a1, sbyte* a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("MaterialName", a1, NativeState.S(a2)); }
-		internal static int bjs(CTVMaterialFactory* a0, int a1, sbyte* a2) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("Duplicate", a1, NativeState.S(a2))); }
-		internal static void bjt(CTVMaterialFactory* a0, int a1, float a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurfRefractionIndexRatio", a1, a2); }
-		internal static void bju(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurfReducedScattering", a1, a2, a3, a4); }
-		internal static void bjv(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurfAbsorption", a1, a2, a3, a4); }
-		internal static void bjw(CTVMaterialFactory* a0, int a1, bool a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurface", a1, a2); }
-		internal static float bjx(CTVMaterialFactory* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVMaterialFactory").GetAt("Opacity", a1)); }
-		internal static void bjy(CTVMaterialFactory* a0, int a1, float a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Opacity", a1, a2); }
-		internal static sbyte* bjz(CTVMaterialFactory* a0, int a1) { return NativeState.Str(NativeState.Of(a0, "CTVMaterialFactory").GetAt("MaterialName", a1)); }
-		internal static bool bka(CTVMaterialFactory* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVMaterialFactory").GetAt("MaterialActive", a1)); }
-		internal static int bkb(CTVMaterialFactory* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Get("ActiveCount")); }
-		internal static int bkc(CTVMaterialFactory* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Get("Count")); }
-		internal static int bkd(CTVMaterialFactory* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Get("MaterialByName", NativeState.S(a1))); }
-		internal static void bke(CTVMaterialFactory* a0, int a1) { NativeState.Of(a0, "CTVMaterialFactory").Remove(a1); }
-		internal static void bkf(CTVMaterialFactory* a0) { int n = NativeState.Of(a0, "CTVMaterialFactory").Count(); NativeState.Of(a0, "CTVMaterialFactory").Items.Clear(); }
-		internal static float bkg(CTVMaterialFactory* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVMaterialFactory").GetAt("Power", a1)); }
-		internal static void bkl(CTVMaterialFactory* a0, int a1, float a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Power", a1, a2); }
-		internal static void bkm(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Emissive", a1, a2, a3, a4, a5); }
-		internal static void bkn(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Diffuse", a1, a2, a3, a4, a5); }
-		internal static void bko(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Ambient", a1, a2, a3, a4, a5); }
-		internal static void bkp(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Specular", a1, a2, a3, a4, a5); }
-		internal static int bkq(CTVMaterialFactory* a0, float a1, float a2, float a3, float a4, sbyte* a5) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("CreateMaterialQuick", a1, a2, a3, a4, NativeState.S(a5))); }
-		internal static int bkr(CTVMaterialFactory* a0, float a1, float a2, float a3, float a4, float a5, float a6, sbyte* a7) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("CreateLightMaterial", a1, a2, a3, a4, a5, a6, NativeState.S(a7))); }
-		internal static int bks(CTVMaterialFactory* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("CreateMaterial", NativeState.S(a1))); }
-		internal static void bzk(CTVPackage* a0, bool a1, int a2) { NativeState.Of(a0, "CTVPackage").Set("ArchiveCompressed", a1, a2); }
-		internal static bool bzl(CTVPackage* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPackage").GetAt("CompactPackage", a1)); }
-		internal static void bzr(CTVPackage* a0, int a1) { NativeState.Of(a0, "CTVPackage").Call("CleanUp", a1); }
-		internal static void bzu(CTVPackage* a0, bool a1) { NativeState.Of(a0, "CTVPackage").Set("CheckCRC32", a1); }
-		internal static void cae(CTVParticleSystem* a0, int a1, void* a2, void* a3, void* a4, void* a5) { NativeState.Of(a0, "CTVParticleSystem").Call("GetEmitterPower", a1, (System.IntPtr)a2, (System.IntPtr)a3, (System.IntPtr)a4, (System.IntPtr)a5); }
-		internal static void caf(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterSpawnInterpolation", a1, a2); }
-		internal static void cag(CTVParticleSystem* a0, int a1, bool a2, int a3, int a4, int a5, int a6, int a7, int a8) { NativeState.Of(a0, "CTVParticleSystem").SetAt("MiniMeshRotationScale", a1, a2, a3, a4, a5, a6, a7, a8); }
-		internal static float cah(CTVParticleSystem* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterSpeed", a1)); }
-		internal static void cai(CTVParticleSystem* a0, float a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVParticleSystem").Set("GlobalScale", a1, a2, a3, a4); }
-		internal static void caj(CTVParticleSystem* a0, int a1, bool a2, float a3, float a4, float a5, float a6, float a7) { NativeState.Of(a0, "CTVParticleSystem").SetAt("BillboardRotation", a1, a2, a3, a4, a5, a6, a7); }
-		internal static float cal(CTVParticleSystem* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterKeyFrame", a1)); }
-		internal static void cam(CTVParticleSystem* a0, bool a1) { NativeState.Of(a0, "CTVParticleSystem").Set("Enabled", a1); }
+		internal static void TVLightEngine_SetProjectiveShadowsProperties(CTVLightEngine* a0, int a1, cCONST_TV_LIGHTSHADOW a2, int a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("ProjectiveShadowsProperties", a1, a2, a3); }
+		internal static void TVLightEngine_SetLightSpotFalloff(CTVLightEngine* a0, int a1, float a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpotFalloff", a1, a2); }
+		internal static void TVLightEngine_SetLightType(CTVLightEngine* a0, int a1, cCONST_TV_LIGHTTYPE a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightType", a1, a2); }
+		internal static void TVLightEngine_SetLightSpotAngles(CTVLightEngine* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpotAngles", a1, a2, a3); }
+		internal static sbyte* TVLightEngine_GetLightName(CTVLightEngine* a0, int a1) { return NativeState.Str(NativeState.Of(a0, "CTVLightEngine").GetAt("LightName", a1)); }
+		internal static void TVLightEngine_SetGlobalAmbient(CTVLightEngine* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVLightEngine").Set("GlobalAmbient", a1, a2, a3); }
+		internal static void TVLightEngine_SetLightCubeMap(CTVLightEngine* a0, int a1, int a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightCubeMap", a1, a2); }
+		internal static void TVLightEngine_SetSpecularLighting(CTVLightEngine* a0, bool a1) { NativeState.Of(a0, "CTVLightEngine").Set("SpecularLighting", a1); }
+		internal static int TVLightEngine_GetLightFromName(CTVLightEngine* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVLightEngine").Get("LightFromName", NativeState.S(a1))); }
+		internal static void TVLightEngine_EnableLight(CTVLightEngine* a0, int a1, bool a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("Light", a1, a2); }
+		internal static void TVLightEngine_SetBumpLightProperties(CTVLightEngine* a0, int a1, bool a2, bool a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("BumpLightProperties", a1, a2, a3); }
+		internal static void TVLightEngine_SetLightProperties(CTVLightEngine* a0, int a1, bool a2, bool a3, bool a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightProperties", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightDirection(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightDirection", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightRange(CTVLightEngine* a0, int a1, float a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightRange", a1, a2); }
+		internal static void TVLightEngine_SetLightDiffuseColor(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightDiffuseColor", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightAmbientColor(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightAmbientColor", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightSpecularColor(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpecularColor", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightColor(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightColor", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightAttenuation(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightAttenuation", a1, a2, a3, a4); }
+		internal static void TVLightEngine_SetLightPosition(CTVLightEngine* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightPosition", a1, a2, a3, a4); }
+		internal static void TVMaterialFactory_SetMaterialName(CTVMaterialFactory* a0, int a1, sbyte* a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("MaterialName", a1, NativeState.S(a2)); }
+		internal static int TVMaterialFactory_Duplicate(CTVMaterialFactory* a0, int a1, sbyte* a2) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("Duplicate", a1, NativeState.S(a2))); }
+		internal static void TVMaterialFactory_SetPRTSubSurfRefractionIndexRatio(CTVMaterialFactory* a0, int a1, float a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurfRefractionIndexRatio", a1, a2); }
+		internal static void TVMaterialFactory_SetPRTSubSurfReducedScattering(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurfReducedScattering", a1, a2, a3, a4); }
+		internal static void TVMaterialFactory_SetPRTSubSurfAbsorption(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurfAbsorption", a1, a2, a3, a4); }
+		internal static void TVMaterialFactory_EnablePRTSubSurface(CTVMaterialFactory* a0, int a1, bool a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("PRTSubSurface", a1, a2); }
+		internal static float TVMaterialFactory_GetOpacity(CTVMaterialFactory* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVMaterialFactory").GetAt("Opacity", a1)); }
+		internal static void TVMaterialFactory_SetOpacity(CTVMaterialFactory* a0, int a1, float a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Opacity", a1, a2); }
+		internal static sbyte* TVMaterialFactory_GetMaterialName(CTVMaterialFactory* a0, int a1) { return NativeState.Str(NativeState.Of(a0, "CTVMaterialFactory").GetAt("MaterialName", a1)); }
+		internal static bool TVMaterialFactory_IsMaterialActive(CTVMaterialFactory* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVMaterialFactory").GetAt("MaterialActive", a1)); }
+		internal static int TVMaterialFactory_GetActiveCount(CTVMaterialFactory* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Get("ActiveCount")); }
+		internal static int TVMaterialFactory_GetCount(CTVMaterialFactory* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Get("Count")); }
+		internal static int TVMaterialFactory_GetMaterialByName(CTVMaterialFactory* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Get("MaterialByName", NativeState.S(a1))); }
+		internal static void TVMaterialFactory_DeleteMaterial(CTVMaterialFactory* a0, int a1) { NativeState.Of(a0, "CTVMaterialFactory").Remove(a1); }
+		internal static void TVMaterialFactory_DeleteAllMaterials(CTVMaterialFactory* a0) { int n = NativeState.Of(a0, "CTVMaterialFactory").Count(); NativeState.Of(a0, "CTVMaterialFactory").Items.Clear(); }
+		internal static float TVMaterialFactory_GetPower(CTVMaterialFactory* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVMaterialFactory").GetAt("Power", a1)); }
+		internal static void TVMaterialFactory_SetPower(CTVMaterialFactory* a0, int a1, float a2) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Power", a1, a2); }
+		internal static void TVMaterialFactory_SetEmissive(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Emissive", a1, a2, a3, a4, a5); }
+		internal static void TVMaterialFactory_SetDiffuse(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Diffuse", a1, a2, a3, a4, a5); }
+		internal static void TVMaterialFactory_SetAmbient(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Ambient", a1, a2, a3, a4, a5); }
+		internal static void TVMaterialFactory_SetSpecular(CTVMaterialFactory* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVMaterialFactory").SetAt("Specular", a1, a2, a3, a4, a5); }
+		internal static int TVMaterialFactory_CreateMaterialQuick(CTVMaterialFactory* a0, float a1, float a2, float a3, float a4, sbyte* a5) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("CreateMaterialQuick", a1, a2, a3, a4, NativeState.S(a5))); }
+		internal static int TVMaterialFactory_CreateLightMaterial(CTVMaterialFactory* a0, float a1, float a2, float a3, float a4, float a5, float a6, sbyte* a7) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("CreateLightMaterial", a1, a2, a3, a4, a5, a6, NativeState.S(a7))); }
+		internal static int TVMaterialFactory_CreateMaterial(CTVMaterialFactory* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVMaterialFactory").Add("CreateMaterial", NativeState.S(a1))); }
+		internal static void TVPackage_SetArchiveCompressed(CTVPackage* a0, bool a1, int a2) { NativeState.Of(a0, "CTVPackage").Set("ArchiveCompressed", a1, a2); }
+		internal static bool TVPackage_CompactPackage(CTVPackage* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPackage").GetAt("CompactPackage", a1)); }
+		internal static void TVPackage_CleanUp(CTVPackage* a0, int a1) { NativeState.Of(a0, "CTVPackage").Call("CleanUp", a1); }
+		internal static void TVPackage_SetCheckCRC32(CTVPackage* a0, bool a1) { NativeState.Of(a0, "CTVPackage").Set("CheckCRC32", a1); }
+		internal static void TVParticleSystem_GetEmitterPower(CTVParticleSystem* a0, int a1, void* a2, void* a3, void* a4, void* a5) { NativeState.Of(a0, "CTVParticleSystem").Call("GetEmitterPower", a1, (System.IntPtr)a2, (System.IntPtr)a3, (System.IntPtr)a4, (System.IntPtr)a5); }
+		internal static void TVParticleSystem_SetEmitterSpawnInterpolation(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterSpawnInterpolation", a1, a2); }
+		internal static void TVParticleSystem_SetMiniMeshRotationScale(CTVParticleSystem* a0, int a1, bool a2, int a3, int a4, int a5, int a6, int a7, int a8) { NativeState.Of(a0, "CTVParticleSystem").SetAt("MiniMeshRotationScale", a1, a2, a3, a4, a5, a6, a7, a8); }
+		internal static float TVParticleSystem_GetEmitterSpeed(CTVParticleSystem* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterSpeed", a1)); }
+		internal static void TVParticleSystem_SetGlobalScale(CTVParticleSystem* a0, float a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVParticleSystem").Set("GlobalScale", a1, a2, a3, a4); }
+		internal static void TVParticleSystem_SetBillboardRotation(CTVParticleSystem* a0, int a1, bool a2, float a3, float a4, float a5, float a6, float a7) { NativeState.Of(a0, "CTVParticleSystem").SetAt("BillboardRotation", a1, a2, a3, a4, a5, a6, a7); }
+		internal static float TVParticleSystem_GetEmitterKeyFrame(CTVParticleSystem* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterKeyFrame", a1)); }
+		internal static void TVParticleSystem_Enable(CTVParticleSystem* a0, bool a1) { NativeState.Of(a0, "CTVParticleSystem").Set("Enabled", a1); }
 		internal static int CameraOccQuery_Begin(CTVCamera* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVCamera").GetAt("CameraOccQuery_Begin", a1)); }
 		internal static void CameraOccQuery_End(CTVCamera* a0) { NativeState.Of(a0, "CTVCamera").Call("CameraOccQuery_End"); }
 		internal static int CameraOccQuery_GetData(CTVCamera* a0, int a1, bool a2) { return NativeState.To<int>(NativeState.Of(a0, "CTVCamera").GetAt("CameraOccQuery_Data", a1)); }
 		internal static int CameraOccQuery_GetMaxQueries(CTVCamera* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVCamera").Get("CameraOccQuery_MaxQueries")); }
 		internal static void CameraOccQuery_Init(CTVCamera* a0, int a1) { NativeState.Of(a0, "CTVCamera").Call("CameraOccQuery_Init", a1); }
 		internal static void CameraSpline(CTVPath* a0, CTVCamera* a1, float a2, float a3) { NativeState.Of(a0, "CTVPath").Call("CameraSpline", (System.IntPtr)a1, a2, a3); }
-		internal static void can(CTVParticleSystem* a0, sbyte* a1) { NativeState.Of(a0, "CTVParticleSystem").Set("Tag", NativeState.S(a1)); }
-		internal static void cao(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Set("UserData", a1); }
-		internal static int cap(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("UserData")); }
-		internal static sbyte* caq(CTVParticleSystem* a0) { return NativeState.Str(NativeState.Of(a0, "CTVParticleSystem").Get("Tag")); }
-		internal static CTVShader* cat(CTVParticleSystem* a0, int a1) { return (CTVShader*)NativeState.Ptr(NativeState.Of(a0, "CTVParticleSystem").Get("Shader", a1), null); }
-		internal static CTVParticleSystem* cau(CTVParticleSystem* a0, sbyte* a1) { return (CTVParticleSystem*)NativeState.Of(a0, "CTVParticleSystem").Make("Duplicate", "CTVParticleSystem", NativeState.S(a1)); }
-		internal static void cav(CTVParticleSystem* a0, sbyte* a1) { NativeState.Of(a0, "CTVParticleSystem").Set("Name", NativeState.S(a1)); }
-		internal static sbyte* caw(CTVParticleSystem* a0) { return NativeState.Str(NativeState.Of(a0, "CTVParticleSystem").Get("Name")); }
-		internal static CTVShader* cax(CTVParticleSystem* a0, int a1) { return (CTVShader*)NativeState.Ptr(NativeState.Of(a0, "CTVParticleSystem").Get("BillboardShader", a1), null); }
-		internal static int cay(CTVParticleSystem* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterTexture", a1)); }
-		internal static void cbd(CTVParticleSystem* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVParticleSystem").Set("GlobalRotation", a1, a2, a3); }
-		internal static void cbe(CTVParticleSystem* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVParticleSystem").Set("GlobalPosition", a1, a2, a3); }
-		internal static cCONST_TV_EMITTERTYPE cbh(CTVParticleSystem* a0, int a1) { return (cCONST_TV_EMITTERTYPE)NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterType", a1)); }
-		internal static float cbj(CTVParticleSystem* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVParticleSystem").GetAt("AttractorRadius", a1)); }
-		internal static void cbm(CTVParticleSystem* a0, int a1, bool a2, int a3) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterDirectionCubeMask", a1, a2, a3); }
-		internal static void cbn(CTVParticleSystem* a0, int a1, int a2) { NativeState.Of(a0, "CTVParticleSystem").Call("PreGenerate", a1, a2); }
-		internal static void cbo(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").Call("UpdateEx", a1, a2); }
-		internal static void cbr(CTVParticleSystem* a0) { NativeState.Of(a0, "CTVParticleSystem").Call("ResetAll"); }
-		internal static void cbs(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Call("ResetEmitter", a1); }
-		internal static void cbt(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterLooping", a1, a2); }
-		internal static void cbu(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Remove(a1); }
-		internal static void cbv(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Remove(a1); }
-		internal static void cbw(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Emitter", a1, a2); }
-		internal static void cby(CTVParticleSystem* a0, int a1, cCONST_TV_NODETYPE a2, int a3, int a4, float a5, float a6, float a7, float a8, float a9, float a10) { NativeState.Of(a0, "CTVParticleSystem").SetAt("ParentEx", a1, a2, a3, a4, a5, a6, a7, a8, a9, a10); }
-		internal static void cbz(CTVParticleSystem* a0, int a1, cCONST_TV_NODETYPE a2, int a3, int a4) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Parent", a1, a2, a3, a4); }
-		internal static void cca(CTVParticleSystem* a0, int a1, cCONST_TV_NODETYPE a2, int a3, int a4, bool a5) { NativeState.Of(a0, "CTVParticleSystem").Call("AttachTo", a1, a2, a3, a4, a5); }
-		internal static void ccb(CTVParticleSystem* a0) { NativeState.Forget(a0); }
-		internal static void ccc(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("AttractorRadius", a1, a2); }
-		internal static void cce(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Attractor", a1, a2); }
-		internal static void ccg(CTVParticleSystem* a0, int a1, float a2, cCONST_TV_ATTRACTORVELOCITYPOWER a3) { NativeState.Of(a0, "CTVParticleSystem").SetAt("AttractorParameters", a1, a2, a3); }
-		internal static int cci(CTVParticleSystem* a0, bool a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Add("CreateAttractor", a1)); }
-		internal static void ccj(CTVParticleSystem* a0) { NativeState.Of(a0, "CTVParticleSystem").Call("Render"); }
-		internal static void cck(CTVParticleSystem* a0) { NativeState.Of(a0, "CTVParticleSystem").Call("Update"); }
-		internal static void ccp(CTVParticleSystem* a0, int a1, bool a2, int a3, bool a4) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterAlphaTest", a1, a2, a3, a4); }
-		internal static void ccq(CTVParticleSystem* a0, int a1, cCONST_TV_PARTICLECHANGE a2, cCONST_TV_BLENDEX a3, cCONST_TV_BLENDEX a4) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterAlphaBlendingEx", a1, a2, a3, a4); }
-		internal static void ccr(CTVParticleSystem* a0, int a1, cCONST_TV_PARTICLECHANGE a2, cCONST_TV_BLENDINGMODE a3) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterAlphaBlending", a1, a2, a3); }
-		internal static void ccu(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterSpeed", a1, a2); }
-		internal static void ccv(CTVParticleSystem* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterPower", a1, a2, a3, a4, a5); }
-		internal static void ccx(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterSphereRadius", a1, a2); }
-		internal static void ccz(CTVParticleSystem* a0, int a1, cCONST_TV_EMITTERSHAPE a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterShape", a1, a2); }
-		internal static void cda(CTVParticleSystem* a0, int a1, int a2, float a3, bool a4, float a5, float a6, float a7) { NativeState.Of(a0, "CTVParticleSystem").SetAt("PointSprite", a1, a2, a3, a4, a5, a6, a7); }
-		internal static void cdb(CTVParticleSystem* a0, int a1, CTVMiniMesh* a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("MiniMesh", a1, (System.IntPtr)a2); }
-		internal static void cdc(CTVParticleSystem* a0, int a1, CTVShader* a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("BillboardShader", a1, (System.IntPtr)a2); }
-		internal static void cdd(CTVParticleSystem* a0, int a1, int a2, float a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Billboard", a1, a2, a3, a4, a5, a6); }
-		internal static int cde(CTVParticleSystem* a0, cCONST_TV_EMITTERTYPE a1, int a2) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Add("CreateEmitter", a1, a2)); }
-		internal static int cdf(CTVParticleSystem* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterParticleCount", a1)); }
-		internal static int cdg(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("GlobalParticleCount")); }
-		internal static int cdh(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("AttractorCount")); }
-		internal static int cdi(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("EmitterCount")); }
-		internal static bool cdj(CTVParticleSystem* a0, sbyte* a1, bool a2) { bool ok = NativeState.Of(a0, "CTVParticleSystem").SaveTo(NativeState.S(a1)); return ok; }
-		internal static bool cdk(CTVParticleSystem* a0, sbyte* a1) { if (!NativeState.Of(a0, "CTVParticleSystem").LoadFrom(NativeState.S(a1))) return false; return true; }
-		internal static void cef(CTVPhysics* a0) { NativeState.Of(a0, "CTVPhysics").Call("InvalideCache"); }
-		internal static void ceg(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Set("ThreadCount", a1); }
-		internal static void ceh(CTVPhysics* a0, bool a1) { NativeState.Of(a0, "CTVPhysics").Set("MultiThreadSolvePerIsland", a1); }
-		internal static void cei(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Set("MaxEventCount", a1); }
-		internal static bool cej(CTVPhysics* a0, int a1, int a2, bool a3) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").Get("TestCollision", a1, a2, a3)); }
-		internal static int cek(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateNewSimulation")); }
-		internal static void cel(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").SetAt("ActiveSimulation", a1); }
-		internal static int cem(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("ActiveSimulation")); }
-		internal static void cen(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
-		internal static void ceo(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("ComputeAccurateInertia", a1); }
-		internal static void cep(CTVPhysics* a0, bool a1) { NativeState.Of(a0, "CTVPhysics").Set("CPUOptimizations", a1); }
-		internal static void cer(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyCollidable", a1, a2); }
-		internal static void ces(CTVPhysics* a0, int a1, int a2, int a3) { NativeState.Of(a0, "CTVPhysics").Set("VehicleWheelMaterialGroup", a1, a2, a3); }
-		internal static void ceu(CTVPhysics* a0, int a1, bool a2, float a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVPhysics").Set("UniversalJointLimits", a1, a2, a3, a4, a5, a6); }
-		internal static float cfa(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyMass", a1)); }
-		internal static void cfb(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddCapsuleEx", a1, a2, a3, a4, a5, a6, a7, a8, a9); }
-		internal static void cfd(CTVPhysics* a0, int a1, int a2, bool a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionContinuousCollision", a1, a2, a3); }
-		internal static void cfe(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("JointCollision", a1, a2); }
-		internal static void cff(CTVPhysics* a0, CTVActor* a1) { NativeState.Of(a0, "CTVPhysics").Call("SyncBodiesWithBones", (System.IntPtr)a1); }
-		internal static void cfg(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("UnfreezeBody", a1); }
-		internal static void cfh(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("FreezeBody", a1); }
-		internal static void cfk(CTVPhysics* a0, int a1, CTVActor* a2, int a3) { NativeState.Of(a0, "CTVPhysics").Call("AddActorBone", a1, (System.IntPtr)a2, a3); }
-		internal static int cfl(CTVPhysics* a0, float a1, CTVActor* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateActorBody", a1, (System.IntPtr)a2, a3)); }
-		internal static void cfm(CTVPhysics* a0, int a1, CTVActor* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, bool a4) { NativeState.Of(a0, "CTVPhysics").Call("AddActor", a1, (System.IntPtr)a2, a3, a4); }
-		internal static void cfn(CTVPhysics* a0, int a1, CTVActor* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddActorEx", a1, (System.IntPtr)a2, a3, a4, a5, a6, a7, a8, a9); }
-		internal static float cfr(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelSteering", a1)); }
-		internal static void cfs(CTVPhysics* a0, int a1, float a2) { NativeState.Of(a0, "CTVPhysics").SetAt("JointStiffness", a1, a2); }
-		internal static void cft(CTVPhysics* a0, cCONST_TV_PHYSICS_FRICTION a1) { NativeState.Of(a0, "CTVPhysics").Set("FrictionModel", a1); }
-		internal static void cfu(CTVPhysics* a0, cCONST_TV_PHYSICS_SOLVER a1) { NativeState.Of(a0, "CTVPhysics").Set("SolverModel", a1); }
-		internal static void cfw(CTVPhysics* a0, int a1, float a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyMass", a1, a2); }
-		internal static void cfx(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("VehicleReset", a1); }
-		internal static void cfy(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyCoriolisForces", a1, a2); }
-		internal static float cfz(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyTotalVolume", a1)); }
-		internal static void cga(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyContinuousCollision", a1, a2); }
-		internal static float cgb(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelGetMaxBrakeAcceleration", a1)); }
-		internal static bool cgc(CTVPhysics* a0, int a1, int a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelLosingSideGrip", a1)); }
-		internal static bool cgd(CTVPhysics* a0, int a1, int a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelLosingTraction", a1)); }
-		internal static bool cge(CTVPhysics* a0, int a1, int a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelColliding", a1)); }
-		internal static void cgf(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Call("VehicleWheelBrake", a1, a2, a3, a4); }
-		internal static void cgg(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Call("VehicleWheelHandBrake", a1, a2, a3, a4); }
-		internal static void cgj(CTVPhysics* a0, int a1, int a2, float a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVPhysics").SetAt("VehicleWheelParameters", a1, a2, a3, a4, a5, a6); }
-		internal static float cgk(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelAngularVelocity", a1)); }
-		internal static void cgl(CTVPhysics* a0, int a1, float a2) { NativeState.Of(a0, "CTVPhysics").Set("HingeTorque", a1, a2); }
-		internal static float cgm(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").Get("HingeJointRotationSpeed", a1)); }
-		internal static float cgn(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").Get("SliderJointPosition", a1)); }
-		internal static float cgo(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").Get("HingeJointAngle", a1)); }
-		internal static int cgq(CTVPhysics* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").GetAt("EventType", a1)); }
-		internal static int cgr(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("PollEvents")); }
-		internal static sbyte* cgs(CTVPhysics* a0, int a1) { return NativeState.Str(NativeState.Of(a0, "CTVPhysics").GetAt("BodyTag", a1)); }
-		internal static void cgt(CTVPhysics* a0, int a1, sbyte* a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyTag", a1, NativeState.S(a2)); }
-		internal static void cgu(CTVPhysics* a0, int a1, bool a2, int a3) { NativeState.Of(a0, "CTVPhysics").SetAt("DebugInfo", a1, a2, a3); }
-		internal static void cgv(CTVPhysics* a0, bool a1) { NativeState.Of(a0, "CTVPhysics").Call("RenderDebugInfo", a1); }
-		internal static float cgw(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelLoad", a1)); }
-		internal static void cgx(CTVPhysics* a0, float a1, float a2) { NativeState.Of(a0, "CTVPhysics").Call("SimulateFixedStep", a1, a2); }
-		internal static void cgy(CTVPhysics* a0, int a1, int a2) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
-		internal static void cgz(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("VehicleWheelTorque", a1, a2, a3, a4); }
-		internal static void cha(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("VehicleWheelSteering", a1, a2, a3, a4); }
-		internal static void chb(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
-		internal static int che(CTVPhysics* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateVehicle", a1)); }
-		internal static void chf(CTVPhysics* a0, int a1, CTVMesh* a2, float a3, float a4, float a5, float a6, float a7, float a8) { NativeState.Of(a0, "CTVPhysics").Call("AddConvexHullEx", a1, (System.IntPtr)a2, a3, a4, a5, a6, a7, a8); }
-		internal static void chg(CTVPhysics* a0, int a1, CTVMesh* a2) { NativeState.Of(a0, "CTVPhysics").Call("AddConvexHull", a1, (System.IntPtr)a2); }
-		internal static void chh(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddConeEx", a1, a2, a3, a4, a5, a6, a7, a8, a9); }
-		internal static void chi(CTVPhysics* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVPhysics").Call("AddCone", a1, a2, a3); }
-		internal static void chj(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddCylinderEx", a1, a2, a3, a4, a5, a6, a7, a8, a9); }
-		internal static void chk(CTVPhysics* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVPhysics").Call("AddCylinder", a1, a2, a3); }
-		internal static void chl(CTVPhysics* a0, int a1, bool a2, bool a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVPhysics").Set("HingeJointMotor", a1, a2, a3, a4, a5, a6); }
-		internal static void cho(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8) { NativeState.Of(a0, "CTVPhysics").Call("AddSphereEx", a1, a2, a3, a4, a5, a6, a7, a8); }
-		internal static void chq(CTVPhysics* a0, int a1, CTVMesh* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddMeshEx", a1, (System.IntPtr)a2, a3, a4, a5, a6, a7, a8, a9); }
-		internal static int chr(CTVPhysics* a0, float a1, CTVMesh* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, bool a4) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateMeshBody", a1, (System.IntPtr)a2, a3, a4)); }
-		internal static void chs(CTVPhysics* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyRotation", a1, a2, a3, a4); }
-		internal static int cht(CTVPhysics* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("MaterialGroupByName", NativeState.S(a1))); }
-		internal static bool chv(CTVPhysics* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("JointBroken", a1)); }
-		internal static bool chw(CTVPhysics* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyFrozen", a1)); }
-		internal static void chx(CTVPhysics* a0, int a1, bool a2, float a3, float a4, int a5) { NativeState.Of(a0, "CTVPhysics").SetAt("AutoFreeze", a1, a2, a3, a4, a5); }
-		internal static int chz(CTVPhysics* a0, CTVLandscape* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateStaticTerrainBody", (System.IntPtr)a1)); }
-		internal static int cia(CTVPhysics* a0, CTVActor* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateAutoRagdoll", (System.IntPtr)a1)); }
-		internal static int cij(CTVPhysics* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyMaterialGroup", a1)); }
-		internal static void cik(CTVPhysics* a0, int a1, int a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyMaterialGroup", a1, a2); }
-		internal static void cil(CTVPhysics* a0, int a1, int a2, bool a3, bool a4, bool a5) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionEvents", a1, a2, a3, a4, a5); }
-		internal static void cim(CTVPhysics* a0, int a1, int a2, bool a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionCollision", a1, a2, a3); }
-		internal static void cin(CTVPhysics* a0, int a1, int a2, float a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionBounciness", a1, a2, a3); }
-		internal static void cio(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionFriction", a1, a2, a3, a4); }
-		internal static void cip(CTVPhysics* a0, int a1, int a2, float a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionSoftness", a1, a2, a3); }
-		internal static int ciq(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("DefaultMaterialGroup")); }
-		internal static int cir(CTVPhysics* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateMaterialGroup", NativeState.S(a1))); }
-		internal static void cis(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
-		internal static void cit(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
-		internal static void ciu(CTVPhysics* a0, int a1, bool a2, float a3, bool a4) { NativeState.Of(a0, "CTVPhysics").SetAt("JointBreakage", a1, a2, a3, a4); }
-		internal static void ciy(CTVPhysics* a0, int a1, bool a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Set("SliderJointLimits", a1, a2, a3, a4); }
-		internal static void cja(CTVPhysics* a0, int a1, bool a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Set("HingeJointLimits", a1, a2, a3, a4); }
-		internal static int cje(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("MemoryUsed")); }
-		internal static int cjg(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("ActiveBodyCount")); }
-		internal static int cjh(CTVPhysics* a0, CTVMesh* a1, bool a2, bool a3) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateStaticMeshBody", (System.IntPtr)a1, a2, a3)); }
-		internal static void cjm(CTVPhysics* a0, int a1, CTVMesh* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, bool a4) { NativeState.Of(a0, "CTVPhysics").Call("AddMesh", a1, (System.IntPtr)a2, a3, a4); }
-		internal static void cjp(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyMovable", a1, a2); }
-		internal static void cjq(CTVPhysics* a0, float a1) { NativeState.Of(a0, "CTVPhysics").Call("Simulate", a1); }
-		internal static void cjw(CTVPhysics* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyInertia", a1, a2, a3, a4); }
-		internal static void cjy(CTVPhysics* a0) { NativeState.Of(a0, "CTVPhysics").Call("Unload"); }
-		internal static int cpe(CTVScreen2DText* a0, sbyte* a1, bool a2, int a3) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("TextureFont_Load", NativeState.S(a1), a2, a3)); }
-		internal static bool cpf(CTVScreen2DText* a0, int a1, sbyte* a2, bool a3) { return NativeState.To<bool>(NativeState.Of(a0, "CTVScreen2DText").GetAt("TextureFont_Save", a1)); }
-		internal static void cph(CTVScreen2DText* a0, char* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("NormalFont_DrawTextUnicode", NativeState.W(a1), a2, a3, a4, a5); }
-		internal static int cpk(CTVScreen2DText* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Get("TextureFont_FontByName", NativeState.S(a1))); }
-		internal static int cpl(CTVScreen2DText* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Get("NormalFont_FontByName", NativeState.S(a1))); }
-		internal static void cpm(CTVScreen2DText* a0) { NativeState.Of(a0, "CTVScreen2DText").Call("Action_EndText"); }
-		internal static void cpn(CTVScreen2DText* a0, bool a1) { NativeState.Of(a0, "CTVScreen2DText").Call("Action_BeginText", a1); }
-		internal static void cpo(CTVScreen2DText* a0, int a1) { NativeState.Of(a0, "CTVScreen2DText").Call("Font_Delete", a1); }
-		internal static void cpp(CTVScreen2DText* a0) { NativeState.Of(a0, "CTVScreen2DText").Call("Font_DeleteAll"); }
-		internal static int cpr(CTVScreen2DText* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").GetAt("TextureFont_Texture", a1)); }
-		internal static void cps(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, float a5, float a6, int a7) { NativeState.Of(a0, "CTVScreen2DText").Call("TextureFont_DrawTextScaled", NativeState.S(a1), a2, a3, a4, a5, a6, a7); }
-		internal static void cpu(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("TextureFont_DrawText", NativeState.S(a1), a2, a3, a4, a5); }
-		internal static void cpv(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, float a4, int a5, int a6, float a7, float a8) { NativeState.Of(a0, "CTVScreen2DText").Call("TextureFont_DrawBillboardText", NativeState.S(a1), a2, a3, a4, a5, a6, a7, a8); }
-		internal static int cpx(CTVScreen2DText* a0, sbyte* a1, sbyte* a2, int a3, bool a4, bool a5, bool a6, bool a7, bool a8) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("TextureFont_Create", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6, a7, a8)); }
-		internal static void cpy(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("NormalFont_DrawText", NativeState.S(a1), a2, a3, a4, a5); }
-		internal static int cpz(CTVScreen2DText* a0, sbyte* a1, sbyte* a2, int a3, bool a4, bool a5, bool a6) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("NormalFont_Create", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6)); }
+		internal static void TVParticleSystem_SetTag(CTVParticleSystem* a0, sbyte* a1) { NativeState.Of(a0, "CTVParticleSystem").Set("Tag", NativeState.S(a1)); }
+		internal static void TVParticleSystem_SetUserData(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Set("UserData", a1); }
+		internal static int TVParticleSystem_GetUserData(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("UserData")); }
+		internal static sbyte* TVParticleSystem_GetTag(CTVParticleSystem* a0) { return NativeState.Str(NativeState.Of(a0, "CTVParticleSystem").Get("Tag")); }
+		internal static CTVShader* TVParticleSystem_GetShader(CTVParticleSystem* a0, int a1) { return (CTVShader*)NativeState.Ptr(NativeState.Of(a0, "CTVParticleSystem").Get("Shader", a1), null); }
+		internal static CTVParticleSystem* TVParticleSystem_Duplicate(CTVParticleSystem* a0, sbyte* a1) { return (CTVParticleSystem*)NativeState.Of(a0, "CTVParticleSystem").Make("Duplicate", "CTVParticleSystem", NativeState.S(a1)); }
+		internal static void TVParticleSystem_SetName(CTVParticleSystem* a0, sbyte* a1) { NativeState.Of(a0, "CTVParticleSystem").Set("Name", NativeState.S(a1)); }
+		internal static sbyte* TVParticleSystem_GetName(CTVParticleSystem* a0) { return NativeState.Str(NativeState.Of(a0, "CTVParticleSystem").Get("Name")); }
+		internal static CTVShader* TVParticleSystem_GetBillboardShader(CTVParticleSystem* a0, int a1) { return (CTVShader*)NativeState.Ptr(NativeState.Of(a0, "CTVParticleSystem").Get("BillboardShader", a1), null); }
+		internal static int TVParticleSystem_GetEmitterTexture(CTVParticleSystem* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterTexture", a1)); }
+		internal static void TVParticleSystem_SetGlobalRotation(CTVParticleSystem* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVParticleSystem").Set("GlobalRotation", a1, a2, a3); }
+		internal static void TVParticleSystem_SetGlobalPosition(CTVParticleSystem* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVParticleSystem").Set("GlobalPosition", a1, a2, a3); }
+		internal static cCONST_TV_EMITTERTYPE TVParticleSystem_GetEmitterType(CTVParticleSystem* a0, int a1) { return (cCONST_TV_EMITTERTYPE)NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterType", a1)); }
+		internal static float TVParticleSystem_GetAttractorRadius(CTVParticleSystem* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVParticleSystem").GetAt("AttractorRadius", a1)); }
+		internal static void TVParticleSystem_SetEmitterDirectionCubeMask(CTVParticleSystem* a0, int a1, bool a2, int a3) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterDirectionCubeMask", a1, a2, a3); }
+		internal static void TVParticleSystem_PreGenerate(CTVParticleSystem* a0, int a1, int a2) { NativeState.Of(a0, "CTVParticleSystem").Call("PreGenerate", a1, a2); }
+		internal static void TVParticleSystem_UpdateEx(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").Call("UpdateEx", a1, a2); }
+		internal static void TVParticleSystem_ResetAll(CTVParticleSystem* a0) { NativeState.Of(a0, "CTVParticleSystem").Call("ResetAll"); }
+		internal static void TVParticleSystem_ResetEmitter(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Call("ResetEmitter", a1); }
+		internal static void TVParticleSystem_SetEmitterLooping(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterLooping", a1, a2); }
+		internal static void TVParticleSystem_DestroyAttractor(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Remove(a1); }
+		internal static void TVParticleSystem_DestroyEmitter(CTVParticleSystem* a0, int a1) { NativeState.Of(a0, "CTVParticleSystem").Remove(a1); }
+		internal static void TVParticleSystem_SetEmitterEnable(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Emitter", a1, a2); }
+		internal static void TVParticleSystem_SetParentEx(CTVParticleSystem* a0, int a1, cCONST_TV_NODETYPE a2, int a3, int a4, float a5, float a6, float a7, float a8, float a9, float a10) { NativeState.Of(a0, "CTVParticleSystem").SetAt("ParentEx", a1, a2, a3, a4, a5, a6, a7, a8, a9, a10); }
+		internal static void TVParticleSystem_SetParent(CTVParticleSystem* a0, int a1, cCONST_TV_NODETYPE a2, int a3, int a4) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Parent", a1, a2, a3, a4); }
+		internal static void TVParticleSystem_AttachTo(CTVParticleSystem* a0, int a1, cCONST_TV_NODETYPE a2, int a3, int a4, bool a5) { NativeState.Of(a0, "CTVParticleSystem").Call("AttachTo", a1, a2, a3, a4, a5); }
+		internal static void TVParticleSystem_Destroy(CTVParticleSystem* a0) { NativeState.Forget(a0); }
+		internal static void TVParticleSystem_SetAttractorRadius(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("AttractorRadius", a1, a2); }
+		internal static void TVParticleSystem_SetAttractorEnable(CTVParticleSystem* a0, int a1, bool a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Attractor", a1, a2); }
+		internal static void TVParticleSystem_SetAttractorParameters(CTVParticleSystem* a0, int a1, float a2, cCONST_TV_ATTRACTORVELOCITYPOWER a3) { NativeState.Of(a0, "CTVParticleSystem").SetAt("AttractorParameters", a1, a2, a3); }
+		internal static int TVParticleSystem_CreateAttractor(CTVParticleSystem* a0, bool a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Add("CreateAttractor", a1)); }
+		internal static void TVParticleSystem_Render(CTVParticleSystem* a0) { NativeState.Of(a0, "CTVParticleSystem").Call("Render"); }
+		internal static void TVParticleSystem_Update(CTVParticleSystem* a0) { NativeState.Of(a0, "CTVParticleSystem").Call("Update"); }
+		internal static void TVParticleSystem_SetEmitterAlphaTest(CTVParticleSystem* a0, int a1, bool a2, int a3, bool a4) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterAlphaTest", a1, a2, a3, a4); }
+		internal static void TVParticleSystem_SetEmitterAlphaBlendingEx(CTVParticleSystem* a0, int a1, cCONST_TV_PARTICLECHANGE a2, cCONST_TV_BLENDEX a3, cCONST_TV_BLENDEX a4) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterAlphaBlendingEx", a1, a2, a3, a4); }
+		internal static void TVParticleSystem_SetEmitterAlphaBlending(CTVParticleSystem* a0, int a1, cCONST_TV_PARTICLECHANGE a2, cCONST_TV_BLENDINGMODE a3) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterAlphaBlending", a1, a2, a3); }
+		internal static void TVParticleSystem_SetEmitterSpeed(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterSpeed", a1, a2); }
+		internal static void TVParticleSystem_SetEmitterPower(CTVParticleSystem* a0, int a1, float a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterPower", a1, a2, a3, a4, a5); }
+		internal static void TVParticleSystem_SetEmitterSphereRadius(CTVParticleSystem* a0, int a1, float a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterSphereRadius", a1, a2); }
+		internal static void TVParticleSystem_SetEmitterShape(CTVParticleSystem* a0, int a1, cCONST_TV_EMITTERSHAPE a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("EmitterShape", a1, a2); }
+		internal static void TVParticleSystem_SetPointSprite(CTVParticleSystem* a0, int a1, int a2, float a3, bool a4, float a5, float a6, float a7) { NativeState.Of(a0, "CTVParticleSystem").SetAt("PointSprite", a1, a2, a3, a4, a5, a6, a7); }
+		internal static void TVParticleSystem_SetMiniMesh(CTVParticleSystem* a0, int a1, CTVMiniMesh* a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("MiniMesh", a1, (System.IntPtr)a2); }
+		internal static void TVParticleSystem_SetBillboardShader(CTVParticleSystem* a0, int a1, CTVShader* a2) { NativeState.Of(a0, "CTVParticleSystem").SetAt("BillboardShader", a1, (System.IntPtr)a2); }
+		internal static void TVParticleSystem_SetBillboard(CTVParticleSystem* a0, int a1, int a2, float a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVParticleSystem").SetAt("Billboard", a1, a2, a3, a4, a5, a6); }
+		internal static int TVParticleSystem_CreateEmitter(CTVParticleSystem* a0, cCONST_TV_EMITTERTYPE a1, int a2) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Add("CreateEmitter", a1, a2)); }
+		internal static int TVParticleSystem_GetEmitterParticleCount(CTVParticleSystem* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").GetAt("EmitterParticleCount", a1)); }
+		internal static int TVParticleSystem_GetGlobalParticleCount(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("GlobalParticleCount")); }
+		internal static int TVParticleSystem_GetAttractorCount(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("AttractorCount")); }
+		internal static int TVParticleSystem_GetEmitterCount(CTVParticleSystem* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVParticleSystem").Get("EmitterCount")); }
+		internal static bool TVParticleSystem_Save(CTVParticleSystem* a0, sbyte* a1, bool a2) { bool ok = NativeState.Of(a0, "CTVParticleSystem").SaveTo(NativeState.S(a1)); return ok; }
+		internal static bool TVParticleSystem_Load(CTVParticleSystem* a0, sbyte* a1) { if (!NativeState.Of(a0, "CTVParticleSystem").LoadFrom(NativeState.S(a1))) return false; return true; }
+		internal static void TVPhysics_InvalideCache(CTVPhysics* a0) { NativeState.Of(a0, "CTVPhysics").Call("InvalideCache"); }
+		internal static void TVPhysics_SetThreadCount(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Set("ThreadCount", a1); }
+		internal static void TVPhysics_SetMultiThreadSolvePerIsland(CTVPhysics* a0, bool a1) { NativeState.Of(a0, "CTVPhysics").Set("MultiThreadSolvePerIsland", a1); }
+		internal static void TVPhysics_SetMaxEventCount(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Set("MaxEventCount", a1); }
+		internal static bool TVPhysics_TestCollision(CTVPhysics* a0, int a1, int a2, bool a3) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").Get("TestCollision", a1, a2, a3)); }
+		internal static int TVPhysics_CreateNewSimulation(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateNewSimulation")); }
+		internal static void TVPhysics_SetActiveSimulation(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").SetAt("ActiveSimulation", a1); }
+		internal static int TVPhysics_GetActiveSimulation(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("ActiveSimulation")); }
+		internal static void TVPhysics_DestroySimulation(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
+		internal static void TVPhysics_ComputeAccurateInertia(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("ComputeAccurateInertia", a1); }
+		internal static void TVPhysics_EnableCPUOptimizations(CTVPhysics* a0, bool a1) { NativeState.Of(a0, "CTVPhysics").Set("CPUOptimizations", a1); }
+		internal static void TVPhysics_SetBodyCollidable(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyCollidable", a1, a2); }
+		internal static void TVPhysics_SetVehicleWheelMaterialGroup(CTVPhysics* a0, int a1, int a2, int a3) { NativeState.Of(a0, "CTVPhysics").Set("VehicleWheelMaterialGroup", a1, a2, a3); }
+		internal static void TVPhysics_SetUniversalJointLimits(CTVPhysics* a0, int a1, bool a2, float a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVPhysics").Set("UniversalJointLimits", a1, a2, a3, a4, a5, a6); }
+		internal static float TVPhysics_GetBodyMass(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyMass", a1)); }
+		internal static void TVPhysics_AddCapsuleEx(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddCapsuleEx", a1, a2, a3, a4, a5, a6, a7, a8, a9); }
+		internal static void TVPhysics_SetMaterialInteractionContinuousCollision(CTVPhysics* a0, int a1, int a2, bool a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionContinuousCollision", a1, a2, a3); }
+		internal static void TVPhysics_SetJointCollision(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("JointCollision", a1, a2); }
+		internal static void TVPhysics_SyncBodiesWithBones(CTVPhysics* a0, CTVActor* a1) { NativeState.Of(a0, "CTVPhysics").Call("SyncBodiesWithBones", (System.IntPtr)a1); }
+		internal static void TVPhysics_UnfreezeBody(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("UnfreezeBody", a1); }
+		internal static void TVPhysics_FreezeBody(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("FreezeBody", a1); }
+		internal static void TVPhysics_AddActorBone(CTVPhysics* a0, int a1, CTVActor* a2, int a3) { NativeState.Of(a0, "CTVPhysics").Call("AddActorBone", a1, (System.IntPtr)a2, a3); }
+		internal static int TVPhysics_CreateActorBody(CTVPhysics* a0, float a1, CTVActor* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateActorBody", a1, (System.IntPtr)a2, a3)); }
+		internal static void TVPhysics_AddActor(CTVPhysics* a0, int a1, CTVActor* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, bool a4) { NativeState.Of(a0, "CTVPhysics").Call("AddActor", a1, (System.IntPtr)a2, a3, a4); }
+		internal static void TVPhysics_AddActorEx(CTVPhysics* a0, int a1, CTVActor* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddActorEx", a1, (System.IntPtr)a2, a3, a4, a5, a6, a7, a8, a9); }
+		internal static float TVPhysics_GetVehicleWheelSteering(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelSteering", a1)); }
+		internal static void TVPhysics_SetJointStiffness(CTVPhysics* a0, int a1, float a2) { NativeState.Of(a0, "CTVPhysics").SetAt("JointStiffness", a1, a2); }
+		internal static void TVPhysics_SetFrictionModel(CTVPhysics* a0, cCONST_TV_PHYSICS_FRICTION a1) { NativeState.Of(a0, "CTVPhysics").Set("FrictionModel", a1); }
+		internal static void TVPhysics_SetSolverModel(CTVPhysics* a0, cCONST_TV_PHYSICS_SOLVER a1) { NativeState.Of(a0, "CTVPhysics").Set("SolverModel", a1); }
+		internal static void TVPhysics_SetBodyMass(CTVPhysics* a0, int a1, float a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyMass", a1, a2); }
+		internal static void TVPhysics_VehicleReset(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Call("VehicleReset", a1); }
+		internal static void TVPhysics_SetBodyCoriolisForces(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyCoriolisForces", a1, a2); }
+		internal static float TVPhysics_GetBodyTotalVolume(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyTotalVolume", a1)); }
+		internal static void TVPhysics_SetBodyContinuousCollision(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyContinuousCollision", a1, a2); }
+		internal static float TVPhysics_VehicleWheelGetMaxBrakeAcceleration(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelGetMaxBrakeAcceleration", a1)); }
+		internal static bool TVPhysics_IsVehicleWheelLosingSideGrip(CTVPhysics* a0, int a1, int a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelLosingSideGrip", a1)); }
+		internal static bool TVPhysics_IsVehicleWheelLosingTraction(CTVPhysics* a0, int a1, int a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelLosingTraction", a1)); }
+		internal static bool TVPhysics_IsVehicleWheelColliding(CTVPhysics* a0, int a1, int a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelColliding", a1)); }
+		internal static void TVPhysics_VehicleWheelBrake(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Call("VehicleWheelBrake", a1, a2, a3, a4); }
+		internal static void TVPhysics_VehicleWheelHandBrake(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Call("VehicleWheelHandBrake", a1, a2, a3, a4); }
+		internal static void TVPhysics_SetVehicleWheelParameters(CTVPhysics* a0, int a1, int a2, float a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVPhysics").SetAt("VehicleWheelParameters", a1, a2, a3, a4, a5, a6); }
+		internal static float TVPhysics_GetVehicleWheelAngularVelocity(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelAngularVelocity", a1)); }
+		internal static void TVPhysics_SetHingeTorque(CTVPhysics* a0, int a1, float a2) { NativeState.Of(a0, "CTVPhysics").Set("HingeTorque", a1, a2); }
+		internal static float TVPhysics_GetHingeJointRotationSpeed(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").Get("HingeJointRotationSpeed", a1)); }
+		internal static float TVPhysics_GetSliderJointPosition(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").Get("SliderJointPosition", a1)); }
+		internal static float TVPhysics_GetHingeJointAngle(CTVPhysics* a0, int a1) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").Get("HingeJointAngle", a1)); }
+		internal static int TVPhysics_GetEventType(CTVPhysics* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").GetAt("EventType", a1)); }
+		internal static int TVPhysics_PollEvents(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("PollEvents")); }
+		internal static sbyte* TVPhysics_GetBodyTag(CTVPhysics* a0, int a1) { return NativeState.Str(NativeState.Of(a0, "CTVPhysics").GetAt("BodyTag", a1)); }
+		internal static void TVPhysics_SetBodyTag(CTVPhysics* a0, int a1, sbyte* a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyTag", a1, NativeState.S(a2)); }
+		internal static void TVPhysics_EnableDebugInfo(CTVPhysics* a0, int a1, bool a2, int a3) { NativeState.Of(a0, "CTVPhysics").SetAt("DebugInfo", a1, a2, a3); }
+		internal static void TVPhysics_RenderDebugInfo(CTVPhysics* a0, bool a1) { NativeState.Of(a0, "CTVPhysics").Call("RenderDebugInfo", a1); }
+		internal static float TVPhysics_GetVehicleWheelLoad(CTVPhysics* a0, int a1, int a2) { return NativeState.To<float>(NativeState.Of(a0, "CTVPhysics").GetAt("VehicleWheelLoad", a1)); }
+		internal static void TVPhysics_SimulateFixedStep(CTVPhysics* a0, float a1, float a2) { NativeState.Of(a0, "CTVPhysics").Call("SimulateFixedStep", a1, a2); }
+		internal static void TVPhysics_DestroyVehicleWheel(CTVPhysics* a0, int a1, int a2) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
+		internal static void TVPhysics_SetVehicleWheelTorque(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("VehicleWheelTorque", a1, a2, a3, a4); }
+		internal static void TVPhysics_SetVehicleWheelSteering(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("VehicleWheelSteering", a1, a2, a3, a4); }
+		internal static void TVPhysics_DestroyVehicle(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
+		internal static int TVPhysics_CreateVehicle(CTVPhysics* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateVehicle", a1)); }
+		internal static void TVPhysics_AddConvexHullEx(CTVPhysics* a0, int a1, CTVMesh* a2, float a3, float a4, float a5, float a6, float a7, float a8) { NativeState.Of(a0, "CTVPhysics").Call("AddConvexHullEx", a1, (System.IntPtr)a2, a3, a4, a5, a6, a7, a8); }
+		internal static void TVPhysics_AddConvexHull(CTVPhysics* a0, int a1, CTVMesh* a2) { NativeState.Of(a0, "CTVPhysics").Call("AddConvexHull", a1, (System.IntPtr)a2); }
+		internal static void TVPhysics_AddConeEx(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddConeEx", a1, a2, a3, a4, a5, a6, a7, a8, a9); }
+		internal static void TVPhysics_AddCone(CTVPhysics* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVPhysics").Call("AddCone", a1, a2, a3); }
+		internal static void TVPhysics_AddCylinderEx(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddCylinderEx", a1, a2, a3, a4, a5, a6, a7, a8, a9); }
+		internal static void TVPhysics_AddCylinder(CTVPhysics* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVPhysics").Call("AddCylinder", a1, a2, a3); }
+		internal static void TVPhysics_SetHingeJointMotor(CTVPhysics* a0, int a1, bool a2, bool a3, float a4, float a5, float a6) { NativeState.Of(a0, "CTVPhysics").Set("HingeJointMotor", a1, a2, a3, a4, a5, a6); }
+		internal static void TVPhysics_AddSphereEx(CTVPhysics* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8) { NativeState.Of(a0, "CTVPhysics").Call("AddSphereEx", a1, a2, a3, a4, a5, a6, a7, a8); }
+		internal static void TVPhysics_AddMeshEx(CTVPhysics* a0, int a1, CTVMesh* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, float a4, float a5, float a6, float a7, float a8, float a9) { NativeState.Of(a0, "CTVPhysics").Call("AddMeshEx", a1, (System.IntPtr)a2, a3, a4, a5, a6, a7, a8, a9); }
+		internal static int TVPhysics_CreateMeshBody(CTVPhysics* a0, float a1, CTVMesh* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, bool a4) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateMeshBody", a1, (System.IntPtr)a2, a3, a4)); }
+		internal static void TVPhysics_SetBodyRotation(CTVPhysics* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyRotation", a1, a2, a3, a4); }
+		internal static int TVPhysics_GetMaterialGroupByName(CTVPhysics* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("MaterialGroupByName", NativeState.S(a1))); }
+		internal static bool TVPhysics_IsJointBroken(CTVPhysics* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("JointBroken", a1)); }
+		internal static bool TVPhysics_IsBodyFrozen(CTVPhysics* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyFrozen", a1)); }
+		internal static void TVPhysics_SetAutoFreeze(CTVPhysics* a0, int a1, bool a2, float a3, float a4, int a5) { NativeState.Of(a0, "CTVPhysics").SetAt("AutoFreeze", a1, a2, a3, a4, a5); }
+		internal static int TVPhysics_CreateStaticTerrainBody(CTVPhysics* a0, CTVLandscape* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateStaticTerrainBody", (System.IntPtr)a1)); }
+		internal static int TVPhysics_CreateAutoRagdoll(CTVPhysics* a0, CTVActor* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateAutoRagdoll", (System.IntPtr)a1)); }
+		internal static int TVPhysics_GetBodyMaterialGroup(CTVPhysics* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").GetAt("BodyMaterialGroup", a1)); }
+		internal static void TVPhysics_SetBodyMaterialGroup(CTVPhysics* a0, int a1, int a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyMaterialGroup", a1, a2); }
+		internal static void TVPhysics_SetMaterialInteractionEvents(CTVPhysics* a0, int a1, int a2, bool a3, bool a4, bool a5) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionEvents", a1, a2, a3, a4, a5); }
+		internal static void TVPhysics_SetMaterialInteractionCollision(CTVPhysics* a0, int a1, int a2, bool a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionCollision", a1, a2, a3); }
+		internal static void TVPhysics_SetMaterialInteractionBounciness(CTVPhysics* a0, int a1, int a2, float a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionBounciness", a1, a2, a3); }
+		internal static void TVPhysics_SetMaterialInteractionFriction(CTVPhysics* a0, int a1, int a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionFriction", a1, a2, a3, a4); }
+		internal static void TVPhysics_SetMaterialInteractionSoftness(CTVPhysics* a0, int a1, int a2, float a3) { NativeState.Of(a0, "CTVPhysics").Set("MaterialInteractionSoftness", a1, a2, a3); }
+		internal static int TVPhysics_GetDefaultMaterialGroup(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("DefaultMaterialGroup")); }
+		internal static int TVPhysics_CreateMaterialGroup(CTVPhysics* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateMaterialGroup", NativeState.S(a1))); }
+		internal static void TVPhysics_DestroyBody(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
+		internal static void TVPhysics_DestroyJoint(CTVPhysics* a0, int a1) { NativeState.Of(a0, "CTVPhysics").Remove(a1); }
+		internal static void TVPhysics_SetJointBreakage(CTVPhysics* a0, int a1, bool a2, float a3, bool a4) { NativeState.Of(a0, "CTVPhysics").SetAt("JointBreakage", a1, a2, a3, a4); }
+		internal static void TVPhysics_SetSliderJointLimits(CTVPhysics* a0, int a1, bool a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Set("SliderJointLimits", a1, a2, a3, a4); }
+		internal static void TVPhysics_SetHingeJointLimits(CTVPhysics* a0, int a1, bool a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").Set("HingeJointLimits", a1, a2, a3, a4); }
+		internal static int TVPhysics_GetMemoryUsed(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("MemoryUsed")); }
+		internal static int TVPhysics_GetActiveBodyCount(CTVPhysics* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Get("ActiveBodyCount")); }
+		internal static int TVPhysics_CreateStaticMeshBody(CTVPhysics* a0, CTVMesh* a1, bool a2, bool a3) { return NativeState.To<int>(NativeState.Of(a0, "CTVPhysics").Add("CreateStaticMeshBody", (System.IntPtr)a1, a2, a3)); }
+		internal static void TVPhysics_AddMesh(CTVPhysics* a0, int a1, CTVMesh* a2, cCONST_TV_PHYSICSBODY_BOUNDING a3, bool a4) { NativeState.Of(a0, "CTVPhysics").Call("AddMesh", a1, (System.IntPtr)a2, a3, a4); }
+		internal static void TVPhysics_SetBodyMovable(CTVPhysics* a0, int a1, bool a2) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyMovable", a1, a2); }
+		internal static void TVPhysics_Simulate(CTVPhysics* a0, float a1) { NativeState.Of(a0, "CTVPhysics").Call("Simulate", a1); }
+		internal static void TVPhysics_SetBodyInertia(CTVPhysics* a0, int a1, float a2, float a3, float a4) { NativeState.Of(a0, "CTVPhysics").SetAt("BodyInertia", a1, a2, a3, a4); }
+		internal static void TVPhysics_Unload(CTVPhysics* a0) { NativeState.Of(a0, "CTVPhysics").Call("Unload"); }
+		internal static int TVScreen2DText_TextureFont_Load(CTVScreen2DText* a0, sbyte* a1, bool a2, int a3) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("TextureFont_Load", NativeState.S(a1), a2, a3)); }
+		internal static bool TVScreen2DText_TextureFont_Save(CTVScreen2DText* a0, int a1, sbyte* a2, bool a3) { return NativeState.To<bool>(NativeState.Of(a0, "CTVScreen2DText").GetAt("TextureFont_Save", a1)); }
+		internal static void TVScreen2DText_NormalFont_DrawTextUnicode(CTVScreen2DText* a0, char* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("NormalFont_DrawTextUnicode", NativeState.W(a1), a2, a3, a4, a5); }
+		internal static int TVScreen2DText_TextureFont_GetFontByName(CTVScreen2DText* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Get("TextureFont_FontByName", NativeState.S(a1))); }
+		internal static int TVScreen2DText_NormalFont_GetFontByName(CTVScreen2DText* a0, sbyte* a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Get("NormalFont_FontByName", NativeState.S(a1))); }
+		internal static void TVScreen2DText_Action_EndText(CTVScreen2DText* a0) { NativeState.Of(a0, "CTVScreen2DText").Call("Action_EndText"); }
+		internal static void TVScreen2DText_Action_BeginText(CTVScreen2DText* a0, bool a1) { NativeState.Of(a0, "CTVScreen2DText").Call("Action_BeginText", a1); }
+		internal static void TVScreen2DText_Font_Delete(CTVScreen2DText* a0, int a1) { NativeState.Of(a0, "CTVScreen2DText").Call("Font_Delete", a1); }
+		internal static void TVScreen2DText_Font_DeleteAll(CTVScreen2DText* a0) { NativeState.Of(a0, "CTVScreen2DText").Call("Font_DeleteAll"); }
+		internal static int TVScreen2DText_TextureFont_GetTexture(CTVScreen2DText* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").GetAt("TextureFont_Texture", a1)); }
+		internal static void TVScreen2DText_TextureFont_DrawTextScaled(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, float a5, float a6, int a7) { NativeState.Of(a0, "CTVScreen2DText").Call("TextureFont_DrawTextScaled", NativeState.S(a1), a2, a3, a4, a5, a6, a7); }
+		internal static void TVScreen2DText_TextureFont_DrawText(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("TextureFont_DrawText", NativeState.S(a1), a2, a3, a4, a5); }
+		internal static void TVScreen2DText_TextureFont_DrawBillboardText(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, float a4, int a5, int a6, float a7, float a8) { NativeState.Of(a0, "CTVScreen2DText").Call("TextureFont_DrawBillboardText", NativeState.S(a1), a2, a3, a4, a5, a6, a7, a8); }
+		internal static int TVScreen2DText_TextureFont_Create(CTVScreen2DText* a0, sbyte* a1, sbyte* a2, int a3, bool a4, bool a5, bool a6, bool a7, bool a8) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("TextureFont_Create", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6, a7, a8)); }
+		internal static void TVScreen2DText_NormalFont_DrawText(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("NormalFont_DrawText", NativeState.S(a1), a2, a3, a4, a5); }
+		internal static int TVScreen2DText_NormalFont_Create(CTVScreen2DText* a0, sbyte* a1, sbyte* a2, int a3, bool a4, bool a5, bool a6) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("NormalFont_Create", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6)); }
 		internal static void CTVEngine_delDtor(CTVEngine* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
 		internal static void CTVGameController_delDtor(CTVGameController* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
 		internal static void CTVGameControllers_delDtor(CTVGameControllers* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }

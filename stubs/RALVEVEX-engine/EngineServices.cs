@@ -16,20 +16,20 @@ namespace RALVEVEX
 	{
 		// ---- maths library
 
-		internal static float bmi(CTVMathLibrary* a0, float a1, float a2, float a3, float a4) { return (float)Math.Sqrt((a3 - a1) * (a3 - a1) + (a4 - a2) * (a4 - a2)); }
-		internal static float bmh(CTVMathLibrary* a0, float a1, float a2, float a3, float a4, float a5, float a6) { return (float)Math.Sqrt((a4 - a1) * (a4 - a1) + (a5 - a2) * (a5 - a2) + (a6 - a3) * (a6 - a3)); }
+		internal static float TVMathLibrary_GetDistance2D(CTVMathLibrary* a0, float a1, float a2, float a3, float a4) { return (float)Math.Sqrt((a3 - a1) * (a3 - a1) + (a4 - a2) * (a4 - a2)); }
+		internal static float TVMathLibrary_GetDistance3D(CTVMathLibrary* a0, float a1, float a2, float a3, float a4, float a5, float a6) { return (float)Math.Sqrt((a4 - a1) * (a4 - a1) + (a5 - a2) * (a5 - a2) + (a6 - a3) * (a6 - a3)); }
 		/// <summary>Heading of direction (x, z) in degrees, 0 along +z, 90 along +x, in [0, 360).</summary>
-		internal static float bme(CTVMathLibrary* a0, float a1, float a2)
+		internal static float TVMathLibrary_Direction2Ang(CTVMathLibrary* a0, float a1, float a2)
 		{
 			double a = Math.Atan2(a1, a2) * 180 / Math.PI;
 			return (float)(a < 0 ? a + 360 : a);
 		}
-		internal static float bmd(CTVMathLibrary* a0, float a1) { return (float)(a1 * Math.PI / 180); }
-		internal static float bmc(CTVMathLibrary* a0, float a1) { return (float)(a1 * 180 / Math.PI); }
-		internal static float blq(CTVMathLibrary* a0, float a1, float a2) { return (float)Math.Atan2(a1, a2); }
-		internal static float blp(CTVMathLibrary* a0, float a1) { return (float)Math.Asin(a1); }
-		internal static float blo(CTVMathLibrary* a0, float a1) { return (float)Math.Acos(a1); }
-		internal static float bln(CTVMathLibrary* a0, float a1) { return (float)Math.Atan(a1); }
+		internal static float TVMathLibrary_Deg2Rad(CTVMathLibrary* a0, float a1) { return (float)(a1 * Math.PI / 180); }
+		internal static float TVMathLibrary_Rad2Deg(CTVMathLibrary* a0, float a1) { return (float)(a1 * 180 / Math.PI); }
+		internal static float TVMathLibrary_ATan2(CTVMathLibrary* a0, float a1, float a2) { return (float)Math.Atan2(a1, a2); }
+		internal static float TVMathLibrary_ASin(CTVMathLibrary* a0, float a1) { return (float)Math.Asin(a1); }
+		internal static float TVMathLibrary_ACos(CTVMathLibrary* a0, float a1) { return (float)Math.Acos(a1); }
+		internal static float TVMathLibrary_ATan(CTVMathLibrary* a0, float a1) { return (float)Math.Atan(a1); }
 
 		// ---- package files: zip archives; -1 as package means the last one opened or created
 
@@ -52,7 +52,7 @@ namespace RALVEVEX
 		}
 
 		/// <summary>Starts a new, empty archive; it is written on ClosePackage.</summary>
-		internal static int cad(CTVPackage* a0, sbyte* a1)
+		internal static int TVPackage_CreatePackage(CTVPackage* a0, sbyte* a1)
 		{
 			string path = NativeState.S(a1);
 			if (string.IsNullOrEmpty(path)) return -1;
@@ -60,7 +60,7 @@ namespace RALVEVEX
 		}
 
 		/// <summary>Reads an archive from disk; -1 if it is missing or not an archive.</summary>
-		internal static int cac(CTVPackage* a0, sbyte* a1)
+		internal static int TVPackage_OpenPackage(CTVPackage* a0, sbyte* a1)
 		{
 			string path = NativeState.S(a1);
 			if (string.IsNullOrEmpty(path) || !File.Exists(path)) return -1;
@@ -81,7 +81,7 @@ namespace RALVEVEX
 		}
 
 		/// <summary>Writes the archive to its file and closes it.</summary>
-		internal static void cab(CTVPackage* a0, int a1)
+		internal static void TVPackage_ClosePackage(CTVPackage* a0, int a1)
 		{
 			NObj o = NativeState.Of(a0, "CTVPackage");
 			if (a1 < 0) a1 = NativeState.To<int>(o.Get("Current"));
@@ -91,10 +91,10 @@ namespace RALVEVEX
 			o.Remove(a1);
 		}
 
-		internal static void caa(CTVPackage* a0)
+		internal static void TVPackage_CloseAllPackages(CTVPackage* a0)
 		{
 			NObj o = NativeState.Of(a0, "CTVPackage");
-			foreach (int id in new List<int>(o.Items.Keys)) cab(a0, id);
+			foreach (int id in new List<int>(o.Items.Keys)) TVPackage_ClosePackage(a0, id);
 		}
 
 		static void Save(Package pk)
@@ -107,7 +107,7 @@ namespace RALVEVEX
 		}
 
 		/// <summary>Copies a file from disk into the archive under the given name.</summary>
-		internal static bool bzt(CTVPackage* a0, sbyte* a1, sbyte* a2, int a3)
+		internal static bool TVPackage_AddFile(CTVPackage* a0, sbyte* a1, sbyte* a2, int a3)
 		{
 			Package pk = Pack(a0, a3);
 			string src = NativeState.S(a1), name = NativeState.S(a2);
@@ -116,9 +116,9 @@ namespace RALVEVEX
 			return true;
 		}
 
-		internal static bool bzv(CTVPackage* a0, sbyte* a1, int a2) { Package pk = Pack(a0, a2); return pk != null && pk.Files.ContainsKey(NativeState.S(a1) ?? ""); }
+		internal static bool TVPackage_FileExists(CTVPackage* a0, sbyte* a1, int a2) { Package pk = Pack(a0, a2); return pk != null && pk.Files.ContainsKey(NativeState.S(a1) ?? ""); }
 
-		internal static bool bzw(CTVPackage* a0, sbyte* a1, sbyte* a2, int a3)
+		internal static bool TVPackage_ExtractFile(CTVPackage* a0, sbyte* a1, sbyte* a2, int a3)
 		{
 			Package pk = Pack(a0, a3);
 			byte[] data;
@@ -128,16 +128,16 @@ namespace RALVEVEX
 		}
 
 		/// <summary>Extracts the file to the temporary folder and gives that path ("" if absent).</summary>
-		internal static sbyte* bzz(CTVPackage* a0, sbyte* a1, int a2)
+		internal static sbyte* TVPackage_GetFile(CTVPackage* a0, sbyte* a1, int a2)
 		{
 			string name = NativeState.S(a1) ?? "";
 			string dest = Path.Combine(Path.GetTempPath(), "ralvevex-pkg", name);
 			Directory.CreateDirectory(Path.GetDirectoryName(dest));
-			return NativeState.Str(bzw(a0, a1, NativeState.Str(dest), a2) ? dest : "");
+			return NativeState.Str(TVPackage_ExtractFile(a0, a1, NativeState.Str(dest), a2) ? dest : "");
 		}
 
 		/// <summary>The file's bytes as text.</summary>
-		internal static sbyte* bzy(CTVPackage* a0, sbyte* a1, int a2)
+		internal static sbyte* TVPackage_GetFileBuffer(CTVPackage* a0, sbyte* a1, int a2)
 		{
 			Package pk = Pack(a0, a2);
 			byte[] data;
@@ -145,20 +145,20 @@ namespace RALVEVEX
 			return NativeState.Str(Encoding.Default.GetString(data));
 		}
 
-		internal static int bzx(CTVPackage* a0, sbyte* a1, int a2)
+		internal static int TVPackage_GetFileIndex(CTVPackage* a0, sbyte* a1, int a2)
 		{
 			Package pk = Pack(a0, a2);
 			if (pk == null) return -1;
 			return new List<string>(pk.Files.Keys).FindIndex(k => string.Equals(k, NativeState.S(a1), StringComparison.OrdinalIgnoreCase));
 		}
 
-		internal static int bzq(CTVPackage* a0, int a1) { Package pk = Pack(a0, a1); return pk == null ? 0 : pk.Files.Count; }
-		internal static sbyte* bzp(CTVPackage* a0, int a1, int a2) { Package pk = Pack(a0, a1); List<string> k = pk == null ? new List<string>() : new List<string>(pk.Files.Keys); return NativeState.Str(a2 >= 0 && a2 < k.Count ? k[a2] : ""); }
-		internal static int bzo(CTVPackage* a0, int a1, int a2) { Package pk = Pack(a0, a1); List<byte[]> v = pk == null ? new List<byte[]>() : new List<byte[]>(pk.Files.Values); return a2 >= 0 && a2 < v.Count ? v[a2].Length : -1; }
-		internal static bool bzm(CTVPackage* a0, sbyte* a1, int a2) { Package pk = Pack(a0, a2); return pk != null && pk.Files.Remove(NativeState.S(a1) ?? ""); }
+		internal static int TVPackage_GetFileCount(CTVPackage* a0, int a1) { Package pk = Pack(a0, a1); return pk == null ? 0 : pk.Files.Count; }
+		internal static sbyte* TVPackage_GetFileName(CTVPackage* a0, int a1, int a2) { Package pk = Pack(a0, a1); List<string> k = pk == null ? new List<string>() : new List<string>(pk.Files.Keys); return NativeState.Str(a2 >= 0 && a2 < k.Count ? k[a2] : ""); }
+		internal static int TVPackage_GetFileSize(CTVPackage* a0, int a1, int a2) { Package pk = Pack(a0, a1); List<byte[]> v = pk == null ? new List<byte[]>() : new List<byte[]>(pk.Files.Values); return a2 >= 0 && a2 < v.Count ? v[a2].Length : -1; }
+		internal static bool TVPackage_RemoveFile(CTVPackage* a0, sbyte* a1, int a2) { Package pk = Pack(a0, a2); return pk != null && pk.Files.Remove(NativeState.S(a1) ?? ""); }
 		/// <summary>The password is kept with the package; files added while it is set count as protected.</summary>
-		internal static void bzs(CTVPackage* a0, sbyte* a1, int a2) { Package pk = Pack(a0, a2); if (pk != null) pk.Password = NativeState.S(a1); }
-		internal static bool bzn(CTVPackage* a0, int a1, int a2) { Package pk = Pack(a0, a1); return pk != null && !string.IsNullOrEmpty(pk.Password) && a2 >= 0 && a2 < pk.Files.Count; }
+		internal static void TVPackage_SetArchivePassword(CTVPackage* a0, sbyte* a1, int a2) { Package pk = Pack(a0, a2); if (pk != null) pk.Password = NativeState.S(a1); }
+		internal static bool TVPackage_GetFileProtected(CTVPackage* a0, int a1, int a2) { Package pk = Pack(a0, a1); return pk != null && !string.IsNullOrEmpty(pk.Password) && a2 >= 0 && a2 < pk.Files.Count; }
 
 		// ---- path files: a text file of type, looping flag and nodes
 
@@ -238,9 +238,9 @@ namespace RALVEVEX
 		// ---- physics bodies
 
 		static NObj Physics(CTVPhysics* p) { return NativeState.Of(p, "CTVPhysics"); }
-		internal static void cjz(CTVPhysics* a0) { Physics(a0).Set("Initialized", true); }
+		internal static void TVPhysics_Initialize(CTVPhysics* a0) { Physics(a0).Set("Initialized", true); }
 		/// <summary>A new body of the given mass; -1 before Initialize or for a negative mass.</summary>
-		internal static int cjx(CTVPhysics* a0, float a1)
+		internal static int TVPhysics_CreateBody(CTVPhysics* a0, float a1)
 		{
 			NObj o = Physics(a0);
 			if (!NativeState.To<bool>(o.Get("Initialized")) || a1 < 0) return -1;
@@ -248,8 +248,8 @@ namespace RALVEVEX
 			o.SetAt("BodyMass", id, a1);
 			return id;
 		}
-		internal static int cjf(CTVPhysics* a0) { return Physics(a0).Count("Body"); }
-		internal static void cjv(CTVPhysics* a0, int a1, float a2, float a3, float a4) { Physics(a0).SetAt("BodyPosition", a1, a2, a3, a4); }
+		internal static int TVPhysics_GetBodyCount(CTVPhysics* a0) { return Physics(a0).Count("Body"); }
+		internal static void TVPhysics_SetBodyPosition(CTVPhysics* a0, int a1, float a2, float a3, float a4) { Physics(a0).SetAt("BodyPosition", a1, a2, a3, a4); }
 	}
 
 	public unsafe partial struct CTVTextureFactory
@@ -280,19 +280,19 @@ namespace RALVEVEX
 
 		static NObj LightEngine(CTVLightEngine* p) { return NativeState.Of(p, "CTVLightEngine"); }
 
-		internal static int biq(CTVLightEngine* a0) { return Lights(LightEngine(a0)).Count; }
-		internal static int bip(CTVLightEngine* a0) { int n = 0; foreach (int i in Lights(LightEngine(a0))) if (bil(a0, i)) n++; return n; }
-		internal static bool bix(CTVLightEngine* a0, int a1) { return NativeState.To<bool>(LightEngine(a0).GetAt("Light", a1)); }
-		internal static bool bil(CTVLightEngine* a0, int a1) { return Lights(LightEngine(a0)).Contains(a1) && bix(a0, a1); }
+		internal static int TVLightEngine_GetCount(CTVLightEngine* a0) { return Lights(LightEngine(a0)).Count; }
+		internal static int TVLightEngine_GetActiveCount(CTVLightEngine* a0) { int n = 0; foreach (int i in Lights(LightEngine(a0))) if (TVLightEngine_IsLightActive(a0, i)) n++; return n; }
+		internal static bool TVLightEngine_IsLightEnabled(CTVLightEngine* a0, int a1) { return NativeState.To<bool>(LightEngine(a0).GetAt("Light", a1)); }
+		internal static bool TVLightEngine_IsLightActive(CTVLightEngine* a0, int a1) { return Lights(LightEngine(a0)).Contains(a1) && TVLightEngine_IsLightEnabled(a0, a1); }
 		/// <summary>Removes the light; gives how many lights are left.</summary>
-		internal static int biu(CTVLightEngine* a0, int a1)
+		internal static int TVLightEngine_DeleteLight(CTVLightEngine* a0, int a1)
 		{
 			NObj o = LightEngine(a0);
 			foreach (string k in new List<string>(o.Props.Keys))
 				if (k.StartsWith("Light") && k.EndsWith("#" + a1.ToString(CultureInfo.InvariantCulture))) o.Props.Remove(k);
 			return Lights(o).Count;
 		}
-		internal static int biv(CTVLightEngine* a0)
+		internal static int TVLightEngine_DeleteAllLights(CTVLightEngine* a0)
 		{
 			NObj o = LightEngine(a0);
 			int n = Lights(o).Count;
