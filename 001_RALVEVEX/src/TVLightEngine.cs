@@ -20,7 +20,7 @@ namespace RALVEVEX
 		{
 			if (this.pLightEngine != null)
 			{
-				Module1.ahf(this.pLightEngine, 1u);
+				Module1.DeleteLightEngine(this.pLightEngine, 1u);
 			}
 			this.pLightEngine = pCore;
 		}
@@ -209,7 +209,7 @@ namespace RALVEVEX
 		{
 			if (this.pLightEngine != null)
 			{
-				Module1.ahf(this.pLightEngine, 1u);
+				Module1.DeleteLightEngine(this.pLightEngine, 1u);
 			}
 			this.pLightEngine = default(RALVEVEX.CTVLightEngine*);
 		}

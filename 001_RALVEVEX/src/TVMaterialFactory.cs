@@ -18,7 +18,7 @@ namespace RALVEVEX
         {
             if (this.pMaterialFactory != null)
             {
-                Module1.ahg(this.pMaterialFactory, 1u);
+                Module1.DeleteMaterialFactory(this.pMaterialFactory, 1u);
             }
             this.pMaterialFactory = pCore;
         }
@@ -246,7 +246,7 @@ namespace RALVEVEX
         {
             if (this.pMaterialFactory != null)
             {
-                Module1.ahg(this.pMaterialFactory, 1u);
+                Module1.DeleteMaterialFactory(this.pMaterialFactory, 1u);
             }
             this.pMaterialFactory = default(RALVEVEX.CTVMaterialFactory*);
         }

@@ -18,7 +18,7 @@ namespace RALVEVEX
         {
             if (this.pMathLibrary != null)
             {
-                Module1.ahh(this.pMathLibrary, 1u);
+                Module1.DeleteMathLibrary(this.pMathLibrary, 1u);
             }
             this.pMathLibrary = pCore;
         }
@@ -96,7 +96,7 @@ namespace RALVEVEX
         {
             if (this.pMathLibrary != null)
             {
-                Module1.ahh(this.pMathLibrary, 1u);
+                Module1.DeleteMathLibrary(this.pMathLibrary, 1u);
             }
             this.pMathLibrary = default(RALVEVEX.CTVMathLibrary*);
         }

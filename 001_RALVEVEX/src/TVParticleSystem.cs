@@ -11,7 +11,7 @@ namespace RALVEVEX
 	{
 		/// <summary>
 		/// Owned native object; SetCorePointer, ReleaseCore and Dispose release it through
-		/// Module1.ahk before it is replaced or cleared, so one pointer must never be shared
+		/// Module1.DeleteParticleSystem before it is replaced or cleared, so one pointer must never be shared
 		/// between two wrappers.
 		/// </summary>
 		private unsafe CTVParticleSystem* pParticleSystem;
@@ -27,7 +27,7 @@ namespace RALVEVEX
 				CTVParticleSystem* ptr = pParticleSystem;
 				if (ptr != null)
 				{
-					Module1.ahk(ptr, 1u);
+					Module1.DeleteParticleSystem(ptr, 1u);
 				}
 			}
 			// Assigned after the release so the old object is freed exactly once and the field
@@ -833,7 +833,7 @@ namespace RALVEVEX
 				CTVParticleSystem* ptr = pParticleSystem;
 				if (ptr != null)
 				{
-					Module1.ahk(ptr, 1u);
+					Module1.DeleteParticleSystem(ptr, 1u);
 				}
 			}
 			pParticleSystem = null;

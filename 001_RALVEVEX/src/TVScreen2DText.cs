@@ -22,7 +22,7 @@ namespace RALVEVEX
 				CTVScreen2DText* ptr = pScreen2DText;
 				if (ptr != null)
 				{
-					void* ptr2 = Module1.ahp(ptr, 1u);
+					void* ptr2 = Module1.DeleteScreen2DText(ptr, 1u);
 				}
 			}
 			pScreen2DText = pCore;
@@ -412,7 +412,7 @@ namespace RALVEVEX
 				CTVScreen2DText* ptr = pScreen2DText;
 				if (ptr != null)
 				{
-					void* ptr2 = Module1.ahp(ptr, 1u);
+					void* ptr2 = Module1.DeleteScreen2DText(ptr, 1u);
 				}
 			}
 			pScreen2DText = (CTVScreen2DText*)0;

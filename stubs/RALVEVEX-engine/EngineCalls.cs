@@ -448,11 +448,6 @@ namespace RALVEVEX
 		internal static void @crz(CTVShader* a0) { NativeState.Forget(a0); }
 		internal static void @cuc(CTVTextureFactory* a0) { NativeState.Forget(a0); }
 		internal static void @cus(CTVViewport* a0) { NativeState.Forget(a0); }
-		internal static void ahf(CTVLightEngine* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void ahg(CTVMaterialFactory* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void ahh(CTVMathLibrary* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void ahk(CTVParticleSystem* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void* ahp(CTVScreen2DText* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); return (void*)a0; }
 		internal static void AttachCameraTo(CTVCamera* a0, cCONST_TV_NODETYPE a1, int a2, int a3, bool a4) { NativeState.Of(a0, "CTVCamera").Call("AttachCameraTo", a1, a2, a3, a4); }
 		internal static void TVLightEngine_SetProjectiveShadowsProperties(CTVLightEngine* a0, int a1, cCONST_TV_LIGHTSHADOW a2, int a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("ProjectiveShadowsProperties", a1, a2, a3); }
 		internal static void TVLightEngine_SetLightSpotFalloff(CTVLightEngine* a0, int a1, float a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpotFalloff", a1, a2); }
