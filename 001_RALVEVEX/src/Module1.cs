@@ -566,7 +566,7 @@ internal partial class Module1
   /// </summary>
   internal unsafe static void* DeleteAI(CTVAI* instance, uint flags)
   {
-    @aps(instance);
+    DestructAI(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -577,7 +577,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteAtmosphere(CTVAtmosphere* instance, uint flags)
   {
-    @asj(instance);
+    DestructAtmosphere(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -588,7 +588,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteCamera(CTVCamera* instance, uint flags)
   {
-    @auz(instance);
+    DestructCamera(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -599,7 +599,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteCameraFactory(CTVCameraFactory* instance, uint flags)
   {
-    @avi(instance);
+    DestructCameraFactory(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -610,7 +610,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteDeviceInfo(CTVDeviceInfo* instance, uint flags)
   {
-    @awz(instance);
+    DestructDeviceInfo(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -621,7 +621,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteEngine(CTVEngine* instance, uint flags)
   {
-    @azb(instance);
+    DestructEngine(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -632,7 +632,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteGameController(CTVGameController* instance, uint flags)
   {
-    @azt(instance);
+    DestructGameController(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -643,7 +643,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteGameControllers(CTVGameControllers* instance, uint flags)
   {
-    @baf(instance);
+    DestructGameControllers(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -654,7 +654,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteGlobals(CTVGlobals* instance, uint flags)
   {
-    @bbn(instance);
+    DestructGlobals(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -665,7 +665,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteGraphicEffect(CTVGraphicEffect* instance, uint flags)
   {
-    @bcv(instance);
+    DestructGraphicEffect(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -676,7 +676,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteInputEngine(CTVInputEngine* instance, uint flags)
   {
-    @bdn(instance);
+    DestructInputEngine(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -697,7 +697,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteInternalObjects(CTVInternalObjects* instance, uint flags)
   {
-    @bee(instance);
+    DestructInternalObjects(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -708,7 +708,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteLandscape(CTVLandscape* instance, uint flags)
   {
-    @bif(instance);
+    DestructLandscape(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -719,7 +719,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteLightEngine(CTVLightEngine* instance, uint flags)
   {
-    @bjp(instance);
+    DestructLightEngine(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -730,7 +730,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteMaterialFactory(CTVMaterialFactory* instance, uint flags)
   {
-    @bkt(instance);
+    DestructMaterialFactory(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -741,7 +741,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteMathLibrary(CTVMathLibrary* instance, uint flags)
   {
-    @aid(instance);
+    DestructMathLibrary(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -752,7 +752,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteMiniMesh(CTVMiniMesh* instance, uint flags)
   {
-    @byi(instance);
+    DestructMiniMesh(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -763,7 +763,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteNode(CTVNode* instance, uint flags)
   {
-    @bzi(instance);
+    DestructNode(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -774,7 +774,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteParticleSystem(CTVParticleSystem* instance, uint flags)
   {
-    @cdl(instance);
+    DestructParticleSystem(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -785,7 +785,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeletePath(CTVPath* instance, uint flags)
   {
-    @ced(instance);
+    DestructPath(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -796,7 +796,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteRenderSurface(CTVRenderSurface* instance, uint flags)
   {
-    @cky(instance);
+    DestructRenderSurface(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -807,7 +807,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteScene(CTVScene* instance, uint flags)
   {
-    @cni(instance);
+    DestructScene(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -818,7 +818,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteScreen2DImmediate(CTVScreen2DImmediate* instance, uint flags)
   {
-    @cpc(instance);
+    DestructScreen2DImmediate(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -829,7 +829,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteScreen2DText(CTVScreen2DText* instance, uint flags)
   {
-    @cqa(instance);
+    DestructScreen2DText(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -840,7 +840,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteShader(CTVShader* instance, uint flags)
   {
-    @crz(instance);
+    DestructShader(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -851,7 +851,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteTextureFactory(CTVTextureFactory* instance, uint flags)
   {
-    @cuc(instance);
+    DestructTextureFactory(instance);
     uint num = flags & 1;
     if (num != 0)
     {
@@ -862,7 +862,7 @@ internal partial class Module1
   }
   internal unsafe static void* DeleteViewport(CTVViewport* instance, uint flags)
   {
-    @cus(instance);
+    DestructViewport(instance);
     uint num = flags & 1;
     if (num != 0)
     {

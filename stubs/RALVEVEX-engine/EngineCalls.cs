@@ -421,33 +421,33 @@ namespace RALVEVEX
 	}
 	internal unsafe partial class Module1
 	{
-		internal static void @aid(CTVMathLibrary* a0) { NativeState.Forget(a0); }
-		internal static void @aps(CTVAI* a0) { NativeState.Forget(a0); }
-		internal static void @asj(CTVAtmosphere* a0) { NativeState.Forget(a0); }
-		internal static void @auz(CTVCamera* a0) { NativeState.Forget(a0); }
-		internal static void @avi(CTVCameraFactory* a0) { NativeState.Forget(a0); }
-		internal static void @awz(CTVDeviceInfo* a0) { NativeState.Forget(a0); }
-		internal static void @azb(CTVEngine* a0) { NativeState.Forget(a0); }
-		internal static void @azt(CTVGameController* a0) { NativeState.Forget(a0); }
-		internal static void @baf(CTVGameControllers* a0) { NativeState.Forget(a0); }
-		internal static void @bbn(CTVGlobals* a0) { NativeState.Forget(a0); }
-		internal static void @bcv(CTVGraphicEffect* a0) { NativeState.Forget(a0); }
-		internal static void @bdn(CTVInputEngine* a0) { NativeState.Forget(a0); }
-		internal static void @bee(CTVInternalObjects* a0) { NativeState.Forget(a0); }
-		internal static void @bif(CTVLandscape* a0) { NativeState.Forget(a0); }
-		internal static void @bjp(CTVLightEngine* a0) { NativeState.Forget(a0); }
-		internal static void @bkt(CTVMaterialFactory* a0) { NativeState.Forget(a0); }
-		internal static void @byi(CTVMiniMesh* a0) { NativeState.Forget(a0); }
-		internal static void @bzi(CTVNode* a0) { NativeState.Forget(a0); }
-		internal static void @cdl(CTVParticleSystem* a0) { NativeState.Forget(a0); }
-		internal static void @ced(CTVPath* a0) { NativeState.Forget(a0); }
-		internal static void @cky(CTVRenderSurface* a0) { NativeState.Forget(a0); }
-		internal static void @cni(CTVScene* a0) { NativeState.Forget(a0); }
-		internal static void @cpc(CTVScreen2DImmediate* a0) { NativeState.Forget(a0); }
-		internal static void @cqa(CTVScreen2DText* a0) { NativeState.Forget(a0); }
-		internal static void @crz(CTVShader* a0) { NativeState.Forget(a0); }
-		internal static void @cuc(CTVTextureFactory* a0) { NativeState.Forget(a0); }
-		internal static void @cus(CTVViewport* a0) { NativeState.Forget(a0); }
+		internal static void DestructMathLibrary(CTVMathLibrary* a0) { NativeState.Forget(a0); }
+		internal static void DestructAI(CTVAI* a0) { NativeState.Forget(a0); }
+		internal static void DestructAtmosphere(CTVAtmosphere* a0) { NativeState.Forget(a0); }
+		internal static void DestructCamera(CTVCamera* a0) { NativeState.Forget(a0); }
+		internal static void DestructCameraFactory(CTVCameraFactory* a0) { NativeState.Forget(a0); }
+		internal static void DestructDeviceInfo(CTVDeviceInfo* a0) { NativeState.Forget(a0); }
+		internal static void DestructEngine(CTVEngine* a0) { NativeState.Forget(a0); }
+		internal static void DestructGameController(CTVGameController* a0) { NativeState.Forget(a0); }
+		internal static void DestructGameControllers(CTVGameControllers* a0) { NativeState.Forget(a0); }
+		internal static void DestructGlobals(CTVGlobals* a0) { NativeState.Forget(a0); }
+		internal static void DestructGraphicEffect(CTVGraphicEffect* a0) { NativeState.Forget(a0); }
+		internal static void DestructInputEngine(CTVInputEngine* a0) { NativeState.Forget(a0); }
+		internal static void DestructInternalObjects(CTVInternalObjects* a0) { NativeState.Forget(a0); }
+		internal static void DestructLandscape(CTVLandscape* a0) { NativeState.Forget(a0); }
+		internal static void DestructLightEngine(CTVLightEngine* a0) { NativeState.Forget(a0); }
+		internal static void DestructMaterialFactory(CTVMaterialFactory* a0) { NativeState.Forget(a0); }
+		internal static void DestructMiniMesh(CTVMiniMesh* a0) { NativeState.Forget(a0); }
+		internal static void DestructNode(CTVNode* a0) { NativeState.Forget(a0); }
+		internal static void DestructParticleSystem(CTVParticleSystem* a0) { NativeState.Forget(a0); }
+		internal static void DestructPath(CTVPath* a0) { NativeState.Forget(a0); }
+		internal static void DestructRenderSurface(CTVRenderSurface* a0) { NativeState.Forget(a0); }
+		internal static void DestructScene(CTVScene* a0) { NativeState.Forget(a0); }
+		internal static void DestructScreen2DImmediate(CTVScreen2DImmediate* a0) { NativeState.Forget(a0); }
+		internal static void DestructScreen2DText(CTVScreen2DText* a0) { NativeState.Forget(a0); }
+		internal static void DestructShader(CTVShader* a0) { NativeState.Forget(a0); }
+		internal static void DestructTextureFactory(CTVTextureFactory* a0) { NativeState.Forget(a0); }
+		internal static void DestructViewport(CTVViewport* a0) { NativeState.Forget(a0); }
 		internal static void AttachCameraTo(CTVCamera* a0, cCONST_TV_NODETYPE a1, int a2, int a3, bool a4) { NativeState.Of(a0, "CTVCamera").Call("AttachCameraTo", a1, a2, a3, a4); }
 		internal static void TVLightEngine_SetProjectiveShadowsProperties(CTVLightEngine* a0, int a1, cCONST_TV_LIGHTSHADOW a2, int a3) { NativeState.Of(a0, "CTVLightEngine").SetAt("ProjectiveShadowsProperties", a1, a2, a3); }
 		internal static void TVLightEngine_SetLightSpotFalloff(CTVLightEngine* a0, int a1, float a2) { NativeState.Of(a0, "CTVLightEngine").SetAt("LightSpotFalloff", a1, a2); }
