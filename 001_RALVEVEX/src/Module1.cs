@@ -77,26 +77,26 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool NeedsInitialization()
   {
-    bool result = (aep() && !acu) || (aeq() && !acw && __native_startup_state == __enative_startup_state.__uninitialized);
+    bool result = (aep() && !defaultDomainInitialized) || (aeq() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
     return result;
   }
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool NeedsUninitialization()
   {
-    bool result = acv;
+    bool result = uninitializationNeeded;
     return result;
   }
   internal static void ResetInitialized()
   {
-    acm = 0;
+    initialized = 0;
   }
   internal static void ResetUninitialized()
   {
-    acc = 0;
+    uninitialized = 0;
   }
   internal static void ResetIsDefaultDomain()
   {
-    ach = false;
+    isDefaultDomain = false;
   }
   internal static void ResetProgressState1()
   {
@@ -115,19 +115,19 @@ internal partial class Module1
     acf = h.Progress.State.NotStarted;
   }
   /// <summary>
-  /// The message is stored in the handle before the work runs, so a failure inside aet is reported
+  /// The message is stored in the handle before the work runs, so a failure inside InitializeDefaultDomain is reported
   /// with the text for this stage.
   /// </summary>
   internal unsafe static void InitializeDefaultAppDomain(h.LanguageSupport* support)
   {
     SetHandleTarget((k*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-    aet();
+    InitializeDefaultDomain();
   }
   [DebuggerStepThrough]
   internal unsafe static void InitializeUninitializer(h.LanguageSupport* support)
   {
     SetHandleTarget((k*)support, "The C++ module failed to load during registration for the unload events.\n");
-    ahw(new EventHandler(DomainUnload));
+    RegisterUnloadHandler(new EventHandler(DomainUnload));
   }
   internal static void UninitializeAppDomain()
   {
@@ -141,29 +141,29 @@ internal partial class Module1
   internal unsafe static int UninitializeDefaultDomain(void* cookie)
   {
     _exit_callback();
-    acu = false;
+    defaultDomainInitialized = false;
     if (adg)
     {
       _cexit();
       __native_startup_state = __enative_startup_state.__uninitialized;
       adg = false;
     }
-    acw = false;
+    nativeInitialized = false;
     return 0;
   }
   /// <summary>
-  /// Runs only once start-up has been marked (acm nonzero). The exchange on acc lets only the first
+  /// Runs only once start-up has been marked (initialized nonzero). The exchange on uninitialized lets only the first
   /// caller through, even if the unload event fires more than once.
   /// </summary>
   [PrePrepareMethod]
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
   internal static void DomainUnload(object source, EventArgs arguments)
   {
-    if (acm != 0 && Interlocked.Exchange(ref acc, 1) == 0)
+    if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
     {
       // The count is read before the callbacks run, but afk runs only after them, and only for the
-      // caller that brought acx to zero.
-      bool lastReference = Interlocked.Decrement(ref acx) == 0;
+      // caller that brought initializeCount to zero.
+      bool lastReference = Interlocked.Decrement(ref initializeCount) == 0;
       _app_exit_callback();
       if (lastReference)
       {
@@ -172,7 +172,7 @@ internal partial class Module1
     }
   }
   /// <summary>
-  /// Undoes one Initialize step. Any exception from the teardown goes to ahv together with the
+  /// Undoes one Initialize step. Any exception from the teardown goes to ThrowNestedModuleLoadException together with the
   /// original exception, so neither is lost.
   /// </summary>
   [DebuggerStepThrough]
@@ -181,7 +181,7 @@ internal partial class Module1
   {
     try
     {
-      bool flag = Convert.ToBoolean(Interlocked.Decrement(ref acx) == 0 ? 1 : 0);
+      bool flag = Convert.ToBoolean(Interlocked.Decrement(ref initializeCount) == 0 ? 1 : 0);
       UninitializeAppDomain();
       if (flag)
       {
@@ -190,15 +190,15 @@ internal partial class Module1
     }
     catch (Exception exception)
     {
-      ahv(innerException, exception);
+      ThrowNestedModuleLoadException(innerException, exception);
     }
     catch
     {
-      ahv(innerException, null);
+      ThrowNestedModuleLoadException(innerException, null);
     }
   }
   /// <summary>
-  /// Initialize and Cleanup must be paired through acx: the count goes up once here and down once
+  /// Initialize and Cleanup must be paired through initializeCount: the count goes up once here and down once
   /// in Cleanup or DomainUnload.
   /// </summary>
   [DebuggerStepThrough]
@@ -219,10 +219,10 @@ internal partial class Module1
       }
       finally
       {
-        Interlocked.Increment(ref acx);
+        Interlocked.Increment(ref initializeCount);
         incremented = true;
       }
-      afh(support);
+      InitializeCore(support);
     }
     catch (Exception exception)
     {
@@ -234,7 +234,7 @@ internal partial class Module1
       }
       // The handle's current text names the stage that failed, and is passed on with the
       // exception.
-      aht(GetHandleTarget((k*)support), exception);
+      ThrowModuleLoadException(GetHandleTarget((k*)support), exception);
     }
     catch
     {
@@ -242,7 +242,7 @@ internal partial class Module1
       {
         Cleanup(support, null);
       }
-      aht(GetHandleTarget((k*)support), null);
+      ThrowModuleLoadException(GetHandleTarget((k*)support), null);
     }
   }
   internal unsafe static h.LanguageSupport* ConstructLanguageSupport(h.LanguageSupport* support)
@@ -288,9 +288,9 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal unsafe static ValueType GetLockHandle()
   {
-    if (adn != null)
+    if (lockHandle != null)
     {
-      nint handlePointer = new IntPtr((void*)adn);
+      nint handlePointer = new IntPtr((void*)lockHandle);
       ValueType result = (ValueType)GCHandle.FromIntPtr(handlePointer);
       return result;
     }
@@ -299,14 +299,14 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal unsafe static void SetLockObject(object value)
   {
-    adn = null;
-    afw(value);
+    lockHandle = null;
+    StoreLockObject(value);
   }
   [DebuggerStepThrough]
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsLockInitialized()
   {
-    bool result = Convert.ToBoolean(afx() != null ? 1 : 0);
+    bool result = Convert.ToBoolean(GetLockObject() != null ? 1 : 0);
     return result;
   }
   /// <summary>
@@ -319,30 +319,30 @@ internal partial class Module1
     if (!IsLockInitialized())
     {
       object value = new object();
-      adn = null;
-      afw(value);
-      ado = 0;
+      lockHandle = null;
+      StoreLockObject(value);
+      lockRefCount = 0;
     }
-    ado = ado + 1;
+    lockRefCount = lockRefCount + 1;
   }
   [DebuggerStepThrough]
   internal static void RemoveLockRef()
   {
-    ado = ado - 1;
-    if (ado == 0)
+    lockRefCount = lockRefCount - 1;
+    if (lockRefCount == 0)
     {
-      afy();
+      ClearLockObject();
     }
   }
   [DebuggerStepThrough]
   internal static void EnterLock()
   {
-    Monitor.Enter(afx());
+    Monitor.Enter(GetLockObject());
   }
   [DebuggerStepThrough]
   internal static void ExitLock()
   {
-    Monitor.Exit(afx());
+    Monitor.Exit(GetLockObject());
   }
   [DebuggerStepThrough]
   [return: MarshalAs(UnmanagedType.U1)]
@@ -351,7 +351,7 @@ internal partial class Module1
     bool flag = false;
     if (IsLockInitialized())
     {
-      Monitor.Enter(afx());
+      Monitor.Enter(GetLockObject());
       flag = true;
     }
     return flag;
@@ -363,7 +363,7 @@ internal partial class Module1
     bool flag = false;
     if (IsLockInitialized())
     {
-      Monitor.Exit(afx());
+      Monitor.Exit(GetLockObject());
       flag = true;
     }
     return flag;
@@ -379,10 +379,10 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static void ReleaseLockRef()
   {
-    ado = ado - 1;
-    if (ado == 0)
+    lockRefCount = lockRefCount - 1;
+    if (lockRefCount == 0)
     {
-      afy();
+      ClearLockObject();
     }
   }
   [DebuggerStepThrough]
@@ -393,9 +393,9 @@ internal partial class Module1
     if (AcquireLockRef() == flag)
     {
       IntPtr source = Marshal.AllocHGlobal(128);
-      adl = (delegate*<void>*)_encode_pointer(source.ToPointer());
-      adm = adl;
-      adk = 32u;
+      __onexitbegin_m = (delegate*<void>*)_encode_pointer(source.ToPointer());
+      __onexitend_m = __onexitbegin_m;
+      __exit_list_size_m = 32u;
       result = 1;
     }
     return result;

@@ -58,12 +58,12 @@ namespace RALVEVEX
 		internal static uint __native_dllmain_reason = uint.MaxValue;
 		internal static uint __native_vcclrit_reason = uint.MaxValue;
 		internal static __enative_startup_state __native_startup_state;
-		internal unsafe static delegate*<void>* __onexitbegin_app_domain, __onexitend_app_domain, adl, adm;
-		internal static uint __exit_list_size_app_domain, adk;
-		internal static int acc, acm, acx, ado;
-		internal static bool acu, acv, acw, ach, adg;
+		internal unsafe static delegate*<void>* __onexitbegin_app_domain, __onexitend_app_domain, __onexitbegin_m, __onexitend_m;
+		internal static uint __exit_list_size_app_domain, __exit_list_size_m;
+		internal static int uninitialized, initialized, initializeCount, lockRefCount;
+		internal static bool defaultDomainInitialized, uninitializationNeeded, nativeInitialized, isDefaultDomain, adg;
 		internal static h.Progress.State acf, ack, acp, acs;
-		internal unsafe static void* adn;
+		internal unsafe static void* lockHandle;
 		static object lockObject;
 		static readonly List<Action> exitCallbacks = new List<Action>();
 
@@ -75,14 +75,14 @@ namespace RALVEVEX
 		internal static bool aep() { return AppDomain.CurrentDomain.IsDefaultAppDomain(); }
 		/// <summary>Whether the module runs in another domain (second start-up branch).</summary>
 		internal static bool aeq() { return !AppDomain.CurrentDomain.IsDefaultAppDomain(); }
-		internal static void aet() { acu = true; }
-		internal unsafe static void afh(h.LanguageSupport* support) { acm = 1; acv = true; }
+		internal static void InitializeDefaultDomain() { defaultDomainInitialized = true; }
+		internal unsafe static void InitializeCore(h.LanguageSupport* support) { initialized = 1; uninitializationNeeded = true; }
 		internal static void afk() { __native_startup_state = __enative_startup_state.__uninitialized; }
-		internal static void afw(object value) { lockObject = value; }
-		internal static object afx() { return lockObject; }
-		internal static void afy() { lockObject = null; }
-		internal static void aht(string message, Exception inner) { throw new TypeInitializationException(message, inner); }
-		internal static void ahv(Exception inner, Exception teardown) { throw new AggregateException(inner, teardown); }
-		internal static void ahw(EventHandler handler) { AppDomain.CurrentDomain.DomainUnload += handler; }
+		internal static void StoreLockObject(object value) { lockObject = value; }
+		internal static object GetLockObject() { return lockObject; }
+		internal static void ClearLockObject() { lockObject = null; }
+		internal static void ThrowModuleLoadException(string message, Exception inner) { throw new TypeInitializationException(message, inner); }
+		internal static void ThrowNestedModuleLoadException(Exception inner, Exception teardown) { throw new AggregateException(inner, teardown); }
+		internal static void RegisterUnloadHandler(EventHandler handler) { AppDomain.CurrentDomain.DomainUnload += handler; }
 	}
 }
