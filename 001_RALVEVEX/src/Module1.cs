@@ -100,33 +100,33 @@ internal partial class Module1
   }
   internal static void ResetProgressState1()
   {
-    acp = h.Progress.State.NotStarted;
+    acp = CrtImplementationDetails.Progress.State.NotStarted;
   }
   internal static void ResetProgressState2()
   {
-    ack = h.Progress.State.NotStarted;
+    ack = CrtImplementationDetails.Progress.State.NotStarted;
   }
   internal static void ResetProgressState3()
   {
-    acs = h.Progress.State.NotStarted;
+    acs = CrtImplementationDetails.Progress.State.NotStarted;
   }
   internal static void ResetProgressState4()
   {
-    acf = h.Progress.State.NotStarted;
+    acf = CrtImplementationDetails.Progress.State.NotStarted;
   }
   /// <summary>
   /// The message is stored in the handle before the work runs, so a failure inside InitializeDefaultDomain is reported
   /// with the text for this stage.
   /// </summary>
-  internal unsafe static void InitializeDefaultAppDomain(h.LanguageSupport* support)
+  internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* support)
   {
-    SetHandleTarget((k*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+    SetHandleTarget((GcRoot*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
     InitializeDefaultDomain();
   }
   [DebuggerStepThrough]
-  internal unsafe static void InitializeUninitializer(h.LanguageSupport* support)
+  internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* support)
   {
-    SetHandleTarget((k*)support, "The C++ module failed to load during registration for the unload events.\n");
+    SetHandleTarget((GcRoot*)support, "The C++ module failed to load during registration for the unload events.\n");
     RegisterUnloadHandler(new EventHandler(DomainUnload));
   }
   internal static void UninitializeAppDomain()
@@ -177,7 +177,7 @@ internal partial class Module1
   /// </summary>
   [DebuggerStepThrough]
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-  internal unsafe static void Cleanup(h.LanguageSupport* support, Exception innerException)
+  internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* support, Exception innerException)
   {
     try
     {
@@ -203,13 +203,13 @@ internal partial class Module1
   /// </summary>
   [DebuggerStepThrough]
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-  internal unsafe static void Initialize(h.LanguageSupport* support)
+  internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* support)
   {
     bool incremented = false;
     RuntimeHelpers.PrepareConstrainedRegions();
     try
     {
-      SetHandleTarget((k*)support, "The C++ module failed to load.\n");
+      SetHandleTarget((GcRoot*)support, "The C++ module failed to load.\n");
       // The increment sits in a finally block of a constrained region, so an asynchronous abort
       // cannot land between the increment and setting the flag. Without it, Cleanup could skip a
       // decrement or make an extra one.
@@ -234,7 +234,7 @@ internal partial class Module1
       }
       // The handle's current text names the stage that failed, and is passed on with the
       // exception.
-      ThrowModuleLoadException(GetHandleTarget((k*)support), exception);
+      ThrowModuleLoadException(GetHandleTarget((GcRoot*)support), exception);
     }
     catch
     {
@@ -242,28 +242,28 @@ internal partial class Module1
       {
         Cleanup(support, null);
       }
-      ThrowModuleLoadException(GetHandleTarget((k*)support), null);
+      ThrowModuleLoadException(GetHandleTarget((GcRoot*)support), null);
     }
   }
-  internal unsafe static h.LanguageSupport* ConstructLanguageSupport(h.LanguageSupport* support)
+  internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
   {
-    CreateHandle((k*)support);
-    h.LanguageSupport* result = support;
+    CreateHandle((GcRoot*)support);
+    CrtImplementationDetails.LanguageSupport* result = support;
     return result;
   }
-  internal unsafe static void DestructLanguageSupport(h.LanguageSupport* support)
+  internal unsafe static void DestructLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
   {
-    FreeHandle((k*)support);
+    FreeHandle((GcRoot*)support);
   }
   [DebuggerStepThrough]
-  internal unsafe static k* CreateHandle(k* slot)
+  internal unsafe static GcRoot* CreateHandle(GcRoot* slot)
   {
     IntPtr value = (IntPtr)GCHandle.Alloc(null);
     *(int*)slot = (int)value.ToPointer();
     return slot;
   }
   [DebuggerStepThrough]
-  internal unsafe static void FreeHandle(k* slot)
+  internal unsafe static void FreeHandle(GcRoot* slot)
   {
     nint value = new IntPtr((void*)(*(int*)slot));
     GCHandle handle = (GCHandle)value;
@@ -271,14 +271,14 @@ internal partial class Module1
     *(int*)slot = 0;
   }
   [DebuggerStepThrough]
-  internal unsafe static k* SetHandleTarget(k* slot, string t)
+  internal unsafe static GcRoot* SetHandleTarget(GcRoot* slot, string t)
   {
     nint value = new IntPtr((void*)(*(int*)slot));
     GCHandle handle = (GCHandle)value;
     handle.Target = (object)t;
     return slot;
   }
-  internal unsafe static string GetHandleTarget(k* slot)
+  internal unsafe static string GetHandleTarget(GcRoot* slot)
   {
     nint value = new IntPtr((void*)(*(int*)slot));
     GCHandle handle = (GCHandle)value;
@@ -416,7 +416,7 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static ModuleHandle GetThisModuleHandle()
   {
-    ModuleHandle result = typeof(h.ThisModule).Module.ModuleHandle;
+    ModuleHandle result = typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     return result;
   }
   [DebuggerStepThrough]

@@ -12,7 +12,7 @@ namespace RALVEVEX
 	internal enum __enative_startup_state { __uninitialized, __initializing, __initialized }
 
 	/// <summary>The C++/CLI module support types the start-up code names.</summary>
-	internal static class h
+	internal static class CrtImplementationDetails
 	{
 		[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct LanguageSupport { int handle; }
 		internal static class Progress { internal enum State { NotStarted, Started, Finished } }
@@ -20,7 +20,7 @@ namespace RALVEVEX
 	}
 
 	/// <summary>A gcroot slot: four bytes holding a GCHandle.</summary>
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct k { int handle; }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct GcRoot { int handle; }
 
 	internal partial class Module1
 	{
@@ -62,7 +62,7 @@ namespace RALVEVEX
 		internal static uint __exit_list_size_app_domain, __exit_list_size_m;
 		internal static int uninitialized, initialized, initializeCount, lockRefCount;
 		internal static bool defaultDomainInitialized, uninitializationNeeded, nativeInitialized, isDefaultDomain, adg;
-		internal static h.Progress.State acf, ack, acp, acs;
+		internal static CrtImplementationDetails.Progress.State acf, ack, acp, acs;
 		internal unsafe static void* lockHandle;
 		static object lockObject;
 		static readonly List<Action> exitCallbacks = new List<Action>();
@@ -76,7 +76,7 @@ namespace RALVEVEX
 		/// <summary>Whether the module runs in another domain (second start-up branch).</summary>
 		internal static bool aeq() { return !AppDomain.CurrentDomain.IsDefaultAppDomain(); }
 		internal static void InitializeDefaultDomain() { defaultDomainInitialized = true; }
-		internal unsafe static void InitializeCore(h.LanguageSupport* support) { initialized = 1; uninitializationNeeded = true; }
+		internal unsafe static void InitializeCore(CrtImplementationDetails.LanguageSupport* support) { initialized = 1; uninitializationNeeded = true; }
 		internal static void afk() { __native_startup_state = __enative_startup_state.__uninitialized; }
 		internal static void StoreLockObject(object value) { lockObject = value; }
 		internal static object GetLockObject() { return lockObject; }
