@@ -17,20 +17,17 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsInDllMain()
   {
-    bool result = Convert.ToBoolean(__native_dllmain_reason == uint.MaxValue ? 0 : 1);
-    return result;
+    return __native_dllmain_reason != uint.MaxValue;
   }
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsInProcessAttach()
   {
-    bool result = Convert.ToBoolean(__native_dllmain_reason == 1 ? 1 : 0);
-    return result;
+    return __native_dllmain_reason == 1;
   }
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsInProcessDetach()
   {
-    bool result = Convert.ToBoolean(__native_dllmain_reason == 0 ? 1 : 0);
-    return result;
+    return __native_dllmain_reason == 0;
   }
   /// <summary>
   /// Same test as IsInDllMain but against the vcclrit reason, where uint.MaxValue again means not
@@ -39,8 +36,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsInVcclrit()
   {
-    bool result = Convert.ToBoolean(__native_vcclrit_reason == uint.MaxValue ? 0 : 1);
-    return result;
+    return __native_vcclrit_reason != uint.MaxValue;
   }
   /// <summary>
   /// True outside the entry point, or while the vcclrit reason is set; otherwise managed code is
@@ -57,8 +53,7 @@ internal partial class Module1
     {
       return true;
     }
-    bool result2 = Convert.ToBoolean(__native_dllmain_reason == 1 || __native_dllmain_reason == 0 ? 0 : 1);
-    return result2;
+    return !(__native_dllmain_reason == 1 || __native_dllmain_reason == 0);
   }
   /// <summary>
   /// Callback with no effect that always returns 0, so it can be passed where a cookie callback is
@@ -77,14 +72,12 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool NeedsInitialization()
   {
-    bool result = (aep() && !defaultDomainInitialized) || (aeq() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
-    return result;
+    return (aep() && !defaultDomainInitialized) || (aeq() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
   }
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool NeedsUninitialization()
   {
-    bool result = uninitializationNeeded;
-    return result;
+    return uninitializationNeeded;
   }
   internal static void ResetInitialized()
   {
@@ -181,9 +174,9 @@ internal partial class Module1
   {
     try
     {
-      bool flag = Convert.ToBoolean(Interlocked.Decrement(ref initializeCount) == 0 ? 1 : 0);
+      bool lastReference = Interlocked.Decrement(ref initializeCount) == 0;
       UninitializeAppDomain();
-      if (flag)
+      if (lastReference)
       {
         afk();
       }
@@ -248,8 +241,7 @@ internal partial class Module1
   internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
   {
     CreateHandle((GcRoot*)support);
-    CrtImplementationDetails.LanguageSupport* result = support;
-    return result;
+    return support;
   }
   internal unsafe static void DestructLanguageSupport(CrtImplementationDetails.LanguageSupport* support)
   {
@@ -275,15 +267,14 @@ internal partial class Module1
   {
     nint value = new IntPtr((void*)(*(int*)slot));
     GCHandle handle = (GCHandle)value;
-    handle.Target = (object)t;
+    handle.Target = t;
     return slot;
   }
   internal unsafe static string GetHandleTarget(GcRoot* slot)
   {
     nint value = new IntPtr((void*)(*(int*)slot));
     GCHandle handle = (GCHandle)value;
-    string result = (string)handle.Target;
-    return result;
+    return (string)handle.Target;
   }
   [DebuggerStepThrough]
   internal unsafe static ValueType GetLockHandle()
@@ -291,8 +282,7 @@ internal partial class Module1
     if (lockHandle != null)
     {
       nint handlePointer = new IntPtr((void*)lockHandle);
-      ValueType result = (ValueType)GCHandle.FromIntPtr(handlePointer);
-      return result;
+      return (ValueType)GCHandle.FromIntPtr(handlePointer);
     }
     return null;
   }
@@ -306,8 +296,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsLockInitialized()
   {
-    bool result = Convert.ToBoolean(GetLockObject() != null ? 1 : 0);
-    return result;
+    return GetLockObject() != null;
   }
   /// <summary>
   /// Creates the lock object on first use and resets the count to 0 before adding this reference,
@@ -373,8 +362,7 @@ internal partial class Module1
   internal static bool AcquireLockRef()
   {
     AddLockRef();
-    bool result = IsLockInitialized();
-    return result;
+    return IsLockInitialized();
   }
   [DebuggerStepThrough]
   internal static void ReleaseLockRef()
@@ -388,9 +376,8 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal unsafe static int _initatexit_m()
   {
-    bool flag = true;
     int result = 0;
-    if (AcquireLockRef() == flag)
+    if (AcquireLockRef())
     {
       IntPtr source = Marshal.AllocHGlobal(128);
       __onexitbegin_m = (delegate*<void>*)_encode_pointer(source.ToPointer());
@@ -403,8 +390,7 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal unsafe static int _initatexit_app_domain()
   {
-    bool flag = true;
-    if (AcquireLockRef() == flag)
+    if (AcquireLockRef())
     {
       IntPtr source = Marshal.AllocHGlobal(128);
       __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(source.ToPointer());
@@ -416,8 +402,7 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static ModuleHandle GetThisModuleHandle()
   {
-    ModuleHandle result = typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
-    return result;
+    return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
   }
   [DebuggerStepThrough]
   internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
@@ -425,8 +410,7 @@ internal partial class Module1
     ModuleHandle moduleHandle = GetThisModuleHandle();
     RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
     IntPtr functionPointer = methodHandle.GetFunctionPointer();
-    delegate*<void*> result = (delegate*<void*>)functionPointer.ToPointer();
-    return result;
+    return (delegate*<void*>)functionPointer.ToPointer();
   }
   /// <summary>
   /// Zeroes three consecutive floats at offsets 0, 4 and 8, and returns the same pointer so calls
@@ -437,8 +421,7 @@ internal partial class Module1
     *(float*)vector = 0f;
     *(float*)((nint)vector + 4) = 0f;
     *(float*)((nint)vector + 8) = 0f;
-    cTV_3DVECTOR* result = vector;
-    return result;
+    return vector;
   }
   /// <summary>
   /// Zeroes four floats (r, g, b, a) at offsets 0 to 12.
@@ -449,8 +432,7 @@ internal partial class Module1
     *(float*)((nint)color + 4) = 0f;
     *(float*)((nint)color + 8) = 0f;
     *(float*)((nint)color + 12) = 0f;
-    cTV_COLOR* result = color;
-    return result;
+    return color;
   }
   /// <summary>
   /// Returns null for a null string. Otherwise it returns a copy made with the native operator new,
@@ -475,7 +457,7 @@ internal partial class Module1
       int length = (int)strlen(source) + 1;
       sbyte* copy = (sbyte*)@new((uint)length);
       strcpy(copy, source);
-      Marshal.FreeHGlobal((IntPtr)(void*)source);
+      Marshal.FreeHGlobal((IntPtr)source);
       result = copy;
     }
     return result;
@@ -508,7 +490,7 @@ internal partial class Module1
       }
       char* copy = (char*)@new((uint)size);
       wcscpy(copy, source);
-      Marshal.FreeHGlobal((IntPtr)(void*)source);
+      Marshal.FreeHGlobal((IntPtr)source);
       result = copy;
     }
     return result;
@@ -518,25 +500,18 @@ internal partial class Module1
   /// </summary>
   internal unsafe static string ConvertCharToString(sbyte* strin)
   {
-    string result = null;
-    result = null;
-    string result2;
-    if (strin == (sbyte*)null)
+    if (strin == null)
     {
-      result = "";
-      result2 = result;
+      return "";
     }
-    else if ((int)(*strin) == 0)
+    else if (*strin == 0)
     {
-      result = "";
-      result2 = result;
+      return "";
     }
     else
     {
-      result = new string(strin);
-      result2 = result;
+      return new string(strin);
     }
-    return result2;
   }
   /// <summary>
   /// Clears the vector and colour fields at fixed byte offsets. The gap from 72 to 84 is not
@@ -550,15 +525,13 @@ internal partial class Module1
     ClearColor((cTV_COLOR*)((nint)light + 40));
     ClearColor((cTV_COLOR*)((nint)light + 56));
     ClearVector((cTV_3DVECTOR*)((nint)light + 84));
-    cTV_LIGHT* result = light;
-    return result;
+    return light;
   }
   internal unsafe static cTV_COLLISIONRESULT* ClearCollisionResult(cTV_COLLISIONRESULT* collision)
   {
     ClearVector((cTV_3DVECTOR*)collision);
     ClearVector((cTV_3DVECTOR*)((nint)collision + 12));
-    cTV_COLLISIONRESULT* result = collision;
-    return result;
+    return collision;
   }
   /// <summary>
   /// Destroys the instance, then frees its memory only when bit 0 of flags is set. The other Delete
@@ -567,123 +540,101 @@ internal partial class Module1
   internal unsafe static void* DeleteAI(CTVAI* instance, uint flags)
   {
     DestructAI(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteAtmosphere(CTVAtmosphere* instance, uint flags)
   {
     DestructAtmosphere(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteCamera(CTVCamera* instance, uint flags)
   {
     DestructCamera(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteCameraFactory(CTVCameraFactory* instance, uint flags)
   {
     DestructCameraFactory(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteDeviceInfo(CTVDeviceInfo* instance, uint flags)
   {
     DestructDeviceInfo(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteEngine(CTVEngine* instance, uint flags)
   {
     DestructEngine(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteGameController(CTVGameController* instance, uint flags)
   {
     DestructGameController(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteGameControllers(CTVGameControllers* instance, uint flags)
   {
     DestructGameControllers(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteGlobals(CTVGlobals* instance, uint flags)
   {
     DestructGlobals(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteGraphicEffect(CTVGraphicEffect* instance, uint flags)
   {
     DestructGraphicEffect(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteInputEngine(CTVInputEngine* instance, uint flags)
   {
     DestructInputEngine(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   /// <summary>
   /// Copies the 16-bit value as raw bits; no float conversion is done.
@@ -692,184 +643,151 @@ internal partial class Module1
   internal unsafe static D3DXFLOAT16* AssignFloat16(D3DXFLOAT16* target, D3DXFLOAT16* source)
   {
     *(ushort*)target = *(ushort*)source;
-    D3DXFLOAT16* result = target;
-    return result;
+    return target;
   }
   internal unsafe static void* DeleteInternalObjects(CTVInternalObjects* instance, uint flags)
   {
     DestructInternalObjects(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteLandscape(CTVLandscape* instance, uint flags)
   {
     DestructLandscape(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteLightEngine(CTVLightEngine* instance, uint flags)
   {
     DestructLightEngine(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteMaterialFactory(CTVMaterialFactory* instance, uint flags)
   {
     DestructMaterialFactory(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteMathLibrary(CTVMathLibrary* instance, uint flags)
   {
     DestructMathLibrary(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteMiniMesh(CTVMiniMesh* instance, uint flags)
   {
     DestructMiniMesh(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteNode(CTVNode* instance, uint flags)
   {
     DestructNode(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteParticleSystem(CTVParticleSystem* instance, uint flags)
   {
     DestructParticleSystem(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeletePath(CTVPath* instance, uint flags)
   {
     DestructPath(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteRenderSurface(CTVRenderSurface* instance, uint flags)
   {
     DestructRenderSurface(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteScene(CTVScene* instance, uint flags)
   {
     DestructScene(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteScreen2DImmediate(CTVScreen2DImmediate* instance, uint flags)
   {
     DestructScreen2DImmediate(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteScreen2DText(CTVScreen2DText* instance, uint flags)
   {
     DestructScreen2DText(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteShader(CTVShader* instance, uint flags)
   {
     DestructShader(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteTextureFactory(CTVTextureFactory* instance, uint flags)
   {
     DestructTextureFactory(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
   internal unsafe static void* DeleteViewport(CTVViewport* instance, uint flags)
   {
     DestructViewport(instance);
-    uint num = flags & 1;
-    if (num != 0)
+    if ((flags & 1) != 0)
     {
-      delete((void*)instance);
+      delete(instance);
     }
-    void* result = (void*)instance;
-    return result;
+    return instance;
   }
 }
 }
