@@ -305,11 +305,9 @@ namespace RALVEVEX
 
 		public unsafe string GetBoneName(int iBone)
 		{
-			string result = null;
 			// The returned native string is converted to a managed string. It is not freed here,
 			// so the native side keeps ownership of it.
-			result = Utility.ConvertCharToString(this.pActor->GetBoneName(iBone));
-			return result;
+			return Utility.ConvertCharToString(this.pActor->GetBoneName(iBone));
 		}
 
 		public unsafe int GetBoneID(string sBoneName)
@@ -512,9 +510,7 @@ namespace RALVEVEX
 
 		public unsafe string GetAnimationName(int iAnimationID)
 		{
-			string result = null;
-			result = Utility.ConvertCharToString(this.pActor->GetAnimationName(iAnimationID));
-			return result;
+			return Utility.ConvertCharToString(this.pActor->GetAnimationName(iAnimationID));
 		}
 
 		public unsafe int GetAnimationCount()
@@ -529,9 +525,7 @@ namespace RALVEVEX
 
 		public unsafe string GetName()
 		{
-			string result = null;
-			result = Utility.ConvertCharToString(this.pActor->GetName());
-			return result;
+			return Utility.ConvertCharToString(this.pActor->GetName());
 		}
 
 		public unsafe void SetName(string sNewName)
@@ -718,9 +712,7 @@ namespace RALVEVEX
 
 		public unsafe string MorphTarget_GetName(int iPose)
 		{
-			string result = null;
-			result = Utility.ConvertCharToString(this.pActor->MorphTarget_GetName(iPose));
-			return result;
+			return Utility.ConvertCharToString(this.pActor->MorphTarget_GetName(iPose));
 		}
 
 		public unsafe float MorphTarget_GetWeight(int iPose)
@@ -817,9 +809,7 @@ namespace RALVEVEX
 
 		public unsafe string GetTag()
 		{
-			string result = null;
-			result = Utility.ConvertCharToString(this.pActor->GetTag());
-			return result;
+			return Utility.ConvertCharToString(this.pActor->GetTag());
 		}
 
 		public unsafe void SetUserData(int i32bitsData)
@@ -1065,9 +1055,7 @@ namespace RALVEVEX
 
 		public unsafe string GetGroupName(int iGroup)
 		{
-			string result = null;
-			result = Utility.ConvertCharToString(this.pActor->GetGroupName(iGroup));
-			return result;
+			return Utility.ConvertCharToString(this.pActor->GetGroupName(iGroup));
 		}
 
 		public unsafe void SetGroupName(int iGroup, string sGroupName)

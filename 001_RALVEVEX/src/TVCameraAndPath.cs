@@ -33,16 +33,14 @@ public class TVCamera : IDisposable
 	/// </summary>
 	public unsafe CTVCamera* GetCorePointer()
 	{
-		CTVCamera* result = this.pCamera;
-		return result;
+		return this.pCamera;
 	}
 
 	public unsafe int GetIndex()
 	{
 		// Reads the first int of the native object directly as its index, with no null check, so
 		// this faults when no core pointer is set.
-		int result = *(int*)this.pCamera;
-		return result;
+		return *(int*)this.pCamera;
 	}
 
 	public unsafe void SetIndex(int iIndex)
@@ -88,8 +86,7 @@ public class TVCamera : IDisposable
 
 	public unsafe int GetCameraIndex()
 	{
-		int result = Module.GetCameraIndex(this.pCamera);
-		return result;
+		return Module.GetCameraIndex(this.pCamera);
 	}
 
 	public unsafe void SetCameraIndex(int index)
@@ -229,8 +226,7 @@ public class TVCamera : IDisposable
 	public unsafe string GetName()
 	{
 		sbyte* pChar = Module.GetName(this.pCamera);
-		string result2 = Module.ConvertCharToString(pChar);
-		return result2;
+		return Module.ConvertCharToString(pChar);
 	}
 
 	public unsafe void SetName(string sName)
@@ -298,14 +294,12 @@ public class TVCamera : IDisposable
 	public unsafe int OccQuery_Begin()
 	{
 		int iQueryID = -1;
-		int result = Module.CameraOccQuery_Begin(this.pCamera, iQueryID);
-		return result;
+		return Module.CameraOccQuery_Begin(this.pCamera, iQueryID);
 	}
 
 	public unsafe int OccQuery_Begin(int iQueryID)
 	{
-		int result = Module.CameraOccQuery_Begin(this.pCamera, iQueryID);
-		return result;
+		return Module.CameraOccQuery_Begin(this.pCamera, iQueryID);
 	}
 
 	public unsafe void OccQuery_End()
@@ -320,21 +314,18 @@ public class TVCamera : IDisposable
 	{
 		int iQueryID = -1;
 		bool bWaitResult = true;
-		int result = Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
-		return result;
+		return Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
 	}
 
 	public unsafe int OccQuery_GetData(int iQueryID)
 	{
 		bool bWaitResult = true;
-		int result = Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
-		return result;
+		return Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
 	}
 
 	public unsafe int OccQuery_GetData(int iQueryID, [MarshalAs(UnmanagedType.U1)] bool bWaitResult)
 	{
-		int result = Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
-		return result;
+		return Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
 	}
 
 	/// <summary>
@@ -348,8 +339,7 @@ public class TVCamera : IDisposable
 
 	public unsafe float GetPathCurrentNode()
 	{
-		float result = Module.GetPathCurrentNode(this.pCamera);
-		return result;
+		return Module.GetPathCurrentNode(this.pCamera);
 	}
 
 	public unsafe void SetTag(string sTag)
@@ -370,21 +360,18 @@ public class TVCamera : IDisposable
 
 	public unsafe int GetUserData()
 	{
-		int result = Module.GetCameraUserData(this.pCamera);
-		return result;
+		return Module.GetCameraUserData(this.pCamera);
 	}
 
 	public unsafe string GetTag()
 	{
 		sbyte* pChar = Module.GetCameraTag(this.pCamera);
-		string result2 = Module.ConvertCharToString(pChar);
-		return result2;
+		return Module.ConvertCharToString(pChar);
 	}
 
 	public unsafe int OccQuery_GetMaxQueries()
 	{
-		int result = Module.CameraOccQuery_GetMaxQueries(this.pCamera);
-		return result;
+		return Module.CameraOccQuery_GetMaxQueries(this.pCamera);
 	}
 
 	/// <summary>
@@ -438,15 +425,13 @@ public class TVPath : IDisposable
 
 	public unsafe CTVPath* GetCorePointer()
 	{
-		CTVPath* result = this.pPath;
-		return result;
+		return this.pPath;
 	}
 
 	public unsafe int GetIndex()
 	{
 		// The first int of the native path object is read as its index, unchecked for null.
-		int result = *(int*)this.pPath;
-		return result;
+		return *(int*)this.pPath;
 	}
 
 	public unsafe void SetIndex(int iIndex)
@@ -456,8 +441,7 @@ public class TVPath : IDisposable
 
 	public unsafe int GetNodeCount()
 	{
-		int result = RALVEVEX.Module1.GetPathNodeCount(this.pPath);
-		return result;
+		return RALVEVEX.Module1.GetPathNodeCount(this.pPath);
 	}
 
 	/// <summary>
@@ -465,8 +449,7 @@ public class TVPath : IDisposable
 	/// </summary>
 	public unsafe int GetNodeID(float fT)
 	{
-		int result = RALVEVEX.Module1.GetPathNodeIndex(this.pPath, fT);
-		return result;
+		return RALVEVEX.Module1.GetPathNodeIndex(this.pPath, fT);
 	}
 
 	public unsafe void ResetPath()
@@ -481,8 +464,7 @@ public class TVPath : IDisposable
 
 	public unsafe CONST_TV_PATHTYPE GetPathType()
 	{
-		CONST_TV_PATHTYPE result = (CONST_TV_PATHTYPE)RALVEVEX.Module1.GetPathType(this.pPath);
-		return result;
+		return (CONST_TV_PATHTYPE)RALVEVEX.Module1.GetPathType(this.pPath);
 	}
 
 	public unsafe void EnableLooping([MarshalAs(UnmanagedType.U1)] bool bLooping)
@@ -538,8 +520,7 @@ public class TVPath : IDisposable
 
 	public unsafe float GetConstantSpeedAdvance(float fCurrentNode, float fNominalSpeed, float fDelta)
 	{
-		float result = RALVEVEX.Module1.GetPathConstantSpeedAdvance(this.pPath, fCurrentNode, fNominalSpeed, fDelta);
-		return result;
+		return RALVEVEX.Module1.GetPathConstantSpeedAdvance(this.pPath, fCurrentNode, fNominalSpeed, fDelta);
 	}
 
 	/// <summary>

@@ -13,16 +13,13 @@ namespace RALVEVEX
 		private unsafe CTVCollisionResult* pCollisionResult;
 		public unsafe CTVCollisionResult* GetCorePointer()
 		{
-			CTVCollisionResult* functionReturnValue = pCollisionResult;
-			return functionReturnValue;
+			return pCollisionResult;
 		}
 		public unsafe int GetIndex()
 		{
-			int functionReturnValue = 0;
 			// The index is kept as an int four bytes into the native object, so this reads native
 			// memory directly and depends on that layout.
-			functionReturnValue = *(int*)((byte*)pCollisionResult+4);
-			return functionReturnValue;
+			return *(int*)((byte*)pCollisionResult+4);
 		}
 		public unsafe void SetIndex(int iIndex)
 		{
@@ -68,10 +65,7 @@ namespace RALVEVEX
 		}
 		public unsafe float GetCollisionDistance()
 		{
-			float functionReturnValue = 0;
-			float fValue = Module1.GetCollisionDistance_XCGetCollisionDistanceCTVCollisionResultPointer(pCollisionResult);
-			functionReturnValue = fValue;
-			return functionReturnValue;
+			return Module1.GetCollisionDistance_XCGetCollisionDistanceCTVCollisionResultPointer(pCollisionResult);
 		}
 		/// <summary>
 		/// Gives null when no landscape was hit; otherwise a new wrapper around the native
@@ -102,10 +96,7 @@ namespace RALVEVEX
 		}
 		public unsafe int GetCollisionLandscapeChunk()
 		{
-			int functionReturnValue = 0;
-			int lLandscape = Module1.GetCollisionLandscapeChunk_XCGetCollisionLandscapeChunkCTVCollisionResultPointer(pCollisionResult);
-			functionReturnValue = lLandscape;
-			return functionReturnValue;
+			return Module1.GetCollisionLandscapeChunk_XCGetCollisionLandscapeChunkCTVCollisionResultPointer(pCollisionResult);
 		}
 		/// <summary>
 		/// The native bool comes back as a single byte, so the return is marshalled as U1 to match.
@@ -113,31 +104,19 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsCollision()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsCollision_XCIsCollisionCTVCollisionResultPointer(pCollisionResult);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsCollision_XCIsCollisionCTVCollisionResultPointer(pCollisionResult);
 		}
 		public unsafe int GetCollisionBone()
 		{
-			int functionReturnValue = 0;
-			int lBone = Module1.GetCollisionBone_XCGetCollisionBoneCTVCollisionResultPointer(pCollisionResult);
-			functionReturnValue = lBone;
-			return functionReturnValue;
+			return Module1.GetCollisionBone_XCGetCollisionBoneCTVCollisionResultPointer(pCollisionResult);
 		}
 		public unsafe int GetCollisionGroup()
 		{
-			int functionReturnValue = 0;
-			int lGroup = Module1.GetCollisionGroup_XCGetCollisionGroupCTVCollisionResultPointer(pCollisionResult);
-			functionReturnValue = lGroup;
-			return functionReturnValue;
+			return Module1.GetCollisionGroup_XCGetCollisionGroupCTVCollisionResultPointer(pCollisionResult);
 		}
 		public unsafe int GetCollisionFaceId()
 		{
-			int functionReturnValue = 0;
-			int lFaceId = Module1.GetCollisionFaceId_XCGetCollisionFaceIdCTVCollisionResultPointer(pCollisionResult);
-			functionReturnValue = lFaceId;
-			return functionReturnValue;
+			return Module1.GetCollisionFaceId_XCGetCollisionFaceIdCTVCollisionResultPointer(pCollisionResult);
 		}
 		/// <summary>
 		/// Native memory is freed only on the explicit Dispose path; there is no finalizer here, so

@@ -24,16 +24,13 @@ namespace RALVEVEX
 		}
 		public unsafe CTVDeviceInfo* GetCorePointer()
 		{
-			CTVDeviceInfo* functionReturnValue = pDeviceInfo;
-			return functionReturnValue;
+			return pDeviceInfo;
 		}
 		public unsafe int GetIndex()
 		{
-			int functionReturnValue = 0;
 			// The index is the first int of the native object, so this reads native memory at
 			// offset zero directly.
-			functionReturnValue = (int) *(int*)pDeviceInfo;
-			return functionReturnValue;
+			return (int) *(int*)pDeviceInfo;
 		}
 		public unsafe void SetIndex(int iIndex)
 		{
@@ -41,10 +38,7 @@ namespace RALVEVEX
 		}
 		public unsafe int GetAdapterCount()
 		{
-			int functionReturnValue = 0;
-			int lCount = Module1.GetAdapterCount_XCGetAdapterCountCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = lCount;
-			return functionReturnValue;
+			return Module1.GetAdapterCount_XCGetAdapterCountCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		/// <summary>
 		/// Later adapter queries may depend on the adapter chosen here, so select the adapter
@@ -56,108 +50,68 @@ namespace RALVEVEX
 		}
 		public unsafe int GetDisplayModeCount()
 		{
-			int functionReturnValue = 0;
-			int lCount = Module1.GetDisplayModeCount_XCGetDisplayModeCountCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = lCount;
-			return functionReturnValue;
+			return Module1.GetDisplayModeCount_XCGetDisplayModeCountCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsPixelShaderSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsPixelShaderSupported_XCIsPixelShaderSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsPixelShaderSupported_XCIsPixelShaderSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsVertexShaderSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsVertexShaderSupported_XCIsVertexShaderSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsVertexShaderSupported_XCIsVertexShaderSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsStencilShadowsSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsStencilShadowsSupported_XCIsStencilShadowsSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsStencilShadowsSupported_XCIsStencilShadowsSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsBumpmappingSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsBumpmappingSupported_XCIsBumpmappingSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsBumpmappingSupported_XCIsBumpmappingSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsReflectionSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsReflectionSupported_XCIsReflectionSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsReflectionSupported_XCIsReflectionSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsDoubleSidedStencilSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsDoubleSidedStencilSupported_XCIsDoubleSidedStencilSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsDoubleSidedStencilSupported_XCIsDoubleSidedStencilSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		public unsafe float GetMaxPixelShaderVersion()
 		{
-			float functionReturnValue = 0;
-			float fValue = Module1.GetMaxPixelShaderVersion_XCGetMaxPixelShaderVersionCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = fValue;
-			return functionReturnValue;
+			return Module1.GetMaxPixelShaderVersion_XCGetMaxPixelShaderVersionCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		public unsafe float GetMaxVertexShaderVersion()
 		{
-			float functionReturnValue = 0;
-			float fValue = Module1.GetMaxVertexShaderVersion_XCGetMaxVertexShaderVersionCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = fValue;
-			return functionReturnValue;
+			return Module1.GetMaxVertexShaderVersion_XCGetMaxVertexShaderVersionCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		public unsafe string GetAdapterName()
 		{
-			string functionReturnValue = null;
 			// The native string is copied into a managed string, so the result stays valid after
 			// the device info is released.
-			functionReturnValue = Module1.ConvertCharToString(Module1.GetAdapterName_XCGetAdapterNameCTVDeviceInfoPointer(pDeviceInfo));
-			return functionReturnValue;
+			return Module1.ConvertCharToString(Module1.GetAdapterName_XCGetAdapterNameCTVDeviceInfoPointer(pDeviceInfo));
 		}
 		public unsafe string GetDriverName()
 		{
-			string functionReturnValue = null;
-			functionReturnValue = Module1.ConvertCharToString(Module1.GetDriverName_XCGetDriverNameCTVDeviceInfoPointer(pDeviceInfo));
-			return functionReturnValue;
+			return Module1.ConvertCharToString(Module1.GetDriverName_XCGetDriverNameCTVDeviceInfoPointer(pDeviceInfo));
 		}
 		public unsafe int GetAdapterID()
 		{
-			int functionReturnValue = 0;
-			int lValue = Module1.GetAdapterID_XCGetAdapterIDCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = lValue;
-			return functionReturnValue;
+			return Module1.GetAdapterID_XCGetAdapterIDCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		public unsafe int GetMaxAnisotropy()
 		{
-			int functionReturnValue = 0;
-			int lValue = Module1.GetMaxAnisotropy_XCGetMaxAnisotropyCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = lValue;
-			return functionReturnValue;
+			return Module1.GetMaxAnisotropy_XCGetMaxAnisotropyCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsAntialiasingSupported(CONST_TV_MULTISAMPLE_TYPE eMultiSampleNumber)
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, false);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, false);
 		}
 		/// <summary>
 		/// The same native check as the overload above, with the caller choosing windowed or
@@ -166,49 +120,31 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsAntialiasingSupported(CONST_TV_MULTISAMPLE_TYPE eMultiSampleNumber, [MarshalAs(UnmanagedType.U1)] bool bWindowed)
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, bWindowed);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, bWindowed);
 		}
 		public unsafe int GetMaxMRTCount()
 		{
-			int functionReturnValue = 0;
-			int lValue = Module1.GetMaxMRTCount_XCGetMaxMRTCountCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = lValue;
-			return functionReturnValue;
+			return Module1.GetMaxMRTCount_XCGetMaxMRTCountCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsRenderSurfaceFormatSupported(int iRenderSurfaceFormat)
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsRenderSurfaceFormatSupported_XCIsRenderSurfaceFormatSupportedCTVDeviceInfoPointerLong(pDeviceInfo, iRenderSurfaceFormat);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsRenderSurfaceFormatSupported_XCIsRenderSurfaceFormatSupportedCTVDeviceInfoPointerLong(pDeviceInfo, iRenderSurfaceFormat);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsDepthTextureSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsDepthTextureSupported_XCIsDepthTextureSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsDepthTextureSupported_XCIsDepthTextureSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsRawDepthTextureSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsRawDepthTextureSupported_XCIsRawDepthTextureSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsRawDepthTextureSupported_XCIsRawDepthTextureSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsHardwareShadowmapSupported()
 		{
-			bool functionReturnValue = false;
-			bool bValue = Module1.IsHardwareShadowmapSupported_XCIsHardwareShadowmapSupportedCTVDeviceInfoPointer(pDeviceInfo);
-			functionReturnValue = bValue;
-			return functionReturnValue;
+			return Module1.IsHardwareShadowmapSupported_XCIsHardwareShadowmapSupportedCTVDeviceInfoPointer(pDeviceInfo);
 		}
 		/// <summary>
 		/// The pointer is cleared after it is deleted, so calling this twice, or calling Dispose

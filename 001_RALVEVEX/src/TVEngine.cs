@@ -765,12 +765,9 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public string GetShaderProfile()
 		{
-			string result=null;
-			result=null;
 			// The native string is converted to a managed string. The native buffer is not freed
 			// here.
-			result=Module1.ConvertCharToString(Module1.TVEngine_GetShaderProfile(pEngine));
-			return result;
+			return Module1.ConvertCharToString(Module1.TVEngine_GetShaderProfile(pEngine));
 		}
 
 		/// <summary>

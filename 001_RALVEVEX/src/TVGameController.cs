@@ -84,11 +84,8 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public string GetProductName()
 		{
-			string result=null;
-			result=null;
 			// The native string is copied into a managed string. The buffer is not freed here.
-			result=Module1.ConvertCharToString(Module1.TVGameController_GetProductName(pGameController));
-			return result;
+			return Module1.ConvertCharToString(Module1.TVGameController_GetProductName(pGameController));
 		}
 
 		/// <summary>
@@ -96,10 +93,7 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public string GetInstanceName()
 		{
-			string result=null;
-			result=null;
-			result=Module1.ConvertCharToString(Module1.TVGameController_GetInstanceName(pGameController));
-			return result;
+			return Module1.ConvertCharToString(Module1.TVGameController_GetInstanceName(pGameController));
 		}
 
 		/// <summary>
@@ -158,10 +152,7 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public string GetInstanceGUID()
 		{
-			string result=null;
-			result=null;
-			result=Module1.ConvertCharToString(Module1.TVGameController_GetInstanceGUID(pGameController));
-			return result;
+			return Module1.ConvertCharToString(Module1.TVGameController_GetInstanceGUID(pGameController));
 		}
 
 		/// <summary>
@@ -169,10 +160,7 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public string GetProductGUID()
 		{
-			string result=null;
-			result=null;
-			result=Module1.ConvertCharToString(Module1.TVGameController_GetProductGUID(pGameController));
-			return result;
+			return Module1.ConvertCharToString(Module1.TVGameController_GetProductGUID(pGameController));
 		}
     private unsafe void ReleaseCorePointer()
 		{ /* Dispose of unmanaged resources. */

@@ -188,8 +188,7 @@ unsafe public TVActor GetActorFromID(Int32 iActorID)
 unsafe public String GetDataSourceFromMemory(Int32 i32BitsDataPointer, Int32 iDataSize)
 {
 	sbyte* tmp_result = Native.CTVGlobals_GetDataSourceFromMemory( pGlobals, i32BitsDataPointer, iDataSize ) ;
-	string tmp_csResult = Native.ConvertCharToString(tmp_result);
-	return tmp_csResult;
+	return Native.ConvertCharToString(tmp_result);
 }
 
 
@@ -203,8 +202,7 @@ unsafe public String GetDataSourceFromFilePart(String sFilename, Int32 iByteOffs
 	
 	sbyte* tmp_result = Native.CTVGlobals_GetDataSourceFromFilePart( pGlobals, tmp_sFilename, iByteOffset, iDataSize ) ;
 	if (tmp_sFilename != null) {Native.@delete(tmp_sFilename); tmp_sFilename = null;}
-	string tmp_csResult = Native.ConvertCharToString(tmp_result);
-	return tmp_csResult;
+	return Native.ConvertCharToString(tmp_result);
 }
 
 unsafe public TVActor GetActorFromEntityID(Int32 iEntityID)

@@ -113,18 +113,14 @@ unsafe public void StopFlash()
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsFlashFinished()
 {
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVGraphicEffect_IsFlashFinished( pGraphicEffect );
-	return iReturnValue;
+	return Native.CTVGraphicEffect_IsFlashFinished( pGraphicEffect );
 }
 
 
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsFadeFinished()
 {
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVGraphicEffect_IsFadeFinished( pGraphicEffect );
-	return iReturnValue;
+	return Native.CTVGraphicEffect_IsFadeFinished( pGraphicEffect );
 }
 
 
@@ -198,9 +194,7 @@ unsafe public Boolean InitDepthOfField(Int32 iNumZLayers, TVRenderSurface iRende
 		P_iRenderSurfaceSource = iRenderSurfaceSource.GetCorePointer();
 	}
 	
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVGraphicEffect_InitDepthOfField( pGraphicEffect , iNumZLayers, P_iRenderSurfaceSource );
-	return iReturnValue;
+	return Native.CTVGraphicEffect_InitDepthOfField( pGraphicEffect , iNumZLayers, P_iRenderSurfaceSource );
 }
 
 /// <summary>

@@ -46,24 +46,18 @@ namespace RALVEVEX
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean Initialize()
 {
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVInputEngine_Initialize( pInputEngine, true, true );
-	return iReturnValue;
+	return Native.CTVInputEngine_Initialize( pInputEngine, true, true );
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean Initialize([MarshalAs(UnmanagedType.U1)] Boolean bKeyboard)
 {
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVInputEngine_Initialize( pInputEngine , bKeyboard, true );
-	return iReturnValue;
+	return Native.CTVInputEngine_Initialize( pInputEngine , bKeyboard, true );
 }
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean Initialize([MarshalAs(UnmanagedType.U1)] Boolean bKeyboard, [MarshalAs(UnmanagedType.U1)] Boolean bMouse)
 {
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVInputEngine_Initialize( pInputEngine , bKeyboard, bMouse );
-	return iReturnValue;
+	return Native.CTVInputEngine_Initialize( pInputEngine , bKeyboard, bMouse );
 }
 
 
@@ -132,9 +126,7 @@ unsafe public TVGameControllers GetControllers()
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsMouseButtonPressed(Int32 iButtonId)
 {
-	Boolean iReturnValue;
-	iReturnValue = Native.CTVInputEngine_IsMouseButtonPressed( pInputEngine , iButtonId );
-	return iReturnValue;
+	return Native.CTVInputEngine_IsMouseButtonPressed( pInputEngine , iButtonId );
 }
 
 unsafe public void ClearKeyBuffer()

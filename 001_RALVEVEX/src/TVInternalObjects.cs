@@ -46,41 +46,31 @@ namespace RALVEVEX
 /// </summary>
 unsafe public IntPtr GetDevice3D()
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetDevice3D( pInternalObjects ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetDevice3D( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetDirect3D()
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetDirect3D( pInternalObjects ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetDirect3D( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetD3DMesh(Int32 meshId)
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetD3DMesh( pInternalObjects , meshId ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetD3DMesh( pInternalObjects , meshId ));
 }
 
 
 unsafe public IntPtr GetTexture(Int32 id)
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetTexture( pInternalObjects , id ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetTexture( pInternalObjects , id ));
 }
 
 
 unsafe public IntPtr GetBackBuffer()
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetBackBuffer( pInternalObjects ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetBackBuffer( pInternalObjects ));
 }
 
 
@@ -113,25 +103,19 @@ unsafe public void SetVolumeTexture(Int32 iTextureID, IDirect3DBaseTexture9* pBa
 
 unsafe public IntPtr GetDirectInput()
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetDirectInput( pInternalObjects ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetDirectInput( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetKeyboardDevice()
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetKeyboardDevice( pInternalObjects ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetKeyboardDevice( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetMouseDevice()
 {
-	IntPtr iReturnValue;
-	iReturnValue = new IntPtr(Native.CTVInternalObjects_GetMouseDevice( pInternalObjects ));
-	return iReturnValue;
+	return new IntPtr(Native.CTVInternalObjects_GetMouseDevice( pInternalObjects ));
 }
 
 /// <summary>

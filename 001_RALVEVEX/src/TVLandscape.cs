@@ -34,8 +34,7 @@ namespace RALVEVEX
         {
             // Returns the raw pointer without adding a reference. The caller must not release it,
             // and must not use it after this wrapper is disposed.
-            CTVLandscape* p = this.pLandscape;
-            return p;
+            return this.pLandscape;
         }
 
         public unsafe int  GetIndex()

@@ -145,10 +145,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe string GetMeshName()
 		{		
-			String sRetVal = null;
-			sRetVal = null;
-			sRetVal = Module1.ConvertCharToString(Module1.TVMesh_GetMeshName(pMesh));
-			return sRetVal;
+			return Module1.ConvertCharToString(Module1.TVMesh_GetMeshName(pMesh));
 		}
 
 		/// <summary>
@@ -790,10 +787,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe string GetTag()
 		{		
-			String sRetVal = null;
-			sRetVal = null;
-			sRetVal = Module1.ConvertCharToString(Module1.TVMesh_GetTag(pMesh));
-			return sRetVal;
+			return Module1.ConvertCharToString(Module1.TVMesh_GetTag(pMesh));
 		}
 
 		/// <summary>
@@ -1351,10 +1345,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe string GetGroupName(int iGroup)
 		{		
-			String sRetVal = null;
-			sRetVal = null;
-			sRetVal = Module1.ConvertCharToString(Module1.TVMesh_GetGroupName(pMesh, iGroup));
-			return sRetVal;
+			return Module1.ConvertCharToString(Module1.TVMesh_GetGroupName(pMesh, iGroup));
 		}
 
 		public unsafe int CreateCone(float fRadius, float fHeight, int iPrecision, bool bCapped)

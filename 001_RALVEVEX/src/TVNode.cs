@@ -360,12 +360,9 @@ namespace RALVEVEX
         public unsafe string GetTag()
         {
             // This is a nasty work around in order to return a C# string type.
-            string sTag = null;
-            sTag = null;
             // The native char buffer is converted into a managed string. A null or empty result
             // depends on Utils.ConvertCharToString.
-            sTag = Utils.ConvertCharToString(CTVNodeFuncWrapper.GetTag(pNode));
-            return sTag;
+            return Utils.ConvertCharToString(CTVNodeFuncWrapper.GetTag(pNode));
         }
 
         /// <summary>

@@ -41,8 +41,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe CTVParticleSystem* GetCorePointer()
 		{
-			CTVParticleSystem* result = pParticleSystem;
-			return result;
+			return pParticleSystem;
 		}
 
 		/// <summary>
@@ -51,8 +50,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe int GetIndex()
 		{
-			int result = *(int*)pParticleSystem;
-			return result;
+			return *(int*)pParticleSystem;
 		}
 
 		/// <summary>
@@ -135,30 +133,22 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe int GetEmitterCount()
 		{
-			int num = Module1.TVParticleSystem_GetEmitterCount(pParticleSystem);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_GetEmitterCount(pParticleSystem);
 		}
 
 		public unsafe int GetAttractorCount()
 		{
-			int num = Module1.TVParticleSystem_GetAttractorCount(pParticleSystem);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_GetAttractorCount(pParticleSystem);
 		}
 
 		public unsafe int GetGlobalParticleCount()
 		{
-			int num = Module1.TVParticleSystem_GetGlobalParticleCount(pParticleSystem);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_GetGlobalParticleCount(pParticleSystem);
 		}
 
 		public unsafe int GetEmitterParticleCount(int iEmitter)
 		{
-			int num = Module1.TVParticleSystem_GetEmitterParticleCount(pParticleSystem, iEmitter);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_GetEmitterParticleCount(pParticleSystem, iEmitter);
 		}
 
 		/// <summary>
@@ -168,23 +158,17 @@ namespace RALVEVEX
 		public unsafe int CreateEmitter()
 		{
 			// The returned int is the emitter index used by every per-emitter setter.
-			int num = Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)0, 64);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)0, 64);
 		}
 
 		public unsafe int CreateEmitter(CONST_TV_EMITTERTYPE eEmitterType)
 		{
-			int num = Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, 64);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, 64);
 		}
 
 		public unsafe int CreateEmitter(CONST_TV_EMITTERTYPE eEmitterType, int iMaxParticles)
 		{
-			int num = Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, iMaxParticles);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_CreateEmitter(pParticleSystem, (cCONST_TV_EMITTERTYPE)eEmitterType, iMaxParticles);
 		}
 
 		/// <summary>
@@ -396,16 +380,12 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe int CreateAttractor()
 		{
-			int num = Module1.TVParticleSystem_CreateAttractor(pParticleSystem, false);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_CreateAttractor(pParticleSystem, false);
 		}
 
 		public unsafe int CreateAttractor([MarshalAs(UnmanagedType.U1)] bool bDirectionalField)
 		{
-			int num = Module1.TVParticleSystem_CreateAttractor(pParticleSystem, bDirectionalField);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_CreateAttractor(pParticleSystem, bDirectionalField);
 		}
 
 		/// <summary>
@@ -544,16 +524,13 @@ namespace RALVEVEX
 
 		public unsafe float GetAttractorRadius(int iAttractor)
 		{
-			float num = Module1.TVParticleSystem_GetAttractorRadius(pParticleSystem, iAttractor);
-			float result = num;
-			return result;
+			return Module1.TVParticleSystem_GetAttractorRadius(pParticleSystem, iAttractor);
 		}
 
 		public unsafe CONST_TV_EMITTERTYPE GetEmitterType(int iEmitter)
 		{
 			cCONST_TV_EMITTERTYPE num = Module1.TVParticleSystem_GetEmitterType(pParticleSystem, iEmitter);
-			CONST_TV_EMITTERTYPE result = (CONST_TV_EMITTERTYPE)num;
-			return result;
+			return (CONST_TV_EMITTERTYPE)num;
 		}
 
 		public unsafe void SetGlobalPosition(float fX, float fY, float fZ)
@@ -568,9 +545,7 @@ namespace RALVEVEX
 
 		public unsafe int GetEmitterTexture(int iEmitter)
 		{
-			int num = Module1.TVParticleSystem_GetEmitterTexture(pParticleSystem, iEmitter);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_GetEmitterTexture(pParticleSystem, iEmitter);
 		}
 
 		/// <summary>
@@ -601,11 +576,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe string GetName()
 		{
-			string text = null;
-			text = null;
-			text = Module1.ConvertCharToString(Module1.TVParticleSystem_GetName(pParticleSystem));
-			string result = text;
-			return result;
+			return Module1.ConvertCharToString(Module1.TVParticleSystem_GetName(pParticleSystem));
 		}
 
 		public unsafe void SetName(string sNewName)
@@ -702,18 +673,12 @@ namespace RALVEVEX
 
 		public unsafe string GetTag()
 		{
-			string text = null;
-			text = null;
-			text = Module1.ConvertCharToString(Module1.TVParticleSystem_GetTag(pParticleSystem));
-			string result = text;
-			return result;
+			return Module1.ConvertCharToString(Module1.TVParticleSystem_GetTag(pParticleSystem));
 		}
 
 		public unsafe int GetUserData()
 		{
-			int num = Module1.TVParticleSystem_GetUserData(pParticleSystem);
-			int result = num;
-			return result;
+			return Module1.TVParticleSystem_GetUserData(pParticleSystem);
 		}
 
 		/// <summary>
@@ -747,9 +712,7 @@ namespace RALVEVEX
 
 		public unsafe float GetEmitterKeyFrame(int iEmitter)
 		{
-			float num = Module1.TVParticleSystem_GetEmitterKeyFrame(pParticleSystem, iEmitter);
-			float result = num;
-			return result;
+			return Module1.TVParticleSystem_GetEmitterKeyFrame(pParticleSystem, iEmitter);
 		}
 
 		/// <summary>
@@ -795,9 +758,7 @@ namespace RALVEVEX
 
 		public unsafe float GetEmitterSpeed(int iEmitter)
 		{
-			float num = Module1.TVParticleSystem_GetEmitterSpeed(pParticleSystem, iEmitter);
-			float result = num;
-			return result;
+			return Module1.TVParticleSystem_GetEmitterSpeed(pParticleSystem, iEmitter);
 		}
 
 		/// <summary>

@@ -359,21 +359,15 @@ namespace RALVEVEX {
         }
 
         public int GetTriangleNumber() {
-            int unitResult = 0;
-            unitResult = RalvevexWrapper.CTVScene_GetTriangleNumber(this.pScene);
-            return unitResult;
+            return RalvevexWrapper.CTVScene_GetTriangleNumber(this.pScene);
         }
 
         public int GetCulledTriangleNumber() {
-            int unitResult = 0;
-            unitResult = RalvevexWrapper.CTVScene_GetCulledTriangleNumber(this.pScene);
-            return unitResult;
+            return RalvevexWrapper.CTVScene_GetCulledTriangleNumber(this.pScene);
         }
 
         public int GetTrianglesPerSecondCount() {
-            int unitResult = 0;
-            unitResult = RalvevexWrapper.CTVScene_GetTrianglesPerSecondCount(this.pScene);
-            return unitResult;
+            return RalvevexWrapper.CTVScene_GetTrianglesPerSecondCount(this.pScene);
         }
 
         public TVMiniMesh CreateMiniMesh() {
@@ -808,23 +802,17 @@ namespace RALVEVEX {
         }
 
         public bool SaveTVS(int iPackageId) {
-            bool unitResult = false;
             // Export-only-enabled defaults to off, so all objects are saved. The bool result comes
             // straight from the engine.
-            unitResult = RalvevexWrapper.CTVScene_SaveTVS(this.pScene, iPackageId, 0);
-            return unitResult;
+            return RalvevexWrapper.CTVScene_SaveTVS(this.pScene, iPackageId, 0);
         }
 
         public bool SaveTVS(int iPackageId, bool bExportOnlyEnabled) {
-            bool unitResult = false;
-            unitResult = RalvevexWrapper.CTVScene_SaveTVS(this.pScene, iPackageId, (bExportOnlyEnabled ? -1 : 0));
-            return unitResult;
+            return RalvevexWrapper.CTVScene_SaveTVS(this.pScene, iPackageId, (bExportOnlyEnabled ? -1 : 0));
         }
 
         public bool LoadTVS(int iPackageID) {
-            bool unitResult = false;
-            unitResult = RalvevexWrapper.CTVScene_LoadTVS(this.pScene, iPackageID);
-            return unitResult;
+            return RalvevexWrapper.CTVScene_LoadTVS(this.pScene, iPackageID);
         }
 
         public void DestroyAllActors() {

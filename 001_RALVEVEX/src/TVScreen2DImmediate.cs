@@ -419,10 +419,7 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int Action_RecordEnd()
 		{
-			int returnValue;
-			int __ret = pScreen2DImmediate->Action_RecordEnd();
-			returnValue = __ret;
-			return returnValue;
+			return pScreen2DImmediate->Action_RecordEnd();
 		}
 
 		unsafe public void Action_RecordStart()
@@ -447,10 +444,7 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe public bool Draw_RollOver(int iTextureOver, int iTextureNormal, float fLeft, float fTop, float fRight, float fBottom)
 		{
-			bool returnValue;
-			bool __ret = pScreen2DImmediate->Draw_RollOver(iTextureOver, iTextureNormal, fLeft, fTop, fRight, fBottom);
-			returnValue = __ret;
-			return returnValue;
+			return pScreen2DImmediate->Draw_RollOver(iTextureOver, iTextureNormal, fLeft, fTop, fRight, fBottom);
 		}
 
 		/// <summary>
@@ -460,10 +454,7 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		unsafe public bool Draw_RollOverEx(int iTextureOver, int iTextureNormal, float fTextureLeft, float fTextureTop, float fTextureRight, float fTextureBottom, float fMouseLeft, float fMouseTop, float fMouseRight, float fMouseBottom)
 		{
-			bool returnValue;
-			bool __ret = pScreen2DImmediate->Draw_RollOverEx(iTextureOver, iTextureNormal, fTextureLeft, fTextureTop, fTextureRight, fTextureBottom, fMouseLeft, fMouseTop, fMouseRight, fMouseBottom);
-			returnValue = __ret;
-			return returnValue;
+			return pScreen2DImmediate->Draw_RollOverEx(iTextureOver, iTextureNormal, fTextureLeft, fTextureTop, fTextureRight, fTextureBottom, fMouseLeft, fMouseTop, fMouseRight, fMouseBottom);
 		}
 
 		unsafe public void Settings_Set3DLineParameters([MarshalAs(UnmanagedType.U1)] bool bUseDepthTesting)
@@ -546,13 +537,11 @@ namespace RALVEVEX
 
 		unsafe public CONST_TV_TEXTUREFILTER Settings_GetTextureFilter()
 		{
-			CONST_TV_TEXTUREFILTER returnValue;
 			// Round-trips through the native enum by numeric cast, so an engine value with no
 			// managed member comes back as an unnamed CONST_TV_TEXTUREFILTER value rather than
 			// failing.
 			cCONST_TV_TEXTUREFILTER __ret = (cCONST_TV_TEXTUREFILTER)pScreen2DImmediate->Settings_GetTextureFilter();
-			returnValue = (CONST_TV_TEXTUREFILTER)(__ret);
-			return returnValue;
+			return (CONST_TV_TEXTUREFILTER)(__ret);
 		}
 
 		/// <summary>

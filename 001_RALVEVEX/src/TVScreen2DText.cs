@@ -30,16 +30,14 @@ namespace RALVEVEX
 
 		public unsafe CTVScreen2DText* GetCorePointer()
 		{
-			CTVScreen2DText* result = pScreen2DText;
-			return result;
+			return pScreen2DText;
 		}
 
 		public unsafe int GetIndex()
 		{
 			// The index lives in the first four bytes of the native object, so reading it needs a
 			// live core and does not go through the engine.
-			int result = *(int*)pScreen2DText;
-			return result;
+			return *(int*)pScreen2DText;
 		}
 
 		public unsafe void SetIndex(int iIndex)
@@ -52,7 +50,6 @@ namespace RALVEVEX
 			sbyte* ptr2;
 			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
 			ptr2 = Module1.ConvertStringToChar(sFontName);
-			int result;
 			// Both converted strings stay alive until the native call returns and are freed only
 			// afterwards, in reverse order of allocation.
 			int num = Module1.TVScreen2DText_NormalFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic);
@@ -66,8 +63,7 @@ namespace RALVEVEX
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe void NormalFont_DrawText(string sText, float x, float y, int iColor)
@@ -99,7 +95,6 @@ namespace RALVEVEX
 			sbyte* ptr2;
 			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
 			ptr2 = Module1.ConvertStringToChar(sFontName);
-			int result;
 			// Passes false for the last flag, which the longer overload exposes as ClearType
 			// antialiasing.
 			int num = Module1.TVScreen2DText_TextureFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, false);
@@ -113,8 +108,7 @@ namespace RALVEVEX
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe int TextureFont_Create(string sUserFont, string sFontName, int iSize, [MarshalAs(UnmanagedType.U1)] bool bBold, [MarshalAs(UnmanagedType.U1)] bool bUnderlined, [MarshalAs(UnmanagedType.U1)] bool bItalic, [MarshalAs(UnmanagedType.U1)] bool bInternational, [MarshalAs(UnmanagedType.U1)] bool bUseClearTypeAntialiasing)
@@ -122,7 +116,6 @@ namespace RALVEVEX
 			sbyte* ptr2;
 			sbyte* ptr = Module1.ConvertStringToChar(sUserFont);
 			ptr2 = Module1.ConvertStringToChar(sFontName);
-			int result;
 			int num = Module1.TVScreen2DText_TextureFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, bUseClearTypeAntialiasing);
 			if (ptr2 != null)
 			{
@@ -134,8 +127,7 @@ namespace RALVEVEX
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe void TextureFont_DrawBillboardText(string sText, float x, float y, float z, int iColor)
@@ -254,8 +246,7 @@ namespace RALVEVEX
 
 		public unsafe int TextureFont_GetTexture(int iFontId)
 		{
-			int result = Module1.TVScreen2DText_TextureFont_GetTexture(pScreen2DText, iFontId);
-			return result;
+			return Module1.TVScreen2DText_TextureFont_GetTexture(pScreen2DText, iFontId);
 		}
 
 		public unsafe void Font_DeleteAll()
@@ -289,29 +280,25 @@ namespace RALVEVEX
 		public unsafe int NormalFont_GetFontByName(string sFontName)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFontName);
-			int result;
 			int num = Module1.TVScreen2DText_NormalFont_GetFontByName(pScreen2DText, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe int TextureFont_GetFontByName(string sFontName)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sFontName);
-			int result;
 			int num = Module1.TVScreen2DText_TextureFont_GetFontByName(pScreen2DText, ptr);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe void NormalFont_DrawTextUnicode(string sUnicodeText, float x, float y, int iColor, int iNFont)
@@ -331,7 +318,6 @@ namespace RALVEVEX
 		public unsafe bool TextureFont_Save(int iTextureFontID, string sDataSource)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
-			bool result;
 			// Includes the texture by default; use the three-argument overload to leave it out.
 			bool flag = Module1.TVScreen2DText_TextureFont_Save(pScreen2DText, iTextureFontID, ptr, true);
 			if (ptr != null)
@@ -339,29 +325,25 @@ namespace RALVEVEX
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = flag;
-			return result;
+			return flag;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool TextureFont_Save(int iTextureFontID, string sDataSource, [MarshalAs(UnmanagedType.U1)] bool bIncludeTexture)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
-			bool result;
 			bool flag = Module1.TVScreen2DText_TextureFont_Save(pScreen2DText, iTextureFontID, ptr, bIncludeTexture);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = flag;
-			return result;
+			return flag;
 		}
 
 		public unsafe int TextureFont_Load(string sDataSource)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
-			int result;
 			// Loads the texture by default and passes 0 as the default texture.
 			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, true, 0);
 			if (ptr != null)
@@ -369,36 +351,31 @@ namespace RALVEVEX
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe int TextureFont_Load(string sDataSource, [MarshalAs(UnmanagedType.U1)] bool bLoadTexture)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
-			int result;
 			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, bLoadTexture, 0);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		public unsafe int TextureFont_Load(string sDataSource, [MarshalAs(UnmanagedType.U1)] bool bLoadTexture, int iDefaultTexture)
 		{
 			sbyte* ptr = Module1.ConvertStringToChar(sDataSource);
-			int result;
 			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, bLoadTexture, iDefaultTexture);
 			if (ptr != null)
 			{
 				Module1.delete((void*)ptr);
 				ptr = null;
 			}
-			result = num;
-			return result;
+			return num;
 		}
 
 		/// <summary>

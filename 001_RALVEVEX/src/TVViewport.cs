@@ -24,16 +24,13 @@ namespace RALVEVEX
 		}
 		public unsafe CTVViewport* GetCorePointer()
 		{
-			CTVViewport* functionReturnValue = pViewport;
-			return functionReturnValue;
+			return pViewport;
 		}
 		public unsafe int GetIndex()
 		{
-			int functionReturnValue = 0;
 			// The index is the first int of the native viewport, read straight from native memory;
 			// it is separate from GetViewportIndex, which goes through a native call.
-			functionReturnValue = (int) *(int*)pViewport;
-			return functionReturnValue;
+			return (int) *(int*)pViewport;
 		}
 		public unsafe void SetIndex(int iIndex)
 		{
@@ -49,10 +46,7 @@ namespace RALVEVEX
 		}
 		public unsafe IntPtr GetHWND()
 		{
-			IntPtr functionReturnValue = IntPtr.Zero;
-			IntPtr lHWND = (IntPtr) Module1.GetHWND_XCGetHWNDCTVViewportPointer(pViewport);
-			functionReturnValue = lHWND;
-			return functionReturnValue;
+			return (IntPtr) Module1.GetHWND_XCGetHWNDCTVViewportPointer(pViewport);
 		}
 		/// <summary>
 		/// The managed handle is handed to the engine as a raw HWND, so the window must outlive
@@ -104,10 +98,7 @@ namespace RALVEVEX
 		}
 		public unsafe int GetViewportIndex()
 		{
-			int functionReturnValue = 0;
-			int index = Module1.GetViewportIndex_XCGetViewportIndexCTVViewportPointer(pViewport);
-			functionReturnValue = index;
-			return functionReturnValue;
+			return Module1.GetViewportIndex_XCGetViewportIndexCTVViewportPointer(pViewport);
 		}
 		public unsafe void SetViewportIndex(int index)
 		{
@@ -115,23 +106,15 @@ namespace RALVEVEX
 		}
 		public unsafe int GetWidth()
 		{
-			int functionReturnValue = 0;
-			int width = Module1.GetWidth_XCGetWidthCTVViewport(pViewport);
-			functionReturnValue = width;
-			return functionReturnValue;
+			return Module1.GetWidth_XCGetWidthCTVViewport(pViewport);
 		}
 		public unsafe int GetHeight()
 		{
-			int functionReturnValue = 0;
-			int height = Module1.GetHeight_XCGetHeightCTVViewport(pViewport);
-			functionReturnValue = height;
-			return functionReturnValue;
+			return Module1.GetHeight_XCGetHeightCTVViewport(pViewport);
 		}
 		public unsafe string GetName()
 		{
-			string functionReturnValue = null;
-			functionReturnValue = Module1.ConvertCharToString(Module1.GetName_XCGetNameCTVViewportPointer(pViewport));
-			return functionReturnValue;
+			return Module1.ConvertCharToString(Module1.GetName_XCGetNameCTVViewportPointer(pViewport));
 		}
 		/// <summary>
 		/// The pointer is nulled after it is deleted, so repeated Dispose calls do nothing further.
