@@ -49,14 +49,12 @@ namespace RALVEVEX
 		/// </summary>
 		public static TV_3DQUATERNION operator+(TV_3DQUATERNION a, float fScale)
 		{
-			TV_3DQUATERNION result = new TV_3DQUATERNION(a.x * fScale, a.y * fScale, a.z * fScale, a.w * fScale);
-			return result;
+			return new TV_3DQUATERNION(a.x * fScale, a.y * fScale, a.z * fScale, a.w * fScale);
 		}
 
 		public static TV_3DQUATERNION operator*(float fScale, TV_3DQUATERNION a)
 		{
-			TV_3DQUATERNION result = new TV_3DQUATERNION(a.x * fScale, a.y * fScale, a.z * fScale, a.w * fScale);
-			return result;
+			return new TV_3DQUATERNION(a.x * fScale, a.y * fScale, a.z * fScale, a.w * fScale);
 		}
 
 		/// <summary>
@@ -64,8 +62,7 @@ namespace RALVEVEX
 		/// </summary>
 		public static TV_3DQUATERNION operator/(TV_3DQUATERNION a, float fScale)
 		{
-			TV_3DQUATERNION result = new TV_3DQUATERNION(a.x / fScale, a.y / fScale, a.z / fScale, a.w / fScale);
-			return result;
+			return new TV_3DQUATERNION(a.x / fScale, a.y / fScale, a.z / fScale, a.w / fScale);
 		}
 	}
 
@@ -140,26 +137,22 @@ namespace RALVEVEX
 
 		public static TV_COLOR operator-(TV_COLOR a, TV_COLOR b)
 		{
-			TV_COLOR result = new TV_COLOR(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-			return result;
+			return new TV_COLOR(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
 		}
 
 		public static TV_COLOR operator+(TV_COLOR a, TV_COLOR b)
 		{
-			TV_COLOR result = new TV_COLOR(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-			return result;
+			return new TV_COLOR(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
 		}
 
 		public static TV_COLOR operator*(float fScale, TV_COLOR a)
 		{
-			TV_COLOR result = new TV_COLOR(a.r * fScale, a.g * fScale, a.b * fScale, a.a * fScale);
-			return result;
+			return new TV_COLOR(a.r * fScale, a.g * fScale, a.b * fScale, a.a * fScale);
 		}
 
 		public static TV_COLOR operator*(TV_COLOR a, float fScale)
 		{
-			TV_COLOR result = new TV_COLOR(a.r * fScale, a.g * fScale, a.b * fScale, a.a * fScale);
-			return result;
+			return new TV_COLOR(a.r * fScale, a.g * fScale, a.b * fScale, a.a * fScale);
 		}
 
 		/// <summary>
@@ -167,14 +160,12 @@ namespace RALVEVEX
 		/// </summary>
 		public static TV_COLOR operator*(TV_COLOR a, TV_COLOR b)
 		{
-			TV_COLOR result = new TV_COLOR(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-			return result;
+			return new TV_COLOR(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
 		}
 
 		public static TV_COLOR operator/(TV_COLOR a, float fScale)
 		{
-			TV_COLOR result = new TV_COLOR(a.r / fScale, a.g / fScale, a.b / fScale, a.a / fScale);
-			return result;
+			return new TV_COLOR(a.r / fScale, a.g / fScale, a.b / fScale, a.a / fScale);
 		}
 	}
 
@@ -218,14 +209,12 @@ namespace RALVEVEX
 
 		public static TV_3DVECTOR operator-(TV_3DVECTOR a, TV_3DVECTOR b)
 		{
-			TV_3DVECTOR result = new TV_3DVECTOR(a.x - b.x, a.y - b.y, a.z - b.z);
-			return result;
+			return new TV_3DVECTOR(a.x - b.x, a.y - b.y, a.z - b.z);
 		}
 
 		public static TV_3DVECTOR operator+(TV_3DVECTOR a, TV_3DVECTOR b)
 		{
-			TV_3DVECTOR result = new TV_3DVECTOR(a.x + b.x, a.y + b.y, a.z + b.z);
-			return result;
+			return new TV_3DVECTOR(a.x + b.x, a.y + b.y, a.z + b.z);
 		}
 
 		/// <summary>
@@ -234,26 +223,22 @@ namespace RALVEVEX
 		/// </summary>
 		public static float operator*(TV_3DVECTOR a, TV_3DVECTOR b)
 		{
-			float result = a.x * b.x + a.y * b.y + a.z * b.z;
-			return result;
+			return a.x * b.x + a.y * b.y + a.z * b.z;
 		}
 
 		public static TV_3DVECTOR operator*(float fScale, TV_3DVECTOR a)
 		{
-			TV_3DVECTOR result = new TV_3DVECTOR(a.x * fScale, a.y * fScale, a.z * fScale);
-			return result;
+			return new TV_3DVECTOR(a.x * fScale, a.y * fScale, a.z * fScale);
 		}
 
 		public static TV_3DVECTOR operator*(TV_3DVECTOR a, float fScale)
 		{
-			TV_3DVECTOR result = new TV_3DVECTOR(a.x * fScale, a.y * fScale, a.z * fScale);
-			return result;
+			return new TV_3DVECTOR(a.x * fScale, a.y * fScale, a.z * fScale);
 		}
 
 		public static TV_3DVECTOR operator/(TV_3DVECTOR a, float fScale)
 		{
-			TV_3DVECTOR result = new TV_3DVECTOR(a.x / fScale, a.y / fScale, a.z / fScale);
-			return result;
+			return new TV_3DVECTOR(a.x / fScale, a.y / fScale, a.z / fScale);
 		}
 	}
 
@@ -284,14 +269,12 @@ namespace RALVEVEX
 
 		public static TV_2DVECTOR operator-(TV_2DVECTOR a, TV_2DVECTOR b)
 		{
-			TV_2DVECTOR result = new TV_2DVECTOR(a.x - b.x, a.y - b.y);
-			return result;
+			return new TV_2DVECTOR(a.x - b.x, a.y - b.y);
 		}
 
 		public static TV_2DVECTOR operator+(TV_2DVECTOR a, TV_2DVECTOR b)
 		{
-			TV_2DVECTOR result = new TV_2DVECTOR(a.x + b.x, a.y + b.y);
-			return result;
+			return new TV_2DVECTOR(a.x + b.x, a.y + b.y);
 		}
 
 		/// <summary>
@@ -299,26 +282,22 @@ namespace RALVEVEX
 		/// </summary>
 		public static float operator*(TV_2DVECTOR a, TV_2DVECTOR b)
 		{
-			float result = a.x * b.x + a.y * b.y;
-			return result;
+			return a.x * b.x + a.y * b.y;
 		}
 
 		public static TV_2DVECTOR operator*(float fScale, TV_2DVECTOR a)
 		{
-			TV_2DVECTOR result = new TV_2DVECTOR(a.x * fScale, a.y * fScale);
-			return result;
+			return new TV_2DVECTOR(a.x * fScale, a.y * fScale);
 		}
 
 		public static TV_2DVECTOR operator*(TV_2DVECTOR a, float fScale)
 		{
-			TV_2DVECTOR result = new TV_2DVECTOR(a.x * fScale, a.y * fScale);
-			return result;
+			return new TV_2DVECTOR(a.x * fScale, a.y * fScale);
 		}
 
 		public static TV_2DVECTOR operator/(TV_2DVECTOR a, float fScale)
 		{
-			TV_2DVECTOR result = new TV_2DVECTOR(a.x / fScale, a.y / fScale);
-			return result;
+			return new TV_2DVECTOR(a.x / fScale, a.y / fScale);
 		}
 	}
 

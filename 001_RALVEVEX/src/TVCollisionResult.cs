@@ -88,11 +88,9 @@ namespace RALVEVEX
 		}
 		public unsafe CONST_TV_OBJECT_TYPE GetCollisionObjectType()
 		{
-			CONST_TV_OBJECT_TYPE functionReturnValue = default(CONST_TV_OBJECT_TYPE);
 			// The native result is cast straight to the enum, so any value the native side returns
 			// passes through unchecked.
-			functionReturnValue = (CONST_TV_OBJECT_TYPE) Module1.GetCollisionObjectType_XCGetCollisionObjectTypeCTVCollisionResultPointer(pCollisionResult);
-			return functionReturnValue;
+			return (CONST_TV_OBJECT_TYPE) Module1.GetCollisionObjectType_XCGetCollisionObjectTypeCTVCollisionResultPointer(pCollisionResult);
 		}
 		public unsafe int GetCollisionLandscapeChunk()
 		{

@@ -48,9 +48,7 @@ namespace RALVEVEX
 
 unsafe public Int32 Colorkey(CONST_TV_COLORKEY colorkey)
 {
-	Int32 iReturnValue;
-	 iReturnValue = (Int32) Native.CTVGlobals_Colorkey( pGlobals, (cCONST_TV_COLORKEY) colorkey ) ;
-	return iReturnValue;
+	return (Int32) Native.CTVGlobals_Colorkey( pGlobals, (cCONST_TV_COLORKEY) colorkey ) ;
 }
 
 

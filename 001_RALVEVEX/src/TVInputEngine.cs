@@ -64,9 +64,7 @@ unsafe public Boolean Initialize([MarshalAs(UnmanagedType.U1)] Boolean bKeyboard
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsKeyPressed(CONST_TV_KEY eKey)
 {
-	Boolean iReturnValue;
-	 iReturnValue = (Boolean) Native.CTVInputEngine_IsKeyPressed( pInputEngine, (cCONST_TV_KEY) eKey );
-	return iReturnValue;
+	return (Boolean) Native.CTVInputEngine_IsKeyPressed( pInputEngine, (cCONST_TV_KEY) eKey );
 }
 
 
@@ -90,9 +88,7 @@ unsafe public void SetRepetitionDelay(Int32 iRepetitionDelayInMs, Int32 iRepetit
 
 unsafe public Int32 GetASCIIFromKey(CONST_TV_KEY eKey)
 {
-	Int32 iReturnValue;
-	 iReturnValue = (Int32) Native.CTVInputEngine_GetASCIIFromKey( pInputEngine, (cCONST_TV_KEY) eKey );
-	return iReturnValue;
+	return (Int32) Native.CTVInputEngine_GetASCIIFromKey( pInputEngine, (cCONST_TV_KEY) eKey );
 }
 
 

@@ -593,8 +593,7 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int SetTextureMode(CONST_TV_TEXTUREMODE eTextureMode) 		
 		{
-			int retVal = pTextureFactory->SetTextureMode((cCONST_TV_TEXTUREMODE)eTextureMode);
-            return retVal;
+			return pTextureFactory->SetTextureMode((cCONST_TV_TEXTUREMODE)eTextureMode);
 		}
 
         /// <summary>
@@ -640,26 +639,22 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int GetUsedTextureMemory() 		
 		{
-			int retVal = pTextureFactory->GetUsedTextureMemory();
-            return retVal;
+			return pTextureFactory->GetUsedTextureMemory();
 		}
 
         unsafe public int GetFreeTextureMemory() 		
 		{
-			int retVal = pTextureFactory->GetFreeTextureMemory();
-            return retVal;
+			return pTextureFactory->GetFreeTextureMemory();
 		}
 
         unsafe public int GetTextureCount() 		
 		{
-			int retVal = pTextureFactory->GetTextureCount();
-            return retVal;
+			return pTextureFactory->GetTextureCount();
 		}
 
         unsafe public int GetActiveCount() 		
 		{
-			int retVal = pTextureFactory->GetActiveCount();
-            return retVal;
+			return pTextureFactory->GetActiveCount();
 		}
 
         /// <summary>
@@ -747,15 +742,13 @@ namespace RALVEVEX
 		 /// </summary>
 		 unsafe public bool LockTexture(int iTextureToLock)		
 		{
-			bool retVal = pTextureFactory->LockTexture(iTextureToLock, false);
-            return retVal;
+			return pTextureFactory->LockTexture(iTextureToLock, false);
 		}
 
 		
 		 unsafe public bool LockTexture(int iTextureToLock, bool bReadOnly)		
 		{
-			bool retVal = pTextureFactory->LockTexture(iTextureToLock, bReadOnly);
-            return retVal;
+			return pTextureFactory->LockTexture(iTextureToLock, bReadOnly);
 		}
 
 		 /// <summary>
@@ -772,8 +765,7 @@ namespace RALVEVEX
 		 /// </summary>
 		 unsafe public int GetPixel(int iLockedTexture, int iX, int iY)		
 		{
-			int retVal = pTextureFactory->GetPixel(iLockedTexture, iX, iY);
-            return retVal;
+			return pTextureFactory->GetPixel(iLockedTexture, iX, iY);
 		}
 
 		 /// <summary>
@@ -808,14 +800,12 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int GetTextureDC(int iTextureID)
         {
-			int retVal = pTextureFactory->GetTextureDC(iTextureID);
-            return retVal;
+			return pTextureFactory->GetTextureDC(iTextureID);
 		}
 
         unsafe public int GetTextureRefCount(int iTextureID)
         {
-			int retVal = pTextureFactory->GetTextureRefCount(iTextureID);
-            return retVal;
+			return pTextureFactory->GetTextureRefCount(iTextureID);
 		}
 
         /// <summary>
@@ -840,14 +830,12 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateTexture(int iWidth, int iHeight)
 		{
-			int retVal = pTextureFactory->CreateTexture(iWidth, iHeight, true, null);
-            return retVal;
+			return pTextureFactory->CreateTexture(iWidth, iHeight, true, null);
 		}
 
         unsafe public int CreateTexture(int iWidth, int iHeight, bool bHasAlpha)
 		{
-			int retVal = pTextureFactory->CreateTexture(iWidth, iHeight, bHasAlpha, null);
-            return retVal;
+			return pTextureFactory->CreateTexture(iWidth, iHeight, bHasAlpha, null);
 		}
 
         unsafe public int CreateTexture(int iWidth, int iHeight, bool bHasAlpha, string sTextureName)
@@ -867,8 +855,7 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateAlphaTexture(int iWidth, int iHeight)
 		{
-			int retVal = pTextureFactory->CreateAlphaTexture(iWidth, iHeight, null);
-            return retVal;
+			return pTextureFactory->CreateAlphaTexture(iWidth, iHeight, null);
 		}
 
         unsafe public int CreateAlphaTexture(int iWidth, int iHeight, string sTextureName)
@@ -899,8 +886,7 @@ namespace RALVEVEX
 
         unsafe public float GetCycleKeyframe(int iCycleIndex)
         {
-			float retVal = pTextureFactory->GetCycleKeyframe(iCycleIndex);
-            return retVal;
+			return pTextureFactory->GetCycleKeyframe(iCycleIndex);
 		}
 
         unsafe public void DestroyTextureCycle(int iCycleIndex)
@@ -1080,14 +1066,12 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateNormalMap(int iHeightmapTexture)
         {
-			int retVal = pTextureFactory->CreateNormalMap(iHeightmapTexture, 32.0f);
-            return retVal;
+			return pTextureFactory->CreateNormalMap(iHeightmapTexture, 32.0f);
 		}
 
         unsafe public int CreateNormalMap(int iHeightmapTexture, float fAmplitude)
         {
-			int retVal = pTextureFactory->CreateNormalMap(iHeightmapTexture, fAmplitude);
-            return retVal;
+			return pTextureFactory->CreateNormalMap(iHeightmapTexture, fAmplitude);
 		}
 
         unsafe public void DumpAllToDebug()
