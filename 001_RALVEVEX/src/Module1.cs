@@ -281,8 +281,8 @@ internal partial class Module1
   {
     if (lockHandle != null)
     {
-      nint handlePointer = new IntPtr((void*)lockHandle);
-      return (ValueType)GCHandle.FromIntPtr(handlePointer);
+      nint handlePointer = new IntPtr(lockHandle);
+      return GCHandle.FromIntPtr(handlePointer);
     }
     return null;
   }

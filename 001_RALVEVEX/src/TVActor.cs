@@ -70,7 +70,7 @@ namespace RALVEVEX
 			// The conversion may return null, so the buffer is deleted only when one was made.
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -84,7 +84,7 @@ namespace RALVEVEX
 			bool result = this.pActor->Load(ptr, bLoadTextures, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -97,7 +97,7 @@ namespace RALVEVEX
 			bool result = this.pActor->Load(ptr, bLoadTextures, bLoadMaterials);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -111,7 +111,7 @@ namespace RALVEVEX
 			bool result = this.pActor->LoadTVA(ptr, true, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -124,7 +124,7 @@ namespace RALVEVEX
 			bool result = this.pActor->LoadTVA(ptr, bLoadTextures, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -137,7 +137,7 @@ namespace RALVEVEX
 			bool result = this.pActor->LoadTVA(ptr, bLoadTextures, bLoadMaterials);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -151,7 +151,7 @@ namespace RALVEVEX
 			bool result = this.pActor->LoadXFile(ptr, true, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -164,7 +164,7 @@ namespace RALVEVEX
 			bool result = this.pActor->LoadXFile(ptr, bLoadTextures, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -177,7 +177,7 @@ namespace RALVEVEX
 			bool result = this.pActor->LoadXFile(ptr, bLoadTextures, bLoadMaterials);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -190,7 +190,7 @@ namespace RALVEVEX
 			bool result = this.pActor->SaveTVA(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -316,7 +316,7 @@ namespace RALVEVEX
 			int result = this.pActor->GetBoneID(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -465,7 +465,7 @@ namespace RALVEVEX
 			// already returned.
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			TVActor result;
@@ -534,7 +534,7 @@ namespace RALVEVEX
 			this.pActor->SetName(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -556,7 +556,7 @@ namespace RALVEVEX
 			this.pActor->SetAnimation(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -646,7 +646,7 @@ namespace RALVEVEX
 			this.pActor->MorphTargetCompiler_AddMorphTargetMesh(ptr, pMesh2, false);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -662,7 +662,7 @@ namespace RALVEVEX
 			this.pActor->MorphTargetCompiler_AddMorphTargetMesh(ptr, pMesh2, bReference);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -673,7 +673,7 @@ namespace RALVEVEX
 			this.pActor->MorphTargetCompiler_DeleteMorphTargetMesh(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -705,7 +705,7 @@ namespace RALVEVEX
 			this.pActor->MorphTarget_SetWeightByName(ptr, fWeight);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -746,7 +746,7 @@ namespace RALVEVEX
 			int result = this.pActor->GetAnimationIDByName(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -780,7 +780,7 @@ namespace RALVEVEX
 			int result = this.pActor->AddAnimationRange(iAnimationSource, fStartFrame, fEndFrame, ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -802,7 +802,7 @@ namespace RALVEVEX
 			this.pActor->SetTag(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -903,7 +903,7 @@ namespace RALVEVEX
 			this.pActor->ExportAnimations(ptr, -1);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -914,7 +914,7 @@ namespace RALVEVEX
 			this.pActor->ExportAnimations(ptr, iSpecificAnimation);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -927,7 +927,7 @@ namespace RALVEVEX
 			bool result = this.pActor->ImportAnimations(ptr, true, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -940,7 +940,7 @@ namespace RALVEVEX
 			bool result = this.pActor->ImportAnimations(ptr, bAppendAnimations, true);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -953,7 +953,7 @@ namespace RALVEVEX
 			bool result = this.pActor->ImportAnimations(ptr, bAppendAnimations, bMatchBoneNames);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -1012,7 +1012,7 @@ namespace RALVEVEX
 			this.pActor->RenameAnimation(iAnimationID, ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -1064,7 +1064,7 @@ namespace RALVEVEX
 			this.pActor->SetGroupName(iGroup, ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -1075,7 +1075,7 @@ namespace RALVEVEX
 			int result = this.pActor->GetGroupByName(ptr);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -1108,7 +1108,7 @@ namespace RALVEVEX
 			this.pActor->SetBlendedAnimationByName(ptr, 1f, 0);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -1119,7 +1119,7 @@ namespace RALVEVEX
 			this.pActor->SetBlendedAnimationByName(ptr, fWeight, 0);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -1130,7 +1130,7 @@ namespace RALVEVEX
 			this.pActor->SetBlendedAnimationByName(ptr, fWeight, iBlendedAnimationLayer);
 			if (ptr != null)
 			{
-				Utility.delete((void*)ptr);
+				Utility.delete(ptr);
 				ptr = null;
 			}
 		}

@@ -30,7 +30,7 @@ namespace RALVEVEX
 		{
 			// The index is the first int of the native object, so this reads native memory at
 			// offset zero directly.
-			return (int) *(int*)pDeviceInfo;
+			return *(int*)pDeviceInfo;
 		}
 		public unsafe void SetIndex(int iIndex)
 		{

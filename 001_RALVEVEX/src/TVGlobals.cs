@@ -48,7 +48,7 @@ namespace RALVEVEX
 
 unsafe public Int32 Colorkey(CONST_TV_COLORKEY colorkey)
 {
-	return (Int32) Native.CTVGlobals_Colorkey( pGlobals, (cCONST_TV_COLORKEY) colorkey ) ;
+	return Native.CTVGlobals_Colorkey( pGlobals, (cCONST_TV_COLORKEY) colorkey ) ;
 }
 
 
@@ -63,7 +63,7 @@ unsafe public Int32 GetMat(String cMaterialName)
 	sbyte* tmp_cMaterialName = Native.ConvertStringToChar(cMaterialName);
 	
 	Int32 iReturnValue;
-	 iReturnValue = (Int32) Native.CTVGlobals_GetMat( pGlobals, tmp_cMaterialName ) ;
+	 iReturnValue = Native.CTVGlobals_GetMat( pGlobals, tmp_cMaterialName ) ;
 	if (tmp_cMaterialName != null) {Native.@delete(tmp_cMaterialName); tmp_cMaterialName = null;}
 	return iReturnValue;
 }
@@ -74,7 +74,7 @@ unsafe public Int32 GetTex(String sTextureName)
 	sbyte* tmp_sTextureName = Native.ConvertStringToChar(sTextureName);
 	
 	Int32 iReturnValue;
-	 iReturnValue = (Int32) Native.CTVGlobals_GetTex( pGlobals, tmp_sTextureName ) ;
+	 iReturnValue = Native.CTVGlobals_GetTex( pGlobals, tmp_sTextureName ) ;
 	if (tmp_sTextureName != null) {Native.@delete(tmp_sTextureName); tmp_sTextureName = null;}
 	return iReturnValue;
 }
@@ -85,7 +85,7 @@ unsafe public Int32 GetLight(String sLightName)
 	sbyte* tmp_sLightName = Native.ConvertStringToChar(sLightName);
 	
 	Int32 iReturnValue;
-	 iReturnValue = (Int32) Native.CTVGlobals_GetLight( pGlobals, tmp_sLightName ) ;
+	 iReturnValue = Native.CTVGlobals_GetLight( pGlobals, tmp_sLightName ) ;
 	if (tmp_sLightName != null) {Native.@delete(tmp_sLightName); tmp_sLightName = null;}
 	return iReturnValue;
 }

@@ -64,7 +64,7 @@ unsafe public Boolean Initialize([MarshalAs(UnmanagedType.U1)] Boolean bKeyboard
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsKeyPressed(CONST_TV_KEY eKey)
 {
-	return (Boolean) Native.CTVInputEngine_IsKeyPressed( pInputEngine, (cCONST_TV_KEY) eKey );
+	return Native.CTVInputEngine_IsKeyPressed( pInputEngine, (cCONST_TV_KEY) eKey );
 }
 
 
@@ -88,7 +88,7 @@ unsafe public void SetRepetitionDelay(Int32 iRepetitionDelayInMs, Int32 iRepetit
 
 unsafe public Int32 GetASCIIFromKey(CONST_TV_KEY eKey)
 {
-	return (Int32) Native.CTVInputEngine_GetASCIIFromKey( pInputEngine, (cCONST_TV_KEY) eKey );
+	return Native.CTVInputEngine_GetASCIIFromKey( pInputEngine, (cCONST_TV_KEY) eKey );
 }
 
 

@@ -113,7 +113,7 @@ namespace RALVEVEX
 			int result = Module1.TVLightEngine_GetLightFromName(this.pLightEngine, ptr);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}

@@ -54,7 +54,7 @@ namespace RALVEVEX
             int result = Module1.TVMaterialFactory_CreateMaterial(this.pMaterialFactory, ptr);
             if (ptr != null)
             {
-                Module1.delete((void*)ptr);
+                Module1.delete(ptr);
             }
             return result;
         }
@@ -88,7 +88,7 @@ namespace RALVEVEX
             int result = Module1.TVMaterialFactory_CreateLightMaterial(this.pMaterialFactory, red, green, blue, alpha, fAmbientLevel, fSpecularLevel, ptr);
             if (ptr != null)
             {
-                Module1.delete((void*)ptr);
+                Module1.delete(ptr);
             }
             return result;
         }
@@ -99,7 +99,7 @@ namespace RALVEVEX
             int result = Module1.TVMaterialFactory_CreateMaterialQuick(this.pMaterialFactory, r, g, b, a, ptr);
             if (ptr != null)
             {
-                Module1.delete((void*)ptr);
+                Module1.delete(ptr);
             }
             return result;
         }
@@ -150,7 +150,7 @@ namespace RALVEVEX
             int result = Module1.TVMaterialFactory_GetMaterialByName(this.pMaterialFactory, ptr);
             if (ptr != null)
             {
-                Module1.delete((void*)ptr);
+                Module1.delete(ptr);
             }
             return result;
         }
@@ -220,7 +220,7 @@ namespace RALVEVEX
             int result = Module1.TVMaterialFactory_Duplicate(this.pMaterialFactory, iMaterial, ptr);
             if (ptr != null)
             {
-                Module1.delete((void*)ptr);
+                Module1.delete(ptr);
             }
             return result;
         }
@@ -235,7 +235,7 @@ namespace RALVEVEX
             Module1.TVMaterialFactory_SetMaterialName(this.pMaterialFactory, iMaterialIndex, ptr);
             if (ptr != null)
             {
-                Module1.delete((void*)ptr);
+                Module1.delete(ptr);
             }
         }
 

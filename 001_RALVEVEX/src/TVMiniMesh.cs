@@ -303,7 +303,7 @@ namespace RALVEVEX
         if(pCurrentShaderObj == null)
            return(null);
         retTVShader = new TVShader();
-        retTVShader.SetCorePointer((CTVShader*)pCurrentShaderObj);
+        retTVShader.SetCorePointer(pCurrentShaderObj);
         return(retTVShader);
        }
        /// <Summary> Sets a texture to stage. </Summary>
@@ -350,7 +350,7 @@ namespace RALVEVEX
            return(null);
         retTVMiniMesh = new TVMiniMesh();
         // The returned wrapper owns the copy and deletes it on Dispose.
-        retTVMiniMesh.SetCorePointer((CTVMiniMesh*)pCurrentMiniMesh);
+        retTVMiniMesh.SetCorePointer(pCurrentMiniMesh);
         return(retTVMiniMesh);
        }
 
@@ -368,7 +368,7 @@ namespace RALVEVEX
         if(pCurrentMiniMesh == null)
            return(null);
         retTVMiniMesh = new TVMiniMesh();
-        retTVMiniMesh.SetCorePointer((CTVMiniMesh*)pCurrentMiniMesh);
+        retTVMiniMesh.SetCorePointer(pCurrentMiniMesh);
         return(retTVMiniMesh);
        }
 

@@ -27,7 +27,7 @@ namespace RALVEVEX
 		{
 			if (this.pPackage != null)
 			{
-                Module1.delete((void*)this.pPackage);
+                Module1.delete(this.pPackage);
 			}
 			this.pPackage = pCore;
 		}
@@ -57,7 +57,7 @@ namespace RALVEVEX
 			int result = Module1.TVPackage_CreatePackage(this.pPackage, ptr);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -68,7 +68,7 @@ namespace RALVEVEX
 			int result = Module1.TVPackage_OpenPackage(this.pPackage, ptr);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -95,7 +95,7 @@ namespace RALVEVEX
 			 result = Module1.ConvertCharToString(Module1.TVPackage_GetFile(this.pPackage, ptr, -1));
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -107,7 +107,7 @@ namespace RALVEVEX
             result = Module1.ConvertCharToString(Module1.TVPackage_GetFile(this.pPackage, ptr, iPackageID));
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -119,7 +119,7 @@ namespace RALVEVEX
 			result = Module1.ConvertCharToString(Module1.TVPackage_GetFileBuffer(this.pPackage, ptr, -1));
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -131,7 +131,7 @@ namespace RALVEVEX
 			result = Module1.ConvertCharToString(Module1.TVPackage_GetFileBuffer(this.pPackage, ptr, iPackageID));
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -142,7 +142,7 @@ namespace RALVEVEX
 			int result = Module1.TVPackage_GetFileIndex(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -153,7 +153,7 @@ namespace RALVEVEX
 			int result = Module1.TVPackage_GetFileIndex(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -170,11 +170,11 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_ExtractFile(this.pPackage, ptr, ptr2, -1);
 			if (ptr2 != null)
 			{
-				Module1.delete((void*)ptr2);
+				Module1.delete(ptr2);
 			}
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -187,11 +187,11 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_ExtractFile(this.pPackage, ptr, ptr2, iPackageID);
 			if (ptr2 != null)
 			{
-				Module1.delete((void*)ptr2);
+				Module1.delete(ptr2);
 			}
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -203,7 +203,7 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_FileExists(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -215,7 +215,7 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_FileExists(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -237,11 +237,11 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_AddFile(this.pPackage, ptr, ptr2, iPackageID);
 			if (ptr2 != null)
 			{
-				Module1.delete((void*)ptr2);
+				Module1.delete(ptr2);
 			}
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -256,7 +256,7 @@ namespace RALVEVEX
 			Module1.TVPackage_SetArchivePassword(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace RALVEVEX
 			Module1.TVPackage_SetArchivePassword(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 		}
 
@@ -317,7 +317,7 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_RemoveFile(this.pPackage, ptr, -1);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -329,7 +329,7 @@ namespace RALVEVEX
 			bool result = Module1.TVPackage_RemoveFile(this.pPackage, ptr, iPackageID);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 			}
 			return result;
 		}
@@ -359,7 +359,7 @@ namespace RALVEVEX
         {
             if (this.pPackage != null)
             {
-                Module1.delete((void*)this.pPackage);
+                Module1.delete(this.pPackage);
             }
             this.pPackage = default(RALVEVEX.CTVPackage*);
         }

@@ -81,7 +81,7 @@ namespace RALVEVEX {
             inmeshname = Tools.ConvertStringToChar(MeshName);
             CTVMesh* pNewTVM = RalvevexWrapper.CTVScene_CreateMeshBuilder(this.pScene, inmeshname);
             if ((inmeshname != null)) {
-                Helper.delete(((void*)(inmeshname)));
+                Helper.delete(((inmeshname)));
                 inmeshname = null;
             }
             // The check comes after the name is freed so that a failed creation does not leak the
@@ -131,7 +131,7 @@ namespace RALVEVEX {
             sNewShadername = Tools.ConvertStringToChar(sShadername);
             CTVShader* pNewTVs = RalvevexWrapper.CTVScene_CreateShader(this.pScene, sNewShadername);
             if ((sNewShadername != null)) {
-                Helper.delete(((void*)(sNewShadername)));
+                Helper.delete(((sNewShadername)));
                 sNewShadername = null;
             }
             if ((pNewTVs == null)) {
@@ -194,7 +194,7 @@ namespace RALVEVEX {
             chName = Tools.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateRenderSurface(this.pScene, iWidth, iHeight, (bUseDepthBuffer ? -1 : 0), iFormat, chName);
             if ((chName != null)) {
-                Helper.delete(((void*)(chName)));
+                Helper.delete(((chName)));
                 chName = null;
             }
             if ((pNewTVRS == null)) {
@@ -235,7 +235,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(name);
             CTVActor* pNewTVA = RalvevexWrapper.CTVScene_CreateActor(this.pScene, cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVA == null)) {
@@ -263,7 +263,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(name);
             CTVParticleSystem* pNewTVPS = RalvevexWrapper.CTVScene_CreateParticleSystem(this.pScene, cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVPS == null)) {
@@ -327,7 +327,7 @@ namespace RALVEVEX {
             chName = Tools.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateAlphaRenderSurface(this.pScene, iWidth, iHeight, (bUseDepthBuffer ? -1 : 0), chName);
             if ((chName != null)) {
-                Helper.delete(((void*)(chName)));
+                Helper.delete(((chName)));
                 chName = null;
             }
             if ((pNewTVRS == null)) {
@@ -399,7 +399,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(name);
             CTVMiniMesh* pNewTMM = RalvevexWrapper.CTVScene_CreateMiniMesh(this.pScene, iMaxSimultaneousMeshes, cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTMM == null)) {
@@ -428,7 +428,7 @@ namespace RALVEVEX {
             strCharBill = Tools.ConvertStringToChar(sBillboardMeshName);
             CTVMesh* pNewTVM = RalvevexWrapper.CTVScene_CreateBillboard(this.pScene, iTexture, fPosX, fPosY, fPosZ, fWidth, fHeight, strCharBill, 0);
             if ((strCharBill != null)) {
-                Helper.delete(((void*)(strCharBill)));
+                Helper.delete(((strCharBill)));
                 strCharBill = null;
             }
             if ((pNewTVM == null)) {
@@ -445,7 +445,7 @@ namespace RALVEVEX {
             strCharBill = Tools.ConvertStringToChar(sBillboardMeshName);
             CTVMesh* pNewTVM = RalvevexWrapper.CTVScene_CreateBillboard(this.pScene, iTexture, fPosX, fPosY, fPosZ, fWidth, fHeight, strCharBill, (bRotationAtCenter ? -1 : 0));
             if ((strCharBill != null)) {
-                Helper.delete(((void*)(strCharBill)));
+                Helper.delete(((strCharBill)));
                 strCharBill = null;
             }
             if ((pNewTVM == null)) {
@@ -532,7 +532,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateCubeRenderSurface(this.pScene, iSize, (bUseDepthBuffer ? -1 : 0), iFormat, cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVRS == null)) {
@@ -605,7 +605,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(sName);
             CTVNode* pNewTVN = RalvevexWrapper.CTVScene_CreateNode(this.pScene, cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVN == null)) {
@@ -685,7 +685,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(sNewName);
             pMergedMesh = RalvevexWrapper.CTVScene_MergeMeshes(this.pScene, pTVM1, pTVM2, (bCompactMesh ? -1 : 0), cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pMergedMesh == null)) {
@@ -740,7 +740,7 @@ namespace RALVEVEX {
             chName = Tools.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateRenderSurfaceEx(this.pScene, iWidth, iHeight, eFormat, (bUseDepth ? -1 : 0), (bUseMainBufferSize ? -1 : 0), fMainBufferScale, chName);
             if ((chName != null)) {
-                Helper.delete(((void*)(chName)));
+                Helper.delete(((chName)));
                 chName = null;
             }
             if ((pNewTVRS == null)) {
@@ -790,7 +790,7 @@ namespace RALVEVEX {
             strCharLand = Tools.ConvertStringToChar(sName);
             CTVLandscape* pTVL = RalvevexWrapper.CTVScene_CreateLandscape(this.pScene, strCharLand);
             if ((strCharLand != null)) {
-                Helper.delete(((void*)(strCharLand)));
+                Helper.delete(((strCharLand)));
                 strCharLand = null;
             }
             if ((pTVL == null)) {
@@ -854,7 +854,7 @@ namespace RALVEVEX {
             cchar = Tools.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateMultiRenderSurface(this.pScene, iNumRenderTargets, iWidth, iHeight, (bUseDepth ? -1 : 0), (bUseMainBufferSize ? -1 : 0), fMainBufferScale, iFormat1, iFormat2, iFormat3, iFormat4, cchar);
             if ((cchar != null)) {
-                Helper.delete(((void*)(cchar)));
+                Helper.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVRS == null)) {

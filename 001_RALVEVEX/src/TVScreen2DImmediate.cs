@@ -338,10 +338,10 @@ namespace RALVEVEX
 			// Module1.delete once the native call returns, so the engine must not keep the pointer
 			// past Load_Background. If the native call throws, the buffer is not freed.
 			sbyte* chrpsFilename = Module1.ConvertStringToChar(sFilename);
-			pScreen2DImmediate->Load_Background(chrpsFilename, (bool)(false));
+			pScreen2DImmediate->Load_Background(chrpsFilename, false);
 			if (chrpsFilename != null) 
 			{
-				Module1.delete((void*)chrpsFilename);
+				Module1.delete(chrpsFilename);
 				// Nulling the local pointer after freeing it only guards this method's own scope.
 				chrpsFilename = null;
 			}
@@ -353,7 +353,7 @@ namespace RALVEVEX
 			pScreen2DImmediate->Load_Background(chrpsFilename, bTiling);
 			if (chrpsFilename != null) 
 			{
-				Module1.delete((void*)chrpsFilename);
+				Module1.delete(chrpsFilename);
 				chrpsFilename = null;
 			}
 		}
@@ -540,7 +540,7 @@ namespace RALVEVEX
 			// Round-trips through the native enum by numeric cast, so an engine value with no
 			// managed member comes back as an unnamed CONST_TV_TEXTUREFILTER value rather than
 			// failing.
-			cCONST_TV_TEXTUREFILTER __ret = (cCONST_TV_TEXTUREFILTER)pScreen2DImmediate->Settings_GetTextureFilter();
+			cCONST_TV_TEXTUREFILTER __ret = pScreen2DImmediate->Settings_GetTextureFilter();
 			return (CONST_TV_TEXTUREFILTER)(__ret);
 		}
 

@@ -55,12 +55,12 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_NormalFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic);
 			if (ptr2 != null)
 			{
-				Module1.delete((void*)ptr2);
+				Module1.delete(ptr2);
 				ptr2 = null;
 			}
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -74,7 +74,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_NormalFont_DrawText(pScreen2DText, ptr, x, y, iColor, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -85,7 +85,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_NormalFont_DrawText(pScreen2DText, ptr, x, y, iColor, iNFont);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -100,12 +100,12 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_TextureFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, false);
 			if (ptr2 != null)
 			{
-				Module1.delete((void*)ptr2);
+				Module1.delete(ptr2);
 				ptr2 = null;
 			}
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -119,12 +119,12 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_TextureFont_Create(pScreen2DText, ptr, ptr2, iSize, bBold, bUnderlined, bItalic, bInternational, bUseClearTypeAntialiasing);
 			if (ptr2 != null)
 			{
-				Module1.delete((void*)ptr2);
+				Module1.delete(ptr2);
 				ptr2 = null;
 			}
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -138,7 +138,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, 0, 1f, 1f);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -149,7 +149,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, iFontID, 1f, 1f);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -160,7 +160,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, 1f);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -171,7 +171,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawBillboardText(pScreen2DText, ptr, x, y, z, iColor, iFontID, fBillboardScaleX, fBillboardScaleY);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -182,7 +182,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawText(pScreen2DText, ptr, x, y, iColor, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -193,7 +193,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawText(pScreen2DText, ptr, x, y, iColor, iTFont);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -206,7 +206,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, 1f, 1f, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -217,7 +217,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, fScaleX, 1f, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -228,7 +228,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -239,7 +239,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_TextureFont_DrawTextScaled(pScreen2DText, ptr, x, y, iColor, fScaleX, fScaleY, iTFont);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -283,7 +283,7 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_NormalFont_GetFontByName(pScreen2DText, ptr);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -295,7 +295,7 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_TextureFont_GetFontByName(pScreen2DText, ptr);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -309,7 +309,7 @@ namespace RALVEVEX
 			Module1.TVScreen2DText_NormalFont_DrawTextUnicode(pScreen2DText, ptr, x, y, iColor, iNFont);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -322,7 +322,7 @@ namespace RALVEVEX
 			bool flag = Module1.TVScreen2DText_TextureFont_Save(pScreen2DText, iTextureFontID, ptr, true);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return flag;
@@ -335,7 +335,7 @@ namespace RALVEVEX
 			bool flag = Module1.TVScreen2DText_TextureFont_Save(pScreen2DText, iTextureFontID, ptr, bIncludeTexture);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return flag;
@@ -348,7 +348,7 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, true, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -360,7 +360,7 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, bLoadTexture, 0);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;
@@ -372,7 +372,7 @@ namespace RALVEVEX
 			int num = Module1.TVScreen2DText_TextureFont_Load(pScreen2DText, ptr, bLoadTexture, iDefaultTexture);
 			if (ptr != null)
 			{
-				Module1.delete((void*)ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return num;

@@ -30,7 +30,7 @@ namespace RALVEVEX
 		{
 			// The index is the first int of the native viewport, read straight from native memory;
 			// it is separate from GetViewportIndex, which goes through a native call.
-			return (int) *(int*)pViewport;
+			return *(int*)pViewport;
 		}
 		public unsafe void SetIndex(int iIndex)
 		{
@@ -46,7 +46,7 @@ namespace RALVEVEX
 		}
 		public unsafe IntPtr GetHWND()
 		{
-			return (IntPtr) Module1.GetHWND_XCGetHWNDCTVViewportPointer(pViewport);
+			return Module1.GetHWND_XCGetHWNDCTVViewportPointer(pViewport);
 		}
 		/// <summary>
 		/// The managed handle is handed to the engine as a raw HWND, so the window must outlive

@@ -739,14 +739,14 @@ namespace RALVEVEX
 		internal static void CTVInputEngine_SetMousePosition(CTVInputEngine* a0, int a1, int a2) { NativeState.Of(a0, "CTVInputEngine").Set("MousePosition", a1, a2); }
 		internal static void CTVInputEngine_SetMouseSensitivity(CTVInputEngine* a0, float a1) { NativeState.Of(a0, "CTVInputEngine").Set("MouseSensitivity", a1); }
 		internal static void CTVInputEngine_SetRepetitionDelay(CTVInputEngine* a0, int a1, int a2) { NativeState.Of(a0, "CTVInputEngine").Set("RepetitionDelay", a1, a2); }
-		internal static void* CTVInternalObjects_GetBackBuffer(CTVInternalObjects* a0) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("BackBuffer"), null); }
-		internal static void* CTVInternalObjects_GetD3DMesh(CTVInternalObjects* a0, int a1) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").GetAt("D3DMesh", a1), null); }
-		internal static void* CTVInternalObjects_GetDevice3D(CTVInternalObjects* a0) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("Device3D"), null); }
-		internal static void* CTVInternalObjects_GetDirect3D(CTVInternalObjects* a0) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("Direct3D"), null); }
-		internal static void* CTVInternalObjects_GetDirectInput(CTVInternalObjects* a0) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("DirectInput"), null); }
-		internal static void* CTVInternalObjects_GetKeyboardDevice(CTVInternalObjects* a0) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("KeyboardDevice"), null); }
-		internal static void* CTVInternalObjects_GetMouseDevice(CTVInternalObjects* a0) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("MouseDevice"), null); }
-		internal static void* CTVInternalObjects_GetTexture(CTVInternalObjects* a0, int a1) { return (void*)NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("Texture", a1), null); }
+		internal static void* CTVInternalObjects_GetBackBuffer(CTVInternalObjects* a0) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("BackBuffer"), null); }
+		internal static void* CTVInternalObjects_GetD3DMesh(CTVInternalObjects* a0, int a1) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").GetAt("D3DMesh", a1), null); }
+		internal static void* CTVInternalObjects_GetDevice3D(CTVInternalObjects* a0) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("Device3D"), null); }
+		internal static void* CTVInternalObjects_GetDirect3D(CTVInternalObjects* a0) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("Direct3D"), null); }
+		internal static void* CTVInternalObjects_GetDirectInput(CTVInternalObjects* a0) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("DirectInput"), null); }
+		internal static void* CTVInternalObjects_GetKeyboardDevice(CTVInternalObjects* a0) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("KeyboardDevice"), null); }
+		internal static void* CTVInternalObjects_GetMouseDevice(CTVInternalObjects* a0) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("MouseDevice"), null); }
+		internal static void* CTVInternalObjects_GetTexture(CTVInternalObjects* a0, int a1) { return NativeState.Ptr(NativeState.Of(a0, "CTVInternalObjects").Get("Texture", a1), null); }
 		internal static int CTVInternalObjects_RegisterTexture(CTVInternalObjects* a0, IDirect3DBaseTexture9* a1, sbyte* a2) { return NativeState.To<int>(NativeState.Of(a0, "CTVInternalObjects").Get("RegisterTexture", (System.IntPtr)a1, NativeState.S(a2))); }
 		internal static void CTVInternalObjects_SetCubeTexture(CTVInternalObjects* a0, int a1, IDirect3DBaseTexture9* a2) { NativeState.Of(a0, "CTVInternalObjects").SetAt("CubeTexture", a1, (System.IntPtr)a2); }
 		internal static void CTVInternalObjects_SetTexture(CTVInternalObjects* a0, int a1, IDirect3DBaseTexture9* a2) { NativeState.Of(a0, "CTVInternalObjects").SetAt("Texture", a1, (System.IntPtr)a2); }

@@ -82,7 +82,7 @@ namespace RALVEVEX
 			if (!NativeState.To<bool>(e.Get("Started"))) return -1;
 			long now = clock.ElapsedMilliseconds;
 			object last = e.Get("LastFrameTicks");
-			e.Set("TimeElapsed", last == null ? 0f : (float)(now - (long)last));
+			e.Set("TimeElapsed", last == null ? 0f : now - (long)last);
 			e.Set("LastFrameTicks", now);
 			int frames = NativeState.To<int>(e.Get("Frames")) + 1;
 			e.Set("Frames", frames);
