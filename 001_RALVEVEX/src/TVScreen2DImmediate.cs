@@ -122,22 +122,22 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, (int)-1, (int)-2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, -1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, (int)-2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3, int color4)
@@ -181,22 +181,22 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, (int)-1, (int)-2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, -1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, (int)-2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3, int color4)
@@ -376,7 +376,7 @@ namespace RALVEVEX
 		unsafe public void Settings_SetAlphaTest([MarshalAs(UnmanagedType.U1)] bool bEnable)
 		{
 			// Omitting the reference value uses 128.
-			pScreen2DImmediate->Settings_SetAlphaTest(bEnable, (int)(128));
+			pScreen2DImmediate->Settings_SetAlphaTest(bEnable, 128);
 		}
 
 		unsafe public void Settings_SetAlphaTest([MarshalAs(UnmanagedType.U1)] bool bEnable, int alpharef)
@@ -473,7 +473,7 @@ namespace RALVEVEX
 			{
 				_arg0__CTVShader = pShader.GetCorePointer();
 			}
-			pScreen2DImmediate->Draw_FullscreenQuadWithShader(_arg0__CTVShader, fTULeft, fTVTop, fTURight, fTUBottom, (int)(0), (int)(0));
+			pScreen2DImmediate->Draw_FullscreenQuadWithShader(_arg0__CTVShader, fTULeft, fTVTop, fTURight, fTUBottom, 0, 0);
 		}
 
 		unsafe public void Draw_FullscreenQuadWithShader(TVShader pShader, float fTULeft, float fTVTop, float fTURight, float fTUBottom, int iOptionalTextureLayer0)
@@ -483,7 +483,7 @@ namespace RALVEVEX
 			{
 				_arg0__CTVShader = pShader.GetCorePointer();
 			}
-			pScreen2DImmediate->Draw_FullscreenQuadWithShader(_arg0__CTVShader, fTULeft, fTVTop, fTURight, fTUBottom, iOptionalTextureLayer0, (int)(0));
+			pScreen2DImmediate->Draw_FullscreenQuadWithShader(_arg0__CTVShader, fTULeft, fTVTop, fTURight, fTUBottom, iOptionalTextureLayer0, 0);
 		}
 
 		unsafe public void Draw_FullscreenQuadWithShader(TVShader pShader, float fTULeft, float fTVTop, float fTURight, float fTUBottom, int iOptionalTextureLayer0, int iOptionalTextureLayer1)
@@ -550,22 +550,22 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, (int)-1, (int)-2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, -1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, (int)-2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, (int)-2, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, -2, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, (int)-2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, -2, (float)0, (float)0, (float)1, (float)1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3, int color4)
@@ -604,7 +604,7 @@ namespace RALVEVEX
 			{
 				_arg0__CTVShader = pShader.GetCorePointer();
 			}
-			pScreen2DImmediate->Draw_QuadWithShader(_arg0__CTVShader, fX1, fY1, fX2, fY2, fTu1, fTv1, fTu2, fTv2, (int)(0), (int)(0));
+			pScreen2DImmediate->Draw_QuadWithShader(_arg0__CTVShader, fX1, fY1, fX2, fY2, fTu1, fTv1, fTu2, fTv2, 0, 0);
 		}
 
 		unsafe public void Draw_QuadWithShader(TVShader pShader, float fX1, float fY1, float fX2, float fY2, float fTu1, float fTv1, float fTu2, float fTv2, int iOptionalTextureLayer0)
@@ -614,7 +614,7 @@ namespace RALVEVEX
 			{
 				_arg0__CTVShader = pShader.GetCorePointer();
 			}
-			pScreen2DImmediate->Draw_QuadWithShader(_arg0__CTVShader, fX1, fY1, fX2, fY2, fTu1, fTv1, fTu2, fTv2, iOptionalTextureLayer0, (int)(0));
+			pScreen2DImmediate->Draw_QuadWithShader(_arg0__CTVShader, fX1, fY1, fX2, fY2, fTu1, fTv1, fTu2, fTv2, iOptionalTextureLayer0, 0);
 		}
 
 		unsafe public void Draw_QuadWithShader(TVShader pShader, float fX1, float fY1, float fX2, float fY2, float fTu1, float fTv1, float fTu2, float fTv2, int iOptionalTextureLayer0, int iOptionalTextureLayer1)

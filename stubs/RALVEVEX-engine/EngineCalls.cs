@@ -192,7 +192,7 @@ namespace RALVEVEX
 		public bool IsActive() { return NativeState.To<bool>(NativeState.Of(Self(), "CTVLandscape").Get("Active")); }
 		public bool IsChunkVisible(int a0) { return NativeState.To<bool>(NativeState.Of(Self(), "CTVLandscape").GetAt("ChunkVisible", a0)); }
 		public bool IsVisible() { return NativeState.To<bool>(NativeState.Of(Self(), "CTVLandscape").Get("Visible")); }
-		public int LoadTerrainData(sbyte* a0) { if (!NativeState.Of(Self(), "CTVLandscape").LoadFrom(NativeState.S(a0))) return (int)(-1); return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").Add("LoadTerrainData", NativeState.S(a0))); }
+		public int LoadTerrainData(sbyte* a0) { if (!NativeState.Of(Self(), "CTVLandscape").LoadFrom(NativeState.S(a0))) return -1; return NativeState.To<int>(NativeState.Of(Self(), "CTVLandscape").Add("LoadTerrainData", NativeState.S(a0))); }
 		public CTVCollisionResult* MousePick(int a0, int a1) { return (CTVCollisionResult*)NativeState.Ptr(NativeState.Of(Self(), "CTVLandscape").Get("MousePick", a0, a1), null); }
 		public void OptimizeSplatting(bool a0, bool a1, int a2, int a3) { NativeState.Of(Self(), "CTVLandscape").Call("OptimizeSplatting", a0, a1, a2, a3); }
 		public void release() { NativeState.Forget(Self()); Module1.delete(Self()); }
@@ -202,7 +202,7 @@ namespace RALVEVEX
 		public void Render() { NativeState.Of(Self(), "CTVLandscape").Call("Render"); }
 		public void ReplaceSplattingAlpha(int a0, int a1) { NativeState.Of(Self(), "CTVLandscape").Call("ReplaceSplattingAlpha", a0, a1); }
 		public void ReplaceSplattingTexture(int a0, int a1) { NativeState.Of(Self(), "CTVLandscape").Call("ReplaceSplattingTexture", a0, a1); }
-		public int SaveTerrainData(sbyte* a0, cCONST_TV_LANDSAVE a1) { bool ok = NativeState.Of(Self(), "CTVLandscape").SaveTo(NativeState.S(a0)); return ok ? (int)1 : (int)0; }
+		public int SaveTerrainData(sbyte* a0, cCONST_TV_LANDSAVE a1) { bool ok = NativeState.Of(Self(), "CTVLandscape").SaveTo(NativeState.S(a0)); return ok ? 1 : 0; }
 		public void SetAffineLevel(cCONST_TV_LANDSCAPE_AFFINE a0) { NativeState.Of(Self(), "CTVLandscape").Set("AffineLevel", a0); }
 		public void SetAlphaTest(bool a0, int a1, bool a2) { NativeState.Of(Self(), "CTVLandscape").Set("AlphaTest", a0, a1, a2); }
 		public void SetBlendingMode(cCONST_TV_BLENDINGMODE a0) { NativeState.Of(Self(), "CTVLandscape").Set("BlendingMode", a0); }
@@ -401,11 +401,11 @@ namespace RALVEVEX
 		public int GetTextureDC(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").GetAt("TextureDC", a0)); }
 		public int GetTextureRefCount(int a0) { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").GetAt("TextureRefCount", a0)); }
 		public int GetUsedTextureMemory() { return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Get("UsedTextureMemory")); }
-		public int LoadAlphaTexture(sbyte* a0, sbyte* a1, int a2, int a3) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return (int)(-1); return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadAlphaTexture", NativeState.S(a0), NativeState.S(a1), a2, a3)); }
-		public int LoadBumpTexture(sbyte* a0, sbyte* a1, int a2, int a3, bool a4, float a5) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return (int)(-1); return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadBumpTexture", NativeState.S(a0), NativeState.S(a1), a2, a3, a4, a5)); }
-		public int LoadCubeTexture(sbyte* a0, sbyte* a1, int a2, cCONST_TV_COLORKEY a3, bool a4) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return (int)(-1); return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadCubeTexture", NativeState.S(a0), NativeState.S(a1), a2, a3, a4)); }
-		public int LoadDUDVTexture(sbyte* a0, sbyte* a1, int a2, int a3, float a4, bool a5) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return (int)(-1); return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadDUDVTexture", NativeState.S(a0), NativeState.S(a1), a2, a3, a4, a5)); }
-		public int LoadVolumeTexture(sbyte* a0, sbyte* a1, cCONST_TV_COLORKEY a2, bool a3) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return (int)(-1); return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadVolumeTexture", NativeState.S(a0), NativeState.S(a1), a2, a3)); }
+		public int LoadAlphaTexture(sbyte* a0, sbyte* a1, int a2, int a3) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return -1; return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadAlphaTexture", NativeState.S(a0), NativeState.S(a1), a2, a3)); }
+		public int LoadBumpTexture(sbyte* a0, sbyte* a1, int a2, int a3, bool a4, float a5) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return -1; return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadBumpTexture", NativeState.S(a0), NativeState.S(a1), a2, a3, a4, a5)); }
+		public int LoadCubeTexture(sbyte* a0, sbyte* a1, int a2, cCONST_TV_COLORKEY a3, bool a4) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return -1; return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadCubeTexture", NativeState.S(a0), NativeState.S(a1), a2, a3, a4)); }
+		public int LoadDUDVTexture(sbyte* a0, sbyte* a1, int a2, int a3, float a4, bool a5) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return -1; return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadDUDVTexture", NativeState.S(a0), NativeState.S(a1), a2, a3, a4, a5)); }
+		public int LoadVolumeTexture(sbyte* a0, sbyte* a1, cCONST_TV_COLORKEY a2, bool a3) { if (!NativeState.Of(Self(), "CTVTextureFactory").LoadFrom(NativeState.S(a0))) return -1; return NativeState.To<int>(NativeState.Of(Self(), "CTVTextureFactory").Add("LoadVolumeTexture", NativeState.S(a0), NativeState.S(a1), a2, a3)); }
 		public bool LockTexture(int a0, bool a1) { return NativeState.To<bool>(NativeState.Of(Self(), "CTVTextureFactory").Get("LockTexture", a0, a1)); }
 		public void ReleaseTextureDC(int a0, bool a1) { NativeState.Of(Self(), "CTVTextureFactory").Call("ReleaseTextureDC", a0, a1); }
 		public void ResetCycle(int a0) { NativeState.Of(Self(), "CTVTextureFactory").Call("ResetCycle", a0); }
