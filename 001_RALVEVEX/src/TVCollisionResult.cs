@@ -32,7 +32,7 @@ namespace RALVEVEX
 		public unsafe TVMesh GetCollisionMesh()
 		{
 			TVMesh functionReturnValue = null;
-			CTVMesh* lObject = Module1.GetCollisionMesh_XCGetCollisionMeshCTVCollisionResultPointer(pCollisionResult);
+			CTVMesh* lObject = Module1.TVCollisionResult_GetCollisionMesh(pCollisionResult);
 			if (lObject == null)
 			{
 				functionReturnValue = null;
@@ -51,7 +51,7 @@ namespace RALVEVEX
 		public unsafe TVActor GetCollisionActor()
 		{
 			TVActor functionReturnValue = null;
-			CTVActor* lObject = Module1.GetCollisionActor_XCGetCollisionActorCTVCollisionResultPointer(pCollisionResult);
+			CTVActor* lObject = Module1.TVCollisionResult_GetCollisionActor(pCollisionResult);
 			if (lObject == null)
 			{
 				functionReturnValue = null;
@@ -65,7 +65,7 @@ namespace RALVEVEX
 		}
 		public unsafe float GetCollisionDistance()
 		{
-			return Module1.GetCollisionDistance_XCGetCollisionDistanceCTVCollisionResultPointer(pCollisionResult);
+			return Module1.TVCollisionResult_GetCollisionDistance(pCollisionResult);
 		}
 		/// <summary>
 		/// Gives null when no landscape was hit; otherwise a new wrapper around the native
@@ -74,7 +74,7 @@ namespace RALVEVEX
 		public unsafe TVLandscape GetCollisionLandscape()
 		{
 			TVLandscape functionReturnValue = null;
-			CTVLandscape* lObject = Module1.GetCollisionLandscape_XCGetCollisionLandscapeCTVCollisionResultPointer(pCollisionResult);
+			CTVLandscape* lObject = Module1.TVCollisionResult_GetCollisionLandscape(pCollisionResult);
 			if (lObject == null)
 			{
 				functionReturnValue = null;
@@ -90,11 +90,11 @@ namespace RALVEVEX
 		{
 			// The native result is cast straight to the enum, so any value the native side returns
 			// passes through unchecked.
-			return (CONST_TV_OBJECT_TYPE) Module1.GetCollisionObjectType_XCGetCollisionObjectTypeCTVCollisionResultPointer(pCollisionResult);
+			return (CONST_TV_OBJECT_TYPE) Module1.TVCollisionResult_GetCollisionObjectType(pCollisionResult);
 		}
 		public unsafe int GetCollisionLandscapeChunk()
 		{
-			return Module1.GetCollisionLandscapeChunk_XCGetCollisionLandscapeChunkCTVCollisionResultPointer(pCollisionResult);
+			return Module1.TVCollisionResult_GetCollisionLandscapeChunk(pCollisionResult);
 		}
 		/// <summary>
 		/// The native bool comes back as a single byte, so the return is marshalled as U1 to match.
@@ -102,19 +102,19 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsCollision()
 		{
-			return Module1.IsCollision_XCIsCollisionCTVCollisionResultPointer(pCollisionResult);
+			return Module1.TVCollisionResult_IsCollision(pCollisionResult);
 		}
 		public unsafe int GetCollisionBone()
 		{
-			return Module1.GetCollisionBone_XCGetCollisionBoneCTVCollisionResultPointer(pCollisionResult);
+			return Module1.TVCollisionResult_GetCollisionBone(pCollisionResult);
 		}
 		public unsafe int GetCollisionGroup()
 		{
-			return Module1.GetCollisionGroup_XCGetCollisionGroupCTVCollisionResultPointer(pCollisionResult);
+			return Module1.TVCollisionResult_GetCollisionGroup(pCollisionResult);
 		}
 		public unsafe int GetCollisionFaceId()
 		{
-			return Module1.GetCollisionFaceId_XCGetCollisionFaceIdCTVCollisionResultPointer(pCollisionResult);
+			return Module1.TVCollisionResult_GetCollisionFaceId(pCollisionResult);
 		}
 		/// <summary>
 		/// Native memory is freed only on the explicit Dispose path; there is no finalizer here, so

@@ -38,7 +38,7 @@ namespace RALVEVEX
 		}
 		public unsafe int GetAdapterCount()
 		{
-			return Module1.GetAdapterCount_XCGetAdapterCountCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetAdapterCount(pDeviceInfo);
 		}
 		/// <summary>
 		/// Later adapter queries may depend on the adapter chosen here, so select the adapter
@@ -46,72 +46,72 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetCurrentAdapter(int iAdapter)
 		{
-			Module1.SetCurrentAdapter_XCSetCurrentAdapterCTVDeviceInfoPointerLong(pDeviceInfo, iAdapter);
+			Module1.TVDeviceInfo_SetCurrentAdapter(pDeviceInfo, iAdapter);
 		}
 		public unsafe int GetDisplayModeCount()
 		{
-			return Module1.GetDisplayModeCount_XCGetDisplayModeCountCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetDisplayModeCount(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsPixelShaderSupported()
 		{
-			return Module1.IsPixelShaderSupported_XCIsPixelShaderSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsPixelShaderSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsVertexShaderSupported()
 		{
-			return Module1.IsVertexShaderSupported_XCIsVertexShaderSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsVertexShaderSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsStencilShadowsSupported()
 		{
-			return Module1.IsStencilShadowsSupported_XCIsStencilShadowsSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsStencilShadowsSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsBumpmappingSupported()
 		{
-			return Module1.IsBumpmappingSupported_XCIsBumpmappingSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsBumpmappingSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsReflectionSupported()
 		{
-			return Module1.IsReflectionSupported_XCIsReflectionSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsReflectionSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsDoubleSidedStencilSupported()
 		{
-			return Module1.IsDoubleSidedStencilSupported_XCIsDoubleSidedStencilSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsDoubleSidedStencilSupported(pDeviceInfo);
 		}
 		public unsafe float GetMaxPixelShaderVersion()
 		{
-			return Module1.GetMaxPixelShaderVersion_XCGetMaxPixelShaderVersionCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetMaxPixelShaderVersion(pDeviceInfo);
 		}
 		public unsafe float GetMaxVertexShaderVersion()
 		{
-			return Module1.GetMaxVertexShaderVersion_XCGetMaxVertexShaderVersionCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetMaxVertexShaderVersion(pDeviceInfo);
 		}
 		public unsafe string GetAdapterName()
 		{
 			// The native string is copied into a managed string, so the result stays valid after
 			// the device info is released.
-			return Module1.ConvertCharToString(Module1.GetAdapterName_XCGetAdapterNameCTVDeviceInfoPointer(pDeviceInfo));
+			return Module1.ConvertCharToString(Module1.TVDeviceInfo_GetAdapterName(pDeviceInfo));
 		}
 		public unsafe string GetDriverName()
 		{
-			return Module1.ConvertCharToString(Module1.GetDriverName_XCGetDriverNameCTVDeviceInfoPointer(pDeviceInfo));
+			return Module1.ConvertCharToString(Module1.TVDeviceInfo_GetDriverName(pDeviceInfo));
 		}
 		public unsafe int GetAdapterID()
 		{
-			return Module1.GetAdapterID_XCGetAdapterIDCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetAdapterID(pDeviceInfo);
 		}
 		public unsafe int GetMaxAnisotropy()
 		{
-			return Module1.GetMaxAnisotropy_XCGetMaxAnisotropyCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetMaxAnisotropy(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsAntialiasingSupported(CONST_TV_MULTISAMPLE_TYPE eMultiSampleNumber)
 		{
-			return Module1.IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, false);
+			return Module1.TVDeviceInfo_IsAntialiasingSupported(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, false);
 		}
 		/// <summary>
 		/// The same native check as the overload above, with the caller choosing windowed or
@@ -120,31 +120,31 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsAntialiasingSupported(CONST_TV_MULTISAMPLE_TYPE eMultiSampleNumber, [MarshalAs(UnmanagedType.U1)] bool bWindowed)
 		{
-			return Module1.IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, bWindowed);
+			return Module1.TVDeviceInfo_IsAntialiasingSupported(pDeviceInfo, (cCONST_TV_MULTISAMPLE_TYPE) eMultiSampleNumber, bWindowed);
 		}
 		public unsafe int GetMaxMRTCount()
 		{
-			return Module1.GetMaxMRTCount_XCGetMaxMRTCountCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_GetMaxMRTCount(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsRenderSurfaceFormatSupported(int iRenderSurfaceFormat)
 		{
-			return Module1.IsRenderSurfaceFormatSupported_XCIsRenderSurfaceFormatSupportedCTVDeviceInfoPointerLong(pDeviceInfo, iRenderSurfaceFormat);
+			return Module1.TVDeviceInfo_IsRenderSurfaceFormatSupported(pDeviceInfo, iRenderSurfaceFormat);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsDepthTextureSupported()
 		{
-			return Module1.IsDepthTextureSupported_XCIsDepthTextureSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsDepthTextureSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsRawDepthTextureSupported()
 		{
-			return Module1.IsRawDepthTextureSupported_XCIsRawDepthTextureSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsRawDepthTextureSupported(pDeviceInfo);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsHardwareShadowmapSupported()
 		{
-			return Module1.IsHardwareShadowmapSupported_XCIsHardwareShadowmapSupportedCTVDeviceInfoPointer(pDeviceInfo);
+			return Module1.TVDeviceInfo_IsHardwareShadowmapSupported(pDeviceInfo);
 		}
 		/// <summary>
 		/// The pointer is cleared after it is deleted, so calling this twice, or calling Dispose

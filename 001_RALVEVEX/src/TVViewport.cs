@@ -38,15 +38,15 @@ namespace RALVEVEX
 		}
 		public unsafe void SetBackgroundColor(int iBackGroundColor)
 		{
-			Module1.SetBackgroundColor_XCSetBackgroundColorCTVViewportPointerLong(pViewport, iBackGroundColor);
+			Module1.TVViewport_SetBackgroundColor(pViewport, iBackGroundColor);
 		}
 		public unsafe void SetAutoResize([MarshalAs(UnmanagedType.U1)] bool bAutoResize)
 		{
-			Module1.SetAutoResize_XCSetAutoResizeCTVViewportPointerBoolean(pViewport, bAutoResize);
+			Module1.TVViewport_SetAutoResize(pViewport, bAutoResize);
 		}
 		public unsafe IntPtr GetHWND()
 		{
-			return Module1.GetHWND_XCGetHWNDCTVViewportPointer(pViewport);
+			return Module1.TVViewport_GetHWND(pViewport);
 		}
 		/// <summary>
 		/// The managed handle is handed to the engine as a raw HWND, so the window must outlive
@@ -54,7 +54,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void SetHWND(IntPtr hWnd)
 		{
-			Module1.SetHWND_XCSetHWNDCTVViewportPointerHWND(pViewport, (HWND__*)hWnd.ToPointer());
+			Module1.TVViewport_SetHWND(pViewport, (HWND__*)hWnd.ToPointer());
 		}
 		/// <summary>
 		/// Gives null when no camera is set; otherwise a new wrapper around the native camera each
@@ -63,7 +63,7 @@ namespace RALVEVEX
 		public unsafe TVCamera GetCamera()
 		{
 			TVCamera functionReturnValue = null;
-			CTVCamera* lObject = Module1.GetCamera_XCGetCameraCTVViewportPointer(pViewport);
+			CTVCamera* lObject = Module1.TVViewport_GetCamera(pViewport);
 			if (lObject == null)
 			{
 				functionReturnValue = null;
@@ -77,11 +77,11 @@ namespace RALVEVEX
 		}
 		public unsafe void SetTargetArea(int x, int y, int lWidth, int lHeight)
 		{
-			Module1.SetTargetArea_XCSetTargetAreaCTVViewportPointerLongLongLongLong(pViewport, x, y, lWidth, lHeight);
+			Module1.TVViewport_SetTargetArea(pViewport, x, y, lWidth, lHeight);
 		}
 		public unsafe void Resize()
 		{
-			Module1.Resize_XCResizeCTVViewport(pViewport);
+			Module1.TVViewport_Resize(pViewport);
 		}
 		/// <summary>
 		/// Passing null sends a null camera pointer to the native side rather than being rejected
@@ -94,27 +94,27 @@ namespace RALVEVEX
 			{
 				lCameraObject = cCameraObject.GetCorePointer();
 			}
-			Module1.SetCamera_XCSetCameraCTVViewportPointerCTVCameraPointer(pViewport, lCameraObject);
+			Module1.TVViewport_SetCamera(pViewport, lCameraObject);
 		}
 		public unsafe int GetViewportIndex()
 		{
-			return Module1.GetViewportIndex_XCGetViewportIndexCTVViewportPointer(pViewport);
+			return Module1.TVViewport_GetViewportIndex(pViewport);
 		}
 		public unsafe void SetViewportIndex(int index)
 		{
-			Module1.SetViewportIndex_XCSetViewportIndexCTVViewportPointerLong(pViewport, index);
+			Module1.TVViewport_SetViewportIndex(pViewport, index);
 		}
 		public unsafe int GetWidth()
 		{
-			return Module1.GetWidth_XCGetWidthCTVViewport(pViewport);
+			return Module1.TVViewport_GetWidth(pViewport);
 		}
 		public unsafe int GetHeight()
 		{
-			return Module1.GetHeight_XCGetHeightCTVViewport(pViewport);
+			return Module1.TVViewport_GetHeight(pViewport);
 		}
 		public unsafe string GetName()
 		{
-			return Module1.ConvertCharToString(Module1.GetName_XCGetNameCTVViewportPointer(pViewport));
+			return Module1.ConvertCharToString(Module1.TVViewport_GetName(pViewport));
 		}
 		/// <summary>
 		/// The pointer is nulled after it is deleted, so repeated Dispose calls do nothing further.

@@ -761,38 +761,38 @@ namespace RALVEVEX
 		internal static void DestroyCamera(CTVCamera* a0) { NativeState.Forget(a0); }
 		internal static void DestroyPath(CTVPath* a0) { NativeState.Forget(a0); }
 		internal static void EnablePathLooping(CTVPath* a0, bool a1) { NativeState.Of(a0, "CTVPath").Set("PathLooping", a1); }
-		internal static int GetAdapterCount_XCGetAdapterCountCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("AdapterCount")); }
-		internal static int GetAdapterID_XCGetAdapterIDCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("AdapterID")); }
-		internal static sbyte* GetAdapterName_XCGetAdapterNameCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.Str(NativeState.Of(a0, "CTVDeviceInfo").Get("AdapterName")); }
-		internal static CTVCamera* GetCamera_XCGetCameraCTVViewportPointer(CTVViewport* a0) { return (CTVCamera*)NativeState.Of(a0, "CTVViewport").GetObj("Camera", "CTVCamera"); }
+		internal static int TVDeviceInfo_GetAdapterCount(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("AdapterCount")); }
+		internal static int TVDeviceInfo_GetAdapterID(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("AdapterID")); }
+		internal static sbyte* TVDeviceInfo_GetAdapterName(CTVDeviceInfo* a0) { return NativeState.Str(NativeState.Of(a0, "CTVDeviceInfo").Get("AdapterName")); }
+		internal static CTVCamera* TVViewport_GetCamera(CTVViewport* a0) { return (CTVCamera*)NativeState.Of(a0, "CTVViewport").GetObj("Camera", "CTVCamera"); }
 		internal static int GetCameraIndex(CTVCamera* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVCamera").Get("CameraIndex")); }
 		internal static sbyte* GetCameraTag(CTVCamera* a0) { return NativeState.Str(NativeState.Of(a0, "CTVCamera").Get("CameraTag")); }
 		internal static int GetCameraUserData(CTVCamera* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVCamera").Get("CameraUserData")); }
-		internal static int GetDisplayModeCount_XCGetDisplayModeCountCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("DisplayModeCount")); }
-		internal static sbyte* GetDriverName_XCGetDriverNameCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.Str(NativeState.Of(a0, "CTVDeviceInfo").Get("DriverName")); }
-		internal static System.IntPtr GetHWND_XCGetHWNDCTVViewportPointer(CTVViewport* a0) { return NativeState.To<System.IntPtr>(NativeState.Of(a0, "CTVViewport").Get("HWND")); }
-		internal static int GetMaxAnisotropy_XCGetMaxAnisotropyCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxAnisotropy")); }
-		internal static int GetMaxMRTCount_XCGetMaxMRTCountCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxMRTCount")); }
-		internal static float GetMaxPixelShaderVersion_XCGetMaxPixelShaderVersionCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<float>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxPixelShaderVersion")); }
-		internal static float GetMaxVertexShaderVersion_XCGetMaxVertexShaderVersionCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<float>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxVertexShaderVersion")); }
+		internal static int TVDeviceInfo_GetDisplayModeCount(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("DisplayModeCount")); }
+		internal static sbyte* TVDeviceInfo_GetDriverName(CTVDeviceInfo* a0) { return NativeState.Str(NativeState.Of(a0, "CTVDeviceInfo").Get("DriverName")); }
+		internal static System.IntPtr TVViewport_GetHWND(CTVViewport* a0) { return NativeState.To<System.IntPtr>(NativeState.Of(a0, "CTVViewport").Get("HWND")); }
+		internal static int TVDeviceInfo_GetMaxAnisotropy(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxAnisotropy")); }
+		internal static int TVDeviceInfo_GetMaxMRTCount(CTVDeviceInfo* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxMRTCount")); }
+		internal static float TVDeviceInfo_GetMaxPixelShaderVersion(CTVDeviceInfo* a0) { return NativeState.To<float>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxPixelShaderVersion")); }
+		internal static float TVDeviceInfo_GetMaxVertexShaderVersion(CTVDeviceInfo* a0) { return NativeState.To<float>(NativeState.Of(a0, "CTVDeviceInfo").Get("MaxVertexShaderVersion")); }
 		internal static sbyte* GetName(CTVCamera* a0) { return NativeState.Str(NativeState.Of(a0, "CTVCamera").Get("Name")); }
-		internal static sbyte* GetName_XCGetNameCTVViewportPointer(CTVViewport* a0) { return NativeState.Str(NativeState.Of(a0, "CTVViewport").Get("Name")); }
+		internal static sbyte* TVViewport_GetName(CTVViewport* a0) { return NativeState.Str(NativeState.Of(a0, "CTVViewport").Get("Name")); }
 		internal static float GetPathConstantSpeedAdvance(CTVPath* a0, float a1, float a2, float a3) { return NativeState.To<float>(NativeState.Of(a0, "CTVPath").Get("PathConstantSpeedAdvance", a1, a2, a3)); }
 		internal static float GetPathCurrentNode(CTVCamera* a0) { return NativeState.To<float>(NativeState.Of(a0, "CTVCamera").Get("PathCurrentNode")); }
 		internal static int GetPathNodeIndex(CTVPath* a0, float a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVPath").Get("PathNodeIndex", a1)); }
 		internal static cCONST_TV_PATHTYPE GetPathType(CTVPath* a0) { return (cCONST_TV_PATHTYPE)NativeState.To<int>(NativeState.Of(a0, "CTVPath").Get("PathType")); }
-		internal static int GetViewportIndex_XCGetViewportIndexCTVViewportPointer(CTVViewport* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVViewport").Get("ViewportIndex")); }
-		internal static bool IsAntialiasingSupported_XCIsAntialiasingSupportedCTVDeviceInfoPointerCONST_TV_MULTISAMPLE_TYPELongBoolean(CTVDeviceInfo* a0, cCONST_TV_MULTISAMPLE_TYPE a1, bool a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("AntialiasingSupported", a1, a2)); }
-		internal static bool IsBumpmappingSupported_XCIsBumpmappingSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("BumpmappingSupported")); }
-		internal static bool IsDepthTextureSupported_XCIsDepthTextureSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("DepthTextureSupported")); }
-		internal static bool IsDoubleSidedStencilSupported_XCIsDoubleSidedStencilSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("DoubleSidedStencilSupported")); }
-		internal static bool IsHardwareShadowmapSupported_XCIsHardwareShadowmapSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("HardwareShadowmapSupported")); }
-		internal static bool IsPixelShaderSupported_XCIsPixelShaderSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("PixelShaderSupported")); }
-		internal static bool IsRawDepthTextureSupported_XCIsRawDepthTextureSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("RawDepthTextureSupported")); }
-		internal static bool IsReflectionSupported_XCIsReflectionSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("ReflectionSupported")); }
-		internal static bool IsRenderSurfaceFormatSupported_XCIsRenderSurfaceFormatSupportedCTVDeviceInfoPointerLong(CTVDeviceInfo* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("RenderSurfaceFormatSupported", a1)); }
-		internal static bool IsStencilShadowsSupported_XCIsStencilShadowsSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("StencilShadowsSupported")); }
-		internal static bool IsVertexShaderSupported_XCIsVertexShaderSupportedCTVDeviceInfoPointer(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("VertexShaderSupported")); }
+		internal static int TVViewport_GetViewportIndex(CTVViewport* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVViewport").Get("ViewportIndex")); }
+		internal static bool TVDeviceInfo_IsAntialiasingSupported(CTVDeviceInfo* a0, cCONST_TV_MULTISAMPLE_TYPE a1, bool a2) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("AntialiasingSupported", a1, a2)); }
+		internal static bool TVDeviceInfo_IsBumpmappingSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("BumpmappingSupported")); }
+		internal static bool TVDeviceInfo_IsDepthTextureSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("DepthTextureSupported")); }
+		internal static bool TVDeviceInfo_IsDoubleSidedStencilSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("DoubleSidedStencilSupported")); }
+		internal static bool TVDeviceInfo_IsHardwareShadowmapSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("HardwareShadowmapSupported")); }
+		internal static bool TVDeviceInfo_IsPixelShaderSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("PixelShaderSupported")); }
+		internal static bool TVDeviceInfo_IsRawDepthTextureSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("RawDepthTextureSupported")); }
+		internal static bool TVDeviceInfo_IsReflectionSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("ReflectionSupported")); }
+		internal static bool TVDeviceInfo_IsRenderSurfaceFormatSupported(CTVDeviceInfo* a0, int a1) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("RenderSurfaceFormatSupported", a1)); }
+		internal static bool TVDeviceInfo_IsStencilShadowsSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("StencilShadowsSupported")); }
+		internal static bool TVDeviceInfo_IsVertexShaderSupported(CTVDeviceInfo* a0) { return NativeState.To<bool>(NativeState.Of(a0, "CTVDeviceInfo").Get("VertexShaderSupported")); }
 		internal static void Main_TVAtmosphere_Clouds_Create(CTVAtmosphere* a0, int a1, float a2, float a3) { NativeState.Of(a0, "CTVAtmosphere").Call("Clouds_Create", a1, a2, a3); }
 		internal static void Main_TVAtmosphere_Clouds_Enable(CTVAtmosphere* a0, bool a1, int a2) { NativeState.Of(a0, "CTVAtmosphere").Set("Clouds_", a1, a2); }
 		internal static void Main_TVAtmosphere_Clouds_Render(CTVAtmosphere* a0) { NativeState.Of(a0, "CTVAtmosphere").Call("Clouds_Render"); }
@@ -857,14 +857,14 @@ namespace RALVEVEX
 		internal static void MoveCameraRelative(CTVCamera* a0, float a1, float a2, float a3, bool a4) { NativeState.Of(a0, "CTVCamera").Call("MoveCameraRelative", a1, a2, a3, a4); }
 		internal static void ResetPath(CTVPath* a0) { NativeState.Of(a0, "CTVPath").Call("ResetPath"); }
 		internal static void ResetPath(CTVCamera* a0, float a1) { NativeState.Of(a0, "CTVCamera").Call("ResetPath", a1); }
-		internal static void Resize_XCResizeCTVViewport(CTVViewport* a0) { NativeState.Of(a0, "CTVViewport").Call("Resize"); }
+		internal static void TVViewport_Resize(CTVViewport* a0) { NativeState.Of(a0, "CTVViewport").Call("Resize"); }
 		internal static void RotateAroundMesh(CTVCamera* a0, CTVMesh* a1, bool a2, float a3, float a4, float a5) { NativeState.Of(a0, "CTVCamera").Call("RotateAroundMesh", (System.IntPtr)a1, a2, a3, a4, a5); }
 		internal static void RotateCameraX(CTVCamera* a0, float a1, bool a2) { NativeState.Of(a0, "CTVCamera").Call("RotateCameraX", a1, a2); }
 		internal static void RotateCameraY(CTVCamera* a0, float a1, bool a2) { NativeState.Of(a0, "CTVCamera").Call("RotateCameraY", a1, a2); }
 		internal static void RotateCameraZ(CTVCamera* a0, float a1, bool a2) { NativeState.Of(a0, "CTVCamera").Call("RotateCameraZ", a1, a2); }
-		internal static void SetAutoResize_XCSetAutoResizeCTVViewportPointerBoolean(CTVViewport* a0, bool a1) { NativeState.Of(a0, "CTVViewport").Set("AutoResize", a1); }
-		internal static void SetBackgroundColor_XCSetBackgroundColorCTVViewportPointerLong(CTVViewport* a0, int a1) { NativeState.Of(a0, "CTVViewport").Set("BackgroundColor", a1); }
-		internal static void SetCamera_XCSetCameraCTVViewportPointerCTVCameraPointer(CTVViewport* a0, CTVCamera* a1) { NativeState.Of(a0, "CTVViewport").Set("Camera", (System.IntPtr)a1); }
+		internal static void TVViewport_SetAutoResize(CTVViewport* a0, bool a1) { NativeState.Of(a0, "CTVViewport").Set("AutoResize", a1); }
+		internal static void TVViewport_SetBackgroundColor(CTVViewport* a0, int a1) { NativeState.Of(a0, "CTVViewport").Set("BackgroundColor", a1); }
+		internal static void TVViewport_SetCamera(CTVViewport* a0, CTVCamera* a1) { NativeState.Of(a0, "CTVViewport").Set("Camera", (System.IntPtr)a1); }
 		internal static void SetCameraCustomAspectRatio(CTVCamera* a0, float a1) { NativeState.Of(a0, "CTVCamera").Set("CameraCustomAspectRatio", a1); }
 		internal static void SetCameraIndex(CTVCamera* a0, int a1) { NativeState.Of(a0, "CTVCamera").Set("CameraIndex", a1); }
 		internal static void SetCameraParent(CTVCamera* a0, cCONST_TV_NODETYPE a1, int a2, int a3) { NativeState.Of(a0, "CTVCamera").Set("CameraParent", a1, a2, a3); }
@@ -875,12 +875,12 @@ namespace RALVEVEX
 		internal static void SetCameraUserData(CTVCamera* a0, int a1) { NativeState.Of(a0, "CTVCamera").Set("CameraUserData", a1); }
 		internal static void SetCameraViewFrustum(CTVCamera* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVCamera").Set("CameraViewFrustum", a1, a2, a3); }
 		internal static void SetCameraViewIsometric(CTVCamera* a0, float a1, float a2, float a3) { NativeState.Of(a0, "CTVCamera").Set("CameraViewIsometric", a1, a2, a3); }
-		internal static void SetCurrentAdapter_XCSetCurrentAdapterCTVDeviceInfoPointerLong(CTVDeviceInfo* a0, int a1) { NativeState.Of(a0, "CTVDeviceInfo").Set("CurrentAdapter", a1); }
-		internal static void SetHWND_XCSetHWNDCTVViewportPointerHWND(CTVViewport* a0, HWND__* a1) { NativeState.Of(a0, "CTVViewport").Set("HWND", (System.IntPtr)a1); }
+		internal static void TVDeviceInfo_SetCurrentAdapter(CTVDeviceInfo* a0, int a1) { NativeState.Of(a0, "CTVDeviceInfo").Set("CurrentAdapter", a1); }
+		internal static void TVViewport_SetHWND(CTVViewport* a0, HWND__* a1) { NativeState.Of(a0, "CTVViewport").Set("HWND", (System.IntPtr)a1); }
 		internal static void SetName(CTVCamera* a0, sbyte* a1) { NativeState.Of(a0, "CTVCamera").Set("Name", NativeState.S(a1)); }
 		internal static void SetPathType(CTVPath* a0, cCONST_TV_PATHTYPE a1) { NativeState.Of(a0, "CTVPath").Set("PathType", a1); }
-		internal static void SetTargetArea_XCSetTargetAreaCTVViewportPointerLongLongLongLong(CTVViewport* a0, int a1, int a2, int a3, int a4) { NativeState.Of(a0, "CTVViewport").Set("TargetArea", a1, a2, a3, a4); }
-		internal static void SetViewportIndex_XCSetViewportIndexCTVViewportPointerLong(CTVViewport* a0, int a1) { NativeState.Of(a0, "CTVViewport").Set("ViewportIndex", a1); }
+		internal static void TVViewport_SetTargetArea(CTVViewport* a0, int a1, int a2, int a3, int a4) { NativeState.Of(a0, "CTVViewport").Set("TargetArea", a1, a2, a3, a4); }
+		internal static void TVViewport_SetViewportIndex(CTVViewport* a0, int a1) { NativeState.Of(a0, "CTVViewport").Set("ViewportIndex", a1); }
 		internal static void TVEngine_AddSearchDirectory(CTVEngine* a0, sbyte* a1) { NativeState.Of(a0, "CTVEngine").Call("AddSearchDirectory", NativeState.S(a1)); }
 		internal static void TVEngine_AddToLog(CTVEngine* a0, sbyte* a1) { NativeState.Of(a0, "CTVEngine").Call("AddToLog", NativeState.S(a1)); }
 		internal static void TVEngine_AllowMultithreading(CTVEngine* a0, bool a1) { NativeState.Of(a0, "CTVEngine").Call("AllowMultithreading", a1); }

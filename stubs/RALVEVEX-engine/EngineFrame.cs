@@ -116,8 +116,8 @@ namespace RALVEVEX
 
 		internal static CTVViewport* TVEngine_GetViewport(CTVEngine* a0) { return (CTVViewport*)Engine(a0).GetObj("Viewport", "CTVViewport"); }
 		internal static CTVCamera* TVEngine_GetCamera(CTVEngine* a0) { return SceneCamera(); }
-		internal static int GetWidth_XCGetWidthCTVViewport(CTVViewport* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVViewport").Get("Width")); }
-		internal static int GetHeight_XCGetHeightCTVViewport(CTVViewport* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVViewport").Get("Height")); }
+		internal static int TVViewport_GetWidth(CTVViewport* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVViewport").Get("Width")); }
+		internal static int TVViewport_GetHeight(CTVViewport* a0) { return NativeState.To<int>(NativeState.Of(a0, "CTVViewport").Get("Height")); }
 
 		// ---- the scene's one camera and cameras in general
 
@@ -194,17 +194,17 @@ namespace RALVEVEX
 		// ---- collision results as MousePick fills them
 
 		static NObj Hit(CTVCollisionResult* p) { return NativeState.Of(p, "CTVCollisionResult"); }
-		internal static bool IsCollision_XCIsCollisionCTVCollisionResultPointer(CTVCollisionResult* a0) { return NativeState.To<bool>(Hit(a0).Get("Collision")); }
-		internal static CTVMesh* GetCollisionMesh_XCGetCollisionMeshCTVCollisionResultPointer(CTVCollisionResult* a0) { return (CTVMesh*)NativeState.Ptr(Hit(a0).Get("Mesh"), null); }
-		internal static CTVActor* GetCollisionActor_XCGetCollisionActorCTVCollisionResultPointer(CTVCollisionResult* a0) { return (CTVActor*)NativeState.Ptr(Hit(a0).Get("Actor"), null); }
-		internal static CTVLandscape* GetCollisionLandscape_XCGetCollisionLandscapeCTVCollisionResultPointer(CTVCollisionResult* a0) { return (CTVLandscape*)NativeState.Ptr(Hit(a0).Get("Landscape"), null); }
-		internal static float GetCollisionDistance_XCGetCollisionDistanceCTVCollisionResultPointer(CTVCollisionResult* a0) { return NativeState.To<float>(Hit(a0).Get("Distance")); }
-		internal static int GetCollisionFaceId_XCGetCollisionFaceIdCTVCollisionResultPointer(CTVCollisionResult* a0) { return NativeState.To<int>(Hit(a0).Get("FaceId")); }
-		internal static int GetCollisionGroup_XCGetCollisionGroupCTVCollisionResultPointer(CTVCollisionResult* a0) { return NativeState.To<int>(Hit(a0).Get("Group")); }
-		internal static int GetCollisionBone_XCGetCollisionBoneCTVCollisionResultPointer(CTVCollisionResult* a0) { return Hit(a0).Get("Bone") == null ? -1 : NativeState.To<int>(Hit(a0).Get("Bone")); }
-		internal static int GetCollisionLandscapeChunk_XCGetCollisionLandscapeChunkCTVCollisionResultPointer(CTVCollisionResult* a0) { return Hit(a0).Get("Chunk") == null ? -1 : NativeState.To<int>(Hit(a0).Get("Chunk")); }
+		internal static bool TVCollisionResult_IsCollision(CTVCollisionResult* a0) { return NativeState.To<bool>(Hit(a0).Get("Collision")); }
+		internal static CTVMesh* TVCollisionResult_GetCollisionMesh(CTVCollisionResult* a0) { return (CTVMesh*)NativeState.Ptr(Hit(a0).Get("Mesh"), null); }
+		internal static CTVActor* TVCollisionResult_GetCollisionActor(CTVCollisionResult* a0) { return (CTVActor*)NativeState.Ptr(Hit(a0).Get("Actor"), null); }
+		internal static CTVLandscape* TVCollisionResult_GetCollisionLandscape(CTVCollisionResult* a0) { return (CTVLandscape*)NativeState.Ptr(Hit(a0).Get("Landscape"), null); }
+		internal static float TVCollisionResult_GetCollisionDistance(CTVCollisionResult* a0) { return NativeState.To<float>(Hit(a0).Get("Distance")); }
+		internal static int TVCollisionResult_GetCollisionFaceId(CTVCollisionResult* a0) { return NativeState.To<int>(Hit(a0).Get("FaceId")); }
+		internal static int TVCollisionResult_GetCollisionGroup(CTVCollisionResult* a0) { return NativeState.To<int>(Hit(a0).Get("Group")); }
+		internal static int TVCollisionResult_GetCollisionBone(CTVCollisionResult* a0) { return Hit(a0).Get("Bone") == null ? -1 : NativeState.To<int>(Hit(a0).Get("Bone")); }
+		internal static int TVCollisionResult_GetCollisionLandscapeChunk(CTVCollisionResult* a0) { return Hit(a0).Get("Chunk") == null ? -1 : NativeState.To<int>(Hit(a0).Get("Chunk")); }
 		/// <summary>The stand-in's object types: 0 nothing, 1 a mesh.</summary>
-		internal static cCONST_TV_OBJECT_TYPE GetCollisionObjectType_XCGetCollisionObjectTypeCTVCollisionResultPointer(CTVCollisionResult* a0) { return (cCONST_TV_OBJECT_TYPE)NativeState.To<int>(Hit(a0).Get("ObjectType")); }
+		internal static cCONST_TV_OBJECT_TYPE TVCollisionResult_GetCollisionObjectType(CTVCollisionResult* a0) { return (cCONST_TV_OBJECT_TYPE)NativeState.To<int>(Hit(a0).Get("ObjectType")); }
 	}
 
 	internal static unsafe partial class RalvevexWrapper
