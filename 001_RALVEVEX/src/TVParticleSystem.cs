@@ -72,8 +72,7 @@ namespace RALVEVEX
 			{
 				// The native result is passed back unchanged; false is left for the caller to
 				// handle.
-				bool num = Module1.TVParticleSystem_Load(pParticleSystem, ptr);
-				result = num;
+				result = Module1.TVParticleSystem_Load(pParticleSystem, ptr);
 			}
 			finally
 			{
@@ -94,8 +93,7 @@ namespace RALVEVEX
 			{
 				// This overload always passes true for the texture flag, matching Save(place,
 				// true).
-				bool num = Module1.TVParticleSystem_Save(pParticleSystem, ptr, true);
-				result = num;
+				result = Module1.TVParticleSystem_Save(pParticleSystem, ptr, true);
 			}
 			finally
 			{
@@ -114,8 +112,7 @@ namespace RALVEVEX
 			bool result = default(bool);
 			try
 			{
-				bool num = Module1.TVParticleSystem_Save(pParticleSystem, ptr, bSaveTextures);
-				result = num;
+				result = Module1.TVParticleSystem_Save(pParticleSystem, ptr, bSaveTextures);
 			}
 			finally
 			{
@@ -529,8 +526,7 @@ namespace RALVEVEX
 
 		public unsafe CONST_TV_EMITTERTYPE GetEmitterType(int iEmitter)
 		{
-			cCONST_TV_EMITTERTYPE num = Module1.TVParticleSystem_GetEmitterType(pParticleSystem, iEmitter);
-			return (CONST_TV_EMITTERTYPE)num;
+			return (CONST_TV_EMITTERTYPE)Module1.TVParticleSystem_GetEmitterType(pParticleSystem, iEmitter);
 		}
 
 		public unsafe void SetGlobalPosition(float fX, float fY, float fZ)

@@ -22,7 +22,7 @@ namespace RALVEVEX
 				CTVScreen2DText* ptr = pScreen2DText;
 				if (ptr != null)
 				{
-					void* ptr2 = Module1.DeleteScreen2DText(ptr, 1u);
+					Module1.DeleteScreen2DText(ptr, 1u);
 				}
 			}
 			pScreen2DText = pCore;
@@ -389,7 +389,7 @@ namespace RALVEVEX
 				CTVScreen2DText* ptr = pScreen2DText;
 				if (ptr != null)
 				{
-					void* ptr2 = Module1.DeleteScreen2DText(ptr, 1u);
+					Module1.DeleteScreen2DText(ptr, 1u);
 				}
 			}
 			pScreen2DText = (CTVScreen2DText*)0;
