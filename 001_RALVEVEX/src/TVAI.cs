@@ -153,20 +153,20 @@ namespace RALVEVEX
        {
         // The native copy of the string is freed after the call, so the native side must not keep
         // the pointer it is given.
-        sbyte *sDataSourceStr = MTV3DString.ConvertStringToChar(sDatasource);
+        sbyte *sDataSourceStr = Module1.ConvertStringToChar(sDatasource);
         bool bResult = pAI->Save(sDataSourceStr);
         if(sDataSourceStr != null)
-           MTV3DString.Delete(sDataSourceStr);
+           Module1.Delete(sDataSourceStr);
         return(bResult);
        }
 
        /// <Summary> Load the system from file</Summary>
        public unsafe bool Load(String sDatasource)
        {
-        sbyte *sDataSourceStr = MTV3DString.ConvertStringToChar(sDatasource);
+        sbyte *sDataSourceStr = Module1.ConvertStringToChar(sDatasource);
         bool bResult = pAI->Load(sDataSourceStr);
         if(sDataSourceStr != null)
-           MTV3DString.Delete(sDataSourceStr);
+           Module1.Delete(sDataSourceStr);
         return(bResult);
        }
 
@@ -191,10 +191,10 @@ namespace RALVEVEX
        /// <Summary> Sets a tag on the AI system </Summary>
        public unsafe void SetTag(String sTag)
        {
-        sbyte *sTagStr = MTV3DString.ConvertStringToChar(sTag);
+        sbyte *sTagStr = Module1.ConvertStringToChar(sTag);
         pAI->SetTag(sTagStr);
         if(sTagStr != null)
-           MTV3DString.Delete(sTagStr);
+           Module1.Delete(sTagStr);
        }
 
       /// <Summary> Sets a 32 bits user data on the Object. </Summary>
@@ -214,7 +214,7 @@ namespace RALVEVEX
        {
         String sTag = null;
         // The returned string is a managed copy; the native tag buffer is not freed here.
-        sTag = MTV3DString.ConvertCharToString(pAI->GetTag());
+        sTag = Module1.ConvertCharToString(pAI->GetTag());
         return(sTag);
        }
 

@@ -64,13 +64,13 @@ namespace RALVEVEX
 		{
 			// The string is copied to a native buffer that this wrapper owns. It is freed only
 			// after the native call returns, so the callee must not keep the pointer.
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			// Textures and materials are both loaded by default.
 			bool result = this.pActor->Load(ptr, true, true);
 			// The conversion may return null, so the buffer is deleted only when one was made.
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -79,12 +79,12 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Load(string datasource, [MarshalAs(UnmanagedType.U1)] bool bLoadTextures)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			// Materials are still loaded when only the texture flag is given.
 			bool result = this.pActor->Load(ptr, bLoadTextures, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -93,11 +93,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Load(string datasource, [MarshalAs(UnmanagedType.U1)] bool bLoadTextures, [MarshalAs(UnmanagedType.U1)] bool bLoadMaterials)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			bool result = this.pActor->Load(ptr, bLoadTextures, bLoadMaterials);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -106,12 +106,12 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool LoadTVA(string datasource)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			// Same defaults as Load: textures and materials are both loaded.
 			bool result = this.pActor->LoadTVA(ptr, true, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -120,11 +120,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool LoadTVA(string datasource, [MarshalAs(UnmanagedType.U1)] bool bLoadTextures)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			bool result = this.pActor->LoadTVA(ptr, bLoadTextures, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -133,11 +133,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool LoadTVA(string datasource, [MarshalAs(UnmanagedType.U1)] bool bLoadTextures, [MarshalAs(UnmanagedType.U1)] bool bLoadMaterials)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			bool result = this.pActor->LoadTVA(ptr, bLoadTextures, bLoadMaterials);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -146,12 +146,12 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool LoadXFile(string datasource)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			// Same defaults as Load: textures and materials are both loaded.
 			bool result = this.pActor->LoadXFile(ptr, true, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -160,11 +160,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool LoadXFile(string datasource, [MarshalAs(UnmanagedType.U1)] bool bLoadTextures)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			bool result = this.pActor->LoadXFile(ptr, bLoadTextures, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -173,11 +173,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool LoadXFile(string datasource, [MarshalAs(UnmanagedType.U1)] bool bLoadTextures, [MarshalAs(UnmanagedType.U1)] bool bLoadMaterials)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			bool result = this.pActor->LoadXFile(ptr, bLoadTextures, bLoadMaterials);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -186,11 +186,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool SaveTVA(string datasource)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(datasource);
+			sbyte* ptr = Module1.ConvertStringToChar(datasource);
 			bool result = this.pActor->SaveTVA(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -307,16 +307,16 @@ namespace RALVEVEX
 		{
 			// The returned native string is converted to a managed string. It is not freed here,
 			// so the native side keeps ownership of it.
-			return Utility.ConvertCharToString(this.pActor->GetBoneName(iBone));
+			return Module1.ConvertCharToString(this.pActor->GetBoneName(iBone));
 		}
 
 		public unsafe int GetBoneID(string sBoneName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sBoneName);
+			sbyte* ptr = Module1.ConvertStringToChar(sBoneName);
 			int result = this.pActor->GetBoneID(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -459,13 +459,13 @@ namespace RALVEVEX
 		public unsafe TVActor Duplicate(string sNewActorName)
 		{
 			TVActor actor = null;
-			sbyte* ptr = Utility.ConvertStringToChar(sNewActorName);
+			sbyte* ptr = Module1.ConvertStringToChar(sNewActorName);
 			CTVActor* pDuplicate = this.pActor->Duplicate(ptr);
 			// The name buffer is freed before the result is wrapped, because the native call has
 			// already returned.
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			TVActor result;
@@ -510,7 +510,7 @@ namespace RALVEVEX
 
 		public unsafe string GetAnimationName(int iAnimationID)
 		{
-			return Utility.ConvertCharToString(this.pActor->GetAnimationName(iAnimationID));
+			return Module1.ConvertCharToString(this.pActor->GetAnimationName(iAnimationID));
 		}
 
 		public unsafe int GetAnimationCount()
@@ -525,16 +525,16 @@ namespace RALVEVEX
 
 		public unsafe string GetName()
 		{
-			return Utility.ConvertCharToString(this.pActor->GetName());
+			return Module1.ConvertCharToString(this.pActor->GetName());
 		}
 
 		public unsafe void SetName(string sNewName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sNewName);
+			sbyte* ptr = Module1.ConvertStringToChar(sNewName);
 			this.pActor->SetName(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -552,11 +552,11 @@ namespace RALVEVEX
 
 		public unsafe void SetAnimationByName(string sAnimationName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sAnimationName);
+			sbyte* ptr = Module1.ConvertStringToChar(sAnimationName);
 			this.pActor->SetAnimation(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -635,7 +635,7 @@ namespace RALVEVEX
 		/// </summary>
 		public unsafe void MorphTargetCompiler_AddMorphTargetMesh(string sName, TVMesh pMesh)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sName);
+			sbyte* ptr = Module1.ConvertStringToChar(sName);
 			// A null mesh is forwarded as a null native mesh.
 			CTVMesh* pMesh2 = null;
 			if (pMesh != null)
@@ -646,14 +646,14 @@ namespace RALVEVEX
 			this.pActor->MorphTargetCompiler_AddMorphTargetMesh(ptr, pMesh2, false);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe void MorphTargetCompiler_AddMorphTargetMesh(string sName, TVMesh pMesh, [MarshalAs(UnmanagedType.U1)] bool bReference)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sName);
+			sbyte* ptr = Module1.ConvertStringToChar(sName);
 			CTVMesh* pMesh2 = null;
 			if (pMesh != null)
 			{
@@ -662,18 +662,18 @@ namespace RALVEVEX
 			this.pActor->MorphTargetCompiler_AddMorphTargetMesh(ptr, pMesh2, bReference);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe void MorphTargetCompiler_DeleteMorphTargetMesh(string sName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sName);
+			sbyte* ptr = Module1.ConvertStringToChar(sName);
 			this.pActor->MorphTargetCompiler_DeleteMorphTargetMesh(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -701,18 +701,18 @@ namespace RALVEVEX
 
 		public unsafe void MorphTarget_SetWeightByName(string sMorphTarget, float fWeight)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sMorphTarget);
+			sbyte* ptr = Module1.ConvertStringToChar(sMorphTarget);
 			this.pActor->MorphTarget_SetWeightByName(ptr, fWeight);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe string MorphTarget_GetName(int iPose)
 		{
-			return Utility.ConvertCharToString(this.pActor->MorphTarget_GetName(iPose));
+			return Module1.ConvertCharToString(this.pActor->MorphTarget_GetName(iPose));
 		}
 
 		public unsafe float MorphTarget_GetWeight(int iPose)
@@ -742,11 +742,11 @@ namespace RALVEVEX
 
 		public unsafe int GetAnimationIDByName(string sName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sName);
+			sbyte* ptr = Module1.ConvertStringToChar(sName);
 			int result = this.pActor->GetAnimationIDByName(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -776,11 +776,11 @@ namespace RALVEVEX
 
 		public unsafe int AddAnimationRange(int iAnimationSource, float fStartFrame, float fEndFrame, string sNewAnimationName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sNewAnimationName);
+			sbyte* ptr = Module1.ConvertStringToChar(sNewAnimationName);
 			int result = this.pActor->AddAnimationRange(iAnimationSource, fStartFrame, fEndFrame, ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -798,18 +798,18 @@ namespace RALVEVEX
 
 		public unsafe void SetTag(string sTag)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sTag);
+			sbyte* ptr = Module1.ConvertStringToChar(sTag);
 			this.pActor->SetTag(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe string GetTag()
 		{
-			return Utility.ConvertCharToString(this.pActor->GetTag());
+			return Module1.ConvertCharToString(this.pActor->GetTag());
 		}
 
 		public unsafe void SetUserData(int i32bitsData)
@@ -898,23 +898,23 @@ namespace RALVEVEX
 
 		public unsafe void ExportAnimations(string sDatasource)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sDatasource);
+			sbyte* ptr = Module1.ConvertStringToChar(sDatasource);
 			// -1 is forwarded in place of a specific animation, so this overload names none.
 			this.pActor->ExportAnimations(ptr, -1);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe void ExportAnimations(string sDatasource, int iSpecificAnimation)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sDatasource);
+			sbyte* ptr = Module1.ConvertStringToChar(sDatasource);
 			this.pActor->ExportAnimations(ptr, iSpecificAnimation);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -922,12 +922,12 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool ImportAnimations(string sDatasource)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sDatasource);
+			sbyte* ptr = Module1.ConvertStringToChar(sDatasource);
 			// By default animations are appended and bone names are matched.
 			bool result = this.pActor->ImportAnimations(ptr, true, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -936,11 +936,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool ImportAnimations(string sDatasource, [MarshalAs(UnmanagedType.U1)] bool bAppendAnimations)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sDatasource);
+			sbyte* ptr = Module1.ConvertStringToChar(sDatasource);
 			bool result = this.pActor->ImportAnimations(ptr, bAppendAnimations, true);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -949,11 +949,11 @@ namespace RALVEVEX
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool ImportAnimations(string sDatasource, [MarshalAs(UnmanagedType.U1)] bool bAppendAnimations, [MarshalAs(UnmanagedType.U1)] bool bMatchBoneNames)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sDatasource);
+			sbyte* ptr = Module1.ConvertStringToChar(sDatasource);
 			bool result = this.pActor->ImportAnimations(ptr, bAppendAnimations, bMatchBoneNames);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -1008,11 +1008,11 @@ namespace RALVEVEX
 
 		public unsafe void RenameAnimation(int iAnimationID, string sNewName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sNewName);
+			sbyte* ptr = Module1.ConvertStringToChar(sNewName);
 			this.pActor->RenameAnimation(iAnimationID, ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
@@ -1055,27 +1055,27 @@ namespace RALVEVEX
 
 		public unsafe string GetGroupName(int iGroup)
 		{
-			return Utility.ConvertCharToString(this.pActor->GetGroupName(iGroup));
+			return Module1.ConvertCharToString(this.pActor->GetGroupName(iGroup));
 		}
 
 		public unsafe void SetGroupName(int iGroup, string sGroupName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sGroupName);
+			sbyte* ptr = Module1.ConvertStringToChar(sGroupName);
 			this.pActor->SetGroupName(iGroup, ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe int GetGroupByName(string sGroup)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sGroup);
+			sbyte* ptr = Module1.ConvertStringToChar(sGroup);
 			int result = this.pActor->GetGroupByName(ptr);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 			return result;
@@ -1104,33 +1104,33 @@ namespace RALVEVEX
 
 		public unsafe void SetBlendedAnimationByName(string sAnimationName)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sAnimationName);
+			sbyte* ptr = Module1.ConvertStringToChar(sAnimationName);
 			this.pActor->SetBlendedAnimationByName(ptr, 1f, 0);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe void SetBlendedAnimationByName(string sAnimationName, float fWeight)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sAnimationName);
+			sbyte* ptr = Module1.ConvertStringToChar(sAnimationName);
 			this.pActor->SetBlendedAnimationByName(ptr, fWeight, 0);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}
 
 		public unsafe void SetBlendedAnimationByName(string sAnimationName, float fWeight, int iBlendedAnimationLayer)
 		{
-			sbyte* ptr = Utility.ConvertStringToChar(sAnimationName);
+			sbyte* ptr = Module1.ConvertStringToChar(sAnimationName);
 			this.pActor->SetBlendedAnimationByName(ptr, fWeight, iBlendedAnimationLayer);
 			if (ptr != null)
 			{
-				Utility.delete(ptr);
+				Module1.delete(ptr);
 				ptr = null;
 			}
 		}

@@ -22,7 +22,7 @@ public class TVCamera : IDisposable
 	{
 		if (this.pCamera != null)
 		{
-			Module.DeleteCamera(this.pCamera, 1U);
+			Module1.DeleteCamera(this.pCamera, 1U);
 		}
 		this.pCamera = pCore;
 	}
@@ -60,7 +60,7 @@ public class TVCamera : IDisposable
 		{
 			ptr = pPath.GetCorePointer();
 		}
-		Module.SetCameraPath(this.pCamera, ptr, bOrientCamera);
+		Module1.SetCameraPath(this.pCamera, ptr, bOrientCamera);
 	}
 
 	public unsafe void SetPath(TVPath pPath, [MarshalAs(UnmanagedType.U1)] bool bOrientCamera)
@@ -70,43 +70,43 @@ public class TVCamera : IDisposable
 		{
 			ptr = pPath.GetCorePointer();
 		}
-		Module.SetCameraPath(this.pCamera, ptr, bOrientCamera);
+		Module1.SetCameraPath(this.pCamera, ptr, bOrientCamera);
 	}
 
 	public unsafe void SetPathSpeed(float fSpeed, float fDelta)
 	{
 		bool bConstantSpeed = false;
-		Module.SetCameraPathSpeed(this.pCamera, fSpeed, fDelta, bConstantSpeed);
+		Module1.SetCameraPathSpeed(this.pCamera, fSpeed, fDelta, bConstantSpeed);
 	}
 
 	public unsafe void SetPathSpeed(float fSpeed, float fDelta, [MarshalAs(UnmanagedType.U1)] bool bConstantSpeed)
 	{
-		Module.SetCameraPathSpeed(this.pCamera, fSpeed, fDelta, bConstantSpeed);
+		Module1.SetCameraPathSpeed(this.pCamera, fSpeed, fDelta, bConstantSpeed);
 	}
 
 	public unsafe int GetCameraIndex()
 	{
-		return Module.GetCameraIndex(this.pCamera);
+		return Module1.GetCameraIndex(this.pCamera);
 	}
 
 	public unsafe void SetCameraIndex(int index)
 	{
-		Module.SetCameraIndex(this.pCamera, index);
+		Module1.SetCameraIndex(this.pCamera, index);
 	}
 
 	public unsafe void SetPosition(float fPosX, float fPosY, float fPosZ)
 	{
-		Module.SetCameraPosition(this.pCamera, fPosX, fPosY, fPosZ);
+		Module1.SetCameraPosition(this.pCamera, fPosX, fPosY, fPosZ);
 	}
 
 	public unsafe void SetLookAt(float fLookAtX, float fLookAtY, float fLookatZ)
 	{
-		Module.SetCameraLookAt(this.pCamera, fLookAtX, fLookAtY, fLookatZ);
+		Module1.SetCameraLookAt(this.pCamera, fLookAtX, fLookAtY, fLookatZ);
 	}
 
 	public unsafe void SetRotation(float fRotationAngleX, float fRotationAngleY, float fRotationAngleZ)
 	{
-		Module.SetCameraRotation(this.pCamera, fRotationAngleX, fRotationAngleY, fRotationAngleZ);
+		Module1.SetCameraRotation(this.pCamera, fRotationAngleX, fRotationAngleY, fRotationAngleZ);
 	}
 
 	public unsafe void SetViewFrustum(float fDegreesFOV, float fFarPlane)
@@ -114,23 +114,23 @@ public class TVCamera : IDisposable
 		// Near plane defaults to 1 when not given; fFarPlane comes before fNearPlane in these
 		// calls.
 		float fNearPlane = 1f;
-		Module.SetCameraViewFrustum(this.pCamera, fDegreesFOV, fFarPlane, fNearPlane);
+		Module1.SetCameraViewFrustum(this.pCamera, fDegreesFOV, fFarPlane, fNearPlane);
 	}
 
 	public unsafe void SetViewFrustum(float fDegreesFOV, float fFarPlane, float fNearPlane)
 	{
-		Module.SetCameraViewFrustum(this.pCamera, fDegreesFOV, fFarPlane, fNearPlane);
+		Module1.SetCameraViewFrustum(this.pCamera, fDegreesFOV, fFarPlane, fNearPlane);
 	}
 
 	public unsafe void SetViewIsometric(float fZoom, float fFarPlane)
 	{
 		float fNearPlane = 1f;
-		Module.SetCameraViewIsometric(this.pCamera, fZoom, fFarPlane, fNearPlane);
+		Module1.SetCameraViewIsometric(this.pCamera, fZoom, fFarPlane, fNearPlane);
 	}
 
 	public unsafe void SetViewIsometric(float fZoom, float fFarPlane, float fNearPlane)
 	{
-		Module.SetCameraViewIsometric(this.pCamera, fZoom, fFarPlane, fNearPlane);
+		Module1.SetCameraViewIsometric(this.pCamera, fZoom, fFarPlane, fNearPlane);
 	}
 
 	public unsafe void LookAtMesh(TVMesh mesh)
@@ -140,104 +140,104 @@ public class TVCamera : IDisposable
 		{
 			ptr = mesh.GetCorePointer();
 		}
-		Module.LookAtMesh(this.pCamera, ptr);
+		Module1.LookAtMesh(this.pCamera, ptr);
 	}
 
 	public unsafe void RotateZ(float fAngleZ)
 	{
 		// The single-angle rotate forms default to a rotation relative to the current one.
 		bool bRelative = true;
-		Module.RotateCameraZ(this.pCamera, fAngleZ, bRelative);
+		Module1.RotateCameraZ(this.pCamera, fAngleZ, bRelative);
 	}
 
 	public unsafe void RotateZ(float fAngleZ, [MarshalAs(UnmanagedType.U1)] bool bRelative)
 	{
-		Module.RotateCameraZ(this.pCamera, fAngleZ, bRelative);
+		Module1.RotateCameraZ(this.pCamera, fAngleZ, bRelative);
 	}
 
 	public unsafe void RotateY(float fAngleY)
 	{
 		bool bRelative = true;
-		Module.RotateCameraY(this.pCamera, fAngleY, bRelative);
+		Module1.RotateCameraY(this.pCamera, fAngleY, bRelative);
 	}
 
 	public unsafe void RotateY(float fAngleY, [MarshalAs(UnmanagedType.U1)] bool bRelative)
 	{
-		Module.RotateCameraY(this.pCamera, fAngleY, bRelative);
+		Module1.RotateCameraY(this.pCamera, fAngleY, bRelative);
 	}
 
 	public unsafe void RotateX(float fAngleX)
 	{
 		bool bRelative = true;
-		Module.RotateCameraX(this.pCamera, fAngleX, bRelative);
+		Module1.RotateCameraX(this.pCamera, fAngleX, bRelative);
 	}
 
 	public unsafe void RotateX(float fAngleX, [MarshalAs(UnmanagedType.U1)] bool bRelative)
 	{
-		Module.RotateCameraX(this.pCamera, fAngleX, bRelative);
+		Module1.RotateCameraX(this.pCamera, fAngleX, bRelative);
 	}
 
 	public unsafe void SetCamera(float fX, float fY, float fZ, float fLookAtX, float fLookAtY, float fLookAtZ)
 	{
-		Module.SetCamera(this.pCamera, fX, fY, fZ, fLookAtX, fLookAtY, fLookAtZ);
+		Module1.SetCamera(this.pCamera, fX, fY, fZ, fLookAtX, fLookAtY, fLookAtZ);
 	}
 
 	public unsafe void MoveRelative(float fFrontBack, float fUpDown, float fRightLeft)
 	{
 		// By default the look-at point moves with the camera, so the view direction is kept.
 		bool bMoveLookAt = true;
-		Module.MoveCameraRelative(this.pCamera, fFrontBack, fUpDown, fRightLeft, bMoveLookAt);
+		Module1.MoveCameraRelative(this.pCamera, fFrontBack, fUpDown, fRightLeft, bMoveLookAt);
 	}
 
 	public unsafe void MoveRelative(float fFrontBack, float fUpDown, float fRightLeft, [MarshalAs(UnmanagedType.U1)] bool bMoveLookAt)
 	{
-		Module.MoveCameraRelative(this.pCamera, fFrontBack, fUpDown, fRightLeft, bMoveLookAt);
+		Module1.MoveCameraRelative(this.pCamera, fFrontBack, fUpDown, fRightLeft, bMoveLookAt);
 	}
 
 	public unsafe void AttachTo(CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex)
 	{
 		// By default attaching keeps the camera's current matrix.
 		bool bKeepMatrix = true;
-		Module.AttachCameraTo(this.pCamera, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, bKeepMatrix);
+		Module1.AttachCameraTo(this.pCamera, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, bKeepMatrix);
 	}
 
 	public unsafe void AttachTo(CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex, [MarshalAs(UnmanagedType.U1)] bool bKeepMatrix)
 	{
-		Module.AttachCameraTo(this.pCamera, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, bKeepMatrix);
+		Module1.AttachCameraTo(this.pCamera, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex, bKeepMatrix);
 	}
 
 	public unsafe void SetParent(CONST_TV_NODETYPE eObjectType, int iObjectIndex, int iSubIndex)
 	{
-		Module.SetCameraParent(this.pCamera, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex);
+		Module1.SetCameraParent(this.pCamera, (cCONST_TV_NODETYPE)eObjectType, iObjectIndex, iSubIndex);
 	}
 
 	public unsafe void ResetPath()
 	{
 		// The parameterless form resets to node key 0.
 		float nodeKey = 0f;
-		Module.ResetPath(this.pCamera, nodeKey);
+		Module1.ResetPath(this.pCamera, nodeKey);
 	}
 
 	public unsafe void ResetPath(float fNodeKey)
 	{
-		Module.ResetPath(this.pCamera, fNodeKey);
+		Module1.ResetPath(this.pCamera, fNodeKey);
 	}
 
 	public unsafe string GetName()
 	{
-		sbyte* pChar = Module.GetName(this.pCamera);
-		return Module.ConvertCharToString(pChar);
+		sbyte* pChar = Module1.GetName(this.pCamera);
+		return Module1.ConvertCharToString(pChar);
 	}
 
 	public unsafe void SetName(string sName)
 	{
 		// The converted buffer belongs to this wrapper and is deleted right after the native call,
 		// so the native side must not keep it.
-		sbyte* ptr = Module.ConvertStringToChar(sName);
-		Module.SetName(this.pCamera, ptr);
+		sbyte* ptr = Module1.ConvertStringToChar(sName);
+		Module1.SetName(this.pCamera, ptr);
 		if (ptr != null)
 		{
-			Module.delete(ptr);
+			Module1.delete(ptr);
 			ptr = null;
 		}
 	}
@@ -254,7 +254,7 @@ public class TVCamera : IDisposable
 		{
 			ptr = pMesh.GetCorePointer();
 		}
-		Module.RotateAroundMesh(this.pCamera, ptr, bAddRotation, fAngle, fDistance, fCameraRelativeAltitude);
+		Module1.RotateAroundMesh(this.pCamera, ptr, bAddRotation, fAngle, fDistance, fCameraRelativeAltitude);
 	}
 
 	public unsafe void RotateAroundMesh(TVMesh pMesh, [MarshalAs(UnmanagedType.U1)] bool bAddRotation, float fAngle, float fDistance)
@@ -265,7 +265,7 @@ public class TVCamera : IDisposable
 		{
 			ptr = pMesh.GetCorePointer();
 		}
-		Module.RotateAroundMesh(this.pCamera, ptr, bAddRotation, fAngle, fDistance, fCameraRelativeAltitude);
+		Module1.RotateAroundMesh(this.pCamera, ptr, bAddRotation, fAngle, fDistance, fCameraRelativeAltitude);
 	}
 
 	public unsafe void RotateAroundMesh(TVMesh pMesh, [MarshalAs(UnmanagedType.U1)] bool bAddRotation, float fAngle, float fDistance, float fCameraRelativeAltitude)
@@ -275,17 +275,17 @@ public class TVCamera : IDisposable
 		{
 			ptr = pMesh.GetCorePointer();
 		}
-		Module.RotateAroundMesh(this.pCamera, ptr, bAddRotation, fAngle, fDistance, fCameraRelativeAltitude);
+		Module1.RotateAroundMesh(this.pCamera, ptr, bAddRotation, fAngle, fDistance, fCameraRelativeAltitude);
 	}
 
 	public unsafe void SetCustomAspectRatio(float fCustomAspectRatio)
 	{
-		Module.SetCameraCustomAspectRatio(this.pCamera, fCustomAspectRatio);
+		Module1.SetCameraCustomAspectRatio(this.pCamera, fCustomAspectRatio);
 	}
 
 	public unsafe void OccQuery_Init(int iNumMaxQueries)
 	{
-		Module.CameraOccQuery_Init(this.pCamera, iNumMaxQueries);
+		Module1.CameraOccQuery_Init(this.pCamera, iNumMaxQueries);
 	}
 
 	/// <summary>
@@ -294,17 +294,17 @@ public class TVCamera : IDisposable
 	public unsafe int OccQuery_Begin()
 	{
 		int iQueryID = -1;
-		return Module.CameraOccQuery_Begin(this.pCamera, iQueryID);
+		return Module1.CameraOccQuery_Begin(this.pCamera, iQueryID);
 	}
 
 	public unsafe int OccQuery_Begin(int iQueryID)
 	{
-		return Module.CameraOccQuery_Begin(this.pCamera, iQueryID);
+		return Module1.CameraOccQuery_Begin(this.pCamera, iQueryID);
 	}
 
 	public unsafe void OccQuery_End()
 	{
-		Module.CameraOccQuery_End(this.pCamera);
+		Module1.CameraOccQuery_End(this.pCamera);
 	}
 
 	/// <summary>
@@ -314,18 +314,18 @@ public class TVCamera : IDisposable
 	{
 		int iQueryID = -1;
 		bool bWaitResult = true;
-		return Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
+		return Module1.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
 	}
 
 	public unsafe int OccQuery_GetData(int iQueryID)
 	{
 		bool bWaitResult = true;
-		return Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
+		return Module1.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
 	}
 
 	public unsafe int OccQuery_GetData(int iQueryID, [MarshalAs(UnmanagedType.U1)] bool bWaitResult)
 	{
-		return Module.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
+		return Module1.CameraOccQuery_GetData(this.pCamera, iQueryID, bWaitResult);
 	}
 
 	/// <summary>
@@ -334,44 +334,44 @@ public class TVCamera : IDisposable
 	/// </summary>
 	public unsafe void Destroy()
 	{
-		Module.DestroyCamera(this.pCamera);
+		Module1.DestroyCamera(this.pCamera);
 	}
 
 	public unsafe float GetPathCurrentNode()
 	{
-		return Module.GetPathCurrentNode(this.pCamera);
+		return Module1.GetPathCurrentNode(this.pCamera);
 	}
 
 	public unsafe void SetTag(string sTag)
 	{
-		sbyte* ptr = Module.ConvertStringToChar(sTag);
-		Module.SetCameraTag(this.pCamera, ptr);
+		sbyte* ptr = Module1.ConvertStringToChar(sTag);
+		Module1.SetCameraTag(this.pCamera, ptr);
 		if (ptr != null)
 		{
-			Module.delete(ptr);
+			Module1.delete(ptr);
 			ptr = null;
 		}
 	}
 
 	public unsafe void SetUserData(int i32bitsUserData)
 	{
-		Module.SetCameraUserData(this.pCamera, i32bitsUserData);
+		Module1.SetCameraUserData(this.pCamera, i32bitsUserData);
 	}
 
 	public unsafe int GetUserData()
 	{
-		return Module.GetCameraUserData(this.pCamera);
+		return Module1.GetCameraUserData(this.pCamera);
 	}
 
 	public unsafe string GetTag()
 	{
-		sbyte* pChar = Module.GetCameraTag(this.pCamera);
-		return Module.ConvertCharToString(pChar);
+		sbyte* pChar = Module1.GetCameraTag(this.pCamera);
+		return Module1.ConvertCharToString(pChar);
 	}
 
 	public unsafe int OccQuery_GetMaxQueries()
 	{
-		return Module.CameraOccQuery_GetMaxQueries(this.pCamera);
+		return Module1.CameraOccQuery_GetMaxQueries(this.pCamera);
 	}
 
 	/// <summary>
@@ -382,7 +382,7 @@ public class TVCamera : IDisposable
 	{
 		if (this.pCamera != null)
 		{
-			Module.DeleteCamera(this.pCamera, 1U);
+			Module1.DeleteCamera(this.pCamera, 1U);
 		}
 		this.pCamera = null;
 	}

@@ -24,7 +24,7 @@ namespace RALVEVEX
             {
                 CTVGlobals* pDel = pGlobals;
                 if (pDel != null)
-                    Native.DeleteCTVGlobals(pDel, 1u);
+                    Module1.DeleteCTVGlobals(pDel, 1u);
             }
             pGlobals = pCore;
         }
@@ -48,7 +48,7 @@ namespace RALVEVEX
 
 unsafe public Int32 Colorkey(CONST_TV_COLORKEY colorkey)
 {
-	return Native.CTVGlobals_Colorkey( pGlobals, (cCONST_TV_COLORKEY) colorkey ) ;
+	return Module1.CTVGlobals_Colorkey( pGlobals, (cCONST_TV_COLORKEY) colorkey ) ;
 }
 
 
@@ -60,33 +60,33 @@ unsafe public Int32 Colorkey(CONST_TV_COLORKEY colorkey)
 /// </summary>
 unsafe public Int32 GetMat(String cMaterialName)
 {
-	sbyte* tmp_cMaterialName = Native.ConvertStringToChar(cMaterialName);
+	sbyte* tmp_cMaterialName = Module1.ConvertStringToChar(cMaterialName);
 	
 	Int32 iReturnValue;
-	 iReturnValue = Native.CTVGlobals_GetMat( pGlobals, tmp_cMaterialName ) ;
-	if (tmp_cMaterialName != null) {Native.@delete(tmp_cMaterialName); tmp_cMaterialName = null;}
+	 iReturnValue = Module1.CTVGlobals_GetMat( pGlobals, tmp_cMaterialName ) ;
+	if (tmp_cMaterialName != null) {Module1.@delete(tmp_cMaterialName); tmp_cMaterialName = null;}
 	return iReturnValue;
 }
 
 
 unsafe public Int32 GetTex(String sTextureName)
 {
-	sbyte* tmp_sTextureName = Native.ConvertStringToChar(sTextureName);
+	sbyte* tmp_sTextureName = Module1.ConvertStringToChar(sTextureName);
 	
 	Int32 iReturnValue;
-	 iReturnValue = Native.CTVGlobals_GetTex( pGlobals, tmp_sTextureName ) ;
-	if (tmp_sTextureName != null) {Native.@delete(tmp_sTextureName); tmp_sTextureName = null;}
+	 iReturnValue = Module1.CTVGlobals_GetTex( pGlobals, tmp_sTextureName ) ;
+	if (tmp_sTextureName != null) {Module1.@delete(tmp_sTextureName); tmp_sTextureName = null;}
 	return iReturnValue;
 }
 
 
 unsafe public Int32 GetLight(String sLightName)
 {
-	sbyte* tmp_sLightName = Native.ConvertStringToChar(sLightName);
+	sbyte* tmp_sLightName = Module1.ConvertStringToChar(sLightName);
 	
 	Int32 iReturnValue;
-	 iReturnValue = Native.CTVGlobals_GetLight( pGlobals, tmp_sLightName ) ;
-	if (tmp_sLightName != null) {Native.@delete(tmp_sLightName); tmp_sLightName = null;}
+	 iReturnValue = Module1.CTVGlobals_GetLight( pGlobals, tmp_sLightName ) ;
+	if (tmp_sLightName != null) {Module1.@delete(tmp_sLightName); tmp_sLightName = null;}
 	return iReturnValue;
 }
 
@@ -98,11 +98,11 @@ unsafe public Int32 GetLight(String sLightName)
 /// </summary>
 unsafe public TVShader GetShader(String sShaderName)
 {
-	sbyte* tmp_sShaderName = Native.ConvertStringToChar(sShaderName);
+	sbyte* tmp_sShaderName = Module1.ConvertStringToChar(sShaderName);
 	TVShader tmp;
 	tmp = null;
-	CTVShader* retptr = Native.CTVGlobals_GetShader( pGlobals, tmp_sShaderName ) ;
-	if (tmp_sShaderName != null) {Native.@delete(tmp_sShaderName); tmp_sShaderName = null;}
+	CTVShader* retptr = Module1.CTVGlobals_GetShader( pGlobals, tmp_sShaderName ) ;
+	if (tmp_sShaderName != null) {Module1.@delete(tmp_sShaderName); tmp_sShaderName = null;}
 	// The name buffer is already freed at this point, so returning early leaks nothing.
 	if (retptr == null) return null;
 	tmp = new TVShader();
@@ -116,24 +116,24 @@ unsafe public TVShader GetShader(String sShaderName)
 /// </summary>
 unsafe public IntPtr CreateWindowHandle()
 {
-	HWND__* tmp_result = Native.CTVGlobals_CreateWindowHandle( pGlobals ) ;
+	HWND__* tmp_result = Module1.CTVGlobals_CreateWindowHandle( pGlobals ) ;
 	return new IntPtr(tmp_result);
 }
 
 
 unsafe public void DestroyWindowHandle(IntPtr handle)
 {
-	Native.CTVGlobals_DestroyWindowHandle( pGlobals , ((HWND__*)handle.ToPointer()) );
+	Module1.CTVGlobals_DestroyWindowHandle( pGlobals , ((HWND__*)handle.ToPointer()) );
 }
 
 
 unsafe public TVMesh GetMesh(String sMeshName)
 {
-	sbyte* tmp_sMeshName = Native.ConvertStringToChar(sMeshName);
+	sbyte* tmp_sMeshName = Module1.ConvertStringToChar(sMeshName);
 	TVMesh tmp;
 	tmp = null;
-	CTVMesh* retptr = Native.CTVGlobals_GetMesh( pGlobals, tmp_sMeshName ) ;
-	if (tmp_sMeshName != null) {Native.@delete(tmp_sMeshName); tmp_sMeshName = null;}
+	CTVMesh* retptr = Module1.CTVGlobals_GetMesh( pGlobals, tmp_sMeshName ) ;
+	if (tmp_sMeshName != null) {Module1.@delete(tmp_sMeshName); tmp_sMeshName = null;}
 	if (retptr == null) return null;
 	tmp = new TVMesh();
 	tmp.SetCorePointer( retptr );
@@ -145,7 +145,7 @@ unsafe public TVMesh GetMeshFromID(Int32 iMeshID)
 {
 	TVMesh tmp;
 	tmp = null;
-	CTVMesh* retptr = Native.CTVGlobals_GetMeshFromID( pGlobals, iMeshID ) ;
+	CTVMesh* retptr = Module1.CTVGlobals_GetMeshFromID( pGlobals, iMeshID ) ;
 	if (retptr == null) return null;
 	tmp = new TVMesh();
 	tmp.SetCorePointer( retptr );
@@ -155,11 +155,11 @@ unsafe public TVMesh GetMeshFromID(Int32 iMeshID)
 
 unsafe public TVActor GetActor(String sActorName)
 {
-	sbyte* tmp_sActorName = Native.ConvertStringToChar(sActorName);
+	sbyte* tmp_sActorName = Module1.ConvertStringToChar(sActorName);
 	TVActor tmp;
 	tmp = null;
-	CTVActor* retptr = Native.CTVGlobals_GetActor( pGlobals, tmp_sActorName ) ;
-	if (tmp_sActorName != null) {Native.@delete(tmp_sActorName); tmp_sActorName = null;}
+	CTVActor* retptr = Module1.CTVGlobals_GetActor( pGlobals, tmp_sActorName ) ;
+	if (tmp_sActorName != null) {Module1.@delete(tmp_sActorName); tmp_sActorName = null;}
 	if (retptr == null) return null;
 	tmp = new TVActor();
 	tmp.SetCorePointer( retptr );
@@ -171,7 +171,7 @@ unsafe public TVActor GetActorFromID(Int32 iActorID)
 {
 	TVActor tmp;
 	tmp = null;
-	CTVActor* retptr = Native.CTVGlobals_GetActorFromID( pGlobals, iActorID ) ;
+	CTVActor* retptr = Module1.CTVGlobals_GetActorFromID( pGlobals, iActorID ) ;
 	if (retptr == null) return null;
 	tmp = new TVActor();
 	tmp.SetCorePointer( retptr );
@@ -185,8 +185,8 @@ unsafe public TVActor GetActorFromID(Int32 iActorID)
 /// </summary>
 unsafe public String GetDataSourceFromMemory(Int32 i32BitsDataPointer, Int32 iDataSize)
 {
-	sbyte* tmp_result = Native.CTVGlobals_GetDataSourceFromMemory( pGlobals, i32BitsDataPointer, iDataSize ) ;
-	return Native.ConvertCharToString(tmp_result);
+	sbyte* tmp_result = Module1.CTVGlobals_GetDataSourceFromMemory( pGlobals, i32BitsDataPointer, iDataSize ) ;
+	return Module1.ConvertCharToString(tmp_result);
 }
 
 
@@ -196,18 +196,18 @@ unsafe public String GetDataSourceFromMemory(Int32 i32BitsDataPointer, Int32 iDa
 /// </summary>
 unsafe public String GetDataSourceFromFilePart(String sFilename, Int32 iByteOffset, Int32 iDataSize)
 {
-	sbyte* tmp_sFilename = Native.ConvertStringToChar(sFilename);
+	sbyte* tmp_sFilename = Module1.ConvertStringToChar(sFilename);
 	
-	sbyte* tmp_result = Native.CTVGlobals_GetDataSourceFromFilePart( pGlobals, tmp_sFilename, iByteOffset, iDataSize ) ;
-	if (tmp_sFilename != null) {Native.@delete(tmp_sFilename); tmp_sFilename = null;}
-	return Native.ConvertCharToString(tmp_result);
+	sbyte* tmp_result = Module1.CTVGlobals_GetDataSourceFromFilePart( pGlobals, tmp_sFilename, iByteOffset, iDataSize ) ;
+	if (tmp_sFilename != null) {Module1.@delete(tmp_sFilename); tmp_sFilename = null;}
+	return Module1.ConvertCharToString(tmp_result);
 }
 
 unsafe public TVActor GetActorFromEntityID(Int32 iEntityID)
 {
 	TVActor tmp;
 	tmp = null;
-	CTVActor* retptr = Native.CTVGlobals_GetActorFromEntityID( pGlobals, iEntityID ) ;
+	CTVActor* retptr = Module1.CTVGlobals_GetActorFromEntityID( pGlobals, iEntityID ) ;
 	if (retptr == null) return null;
 	tmp = new TVActor();
 	tmp.SetCorePointer( retptr );
@@ -219,7 +219,7 @@ unsafe public TVMesh GetMeshFromEntityID(Int32 iEntityID)
 {
 	TVMesh tmp;
 	tmp = null;
-	CTVMesh* retptr = Native.CTVGlobals_GetMeshFromEntityID( pGlobals, iEntityID ) ;
+	CTVMesh* retptr = Module1.CTVGlobals_GetMeshFromEntityID( pGlobals, iEntityID ) ;
 	if (retptr == null) return null;
 	tmp = new TVMesh();
 	tmp.SetCorePointer( retptr );
@@ -229,11 +229,11 @@ unsafe public TVMesh GetMeshFromEntityID(Int32 iEntityID)
 
 unsafe public TVLandscape GetLandscape(String sLandName)
 {
-	sbyte* tmp_sLandName = Native.ConvertStringToChar(sLandName);
+	sbyte* tmp_sLandName = Module1.ConvertStringToChar(sLandName);
 	TVLandscape tmp;
 	tmp = null;
-	CTVLandscape* retptr = Native.CTVGlobals_GetLandscape( pGlobals, tmp_sLandName ) ;
-	if (tmp_sLandName != null) {Native.@delete(tmp_sLandName); tmp_sLandName = null;}
+	CTVLandscape* retptr = Module1.CTVGlobals_GetLandscape( pGlobals, tmp_sLandName ) ;
+	if (tmp_sLandName != null) {Module1.@delete(tmp_sLandName); tmp_sLandName = null;}
 	if (retptr == null) return null;
 	tmp = new TVLandscape();
 	tmp.SetCorePointer( retptr );
@@ -245,7 +245,7 @@ unsafe public TVLandscape GetLandscapeFromID(Int32 iLandIndex)
 {
 	TVLandscape tmp;
 	tmp = null;
-	CTVLandscape* retptr = Native.CTVGlobals_GetLandscapeFromID( pGlobals, iLandIndex ) ;
+	CTVLandscape* retptr = Module1.CTVGlobals_GetLandscapeFromID( pGlobals, iLandIndex ) ;
 	if (retptr == null) return null;
 	tmp = new TVLandscape();
 	tmp.SetCorePointer( retptr );
@@ -255,11 +255,11 @@ unsafe public TVLandscape GetLandscapeFromID(Int32 iLandIndex)
 
 unsafe public TVMiniMesh GetMiniMesh(String sMiniMeshName)
 {
-	sbyte* tmp_sMiniMeshName = Native.ConvertStringToChar(sMiniMeshName);
+	sbyte* tmp_sMiniMeshName = Module1.ConvertStringToChar(sMiniMeshName);
 	TVMiniMesh tmp;
 	tmp = null;
-	CTVMiniMesh* retptr = Native.CTVGlobals_GetMiniMesh( pGlobals, tmp_sMiniMeshName ) ;
-	if (tmp_sMiniMeshName != null) {Native.@delete(tmp_sMiniMeshName); tmp_sMiniMeshName = null;}
+	CTVMiniMesh* retptr = Module1.CTVGlobals_GetMiniMesh( pGlobals, tmp_sMiniMeshName ) ;
+	if (tmp_sMiniMeshName != null) {Module1.@delete(tmp_sMiniMeshName); tmp_sMiniMeshName = null;}
 	if (retptr == null) return null;
 	tmp = new TVMiniMesh();
 	tmp.SetCorePointer( retptr );
@@ -272,7 +272,7 @@ unsafe public TVMiniMesh GetMiniMeshFromID(Int32 iMiniMeshIndex)
 {
 	TVMiniMesh tmp;
 	tmp = null;
-	CTVMiniMesh* retptr = Native.CTVGlobals_GetMiniMeshFromID( pGlobals, iMiniMeshIndex ) ;
+	CTVMiniMesh* retptr = Module1.CTVGlobals_GetMiniMeshFromID( pGlobals, iMiniMeshIndex ) ;
 	if (retptr == null) return null;
 	tmp = new TVMiniMesh();
 	tmp.SetCorePointer( retptr );
@@ -282,17 +282,17 @@ unsafe public TVMiniMesh GetMiniMeshFromID(Int32 iMiniMeshIndex)
 
 unsafe public void SetUserClipPlane([MarshalAs(UnmanagedType.U1)] Boolean bEnable, Int32 iPlaneID, Single fNormalX, Single fNormalY, Single fNormalZ, Single fDist)
 {
-	Native.CTVGlobals_SetUserClipPlane( pGlobals , bEnable, iPlaneID, fNormalX, fNormalY, fNormalZ, fDist );
+	Module1.CTVGlobals_SetUserClipPlane( pGlobals , bEnable, iPlaneID, fNormalX, fNormalY, fNormalZ, fDist );
 }
 
 
 unsafe public TVViewport GetViewport(String sViewportName)
 {
-	sbyte* tmp_sViewportName = Native.ConvertStringToChar(sViewportName);
+	sbyte* tmp_sViewportName = Module1.ConvertStringToChar(sViewportName);
 	TVViewport tmp;
 	tmp = null;
-	CTVViewport* retptr = Native.CTVGlobals_GetViewport( pGlobals, tmp_sViewportName ) ;
-	if (tmp_sViewportName != null) {Native.@delete(tmp_sViewportName); tmp_sViewportName = null;}
+	CTVViewport* retptr = Module1.CTVGlobals_GetViewport( pGlobals, tmp_sViewportName ) ;
+	if (tmp_sViewportName != null) {Module1.@delete(tmp_sViewportName); tmp_sViewportName = null;}
 	if (retptr == null) return null;
 	tmp = new TVViewport();
 	tmp.SetCorePointer( retptr );
@@ -304,7 +304,7 @@ unsafe public TVViewport GetViewportFromID(Int32 iViewportID)
 {
 	TVViewport tmp;
 	tmp = null;
-	CTVViewport* retptr = Native.CTVGlobals_GetViewportFromID( pGlobals, iViewportID ) ;
+	CTVViewport* retptr = Module1.CTVGlobals_GetViewportFromID( pGlobals, iViewportID ) ;
 	if (retptr == null) return null;
 	tmp = new TVViewport();
 	tmp.SetCorePointer( retptr );
@@ -316,7 +316,7 @@ unsafe public TVCamera GetCameraFromID(Int32 iCameraID)
 {
 	TVCamera tmp;
 	tmp = null;
-	CTVCamera* retptr = Native.CTVGlobals_GetCameraFromID( pGlobals, iCameraID ) ;
+	CTVCamera* retptr = Module1.CTVGlobals_GetCameraFromID( pGlobals, iCameraID ) ;
 	if (retptr == null) return null;
 	tmp = new TVCamera();
 	tmp.SetCorePointer( retptr );
@@ -326,11 +326,11 @@ unsafe public TVCamera GetCameraFromID(Int32 iCameraID)
 
 unsafe public TVCamera GetCamera(String sCameraName)
 {
-	sbyte* tmp_sCameraName = Native.ConvertStringToChar(sCameraName);
+	sbyte* tmp_sCameraName = Module1.ConvertStringToChar(sCameraName);
 	TVCamera tmp;
 	tmp = null;
-	CTVCamera* retptr = Native.CTVGlobals_GetCamera( pGlobals, tmp_sCameraName ) ;
-	if (tmp_sCameraName != null) {Native.@delete(tmp_sCameraName); tmp_sCameraName = null;}
+	CTVCamera* retptr = Module1.CTVGlobals_GetCamera( pGlobals, tmp_sCameraName ) ;
+	if (tmp_sCameraName != null) {Module1.@delete(tmp_sCameraName); tmp_sCameraName = null;}
 	if (retptr == null) return null;
 	tmp = new TVCamera();
 	tmp.SetCorePointer( retptr );
@@ -342,7 +342,7 @@ unsafe public TVParticleSystem GetParticleSystemFromID(Int32 iParticleSystemID)
 {
 	TVParticleSystem tmp;
 	tmp = null;
-	CTVParticleSystem* retptr = Native.CTVGlobals_GetParticleSystemFromID( pGlobals, iParticleSystemID ) ;
+	CTVParticleSystem* retptr = Module1.CTVGlobals_GetParticleSystemFromID( pGlobals, iParticleSystemID ) ;
 	if (retptr == null) return null;
 	tmp = new TVParticleSystem();
 	tmp.SetCorePointer( retptr );
@@ -354,7 +354,7 @@ unsafe public TVNode GetNodeFromID(Int32 iNodeID)
 {
 	TVNode tmp;
 	tmp = null;
-	CTVNode* retptr = Native.CTVGlobals_GetNodeFromID( pGlobals, iNodeID ) ;
+	CTVNode* retptr = Module1.CTVGlobals_GetNodeFromID( pGlobals, iNodeID ) ;
 	if (retptr == null) return null;
 	tmp = new TVNode();
 	tmp.SetCorePointer( retptr );
@@ -364,11 +364,11 @@ unsafe public TVNode GetNodeFromID(Int32 iNodeID)
 
 unsafe public TVNode GetNode(String sNodeName)
 {
-	sbyte* tmp_sNodeName = Native.ConvertStringToChar(sNodeName);
+	sbyte* tmp_sNodeName = Module1.ConvertStringToChar(sNodeName);
 	TVNode tmp;
 	tmp = null;
-	CTVNode* retptr = Native.CTVGlobals_GetNode( pGlobals, tmp_sNodeName ) ;
-	if (tmp_sNodeName != null) {Native.@delete(tmp_sNodeName); tmp_sNodeName = null;}
+	CTVNode* retptr = Module1.CTVGlobals_GetNode( pGlobals, tmp_sNodeName ) ;
+	if (tmp_sNodeName != null) {Module1.@delete(tmp_sNodeName); tmp_sNodeName = null;}
 	if (retptr == null) return null;
 	tmp = new TVNode();
 	tmp.SetCorePointer( retptr );
@@ -378,11 +378,11 @@ unsafe public TVNode GetNode(String sNodeName)
 
 unsafe public TVParticleSystem GetParticleSystem(String sParticleSystemName)
 {
-	sbyte* tmp_sParticleSystemName = Native.ConvertStringToChar(sParticleSystemName);
+	sbyte* tmp_sParticleSystemName = Module1.ConvertStringToChar(sParticleSystemName);
 	TVParticleSystem tmp;
 	tmp = null;
-	CTVParticleSystem* retptr = Native.CTVGlobals_GetParticleSystem( pGlobals, tmp_sParticleSystemName ) ;
-	if (tmp_sParticleSystemName != null) {Native.@delete(tmp_sParticleSystemName); tmp_sParticleSystemName = null;}
+	CTVParticleSystem* retptr = Module1.CTVGlobals_GetParticleSystem( pGlobals, tmp_sParticleSystemName ) ;
+	if (tmp_sParticleSystemName != null) {Module1.@delete(tmp_sParticleSystemName); tmp_sParticleSystemName = null;}
 	if (retptr == null) return null;
 	tmp = new TVParticleSystem();
 	tmp.SetCorePointer( retptr );
@@ -394,7 +394,7 @@ unsafe public TVRenderSurface GetRenderSurfaceFromID(Int32 iRenderSurfaceID)
 {
 	TVRenderSurface tmp;
 	tmp = null;
-	CTVRenderSurface* retptr = Native.CTVGlobals_GetRenderSurfaceFromID( pGlobals, iRenderSurfaceID ) ;
+	CTVRenderSurface* retptr = Module1.CTVGlobals_GetRenderSurfaceFromID( pGlobals, iRenderSurfaceID ) ;
 	if (retptr == null) return null;
 	tmp = new TVRenderSurface();
 	tmp.SetCorePointer( retptr );
@@ -405,7 +405,7 @@ unsafe public TVShader GetShaderFromID(Int32 iShaderID)
 {
 	TVShader tmp;
 	tmp = null;
-	CTVShader* retptr = Native.CTVGlobals_GetShaderFromID( pGlobals, iShaderID ) ;
+	CTVShader* retptr = Module1.CTVGlobals_GetShaderFromID( pGlobals, iShaderID ) ;
 	if (retptr == null) return null;
 	tmp = new TVShader();
 	tmp.SetCorePointer( retptr );
@@ -414,11 +414,11 @@ unsafe public TVShader GetShaderFromID(Int32 iShaderID)
 
 unsafe public TVRenderSurface GetRenderSurface(String sName)
 {
-	sbyte* tmp_sName = Native.ConvertStringToChar(sName);
+	sbyte* tmp_sName = Module1.ConvertStringToChar(sName);
 	TVRenderSurface tmp;
 	tmp = null;
-	CTVRenderSurface* retptr = Native.CTVGlobals_GetRenderSurface( pGlobals, tmp_sName ) ;
-	if (tmp_sName != null) {Native.@delete(tmp_sName); tmp_sName = null;}
+	CTVRenderSurface* retptr = Module1.CTVGlobals_GetRenderSurface( pGlobals, tmp_sName ) ;
+	if (tmp_sName != null) {Module1.@delete(tmp_sName); tmp_sName = null;}
 	if (retptr == null) return null;
 	tmp = new TVRenderSurface();
 	tmp.SetCorePointer( retptr );
@@ -543,7 +543,7 @@ unsafe void cleanup()
 	{
 		CTVGlobals* pDel = pGlobals;
 		if (pDel != null)
-			Native.DeleteCTVGlobals(pDel, 1u);
+			Module1.DeleteCTVGlobals(pDel, 1u);
 	}
 	pGlobals = null;
 }

@@ -22,7 +22,7 @@ namespace RALVEVEX
             {
                 CTVGraphicEffect* pDel = pGraphicEffect;
                 if (pDel != null)
-                    Native.DeleteCTVGraphicEffect(pDel, 1u);
+                    Module1.DeleteCTVGraphicEffect(pDel, 1u);
             }
             pGraphicEffect = pCore;
         }
@@ -46,13 +46,13 @@ namespace RALVEVEX
 
 unsafe public void ChangeGamma(Single gamma)
 {
-	Native.CTVGraphicEffect_ChangeGamma( pGraphicEffect , gamma );
+	Module1.CTVGraphicEffect_ChangeGamma( pGraphicEffect , gamma );
 }
 
 
 unsafe public void AdvancedGamma(Single RedGamma, Single GreenGamma, Single BlueGamma)
 {
-	Native.CTVGraphicEffect_AdvancedGamma( pGraphicEffect , RedGamma, GreenGamma, BlueGamma );
+	Module1.CTVGraphicEffect_AdvancedGamma( pGraphicEffect , RedGamma, GreenGamma, BlueGamma );
 }
 
 /// <summary>
@@ -60,23 +60,23 @@ unsafe public void AdvancedGamma(Single RedGamma, Single GreenGamma, Single Blue
 /// </summary>
 unsafe public void FadeIn()
 {
-	Native.CTVGraphicEffect_FadeIn( pGraphicEffect, 2000 );
+	Module1.CTVGraphicEffect_FadeIn( pGraphicEffect, 2000 );
 }
 
 unsafe public void FadeIn(Single speed)
 {
-	Native.CTVGraphicEffect_FadeIn( pGraphicEffect , speed );
+	Module1.CTVGraphicEffect_FadeIn( pGraphicEffect , speed );
 }
 
 
 unsafe public void FadeOut()
 {
-	Native.CTVGraphicEffect_FadeOut( pGraphicEffect, 2000 );
+	Module1.CTVGraphicEffect_FadeOut( pGraphicEffect, 2000 );
 }
 
 unsafe public void FadeOut(Single speed)
 {
-	Native.CTVGraphicEffect_FadeOut( pGraphicEffect , speed );
+	Module1.CTVGraphicEffect_FadeOut( pGraphicEffect , speed );
 }
 
 
@@ -85,42 +85,42 @@ unsafe public void FadeOut(Single speed)
 /// </summary>
 unsafe public void Flash(Single r, Single g, Single b)
 {
-	Native.CTVGraphicEffect_Flash( pGraphicEffect, r, g, b, 500 );
+	Module1.CTVGraphicEffect_Flash( pGraphicEffect, r, g, b, 500 );
 }
 unsafe public void Flash(Single r, Single g, Single b, Single fSpeed)
 {
-	Native.CTVGraphicEffect_Flash( pGraphicEffect , r, g, b, fSpeed );
+	Module1.CTVGraphicEffect_Flash( pGraphicEffect , r, g, b, fSpeed );
 }
 
 
 unsafe public void InstantFlash(Single r, Single g, Single b, Single fFlashFactor)
 {
-	Native.CTVGraphicEffect_InstantFlash( pGraphicEffect , r, g, b, fFlashFactor );
+	Module1.CTVGraphicEffect_InstantFlash( pGraphicEffect , r, g, b, fFlashFactor );
 }
 
 
 unsafe public void StopFade()
 {
-	Native.CTVGraphicEffect_StopFade( pGraphicEffect );
+	Module1.CTVGraphicEffect_StopFade( pGraphicEffect );
 }
 
 
 unsafe public void StopFlash()
 {
-	Native.CTVGraphicEffect_StopFlash( pGraphicEffect );
+	Module1.CTVGraphicEffect_StopFlash( pGraphicEffect );
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsFlashFinished()
 {
-	return Native.CTVGraphicEffect_IsFlashFinished( pGraphicEffect );
+	return Module1.CTVGraphicEffect_IsFlashFinished( pGraphicEffect );
 }
 
 
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsFadeFinished()
 {
-	return Native.CTVGraphicEffect_IsFadeFinished( pGraphicEffect );
+	return Module1.CTVGraphicEffect_IsFadeFinished( pGraphicEffect );
 }
 
 
@@ -133,7 +133,7 @@ unsafe public void SetWaterReflectionBumpAnimation(TVMesh pMesh, [MarshalAs(Unma
 	if (pMesh != null) {
 		P_pMesh = pMesh.GetCorePointer();
 	}
-	Native.CTVGraphicEffect_SetWaterReflectionBumpAnimation( pGraphicEffect , P_pMesh, bDirectional, fDirectionSpeedX, fDirectionSpeedZ );
+	Module1.CTVGraphicEffect_SetWaterReflectionBumpAnimation( pGraphicEffect , P_pMesh, bDirectional, fDirectionSpeedX, fDirectionSpeedZ );
 }
 
 
@@ -147,39 +147,39 @@ unsafe public void InitGlowEffect(TVRenderSurface iRenderSurface)
 	if (iRenderSurface != null) {
 		P_iRenderSurface = iRenderSurface.GetCorePointer();
 	}
-	Native.CTVGraphicEffect_InitGlowEffect( pGraphicEffect , P_iRenderSurface );
+	Module1.CTVGraphicEffect_InitGlowEffect( pGraphicEffect , P_iRenderSurface );
 }
 
 
 unsafe public void UnloadGlowEffect()
 {
-	Native.CTVGraphicEffect_UnloadGlowEffect( pGraphicEffect );
+	Module1.CTVGraphicEffect_UnloadGlowEffect( pGraphicEffect );
 }
 
 unsafe public void UpdateGlow()
 {
-	Native.CTVGraphicEffect_UpdateGlow( pGraphicEffect );
+	Module1.CTVGraphicEffect_UpdateGlow( pGraphicEffect );
 }
 
 unsafe public void DrawGlow()
 {
-	Native.CTVGraphicEffect_DrawGlow( pGraphicEffect );
+	Module1.CTVGraphicEffect_DrawGlow( pGraphicEffect );
 }
 
 unsafe public void DrawDepthOfField()
 {
-	Native.CTVGraphicEffect_DrawDepthOfField( pGraphicEffect );
+	Module1.CTVGraphicEffect_DrawDepthOfField( pGraphicEffect );
 }
 
 unsafe public void UpdateDepthOfField()
 {
-	Native.CTVGraphicEffect_UpdateDepthOfField( pGraphicEffect );
+	Module1.CTVGraphicEffect_UpdateDepthOfField( pGraphicEffect );
 }
 
 
 unsafe public void SetDepthOfFieldParameters(Single fFocalPlane, Single fFocalRange, Single fBlur)
 {
-	Native.CTVGraphicEffect_SetDepthOfFieldParameters( pGraphicEffect , fFocalPlane, fFocalRange, fBlur );
+	Module1.CTVGraphicEffect_SetDepthOfFieldParameters( pGraphicEffect , fFocalPlane, fFocalRange, fBlur );
 }
 
 
@@ -194,7 +194,7 @@ unsafe public Boolean InitDepthOfField(Int32 iNumZLayers, TVRenderSurface iRende
 		P_iRenderSurfaceSource = iRenderSurfaceSource.GetCorePointer();
 	}
 	
-	return Native.CTVGraphicEffect_InitDepthOfField( pGraphicEffect , iNumZLayers, P_iRenderSurfaceSource );
+	return Module1.CTVGraphicEffect_InitDepthOfField( pGraphicEffect , iNumZLayers, P_iRenderSurfaceSource );
 }
 
 /// <summary>
@@ -202,11 +202,11 @@ unsafe public Boolean InitDepthOfField(Int32 iNumZLayers, TVRenderSurface iRende
 /// </summary>
 unsafe public void InitHDR()
 {
-	Native.CTVGraphicEffect_InitHDR( pGraphicEffect, (cCONST_TV_RENDERSURFACEFORMAT) CONST_TV_RENDERSURFACEFORMAT.TV_TEXTUREFORMAT_HDR_FLOAT16 );
+	Module1.CTVGraphicEffect_InitHDR( pGraphicEffect, (cCONST_TV_RENDERSURFACEFORMAT) CONST_TV_RENDERSURFACEFORMAT.TV_TEXTUREFORMAT_HDR_FLOAT16 );
 }
 unsafe public void InitHDR(CONST_TV_RENDERSURFACEFORMAT eHDRFormat)
 {
-	Native.CTVGraphicEffect_InitHDR( pGraphicEffect, (cCONST_TV_RENDERSURFACEFORMAT) eHDRFormat );
+	Module1.CTVGraphicEffect_InitHDR( pGraphicEffect, (cCONST_TV_RENDERSURFACEFORMAT) eHDRFormat );
 }
 
 /// <summary>
@@ -215,17 +215,17 @@ unsafe public void InitHDR(CONST_TV_RENDERSURFACEFORMAT eHDRFormat)
 /// </summary>
 unsafe public void StartRenderHDR()
 {
-	Native.CTVGraphicEffect_StartRenderHDR( pGraphicEffect );
+	Module1.CTVGraphicEffect_StartRenderHDR( pGraphicEffect );
 }
 
 unsafe public void EndRenderHDR()
 {
-	Native.CTVGraphicEffect_EndRenderHDR( pGraphicEffect );
+	Module1.CTVGraphicEffect_EndRenderHDR( pGraphicEffect );
 }
 
 unsafe public void DrawHDR()
 {
-	Native.CTVGraphicEffect_DrawHDR( pGraphicEffect );
+	Module1.CTVGraphicEffect_DrawHDR( pGraphicEffect );
 }
 
 
@@ -238,22 +238,22 @@ unsafe public void InitMotionBlur(TVRenderSurface pSceneRenderSurface)
 	if (pSceneRenderSurface != null) {
 		P_pSceneRenderSurface = pSceneRenderSurface.GetCorePointer();
 	}
-	Native.CTVGraphicEffect_InitMotionBlur( pGraphicEffect , P_pSceneRenderSurface );
+	Module1.CTVGraphicEffect_InitMotionBlur( pGraphicEffect , P_pSceneRenderSurface );
 }
 
 unsafe public void StartRenderMotionBlur()
 {
-	Native.CTVGraphicEffect_StartRenderMotionBlur( pGraphicEffect );
+	Module1.CTVGraphicEffect_StartRenderMotionBlur( pGraphicEffect );
 }
 
 unsafe public void EndRenderMotionBlur()
 {
-	Native.CTVGraphicEffect_EndRenderMotionBlur( pGraphicEffect );
+	Module1.CTVGraphicEffect_EndRenderMotionBlur( pGraphicEffect );
 }
 
 unsafe public void DrawMotionBlur()
 {
-	Native.CTVGraphicEffect_DrawMotionBlur( pGraphicEffect );
+	Module1.CTVGraphicEffect_DrawMotionBlur( pGraphicEffect );
 }
 
 /// <summary>
@@ -261,12 +261,12 @@ unsafe public void DrawMotionBlur()
 /// </summary>
 unsafe public void SetMotionBlurParameters()
 {
-	Native.CTVGraphicEffect_SetMotionBlurParameters( pGraphicEffect, 1.0f );
+	Module1.CTVGraphicEffect_SetMotionBlurParameters( pGraphicEffect, 1.0f );
 }
 
 unsafe public void SetMotionBlurParameters(Single fBlurScale)
 {
-	Native.CTVGraphicEffect_SetMotionBlurParameters( pGraphicEffect , fBlurScale );
+	Module1.CTVGraphicEffect_SetMotionBlurParameters( pGraphicEffect , fBlurScale );
 }
 
 
@@ -276,7 +276,7 @@ unsafe public void SetMotionBlurCamera(TVCamera cCam)
 	if (cCam != null) {
 		P_cCam = cCam.GetCorePointer();
 	}
-	Native.CTVGraphicEffect_SetMotionBlurCamera( pGraphicEffect , P_cCam );
+	Module1.CTVGraphicEffect_SetMotionBlurCamera( pGraphicEffect , P_cCam );
 }
 
 
@@ -289,7 +289,7 @@ unsafe void cleanup()
 	{
 		CTVGraphicEffect* pDel = pGraphicEffect;
 		if (pDel != null)
-			Native.DeleteCTVGraphicEffect(pDel, 1u);
+			Module1.DeleteCTVGraphicEffect(pDel, 1u);
 	}
 	pGraphicEffect = null;
 }

@@ -21,7 +21,7 @@ namespace RALVEVEX
             {
                 CTVInputEngine* pDel = pInputEngine;
                 if (pDel != null)
-                    Native.DeleteCTVInputEngine(pDel, 1u);
+                    Module1.DeleteCTVInputEngine(pDel, 1u);
             }
             pInputEngine = pCore;
         }
@@ -46,31 +46,31 @@ namespace RALVEVEX
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean Initialize()
 {
-	return Native.CTVInputEngine_Initialize( pInputEngine, true, true );
+	return Module1.CTVInputEngine_Initialize( pInputEngine, true, true );
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean Initialize([MarshalAs(UnmanagedType.U1)] Boolean bKeyboard)
 {
-	return Native.CTVInputEngine_Initialize( pInputEngine , bKeyboard, true );
+	return Module1.CTVInputEngine_Initialize( pInputEngine , bKeyboard, true );
 }
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean Initialize([MarshalAs(UnmanagedType.U1)] Boolean bKeyboard, [MarshalAs(UnmanagedType.U1)] Boolean bMouse)
 {
-	return Native.CTVInputEngine_Initialize( pInputEngine , bKeyboard, bMouse );
+	return Module1.CTVInputEngine_Initialize( pInputEngine , bKeyboard, bMouse );
 }
 
 
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsKeyPressed(CONST_TV_KEY eKey)
 {
-	return Native.CTVInputEngine_IsKeyPressed( pInputEngine, (cCONST_TV_KEY) eKey );
+	return Module1.CTVInputEngine_IsKeyPressed( pInputEngine, (cCONST_TV_KEY) eKey );
 }
 
 
 unsafe public void SetMouseSensitivity(Single fSensitivity)
 {
-	Native.CTVInputEngine_SetMouseSensitivity( pInputEngine , fSensitivity );
+	Module1.CTVInputEngine_SetMouseSensitivity( pInputEngine , fSensitivity );
 }
 
 /// <summary>
@@ -78,28 +78,28 @@ unsafe public void SetMouseSensitivity(Single fSensitivity)
 /// </summary>
 unsafe public void SetRepetitionDelay(Int32 iRepetitionDelayInMs)
 {
-	Native.CTVInputEngine_SetRepetitionDelay( pInputEngine, iRepetitionDelayInMs, 0 );
+	Module1.CTVInputEngine_SetRepetitionDelay( pInputEngine, iRepetitionDelayInMs, 0 );
 }
 unsafe public void SetRepetitionDelay(Int32 iRepetitionDelayInMs, Int32 iRepetitionPeriodInMs)
 {
-	Native.CTVInputEngine_SetRepetitionDelay( pInputEngine , iRepetitionDelayInMs, iRepetitionPeriodInMs );
+	Module1.CTVInputEngine_SetRepetitionDelay( pInputEngine , iRepetitionDelayInMs, iRepetitionPeriodInMs );
 }
 
 
 unsafe public Int32 GetASCIIFromKey(CONST_TV_KEY eKey)
 {
-	return Native.CTVInputEngine_GetASCIIFromKey( pInputEngine, (cCONST_TV_KEY) eKey );
+	return Module1.CTVInputEngine_GetASCIIFromKey( pInputEngine, (cCONST_TV_KEY) eKey );
 }
 
 
 unsafe public void ForceUpdate()
 {
-	Native.CTVInputEngine_ForceUpdate( pInputEngine );
+	Module1.CTVInputEngine_ForceUpdate( pInputEngine );
 }
 
 unsafe public void SetMousePosition(Int32 iX, Int32 iY)
 {
-	Native.CTVInputEngine_SetMousePosition( pInputEngine , iX, iY );
+	Module1.CTVInputEngine_SetMousePosition( pInputEngine , iX, iY );
 }
 
 
@@ -111,7 +111,7 @@ unsafe public TVGameControllers GetControllers()
 {
 	TVGameControllers tmp;
 	tmp = null;
-	CTVGameControllers* retptr = Native.CTVInputEngine_GetControllers( pInputEngine ) ;
+	CTVGameControllers* retptr = Module1.CTVInputEngine_GetControllers( pInputEngine ) ;
 	if (retptr == null) return null;
 	tmp = new TVGameControllers();
 	tmp.SetCorePointer( retptr );
@@ -122,12 +122,12 @@ unsafe public TVGameControllers GetControllers()
 [return: MarshalAs(UnmanagedType.U1)]
 unsafe public Boolean IsMouseButtonPressed(Int32 iButtonId)
 {
-	return Native.CTVInputEngine_IsMouseButtonPressed( pInputEngine , iButtonId );
+	return Module1.CTVInputEngine_IsMouseButtonPressed( pInputEngine , iButtonId );
 }
 
 unsafe public void ClearKeyBuffer()
 {
-	Native.CTVInputEngine_ClearKeyBuffer( pInputEngine );
+	Module1.CTVInputEngine_ClearKeyBuffer( pInputEngine );
 }
 
 /// <summary>
@@ -135,11 +135,11 @@ unsafe public void ClearKeyBuffer()
 /// </summary>
 unsafe public void EnableWindowsKey()
 {
-	Native.CTVInputEngine_EnableWindowsKey( pInputEngine, true );
+	Module1.CTVInputEngine_EnableWindowsKey( pInputEngine, true );
 }
 unsafe public void EnableWindowsKey([MarshalAs(UnmanagedType.U1)] Boolean bEnable)
 {
-	Native.CTVInputEngine_EnableWindowsKey( pInputEngine , bEnable );
+	Module1.CTVInputEngine_EnableWindowsKey( pInputEngine , bEnable );
 }
 
 
@@ -152,7 +152,7 @@ unsafe void cleanup()
 	{
 		CTVInputEngine* pDel = pInputEngine;
 		if (pDel != null)
-			Native.DeleteCTVInputEngine(pDel, 1u);
+			Module1.DeleteCTVInputEngine(pDel, 1u);
 	}
 	pInputEngine = null;
 }

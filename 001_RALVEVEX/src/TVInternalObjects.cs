@@ -22,7 +22,7 @@ namespace RALVEVEX
             {
                 CTVInternalObjects* pDel = pInternalObjects;
                 if (pDel != null)
-                    Native.DeleteCTVInternalObjects(pDel, 1u);
+                    Module1.DeleteCTVInternalObjects(pDel, 1u);
             }
             pInternalObjects = pCore;
         }
@@ -46,31 +46,31 @@ namespace RALVEVEX
 /// </summary>
 unsafe public IntPtr GetDevice3D()
 {
-	return new IntPtr(Native.CTVInternalObjects_GetDevice3D( pInternalObjects ));
+	return new IntPtr(Module1.CTVInternalObjects_GetDevice3D( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetDirect3D()
 {
-	return new IntPtr(Native.CTVInternalObjects_GetDirect3D( pInternalObjects ));
+	return new IntPtr(Module1.CTVInternalObjects_GetDirect3D( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetD3DMesh(Int32 meshId)
 {
-	return new IntPtr(Native.CTVInternalObjects_GetD3DMesh( pInternalObjects , meshId ));
+	return new IntPtr(Module1.CTVInternalObjects_GetD3DMesh( pInternalObjects , meshId ));
 }
 
 
 unsafe public IntPtr GetTexture(Int32 id)
 {
-	return new IntPtr(Native.CTVInternalObjects_GetTexture( pInternalObjects , id ));
+	return new IntPtr(Module1.CTVInternalObjects_GetTexture( pInternalObjects , id ));
 }
 
 
 unsafe public IntPtr GetBackBuffer()
 {
-	return new IntPtr(Native.CTVInternalObjects_GetBackBuffer( pInternalObjects ));
+	return new IntPtr(Module1.CTVInternalObjects_GetBackBuffer( pInternalObjects ));
 }
 
 
@@ -81,41 +81,41 @@ unsafe public IntPtr GetBackBuffer()
 unsafe public void SetTextureEx(Int32 iTextureID, System.Reflection.Pointer Pointer)
 {
 	IDirect3DBaseTexture9* tmp_pBaseTexture = (IDirect3DBaseTexture9*) System.Reflection.Pointer.Unbox( Pointer );
-	Native.CTVInternalObjects_SetTexture( pInternalObjects , iTextureID, tmp_pBaseTexture );
+	Module1.CTVInternalObjects_SetTexture( pInternalObjects , iTextureID, tmp_pBaseTexture );
 }
 
 unsafe public void SetTexture(Int32 iTextureID, IDirect3DBaseTexture9* pBaseTexture)
 {
-	Native.CTVInternalObjects_SetTexture( pInternalObjects , iTextureID, pBaseTexture );
+	Module1.CTVInternalObjects_SetTexture( pInternalObjects , iTextureID, pBaseTexture );
 }
 
 
 unsafe public void SetCubeTexture(Int32 iTextureID, IDirect3DBaseTexture9* pBaseTexture)
 {
-	Native.CTVInternalObjects_SetCubeTexture( pInternalObjects , iTextureID, pBaseTexture );
+	Module1.CTVInternalObjects_SetCubeTexture( pInternalObjects , iTextureID, pBaseTexture );
 }
 
 
 unsafe public void SetVolumeTexture(Int32 iTextureID, IDirect3DBaseTexture9* pBaseTexture)
 {
-	Native.CTVInternalObjects_SetVolumeTexture( pInternalObjects , iTextureID, pBaseTexture );
+	Module1.CTVInternalObjects_SetVolumeTexture( pInternalObjects , iTextureID, pBaseTexture );
 }
 
 unsafe public IntPtr GetDirectInput()
 {
-	return new IntPtr(Native.CTVInternalObjects_GetDirectInput( pInternalObjects ));
+	return new IntPtr(Module1.CTVInternalObjects_GetDirectInput( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetKeyboardDevice()
 {
-	return new IntPtr(Native.CTVInternalObjects_GetKeyboardDevice( pInternalObjects ));
+	return new IntPtr(Module1.CTVInternalObjects_GetKeyboardDevice( pInternalObjects ));
 }
 
 
 unsafe public IntPtr GetMouseDevice()
 {
-	return new IntPtr(Native.CTVInternalObjects_GetMouseDevice( pInternalObjects ));
+	return new IntPtr(Module1.CTVInternalObjects_GetMouseDevice( pInternalObjects ));
 }
 
 /// <summary>
@@ -127,7 +127,7 @@ unsafe public void Shader_Begin(TVShader pShader)
 	if (pShader != null) {
 		P_pShader = pShader.GetCorePointer();
 	}
-	Native.CTVInternalObjects_Shader_Begin( pInternalObjects , P_pShader, 0 );
+	Module1.CTVInternalObjects_Shader_Begin( pInternalObjects , P_pShader, 0 );
 }
 
 unsafe public void Shader_Begin(TVShader pShader, Int32 iPass)
@@ -136,7 +136,7 @@ unsafe public void Shader_Begin(TVShader pShader, Int32 iPass)
 	if (pShader != null) {
 		P_pShader = pShader.GetCorePointer();
 	}
-	Native.CTVInternalObjects_Shader_Begin( pInternalObjects , P_pShader, iPass );
+	Module1.CTVInternalObjects_Shader_Begin( pInternalObjects , P_pShader, iPass );
 }
 
 
@@ -146,7 +146,7 @@ unsafe public void Shader_End(TVShader pShader)
 	if (pShader != null) {
 		P_pShader = pShader.GetCorePointer();
 	}
-	Native.CTVInternalObjects_Shader_End( pInternalObjects , P_pShader );
+	Module1.CTVInternalObjects_Shader_End( pInternalObjects , P_pShader );
 }
 
 
@@ -156,18 +156,18 @@ unsafe public void Shader_End(TVShader pShader)
 /// </summary>
 unsafe public Int32 RegisterTexture(IDirect3DBaseTexture9* pTexture, String sTextureName)
 {
-	sbyte* tmp_sTextureName = Native.ConvertStringToChar(sTextureName);
+	sbyte* tmp_sTextureName = Module1.ConvertStringToChar(sTextureName);
 	
 	Int32 iReturnValue;
-	iReturnValue = Native.CTVInternalObjects_RegisterTexture( pInternalObjects , pTexture, tmp_sTextureName );
-	if (tmp_sTextureName != null) {Native.@delete(tmp_sTextureName); tmp_sTextureName = null;}
+	iReturnValue = Module1.CTVInternalObjects_RegisterTexture( pInternalObjects , pTexture, tmp_sTextureName );
+	if (tmp_sTextureName != null) {Module1.@delete(tmp_sTextureName); tmp_sTextureName = null;}
 	return iReturnValue;
 }
 
 
 unsafe public void UpdateD3DMesh(Int32 iMeshIndex)
 {
-	Native.CTVInternalObjects_UpdateD3DMesh( pInternalObjects , iMeshIndex );
+	Module1.CTVInternalObjects_UpdateD3DMesh( pInternalObjects , iMeshIndex );
 }
 
 
@@ -180,7 +180,7 @@ unsafe void cleanup()
 	{
 		CTVInternalObjects* pDel = pInternalObjects;
 		if (pDel != null)
-			Native.DeleteCTVInternalObjects(pDel, 1u);
+			Module1.DeleteCTVInternalObjects(pDel, 1u);
 	}
 	pInternalObjects = null;
 }

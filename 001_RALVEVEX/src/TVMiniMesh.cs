@@ -359,12 +359,12 @@ namespace RALVEVEX
        {
         TVMiniMesh retTVMiniMesh = null;
         CTVMiniMesh *pCurrentMiniMesh = null;
-        sbyte *sDuplicateNameStr = MTV3DString.ConvertStringToChar(sDuplicateName);
+        sbyte *sDuplicateNameStr = Module1.ConvertStringToChar(sDuplicateName);
         // The name buffer is freed right after Duplicate and before the null check, so it is
         // released on both outcomes.
         pCurrentMiniMesh = pMiniMesh->Duplicate(sDuplicateNameStr);
         if(sDuplicateNameStr != null)
-           MTV3DString.Delete(sDuplicateNameStr);
+           Module1.Delete(sDuplicateNameStr);
         if(pCurrentMiniMesh == null)
            return(null);
         retTVMiniMesh = new TVMiniMesh();
@@ -390,7 +390,7 @@ namespace RALVEVEX
        {
         String sTag = null;
         // The returned string is a managed copy of the native tag.
-        sTag = MTV3DString.ConvertCharToString(pMiniMesh->GetTag());
+        sTag = Module1.ConvertCharToString(pMiniMesh->GetTag());
         return(sTag);
        }
 
@@ -409,10 +409,10 @@ namespace RALVEVEX
        /// <Summary> Sets the tag on the minimesh </Summary>
        public unsafe void SetTag(String sTag)
        {
-        sbyte *sTagStr = MTV3DString.ConvertStringToChar(sTag);
+        sbyte *sTagStr = Module1.ConvertStringToChar(sTag);
         pMiniMesh->SetTag(sTagStr);
         if(sTagStr != null)
-           MTV3DString.Delete(sTagStr);
+           Module1.Delete(sTagStr);
        }
 
        /// <Summary> Gets the number of triangle per minimesh item </Summary>
@@ -430,17 +430,17 @@ namespace RALVEVEX
        /// <Summary> Sets the name of the mesh </Summary>
        public unsafe void SetName(String sName)
        {
-        sbyte *sNameStr = MTV3DString.ConvertStringToChar(sName);
+        sbyte *sNameStr = Module1.ConvertStringToChar(sName);
         pMiniMesh->SetName(sNameStr);
         if(sNameStr != null)
-           MTV3DString.Delete(sNameStr);
+           Module1.Delete(sNameStr);
        }
 
        /// <Summary> Gets the name of the minimesh </Summary>
        public unsafe String GetName()
        {
         String sName = null;
-        sName = MTV3DString.ConvertCharToString(pMiniMesh->GetName());
+        sName = Module1.ConvertCharToString(pMiniMesh->GetName());
         return(sName);
        }
 

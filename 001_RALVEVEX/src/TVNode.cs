@@ -361,8 +361,8 @@ namespace RALVEVEX
         {
             // This is a nasty work around in order to return a C# string type.
             // The native char buffer is converted into a managed string. A null or empty result
-            // depends on Utils.ConvertCharToString.
-            return Utils.ConvertCharToString(CTVNodeFuncWrapper.GetTag(pNode));
+            // depends on Module1.ConvertCharToString.
+            return Module1.ConvertCharToString(CTVNodeFuncWrapper.GetTag(pNode));
         }
 
         /// <summary>
@@ -373,13 +373,13 @@ namespace RALVEVEX
         {
             // The converted buffer is freed right after the native call, so the native side must
             // copy the tag rather than keep the pointer.
-            sbyte* pCharTag = Utils.ConvertStringToChar(sTag);
+            sbyte* pCharTag = Module1.ConvertStringToChar(sTag);
             CTVNodeFuncWrapper.SetTag(pNode, pCharTag);
             // The null check lets Delete be skipped when conversion produced nothing, for example
             // for a null tag.
             if (pCharTag != null)
             {
-                Utils.Delete(pCharTag);
+                Module1.Delete(pCharTag);
             }
         }
 

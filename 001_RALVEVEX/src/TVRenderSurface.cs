@@ -144,14 +144,14 @@ namespace RALVEVEX
         {
             // The name is converted to a native buffer that lives only for the duration of this
             // call.
-            sbyte* pCharName = Utils.ConvertStringToChar(sName);
+            sbyte* pCharName = Module1.ConvertStringToChar(sName);
             // Mipmaps are forced on in this overload.
             int iResult = CTVRenderSurfaceFuncWrapper.CreateStaticTextureFromRenderSurface(pRenderSurface, iWidth, iHeight, iColorKey, pCharName, true);
             // Freed after the call whether or not it succeeded. The native side must copy the
             // name.
             if (pCharName != null)
             {
-                Utils.Delete(pCharName);
+                Module1.Delete(pCharName);
             }
 
             // This is the engine's texture index. How failure shows up in the value is up to the
@@ -174,11 +174,11 @@ namespace RALVEVEX
         {
             // Same conversion and free pattern as the overload above, with the mipmap flag taken
             // from the caller.
-            sbyte* pCharName = Utils.ConvertStringToChar(sName);
+            sbyte* pCharName = Module1.ConvertStringToChar(sName);
             int iResult = CTVRenderSurfaceFuncWrapper.CreateStaticTextureFromRenderSurface(pRenderSurface, iWidth, iHeight, iColorKey, pCharName, bGenerateMipmaps);
             if (pCharName != null)
             {
-                Utils.Delete(pCharName);
+                Module1.Delete(pCharName);
             }
 
             // Native texture index, returned as is.
@@ -216,12 +216,12 @@ namespace RALVEVEX
         public unsafe int CreateStaticCubeMapFromRenderSurface(int iColorKey, string sName)
         {
             // The name buffer is freed after the native call returns.
-            sbyte* pCharName = Utils.ConvertStringToChar(sName);
+            sbyte* pCharName = Module1.ConvertStringToChar(sName);
             // Mipmaps are forced on here.
             int iResult = CTVRenderSurfaceFuncWrapper.CreateStaticCubeMapFromRenderSurface(pRenderSurface, iColorKey, pCharName, true);
             if (pCharName != null)
             {
-                Utils.Delete(pCharName);
+                Module1.Delete(pCharName);
             }
 
             return iResult;
@@ -237,13 +237,13 @@ namespace RALVEVEX
         public unsafe int CreateStaticCubeMapFromRenderSurface(int iColorKey, string sName, [MarshalAs(UnmanagedType.U1)] bool bGenerateMipmaps)
         {
             // Same name buffer handling, with the caller's mipmap flag.
-            sbyte* pCharName = Utils.ConvertStringToChar(sName);
+            sbyte* pCharName = Module1.ConvertStringToChar(sName);
             // The result index is captured before the buffer is freed so it can be returned
             // afterward.
             int iResult = CTVRenderSurfaceFuncWrapper.CreateStaticCubeMapFromRenderSurface(pRenderSurface, iColorKey, pCharName, bGenerateMipmaps);
             if (pCharName != null)
             {
-                Utils.Delete(pCharName);
+                Module1.Delete(pCharName);
             }
 
             return iResult;
@@ -386,12 +386,12 @@ namespace RALVEVEX
         public unsafe void SaveTexture(string sDataPlace)
         {
             // The destination string is converted and freed around the native call.
-            sbyte* pCharDataPlace = Utils.ConvertStringToChar(sDataPlace);
+            sbyte* pCharDataPlace = Module1.ConvertStringToChar(sDataPlace);
             // With no format given, the surface is saved as DDS.
             CTVRenderSurfaceFuncWrapper.SaveTexture(pRenderSurface, pCharDataPlace, (int)CONST_TV_IMAGEFORMAT.TV_FILE_DDS);
             if (pCharDataPlace != null)
             {
-                Utils.Delete(pCharDataPlace);
+                Module1.Delete(pCharDataPlace);
             }
         }
 
@@ -401,13 +401,13 @@ namespace RALVEVEX
         /// <param name="sDataPlace">Disk place or memory address.</param>
         public unsafe void SaveTexture(string sDataPlace, CONST_TV_IMAGEFORMAT fFormat)
         {
-            sbyte* pCharDataPlace = Utils.ConvertStringToChar(sDataPlace);
+            sbyte* pCharDataPlace = Module1.ConvertStringToChar(sDataPlace);
             // The enum is cast to int for the native signature.
             CTVRenderSurfaceFuncWrapper.SaveTexture(pRenderSurface, pCharDataPlace, (int)fFormat);
             if (pCharDataPlace != null)
             {
                 // The buffer is freed after saving. The native side must not keep the path.
-                Utils.Delete(pCharDataPlace);
+                Module1.Delete(pCharDataPlace);
             }
         }
 

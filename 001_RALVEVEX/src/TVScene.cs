@@ -78,10 +78,10 @@ namespace RALVEVEX {
             // The converted name is native memory that this method must release. It is freed after
             // the call whether or not creation succeeded, so the name must not be needed once the
             // native call returns.
-            inmeshname = Tools.ConvertStringToChar(MeshName);
+            inmeshname = Module1.ConvertStringToChar(MeshName);
             CTVMesh* pNewTVM = RalvevexWrapper.CTVScene_CreateMeshBuilder(this.pScene, inmeshname);
             if ((inmeshname != null)) {
-                Helper.delete(((inmeshname)));
+                Module1.delete(((inmeshname)));
                 inmeshname = null;
             }
             // The check comes after the name is freed so that a failed creation does not leak the
@@ -128,10 +128,10 @@ namespace RALVEVEX {
         public TVShader CreateShader(string sShadername) {
             sbyte* sNewShadername;
             TVShader uRetrieve = null;
-            sNewShadername = Tools.ConvertStringToChar(sShadername);
+            sNewShadername = Module1.ConvertStringToChar(sShadername);
             CTVShader* pNewTVs = RalvevexWrapper.CTVScene_CreateShader(this.pScene, sNewShadername);
             if ((sNewShadername != null)) {
-                Helper.delete(((sNewShadername)));
+                Module1.delete(((sNewShadername)));
                 sNewShadername = null;
             }
             if ((pNewTVs == null)) {
@@ -191,10 +191,10 @@ namespace RALVEVEX {
         public TVRenderSurface CreateRenderSurface(int iWidth, int iHeight, bool bUseDepthBuffer, CONST_TV_RENDERSURFACEFORMAT iFormat, string sName) {
             sbyte* chName;
             TVRenderSurface uRetrieve = null;
-            chName = Tools.ConvertStringToChar(sName);
+            chName = Module1.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateRenderSurface(this.pScene, iWidth, iHeight, (bUseDepthBuffer ? -1 : 0), iFormat, chName);
             if ((chName != null)) {
-                Helper.delete(((chName)));
+                Module1.delete(((chName)));
                 chName = null;
             }
             if ((pNewTVRS == null)) {
@@ -232,10 +232,10 @@ namespace RALVEVEX {
         public TVActor CreateActor(string name) {
             sbyte* cchar;
             TVActor uRetrieve = null;
-            cchar = Tools.ConvertStringToChar(name);
+            cchar = Module1.ConvertStringToChar(name);
             CTVActor* pNewTVA = RalvevexWrapper.CTVScene_CreateActor(this.pScene, cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVA == null)) {
@@ -260,10 +260,10 @@ namespace RALVEVEX {
         public TVParticleSystem CreateParticleSystem(string name) {
             sbyte* cchar;
             TVParticleSystem uRetrieve = null;
-            cchar = Tools.ConvertStringToChar(name);
+            cchar = Module1.ConvertStringToChar(name);
             CTVParticleSystem* pNewTVPS = RalvevexWrapper.CTVScene_CreateParticleSystem(this.pScene, cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVPS == null)) {
@@ -324,10 +324,10 @@ namespace RALVEVEX {
         public TVRenderSurface CreateAlphaRenderSurface(int iWidth, int iHeight, bool bUseDepthBuffer, string sName) {
             sbyte* chName;
             TVRenderSurface uRetrieve = null;
-            chName = Tools.ConvertStringToChar(sName);
+            chName = Module1.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateAlphaRenderSurface(this.pScene, iWidth, iHeight, (bUseDepthBuffer ? -1 : 0), chName);
             if ((chName != null)) {
-                Helper.delete(((chName)));
+                Module1.delete(((chName)));
                 chName = null;
             }
             if ((pNewTVRS == null)) {
@@ -396,10 +396,10 @@ namespace RALVEVEX {
         public TVMiniMesh CreateMiniMesh(int iMaxSimultaneousMeshes, string name) {
             sbyte* cchar;
             TVMiniMesh uRetrieve = null;
-            cchar = Tools.ConvertStringToChar(name);
+            cchar = Module1.ConvertStringToChar(name);
             CTVMiniMesh* pNewTMM = RalvevexWrapper.CTVScene_CreateMiniMesh(this.pScene, iMaxSimultaneousMeshes, cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTMM == null)) {
@@ -425,10 +425,10 @@ namespace RALVEVEX {
         public TVMesh CreateBillboard(int iTexture, float fPosX, float fPosY, float fPosZ, float fWidth, float fHeight, string sBillboardMeshName) {
             sbyte* strCharBill;
             TVMesh uRetrieve = null;
-            strCharBill = Tools.ConvertStringToChar(sBillboardMeshName);
+            strCharBill = Module1.ConvertStringToChar(sBillboardMeshName);
             CTVMesh* pNewTVM = RalvevexWrapper.CTVScene_CreateBillboard(this.pScene, iTexture, fPosX, fPosY, fPosZ, fWidth, fHeight, strCharBill, 0);
             if ((strCharBill != null)) {
-                Helper.delete(((strCharBill)));
+                Module1.delete(((strCharBill)));
                 strCharBill = null;
             }
             if ((pNewTVM == null)) {
@@ -442,10 +442,10 @@ namespace RALVEVEX {
         public TVMesh CreateBillboard(int iTexture, float fPosX, float fPosY, float fPosZ, float fWidth, float fHeight, string sBillboardMeshName, bool bRotationAtCenter) {
             sbyte* strCharBill;
             TVMesh uRetrieve = null;
-            strCharBill = Tools.ConvertStringToChar(sBillboardMeshName);
+            strCharBill = Module1.ConvertStringToChar(sBillboardMeshName);
             CTVMesh* pNewTVM = RalvevexWrapper.CTVScene_CreateBillboard(this.pScene, iTexture, fPosX, fPosY, fPosZ, fWidth, fHeight, strCharBill, (bRotationAtCenter ? -1 : 0));
             if ((strCharBill != null)) {
-                Helper.delete(((strCharBill)));
+                Module1.delete(((strCharBill)));
                 strCharBill = null;
             }
             if ((pNewTVM == null)) {
@@ -529,10 +529,10 @@ namespace RALVEVEX {
         public TVRenderSurface CreateCubeRenderSurface(int iSize, bool bUseDepthBuffer, int iFormat, string sName) {
             sbyte* cchar;
             TVRenderSurface uRetrieve = null;
-            cchar = Tools.ConvertStringToChar(sName);
+            cchar = Module1.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateCubeRenderSurface(this.pScene, iSize, (bUseDepthBuffer ? -1 : 0), iFormat, cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVRS == null)) {
@@ -602,10 +602,10 @@ namespace RALVEVEX {
         public TVNode CreateNode(string sName) {
             sbyte* cchar;
             TVNode uRetrieve = null;
-            cchar = Tools.ConvertStringToChar(sName);
+            cchar = Module1.ConvertStringToChar(sName);
             CTVNode* pNewTVN = RalvevexWrapper.CTVScene_CreateNode(this.pScene, cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVN == null)) {
@@ -682,10 +682,10 @@ namespace RALVEVEX {
             }
             // The name is converted only after both pointers are read, so nothing can exit early
             // while the buffer is live and still needs freeing.
-            cchar = Tools.ConvertStringToChar(sNewName);
+            cchar = Module1.ConvertStringToChar(sNewName);
             pMergedMesh = RalvevexWrapper.CTVScene_MergeMeshes(this.pScene, pTVM1, pTVM2, (bCompactMesh ? -1 : 0), cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pMergedMesh == null)) {
@@ -737,10 +737,10 @@ namespace RALVEVEX {
         public TVRenderSurface CreateRenderSurfaceEx(int iWidth, int iHeight, CONST_TV_RENDERSURFACEFORMAT eFormat, bool bUseDepth, bool bUseMainBufferSize, float fMainBufferScale, string sName) {
             sbyte* chName;
             TVRenderSurface uRetrieve = null;
-            chName = Tools.ConvertStringToChar(sName);
+            chName = Module1.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateRenderSurfaceEx(this.pScene, iWidth, iHeight, eFormat, (bUseDepth ? -1 : 0), (bUseMainBufferSize ? -1 : 0), fMainBufferScale, chName);
             if ((chName != null)) {
-                Helper.delete(((chName)));
+                Module1.delete(((chName)));
                 chName = null;
             }
             if ((pNewTVRS == null)) {
@@ -787,10 +787,10 @@ namespace RALVEVEX {
         public TVLandscape CreateLandscape(string sName) {
             sbyte* strCharLand;
             TVLandscape uRetrieve = null;
-            strCharLand = Tools.ConvertStringToChar(sName);
+            strCharLand = Module1.ConvertStringToChar(sName);
             CTVLandscape* pTVL = RalvevexWrapper.CTVScene_CreateLandscape(this.pScene, strCharLand);
             if ((strCharLand != null)) {
-                Helper.delete(((strCharLand)));
+                Module1.delete(((strCharLand)));
                 strCharLand = null;
             }
             if ((pTVL == null)) {
@@ -851,10 +851,10 @@ namespace RALVEVEX {
         public TVRenderSurface CreateMultiRenderSurface(int iNumRenderTargets, int iWidth, int iHeight, bool bUseDepth, bool bUseMainBufferSize, float fMainBufferScale, CONST_TV_RENDERSURFACEFORMAT iFormat1, CONST_TV_RENDERSURFACEFORMAT iFormat2, CONST_TV_RENDERSURFACEFORMAT iFormat3, CONST_TV_RENDERSURFACEFORMAT iFormat4, string sName) {
             sbyte* cchar;
             TVRenderSurface uRetrieve = null;
-            cchar = Tools.ConvertStringToChar(sName);
+            cchar = Module1.ConvertStringToChar(sName);
             CTVRenderSurface* pNewTVRS = RalvevexWrapper.CTVScene_CreateMultiRenderSurface(this.pScene, iNumRenderTargets, iWidth, iHeight, (bUseDepth ? -1 : 0), (bUseMainBufferSize ? -1 : 0), fMainBufferScale, iFormat1, iFormat2, iFormat3, iFormat4, cchar);
             if ((cchar != null)) {
-                Helper.delete(((cchar)));
+                Module1.delete(((cchar)));
                 cchar = null;
             }
             if ((pNewTVRS == null)) {

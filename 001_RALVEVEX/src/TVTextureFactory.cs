@@ -53,7 +53,7 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int LoadTexture(string sFilename)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename); 
                 // Defaults used by the shorter LoadTexture overloads: -1 for width and height, no
                 // color key, and filter-and-stretch on. Calling the full overload with these
                 // values gives the same result.
@@ -61,7 +61,7 @@ namespace RALVEVEX
                 // Only a buffer that was actually produced is freed. Nulling the local afterwards
                 // leaves no dangling pointer in scope.
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -69,19 +69,19 @@ namespace RALVEVEX
 
 		unsafe public int LoadTexture(string sFilename, string sTextureName)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 // A null name pointer is passed in the one-argument form. Here the converted name
                 // is passed instead.
                 int ReturnValue = pTextureFactory->LoadTexture(SFilename, STextureName, -1, -1, cCONST_TV_COLORKEY.TV_COLORKEY_NO, true);
                 // Buffers are released in the reverse order they were made: the name first, then
                 // the file name. Keep this order when adding more string arguments.
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -89,16 +89,16 @@ namespace RALVEVEX
 
         unsafe public int LoadTexture(string sFilename, string sTextureName, int iWidth)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 // Only the width is given here. The height stays -1, as in the shorter overloads.
                 int ReturnValue = pTextureFactory->LoadTexture(SFilename, STextureName, iWidth, -1, cCONST_TV_COLORKEY.TV_COLORKEY_NO, true);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -106,15 +106,15 @@ namespace RALVEVEX
 
         unsafe public int LoadTexture(string sFilename, string sTextureName, int iWidth, int iHeight)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadTexture(SFilename, STextureName, iWidth, iHeight, cCONST_TV_COLORKEY.TV_COLORKEY_NO, true);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -122,17 +122,17 @@ namespace RALVEVEX
 
         unsafe public int LoadTexture(string sFilename, string sTextureName, int iWidth, int iHeight, CONST_TV_COLORKEY eColorKey)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 // The managed color key enum is cast directly to the native enum. The two must
                 // keep the same underlying values, or the wrong key is applied.
                 int ReturnValue = pTextureFactory->LoadTexture(SFilename, STextureName, iWidth, iHeight, (cCONST_TV_COLORKEY)eColorKey, true);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -140,15 +140,15 @@ namespace RALVEVEX
 
         unsafe public int LoadTexture(string sFilename, string sTextureName, int iWidth, int iHeight, CONST_TV_COLORKEY eColorKey, bool bFilterAndStretch)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadTexture(SFilename, STextureName, iWidth, iHeight, (cCONST_TV_COLORKEY)eColorKey, bFilterAndStretch);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -161,12 +161,12 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int LoadBumpTexture(string sFilename)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename); 
                 // Filtering defaults to false here, while LoadTexture defaults filter-and-stretch
                 // to true. The two families do not share defaults.
                 int ReturnValue = pTextureFactory->LoadBumpTexture(SFilename, null, -1, -1, false, 32.0f);
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -174,15 +174,15 @@ namespace RALVEVEX
 
 		unsafe public int LoadBumpTexture(string sFilename, string sTextureName)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadBumpTexture(SFilename, STextureName, -1, -1, false, 32.0f);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -190,15 +190,15 @@ namespace RALVEVEX
 
         unsafe public int LoadBumpTexture(string sFilename, string sTextureName, int iWidth)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadBumpTexture(SFilename, STextureName, iWidth, -1, false, 32.0f);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -206,15 +206,15 @@ namespace RALVEVEX
 
         unsafe public int LoadBumpTexture(string sFilename, string sTextureName, int iWidth, int iHeight)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadBumpTexture(SFilename, STextureName, iWidth, iHeight, false, 32.0f);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -222,15 +222,15 @@ namespace RALVEVEX
 
         unsafe public int LoadBumpTexture(string sFilename, string sTextureName, int iWidth, int iHeight, bool bTextureFilter)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadBumpTexture(SFilename, STextureName, iWidth, iHeight, bTextureFilter, 32.0f);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -241,15 +241,15 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int LoadBumpTexture(string sFilename, string sTextureName, int iWidth, int iHeight, bool bTextureFilter, float fAmplitude)
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadBumpTexture(SFilename, STextureName, iWidth, iHeight, bTextureFilter, fAmplitude);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -261,10 +261,10 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int LoadVolumeTexture(string sFilename)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename); 
                 int ReturnValue = pTextureFactory->LoadVolumeTexture(SFilename, null, cCONST_TV_COLORKEY.TV_COLORKEY_NO, false);
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -272,15 +272,15 @@ namespace RALVEVEX
 
 		unsafe public int LoadVolumeTexture(string sFilename, string sTextureName)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadVolumeTexture(SFilename, STextureName, cCONST_TV_COLORKEY.TV_COLORKEY_NO, false);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -288,15 +288,15 @@ namespace RALVEVEX
 
         unsafe public int LoadVolumeTexture(string sFilename, string sTextureName, CONST_TV_COLORKEY eColorKey)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadVolumeTexture(SFilename, STextureName, (cCONST_TV_COLORKEY)eColorKey, false);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -304,15 +304,15 @@ namespace RALVEVEX
 
         unsafe public int LoadVolumeTexture(string sFilename, string sTextureName, CONST_TV_COLORKEY eColorKey, bool bTextureFilter)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadVolumeTexture(SFilename, STextureName, (cCONST_TV_COLORKEY)eColorKey, bTextureFilter);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -323,10 +323,10 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int LoadCubeTexture(string sFilename)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename); 
                 int ReturnValue = pTextureFactory->LoadCubeTexture(SFilename, null, -1, cCONST_TV_COLORKEY.TV_COLORKEY_NO, false);
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -334,15 +334,15 @@ namespace RALVEVEX
 
 		unsafe public int LoadCubeTexture(string sFilename, string sTextureName)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadCubeTexture(SFilename, STextureName, -1, cCONST_TV_COLORKEY.TV_COLORKEY_NO, false);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -353,15 +353,15 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int LoadCubeTexture(string sFilename, string sTextureName, int iCubeSize)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadCubeTexture(SFilename, STextureName, iCubeSize, cCONST_TV_COLORKEY.TV_COLORKEY_NO, false);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -369,15 +369,15 @@ namespace RALVEVEX
 
         unsafe public int LoadCubeTexture(string sFilename, string sTextureName, int iCubeSize, CONST_TV_COLORKEY eColorKey)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadCubeTexture(SFilename, STextureName, iCubeSize, (cCONST_TV_COLORKEY)eColorKey, false);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -385,15 +385,15 @@ namespace RALVEVEX
 
         unsafe public int LoadCubeTexture(string sFilename, string sTextureName, int iCubeSize, CONST_TV_COLORKEY eColorKey, bool bTextureFilter)		
 		{
-                sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-                sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName); 
+                sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+                sbyte* STextureName = Module1.ConvertStringToChar(sTextureName); 
                 int ReturnValue = pTextureFactory->LoadCubeTexture(SFilename, STextureName, iCubeSize, (cCONST_TV_COLORKEY)eColorKey, bTextureFilter);
                 if(STextureName != null) {
-                        BasicTypeString.Delete(STextureName);
+                        Module1.Delete(STextureName);
                         STextureName = null;
                 }
                 if(SFilename != null) {
-                        BasicTypeString.Delete(SFilename);
+                        Module1.Delete(SFilename);
                         SFilename = null;
                 }
 		 return ReturnValue;
@@ -405,11 +405,11 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int LoadDUDVTexture(string sFilename)		
 		{
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
             int ReturnValue = pTextureFactory->LoadDUDVTexture(SFilename, null, -1, -1, 32.0f, true);
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
 		 return ReturnValue;
@@ -417,17 +417,17 @@ namespace RALVEVEX
 
 		unsafe public int LoadDUDVTexture(string sFilename, string sTextureName)		
 		{
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadDUDVTexture(SFilename, STextureName, -1, -1, 32.0f, true);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
 		 return ReturnValue;
@@ -435,17 +435,17 @@ namespace RALVEVEX
 
         unsafe public int LoadDUDVTexture(string sFilename, string sTextureName, int iWidth)
         {
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadDUDVTexture(SFilename, STextureName, iWidth, -1, 32.0f, true);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
             return ReturnValue;
@@ -454,17 +454,17 @@ namespace RALVEVEX
 
         unsafe public int LoadDUDVTexture(string sFilename, string sTextureName, int iWidth, int iHeight)
         {
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadDUDVTexture(SFilename, STextureName, iWidth, iHeight, 32.0f, true);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
             return ReturnValue;
@@ -473,17 +473,17 @@ namespace RALVEVEX
 
         unsafe public int LoadDUDVTexture(string sFilename, string sTextureName, int iWidth, int iHeight, float fAmplitude)
         {
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadDUDVTexture(SFilename, STextureName, iWidth, iHeight, fAmplitude, true);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
             return ReturnValue;
@@ -496,17 +496,17 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int LoadDUDVTexture(string sFilename, string sTextureName, int iWidth, int iHeight, float fAmplitude, bool bMipMapDecrease)
         {
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadDUDVTexture(SFilename, STextureName, iWidth, iHeight, fAmplitude, bMipMapDecrease);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
             return ReturnValue;
@@ -520,11 +520,11 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int LoadAlphaTexture(string sFilename)		
 		{
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
             int ReturnValue = pTextureFactory->LoadAlphaTexture(SFilename, null, -1, -1);
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
 		 return ReturnValue;
@@ -532,17 +532,17 @@ namespace RALVEVEX
 
 		unsafe public int LoadAlphaTexture(string sFilename, string sTextureName)		
 		{
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadAlphaTexture(SFilename, STextureName, -1, -1);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
 		 return ReturnValue;
@@ -550,17 +550,17 @@ namespace RALVEVEX
 
         unsafe public int LoadAlphaTexture(string sFilename, string sTextureName, int iWidth)
         {
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadAlphaTexture(SFilename, STextureName, iWidth, -1);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
             return ReturnValue;
@@ -569,17 +569,17 @@ namespace RALVEVEX
 
         unsafe public int LoadAlphaTexture(string sFilename, string sTextureName, int iWidth, int iHeight)
         {
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->LoadAlphaTexture(SFilename, STextureName, iWidth, iHeight);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
             return ReturnValue;
@@ -601,11 +601,11 @@ namespace RALVEVEX
         /// </summary>
         unsafe public bool SaveTexture(int iTextureID, string sFilename) 		
 		{
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
             bool ReturnValue = pTextureFactory->SaveTexture(iTextureID, SFilename, cCONST_TV_IMAGEFORMAT.TV_IMAGE_BMP);
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
 		 return ReturnValue;
@@ -614,12 +614,12 @@ namespace RALVEVEX
 
         unsafe public bool SaveTexture(int iTextureID, string sFilename, CONST_TV_IMAGEFORMAT eImageFormat) 		
 		{
-            sbyte* SFilename = BasicTypeString.ConvertStringToChar(sFilename);
+            sbyte* SFilename = Module1.ConvertStringToChar(sFilename);
 			// The image format enum is cast to the native enum, so both must keep matching values.
 			bool ReturnValue = pTextureFactory->SaveTexture(iTextureID, SFilename, (cCONST_TV_IMAGEFORMAT)eImageFormat);
             if (SFilename != null)
             {
-                BasicTypeString.Delete(SFilename);
+                Module1.Delete(SFilename);
                 SFilename = null;
             }
 		 return ReturnValue;
@@ -708,11 +708,11 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int AddAlphaChannel(int iSourceTexture, int iAlphaTexture, string sNewTextureName)		
 		{
-            sbyte* SNewTextureName = BasicTypeString.ConvertStringToChar(sNewTextureName);
+            sbyte* SNewTextureName = Module1.ConvertStringToChar(sNewTextureName);
             int ReturnValue = pTextureFactory->AddAlphaChannel(iSourceTexture, iAlphaTexture, SNewTextureName);
             if (SNewTextureName != null)
             {
-                BasicTypeString.Delete(SNewTextureName);
+                Module1.Delete(SNewTextureName);
                 SNewTextureName = null;
             }
 		 return ReturnValue;
@@ -814,11 +814,11 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateTextureEx(int iWidth, int iHeight, CONST_TV_RENDERSURFACEFORMAT eFormat, string sTextureName)
 		{
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->CreateTextureEx(iWidth, iHeight, (cCONST_TV_RENDERSURFACEFORMAT)eFormat, STextureName);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
 		 return ReturnValue;
@@ -840,11 +840,11 @@ namespace RALVEVEX
 
         unsafe public int CreateTexture(int iWidth, int iHeight, bool bHasAlpha, string sTextureName)
         {
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->CreateTexture(iWidth, iHeight, bHasAlpha, STextureName);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             return ReturnValue;
@@ -860,11 +860,11 @@ namespace RALVEVEX
 
         unsafe public int CreateAlphaTexture(int iWidth, int iHeight, string sTextureName)
         {
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue = pTextureFactory->CreateAlphaTexture(iWidth, iHeight, STextureName);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             return ReturnValue;
@@ -896,11 +896,11 @@ namespace RALVEVEX
 
         unsafe public bool TextureExists(string sName)
         {
-            sbyte* SName = BasicTypeString.ConvertStringToChar(sName);
+            sbyte* SName = Module1.ConvertStringToChar(sName);
             bool ReturnValue = pTextureFactory->TextureExists(SName);
             if (SName != null)
             {
-                BasicTypeString.Delete(SName);
+                Module1.Delete(SName);
                 SName = null;
             }
             return ReturnValue;
@@ -930,17 +930,17 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateProceduralTexture(string sProceduralFunctionString, string sFunctionName, int iWidth, int iHeight, int iDepth)
 		{
-            sbyte* SProceduralFunctionString = BasicTypeString.ConvertStringToChar(sProceduralFunctionString);
-            sbyte* SFunctionName = BasicTypeString.ConvertStringToChar(sFunctionName);
+            sbyte* SProceduralFunctionString = Module1.ConvertStringToChar(sProceduralFunctionString);
+            sbyte* SFunctionName = Module1.ConvertStringToChar(sFunctionName);
             int ReturnValue = pTextureFactory->CreateProceduralTexture(SProceduralFunctionString, SFunctionName, iWidth, iHeight, iDepth, cCONST_TV_TEXTURETYPE.TV_TEXTURETYPE_2D, null);
             if (SFunctionName != null)
             {
-                BasicTypeString.Delete(SFunctionName);
+                Module1.Delete(SFunctionName);
                 SFunctionName = null;
             }
             if (SProceduralFunctionString != null)
             {
-                BasicTypeString.Delete(SProceduralFunctionString);
+                Module1.Delete(SProceduralFunctionString);
                 SProceduralFunctionString = null;
             }
 		 return ReturnValue;
@@ -948,17 +948,17 @@ namespace RALVEVEX
 
         unsafe public int CreateProceduralTexture(string sProceduralFunctionString, string sFunctionName, int iWidth, int iHeight, int iDepth, CONST_TV_TEXTURETYPE eTextureType)
 		{
-            sbyte* SProceduralFunctionString = BasicTypeString.ConvertStringToChar(sProceduralFunctionString);
-            sbyte* SFunctionName = BasicTypeString.ConvertStringToChar(sFunctionName);
+            sbyte* SProceduralFunctionString = Module1.ConvertStringToChar(sProceduralFunctionString);
+            sbyte* SFunctionName = Module1.ConvertStringToChar(sFunctionName);
             int ReturnValue = pTextureFactory->CreateProceduralTexture(SProceduralFunctionString, SFunctionName, iWidth, iHeight, iDepth, (cCONST_TV_TEXTURETYPE)eTextureType, null);
             if (SFunctionName != null)
             {
-                BasicTypeString.Delete(SFunctionName);
+                Module1.Delete(SFunctionName);
                 SFunctionName = null;
             }
             if (SProceduralFunctionString != null)
             {
-                BasicTypeString.Delete(SProceduralFunctionString);
+                Module1.Delete(SProceduralFunctionString);
                 SProceduralFunctionString = null;
             }
 		 return ReturnValue;
@@ -970,24 +970,24 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateProceduralTexture(string sProceduralFunctionString, string sFunctionName, int iWidth, int iHeight, int iDepth, CONST_TV_TEXTURETYPE eTextureType, string sTextureName)
         {
-            sbyte* SProceduralFunctionString = BasicTypeString.ConvertStringToChar(sProceduralFunctionString);
-            sbyte* SFunctionName = BasicTypeString.ConvertStringToChar(sFunctionName);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SProceduralFunctionString = Module1.ConvertStringToChar(sProceduralFunctionString);
+            sbyte* SFunctionName = Module1.ConvertStringToChar(sFunctionName);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue =
                 pTextureFactory->CreateProceduralTexture(SProceduralFunctionString, SFunctionName, iWidth, iHeight, iDepth, (cCONST_TV_TEXTURETYPE)eTextureType, STextureName);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFunctionName != null)
             {
-                BasicTypeString.Delete(SFunctionName);
+                Module1.Delete(SFunctionName);
                 SFunctionName = null;
             }
             if (SProceduralFunctionString != null)
             {
-                BasicTypeString.Delete(SProceduralFunctionString);
+                Module1.Delete(SProceduralFunctionString);
                 SProceduralFunctionString = null;
             }
             return ReturnValue;
@@ -999,17 +999,17 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int CreateProceduralTextureFromFile(string sFunctionDataSource, string sFunctionName, int iWidth, int iHeight, int iDepth)
         {
-            sbyte* SFunctionDataSource = BasicTypeString.ConvertStringToChar(sFunctionDataSource);
-            sbyte* SFunctionName = BasicTypeString.ConvertStringToChar(sFunctionName);
+            sbyte* SFunctionDataSource = Module1.ConvertStringToChar(sFunctionDataSource);
+            sbyte* SFunctionName = Module1.ConvertStringToChar(sFunctionName);
             int ReturnValue = pTextureFactory->CreateProceduralTextureFromFile(SFunctionDataSource, SFunctionName, iWidth, iHeight, iDepth, cCONST_TV_TEXTURETYPE.TV_TEXTURETYPE_2D, null);
             if (SFunctionName != null)
             {
-                BasicTypeString.Delete(SFunctionName);
+                Module1.Delete(SFunctionName);
                 SFunctionName = null;
             }
             if (SFunctionDataSource != null)
             {
-                BasicTypeString.Delete(SFunctionDataSource);
+                Module1.Delete(SFunctionDataSource);
                 SFunctionDataSource = null;
             }
             return ReturnValue;
@@ -1018,17 +1018,17 @@ namespace RALVEVEX
 
         unsafe public int CreateProceduralTextureFromFile(string sFunctionDataSource, string sFunctionName, int iWidth, int iHeight, int iDepth, CONST_TV_TEXTURETYPE eTextureType)
         {
-            sbyte* SFunctionDataSource = BasicTypeString.ConvertStringToChar(sFunctionDataSource);
-            sbyte* SFunctionName = BasicTypeString.ConvertStringToChar(sFunctionName);
+            sbyte* SFunctionDataSource = Module1.ConvertStringToChar(sFunctionDataSource);
+            sbyte* SFunctionName = Module1.ConvertStringToChar(sFunctionName);
             int ReturnValue = pTextureFactory->CreateProceduralTextureFromFile(SFunctionDataSource, SFunctionName, iWidth, iHeight, iDepth, (cCONST_TV_TEXTURETYPE)eTextureType, null);
             if (SFunctionName != null)
             {
-                BasicTypeString.Delete(SFunctionName);
+                Module1.Delete(SFunctionName);
                 SFunctionName = null;
             }
             if (SFunctionDataSource != null)
             {
-                BasicTypeString.Delete(SFunctionDataSource);
+                Module1.Delete(SFunctionDataSource);
                 SFunctionDataSource = null;
             }
             return ReturnValue;
@@ -1037,24 +1037,24 @@ namespace RALVEVEX
 
         unsafe public int CreateProceduralTextureFromFile(string sFunctionDataSource, string sFunctionName, int iWidth, int iHeight, int iDepth, CONST_TV_TEXTURETYPE eTextureType, string sTextureName)
         {
-            sbyte* SFunctionDataSource = BasicTypeString.ConvertStringToChar(sFunctionDataSource);
-            sbyte* SFunctionName = BasicTypeString.ConvertStringToChar(sFunctionName);
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(sTextureName);
+            sbyte* SFunctionDataSource = Module1.ConvertStringToChar(sFunctionDataSource);
+            sbyte* SFunctionName = Module1.ConvertStringToChar(sFunctionName);
+            sbyte* STextureName = Module1.ConvertStringToChar(sTextureName);
             int ReturnValue =
                 pTextureFactory->CreateProceduralTextureFromFile(SFunctionDataSource, SFunctionName, iWidth, iHeight, iDepth, (cCONST_TV_TEXTURETYPE)eTextureType, STextureName);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             if (SFunctionName != null)
             {
-                BasicTypeString.Delete(SFunctionName);
+                Module1.Delete(SFunctionName);
                 SFunctionName = null;
             }
             if (SFunctionDataSource != null)
             {
-                BasicTypeString.Delete(SFunctionDataSource);
+                Module1.Delete(SFunctionDataSource);
                 SFunctionDataSource = null;
             }
             return ReturnValue;
@@ -1084,11 +1084,11 @@ namespace RALVEVEX
         /// </summary>
         unsafe public void SetTextureName(int iTextureID, string sNewTextureName)
         {
-            sbyte* SNewTextureName = BasicTypeString.ConvertStringToChar(sNewTextureName);
+            sbyte* SNewTextureName = Module1.ConvertStringToChar(sNewTextureName);
             pTextureFactory->SetTextureName(iTextureID, SNewTextureName);
             if (SNewTextureName != null)
             {
-                BasicTypeString.Delete(SNewTextureName);
+                Module1.Delete(SNewTextureName);
                 SNewTextureName = null;
             }
         }
@@ -1098,11 +1098,11 @@ namespace RALVEVEX
         /// </summary>
         unsafe public int GetTextureByName(string TextureName)
         {
-            sbyte* STextureName = BasicTypeString.ConvertStringToChar(TextureName);
+            sbyte* STextureName = Module1.ConvertStringToChar(TextureName);
             int ReturnValue = pTextureFactory->GetTextureByName(STextureName);
             if (STextureName != null)
             {
-                BasicTypeString.Delete(STextureName);
+                Module1.Delete(STextureName);
                 STextureName = null;
             }
             return ReturnValue;
