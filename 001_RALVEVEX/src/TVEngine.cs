@@ -25,7 +25,7 @@ namespace RALVEVEX
 			// Replacing the pointer destroys the previous native object first. Passing in the
 			// pointer already held would destroy it and then store the freed pointer.
 			if (pEngine != null)
-				Module1.CTVEngine_delDtor(pEngine, 1u);
+				Module1.DeleteEngine(pEngine, 1u);
 
 			// From here on this wrapper owns pCore and will destroy it on Dispose or on the next
 			// SetCorePointer.
@@ -801,7 +801,7 @@ namespace RALVEVEX
     private unsafe void ReleaseCorePointer()
 		{ /* Dispose of unmanaged resources. */
 			if(this.pEngine !=null)
-				Module1.CTVEngine_delDtor(this.pEngine, 1u);
+				Module1.DeleteEngine(this.pEngine, 1u);
 			this.pEngine=null;
     
 		}

@@ -22,7 +22,7 @@ namespace RALVEVEX
 			// The previous controller is destroyed before it is replaced. Passing in the same
 			// pointer again would leave a freed pointer stored.
 			if (pGameController != null)
-				Module1.CTVGameController_delDtor(pGameController, 1u);
+				Module1.DeleteGameController(pGameController, 1u);
 
 			pGameController = pCore;
 		}
@@ -166,7 +166,7 @@ namespace RALVEVEX
 		{ /* Dispose of unmanaged resources. */
 			// Nulling the pointer makes repeated Dispose calls safe no-ops.
 			if(this.pGameController !=null)
-				Module1.CTVGameController_delDtor(this.pGameController, 1u);
+				Module1.DeleteGameController(this.pGameController, 1u);
 			this.pGameController=null;
     
 		}

@@ -18,7 +18,7 @@ namespace RALVEVEX
 		{
 			// Any list object already held is destroyed before the new pointer is stored.
 			if (pGameControllers != null)
-				Module1.CTVGameControllers_delDtor(pGameControllers, 1u);
+				Module1.DeleteGameControllers(pGameControllers, 1u);
 
 			pGameControllers = pCore;
 		}
@@ -180,7 +180,7 @@ namespace RALVEVEX
     private unsafe void ReleaseCorePointer()
 		{ /* Dispose of unmanaged resources. */
 			if(this.pGameControllers !=null)
-				Module1.CTVGameControllers_delDtor(this.pGameControllers, 1u);
+				Module1.DeleteGameControllers(this.pGameControllers, 1u);
 			this.pGameControllers=null;
     
 		}

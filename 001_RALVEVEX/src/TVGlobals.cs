@@ -24,7 +24,7 @@ namespace RALVEVEX
             {
                 CTVGlobals* pDel = pGlobals;
                 if (pDel != null)
-                    Module1.DeleteCTVGlobals(pDel, 1u);
+                    Module1.DeleteGlobals(pDel, 1u);
             }
             pGlobals = pCore;
         }
@@ -543,7 +543,7 @@ unsafe void cleanup()
 	{
 		CTVGlobals* pDel = pGlobals;
 		if (pDel != null)
-			Module1.DeleteCTVGlobals(pDel, 1u);
+			Module1.DeleteGlobals(pDel, 1u);
 	}
 	pGlobals = null;
 }

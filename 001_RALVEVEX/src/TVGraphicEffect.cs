@@ -22,7 +22,7 @@ namespace RALVEVEX
             {
                 CTVGraphicEffect* pDel = pGraphicEffect;
                 if (pDel != null)
-                    Module1.DeleteCTVGraphicEffect(pDel, 1u);
+                    Module1.DeleteGraphicEffect(pDel, 1u);
             }
             pGraphicEffect = pCore;
         }
@@ -289,7 +289,7 @@ unsafe void cleanup()
 	{
 		CTVGraphicEffect* pDel = pGraphicEffect;
 		if (pDel != null)
-			Module1.DeleteCTVGraphicEffect(pDel, 1u);
+			Module1.DeleteGraphicEffect(pDel, 1u);
 	}
 	pGraphicEffect = null;
 }

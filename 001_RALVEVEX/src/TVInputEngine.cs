@@ -21,7 +21,7 @@ namespace RALVEVEX
             {
                 CTVInputEngine* pDel = pInputEngine;
                 if (pDel != null)
-                    Module1.DeleteCTVInputEngine(pDel, 1u);
+                    Module1.DeleteInputEngine(pDel, 1u);
             }
             pInputEngine = pCore;
         }
@@ -152,7 +152,7 @@ unsafe void cleanup()
 	{
 		CTVInputEngine* pDel = pInputEngine;
 		if (pDel != null)
-			Module1.DeleteCTVInputEngine(pDel, 1u);
+			Module1.DeleteInputEngine(pDel, 1u);
 	}
 	pInputEngine = null;
 }

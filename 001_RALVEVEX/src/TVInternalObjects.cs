@@ -22,7 +22,7 @@ namespace RALVEVEX
             {
                 CTVInternalObjects* pDel = pInternalObjects;
                 if (pDel != null)
-                    Module1.DeleteCTVInternalObjects(pDel, 1u);
+                    Module1.DeleteInternalObjects(pDel, 1u);
             }
             pInternalObjects = pCore;
         }
@@ -180,7 +180,7 @@ unsafe void cleanup()
 	{
 		CTVInternalObjects* pDel = pInternalObjects;
 		if (pDel != null)
-			Module1.DeleteCTVInternalObjects(pDel, 1u);
+			Module1.DeleteInternalObjects(pDel, 1u);
 	}
 	pInternalObjects = null;
 }

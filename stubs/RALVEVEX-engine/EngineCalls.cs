@@ -676,9 +676,6 @@ namespace RALVEVEX
 		internal static int TVScreen2DText_TextureFont_Create(CTVScreen2DText* a0, sbyte* a1, sbyte* a2, int a3, bool a4, bool a5, bool a6, bool a7, bool a8) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("TextureFont_Create", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6, a7, a8)); }
 		internal static void TVScreen2DText_NormalFont_DrawText(CTVScreen2DText* a0, sbyte* a1, float a2, float a3, int a4, int a5) { NativeState.Of(a0, "CTVScreen2DText").Call("NormalFont_DrawText", NativeState.S(a1), a2, a3, a4, a5); }
 		internal static int TVScreen2DText_NormalFont_Create(CTVScreen2DText* a0, sbyte* a1, sbyte* a2, int a3, bool a4, bool a5, bool a6) { return NativeState.To<int>(NativeState.Of(a0, "CTVScreen2DText").Add("NormalFont_Create", NativeState.S(a1), NativeState.S(a2), a3, a4, a5, a6)); }
-		internal static void CTVEngine_delDtor(CTVEngine* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void CTVGameController_delDtor(CTVGameController* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void CTVGameControllers_delDtor(CTVGameControllers* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
 		internal static int CTVGlobals_Colorkey(CTVGlobals* a0, cCONST_TV_COLORKEY a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVGlobals").Get("Colorkey", a1)); }
 		internal static HWND__* CTVGlobals_CreateWindowHandle(CTVGlobals* a0) { return (HWND__*)NativeState.Ptr(NativeState.Of(a0, "CTVGlobals").Add("CreateWindowHandle"), null); }
 		internal static void CTVGlobals_DestroyWindowHandle(CTVGlobals* a0, HWND__* a1) { NativeState.Of(a0, "CTVGlobals").Call("DestroyWindowHandle", (System.IntPtr)a1); }
@@ -754,10 +751,6 @@ namespace RALVEVEX
 		internal static void CTVInternalObjects_Shader_Begin(CTVInternalObjects* a0, CTVShader* a1, int a2) { NativeState.Of(a0, "CTVInternalObjects").Call("Shader_Begin", (System.IntPtr)a1, a2); }
 		internal static void CTVInternalObjects_Shader_End(CTVInternalObjects* a0, CTVShader* a1) { NativeState.Of(a0, "CTVInternalObjects").Call("Shader_End", (System.IntPtr)a1); }
 		internal static void CTVInternalObjects_UpdateD3DMesh(CTVInternalObjects* a0, int a1) { NativeState.Of(a0, "CTVInternalObjects").Call("UpdateD3DMesh", a1); }
-		internal static void DeleteCTVGlobals(CTVGlobals* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void DeleteCTVGraphicEffect(CTVGraphicEffect* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void DeleteCTVInputEngine(CTVInputEngine* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
-		internal static void DeleteCTVInternalObjects(CTVInternalObjects* a0, uint a1) { NativeState.Forget(a0); Module1.delete(a0); }
 		internal static void DestroyCamera(CTVCamera* a0) { NativeState.Forget(a0); }
 		internal static void DestroyPath(CTVPath* a0) { NativeState.Forget(a0); }
 		internal static void EnablePathLooping(CTVPath* a0, bool a1) { NativeState.Of(a0, "CTVPath").Set("PathLooping", a1); }
