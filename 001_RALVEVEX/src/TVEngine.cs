@@ -64,7 +64,7 @@ namespace RALVEVEX
 		unsafe public bool Init3DWindowed(IntPtr hWnd)
 		{
 			// This overload always passes true for hardware T&L.
-			return Module1.TVEngine_Init3DWindowed1(pEngine, (HWND__ *)hWnd.ToPointer(), true);
+			return Module1.TVEngine_Init3DWindowed(pEngine, (HWND__ *)hWnd.ToPointer(), true);
 		}
 
 		
@@ -76,7 +76,7 @@ namespace RALVEVEX
 		/// <returns>Returns true if no error occurred.</returns>
 		unsafe public bool Init3DWindowed(IntPtr hWnd, bool bEnableTL)
 		{
-			return Module1.TVEngine_Init3DWindowed1(pEngine, (HWND__ *)hWnd.ToPointer(), bEnableTL);
+			return Module1.TVEngine_Init3DWindowed(pEngine, (HWND__ *)hWnd.ToPointer(), bEnableTL);
 		}
 
 		/// <summary>
@@ -90,7 +90,7 @@ namespace RALVEVEX
 			// Defaults shown here: 32 bits per pixel, T&L on, vsync off, depth buffer format 0,
 			// gamma 1.0 and no attached window handle. The longer overloads replace these values
 			// one at a time, from left to right.
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, 32, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, 32, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace RALVEVEX
 		/// <returns>Returns true if no error occurred.</returns>
 		unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP)
 		{
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, iBPP, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace RALVEVEX
 		/// <returns>Returns true if no error occurred.</returns>
 		unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP, bool bEnableTNL)
 		{
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, iBPP, bEnableTNL, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
 		}
  
         /// <summary>
@@ -129,7 +129,7 @@ namespace RALVEVEX
         /// <returns>Returns true if no error occurred.</returns>
         unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP,bool bEnableTNL,bool bEnableVSync)
 		{
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
 		}
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace RALVEVEX
         /// <returns>Returns true if no error occurred.</returns>
         unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP, bool bEnableTNL, bool bEnableVSync, CONST_TV_DEPTHBUFFERFORMAT eDepthBufferFormat)
 		{
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, (float)1, (HWND__ *)0);
 		}
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace RALVEVEX
         /// <returns>Returns true if no error occurred.</returns>
 		unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP, bool bEnableTNL, bool bEnableVSync, CONST_TV_DEPTHBUFFERFORMAT eDepthBufferFormat, float fGamma)
 		{
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, fGamma, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, fGamma, (HWND__ *)0);
 		}
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace RALVEVEX
 		{
 			// IntPtr.Zero reaches the native call as a null window handle, which is the same value
 			// the shorter overloads pass.
-			return Module1.TVEngine_Init3DFullscreen1(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, fGamma, (HWND__ *)iOptionalFormHandle.ToPointer());
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, fGamma, (HWND__ *)iOptionalFormHandle.ToPointer());
 		}
 
 		/// <summary>
@@ -199,7 +199,7 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public int Clear()
 		{
-			return Module1.TVEngine_Clear2(pEngine, false);
+			return Module1.TVEngine_Clear(pEngine, false);
 		}
 
 		/// <summary>
@@ -208,7 +208,7 @@ namespace RALVEVEX
 		/// <param name="bOnlyZBuffer">Clears only the depth buffer</param>
 		unsafe public int Clear(bool bOnlyZBuffer)
 		{
-			return Module1.TVEngine_Clear2(pEngine, bOnlyZBuffer);
+			return Module1.TVEngine_Clear(pEngine, bOnlyZBuffer);
 		}
 
 		/// <summary>

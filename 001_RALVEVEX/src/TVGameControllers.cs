@@ -79,7 +79,7 @@ namespace RALVEVEX
 		/// <param name="iGameControllerIndex">Index of controller.</param>
 		unsafe public void RemoveEx(int iGameControllerIndex)
 		{
-			Module1.TVGameControllers_Remove2(pGameControllers, iGameControllerIndex);
+			Module1.TVGameControllers_RemoveEx(pGameControllers, iGameControllerIndex);
 		}
 
 		/// <summary>

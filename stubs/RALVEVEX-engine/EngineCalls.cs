@@ -932,7 +932,7 @@ namespace RALVEVEX
 		internal static void TVGameControllers_GetControllers(CTVGameControllers* a0) { NativeState.Of(a0, "CTVGameControllers").Call("GetControllers"); }
 		internal static CTVGameController* TVGameControllers_Item(CTVGameControllers* a0, int a1) { return (CTVGameController*)NativeState.Ptr(NativeState.Of(a0, "CTVGameControllers").Get("Item", a1), null); }
 		internal static void TVGameControllers_Remove(CTVGameControllers* a0, CTVGameController* a1) { NativeState.Of(a0, "CTVGameControllers").Call("Remove", (System.IntPtr)a1); }
-		internal static void TVGameControllers_Remove2(CTVGameControllers* a0, int a1) { NativeState.Of(a0, "CTVGameControllers").Remove(a1); }
+		internal static void TVGameControllers_RemoveEx(CTVGameControllers* a0, int a1) { NativeState.Of(a0, "CTVGameControllers").Remove(a1); }
 		internal static int TVMesh_AddFace(CTVMesh* a0, int a1) { return NativeState.To<int>(NativeState.Of(a0, "CTVMesh").Add("AddFace", a1)); }
 		internal static int TVMesh_AddFaceFromPoint(CTVMesh* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, float a9, float a10, float a11, float a12, float a13, float a14, float a15, bool a16) { return NativeState.To<int>(NativeState.Of(a0, "CTVMesh").Add("AddFaceFromPoint", a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16)); }
 		internal static int TVMesh_AddFloor(CTVMesh* a0, int a1, float a2, float a3, float a4, float a5, float a6, float a7, float a8, bool a9) { return NativeState.To<int>(NativeState.Of(a0, "CTVMesh").Add("AddFloor", a1, a2, a3, a4, a5, a6, a7, a8, a9)); }

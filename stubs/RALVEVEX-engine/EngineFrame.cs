@@ -41,9 +41,9 @@ namespace RALVEVEX
 			return true;
 		}
 
-		internal static bool TVEngine_Init3DWindowed1(CTVEngine* a0, HWND__* a1, bool a2) { return StartDevice(a0, (IntPtr)a1, 0, 0, false); }
+		internal static bool TVEngine_Init3DWindowed(CTVEngine* a0, HWND__* a1, bool a2) { return StartDevice(a0, (IntPtr)a1, 0, 0, false); }
 		internal static bool TVEngine_Init3DNoRender(CTVEngine* a0, HWND__* a1) { return StartDevice(a0, (IntPtr)a1, 0, 0, false); }
-		internal static bool TVEngine_Init3DFullscreen1(CTVEngine* a0, int a1, int a2, int a3, bool a4, bool a5, cCONST_TV_DEPTHBUFFERFORMAT a6, float a7, HWND__* a8) { return StartDevice(a0, (IntPtr)a8, a1, a2, true); }
+		internal static bool TVEngine_Init3DFullscreen(CTVEngine* a0, int a1, int a2, int a3, bool a4, bool a5, cCONST_TV_DEPTHBUFFERFORMAT a6, float a7, HWND__* a8) { return StartDevice(a0, (IntPtr)a8, a1, a2, true); }
 		internal static bool TVEngine_IsFullscreen(CTVEngine* a0) { return NativeState.To<bool>(Engine(a0).Get("Fullscreen")); }
 		internal static bool TVEngine_SwitchWindowed(CTVEngine* a0, HWND__* a1)
 		{
@@ -66,7 +66,7 @@ namespace RALVEVEX
 		}
 
 		/// <summary>Begins a frame: the per-frame triangle count starts again. -1 before the engine started.</summary>
-		internal static int TVEngine_Clear2(CTVEngine* a0, bool a1)
+		internal static int TVEngine_Clear(CTVEngine* a0, bool a1)
 		{
 			NObj e = Engine(a0);
 			if (!NativeState.To<bool>(e.Get("Started"))) return -1;
