@@ -90,7 +90,7 @@ namespace RALVEVEX
 			// Defaults shown here: 32 bits per pixel, T&L on, vsync off, depth buffer format 0,
 			// gamma 1.0 and no attached window handle. The longer overloads replace these values
 			// one at a time, from left to right.
-			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, 32, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, 32, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, 1, (HWND__ *)0);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace RALVEVEX
 		/// <returns>Returns true if no error occurred.</returns>
 		unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP)
 		{
-			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, true, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, 1, (HWND__ *)0);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace RALVEVEX
 		/// <returns>Returns true if no error occurred.</returns>
 		unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP, bool bEnableTNL)
 		{
-			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, false, (cCONST_TV_DEPTHBUFFERFORMAT)0, 1, (HWND__ *)0);
 		}
  
         /// <summary>
@@ -129,7 +129,7 @@ namespace RALVEVEX
         /// <returns>Returns true if no error occurred.</returns>
         unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP,bool bEnableTNL,bool bEnableVSync)
 		{
-			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)0, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)0, 1, (HWND__ *)0);
 		}
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace RALVEVEX
         /// <returns>Returns true if no error occurred.</returns>
         unsafe public bool Init3DFullscreen(int iWidth, int iHeight, int iBPP, bool bEnableTNL, bool bEnableVSync, CONST_TV_DEPTHBUFFERFORMAT eDepthBufferFormat)
 		{
-			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, (float)1, (HWND__ *)0);
+			return Module1.TVEngine_Init3DFullscreen(pEngine, iWidth, iHeight, iBPP, bEnableTNL, bEnableVSync, (cCONST_TV_DEPTHBUFFERFORMAT)eDepthBufferFormat, 1, (HWND__ *)0);
 		}
 
         /// <summary>

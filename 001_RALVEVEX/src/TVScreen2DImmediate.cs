@@ -122,42 +122,42 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, -1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, -1, -2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, -2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3, int color4)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3, int color4, float tu1)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, tu1, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, tu1, 0, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3, int color4, float tu1, float tv1)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, tu1, tv1, (float)1, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, tu1, tv1, 1, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3, int color4, float tu1, float tv1, float tu2)
 		{
-			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, tu1, tv1, tu2, (float)1);
+			pScreen2DImmediate->Draw_Texture(tex, x1, y1, x2, y2, color1, color2, color3, color4, tu1, tv1, tu2, 1);
 		}
 
 		unsafe public void Draw_Texture(int tex, float x1, float y1, float x2, float y2, int color1, int color2, int color3, int color4, float tu1, float tv1, float tu2, float tv2)
@@ -181,42 +181,42 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, -1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, -1, -2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, -2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3, int color4)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3, int color4, float tu1)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, tu1, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, tu1, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3, int color4, float tu1, float tv1)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, tu1, tv1, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, tu1, tv1, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3, int color4, float tu1, float tv1, float tu2)
 		{
-			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, tu1, tv1, tu2, (float)1);
+			pScreen2DImmediate->Draw_TextureRotated(tex, x, y, width, height, angle, color1, color2, color3, color4, tu1, tv1, tu2, 1);
 		}
 
 		unsafe public void Draw_TextureRotated(int tex, float x, float y, float width, float height, float angle, int color1, int color2, int color3, int color4, float tu1, float tv1, float tu2, float tv2)
@@ -512,17 +512,17 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_SpriteScaled(int iTexture, float fX, float fY)
 		{
-			pScreen2DImmediate->Draw_SpriteScaled(iTexture, fX, fY, -1, (float)(1), (float)(1));
+			pScreen2DImmediate->Draw_SpriteScaled(iTexture, fX, fY, -1, 1, 1);
 		}
 
 		unsafe public void Draw_SpriteScaled(int iTexture, float fX, float fY, int iColor)
 		{
-			pScreen2DImmediate->Draw_SpriteScaled(iTexture, fX, fY, iColor, (float)(1), (float)(1));
+			pScreen2DImmediate->Draw_SpriteScaled(iTexture, fX, fY, iColor, 1, 1);
 		}
 
 		unsafe public void Draw_SpriteScaled(int iTexture, float fX, float fY, int iColor, float fScaleX)
 		{
-			pScreen2DImmediate->Draw_SpriteScaled(iTexture, fX, fY, iColor, fScaleX, (float)(1));
+			pScreen2DImmediate->Draw_SpriteScaled(iTexture, fX, fY, iColor, fScaleX, 1);
 		}
 
 		unsafe public void Draw_SpriteScaled(int iTexture, float fX, float fY, int iColor, float fScaleX, float fScaleY)
@@ -550,42 +550,42 @@ namespace RALVEVEX
 		/// </summary>
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, -1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, -1, -2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, -2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, -2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, -2, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, -2, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, -2, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, -2, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3, int color4)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, (float)0, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, 0, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3, int color4, float tu1)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, tu1, (float)0, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, tu1, 0, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3, int color4, float tu1, float tv1)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, tu1, tv1, (float)1, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, tu1, tv1, 1, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3, int color4, float tu1, float tv1, float tu2)
 		{
-			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, tu1, tv1, tu2, (float)1);
+			pScreen2DImmediate->Draw_TextureRotatedEx(iTexture, fX, fY, fWidth, fHeight, fAngle, fCenterX, fCenterY, color1, color2, color3, color4, tu1, tv1, tu2, 1);
 		}
 
 		unsafe public void Draw_TextureRotatedEx(int iTexture, float fX, float fY, float fWidth, float fHeight, float fAngle, float fCenterX, float fCenterY, int color1, int color2, int color3, int color4, float tu1, float tv1, float tu2, float tv2)
