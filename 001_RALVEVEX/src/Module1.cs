@@ -108,8 +108,8 @@ internal partial class Module1
     acf = CrtImplementationDetails.Progress.State.NotStarted;
   }
   /// <summary>
-  /// The message is stored in the handle before the work runs, so a failure inside InitializeDefaultDomain is reported
-  /// with the text for this stage.
+  /// The message is stored in the handle before the work runs, so a failure inside
+  /// InitializeDefaultDomain is reported with the text for this stage.
   /// </summary>
   internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* support)
   {
@@ -145,8 +145,8 @@ internal partial class Module1
     return 0;
   }
   /// <summary>
-  /// Runs only once start-up has been marked (initialized nonzero). The exchange on uninitialized lets only the first
-  /// caller through, even if the unload event fires more than once.
+  /// Runs only once start-up has been marked (initialized nonzero). The exchange on uninitialized
+  /// lets only the first caller through, even if the unload event fires more than once.
   /// </summary>
   [PrePrepareMethod]
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -165,8 +165,8 @@ internal partial class Module1
     }
   }
   /// <summary>
-  /// Undoes one Initialize step. Any exception from the teardown goes to ThrowNestedModuleLoadException together with the
-  /// original exception, so neither is lost.
+  /// Undoes one Initialize step. Any exception from the teardown goes to
+  /// ThrowNestedModuleLoadException together with the original exception, so neither is lost.
   /// </summary>
   [DebuggerStepThrough]
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -191,8 +191,8 @@ internal partial class Module1
     }
   }
   /// <summary>
-  /// Initialize and Cleanup must be paired through initializeCount: the count goes up once here and down once
-  /// in Cleanup or DomainUnload.
+  /// Initialize and Cleanup must be paired through initializeCount: the count goes up once here and
+  /// down once in Cleanup or DomainUnload.
   /// </summary>
   [DebuggerStepThrough]
   [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
