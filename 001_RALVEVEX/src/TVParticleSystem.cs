@@ -11,8 +11,8 @@ namespace RALVEVEX
 	{
 		/// <summary>
 		/// Owned native object; SetCorePointer, ReleaseCore and Dispose release it through
-		/// Module1.DeleteParticleSystem before it is replaced or cleared, so one pointer must never be shared
-		/// between two wrappers.
+		/// Module1.DeleteParticleSystem before it is replaced or cleared, so one pointer must never be
+		/// shared between two wrappers.
 		/// </summary>
 		private unsafe CTVParticleSystem* pParticleSystem;
 
