@@ -50,7 +50,7 @@ namespace Support
 
             searchThread = GBThread.CreateThread(
                 SearchEntryPoint,
-                Repository.SearchingPriority,
+                Repository.CurrentThreadRepository,
                 "Drilldown Geocoder " + typeof(SearchResultType).Name + " Search Thread",
                 ThreadPriority.Normal);
         }

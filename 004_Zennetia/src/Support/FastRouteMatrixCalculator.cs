@@ -443,7 +443,7 @@ namespace Support
 					i,
 					threadIndex
 					);
-				var t = GBThread.CreateThread(threadStart, Repository.BuildProductMarketingName, "Matrix Runner", ThreadPriority.BelowNormal);
+				var t = GBThread.CreateThread(threadStart, Repository.CurrentThreadRepository, "Matrix Runner", ThreadPriority.BelowNormal);
 				threads[i] = t;
 				t.Start(i);
 			}

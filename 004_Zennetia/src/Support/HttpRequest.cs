@@ -65,7 +65,7 @@ namespace Support
 				{
 					for (int i = 0; i < delta; i++)
 					{
-                        var newThread = GBThread.CreateThread(WebFetcher, Repository.BackgroundSafe, "Async Web Fetcher Thread", ThreadPriority.BelowNormal);
+                        var newThread = GBThread.CreateThread(WebFetcher, Repository.CurrentThreadRepository, "Async Web Fetcher Thread", ThreadPriority.BelowNormal);
 						newThread.Start();
 					}
 				}

@@ -638,7 +638,7 @@ namespace Zennetia.SyraLor
                 {
                     addressAsyncSearcher.state.Cancel();
                 }
-            }, Repository.UseThreadStaticRepository, "DDGC GetStreets Timeout Thread", ThreadPriority.Normal);
+            }, Repository.CurrentThreadRepository, "DDGC GetStreets Timeout Thread", ThreadPriority.Normal);
 
             t.Start();
 

@@ -133,7 +133,7 @@ namespace Zennetia.SyraLor.Navigation
                 }
                 // The log constructors leave stream as Stream.Null and get the line-based replay
                 // loop.
-                Thread thread = GBThread.CreateThread(stream == Stream.Null ? new ThreadStart(ReadingThread) : new ThreadStart(ReadStreamingThread), Repository.ComputeThreadsCoord, "NMEAGps Thread", ThreadPriority.Normal);
+                Thread thread = GBThread.CreateThread(stream == Stream.Null ? new ThreadStart(ReadingThread) : new ThreadStart(ReadStreamingThread), Repository.CurrentThreadRepository, "NMEAGps Thread", ThreadPriority.Normal);
                 // Cleared before Start so the new thread's loop does not exit at once.
                 worker = thread;
                 stop = false;

@@ -9,13 +9,6 @@ namespace Zennetia.SyraLor.Repositories
     /// </summary>
     public abstract partial class Repository
     {
-        /// <summary>The repository that a new thread is given: the current thread's one.</summary>
-        internal static Repository BackgroundSafe { get { return CurrentThreadRepository; } }
-        internal static Repository BuildProductMarketingName { get { return CurrentThreadRepository; } }
-        internal static Repository ComputeThreadsCoord { get { return CurrentThreadRepository; } }
-        internal static Repository SearchingPriority { get { return CurrentThreadRepository; } }
-        internal static Repository UseThreadStaticRepository { get { return CurrentThreadRepository; } }
-
         public static Repository DefaultRepository { get { return Default; } }
 
         /// <summary>The repository set on this thread itself, null when it uses the default.</summary>
