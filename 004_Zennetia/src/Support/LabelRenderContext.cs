@@ -87,7 +87,7 @@ namespace Support
 			// The grids were sized from the map given at construction, and size is never updated.
 			// A map of another size is therefore refused rather than tested against grids of the
 			// wrong size.
-			if (Repository.IsDirty) return false;
+			if (Repository.Disposed) return false;
 			if (!size.Equals(map.Size)) return false;
 
 			// Only the map reference is swapped. Existing reservations in the grids are kept.

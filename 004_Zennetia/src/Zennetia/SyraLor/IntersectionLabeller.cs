@@ -73,7 +73,7 @@ namespace Zennetia.SyraLor
 		{
 			get
 			{
-				if (Repository.IsObeSource)
+				if (Repository.CurrentThreadIsRemote)
 					return RenderMode.None;
 				return RenderMode.Labelling;
 			}
@@ -81,7 +81,7 @@ namespace Zennetia.SyraLor
 
 		public void Render(Graphics g, RenderContext rc)
 		{
-			if (Repository.IsObeSource)
+			if (Repository.CurrentThreadIsRemote)
 				return;
 
 			// The visited sets and the label table are reset on each render, so labels from the

@@ -419,7 +419,7 @@ namespace Zennetia.SyraLor.GeoFence
 		{
 			// In repository mode the snapping runs remotely: the fence is sent to GeoFence.ashx,
 			// and every element of the returned ArrayList must be a PolygonFence.
-			if(Zennetia.SyraLor.Repositories.Repository.FlippedBack)
+			if(Zennetia.SyraLor.Repositories.Repository.CurrentThreadIsRemote)
 			{	if(Points.Length == 0)
 					return null;
 

@@ -109,7 +109,7 @@ namespace Zennetia.SyraLor.Geocoding
         {
             // A remote search cannot be cancelled, so this throws rather than leaving the caller
             // believing the search was stopped.
-            if (Repository.UseGeocoderApi)
+            if (Repository.CurrentThreadIsRemote)
                 throw new NotImplementedException("Cannot cancel a remote AutocompleteGeocoder search");
             appState.AbortRequested();
         }
@@ -135,7 +135,7 @@ namespace Zennetia.SyraLor.Geocoding
                 if (args.CountriesZone == null) args.CountriesZone = new BoundingBox() { P1 = LatLon.Empty, P2 = LatLon.Empty };
             }
 
-            if (Repository.UseGeocoderApi)
+            if (Repository.CurrentThreadIsRemote)
                 return GeocodeRemote(Repository.CurrentThreadRepository as GeoStreamRepository, args);
 
             LocalRepository repo = Repository.CurrentThreadRepository as LocalRepository;

@@ -23,11 +23,7 @@ namespace Zennetia.SyraLor.Repositories
         internal static bool IsGeoStream { get { return CurrentThreadIsRemote; } }
         internal static bool InGeoStreamMode { get { return CurrentThreadIsRemote; } }
         internal static bool IsGeoStreamMode { get { return CurrentThreadIsRemote; } }
-        internal static bool UseGeocoderApi { get { return CurrentThreadIsRemote; } }
-        internal static bool FlippedBack { get { return CurrentThreadIsRemote; } }
         internal static bool IsOnline { get { return CurrentThreadIsRemote; } }
-        /// <summary>Labels of a remote source come drawn from the server.</summary>
-        internal static bool IsObeSource { get { return CurrentThreadIsRemote; } }
 
         /// <summary>Whether the current repository is gone, so nothing built from it can be used.</summary>
         internal static bool Disposed
@@ -38,8 +34,6 @@ namespace Zennetia.SyraLor.Repositories
                 return repository == null || repository.IsDisposed;
             }
         }
-
-        internal static bool IsDirty { get { return Disposed; } }
 
         public string GetDatasetHash(BoundingBox bounds)
         {
