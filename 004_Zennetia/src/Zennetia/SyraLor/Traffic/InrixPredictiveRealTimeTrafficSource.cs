@@ -49,8 +49,8 @@ namespace Zennetia.SyraLor.Traffic {
                                if (start2 > DateTime.UtcNow-TimeSpan.FromMinutes(delaydataset)) {
                                     start2 = DateTime.UtcNow-TimeSpan.FromMinutes(delaydataset);
                                }
-                               start =  (ulong)TimeConverter.concatDateTime(start2);
-                               end =  (ulong)TimeConverter.concatDateTime(m_CreatedTime.AddMinutes(15));
+                               start =  (ulong)TimeConverter.ToEpoch(start2);
+                               end =  (ulong)TimeConverter.ToEpoch(m_CreatedTime.AddMinutes(15));
                             }
                             
                             if (trafficData.Name.Equals("TMC") && trafficData.AttributeCount>0) {

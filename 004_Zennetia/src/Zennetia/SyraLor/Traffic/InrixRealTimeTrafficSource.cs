@@ -43,8 +43,8 @@ namespace Zennetia.SyraLor.Traffic
                             DateTime curTime = DateTime.UtcNow;
                             // The validity window is based on the local clock at parse time, not
                             // on the feed's creation time.
-                            start = (UInt64)TimeConverter.GetDateTimeOffset(curTime.AddMinutes(-MinutesBeforeExpiration));
-                            end = (UInt64)TimeConverter.GetDateTimeOffset(curTime.AddMinutes(MinutesBeforeExpiration));
+                            start = (UInt64)TimeConverter.ToEpoch(curTime.AddMinutes(-MinutesBeforeExpiration));
+                            end = (UInt64)TimeConverter.ToEpoch(curTime.AddMinutes(MinutesBeforeExpiration));
                         }
 
                         // A TMC element seen before the Inrix element gets start and end of 0.

@@ -38,8 +38,8 @@ namespace Zennetia.SyraLor.Traffic {
             reader.Read();
             var start = DateTime.Parse(reader.GetAttribute("timestamp"));
             var end = start.AddMinutes(25);
-            var tstart = (ulong)TimeConverter.concatDateTime(start);
-            var tend = (ulong)TimeConverter.concatDateTime(end);
+            var tstart = (ulong)TimeConverter.ToEpoch(start);
+            var tend = (ulong)TimeConverter.ToEpoch(end);
 
             while (reader.Read()) {
                 val = 1;
@@ -69,8 +69,8 @@ namespace Zennetia.SyraLor.Traffic {
             var id = traffic.GetAttribute("id");
             var start = DateTime.Parse(traffic.GetAttribute("startTime"));
             var end = DateTime.Parse(traffic.GetAttribute("endTime"));
-            var tstart =(ulong)TimeConverter.concatDateTime(start);
-            var tend =(ulong)TimeConverter.concatDateTime(end);
+            var tstart =(ulong)TimeConverter.ToEpoch(start);
+            var tend =(ulong)TimeConverter.ToEpoch(end);
             int val=0;
             if (traffic.ReadToDescendant("TMC")) {
                 do{

@@ -41,16 +41,6 @@ namespace Zennetia.SyraLor
             return ToEpoch(time);
         }
 
-        public static long concatDateTime(DateTime time)
-        {
-            return ToEpoch(time);
-        }
-
-        public static long GetDateTimeOffset(DateTime time)
-        {
-            return ToEpoch(time);
-        }
-
         static DateTime ToUtc(DateTime time)
         {
             return time.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(time, DateTimeKind.Utc) : time.ToUniversalTime();
