@@ -19,7 +19,7 @@ namespace Zennetia.SyraLor.Geometry
 
     /// <summary>
     /// Reads WKT geometries (POINT, LINESTRING, POLYGON) one after another; coordinates are
-    /// "lon lat". Each geometry read is appended to Geometries (STcode is the same list).
+    /// "lon lat". Each geometry read is appended to Geometries.
     /// </summary>
     internal class GeometryReader
     {
@@ -30,11 +30,6 @@ namespace Zennetia.SyraLor.Geometry
         public GeometryReader(StreamSource source)
         {
             reader = source.Reader;
-        }
-
-        public List<object> STcode
-        {
-            get { return Geometries; }
         }
 
         public bool ReadGeometry()

@@ -47,7 +47,7 @@ namespace Zennetia.SyraLor.Geometry
 				reader.ReadNext();
 				// Takes only the first geometry that was read and casts it. Text whose first
 				// geometry is not a LINESTRING fails with an InvalidCastException.
-				var stcode = (LineString)reader.STcode[0];
+				var stcode = (LineString)reader.Geometries[0];
 				Points = stcode.Points;
 			}
 		}
