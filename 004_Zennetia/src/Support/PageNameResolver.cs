@@ -19,7 +19,7 @@ namespace Support
         {
             // When Size equals the full span at this scale, for example 256 * 4 / 2 = 512, the
             // plain page path is used.
-            if (tileParams.Size == tileParams.TileSize * tileParams.TileCount / scale)
+            if (tileParams.Size == tileParams.TileSize * tileParams.TilesPerSide / scale)
                 return pagePath;
 
             // Otherwise ".png" becomes, for example, "_2_1_3.png" for scale 2, column 1, row 3.

@@ -46,10 +46,8 @@ namespace Zennetia.SyraLor.GeoStream.Server
 
 		public bool UseAuxiliaryLayers { get; private set; }
 
-		// The names the page resolver reads: the size in pixels, the tiles per side and the
-		// super tile column and row.
+		// The names the page resolver reads: the size in pixels and the super tile column and row.
 		public int Size { get { return MapSize; } }
-		public int TileCount { get { return TilesPerSide; } }
 		public int Column { get { return X; } }
 		public int Row { get { return Y; } }
 
