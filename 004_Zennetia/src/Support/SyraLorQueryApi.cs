@@ -179,7 +179,7 @@ namespace Support
         {
             if (index != null && value is string)
             {
-                value = index.EnumerateAttribute((string)value);
+                value = index.ApplyTransforms((string)value);
             }
             return value;
         }
