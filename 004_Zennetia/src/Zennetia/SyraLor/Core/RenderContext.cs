@@ -44,12 +44,5 @@ namespace Zennetia.SyraLor
         internal abstract void ClearLabels();
 
         public abstract void Dispose();
-
-        /// <summary>The native map being drawn, when the map is one; it draws arrows and data layers.</summary>
-        internal Support.ArrowDrawer Get3D() { return Map as Support.ArrowDrawer; }
-
-        internal Support.ArrowDrawer GetDataRetriever() { return Map as Support.ArrowDrawer; }
-
-        internal Support.ArrowDrawer GetOldVista() { return Map as Support.ArrowDrawer; }
     }
 }

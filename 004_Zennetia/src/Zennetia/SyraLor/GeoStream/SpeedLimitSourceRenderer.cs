@@ -142,7 +142,7 @@ namespace Zennetia.SyraLor.GeoStream
             if (Repositories.Repository.InGeoStreamMode)
                 throw new NotImplementedException("To use the SpeedLimitSourceRenderer in GeoStream mode request it as a layer");
             
-            var vista = rc.GetOldVista();
+            var vista = rc.Map as Support.ArrowDrawer;
             if (vista != null) {
                     vista.RenderLinkAreaRenderer(graphics,
                                                  UpdateLinkCategories,

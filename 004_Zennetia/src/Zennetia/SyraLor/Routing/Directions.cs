@@ -1395,7 +1395,7 @@ namespace Zennetia.SyraLor.Routing
                         System.IntPtr renderMask = Support.NativeBindings.BuildArrowPath(
                             this.pointsArray, this.pointsArray.Length, this.RenderPen.Color.ToArgb(), renderPenWidth, ref this._arrowProperties
                             );
-                        Support.ArrowDrawer renderContext3D = rc.Get3D();
+                        Support.ArrowDrawer renderContext3D = rc.Map as Support.ArrowDrawer;
                         if (renderContext3D != null) {
                             renderContext3D.Polyline(graphics, null, renderMask, null, false);
                         }

@@ -323,7 +323,7 @@ namespace Zennetia.SyraLor.Traffic
 
             _zoom = rc.Map.Zoom;
 
-            ArrowDrawer dataRetriever = rc.GetDataRetriever();
+            ArrowDrawer dataRetriever = rc.Map as ArrowDrawer;
 
             if(dataRetriever != null)
             {
