@@ -32,12 +32,6 @@ namespace Support
 			get { return this.SubregionLevels; }
 		}
 
-		/// <summary>The file id that keys this store in the native lookups.</summary>
-		internal uint KeyLevel
-		{
-			get { return this.FileId; }
-		}
-
 		public bool SearchNeighbours
 		{
 			get { return this.ExtendedSearch; }
@@ -74,12 +68,6 @@ namespace Support
 		internal SearchResult SearchForStreetsInPostCode(string name, List<StreetData> streets, bool inRegion, uint[] zipIds, int maxResults, GeocodeContext.CancelFlag cancel, string qualifier, bool matchAddress, string postcode)
 		{
 			return this.FindStreetsInZips(name, streets, inRegion, zipIds, maxResults, cancel, qualifier, matchAddress, postcode);
-		}
-
-		/// <summary>The zip ids a postcode covers; hasCity tells whether the postcode splits in two parts.</summary>
-		internal int[] GetPostcodeSearchBehavioursForPostcode(string postcode, out bool hasCity)
-		{
-			return this.FindPostcodeIds(postcode, out hasCity);
 		}
 
 		internal bool ContainsPostcode(string postcode)

@@ -548,7 +548,7 @@ namespace Zennetia.SyraLor
             if (postcode != null)
             {
                 bool havecity;
-                var streetSearchBehaviours = searchPostcodeData.GetPostcodeSearchBehavioursForPostcode(postcode, out havecity);
+                var streetSearchBehaviours = searchPostcodeData.FindPostcodeIds(postcode, out havecity);
 
                 // The behaviour values are reinterpreted as uint for the dataset call, without any
                 // range check.

@@ -69,7 +69,7 @@ namespace Zennetia.SyraLor
 
         internal int KeyLevel
         {
-            get { return (int)FirstOrDefaultIndexAndHandle().KeyLevel; }
+            get { return (int)FirstOrDefaultIndexAndHandle().FileId; }
         }
 
         internal Country KeyCountry
