@@ -23,12 +23,6 @@ namespace Support
             get { return this.QueryRegionForm; }
         }
 
-        /// <summary>The result slots still free when this holder's search starts.</summary>
-        internal int NearbyCandidateSpaceLimit
-        {
-            set { this.MaximumToSend = value; }
-        }
-
         internal SearchResult SearchRegions(ref int numberOfResultsRemaining)
         {
             return this.GetRegions(ref numberOfResultsRemaining);
@@ -42,14 +36,6 @@ namespace Support
         internal static string DetermineSearchedName(AutocompleteQuery query, StreetData streetData)
         {
             return getSearchedString(query, streetData);
-        }
-
-        internal partial class RegionSuggestionItem
-        {
-            public int Index
-            {
-                get { return this.RegionId; }
-            }
         }
     }
 }

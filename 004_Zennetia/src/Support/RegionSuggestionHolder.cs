@@ -993,7 +993,7 @@ namespace Support
             return suggestion;
         }
 
-        internal partial class RegionSuggestionItem
+        internal class RegionSuggestionItem
         {
             public string Name;
             public BoundingBox Bounds;

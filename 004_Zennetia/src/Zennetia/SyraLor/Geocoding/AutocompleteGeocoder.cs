@@ -301,7 +301,7 @@ namespace Zennetia.SyraLor.Geocoding
 
                     // Each search is given the number of slots still free at the moment it starts,
                     // not its even share, so it can see how much room is left overall.
-                    searchMoreQuery.NearbyCandidateSpaceLimit = args.ResultsLimit - outputResults.Count;
+                    searchMoreQuery.MaximumToSend = args.ResultsLimit - outputResults.Count;
                     var result = SearchIterationForCountry(searchMoreQuery, args, outputResults, allowedResults, hintResultCount);
                     // A search that found more matches than it was allowed to add is queued for
                     // another pass with a fresh share. Its status is not merged here; a leftover
@@ -844,7 +844,7 @@ namespace Zennetia.SyraLor.Geocoding
                 // true; when it is false the set is left empty.
                 Set<int> altRegions = allowAlternativeGeography ? matchedSubregion.GetPostcodeRegions(queryFormMatch.Locality, false) : new Set<int>();
 
-                if (!homeRegions.Contains(suggestion.Index) && !altRegions.Contains(suggestion.Index))
+                if (!homeRegions.Contains(suggestion.RegionId) && !altRegions.Contains(suggestion.RegionId))
                 {
                     return false;
                 }
