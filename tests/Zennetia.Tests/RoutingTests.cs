@@ -36,7 +36,7 @@ namespace Zennetia.Tests
         {
             var stop = name == null ? new Waypoint(lat, lon) : new RouteStop(lat, lon) { Description = name };
             var found = GBMarshalHelper.ReverseGeoCodeFull(new ReverseGeoCodeArgs(stop.Location), GBMarshalHelper.ReverseGeocodeMode.Full);
-            var full = new GeoCodeFull { Address = found.Address, Intersection = found.Intersection, StreetLink = LocalStreetLink.GetStreetLink(found.Feature, found.SlotId) };
+            var full = new GeoCodeFull { Address = found.Address, Intersection = found.Intersection, StreetLink = LocalStreetLink.GetStreetLink(found.Feature, found.Id) };
             typeof(RouteStop).GetField("_lastReverseGeoCodeResult", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, full);
             typeof(RouteStop).GetField("_lastReverseGeoCodeLocation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stop, stop.Location);
             return stop;

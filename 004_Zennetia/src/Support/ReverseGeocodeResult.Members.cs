@@ -16,12 +16,6 @@ namespace Support
             get { return Position; }
         }
 
-        /// <summary>The link's number within its feature.</summary>
-        public uint SlotId
-        {
-            get { return Id; }
-        }
-
         /// <summary>The region (time zone) number of the matched link in its file.</summary>
         public int RegionId
         {

@@ -116,7 +116,7 @@ namespace Zennetia.SyraLor
 				geoCodeFull.TimeZone = TimeZone.GetTimeZone((int)rev.Feature.file, rev.RegionId);
 				LocalStreetLink streetLink;
 				streetLink = LocalStreetLink.GetStreetLink(rev.Feature,
-																  rev.SlotId);
+																  rev.Id);
 
 				geoCodeFull.StreetLink = streetLink;
 
