@@ -292,10 +292,10 @@ namespace Support
                     {
                         return SearchResult.SearchCancelled;
                     }
-                    // When the region levels are just -1, the search has no region restriction.
+                    // When the codes are just -1, the search has no region restriction.
                     // Without a string B-tree that search is reported as TooGeneric and the split
                     // is skipped instead of searched.
-                    if (this.searchCallbackMode.RegionLevels.Length == 1 && this.searchCallbackMode.RegionLevels[0] == -1 && !this.regionLookup.HasStringBTree())
+                    if (this.searchCallbackMode.Codes.Length == 1 && this.searchCallbackMode.Codes[0] == -1 && !this.regionLookup.HasStringBTree())
                     {
                         result = AutocompleteGeocoder.MergeResultStatus(result, SearchResult.TooGeneric);        
                         this.nextStreetSearchPrimarySplitLocation(numberOfResultsRemaining);

@@ -21,12 +21,6 @@ namespace Support
 
 		internal partial class SearchCallbackMode
 		{
-			/// <summary>The region (cluster) codes searched; a single -1 means no region restriction.</summary>
-			public int[] RegionLevels
-			{
-				get { return Codes; }
-			}
-
 			/// <summary>Starts the codes again for the next query text.</summary>
 			public void ResetQuery()
 			{
