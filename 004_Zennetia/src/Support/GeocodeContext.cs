@@ -67,15 +67,6 @@ namespace Support
             return CreateCancelFlag();
         }
 
-        /// <summary>
-        /// A geocode request is tracked by a cancel flag of this context, so CancelPendingRequests
-        /// stops it.
-        /// </summary>
-        public CancelFlag CreateGeoCoderRequest()
-        {
-            return CreateCancelFlag();
-        }
-
         public void AbortRequested()
         {
             Interlocked.Increment(ref generation);

@@ -32,7 +32,7 @@ namespace Support
 
             var args = ConvertArgs(e);
 
-            var geoCoderRequest = this.geoCoderConnection.CreateGeoCoderRequest();
+            var geoCoderRequest = this.geoCoderConnection.CreateCancelFlag();
             var results = GeoCoder.GeoCode(args, geoCoderRequest);
 
             #region Process results (if any)
