@@ -64,7 +64,7 @@ namespace Support
 
 		public override int GetHashCode()
 		{
-			return base.StartLocation.GetHashCode() ^ base.FirstInterLocation.GetHashCode() ^ EndLocation.GetHashCode2() ^ this.customRoutingAccessFlags.GetHashCode();
+			return base.StartLocation.GetHashCode() ^ base.FirstInterLocation.GetHashCode() ^ EndLocation.GetHashCodeWithLevels() ^ this.customRoutingAccessFlags.GetHashCode();
 		}
 
 		public override bool MatchesConstraints(Zennetia.SyraLor.Routing.ConstraintLinks links)

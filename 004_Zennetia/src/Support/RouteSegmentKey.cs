@@ -45,9 +45,9 @@ namespace Support
     public override int GetHashCode() 
     {
       var startHash = StartLocation;
-      // EndLocation uses GetHashCode2 unlike the other fields; matching locations still give equal
-      // hashes.
-      return startHash.GetHashCode() ^ FirstInterLocation.GetHashCode() ^ EndLocation.GetHashCode2() 
+      // EndLocation uses GetHashCodeWithLevels unlike the other fields; matching locations still
+      // give equal hashes.
+      return startHash.GetHashCode() ^ FirstInterLocation.GetHashCode() ^ EndLocation.GetHashCodeWithLevels() 
              ^ _speedLimit.GetHashCode();
     }
 

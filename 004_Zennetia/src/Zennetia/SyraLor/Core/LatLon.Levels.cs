@@ -54,7 +54,7 @@ namespace Zennetia.SyraLor
         }
 
         /// <summary>A hash of the place and both levels (GetHashCode leaves the levels out).</summary>
-        public int GetHashCode2()
+        public int GetHashCodeWithLevels()
         {
             return unchecked(GetHashCode() * 31 + (int)_z);
         }
