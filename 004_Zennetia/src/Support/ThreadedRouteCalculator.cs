@@ -78,7 +78,7 @@ namespace Support
 				// reuses the pending request instead of starting a new one; the start stop is not
 				// compared.
 				if (processing != null && ReferenceEquals(processing.Destination, dest) && ReferenceEquals(processing.Strategy, strategy) &&
-					processing.Progress == routeProgress && processing.VehicleSpec2.Equals(VehicleSpec))
+					processing.Progress == routeProgress && processing.VehicleSpec.Equals(VehicleSpec))
 				{
 					// Already finished by the worker, so collecting it only clears both fields.
 					if (ReferenceEquals(_outstanding, processing))
@@ -115,7 +115,7 @@ namespace Support
 				// again instead of publishing the stale result.
 				_outstanding = null;
 				// Add a new request for processing.
-				_toProcess = new RouteRequest { Start = start, Destination = dest, Strategy = strategy, Progress = routeProgress, VehicleSpec2 = VehicleSpec };
+				_toProcess = new RouteRequest { Start = start, Destination = dest, Strategy = strategy, Progress = routeProgress, VehicleSpec = VehicleSpec };
 				// At most one worker exists at a time; the worker clears _thread itself when it
 				// publishes or fails.
 				if (_thread == null)
@@ -163,7 +163,7 @@ namespace Support
 
 				RouteRequest processing = _toProcess;
 				if (processing != null && ReferenceEquals(processing.Destination, dest) && ReferenceEquals(processing.Strategy, strategy) &&
-					processing.Progress == routeProgress && processing.VehicleSpec2.Equals(VehicleSpec))
+					processing.Progress == routeProgress && processing.VehicleSpec.Equals(VehicleSpec))
 				{
 					RouteRequest outstanding = _outstanding;
 					if (ReferenceEquals(outstanding, processing))
@@ -177,7 +177,7 @@ namespace Support
 
 				// Add a new request for processing.
 				_outstanding = null;
-				_toProcess = new RouteRequest { Start = start, Destination = dest, Strategy = strategy, Progress = routeProgress, VehicleSpec2 = VehicleSpec };
+				_toProcess = new RouteRequest { Start = start, Destination = dest, Strategy = strategy, Progress = routeProgress, VehicleSpec = VehicleSpec };
 				if (_thread == null)
 				{
 					_thread = GBThread.CreateThread(ThreadProc, _repository, "Route Calculation Thread", ThreadPriority.Normal);
@@ -294,7 +294,7 @@ namespace Support
 			public RouteStop Destination;
 			public RoutingStrategy Strategy;
 			public RouteProgress Progress;
-			public VehicleSpec VehicleSpec2;
+			public VehicleSpec VehicleSpec;
 		}
 	}
 
