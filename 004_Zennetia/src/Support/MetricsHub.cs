@@ -20,7 +20,7 @@ namespace Support
         private static readonly Dictionary<string, Gauge>
             gauges;
 
-        private static readonly Dictionary<string, Timer2>
+        private static readonly Dictionary<string, Timer>
             timers;
 
         private static readonly Dictionary<string, Counter>
@@ -45,7 +45,7 @@ namespace Support
             timersLock = new ReaderWriterLock();
             countersLock = new ReaderWriterLock();
             gauges = new Dictionary<string, Gauge>();
-            timers = new Dictionary<string, Timer2>();
+            timers = new Dictionary<string, Timer>();
             counters = new Dictionary<string, Counter>();
             incrementCallback = OnCounterIncrement;
             decrementCallback = OnCounterDecrement;
@@ -95,7 +95,7 @@ namespace Support
 
         private static void OnTimerValue(string bucket, long value)
         {
-            ((Timer2)
+            ((Timer)
              GetTimer(bucket)).Record(
                 value);
         }
@@ -150,7 +150,7 @@ namespace Support
         {
             var factory = new TimerFactory();
             factory.bucket = bucket;
-            return GetOrCreate<Timer2>(factory.bucket, timersLock, timers, factory.CreateTimer);
+            return GetOrCreate<Timer>(factory.bucket, timersLock, timers, factory.CreateTimer);
         }
 
         public static IRunnable GetCounter(string bucket)
@@ -191,11 +191,11 @@ namespace Support
             }
         }
 
-        private class Timer2 : ICallbackRegistrar
+        private class Timer : ICallbackRegistrar
         {
             private readonly Action<long> callback;
 
-            public Timer2(Action<long> onRecord)
+            public Timer(Action<long> onRecord)
             {
                 callback = onRecord;
             }
@@ -269,9 +269,9 @@ namespace Support
             {
             }
 
-            public Timer2 CreateTimer()
+            public Timer CreateTimer()
             {
-                return new Timer2(OnRecord);
+                return new Timer(OnRecord);
             }
 
             public void OnRecord(long value)
