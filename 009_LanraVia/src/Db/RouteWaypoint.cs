@@ -156,9 +156,9 @@ namespace LanraVia.Db
         public int Maneuver { get; set; }
 
 		/// <summary>
-		/// A set 262144 bit marks the point as not relevant; MakeStation clears it again.
+		/// A set RouteWPDontShow bit marks the point as not relevant; MakeStation clears it again.
 		/// </summary>
-		public bool IsRelevant { get { return HelperX.IsFlagNotSet(Flags, 262144); } }
+		public bool IsRelevant { get { return HelperX.IsFlagNotSet(Flags, (int)EnumsConsts.eFlags.RouteWPDontShow); } }
 		[Ignore]
 		public bool IsIntermediatePoint
 			{
@@ -187,7 +187,7 @@ namespace LanraVia.Db
 			// A station is neither an intermediate point nor marked irrelevant; every other bit is
 			// kept.
 			HelperX.FlagClear(ref flags, (int)EnumsConsts.eFlags.IntermediatePoint);
-			HelperX.FlagClear(ref flags, 262144);
+			HelperX.FlagClear(ref flags, (int)EnumsConsts.eFlags.RouteWPDontShow);
 			Flags = flags;
 			}
 

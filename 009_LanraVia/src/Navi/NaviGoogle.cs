@@ -483,7 +483,7 @@ namespace LanraVia.Navi
                 {
                   // irwp is Count + 1, so the name is the 1-based position of this waypoint in the
                   // directions list.
-                  wp = new RouteWaypoint() { Name = "rwp_" + irwp, Lat = step.start_location.lat, Lon = step.start_location.lng, Flags = 262144 };
+                  wp = new RouteWaypoint() { Name = "rwp_" + irwp, Lat = step.start_location.lat, Lon = step.start_location.lng, Flags = (int)EnumsConsts.eFlags.RouteWPDontShow };
                   wp.Info = GetInstruction(step.html_instructions);
                   wp.Maneuver = (int)GetManeuverSymbol(step.maneuver, wp.Info);
                 }

@@ -509,7 +509,7 @@ namespace LanraVia.Navi
                                 // Every other maneuver gets a new synthetic waypoint at the start
                                 // of the instruction's interval, with coordinates read as [lon,
                                 // lat].
-                                r = new RouteWaypoint { Name = "rwp_" +ri.ToString(), Lat = _routingResult.paths[0].points.coordinates[item.interval[0]][1], Lon = _routingResult.paths[0].points.coordinates[item.interval[0]][0], Flags = 262144 };
+                                r = new RouteWaypoint { Name = "rwp_" +ri.ToString(), Lat = _routingResult.paths[0].points.coordinates[item.interval[0]][1], Lon = _routingResult.paths[0].points.coordinates[item.interval[0]][0], Flags = (int)EnumsConsts.eFlags.RouteWPDontShow };
                             }
                             r.TotalMeters = TotalMeters;
                             r.TotalSeconds = TotalSeconds;
