@@ -540,7 +540,7 @@ namespace LanraVia.Db
             {
                 // Requires the flag value 2 to be set and a non-empty Source. Either condition
                 // alone is not enough.
-                return HelperX.IsFlagSet(this.Flags, 2) && !string.IsNullOrEmpty(Source);
+                return HelperX.IsFlagSet(this.Flags, (int)EnumsConsts.eFlags.SharedLocation) && !string.IsNullOrEmpty(Source);
             }
         }
         public string SharedStatus
