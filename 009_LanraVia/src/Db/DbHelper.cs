@@ -71,7 +71,7 @@ namespace LanraVia.Db
             // Routes are never internal layers, whatever their flags. A null mark gives false.
             return mark != null
                 && !(mark is Route)
-                && (HelperX.IsFlagSet(mark.Flags, unchecked((int)0x80000000)));
+                && (HelperX.IsFlagSet(mark.Flags, (int)EnumsConsts.InternalLayer.Internal));
         }
         /// <summary>
         /// is krznaal, begincursor ....
@@ -82,13 +82,13 @@ namespace LanraVia.Db
         {
             // This mask contains bit 31 together with one more bit. Unlike IsInternalLayer, a null
             // mark is not handled here.
-            return HelperX.IsFlagSet(mark.Flags, unchecked((int)0x88000000));
+            return HelperX.IsFlagSet(mark.Flags, (int)EnumsConsts.InternalLayer.Cursor);
         }
         public static bool IsInternalMyLocation(IMark mark)
         {
             // This mask contains bit 31 together with a different second bit than the one
             // IsInternalCursor uses.
-            return HelperX.IsFlagSet(mark.Flags, unchecked((int)0x84000000));
+            return HelperX.IsFlagSet(mark.Flags, (int)EnumsConsts.InternalLayer.MyLocation);
         }
         /// <summary>
         /// Named [Identifier]_cache.qvmdb can never become imported.Map item, it has always the same name as the original map
