@@ -443,7 +443,7 @@ namespace LanraVia.Db
                 double deg = Calculations.CalcCourse(rwp0.Coordinate, RWPs[1].Coordinate);
                 string information = Profile.IsWalking ? AppResources.NaviStartWalking : AppResources.NaviStartDriving;
                 rwp0.Info = string.Format(information, Units.ToStringCourseWindrose(deg));
-                rwp0.Maneuver = 1;
+                rwp0.Maneuver = (int)eManeuver.Start;
             }
         }
 
@@ -452,8 +452,8 @@ namespace LanraVia.Db
             if (RWPs.Count < 2) return;
             RWPs.Reverse();
             // After reversing, the start and end maneuvers (1 and 3) are put back on the new ends.
-            RWPs.First().Maneuver = 1;
-            RWPs.Last().Maneuver = 3;
+            RWPs.First().Maneuver = (int)eManeuver.Start;
+            RWPs.Last().Maneuver = (int)eManeuver.Destination;
             NeedRecalc = true;
         }
 
@@ -762,8 +762,8 @@ namespace LanraVia.Db
             if (results.Count == 0)   //found no any onroad route
                 return;
 
-            results.First().Maneuver = 1;
-            results.Last().Maneuver = 3;
+            results.First().Maneuver = (int)eManeuver.Start;
+            results.Last().Maneuver = (int)eManeuver.Destination;
             
             IMarkStyle startstyle = DefaultStyles.GetDefaultStyle(DefaultStyles.StyleTypes.RouteStartWpStyle);
             IMarkStyle normalwpstyle = DefaultStyles.GetDefaultStyle(DefaultStyles.StyleTypes.RouteWpStyle);
@@ -773,11 +773,11 @@ namespace LanraVia.Db
             // styles stay as they are.
             foreach (RouteWaypoint m in results.Where(e => e.IsEmpty() || e.IsSame(startstyle) || e.IsSame(normalwpstyle) || e.IsSame(deststyle) || e.IsSame(normalwpstyle2)))
             {
-                if (m.Maneuver == 1)
+                if (m.Maneuver == (int)eManeuver.Start)
                     startstyle.CopyStyleToMark(m);
-                else if (m.Maneuver == 3)
+                else if (m.Maneuver == (int)eManeuver.Destination)
                     deststyle.CopyStyleToMark(m);
-                else if (m.Maneuver ==2 || m.Flags == 0)
+                else if (m.Maneuver ==(int)eManeuver.IntermidiateDest || m.Flags == 0)
                 {
                     if (m.IsIntermediatePoint)
                         normalwpstyle2.CopyStyleToMark(m);

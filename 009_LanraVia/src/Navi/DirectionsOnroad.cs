@@ -248,7 +248,7 @@ namespace LanraVia.Navi
 			// Arrived?
 
          // Letzter RWP ist immer eine 3 - wenn Ziel weniger als 100m entfernt -> arrived!
-			if (_currentManeuver.Maneuver == 3
+			if (_currentManeuver.Maneuver == (int)eManeuver.Destination
 					&& _status.DestDistMeter < 100)
 			{
 				_status.Arrived = true;
@@ -465,7 +465,7 @@ namespace LanraVia.Navi
 			if (_currentManeuver != null)
 			{
 				// Maneuver 1 is treated as the route start.
-				if (_currentManeuver.Maneuver == 1)
+				if (_currentManeuver.Maneuver == (int)eManeuver.Start)
 				{
 					// assume start point of route
 					speech = _currentManeuver.Info;
