@@ -13,5 +13,5 @@ csharp -e "Microsoft.Win32.Registry.SetValue(@\"HKEY_CURRENT_USER\\Software\\Dra
 if [ -n "$DISPLAY" ]; then
   exec mono "$exe" "$@"
 else
-  exec xvfb-run -a mono "$exe" "$@"
+  exec xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" mono "$exe" "$@"
 fi
