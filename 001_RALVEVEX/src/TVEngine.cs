@@ -254,12 +254,11 @@ namespace RALVEVEX
 			CTVViewport *p1=Module1.TVEngine_GetViewport(pEngine);
 			if (p1==null)
 				return null;
-			// The new wrapper takes ownership of the returned pointer. Disposing it destroys the
-			// native viewport, even though the engine returned that viewport.
+			// The viewport stays the engine's: the new wrapper borrows it, so disposing it, or any
+			// other wrapper from this call, leaves the native viewport alive.
 			res = new TVViewport();
-			// Every call creates a separate wrapper around the same native pointer. Disposing more
-			// than one of them destroys the same object more than once.
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
 		

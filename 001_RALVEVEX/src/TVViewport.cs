@@ -7,19 +7,24 @@ namespace RALVEVEX
 	public class TVViewport : IDisposable
 	{
 		/// <summary>
-		/// Raw pointer to the native viewport, owned by this wrapper and deleted when it is
-		/// replaced or disposed.
+		/// Raw pointer to the native viewport, owned by this wrapper unless borrowed, and then
+		/// deleted when it is replaced or disposed.
 		/// </summary>
 		private unsafe CTVViewport* pViewport;
 		/// <summary>
-		/// Any viewport already held is deleted before the new pointer is stored. Passing the
+		/// Set by the getters that wrap a viewport the engine keeps; such a wrapper never deletes it.
+		/// </summary>
+		internal bool bBorrowed;
+		/// <summary>
+		/// Any owned viewport already held is deleted before the new pointer is stored. Passing the
 		/// pointer already held would leave a deleted pointer stored.
 		/// </summary>
 		public unsafe void SetCorePointer(CTVViewport* pCore)
 		{
-			if (pViewport != null) {
+			if (pViewport != null && !bBorrowed) {
 				Module1.DeleteViewport(pViewport, 1u);
 			}
+			bBorrowed = false;
 			pViewport = pCore;
 		}
 		public unsafe CTVViewport* GetCorePointer()
@@ -121,7 +126,7 @@ namespace RALVEVEX
 		/// </summary>
 		private unsafe void DestroyViewport()
 		{
-			if (pViewport != null) {
+			if (pViewport != null && !bBorrowed) {
 				Module1.DeleteViewport(pViewport, 1u);
 			}
 			pViewport = null;

@@ -34,6 +34,13 @@ public class WrapperTests
 	}
 
 	[Fact]
+	public void DisposingAGotViewportLeavesTheEnginesViewport()
+	{
+		engine.GetViewport().Dispose();
+		Assert.Equal(400, engine.GetViewport().GetWidth());
+	}
+
+	[Fact]
 	public void MeshFilesAndDuplicates()
 	{
 		TVMesh mesh = scene.CreateMeshBuilder("crate");
