@@ -15,21 +15,27 @@ public class TVCamera : IDisposable
 	private unsafe CTVCamera* pCamera;
 
 	/// <summary>
-	/// Takes ownership of pCore; any pointer held before is deleted first, so handing in the same
-	/// pointer twice deletes the object this wrapper then keeps.
+	/// Set by the getters that wrap a camera the engine keeps; such a wrapper never deletes it.
+	/// </summary>
+	internal bool bBorrowed;
+
+	/// <summary>
+	/// Takes ownership of pCore; any owned pointer held before is deleted first, so handing in the
+	/// same pointer twice deletes the object this wrapper then keeps.
 	/// </summary>
 	public unsafe void SetCorePointer(CTVCamera* pCore)
 	{
-		if (this.pCamera != null)
+		if (this.pCamera != null && !this.bBorrowed)
 		{
 			Module1.DeleteCamera(this.pCamera, 1U);
 		}
+		this.bBorrowed = false;
 		this.pCamera = pCore;
 	}
 
 	/// <summary>
-	/// Returns the raw pointer without transferring ownership; the wrapper still deletes it on
-	/// Dispose or the next SetCorePointer.
+	/// Returns the raw pointer without transferring ownership; the wrapper still deletes an owned
+	/// one on Dispose or the next SetCorePointer.
 	/// </summary>
 	public unsafe CTVCamera* GetCorePointer()
 	{
@@ -380,7 +386,7 @@ public class TVCamera : IDisposable
 	/// </summary>
 	private unsafe void ReleaseCamera()
 	{
-		if (this.pCamera != null)
+		if (this.pCamera != null && !this.bBorrowed)
 		{
 			Module1.DeleteCamera(this.pCamera, 1U);
 		}

@@ -279,8 +279,8 @@ namespace RALVEVEX
 		}
 		
 		/// <summary>
-		/// The same ownership rule as GetViewport applies: each call returns a new owning wrapper
-		/// for the one native camera.
+		/// The same ownership rule as GetViewport applies: each call returns a new wrapper that
+		/// borrows the one native camera.
 		/// </summary>
 		unsafe public TVCamera GetCamera()
 		{
@@ -290,6 +290,7 @@ namespace RALVEVEX
 				return null;
 			res = new TVCamera();
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
 		

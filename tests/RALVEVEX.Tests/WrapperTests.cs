@@ -41,6 +41,14 @@ public class WrapperTests
 	}
 
 	[Fact]
+	public void DisposingAGotCameraLeavesTheEnginesCamera()
+	{
+		engine.GetCamera().SetName("eye");
+		engine.GetCamera().Dispose();
+		Assert.Equal("eye", engine.GetCamera().GetName());
+	}
+
+	[Fact]
 	public void MeshFilesAndDuplicates()
 	{
 		TVMesh mesh = scene.CreateMeshBuilder("crate");
