@@ -4,7 +4,8 @@ namespace RALVEVEX
 
 	/// <summary>
 	/// Managed wrapper over one native game controller, with the same ownership rules as TVEngine:
-	/// the core pointer is owned, destroyed on replace or Dispose, and there is no finalizer.
+	/// the core pointer is owned unless borrowed from the list, destroyed on replace or Dispose,
+	/// and there is no finalizer.
 	/// </summary>
 	public class TVGameController : IDisposable
 	{
@@ -14,6 +15,12 @@ namespace RALVEVEX
 		unsafe private CTVGameController *pGameController;		
 
 		/// <summary>
+		/// Set by the list's getters: the controller stays the list's, and this wrapper never
+		/// destroys it.
+		/// </summary>
+		internal bool bBorrowed;
+
+		/// <summary>
 		/// FOR INTERNAL USE ONLY.
 		/// </summary> 
 		/// <param name="pCore">Core pointer</param>
@@ -21,9 +28,10 @@ namespace RALVEVEX
 		{
 			// The previous controller is destroyed before it is replaced. Passing in the same
 			// pointer again would leave a freed pointer stored.
-			if (pGameController != null)
+			if (pGameController != null && !bBorrowed)
 				Module1.DeleteGameController(pGameController, 1u);
 
+			bBorrowed = false;
 			pGameController = pCore;
 		}
 		
@@ -165,7 +173,7 @@ namespace RALVEVEX
     private unsafe void ReleaseCorePointer()
 		{ /* Dispose of unmanaged resources. */
 			// Nulling the pointer makes repeated Dispose calls safe no-ops.
-			if(this.pGameController !=null)
+			if(this.pGameController !=null && !this.bBorrowed)
 				Module1.DeleteGameController(this.pGameController, 1u);
 			this.pGameController=null;
     

@@ -101,10 +101,11 @@ namespace RALVEVEX
 			CTVGameController *p1=Module1.TVGameControllers_Item(pGameControllers,iGameControllerIndex);
 			if (p1==null)
 				return null;
-			// The returned wrapper owns a pointer that the list also holds. Disposing it destroys
-			// the native controller, which is still in the list.
+			// The returned wrapper borrows the pointer that the list holds, so disposing it leaves
+			// the native controller in the list.
 			res = new TVGameController();
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
 
@@ -120,6 +121,7 @@ namespace RALVEVEX
 				return null;
 			res = new TVGameController();
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
 
@@ -139,6 +141,7 @@ namespace RALVEVEX
 				return null;
 			res = new TVGameController();
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
 	    
@@ -157,6 +160,7 @@ namespace RALVEVEX
 				return null;
 			res = new TVGameController();
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
 
@@ -175,6 +179,7 @@ namespace RALVEVEX
 				return null;
 			res = new TVGameController();
 			res.SetCorePointer(p1);
+			res.bBorrowed = true;
 			return res;
 		}
     private unsafe void ReleaseCorePointer()
