@@ -64,10 +64,14 @@ namespace RALVEVEX
 	{
 		private unsafe CTVShader* pShader;
 
+		// Set by the getters that wrap a shader the engine keeps; such a wrapper never deletes it.
+		internal bool bBorrowed;
+
 		public unsafe void SetCorePointer(CTVShader* pCore)
 		{
-			if (pShader != null)
+			if (pShader != null && !bBorrowed)
 				Module1.DeleteShader(pShader, 1u);
+			bBorrowed = false;
 			pShader = pCore;
 		}
 
@@ -78,7 +82,7 @@ namespace RALVEVEX
 
 		public unsafe void Dispose()
 		{
-			if (pShader != null)
+			if (pShader != null && !bBorrowed)
 				Module1.DeleteShader(pShader, 1u);
 			pShader = null;
 			GC.SuppressFinalize(this);

@@ -297,13 +297,14 @@ namespace RALVEVEX
        {
         TVShader retTVShader = null;
         CTVShader *pCurrentShaderObj = null;
-        // Each call wraps the native shader in a new TVShader that owns the pointer, so disposing
-        // that wrapper deletes the shader still used by this minimesh.
+        // Each call wraps the native shader in a new TVShader that borrows the pointer, so disposing
+        // that wrapper leaves the shader this minimesh still uses.
         pCurrentShaderObj = pMiniMesh->GetShader();
         if(pCurrentShaderObj == null)
            return(null);
         retTVShader = new TVShader();
         retTVShader.SetCorePointer(pCurrentShaderObj);
+        retTVShader.bBorrowed = true;
         return(retTVShader);
        }
        /// <Summary> Sets a texture to stage. </Summary>
