@@ -1294,6 +1294,7 @@ namespace RALVEVEX
 			{
 				shader = new TVShader();
 				shader.SetCorePointer(pShader);
+				shader.bBorrowed = true;
 				result = shader;
 			}
 			return result;
@@ -1312,6 +1313,7 @@ namespace RALVEVEX
 			{
 				shader = new TVShader();
 				shader.SetCorePointer(pShader);
+				shader.bBorrowed = true;
 				result = shader;
 			}
 			return result;

@@ -99,6 +99,7 @@ public class TVCameraFactory:IDisposable
 			{
 				camera = new TVCamera();
 				camera.SetCorePointer(Cam);
+				camera.bBorrowed = true;
 			}
 			return camera;
 		}
@@ -118,6 +119,7 @@ public class TVCameraFactory:IDisposable
 			{
 				camera = new TVCamera();
 				camera.SetCorePointer(Cam);
+				camera.bBorrowed = true;
 			}
 			if (szName != (sbyte*)(0))
 			{
@@ -137,6 +139,7 @@ public class TVCameraFactory:IDisposable
 			{
 				camera = new TVCamera();
 				camera.SetCorePointer(Cam);
+				camera.bBorrowed = true;
 			}
 			return camera;
 		}

@@ -92,9 +92,10 @@ unsafe public Int32 GetLight(String sLightName)
 
 
 /// <summary>
-/// Returns null when the engine finds no shader. Otherwise a new wrapper takes the returned
-/// pointer, and disposing that wrapper deletes the native shader. The same pattern applies to every
-/// Get...FromID and Get... lookup below.
+/// Returns null when the engine finds no shader. Otherwise a new wrapper borrows the returned
+/// pointer, and disposing that wrapper leaves the native shader to the engine. The shader and
+/// camera lookups below do the same; the other Get...FromID and Get... lookups below take the
+/// returned pointer, and disposing their wrapper deletes the native object.
 /// </summary>
 unsafe public TVShader GetShader(String sShaderName)
 {
@@ -107,6 +108,7 @@ unsafe public TVShader GetShader(String sShaderName)
 	if (retptr == null) return null;
 	tmp = new TVShader();
 	tmp.SetCorePointer( retptr );
+	tmp.bBorrowed = true;
 	return tmp;
 }
 
@@ -320,6 +322,7 @@ unsafe public TVCamera GetCameraFromID(Int32 iCameraID)
 	if (retptr == null) return null;
 	tmp = new TVCamera();
 	tmp.SetCorePointer( retptr );
+	tmp.bBorrowed = true;
 	return tmp;
 }
 
@@ -334,6 +337,7 @@ unsafe public TVCamera GetCamera(String sCameraName)
 	if (retptr == null) return null;
 	tmp = new TVCamera();
 	tmp.SetCorePointer( retptr );
+	tmp.bBorrowed = true;
 	return tmp;
 }
 
@@ -409,6 +413,7 @@ unsafe public TVShader GetShaderFromID(Int32 iShaderID)
 	if (retptr == null) return null;
 	tmp = new TVShader();
 	tmp.SetCorePointer( retptr );
+	tmp.bBorrowed = true;
 	return tmp;
 }
 

@@ -1769,6 +1769,7 @@ namespace RALVEVEX
             {
                 pShader = new TVShader();
                 pShader.SetCorePointer(_result);
+                pShader.bBorrowed = true;
                 __result = pShader;
             }
 

@@ -1662,6 +1662,7 @@ namespace RALVEVEX
 			{
 				pShader = new TVShader();
 				pShader.SetCorePointer(pCoreShader);
+				pShader.bBorrowed = true;
 				return pShader;
 			}
 		}
@@ -1676,6 +1677,7 @@ namespace RALVEVEX
 			{
 				pShader = new TVShader();
 				pShader.SetCorePointer(pCoreShader);
+				pShader.bBorrowed = true;
 				return pShader;
 			}
 		}

@@ -546,8 +546,7 @@ namespace RALVEVEX
 
 		/// <summary>
 		/// Wraps the returned shader in a new TVShader; null comes back when the emitter has none.
-		/// The new wrapper takes ownership through SetCorePointer, so it releases that pointer when
-		/// disposed.
+		/// The new wrapper borrows that pointer, so disposing it leaves the emitter's shader.
 		/// </summary>
 		public unsafe TVShader GetBillboardShader(int iEmitter)
 		{
@@ -562,6 +561,7 @@ namespace RALVEVEX
 			{
 				tVShader = new TVShader();
 				tVShader.SetCorePointer(ptr);
+				tVShader.bBorrowed = true;
 				result = tVShader;
 			}
 			return result;
@@ -646,7 +646,7 @@ namespace RALVEVEX
 		}
 
 		/// <summary>
-		/// Same wrapping rule as GetBillboardShader: null in, null out, otherwise a new owning
+		/// Same wrapping rule as GetBillboardShader: null in, null out, otherwise a new borrowing
 		/// wrapper.
 		/// </summary>
 		public unsafe TVShader GetShader(int iEmitter)
@@ -662,6 +662,7 @@ namespace RALVEVEX
 			{
 				tVShader = new TVShader();
 				tVShader.SetCorePointer(ptr);
+				tVShader.bBorrowed = true;
 				result = tVShader;
 			}
 			return result;

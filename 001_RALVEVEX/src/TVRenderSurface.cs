@@ -283,10 +283,10 @@ namespace RALVEVEX
                 // Set core instance. 
                 // It is assumed that low level camera from the rendersurface are released at same time as rendersurface.
                 camera.SetCorePointer(pCamera);
+                camera.bBorrowed = true;
             }
-            // The returned wrapper owns pCamera through SetCorePointer. Disposing it deletes the
-            // camera the surface still uses, so per the note above, callers should let the surface
-            // release it instead.
+            // The returned wrapper borrows pCamera, so disposing it leaves the camera the surface
+            // still uses; the surface releases it, as the note above says.
             return camera;
         }
 

@@ -99,9 +99,8 @@ namespace RALVEVEX {
         }
 
         /// <summary>
-        /// Each call builds a new managed wrapper around the engine's camera. Since the wrapper's
-        /// SetCorePointer takes ownership, disposing several wrappers over the same camera pointer
-        /// may free it more than once.
+        /// Each call builds a new managed wrapper that borrows the engine's camera, so disposing
+        /// it, or several of them, leaves the camera alive.
         /// </summary>
         public TVCamera GetCamera() {
             TVCamera uRetrieve = null;
@@ -111,6 +110,7 @@ namespace RALVEVEX {
             }
             uRetrieve = new TVCamera();
             uRetrieve.SetCorePointer(pTVC);
+            uRetrieve.bBorrowed = true;
             return uRetrieve;
         }
 

@@ -77,6 +77,7 @@ namespace RALVEVEX
 			{
 				functionReturnValue = new RALVEVEX.TVCamera();
 				functionReturnValue.SetCorePointer(lObject);
+				functionReturnValue.bBorrowed = true;
 			}
 			return functionReturnValue;
 		}
