@@ -1,7 +1,7 @@
 namespace GarXface {
 using System;
 
-public class TrackLog : ICloneable
+public class TrackLog : ICloneable, IDisposable
 {
 	unsafe private GarXface4.TrackLog* m_pTL;
 
@@ -96,6 +96,19 @@ public class TrackLog : ICloneable
 	
 	unsafe public void CopyTo(TrackLog other) {
 		GarXface4.Module1.trklogcpy1(other.m_pTL,m_pTL);
+	}
+	
+	unsafe protected virtual void Dispose(bool disposing) {
+		if (disposing && !m_bCreatedInternal && m_pTL != null) {
+			GarXface4.Module1.trklog_dtor1(m_pTL);
+			GarXface4.Module1.delete(m_pTL);
+			m_pTL = null;
+		}
+	}
+	
+	public void Dispose() {
+		Dispose(true);
+		GC.SuppressFinalize(this);
 	}
 	
 	public enum Colors_312 : int

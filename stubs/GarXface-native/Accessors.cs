@@ -25,6 +25,7 @@ namespace GarXface4
         internal static void set_trackpoint1(Trackpoint* d, Trackpoint* s) { *d = *s; }
 
         internal static TrackLog* trklog_ctor1(TrackLog* t) { return TrackLog.Construct(t); }
+        internal static void trklog_dtor1(TrackLog* t) { TrackLog.Destruct(t); }
         internal static byte trklog_color1(TrackLog* t) { return t->color; }
         internal static void set_trklog_color1(TrackLog* t, byte v) { t->color = v; }
         internal static bool trklog_displayonmap1(TrackLog* t) { return t->displayOnMap; }
