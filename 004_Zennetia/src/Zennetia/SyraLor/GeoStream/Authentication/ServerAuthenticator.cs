@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Web;
 using System.Net;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Xml;
 using Zennetia.SyraLor.Authentication;
@@ -20,7 +21,6 @@ namespace Zennetia.SyraLor.GeoStream.Authentication
 		private const string PluginSettingsKey = "LoginRequestsHistoryPlugin";
 		private const string RegionSettingsKey = "LoginRequestsHistoryRegion";
 		private const string DomainSettingsKey = "LoginRequestsHistoryDomain";
-		private const string DefaultServerKey = "00000000-0000-0000-0000-000000000000";
 
 		static readonly object _lock;
 
@@ -51,9 +51,12 @@ namespace Zennetia.SyraLor.GeoStream.Authentication
 			Users = new Dictionary<string, AuthenticatedUser>();
 			_authSource = new FileAuthenticationSource();
 
-			var serverKey = ConfigurationManager.AppSettings["ServerKey"] ?? DefaultServerKey;
+			var serverKey = ConfigurationManager.AppSettings["ServerKey"];
+			// Without a configured ServerKey the tokens are encoded with a key made at random when the server starts.
+			var randomKey = new byte[16];
+			using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(randomKey);
 
-			_serverKeyPair = new TokenCodec(serverKey);
+			_serverKeyPair = serverKey != null ? new TokenCodec(serverKey) : new TokenCodec(new Guid(randomKey));
 			
 			var maxSessionTimeSpan = TimeSpan.FromDays(365);
 			if (AuthenticationSource.AuthFile != null)
