@@ -53,5 +53,15 @@ namespace Zennetia.Tests
             Assert.Equal("Deutschland", formatter.GetCountryString(Country.Germany, "de-DE"));
             Assert.Equal("Germany", formatter.GetCountryString(Country.Germany, "en-US"));
         }
+
+        [Fact]
+        public void AddressWithoutStreetGetsTheSameLinesEachTime()
+        {
+            // No street, no city: the county, missing from the format, goes before the state on each call.
+            var formatter = new AddressFormatter();
+            var address = new StructuredAddressData { County = "Cook", State = "IL", PostCode = "60601", Country = Country.USA };
+            Assert.Equal(new[] { "Cook IL 60601" }, formatter.GetLines(address, null).ToArray());
+            Assert.Equal(new[] { "Cook IL 60601" }, formatter.GetLines(address, null).ToArray());
+        }
     }
 }

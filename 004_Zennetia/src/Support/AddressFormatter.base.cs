@@ -128,10 +128,9 @@ namespace Support {
       // New lists are built so the cached definition is never edited, and other addresses of the
       // same country keep the unmodified layout.
       FormatDefinition output = new FormatDefinition();
-      // Only the outer lists are copied, so the inner multi-line lists are still shared with the
-      // cached definition and are changed in place by the insertion below.
+      // The inner multi-line lists are copied too, since the insertion below changes them in place.
       output.LongLineFormat = new System.Collections.Generic.List<string>(formats.LongLineFormat);
-      output.MultiLineFormat = new System.Collections.Generic.List<System.Collections.Generic.List<string>>(formats.MultiLineFormat);
+      output.MultiLineFormat = formats.MultiLineFormat.ConvertAll(line => new System.Collections.Generic.List<string>(line));
 
       string addString = GetFieldFormatString(field);
       string location  = existingField == AddressField.NotSet ? null : GetFieldFormatString(existingField);
