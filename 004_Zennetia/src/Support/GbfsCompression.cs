@@ -15,7 +15,7 @@ namespace Support
 		internal static void GbfsDecompress(byte[] source, byte[] dest)
 		{
 			// Both buffers go to the native call unchanged; the caller sizes dest.
-			NativeBindings.SetKeyPair(source, dest);
+			NativeBindings.Decompress(source, dest);
 		}
 	}
 }

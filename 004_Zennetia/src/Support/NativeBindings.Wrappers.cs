@@ -501,5 +501,15 @@ namespace Support
             NativeErrorChecker.CheckErrors(error, errorDetail);
             return result;
         }
+
+        internal static void Decompress(byte[] source, byte[] dest)
+        {
+            if (Settings.LoadError != null)
+                throw Settings.LoadError;
+            GBError error;
+            IntPtr errorDetail;
+            GbfsDecompress(source, dest, out error, out errorDetail);
+            NativeErrorChecker.CheckErrors(error, errorDetail);
+        }
     }
 }
