@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
 using Xunit;
 using Zennetia.SyraLor;
 using Zennetia.SyraLor.Clustering;
+using Zennetia.SyraLor.Concurrency;
 using Zennetia.SyraLor.DataSources;
 using Zennetia.SyraLor.GeoStream;
 using Zennetia.SyraLor.Internal;
@@ -43,6 +47,38 @@ namespace Zennetia.Tests
                 Assert.Equal(new System.Drawing.Rectangle(175, 145, 70, 40), cluster.Rectangle);
                 Assert.Equal(new System.Drawing.Point(35, 25), cluster.CenterOfGravityOffset);
             }
+        }
+
+        private class NoClusters : IClusteringAlgorithm
+        {
+            public IEnumerable<Cluster> CalculateClusters(IMap map, IEnumerable<IPointFeature> features, IClusterVisualization visualization) { return new Cluster[0]; }
+            public BoundingBox GetQueryBounds(IMap map, BoundingBox bbox, IClusterVisualization visualization) { return bbox; }
+        }
+
+        private class NoPoints : IPointFeatureSource
+        {
+            public IAsyncResult BeginQuery(BoundingBox queryBounds, AsyncCallback callback, object state) { return new AsyncResult<object>(callback, state, null); }
+            public IEnumerable<IPointFeature> EndQuery(IAsyncResult asyncResult) { return new IPointFeature[0]; }
+            public TimeSpan RefreshRate { get { return TimeSpan.FromMinutes(1); } }
+        }
+
+        [Fact]
+        public void LocalLayerCanBeRefreshedFromTheCallbackOfItsClusters()
+        {
+            // The layer's fields as its constructor sets them, behind the constructor's clustering licence check; first load done.
+            var layer = (LocalClusterLayer)FormatterServices.GetUninitializedObject(typeof(LocalClusterLayer));
+            var loaded = new Deferred();
+            loaded.Set();
+            var fields = new Dictionary<string, object> { { "_Lock", new ReaderWriterLock() }, { "_Algorithm", new NoClusters() }, { "_Datasource", new NoPoints() },
+                { "_Visualization", new Dots() }, { "_Features", new IPointFeature[0] }, { "_Caches", new Dictionary<int, LocalClusterLayer.ClusterIndex>() },
+                { "_FirstQueryCompleted", loaded }, { "_Timer", new Timer(_ => { }) } };
+            foreach (var field in fields) typeof(LocalClusterLayer).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(layer, field.Value);
+
+            IAsyncResult refresh = null;
+            var thread = new Thread(() => layer.BeginGetClusters(256, new BoundingBox(new LatLon(50, 0), new LatLon(51, 1)), r => refresh = layer.BeginRefresh(null, null), null)) { IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(10)));
+            Assert.NotNull(refresh);
         }
 
         [Fact]

@@ -228,7 +228,7 @@ namespace Zennetia.SyraLor.Clustering {
             {
                 using (new ReaderLockReleaser(_Lock))
                 {
-                    _Lock.AcquireWriterLock(Timeout.Infinite);
+                    _Lock.UpgradeToWriterLock(Timeout.Infinite);
                     // Moving the due time to zero makes the timer query now and restarts the
                     // period. If a query is running, the tick is dropped.
                     _Timer.Change(TimeSpan.Zero, _Datasource.RefreshRate);
