@@ -27,7 +27,7 @@ namespace Zennetia.Tests
         /// Starts the README's server (the xsp4 stand-in hosting the site under ASP.NET) on a site folder made as the
         /// README makes it: the site files beside web.config, the library in bin/; then runs the requests.
         /// </summary>
-        private static void Serve(bool withRepositoryConfig, Action<int> requests)
+        private static void Serve(bool withRepositoryConfig, Action<int> requests, string layersConfig = null)
         {
             string site = Path.Combine(Path.GetTempPath(), "geostream-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(site, "bin"));
@@ -36,6 +36,7 @@ namespace Zennetia.Tests
                 if (file.EndsWith(".aspx") || file.EndsWith("web.config") || (withRepositoryConfig && file.EndsWith("repository.config")))
                     File.Copy(file, Path.Combine(site, Path.GetFileName(file)));
             }
+            if (layersConfig != null) File.WriteAllText(Path.Combine(site, "layers.config"), layersConfig);
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
             {
                 if (file.EndsWith(".dll") || file.EndsWith(".so")) File.Copy(file, Path.Combine(site, "bin", Path.GetFileName(file)));
@@ -64,12 +65,13 @@ namespace Zennetia.Tests
         }
 
         /// <summary>The status and body of the answer, trying again while the server is still starting.</summary>
-        private static Tuple<HttpStatusCode, string> Send(int port, string path, string json)
+        private static Tuple<HttpStatusCode, string> Send(int port, string path, string json, bool followRedirects = true)
         {
             for (int attempt = 0; ; attempt++)
             {
                 var request = (HttpWebRequest)WebRequest.Create(string.Format("http://127.0.0.1:{0}/{1}", port, path));
                 request.Timeout = 120000;
+                request.AllowAutoRedirect = followRedirects;
                 try
                 {
                     if (json != null)
@@ -118,6 +120,17 @@ namespace Zennetia.Tests
                 System.Threading.Thread.Sleep(2000);
                 Assert.Equal(Tuple.Create(HttpStatusCode.InternalServerError, Refusal), Send(port, "JSON.json", Version));
             });
+        }
+
+        [Fact]
+        public void TheTilePageAnswersWhenAWmsLayerOfTheLayersConfigHasNoUrl()
+        {
+            const string layers = "<Layers><WMSLayer Name=\"weather\" /><WMSLayer Name=\"radar\" Url=\"http://127.0.0.1/wms\" /></Layers>";
+            Serve(true, port =>
+            {
+                // The tile page asks an unsigned-in client to sign in.
+                Assert.Equal(HttpStatusCode.Found, Send(port, "Tile.aspx?t=0,0,256,2,1", null, false).Item1);
+            }, layers);
         }
 
         [Fact]

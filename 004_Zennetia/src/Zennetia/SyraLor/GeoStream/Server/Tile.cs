@@ -274,9 +274,9 @@ namespace Zennetia.SyraLor.GeoStream.Server
             // replaces the WMS one at the dictionary assignment.
             foreach(WmsLayer wmsLayer in ArrayUtils.Concat(layersConfig.WmsLayers, ArrayUtils.Cast<WmsLayer>(layersConfig.LegacyLayers)))
             {
-                wmsLayer.Url = new Uri(wmsLayer.m_UrlString);
                 try
                 {
+                    wmsLayer.Url = new Uri(wmsLayer.m_UrlString);
                     if(string.IsNullOrEmpty(wmsLayer.Name))
                     {
                         throw new ArgumentException("Layer name missing");
