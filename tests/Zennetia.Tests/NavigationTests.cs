@@ -156,5 +156,40 @@ namespace Zennetia.Tests
             }
             File.Delete(port);
         }
+
+        [Fact]
+        public void AfterClearGpsTheStatusRefreshShowsNavigationOff()
+        {
+            GbInit.Initialize();
+            Zennetia.SyraLor.Repositories.Repository.Default = new Zennetia.SyraLor.Repositories.MultiRepository();
+            string port = Path.GetTempFileName();
+            var strings = new StringMessagesBundle("<Lang><Strings><Phrases><Phrase Id=\"gb_ready\">Ready</Phrase>" +
+                                                   "<Phrase Id=\"gb_get_directions\">Get directions</Phrase></Phrases></Strings></Lang>");
+            using (var gps = new NMEAGps(port, 4800))
+            using (var map = new MapCtrl())
+            using (var instructions = new LabelBox())
+            {
+                // A navigator and a manager behind their navigation licence checks, on a map control and a status box.
+                var navigator = (Navigator)FormatterServices.GetUninitializedObject(typeof(Navigator));
+                Assert.Throws<TargetInvocationException>(() => typeof(Navigator).GetConstructor(new[] { typeof(IGps), typeof(MessagesBundle) })
+                    .Invoke(navigator, new object[] { gps, Navigator.defaultMessagesBundle }));
+                navigator.Gps = gps;
+                typeof(Navigator).GetField("pos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(navigator, gps.Position);
+                var manager = (NavigationManager)FormatterServices.GetUninitializedObject(typeof(NavigationManager));
+                typeof(NavigationManager).GetField("m_navigation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, navigator);
+                typeof(NavigationManager).GetField("m_messages", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, strings);
+                manager.zoomLevels = new SortedList<double, NavigationManager.ZoomLevel>();
+                manager.map = map;
+                manager.SetControls(new DefaultNavigationStatus(instructions, null, null, null, null, strings));
+                manager.Resume();
+
+                manager.ClearGps();
+                // The map's recalculation after an update, as the map control runs it.
+                manager.Invalidate();
+                typeof(NavigationManager).GetMethod("Invalidate_INTERNAL", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+                Assert.Equal("Get directions", instructions.MajorText);
+            }
+            File.Delete(port);
+        }
     }
 }

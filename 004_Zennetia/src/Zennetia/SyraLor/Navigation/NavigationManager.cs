@@ -916,7 +916,8 @@ namespace Zennetia.SyraLor.Navigation
                 if (m_statusInfo != null)
                 {
                     m_statusInfo.SetAddress(cachedStreetAddress, m_navigation.DisplayNameMode);
-                    m_statusInfo.SetGpsInfo(GetGpsInfo());
+                    if (m_navigation.Gps != null)
+                        m_statusInfo.SetGpsInfo(GetGpsInfo());
                     m_statusInfo.SetSpeed(cachedImpliedSpeedLimit, cachedSpeedLimitIsPosted, (int)Math.Round(MathUtil.ConvertUnits(
                         position.speed, position.units, cachedSpeedUnit), 0), cachedSpeedUnit);
 
@@ -951,7 +952,7 @@ namespace Zennetia.SyraLor.Navigation
                             if (!UISetText)
                                 m_statusInfo.SetStatusMessage(m_messages.GetString("Strings", "gb_calculating_route", null), "");
                         }
-                        else if (m_navigation.Gps.Position.time - m_lastStatusMessageSetTime < TimeSpan.FromSeconds(15))
+                        else if (m_navigation.Gps != null && m_navigation.Gps.Position.time - m_lastStatusMessageSetTime < TimeSpan.FromSeconds(15))
                         {
                             if (!UISetText)
                                 m_statusInfo.SetStatusMessage("", m_lastStatusMessage);
