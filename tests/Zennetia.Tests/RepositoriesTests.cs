@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 using Zennetia.SyraLor.Repositories;
 using Zennetia.SyraLor.Transactional;
@@ -41,6 +43,20 @@ namespace Zennetia.Tests
                 foreach (var path in paths)
                     File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void TheTileDownloaderCachesIntoTheCacheChosenByUseDiskTileCache()
+        {
+            // Behind the GeoStream client licence check; the disk cache lies under TEMP.
+            Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
+            var repository = (GeoStreamRepository)FormatterServices.GetUninitializedObject(typeof(GeoStreamRepository));
+            Assert.Throws<TargetInvocationException>(() => typeof(GeoStreamRepository).GetConstructor(new[] { typeof(string[]) }).Invoke(repository, new object[] { new string[0] }));
+            Assert.Same(repository.TileCacheStore, repository.Downloader.Cache);
+
+            repository.UseDiskTileCache = false;
+            Assert.Same(repository.TileCacheStore, repository.Downloader.Cache);
+            repository.Dispose();
         }
     }
 }

@@ -394,6 +394,13 @@ namespace Zennetia.SyraLor.Repositories
                     }
 
                     this.tileCache = cache;
+
+                    // The downloader keeps the cache it was made with; the next one gets the new cache.
+                    if (this.downloader != null)
+                    {
+                        this.downloader.Dispose();
+                        this.downloader = null;
+                    }
                 }
             }
         }
