@@ -131,7 +131,7 @@ namespace Zennetia.SyraLor.Internal
         static ICollection<Street> ImportFromRtree(string[] directories, string fileName, Rectangle? restrictToArea)
         {
             Set<Street> streets = new Set<Street>();
-            string indexFileName = String.Format("{0}.idx", fileName);
+            string indexFileName = Path.GetExtension(fileName).ToLower() == ".idx" ? fileName : String.Format("{0}.idx", fileName);
             foreach (var directory in directories)
             {
                 try
@@ -189,7 +189,7 @@ namespace Zennetia.SyraLor.Internal
         static ICollection<Street> ImportFromRaw(string[] directories, string fileName, Rectangle? restrictToArea)
         {
             Set<Street> streets = new Set<Street>();
-            string rawFileName = String.Format("{0}.raw", fileName);
+            string rawFileName = Path.GetExtension(fileName).ToLower() == ".raw" ? fileName : String.Format("{0}.raw", fileName);
             foreach (var directory in directories)
             {
                 try
