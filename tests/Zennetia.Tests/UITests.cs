@@ -39,5 +39,13 @@ namespace Zennetia.Tests
                 Assert.Equal(1, list.Count);
             }
         }
+
+        [Fact]
+        public void ACustomIconIsNumberedAfterTheBuiltInIcons()
+        {
+            // Built-in icons are numbers 0 to 259.
+            using (var icon = new Bitmap(15, 15))
+                Assert.InRange(Zennetia.SyraLor.ImageUtils.IconCache.LoadIcon(icon), 260, int.MaxValue);
+        }
     }
 }

@@ -27,7 +27,7 @@ namespace Zennetia.SyraLor.ImageUtils
         /// from icon_count onward, and the array doubles in size when it fills.
         /// </summary>
         private static CachedIcon[] icons = new CachedIcon[512];
-		private static int icon_count = last_icon;
+		private static int icon_count = last_icon + 1;
 		/// <summary>
 		/// This static method will ensure that an icon is loaded and that it is loaded only once.
 		/// </summary>
