@@ -479,7 +479,7 @@ namespace Zennetia.SyraLor.GeoStream.Server
 				}
 
 				// Read before Image is fetched, so it reflects the state before this call.
-				wasTileGenerated = subTile.HasImage;
+				wasTileGenerated = !subTile.HasImage;
 				lock (subTile)
 				{
 					return subTile.Image;
