@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using LanraVia.Db;
 using LanraVia.Geo;
+using LanraVia.Portal;
 using SQLite;
 using Xunit;
 
@@ -66,6 +69,27 @@ namespace LanraVia.Tests
             drawing.ClearPoints();
             drawing.AddPoint(new Trackpoint { Lat = 47.41, Lon = 10.91 });
             Assert.Equal(47.41, drawing.DREs.Single().Segment.Single().Lat, 6);
+        }
+
+        [Fact]
+        public async Task AreaSearchFindsOnlyTheDrawingsInside()
+        {
+            var file = VectorMapTests.NewFile("drawings.qvmdb");
+            using (var conn = new SQLiteConnectionEx(file))
+            {
+                var vm = new ViewModel(conn, file, "drawings", EnumsConsts.eDatatypes.Drawing);
+                int cat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Drawing);
+                foreach (var (name, lat) in new[] { ("Near", 47.40), ("Far", 52.50) })
+                {
+                    var drawing = new DrawingEx(new Drawing { Name = name, IdCat = cat }, vm) { NewEntityType = DrawingEntityType.Polyline, NewEntityStyle = new MarkStyle() };
+                    drawing.AddPoint(new Trackpoint { Lat = lat, Lon = 10.90 });
+                    drawing.AddPoint(new Trackpoint { Lat = lat + 0.01, Lon = 10.91 });
+                    drawing.Save(true);
+                }
+                var search = new MultiSearch();
+                search.AddDatabaseSearch(new List<ViewModel> { vm }, null, null, null, eSearchInWhichDbs.Drawings, eSearchDbFieldsFlags.Name, new LocationArea(47.5, 10.8, 47.3, 11.0));
+                Assert.Equal("Near", (await search.AsyncSearchAllJobs()).Marks.Single().Mark.Name);
+            }
         }
 
         [Fact]

@@ -72,12 +72,14 @@ namespace LanraVia.Portal
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Drawing)
                 {
-                    var _ = thissearch.PointsInArea;
-
+                    // The entities keep their points in a blob, not in Lat/Lon, so the area is
+                    // tested against each drawing's bounding box.
                     var drawings = thissearch.Viewmodel.GetMarks<Drawing>(0, null, thissearch.Phrase);
                     foreach (var db in drawings)
                     {
-                        marks.Marks.Add(new DrawingEx(db, thissearch.Viewmodel));
+                        var drawingex = new DrawingEx(db, thissearch.Viewmodel);
+                        if (thissearch.PointsInArea == null || thissearch.PointsInArea.IsIntersecting(drawingex.BoundingBox))
+                            marks.Marks.Add(drawingex);
                     }
                 }
                 else if (thissearch.Datatype == EnumsConsts.eDatatypes.Map)
