@@ -826,8 +826,7 @@ namespace LanraVia
         {
             protected override IList<JsonProperty> CreateProperties(System.Type type, MemberSerialization memberSerialization)
             {
-                TypeInfo typeInfo = type.GetTypeInfo();
-                var props = typeInfo.DeclaredProperties.ToList();
+                var props = type.GetRuntimeProperties().ToList();
                 var usethisprops = props.Where(p=>p.CanWrite && !p.IsDefined(typeof(SQLite.IgnoreAttribute),true)).Select(p => p.Name).ToList();
                 return base.CreateProperties(type, memberSerialization).Where(p => usethisprops.Contains(p.PropertyName)).
                     ToList();

@@ -198,5 +198,13 @@ namespace LanraVia.Tests
             platform.SettingsInstance.Listening = false;
             Assert.Null(manager.WorkerStatus);
         }
+
+        [Fact]
+        public void NetDropPackageKeepsTheInheritedFieldsOfAPoi()
+        {
+            var poi = new PoiMarkEx(new PoiMark { Name = "Inn", Lat = 47.5, Lon = 11.25 }, null);
+            string json = DropPackage.CreateSendSelection(new List<IMarkEx> { poi }).Serialze().ByteArrayToString();
+            Assert.Contains("\"Lat\": 47.5", json);
+        }
     }
 }
