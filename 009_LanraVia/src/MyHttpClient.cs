@@ -25,17 +25,24 @@ namespace LanraVia
             
         }
         /// <summary>
-        /// One client is shared by all callers, and each call resets its headers and authorization.
-        /// A later call with no argument clears the authorization that an earlier caller set.
+        /// Callers without authorization share one client, whose headers are set when it is
+        /// created. A caller with authorization gets a client of its own, so its credentials go
+        /// only with its requests.
         /// </summary>
         static public HttpClient GetInstance(AuthenticationHeaderValue authorisation= null)
         {
+            if (authorisation != null)
+            {
+                HttpClient client = CreateClient();
+                SetHeaders(client);
+                client.DefaultRequestHeaders.Authorization = authorisation;
+                return client;
+            }
             if (_client == null)
             {
                _client= CreateClient();
+               SetHeaders(_client);
             }
-            SetHeaders(_client);
-            _client.DefaultRequestHeaders.Authorization = authorisation;
             return _client;          
         }
         /// <summary>

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http.Headers;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using LanraVia.Db;
@@ -113,6 +116,16 @@ namespace LanraVia.Tests
             await live.DownloadTrack(new WaypointEx(wp), track, new DateTime(2011, 1, 1), null);
             Assert.Equal(6, track.Track.CountPoints);
             Assert.Empty(await live.GetAllShared("InReach,wrong,AnnaOnTour", null));
+        }
+
+        [Fact]
+        public async Task CredentialsGoOnlyWithTheCallerThatGaveThem()
+        {
+            string feed = Server.BaseUrl + "/feed/Share/AnnaOnTour";
+            var plain = MyHttpClient.GetInstance(); // e.g. a search, about to send
+            var withcreds = MyHttpClient.GetInstance(new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("user:pw123"))));
+            Assert.Equal(HttpStatusCode.Unauthorized, (await plain.GetAsync(feed)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await withcreds.GetAsync(feed)).StatusCode);
         }
 
         [Fact]
