@@ -228,6 +228,23 @@ namespace CyterixViewer.Tests
         }
 
         [Fact]
+        public void ZoomReloadsTheThinnedLines_PanAtSameZoomReusesThem()
+        {
+            using (var form = new frmMain())
+            {
+                var map = OpenGrid(form, Copy(".cyterix"));
+                var status = Get<RichTextBox>(form, "richTextBox1");
+                map.MapZoom = 17;
+                map.NotifyMapViewChanged();
+                Assert.Contains(" hits 0 time", status.Text);
+
+                map.MapCenter = new GeoCoordinate(50.001, 8.006);
+                map.NotifyMapViewChanged();
+                Assert.DoesNotContain(" hits 0 time", status.Text);
+            }
+        }
+
+        [Fact]
         public void ReloadEditedTheme_TwoMapsOpen_EachMapGetsTheTheme()
         {
             string first = Copy(".cyterix"), second = Copy(".cyterix");

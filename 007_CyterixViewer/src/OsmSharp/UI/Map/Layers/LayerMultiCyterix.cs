@@ -308,11 +308,11 @@ namespace OsmSharp.UI.Map.Layers
             if (_currentZoom != zoom)
             {
                 _currentZoom = zoom;
-                InitLineCache(5000);
+                InitLineCache(0);
             }
             else
             {
-                InitLineCache(0);
+                InitLineCache(5000);
             }
 
             // rendering options
