@@ -337,6 +337,34 @@ namespace CyterixViewer.Tests
         }
 
         [Fact]
+        public void OpenCyterixWithTiles_EachViewChangeDrawsTheLinesOnce()
+        {
+            // the grid and one zoom-16 raster tile over it, from an .mbtiles file
+            string folder = NewFolder(), mbtiles = Path.Combine(folder, "tiles.mbtiles");
+            double lat = 50.001 * Math.PI / 180;
+            int x = (int)((8.001 + 180) / 360 * 65536), y = (int)((1 - Math.Log(Math.Tan(lat) + 1 / Math.Cos(lat)) / Math.PI) / 2 * 65536);
+            using (var png = new MemoryStream())
+            using (var bmp = new System.Drawing.Bitmap(256, 256))
+            using (var conn = new SQLiteConnectionEx(mbtiles, false))
+            {
+                bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                conn.Execute("CREATE TABLE tiles (zoom_level integer, tile_column integer, tile_row integer, tile_data blob)");
+                conn.Execute("INSERT INTO tiles VALUES (16, ?, ?, ?)", x, 65535 - y, png.ToArray());
+            }
+            var project = new CyterixCompiler.Project { Name = "grid", Files = new[] { WritePbf(folder), mbtiles }, Tagmapping = "TM_easyROUTES_desktop.xml",
+                Renderthemes = new List<string> { "RT_easyROUTES_land.xml" }, LabelLanguages = new List<string> { "name" } };
+            Task.Run(() => project.Compile((m, s, p) => true, folder, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Cyterix", "xml"))).Wait();
+            using (var form = new frmMain())
+            {
+                var map = OpenGrid(form, Path.Combine(folder, "grid.cyterix"));
+                Assert.Single(map.Scene.OfType<Image2D>());
+                int count = map.Scene.Count;
+                map.NotifyMapViewChanged();
+                Assert.Equal(count, map.Scene.Count);
+            }
+        }
+
+        [Fact]
         public void OpenQmrAndClickTwoWaypoints_RouteAndDirectionsAreShown()
         {
             using (var form = new frmMain())

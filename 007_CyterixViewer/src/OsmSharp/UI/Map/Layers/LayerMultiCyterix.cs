@@ -879,8 +879,7 @@ namespace OsmSharp.UI.Map.Layers
                     return sceneprimitives;
 
                 // Raster tiles come before the vector primitives in the returned list.
-                _rasterTiles.AddRange(sceneprimitives);
-                return _rasterTiles;
+                return _rasterTiles.Concat(sceneprimitives).ToList();
             }
         }
 
