@@ -52,11 +52,17 @@ namespace Zennetia.SyraLor.GeoStream.Authentication
 			_authSource = new FileAuthenticationSource();
 
 			var serverKey = ConfigurationManager.AppSettings["ServerKey"];
-			// Without a configured ServerKey the tokens are encoded with a key made at random when the server starts.
-			var randomKey = new byte[16];
-			using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(randomKey);
-
-			_serverKeyPair = serverKey != null ? new TokenCodec(serverKey) : new TokenCodec(new Guid(randomKey));
+			if (serverKey != null)
+			{
+				_serverKeyPair = new TokenCodec(serverKey);
+			}
+			else
+			{
+				// Without a configured ServerKey the tokens are encoded with a key made at random when the server starts.
+				var randomKey = new byte[16];
+				using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(randomKey);
+				_serverKeyPair = new TokenCodec(new Guid(randomKey));
+			}
 			
 			var maxSessionTimeSpan = TimeSpan.FromDays(365);
 			if (AuthenticationSource.AuthFile != null)
