@@ -628,11 +628,14 @@ namespace OsmSharp.UI.Map.Layers
             set
             {
                 // Cleared first so the rebuild leaves out the old selection; the new one is then
-                // drawn on top.
+                // drawn on top, under the same lock as Get.
                 _selectedItem = null;
                 RecreateScene();
-                _selectedItem = value;
-                AddSelected();
+                lock (_scene)
+                {
+                    _selectedItem = value;
+                    AddSelected();
+                }
                 RaiseLayerChanged();
             }
         }

@@ -898,13 +898,17 @@ namespace OsmSharp.UI.Map.Layers
             set
             {
                 // The selection is cleared before rebuilding because RecreateScene ends with
-                // AddSelected. The new item is then set and added exactly once, after the rebuild.
+                // AddSelected. The new item is then set and added exactly once, after the rebuild,
+                // under the same lock as Get.
                 _selectedItem = null;
 
                 RecreateScene();
 
-                _selectedItem = value;
-                AddSelected();
+                lock (_scene)
+                {
+                    _selectedItem = value;
+                    AddSelected();
+                }
                 base.RaiseLayerChanged();
             }
         }
