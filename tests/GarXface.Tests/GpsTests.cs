@@ -91,6 +91,14 @@ public class GpsTests : IDisposable
     }
 
     [Fact]
+    public void RecordsDisposedTwiceAreFreedOnce()
+    {
+        var records = new IDisposable[] { Wpt("A", 1, 1), new Route { Comment = "r" }, new TrackLog(), new Trackpoint(), new Course(), new CoursePoint(), new LapData(), new RunData(), new FlightBookRecord() };
+        foreach (var r in records) { r.Dispose(); r.Dispose(); }
+        Assert.Equal("B", Wpt("B", 2, 2).Identifier);
+    }
+
+    [Fact]
     public void TrackLogsKeepTheirPoints()
     {
         var t = new TrackLog { Identifier = "RUN", Color = (int)TrackLog.Colors_312.Red };
