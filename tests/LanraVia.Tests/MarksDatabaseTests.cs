@@ -62,6 +62,21 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void PoisMadeFromWaypointsAreAllStored()
+        {
+            var file = VectorMapTests.NewFile("pois.qvmdb");
+            using (var conn = new SQLiteConnectionEx(file))
+            {
+                var vm = new ViewModel(conn, file, "pois", EnumsConsts.eDatatypes.Poi);
+                var pois = new[] { "Inn", "Hut" }.Select(n => new Waypoint { Name = n, Lat = 47.4, Lon = 10.9 }.ToPois).ToList();
+                pois.Add(new PoiMark { Name = "Bakery", OriginalId = 7 });
+                pois.Add(new PoiMark { Name = "Bakery again", OriginalId = 7 });
+                Assert.Equal(3, vm.SavePoiMarks(pois));
+                Assert.Equal(3, vm.CountPois);
+            }
+        }
+
+        [Fact]
         public void DrawingKeepsPointsAddedAfterClear()
         {
             var drawing = new DrawingEx { NewEntityType = DrawingEntityType.Polyline, NewEntityStyle = new MarkStyle() };

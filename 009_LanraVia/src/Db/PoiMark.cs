@@ -49,11 +49,11 @@ namespace LanraVia.Db
 
 
         /// <summary>
-        /// Unique across the table. Because it defaults to 0, only one POI without a source id can
-        /// be inserted.
+        /// Unique across the table. A POI without a source id keeps null, which the unique index
+        /// lets repeat.
         /// </summary>
         [Unique]
-        public long OriginalId { get; set; }
+        public long? OriginalId { get; set; }
 
         [Indexed]
         public string TileKey { get; set; }
