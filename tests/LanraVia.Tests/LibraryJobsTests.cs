@@ -200,6 +200,29 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public void NetDropListenerNamesThePeerThatSent()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string sender = null;
+            IPAddress from = null;
+            using (var listener = new NetDrop.Tcp.Listener(port, null, "me", IPAddress.Parse("192.0.2.1")))
+            {
+                listener.OnDataReceived += (data, name, address) => { sender = name; from = address; };
+                for (int i = 0; i < 50 && from == null; i++)
+                {
+                    try { using (var client = new NetDrop.Tcp.Client(IPAddress.Loopback, port, null)) client.Send(new byte[] { 1 }); }
+                    catch (System.Net.Sockets.SocketException) { }
+                    Thread.Sleep(100);
+                }
+            }
+            Assert.Equal(IPAddress.Loopback, from);
+            Assert.Equal("127.0.0.1", sender);
+        }
+
+        [Fact]
         public void NetDropPackageKeepsTheInheritedFieldsOfAPoi()
         {
             var poi = new PoiMarkEx(new PoiMark { Name = "Inn", Lat = 47.5, Lon = 11.25 }, null);

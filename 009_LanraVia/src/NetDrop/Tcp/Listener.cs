@@ -82,7 +82,9 @@ namespace LanraVia.NetDrop.Tcp
                                     Console.WriteLine(string.Format("Reveived {0} bytes.", LanraVia.Geo.Units.FormatSizeMem(recd_data.Length, Units.eSizeUnit.Bytes)));
                                     if (OnDataReceived != null)
                                     {
-                                        OnDataReceived(recd_data, _myName, _returnAddress);
+                                        // the peer is the one at the other end of this connection
+                                        IPAddress peer = ((IPEndPoint)client.Client.RemoteEndPoint).Address;
+                                        OnDataReceived(recd_data, peer.ToString(), peer);
                                     }
                                 }
                             }
