@@ -69,6 +69,12 @@ namespace LanraVia.Tests
             var found = source.Viewmodel.GetConenction().Query<Waypoint>(sql + where);
             Assert.Equal("Cafe Central", found.Single().Name);
 
+            using (var vm = new Cyterix.VectorMap(new SQLiteConnectionEx(file, true)))
+            {
+                vm.OpenForRead();
+                Assert.Equal(new[] { 102 }, Cyterix.Pois.GetStylePoiFilter(Cyterix.PoiGroup.EatingDrinking, vm));
+            }
+
             // an online POI layer takes its categories from its portal
             var online = new MapItem { Name = "OSM Pois", Url = "https://overpass-turbo.eu", Flags = (int)EnumsConsts.eFlagsMap.OnlinePois, Source = Portal.eSearchWhere.OsmOverpass.ToString() };
             Assert.IsType<OnlinePoisPoiSource>(PoiManager.Create(online));

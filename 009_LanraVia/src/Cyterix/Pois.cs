@@ -59,11 +59,12 @@ namespace LanraVia.Cyterix
         /// <returns></returns>
         public static HashSet<int> GetStylePoiFilter(PoiGroup poigroup, VectorMap vmap, LanraVia.Pois.IPoiSource poisource = null)
         {
-            // Null means no filter. An unknown group or a null poisource throws here.
+            // Null means no filter. An unknown group throws here; without a poisource the OSM tag
+            // keys apply, the same a Cyterix source gives.
             if (poigroup == PoiGroup.All)
                 return null;
             // format <tag1>,<tag2>,<tag3>,...
-            var taglines = poisource.PoiGroupKeys[poigroup];
+            var taglines = (poisource ?? new LanraVia.Pois.OnlinePoisPoiSource(null)).PoiGroupKeys[poigroup];
             var invert = poigroup == PoiGroup.AllOthers;
             return GetStylePoiFilter( taglines, vmap, invert);
         }
