@@ -77,6 +77,25 @@ namespace LanraVia.Tests
         }
 
         [Fact]
+        public async Task LinkingAMarkToAProjectMakesNoCopy()
+        {
+            var file = VectorMapTests.NewFile("project.qvmdb");
+            using (var conn = new SQLiteConnectionEx(file))
+            {
+                var vm = new ViewModel(conn, file, "project", EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.Project);
+                var wp = new Waypoint { Name = "Summit", IdCat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Waypoint) };
+                vm.SaveWaypoint(wp);
+                var project = new ProjectEx(new Project { Name = "Tour", IdCat = vm.GetOrCreateCategorieId(null, EnumsConsts.eDatatypes.Project) }, vm, new List<ProjectItem>(), null);
+                var source = new Selection(new WaypointEx(wp, vm));
+                var dest = new Selection(project);
+                Assert.Equal(DragDrop.DropAction.Link, CopyPasteSelections.CanPaste(source, dest, DragDrop.DropAction.Copy));
+                await CopyPasteSelections.Paste(source, dest, DragDrop.DropAction.Link, -1, (m, s, p) => true);
+                Assert.Single(project.ProjectItems);
+                Assert.Equal(1, vm.CountWaypoints);
+            }
+        }
+
+        [Fact]
         public void DrawingKeepsPointsAddedAfterClear()
         {
             var drawing = new DrawingEx { NewEntityType = DrawingEntityType.Polyline, NewEntityStyle = new MarkStyle() };

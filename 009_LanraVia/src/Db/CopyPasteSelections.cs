@@ -257,10 +257,8 @@ namespace LanraVia.Db
                     ((IMarkEx)dest_project).Save(true); // store the name in db ?
                 }
 
-                // A project destination also continues into the branches below, after its
-                // selection is added and saved. This is because the IsSingleProject test is not
-                // part of this if/else chain.
-                if (dest_selection.IsCloudOrFtp || dest_selection.IsQVMA)
+                // A project destination only links: none of the branches below runs for it.
+                else if (dest_selection.IsCloudOrFtp || dest_selection.IsQVMA)
                 {
                     await dest_selection.MarkExFirstItem.ExternalDataProvider().Send(source_selection);
                 }
@@ -354,7 +352,7 @@ namespace LanraVia.Db
                             }
                             else
                             {
-                                // paste target is a single points Categorie (could also be IsSingleProject)
+                                // paste target is a single points Categorie
                                 // if its a clone, save it, or if its within a readonly database.
                                 IMarkEx clonedmarkex = (markex.Mark.Id == 0 && HelperX.IsFlagNotSet(markex.Mark.Flags, int.MinValue))
                                             ?
