@@ -74,6 +74,12 @@ namespace LanraVia.Tests
                 vm.OpenForRead();
                 Assert.Equal(new[] { 102 }, Cyterix.Pois.GetStylePoiFilter(Cyterix.PoiGroup.EatingDrinking, vm));
             }
+            // another map numbers its styles its own way
+            using (var vm = new Cyterix.VectorMap(new SQLiteConnectionEx(VectorMapTests.WriteSampleMap("pois2", null, 105), true)))
+            {
+                vm.OpenForRead();
+                Assert.Equal(new[] { 105 }, Cyterix.Pois.GetStylePoiFilter(Cyterix.PoiGroup.EatingDrinking, vm, source));
+            }
 
             // an online POI layer takes its categories from its portal
             var online = new MapItem { Name = "OSM Pois", Url = "https://overpass-turbo.eu", Flags = (int)EnumsConsts.eFlagsMap.OnlinePois, Source = Portal.eSearchWhere.OsmOverpass.ToString() };

@@ -21,7 +21,7 @@ namespace LanraVia.Tests
         }
 
         /// <summary>Writes a map the way the compiler's Project does and reads it back.</summary>
-        internal static string WriteSampleMap(string name, VecmapSettings settings = null)
+        internal static string WriteSampleMap(string name, VecmapSettings settings = null, int cafestyle = 102)
         {
             var file = NewFile(name + ".cyterix");
             var map = new MapItem { Name = name, Info = "test map", Source = "unit test", Flags = 1, Datetime = DateTime.UtcNow };
@@ -34,8 +34,8 @@ namespace LanraVia.Tests
                 ll.Boundingbox.Z0 = 1;
                 ll.Boundingbox.Z1 = 32;
                 vm.AddLine(new Line { Id = 10, Label = "Main Street", StyleId = 101, Flags = 0, LatLons = ll });
-                vm.AddPoi(new Poi { Id = 20, Label = "Cafe Central", Info = "amenity=cafe", Lat = 48.15f, Lon = 11.55f, Z = 1, StyleId = 102 });
-                vm.FinalizeNewMap(new List<StyleTags> { new StyleTags { Id = 101, Count = 1, Tags = "highway=primary" }, new StyleTags { Id = 102, Count = 1, Tags = "amenity=cafe" } },
+                vm.AddPoi(new Poi { Id = 20, Label = "Cafe Central", Info = "amenity=cafe", Lat = 48.15f, Lon = 11.55f, Z = 1, StyleId = cafestyle });
+                vm.FinalizeNewMap(new List<StyleTags> { new StyleTags { Id = 101, Count = 1, Tags = "highway=primary" }, new StyleTags { Id = cafestyle, Count = 1, Tags = "amenity=cafe" } },
                     (m, s, p) => true);
             }
             return file;

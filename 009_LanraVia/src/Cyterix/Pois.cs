@@ -10,8 +10,8 @@ namespace LanraVia.Cyterix
         #region // StylesIds based on Poigroups (LoadPois)
         /// <summary>
         /// Static and never cleared, and a Dictionary that is unsynchronised for concurrent access.
-        /// Entries are keyed by the tag string only, so the same string with another map or invert
-        /// value returns the first result.
+        /// Entries are keyed by the map's file and the tag string, as each map numbers its styles
+        /// its own way; the same string with another invert value returns the first result.
         /// </summary>
         static Dictionary<string, HashSet<int>> _poiFilterIdsCache = new Dictionary<string, HashSet<int>>();
 
@@ -85,8 +85,9 @@ namespace LanraVia.Cyterix
             if (string.IsNullOrEmpty(tagstring))
                 return new HashSet<int>();
 
-            // Caches Poi StyleId Filter for comma seperated tags/filter string
-            if (!_poiFilterIdsCache.ContainsKey(tagstring))
+            // Caches Poi StyleId Filter per map for comma seperated tags/filter string
+            var key = vmap.Connection.DatabasePath + "|" + tagstring;
+            if (!_poiFilterIdsCache.ContainsKey(key))
             {
                 var hs = new HashSet<int>();
 
@@ -94,9 +95,9 @@ namespace LanraVia.Cyterix
                 foreach (var style in vmap.GetStylesContainingTags(tags, _poiFilerMustNotContain, invert))
                     hs.Add(style.Id);
 
-                _poiFilterIdsCache.Add(tagstring, hs);
+                _poiFilterIdsCache.Add(key, hs);
             }
-            return _poiFilterIdsCache[tagstring];
+            return _poiFilterIdsCache[key];
         }
 
         public static bool UsePoi(Poi poi, CurrentlyVisiblePois current)
