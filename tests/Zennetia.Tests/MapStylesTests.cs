@@ -62,6 +62,20 @@ namespace Zennetia.Tests
         }
 
         [Fact]
+        public void AStyleSavedToBinaryLoadsBackAndClones()
+        {
+            ArrayList errors;
+            MapStyle style = Compile("parameter %night_mode = 0\nbegin map\n  clear #F0F0E8\nend map\n", out errors);
+            var saved = new MemoryStream();
+            style.SaveToBinary(saved);
+            MapStyle loaded = MapStyle.CreateFromBinary(new MemoryStream(saved.ToArray()));
+            Assert.Equal(style.Bytecode, loaded.Bytecode);
+            MapStyle clone = loaded.Clone();
+            Assert.Equal(style.Bytecode, clone.Bytecode);
+            Assert.True(clone.HasParameter("night_mode"));
+        }
+
+        [Fact]
         public void TheEmptyTransparentStyleHoldsOnlyTheProgramFrame()
         {
             // 24 header bytes, initDone and end (4 bytes each), and the 4-byte empty string block.

@@ -75,7 +75,10 @@ namespace Zennetia.SyraLor
         {
             // The clone is rebuilt from the same source, compiler and bytecode, so its parameter
             // values start unset and its template variables start empty instead of being copied
-            // from this instance.
+            // from this instance. A style read with CreateFromBinary has no compiler; its clone
+            // shares its tables and bytecode and keeps the parameter values it was read with.
+            if (Assembler == null)
+                return new MapStyle(Bytecode, Symbols, ParameterIndices, Properties) { ParameterValues = (int[])ParameterValues.Clone() };
             return new MapStyle(SourceBytes, isEncrypted, Assembler, Bytecode, is3d);
         }
 
@@ -462,6 +465,13 @@ namespace Zennetia.SyraLor
                     string v = reader.ReadString();
 
                     properties[t] = v;
+                }
+
+                // The variable slots SaveToBinary writes before the bytecode are passed over.
+                for (int i = reader.ReadInt32(); i > 0; i--)
+                {
+                    reader.ReadString();
+                    reader.ReadInt32();
                 }
 
                 int insLength = reader.ReadInt32();
