@@ -161,7 +161,9 @@ namespace Zennetia.SyraLor.Routing
                     logStr.Append(e.StackTrace);
                     logStr.Append(NewLine);
 
-                    // When the remote service fails the request is logged with the reason.
+                    // When the remote service fails the request is logged with the reason, and the
+                    // failure goes on to the caller instead of an empty or partial route.
+                    throw;
                 }
                 finally
                 {
