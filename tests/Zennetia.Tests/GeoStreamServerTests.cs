@@ -147,5 +147,15 @@ namespace Zennetia.Tests
             var response = typeof(JSONHandler).GetMethod("Invoke", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler, new object[] { request });
             Assert.Equal("{\"result\":\"12 Main St, Springfield, IL 62701\",\"id\":7}", formatter.Serialize(response, InternalJSONFormatter.JSONFormat.Normal));
         }
+
+        [Fact]
+        public void AnAppSettingWrittenUnderItsSectionReadsBack()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            var store = new Support.XmlAppSettingsStore("GeoStream") { UseAppSettings = true, ConfigFilePath = file };
+            store.SetValue("Port", "8090");
+            Assert.Equal("8090", store.GetValue("Port"));
+            File.Delete(file);
+        }
     }
 }

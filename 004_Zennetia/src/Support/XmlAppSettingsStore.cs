@@ -90,11 +90,11 @@ namespace Support
 			// seen, and nothing is cached between calls.
 			XmlNode databaseNode = GetSectionNode();
 			ArrayList values = new ArrayList();
-			// The key is spliced into the XPath unescaped, and unlike the writers it is never
-			// prefixed with Config.MakeFullKey, so in appSettings mode it must already be the full
-			// key.
+			// The key is spliced into the XPath unescaped and, as by the writers, prefixed with
+			// Config.MakeFullKey in appSettings mode.
+			string keyName = UseAppSettings ? Config.MakeFullKey(key, KeyName) : key;
 			foreach (XmlNode scopeNode in databaseNode.SelectNodes(
-				string.Format(CultureInfo.InvariantCulture, "add[ @key = '{0}']", key)))
+				string.Format(CultureInfo.InvariantCulture, "add[ @key = '{0}']", keyName)))
 			{
 				if (scopeNode.Attributes["value"] != null)
 					values.Add(scopeNode.Attributes["value"].InnerText);
