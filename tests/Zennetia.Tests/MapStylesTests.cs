@@ -76,6 +76,15 @@ namespace Zennetia.Tests
         }
 
         [Fact]
+        public void OverlayLayersAreOrderedWithinEachStyleAlone()
+        {
+            ArrayList errors;
+            Assert.NotNull(Compile("overlay layer source 1 target 2 alpha 255\nbegin map\nend map\n", out errors));
+            Assert.NotNull(Compile("overlay layer prelabelling source 1 target 2 alpha 255\nbegin map\nend map\n", out errors));
+            Assert.Null(Compile("overlay layer source 1 target 2 alpha 255\noverlay layer prelabelling source 1 target 2 alpha 255\nbegin map\nend map\n", out errors));
+        }
+
+        [Fact]
         public void TheEmptyTransparentStyleHoldsOnlyTheProgramFrame()
         {
             // 24 header bytes, initDone and end (4 bytes each), and the 4-byte empty string block.

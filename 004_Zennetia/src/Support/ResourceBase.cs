@@ -40,10 +40,11 @@ namespace Support
 		public int Flags;
 		public RenderMode Mode;
 		/// <summary>
-		/// Static, so order is tracked across every instance in the process and is never reset
-		/// here.
+		/// Per thread, and reset when a statement emits into another output list, so order is
+		/// tracked within each compiled cam file alone.
 		/// </summary>
-		private static RenderMode lastRenderMode = 0;
+		[ThreadStatic] private static RenderMode lastRenderMode;
+		[ThreadStatic] private static ArrayList lastCode;
 
 		/// <summary>
 		/// Matches the five entries Emit adds: the opcode, source, target, flags and mode.
@@ -52,6 +53,7 @@ namespace Support
 
 		public override void Emit(ArrayList code)
 		{
+			if (code != lastCode) { lastCode = code; lastRenderMode = 0; }
 			// Equal modes are allowed; only a lower mode after a higher one fails.
 			if (lastRenderMode > this.Mode)
 				throw new InvalidCamFileException("OVERLAY LAYER statements must appear in RenderMode order");
