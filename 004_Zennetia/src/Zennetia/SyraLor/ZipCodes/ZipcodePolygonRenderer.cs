@@ -259,10 +259,12 @@ namespace Zennetia.SyraLor.ZipCodes
             builder.AppendLine("begin CUSTOM polygons [gb_PostalCodes]");
 
             var buffer = BuildRenderArguments();
+            // The closing brackets end the LABEL that BuildRenderArguments opens only with a font.
+            var close = this.font != null ? ">:colname(POSTALCODE)>" : String.Empty;
 
             if (!this.filterEnabled)
             {
-                builder.AppendLine("render [all] " + buffer + ">:colname(POSTALCODE)>");
+                builder.AppendLine("render [all] " + buffer + close);
             }
             else
             {
@@ -273,7 +275,7 @@ namespace Zennetia.SyraLor.ZipCodes
                         // Each code is inserted inside double quotes with no escaping, so a code
                         // containing a quote changes the script.
                         builder.AppendLine("render [POSTALCODE == \"" + zipCode + "\"] " + buffer +
-                            ">:colname(POSTALCODE)>");
+                            close);
                     }
                 }
                 else
@@ -282,7 +284,7 @@ namespace Zennetia.SyraLor.ZipCodes
                     // quoted string.
                     builder.AppendLine("render [POSTCODE_TYPE == \"" + (int)this.zipCodeType +
                         "\"] " + buffer +
-                        ">:colname(POSTALCODE)>");
+                        close);
                 }
             }
 
