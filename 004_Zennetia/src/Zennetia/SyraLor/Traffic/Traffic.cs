@@ -220,8 +220,7 @@ namespace Zennetia.SyraLor.Traffic
 	    {
 	        LinkInfo info = new LinkInfo();
             // At most MAX_TMCS_PER_LINK (16) codes are written and any extras are dropped. The
-            // pointer arithmetic relies on tmcId1 and the following TMC fields being laid out
-            // contiguously in LinkInfo.
+            // codes go into LinkInfo's fixed tmcs buffer of 16.
             for (int i = 0; i < tmc.Length && i < MAX_TMCS_PER_LINK; i++)
                 *(info.tmcs + i) = LinkIdToTMC.PackTMC(tmc[i]);
 			info.time = (UInt64)TimeConverter.ToNativeTime(date);
