@@ -62,23 +62,61 @@ namespace Zennetia.Tests
             public TimeSpan RefreshRate { get { return TimeSpan.FromMinutes(1); } }
         }
 
-        [Fact]
-        public void LocalLayerCanBeRefreshedFromTheCallbackOfItsClusters()
+        /// <summary>The layer's fields as its constructor sets them, behind the constructor's clustering licence check.</summary>
+        private static LocalClusterLayer Layer(IClusteringAlgorithm algorithm, IPointFeatureSource source, Deferred loaded)
         {
-            // The layer's fields as its constructor sets them, behind the constructor's clustering licence check; first load done.
             var layer = (LocalClusterLayer)FormatterServices.GetUninitializedObject(typeof(LocalClusterLayer));
-            var loaded = new Deferred();
-            loaded.Set();
-            var fields = new Dictionary<string, object> { { "_Lock", new ReaderWriterLock() }, { "_Algorithm", new NoClusters() }, { "_Datasource", new NoPoints() },
+            var fields = new Dictionary<string, object> { { "_Lock", new ReaderWriterLock() }, { "_Algorithm", algorithm }, { "_Datasource", source },
                 { "_Visualization", new Dots() }, { "_Features", new IPointFeature[0] }, { "_Caches", new Dictionary<int, LocalClusterLayer.ClusterIndex>() },
                 { "_FirstQueryCompleted", loaded }, { "_Timer", new Timer(_ => { }) } };
             foreach (var field in fields) typeof(LocalClusterLayer).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(layer, field.Value);
+            return layer;
+        }
+
+        private static readonly BoundingBox Bbox = new BoundingBox(new LatLon(50, 0), new LatLon(51, 1));
+
+        [Fact]
+        public void LocalLayerCanBeRefreshedFromTheCallbackOfItsClusters()
+        {
+            // First load done.
+            var loaded = new Deferred();
+            loaded.Set();
+            var layer = Layer(new NoClusters(), new NoPoints(), loaded);
 
             IAsyncResult refresh = null;
-            var thread = new Thread(() => layer.BeginGetClusters(256, new BoundingBox(new LatLon(50, 0), new LatLon(51, 1)), r => refresh = layer.BeginRefresh(null, null), null)) { IsBackground = true };
+            var thread = new Thread(() => layer.BeginGetClusters(256, Bbox, r => refresh = layer.BeginRefresh(null, null), null)) { IsBackground = true };
             thread.Start();
             Assert.True(thread.Join(TimeSpan.FromSeconds(10)));
             Assert.NotNull(refresh);
+        }
+
+        /// <summary>A source whose query fails; the failure comes back through the callback, and the source goes on.</summary>
+        private class FailingSource : IPointFeatureSource
+        {
+            public int Queries;
+            public IAsyncResult BeginQuery(BoundingBox queryBounds, AsyncCallback callback, object state)
+            {
+                Queries++;
+                var result = new SyncResult<object>(null, state, null);
+                try { callback(result); } catch (InvalidOperationException) { }
+                return result;
+            }
+            public IEnumerable<IPointFeature> EndQuery(IAsyncResult asyncResult) { throw new InvalidOperationException("The database is unreachable."); }
+            public TimeSpan RefreshRate { get { return TimeSpan.FromMinutes(1); } }
+        }
+
+        [Fact]
+        public void LocalLayerGoesOnAfterAFailedQuery()
+        {
+            // A failed first load answers the request waiting on it, and the next timer tick queries again.
+            var source = new FailingSource();
+            var layer = Layer(new NoClusters(), source, new Deferred());
+            var waiting = layer.BeginGetClusters(256, Bbox, null, null);
+            var tick = typeof(LocalClusterLayer).GetMethod("StartQueryIfNotInProgress", BindingFlags.NonPublic | BindingFlags.Instance);
+            tick.Invoke(layer, null);
+            Assert.True(waiting.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(5)));
+            tick.Invoke(layer, null);
+            Assert.Equal(2, source.Queries);
         }
 
         [Fact]

@@ -86,7 +86,8 @@ namespace Zennetia.SyraLor.Clustering {
             using (new ReaderLockReleaser(_Lock))
             {
                 // Only one data-source query runs at a time. Timer ticks and refreshes that arrive
-                // while the flag is set are dropped. Only a completed query clears the flag.
+                // while the flag is set are dropped. Only the end of a query, done or failed, clears
+                // the flag.
                 if (UpgradeLockHelper.TryUpgradeAndCheck(_Lock, () => !_Disposed && !_IsQuerying))
                     _IsQuerying = true;
                 else
@@ -98,7 +99,23 @@ namespace Zennetia.SyraLor.Clustering {
 
         private void UpdateFeaturesAndNotifySubscribers(IAsyncResult queryResult)
         {
-            var features = _Datasource.EndQuery(queryResult);
+            IEnumerable<IPointFeature> features;
+            try
+            {
+                features = _Datasource.EndQuery(queryResult);
+            }
+            catch
+            {
+                // A failed query keeps the old features. It still clears the flag, so the next
+                // tick queries again, and releases the requests waiting on the first load.
+                using (new ReaderLockReleaser(_Lock))
+                {
+                    if (UpgradeLockHelper.TryUpgradeAndCheck(_Lock, () => !_Disposed))
+                        _IsQuerying = false;
+                }
+                _FirstQueryCompleted.Set();
+                throw;
+            }
             var featureArray = new List<IPointFeature>(features ?? new IPointFeature[0]).ToArray();
             ClustersUpdatedDelegate subscribers = null;
 
