@@ -11,6 +11,7 @@ using Zennetia.SyraLor;
 using Zennetia.SyraLor.Clustering;
 using Zennetia.SyraLor.Concurrency;
 using Zennetia.SyraLor.DataSources;
+using Zennetia.SyraLor.Exceptions;
 using Zennetia.SyraLor.GeoStream;
 using Zennetia.SyraLor.Internal;
 
@@ -105,18 +106,36 @@ namespace Zennetia.Tests
             public TimeSpan RefreshRate { get { return TimeSpan.FromMinutes(1); } }
         }
 
+        /// <summary>Clustering that fails on its first run.</summary>
+        private class FailsOnce : IClusteringAlgorithm
+        {
+            private int runs;
+            public IEnumerable<Cluster> CalculateClusters(IMap map, IEnumerable<IPointFeature> features, IClusterVisualization visualization)
+            {
+                if (runs++ == 0) throw new InvalidOperationException("Clustering failed.");
+                return new Cluster[0];
+            }
+            public BoundingBox GetQueryBounds(IMap map, BoundingBox bbox, IClusterVisualization visualization) { return bbox; }
+        }
+
         [Fact]
-        public void LocalLayerGoesOnAfterAFailedQuery()
+        public void LocalLayerGoesOnAfterAFailedQueryOrClustering()
         {
             // A failed first load answers the request waiting on it, and the next timer tick queries again.
             var source = new FailingSource();
-            var layer = Layer(new NoClusters(), source, new Deferred());
+            var layer = Layer(new FailsOnce(), source, new Deferred());
             var waiting = layer.BeginGetClusters(256, Bbox, null, null);
             var tick = typeof(LocalClusterLayer).GetMethod("StartQueryIfNotInProgress", BindingFlags.NonPublic | BindingFlags.Instance);
             tick.Invoke(layer, null);
             Assert.True(waiting.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(5)));
             tick.Invoke(layer, null);
             Assert.Equal(2, source.Queries);
+
+            // The request whose clustering failed gets the failure; the next one at that width clusters again.
+            Assert.Throws<AsyncException>(() => layer.EndGetClusters(waiting));
+            var next = layer.BeginGetClusters(256, Bbox, null, null);
+            Assert.True(next.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(5)));
+            Assert.Empty(layer.EndGetClusters(next).Clusters);
         }
 
         [Fact]

@@ -176,7 +176,18 @@ namespace Zennetia.SyraLor.Clustering {
                     // Dropping back to the reader lock keeps feature updates out while clustering
                     // reads _Features, but lets other readers proceed.
                     _Lock.DowngradeFromWriterLock(ref cookie);
-                    BeginRun(result, cache, worldWidthPx, bbox);
+                    try
+                    {
+                        BeginRun(result, cache, worldWidthPx, bbox);
+                    }
+                    catch
+                    {
+                        // A failed run unregisters its index, so the next request for this width
+                        // clusters again instead of waiting on an index that is never loaded.
+                        _Lock.UpgradeToWriterLock(Timeout.Infinite);
+                        _Caches.Remove(worldWidthPx);
+                        throw;
+                    }
                 }
                 else
                 {
