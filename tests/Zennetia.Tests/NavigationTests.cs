@@ -191,5 +191,23 @@ namespace Zennetia.Tests
             }
             File.Delete(port);
         }
+
+        [Fact]
+        public void ZoomLevelsCanBeAddedFromAnotherThreadWhileTheMapIsRecalculated()
+        {
+            var manager = (NavigationManager)FormatterServices.GetUninitializedObject(typeof(NavigationManager));
+            manager.zoomLevels = new SortedList<double, NavigationManager.ZoomLevel>();
+            using (var map = new MapCtrl())
+            {
+                manager.map = map;
+                // The map's recalculation holds the manager, then takes the zoom levels.
+                lock (manager)
+                {
+                    var adding = new Thread(() => manager.AddZoomLevel(new NavigationManager.ZoomLevel(25, MapPerspective.TwoD, MapOrientation.North))) { IsBackground = true };
+                    adding.Start();
+                    Assert.True(adding.Join(TimeSpan.FromSeconds(5)));
+                }
+            }
+        }
     }
 }

@@ -721,8 +721,10 @@ namespace Zennetia.SyraLor.Navigation
         public void Invalidate()
         {
             // The flag is set under the lock before the UI-thread call is queued, so several
-            // Invalidate calls in a row collapse into one recalculation.
-            lock (this)
+            // Invalidate calls in a row collapse into one recalculation. It is the zoomLevels lock,
+            // not this: the zoom-level methods call Invalidate holding zoomLevels, and the
+            // recalculation holds this while it takes zoomLevels.
+            lock (zoomLevels)
             {
                 m_recalcMap = true;
             }
@@ -733,7 +735,7 @@ namespace Zennetia.SyraLor.Navigation
         }
         private void Invalidate_INTERNAL()
         {
-            lock (this)
+            lock (zoomLevels)
             {
                 // A queued call whose flag was already cleared by an earlier queued call does
                 // nothing.
