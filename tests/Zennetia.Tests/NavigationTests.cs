@@ -209,5 +209,52 @@ namespace Zennetia.Tests
                 }
             }
         }
+
+        /// <summary>A GPS without a fix whose reading waits while Release is reset.</summary>
+        private class HeldGps : IGps
+        {
+            public readonly ManualResetEvent Reading = new ManualResetEvent(false), Release = new ManualResetEvent(true);
+            public void PowerUp() { }
+            public void PowerDown() { }
+            public bool PoweredUp { get { return true; } }
+            public Position Position { get { Reading.Set(); Release.WaitOne(); return new Position(GpsFixType.FixNone); } }
+            public event EventHandler Update { add { } remove { } }
+            public event Action<Exception> GPSException { add { } remove { } }
+        }
+
+        [Fact]
+        public void DisposeWaitsForThePumpThreadsUpdate()
+        {
+            GbInit.Initialize();
+            var gps = new HeldGps();
+            var navigator = (Navigator)FormatterServices.GetUninitializedObject(typeof(Navigator));
+            Assert.Throws<TargetInvocationException>(() => typeof(Navigator).GetConstructor(new[] { typeof(IGps), typeof(MessagesBundle) })
+                .Invoke(navigator, new object[] { gps, Navigator.defaultMessagesBundle }));
+            navigator.Gps = gps;
+            var manager = (NavigationManager)FormatterServices.GetUninitializedObject(typeof(NavigationManager));
+            var wake = new AutoResetEvent(false);
+            foreach (var field in new Dictionary<string, object> { { "m_navigation", navigator }, { "m_pumpThreadRunNow", wake }, { "alive", true } })
+                typeof(NavigationManager).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, field.Value);
+            manager.zoomLevels = new SortedList<double, NavigationManager.ZoomLevel>();
+            manager.PumpedEvent = new AutoResetEvent(false);
+            using (var map = new MapCtrl())
+            {
+                manager.map = map;
+                var pump = new Thread(() => typeof(NavigationManager).GetMethod("PumpThreadFunction", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null)) { IsBackground = true };
+                pump.Start();
+
+                // Disposed while the pump thread's update reads the GPS.
+                gps.Release.Reset();
+                gps.Reading.Reset();
+                wake.Set();
+                Assert.True(gps.Reading.WaitOne(TimeSpan.FromSeconds(5)));
+                var disposing = new Thread(manager.Dispose) { IsBackground = true };
+                disposing.Start();
+                Assert.False(disposing.Join(TimeSpan.FromMilliseconds(500)));
+                gps.Release.Set();
+                Assert.True(disposing.Join(TimeSpan.FromSeconds(5)));
+                Assert.True(pump.Join(TimeSpan.FromSeconds(5)));
+            }
+        }
     }
 }

@@ -1050,6 +1050,9 @@ namespace Zennetia.SyraLor.Navigation
                 {
                     lock (this)
                     {
+                        // Dispose may have run while this thread waited for the lock.
+                        if (!alive)
+                            return;
                         // AddPoint runs under the same lock as the map recalculation and Render,
                         // so navigation state does not change in the middle of a frame.
                         m_navigation.AddPoint();
@@ -1299,7 +1302,11 @@ namespace Zennetia.SyraLor.Navigation
                 alive = false;
                 Suspend();
                 m_pumpThreadRunNow.Set(); // Causes pump thread to shut down.
-                m_navigation.Dispose();
+                // Under the pump thread's lock, so an AddPoint in progress ends first.
+                lock (this)
+                {
+                    m_navigation.Dispose();
+                }
                 if (m_announcer != null)
                     m_announcer.Dispose();
             }
