@@ -193,20 +193,25 @@ namespace Zennetia.Tests
         }
 
         [Fact]
-        public void ZoomLevelsCanBeAddedFromAnotherThreadWhileTheMapIsRecalculated()
+        public void ZoomLevelsStayUsableAfterARejectedReplacementAndCanBeAddedDuringARecalculation()
         {
             var manager = (NavigationManager)FormatterServices.GetUninitializedObject(typeof(NavigationManager));
             manager.zoomLevels = new SortedList<double, NavigationManager.ZoomLevel>();
             using (var map = new MapCtrl())
             {
                 manager.map = map;
-                // The map's recalculation holds the manager, then takes the zoom levels.
+                var far = new NavigationManager.ZoomLevel(25, MapPerspective.TwoD, MapOrientation.North);
+                manager.ReplaceZoomLevels(new[] { new NavigationManager.ZoomLevel(0.2, MapPerspective.TwoPointFiveD, MapOrientation.VehicleHeading), far }, 1);
+                Assert.Throws<UnexpectedArgumentException>(() => manager.ReplaceZoomLevels(new[] { far, new NavigationManager.ZoomLevel(1.5, MapPerspective.TwoD, MapOrientation.North) }, 0));
+
+                // Added from another thread while the map's recalculation holds the manager, then takes the zoom levels.
                 lock (manager)
                 {
-                    var adding = new Thread(() => manager.AddZoomLevel(new NavigationManager.ZoomLevel(25, MapPerspective.TwoD, MapOrientation.North))) { IsBackground = true };
+                    var adding = new Thread(() => manager.AddZoomLevel(new NavigationManager.ZoomLevel(100, MapPerspective.TwoD, MapOrientation.North))) { IsBackground = true };
                     adding.Start();
                     Assert.True(adding.Join(TimeSpan.FromSeconds(5)));
                 }
+                Assert.Same(far, manager.CurrentZoom);
             }
         }
 

@@ -628,11 +628,11 @@ namespace Zennetia.SyraLor.Navigation
         {
             lock (zoomLevels)
             {
-                // The list is cleared before the sort check, so an unsorted array leaves the
-                // manager with no zoom levels.
-                zoomLevels.Clear();
+                // The sort check comes before the list is cleared, so an unsorted array leaves the
+                // levels and the current index as they were.
                 if (!IsSortedAscending(zooms))
                     throw new UnexpectedArgumentException("zooms must be sorted in ascending order");
+                zoomLevels.Clear();
                 for (int i = 0; i < zooms.Length; i++)
                     zoomLevels.Add(zooms[i].Zoom, zooms[i]);
 
