@@ -228,7 +228,7 @@ namespace Zennetia.Tests
         }
 
         [Fact]
-        public void DisposeWaitsForThePumpThreadsUpdate()
+        public void PumpThreadMovesTheIntersectionLabelsAndDisposeWaitsForItsUpdate()
         {
             GbInit.Initialize();
             var gps = new HeldGps();
@@ -236,9 +236,13 @@ namespace Zennetia.Tests
             Assert.Throws<TargetInvocationException>(() => typeof(Navigator).GetConstructor(new[] { typeof(IGps), typeof(MessagesBundle) })
                 .Invoke(navigator, new object[] { gps, Navigator.defaultMessagesBundle }));
             navigator.Gps = gps;
+            typeof(Navigator).GetField("location", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(navigator, new LatLon(51.5, -0.1));
             var manager = (NavigationManager)FormatterServices.GetUninitializedObject(typeof(NavigationManager));
             var wake = new AutoResetEvent(false);
-            foreach (var field in new Dictionary<string, object> { { "m_navigation", navigator }, { "m_pumpThreadRunNow", wake }, { "alive", true } })
+            // The labels were left at the map center while suspended.
+            var labeller = new IntersectionLabeller();
+            labeller.UpdatePosition(new LatLon(34, -118), 0);
+            foreach (var field in new Dictionary<string, object> { { "m_navigation", navigator }, { "m_pumpThreadRunNow", wake }, { "alive", true }, { "m_intersectionLabeller", labeller } })
                 typeof(NavigationManager).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, field.Value);
             manager.zoomLevels = new SortedList<double, NavigationManager.ZoomLevel>();
             manager.PumpedEvent = new AutoResetEvent(false);
@@ -247,6 +251,10 @@ namespace Zennetia.Tests
                 manager.map = map;
                 var pump = new Thread(() => typeof(NavigationManager).GetMethod("PumpThreadFunction", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null)) { IsBackground = true };
                 pump.Start();
+                wake.Set();
+                Assert.True(manager.PumpedEvent.WaitOne(TimeSpan.FromSeconds(5)));
+                var at = (List<IntersectionLabeller.Position>)typeof(IntersectionLabeller).GetField("positions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(labeller);
+                Assert.Equal(51.5, at[0].Location.Lat);
 
                 // Disposed while the pump thread's update reads the GPS.
                 gps.Release.Reset();

@@ -1056,6 +1056,9 @@ namespace Zennetia.SyraLor.Navigation
                         // AddPoint runs under the same lock as the map recalculation and Render,
                         // so navigation state does not change in the middle of a frame.
                         m_navigation.AddPoint();
+                        // While running the intersection labels follow the vehicle; Render moves
+                        // them to the map center only while suspended.
+                        m_intersectionLabeller.UpdatePosition(m_navigation.Location, m_navigation.Heading);
                     }
                     // Events are raised outside the lock. AutoRaiseEvents is false in the
                     // constructor, so notifications and announcements fire only here, on the pump
