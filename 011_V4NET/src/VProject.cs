@@ -63,8 +63,8 @@ namespace V4NET
 
 
 		/// <summary>
-		/// Finalization is suppressed first, so the runtime will not queue this object's finalizer
-		/// again after Finalize has run here.
+		/// Finalization is suppressed first, so the runtime will not run this object's finalizer
+		/// after Dispose has run here.
 		/// </summary>
 		public void SuppressFinalizeAndDispose()
 		{
